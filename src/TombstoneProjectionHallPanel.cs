@@ -1,0 +1,37 @@
+using CatLib;
+using SecondLife.Data.AchievementTask;
+using SecondLife.API;
+using SecondLife.Config;
+using SecondLife.Data;
+using SecondLife.Game;
+using SecondLife.Game.LifeMemorialday;
+using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTask;
+using SecondLife.Helper;
+using SecondLife.UI.Focus;
+using SecondLife.UI.WindowUI.MiniGameUI;
+using UnityEngine;
+using Zenlelin.Framework.Runtime;
+using Zenlelin.Framework.Runtime.UI;
+using ZenlelinEventSource.Runtime.API;
+using TMPro;
+using UnityEngine.Playables;
+using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
+using DG.Tweening;
+
+namespace HotFixUIForm
+{
+    /// <summary>
+    /// Adds no behavior of its own. It only binds the TombstoneProjectionHallPanel prefab to the
+    /// crystal ball panel's logic.
+    /// </summary>
+    [UIPrefabName(Name = "TombstoneProjectionHallPanel")]
+    public class TombstoneProjectionHallPanel : TombstoneCrystalBallPanel
+    {
+
+    }
+}

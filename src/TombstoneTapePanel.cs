@@ -1,0 +1,33 @@
+using CatLib;
+using SecondLife.Data.AchievementTask;
+using SecondLife.API;
+using SecondLife.Data;
+using SecondLife.Game;
+using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeMemorialday;
+using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTask;
+using SecondLife.Helper;
+using SecondLife.UI.Focus;
+using SecondLife.UI.WindowUI.MiniGameUI;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenlelin.Framework.Runtime;
+using Zenlelin.Framework.Runtime.UI;
+using Image = UnityEngine.UI.Image;
+using Toggle = UnityEngine.UI.Toggle;
+
+namespace HotFixUIForm
+{
+    /// <summary>
+    /// Reuses the crystal ball panel's behavior unchanged. Only the prefab name
+    /// "TombstoneTapePanel" differs.
+    /// </summary>
+    [UIPrefabName(Name = "TombstoneTapePanel")]
+    public class TombstoneTapePanel : TombstoneCrystalBallPanel
+    {
+
+    }
+}
