@@ -8,7 +8,7 @@ using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Helper;
 using UnityEngine;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime;
 using static SecondLife.Game.LifeDialog.DialogFactory;
 using CatLib;
 using SecondLife.Game.LifeDialog;
@@ -44,17 +44,17 @@ namespace HotFixUIForm
             // not find the buttons.
             LoadGenericButton(iconAtlas.GetSprite("Img_SavingsIcon"), "Ersparnisse", () =>
             {
-                Zenlelin.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
+                Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
             }, sfxAudio:EnumSfxAudio.Action_DepoistMoney);
             
             LoadGenericButton(iconAtlas.GetSprite("Img_loanIcon"), "Loan", () =>
             {
-                Zenlelin.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankLoanPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
+                Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankLoanPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
             });
 
             LoadGenericButton(iconAtlas.GetSprite("Img_InvestmentIcon"), "BankFinancial", () =>
             {
-                Zenlelin.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankFinancialPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
+                Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<BankFinancialPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
             }, sfxAudio:EnumSfxAudio.Action_DepoistMoney);
         }
 

@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using TMPro;
 using UnityEngine.UI;
 using SecondLife.Helper;

@@ -5,8 +5,8 @@ using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

@@ -7,9 +7,9 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

@@ -4,10 +4,10 @@ using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

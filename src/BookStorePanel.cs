@@ -19,11 +19,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityExtension;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime.API;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using static SecondLife.Data.Life;
 
 namespace HotFixUIForm

@@ -16,8 +16,8 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
 using Debug = UnityEngine.Debug;
 
 namespace HotFixUIForm

@@ -1,11 +1,11 @@
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.Helper;
 using Object = UnityEngine.Object;
 using CatLib;
-using ZenlelinEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.API;
 using TMPro;
 using SecondLife.Game.LifeDialog;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Helper;
 using UnityEngine;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime;
 
 namespace HotFixUIForm
 {

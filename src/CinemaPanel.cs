@@ -20,10 +20,10 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm

@@ -16,13 +16,13 @@ using SecondLife.UI;
 using System;
 using UnityEngine;
 using TMPro;
-using Zenlelin.Framework.Runtime.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinEventSource.Runtime.Implement;
-using ZenlelinEventSource.Runtime.API;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.Implement;
+using WingjoyEventSource.Runtime.API;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm
 {

@@ -33,7 +33,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.UI;
 using Random = UnityEngine.Random;
 
 namespace HotFixUIForm

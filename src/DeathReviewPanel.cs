@@ -17,11 +17,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityExtension;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinUtilities.Utility;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyUtilities.Utility;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm
@@ -30,7 +30,7 @@ namespace HotFixUIForm
     // UI Name: DeathReviewPanel
     // UI Description: 死亡回顾界面
     // -------------------------------------------------
-    [Zenlelin.Framework.Runtime.UI.UIPrefabName(Name = "DeathReviewPanel")]
+    [Wingjoy.Framework.Runtime.UI.UIPrefabName(Name = "DeathReviewPanel")]
     public class DeathReviewPanel : UIFormBase
     {
         #region 借由 UIFormCodeGenEditor 生成的内容

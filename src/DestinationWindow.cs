@@ -7,16 +7,16 @@ using SecondLife.UI.PlayerCreditScore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenlelinAudioModule.Runtime;
-using ZenlelinEventSource.Runtime.Abstract;
-using Zenlelin.Framework.Runtime.CoreMain;
-using Zenlelin.Framework.Runtime.HotFix.CoreHotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinUtility.Core.Timer;
+using WingjoyAudioModule.Runtime;
+using WingjoyEventSource.Runtime.Abstract;
+using Wingjoy.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyUtility.Core.Timer;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using UI = Zenlelin.Framework.Runtime.HotFix.CoreHotFix.UI;
+using UI = Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI;
 
 namespace HotFixUIForm
 {

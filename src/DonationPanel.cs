@@ -1,14 +1,14 @@
 namespace HotFixUIForm
 {
     using SecondLife.Data;
-    using Zenlelin.Framework.Runtime.HotFix;
+    using Wingjoy.Framework.Runtime.HotFix;
     using UnityEngine.UI;
     using TMPro;
     using UnityEngine;
     using System.Collections.Generic;
     using UnityEngine.U2D;
     using CatLib;
-    using ZenlelinEventSource.Runtime.API;
+    using WingjoyEventSource.Runtime.API;
     using SecondLife.Definition.ConstantVariable;
     using SecondLife.Helper;
     using SecondLife.UI;
@@ -18,8 +18,8 @@ namespace HotFixUIForm
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeItem;
     using System;
-    using Zenlelin.Framework.Runtime.HotFix.UI;
-    using Zenlelin.Framework.Runtime;
+    using Wingjoy.Framework.Runtime.HotFix.UI;
+    using Wingjoy.Framework.Runtime;
     using Cysharp.Threading.Tasks;
 
     /// <summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.U2D;
 using Cysharp.Threading.Tasks;
 using SecondLife.Game.LifeFarm;
-using ZenlelinUtilities.Components.DataStorage;
+using WingjoyUtilities.Components.DataStorage;
 using SecondLife.Data;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Helper;
@@ -17,9 +17,9 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.UI;
 using SecondLife.API;
 using SecondLife.Definition.ConstantVariable;
-using Zenlelin.Framework.Runtime.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm
 {

@@ -4,7 +4,7 @@ using RS;
 using SecondLife.Game.LifeBank;
 using SecondLife.Helper;
 using UnityEngine;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime;
 
 namespace HotFixUIForm
 {

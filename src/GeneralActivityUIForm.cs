@@ -16,10 +16,10 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.Serialization;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinUtility.Runtime;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyUtility.Runtime;
 using DG.Tweening;
 using UnityEngine.EventSystems;
 

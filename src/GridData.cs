@@ -10,8 +10,8 @@ using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.UI;
 using Unity.Mathematics;
-using Zenlelin.Framework.Runtime;
-using ZenlelinEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
+using WingjoyEventSource.Runtime.API;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm;

@@ -9,16 +9,16 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 using CatLib;
 
-using Zenlelin.Framework.HotFix.AB;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.Core;
-using Zenlelin.Framework.Runtime.UI;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.HotFix.AB;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.Core;
+using Wingjoy.Framework.Runtime.UI;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Helper;
-using ZenlelinEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Helper;
+using WingjoyEventSource.Runtime.Facotries;
 
 using SecondLife.API;
 
@@ -246,8 +246,8 @@ namespace HotFixUIForm
 
                 // The cure record is added to the cached event list, which is then saved, so the
                 // event persists along with earlier ones.
-                var events = ZenlelinEventCache.GetEventList();
-                var cureRecordEvent = ZenlelinEventsFactory.CreateEvent<EventPlayerSick>(player.ID);
+                var events = WingjoyEventCache.GetEventList();
+                var cureRecordEvent = WingjoyEventsFactory.CreateEvent<EventPlayerSick>(player.ID);
                 cureRecordEvent.FillData(sick.Name);
                 // HandleSick runs after SickCured, with treated set to true, before the event list
                 // is saved.

@@ -13,9 +13,9 @@ using System;
 using System.Linq;
 using SecondLife.Server;
 using SecondLife.API;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
@@ -116,9 +116,9 @@ namespace HotFixUIForm {
             CheckActivityInCity("SnackStore", Life.CurrentLife.StoreSnackName, new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreSnack });
             CheckActivityInCity("ClothStore", Life.CurrentLife.StoreClothName, new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreCloth });
             CheckActivityInCity("BagStore", Life.CurrentLife.BagClothName, new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreBag });
-            CheckActivityInCity("LuckyStore", Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Lucky.Title]"), new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreLucky });
+            CheckActivityInCity("LuckyStore", Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Lucky.Title]"), new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreLucky });
             // The trailing true is passed only for the supermarket and barber checks.
-            CheckActivityInCity("Supermarket", Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.Supermarket]"), new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreSupermarket }, true);
+            CheckActivityInCity("Supermarket", Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.Supermarket]"), new List<EnumActivitiesType> { EnumActivitiesType.MarketStoreSupermarket }, true);
             CheckActivityInCity("BarberShop", "理发店", new List<EnumActivitiesType> { EnumActivitiesType.MarketBarberShop }, true);
         }
 

@@ -7,10 +7,10 @@ using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
-using UIFormBase = Zenlelin.Framework.Runtime.HotFix.UI.UIFormBase;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
+using UIFormBase = Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase;
 
 namespace HotFixUIForm
 {

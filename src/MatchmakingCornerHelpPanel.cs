@@ -16,13 +16,13 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Facotries;
-using ZenlelinEventSource.Runtime.Helper;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
 using Button = UnityEngine.UI.Button;
 
 namespace HotFixUIForm
@@ -132,7 +132,7 @@ namespace HotFixUIForm
 					// This is a flat 50 percent chance and does not depend on either side's stats.
 					if(CustomHelper.SatisfyProbility(50, true))
 					{
-						var events = ZenlelinEventCache.GetEventList();
+						var events = WingjoyEventCache.GetEventList();
 						var region = CurPlayer.CurrentRegion;
 						var cityLevel = CurPlayer.CurrentCityLevel;
 						// The chosen candidate is only a preview. A real player with a fresh ID is
@@ -140,7 +140,7 @@ namespace HotFixUIForm
 						// region and city level. The zero parent IDs mark it as having no parents
 						// in this life.
 						var player = App.Make<IRepository>().CreateInstance<LifePlayer>();
-						var createEvent = ZenlelinEventsFactory.CreateEvent<EventPlayerCreated>(player.ID);
+						var createEvent = WingjoyEventsFactory.CreateEvent<EventPlayerCreated>(player.ID);
 						createEvent.FillData(player.ID, selectPlayer.Appellation, selectPlayer.Gender, region, cityLevel,
 							0, 0, false, selectPlayer.StrangerInitData,0);
 						player.InitPlayer(createEvent.Appellation, createEvent.Gender, createEvent.Region,

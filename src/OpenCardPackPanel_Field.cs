@@ -4,8 +4,8 @@ using TMPro;
 
 namespace HotFixUIForm
 {
-	[Zenlelin.Framework.Runtime.UI.UIPrefabName(Name = "OpenCardPackPanel")]
-	public partial class OpenCardPackPanel : Zenlelin.Framework.Runtime.HotFix.UI.UIFormBase
+	[Wingjoy.Framework.Runtime.UI.UIPrefabName(Name = "OpenCardPackPanel")]
+	public partial class OpenCardPackPanel : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase
 {
 		/// <summary>
 		/// Binds every serialized field by hierarchy path, so renaming or moving any of these nodes

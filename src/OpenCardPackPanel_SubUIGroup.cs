@@ -1,6 +1,6 @@
 namespace HotFixUIForm
 {
-	public partial class OpenCardPackPanel : Zenlelin.Framework.Runtime.HotFix.UI.UIFormBase
+	public partial class OpenCardPackPanel : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase
 {
 		/// <summary>
 		/// These overrides only forward to the base class and add no behaviour of their own.

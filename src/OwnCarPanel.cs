@@ -11,9 +11,9 @@ using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {
@@ -42,7 +42,7 @@ namespace HotFixUIForm
         {
             LoadGenericButton(iconAtlas.GetSprite("Img_CarShopsIcon"), CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"), () =>
             {
-                CoreHotFix.UI.Open<RealEstateDevelopersPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch, true);
+                CoreHotFix.UI.Open<RealEstateDevelopersPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch, true);
 
             }, SecondLife.API.EnumGenericButtonBg.Orange, true);
 

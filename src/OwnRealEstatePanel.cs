@@ -13,8 +13,8 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;
-using Zenlelin.Framework.Runtime.UI;
-using Zenlelin.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix;
 
 namespace HotFixUIForm
 {
@@ -26,7 +26,7 @@ namespace HotFixUIForm
         public override void OnInit(object userData)
         {
             base.OnInit(userData);
-            m_TitleLabelTextMeshProUGUI.text = Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]");
+            m_TitleLabelTextMeshProUGUI.text = Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]");
 
         }
         public override void OnOpen(object userData)
@@ -51,8 +51,8 @@ namespace HotFixUIForm
         /// </summary>
         private void LoadRealEstates()
         {
-            LoadGenericButton(iconAtlas.GetSprite("Img_RealEstateCompanyIcon"), Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"),
-                () => { CoreHotFix.UI.Open<RealEstateDevelopersPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch, false, null); },
+            LoadGenericButton(iconAtlas.GetSprite("Img_RealEstateCompanyIcon"), Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"),
+                () => { CoreHotFix.UI.Open<RealEstateDevelopersPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch, false, null); },
                 EnumGenericButtonBg.Red);
             //显示当前城市地产
             ShowEstatePanel(SelfPlayer.RealEstates.FindAll(rs => rs.CityName == SelfPlayer.CurrentCityName), "当前城市房产");
@@ -124,12 +124,12 @@ namespace HotFixUIForm
                         asset3DButton.transform.Find("InfoBg/LableSpot").GetComponent<TextMeshProUGUI>().text = spotStr;
                         asset3DButton.transform.Find("DesBg/Lable").GetComponent<TextMeshProUGUI>().text = rsDef.Desc;
 
-                        dO.AddOption(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"), () =>
+                        dO.AddOption(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"), () =>
                         {
                             var dO = DialogFactory.Dialog(EnumDialogType.Confirm, EnumDialogStyle.Card)
-                            .SetTitle(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"))
+                            .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"))
                             .AddImageReferenceAfterTitle(rsDef.Icon)
-                            .AddText(string.Format(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Car.SellPrice]"), CustomHelper.MoneyFormat(rsData.Price)));
+                            .AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Car.SellPrice]"), CustomHelper.MoneyFormat(rsData.Price)));
 
                             if (rsData.IsFamilyAsset)
                             {
@@ -142,7 +142,7 @@ namespace HotFixUIForm
                                .AddText($"出资{rsData.InvestmentRate}%")
                                .AddText($"获得{CustomHelper.MoneyFormat(sellPrice)}元");
                             }
-                            dO.AddText(string.Format(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[RealEstate.SellDes]"), rsData.Name))
+                            dO.AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[RealEstate.SellDes]"), rsData.Name))
                             .AddOption(Constant.LocStr.OK, () =>
                             {
                                 // Finds the list position of this exact object by reference,
@@ -165,8 +165,8 @@ namespace HotFixUIForm
                                 ClearScrollAndCache();
                                 LoadRealEstates();
                                 DialogFactory.Dialog(EnumDialogType.Warning, EnumDialogStyle.Card)
-                                .SetTitle(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"))
-                                .AddText(string.Format("我以{0}元出售了{1}{2}", CustomHelper.MoneyFormat(rsData.Price), Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]"), rsData.Name)).Show();
+                                .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"))
+                                .AddText(string.Format("我以{0}元出售了{1}{2}", CustomHelper.MoneyFormat(rsData.Price), Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]"), rsData.Name)).Show();
                             }).AddOption(Constant.LocStr.Cancel).Show();
                         }).AddOption(Constant.LocStr.Cancel).Show();
                     }, rsData.Price, this);

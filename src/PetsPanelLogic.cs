@@ -9,7 +9,7 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime;
 using static SecondLife.Game.LifeDialog.DialogFactory;
 using static SecondLife.Game.LifeDialog.DialogObjectExtensions;
 

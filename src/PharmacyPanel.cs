@@ -20,12 +20,12 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.Core;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime.API;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime.Core;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
 using SecondLife.Game.LifeAudio;
-using ZenlelinMarkets.Runtime.Service;
+using WingjoyMarkets.Runtime.Service;
 
 namespace HotFixUIForm
 {

@@ -22,15 +22,15 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.Start;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Facotries;
-using ZenlelinEventSource.Runtime.Helper;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.Start;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
 
 namespace HotFixUIForm
 {
@@ -351,9 +351,9 @@ namespace HotFixUIForm
 
                 // The cured event is appended to the cached event list and the whole list is
                 // saved. The record only persists if Save is reached after HandleSick.
-                var events = ZenlelinEventCache.GetEventList();
+                var events = WingjoyEventCache.GetEventList();
                 //记录治疗
-                var eventPlayerSick = ZenlelinEventsFactory.CreateEvent<EventPlayerSick>(lifePlayer.ID);
+                var eventPlayerSick = WingjoyEventsFactory.CreateEvent<EventPlayerSick>(lifePlayer.ID);
                 //事件信息抽象
                 eventPlayerSick.FillData(sick.Name, false);
                 //处理生病
@@ -1005,10 +1005,10 @@ namespace HotFixUIForm
 
 
         #region Properties
-        ZenlelinEventSource.Runtime.API.IRepository Repository => CatLib.App.Make<ZenlelinEventSource.Runtime.API.IRepository>();
+        WingjoyEventSource.Runtime.API.IRepository Repository => CatLib.App.Make<WingjoyEventSource.Runtime.API.IRepository>();
         SecondLife.API.ILifeDashboard Dashboard => CatLib.App.Make<SecondLife.API.ILifeDashboard>();
-        ZenlelinEventSource.Runtime.API.IFixedRandom FixedRandom => CatLib.App.Make<ZenlelinEventSource.Runtime.API.IFixedRandom>();
-        ZenlelinEventSource.Runtime.API.IMessageBus MessageBus => CatLib.App.Make<ZenlelinEventSource.Runtime.API.IMessageBus>();
+        WingjoyEventSource.Runtime.API.IFixedRandom FixedRandom => CatLib.App.Make<WingjoyEventSource.Runtime.API.IFixedRandom>();
+        WingjoyEventSource.Runtime.API.IMessageBus MessageBus => CatLib.App.Make<WingjoyEventSource.Runtime.API.IMessageBus>();
         #endregion
 
     }

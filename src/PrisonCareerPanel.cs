@@ -6,10 +6,10 @@ using SecondLife.Game.LifeInPrison;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using TMPro;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

@@ -31,15 +31,15 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.Data;
-using Zenlelin.Framework.Runtime.Define;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinUtilities.Runtime;
-using ZenlelinUtilities.Runtime.Encipher;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.Data;
+using Wingjoy.Framework.Runtime.Define;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime;
+using WingjoyEventSource.Runtime.API;
+using WingjoyUtilities.Runtime;
+using WingjoyUtilities.Runtime.Encipher;
 using Random = UnityEngine.Random;
 
 namespace HotFixUIForm
@@ -277,7 +277,7 @@ namespace HotFixUIForm
             if (LifePlayer.SelfPlayer.IsCarRacer())
             {
                 DebugDev.LogError("打开车手职业界面");
-                CoreHotFix.UI.Open<RacingCareerPanel>(Zenlelin.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
+                CoreHotFix.UI.Open<RacingCareerPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
                 return;
             }
             // A passed exam triggers this behavior, so the player is not tested again.

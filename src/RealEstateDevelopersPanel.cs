@@ -11,11 +11,11 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 using static SecondLife.Definition.ConstantVariable.Constant.LocStr;
-using Loc = Zenlelin.Framework.Runtime.CoreMain.Loc;
-using UI = Zenlelin.Framework.Runtime.HotFix.UI;
+using Loc = Wingjoy.Framework.Runtime.CoreMain.Loc;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm
 {

@@ -27,15 +27,15 @@ using SecondLife.UI.WindowUI;
 using SecondLife.UI.WindowUI.MiniGameUI;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime.API;
 using Image = UnityEngine.UI.Image;
 using DG.Tweening;
 using TMPro;
 using Random = UnityEngine.Random;
 using Sprite = UnityEngine.Sprite;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm
 {

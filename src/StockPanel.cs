@@ -3,8 +3,8 @@ using SecondLife.Data;
 using SecondLife.Game.LifeBank;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

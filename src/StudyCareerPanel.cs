@@ -21,10 +21,10 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
 using Component = UnityEngine.Component;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -185,7 +185,7 @@ namespace HotFixUIForm
 
             DialogFactory.Dialog(EnumDialogType.Question)
                 .SetTitle(e.MiniGameConfig.Name)
-                .AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[StudyCareerPanelLogic.miniGameNotNow]"))
+                .AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[StudyCareerPanelLogic.miniGameNotNow]"))
                 .Show();
         }
 

@@ -18,9 +18,9 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.Rendering;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.CoreMain;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 using Object = UnityEngine.Object;
 namespace HotFixUIForm
 {

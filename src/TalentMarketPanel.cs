@@ -9,9 +9,9 @@ using UnityEngine.UI;
 using System;
 using SecondLife.Server;
 using SecondLife.API;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
@@ -26,7 +26,7 @@ namespace HotFixUIForm
         public override void OnInit(object userData)
         {
             base.OnInit(userData);
-            m_TitleLabelTextMeshProUGUI.text = Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.Title]");
+            m_TitleLabelTextMeshProUGUI.text = Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.Title]");
 
             LoadItems();
         }
@@ -48,7 +48,7 @@ namespace HotFixUIForm
                 return;
 
             LoadGenericButton(iconAtlas.GetSprite("Img_TalentMarket_Study"),
-                Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.Study]"),
+                Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.Study]"),
                 () => { CoreHotFix.UI.Open<StudentVoluntaryPanel>(UI.OpenMode.TopSwitch); },
                 forceHide: false);
         }
@@ -59,7 +59,7 @@ namespace HotFixUIForm
         private void CheckFindJob()
         {
             LoadGenericButton(iconAtlas.GetSprite("Img_TalentMarket_FindJob"),
-                Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.FindJob]"),
+                Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.FindJob]"),
                 () => { CoreHotFix.UI.Open<TalentMarketChooseCompanyPanel>(UI.OpenMode.TopSwitch); });
         }
     }

@@ -12,15 +12,15 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Abstract;
-using ZenlelinUtility.Core.Timer;
-using ZenlelinUtility.Runtime;
-using Zenlelin.Framework.Runtime.CoreMain;
-using Zenlelin.Framework.Runtime.HotFix.CoreHotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
-using UI = Zenlelin.Framework.Runtime.HotFix.CoreHotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Abstract;
+using WingjoyUtility.Core.Timer;
+using WingjoyUtility.Runtime;
+using Wingjoy.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
+using UI = Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI;
 
 namespace HotFixUIForm
 {

@@ -17,11 +17,11 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Implement;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
 
 namespace HotFixUIForm
 {

@@ -10,10 +10,10 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm.BankLoanPanelNS
 {

@@ -1,6 +1,6 @@
 using CatLib;
 using DG.Tweening;
-using HotFixUIForm.ZenlelinExtensionShopPopUpNS;
+using HotFixUIForm.WingjoyExtensionShopPopUpNS;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SecondLife.API;
@@ -18,12 +18,12 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.Extension;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.HotFix.UI.Extension;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.Extension;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix.UI.Extension;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm.BankLoanPanelNS
 {

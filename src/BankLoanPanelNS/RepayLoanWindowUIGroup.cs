@@ -11,9 +11,9 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using TMPro;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix.Event;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.Event;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.BankLoanPanelNS
 {

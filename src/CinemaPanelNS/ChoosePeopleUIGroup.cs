@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CatLib;
 using Newtonsoft.Json;
-using SecondLife.Api.ZenlelinSDK;
+using SecondLife.Api.WingjoySDK;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
@@ -24,11 +24,11 @@ using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Zenlelin.Framework.Locale.API;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinMarkets.Api.API.Marketing;
+using Wingjoy.Framework.Locale.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyMarkets.Api.API.Marketing;
 using Button = UnityEngine.UI.Button;
 
 namespace HotFixUIForm.CinemaPanelNS

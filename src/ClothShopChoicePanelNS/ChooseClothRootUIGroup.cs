@@ -18,12 +18,12 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using UnityExtension;
-using ZenlelinEventSource.Runtime.API;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.FSM;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.Util;
-using ZenlelinEventSource.Runtime.Abstract;
+using WingjoyEventSource.Runtime.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.FSM;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.Util;
+using WingjoyEventSource.Runtime.Abstract;
 
 
 namespace HotFixUIForm.ClothShopChoicePanelNS

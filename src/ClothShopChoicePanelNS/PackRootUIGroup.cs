@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime.CoreMain;
 using TMPro;
 using SecondLife.API;
 using SecondLife.Data;
@@ -15,7 +15,7 @@ using SecondLife.Game.LifeItem;
 using SecondLife.Helper;
 using SecondLife.Game.LifeAudio;
 using SecondLife.UI;
-using Zenlelin.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix;
 using static SecondLife.Definition.ConstantVariable.Constant;
 
 namespace HotFixUIForm.ClothShopChoicePanelNS
@@ -106,7 +106,7 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
             // with bag indices.
             dicClothPackItems.Clear();
             m_ContentRectTransform.ClearChilds();
-            m_CostLableTextMeshProUGUI.text = string.Format(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ClothFeeTotalT]"), m_Parent.m_DressRootUIGroup.clothYearData.Price.MoneyFormat());
+            m_CostLableTextMeshProUGUI.text = string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ClothFeeTotalT]"), m_Parent.m_DressRootUIGroup.clothYearData.Price.MoneyFormat());
             for (int i = 0; i < itemDatabase.ClothBags.Values.Count; i++)
             {
                 GameObject clothPackItemObj = Instantiate(clothPackItem, m_ContentRectTransform);
@@ -159,7 +159,7 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
                 if (string.IsNullOrEmpty(m_InputFieldTMP_InputField.text))
                 {
                     DialogFactory.Dialog(EnumDialogType.EDT_OK)
-                        .SetTitle(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.ClothStore]")).AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ReNameClothPlease]")).Show(EnumDialogPriorityType.EDPT_High, sfxAudio: EnumSfxAudio.CommonPop);
+                        .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.ClothStore]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ReNameClothPlease]")).Show(EnumDialogPriorityType.EDPT_High, sfxAudio: EnumSfxAudio.CommonPop);
                     return;
                 }
 
@@ -186,7 +186,7 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
                         m_InputFieldTMP_InputField.text, m_Parent.m_DressRootUIGroup.clothYearData.Price, m_Parent.buyClothForPlayer))
                 {
                     DialogFactory.Dialog(EnumDialogType.EDT_YesNo)
-                        .SetTitle(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.GiveClothT]")).AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.BuyAndGiveClothForKid]"))
+                        .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.GiveClothT]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.BuyAndGiveClothForKid]"))
                         .AddOption(Constant.LocStr.OK,()=>{ CoreHotFix.UI.Open<GiveGiftPanel>(OpenMode.TopSwitch, m_Parent.buyClothForPlayer); })
                         .AddOption(Constant.LocStr.Cancel)
                         .Show(EnumDialogPriorityType.EDPT_High, sfxAudio: EnumSfxAudio.CommonPop);
@@ -223,11 +223,11 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
         /// </summary>
         private bool ChenckClothName(string name)
         {
-            string title = Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
+            string title = Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
             if (Life.CurrentLife.HoldItems.Find(o => o.Name == name) != null)
             {
                 DialogFactory.Dialog(EnumDialogType.EDT_OK)
-                    .SetTitle(title).AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ExistenceSameNameCloth]"))
+                    .SetTitle(title).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ClothShopChoicePanel.ExistenceSameNameCloth]"))
                     .Show(EnumDialogPriorityType.EDPT_High, sfxAudio: EnumSfxAudio.CommonPop);
                 return true;
             }
@@ -235,7 +235,7 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
             if (!CustomHelper.NoIllegalCharacterCheck(name))
             {
                 DialogFactory.Dialog(EnumDialogType.EDT_OK)
-                    .SetTitle(title).AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]"))
+                    .SetTitle(title).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]"))
                     .Show(EnumDialogPriorityType.EDPT_Alert, sfxAudio: EnumSfxAudio.CommonPop);
                 return true;
             }
@@ -245,7 +245,7 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
             if (SensitiveWordFilterHelper.Filter(name).Contains("*"))
             {
                 DialogFactory.Dialog(EnumDialogType.EDT_OK)
-                    .SetTitle(title).AddText(Zenlelin.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]"))
+                    .SetTitle(title).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]"))
                     .Show(EnumDialogPriorityType.EDPT_Alert, sfxAudio: EnumSfxAudio.CommonPop);
                 return true;
             }

@@ -37,9 +37,9 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.DataTable;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.DataTable;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 
 namespace HotFixUIForm.FarmMainPanelNS

@@ -12,10 +12,10 @@ using UnityEngine.UI;
 using Unity.Mathematics;
 using SecondLife.Game.LifeAudio;
 using TMPro;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using System.Collections.Generic;
-using Zenlelin.Framework.Runtime.HotFix.Event;
+using Wingjoy.Framework.Runtime.HotFix.Event;
 using SecondLife.Definition.ConstantVariable;
 
 namespace HotFixUIForm.FarmMainPanelNS

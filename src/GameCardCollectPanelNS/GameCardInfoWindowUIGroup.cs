@@ -17,11 +17,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityExtension;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix.ResourceMgr;
-using Zenlelin.Framework.Runtime.HotFix.Tables;
-using Zenlelin.Framework.Runtime.HotFix.Timer;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.ResourceMgr;
+using Wingjoy.Framework.Runtime.HotFix.Tables;
+using Wingjoy.Framework.Runtime.HotFix.Timer;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.GameCardCollectPanelNS
 {

@@ -10,7 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm.GameCardCollectPanelNS

@@ -7,11 +7,11 @@ using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinMarkets.Runtime;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyMarkets.Runtime;
 using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
@@ -24,7 +24,7 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.UI;
-using static Zenlelin.Framework.Runtime.HotFix.CoreHotFix;
+using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using EventArgs = System.EventArgs;
 
 namespace HotFixUIForm.MainCanvasPanelNS

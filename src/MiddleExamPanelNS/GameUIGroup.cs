@@ -31,10 +31,10 @@ namespace HotFixUIForm.MiddleExamPanelNS
     using UnityEngine;
     using UnityEngine.U2D;
     using UnityEngine.UI;
-    using Zenlelin.Framework.Runtime;
-    using Zenlelin.Framework.Runtime.HotFix;
-    using Zenlelin.Framework.Runtime.HotFix.UI;
-    using ZenlelinEventSource.Runtime.API;
+    using Wingjoy.Framework.Runtime;
+    using Wingjoy.Framework.Runtime.HotFix;
+    using Wingjoy.Framework.Runtime.HotFix.UI;
+    using WingjoyEventSource.Runtime.API;
     using Event = SecondLife.Game.LifeEvent.Event;
     using Object = UnityEngine.Object;
     using SecondLife.Game.LifeEvent;

@@ -4,7 +4,7 @@ using UnityEngine;
 using SecondLife.Data.LifePlayer;
 using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using TMPro;
 using SecondLife.UI;
 using SecondLife.Model3D;

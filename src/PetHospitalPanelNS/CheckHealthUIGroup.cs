@@ -16,11 +16,11 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime.Resource;
-using Zenlelin.Framework.Runtime.Utility;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.Resource;
+using Wingjoy.Framework.Runtime.Utility;
 
 namespace HotFixUIForm.PetHospitalPanelNS
 {

@@ -21,9 +21,9 @@ namespace HotFixUIForm.PetInteractionPanelNS
     using UnityEngine.AddressableAssets;
     using UnityEngine.UI;
     using UnityEngine.U2D;
-    using Zenlelin.Framework.Runtime;
-    using Zenlelin.Framework.Runtime.HotFix.UI;
-    using ZenlelinEventSource.Runtime.Abstract;
+    using Wingjoy.Framework.Runtime;
+    using Wingjoy.Framework.Runtime.HotFix.UI;
+    using WingjoyEventSource.Runtime.Abstract;
     using Color = UnityEngine.Color;
 
     public class DressUpWindowUIGroup : UIGroupBase

@@ -14,19 +14,19 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifePet;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using Debug = UnityEngine.Debug;
 using SecondLife.Helper;
 using SecondLife.Model3D;
 using SecondLife.UI;
 using TMPro;
-using ZenlelinEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.API;
 
 namespace HotFixUIForm.PetInteractionPanelNS
 {
-    public class MoreWindowUIGroup : Zenlelin.Framework.Runtime.HotFix.UI.UIGroupBase
+    public class MoreWindowUIGroup : Wingjoy.Framework.Runtime.HotFix.UI.UIGroupBase
 { 
     private PetDatabase petDatabase;         //宠物meta数据
     private ChoosePetWindowUIGroup.BreedingPetData chooseBreedingData;

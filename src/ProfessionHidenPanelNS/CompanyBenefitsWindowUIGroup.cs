@@ -2,13 +2,13 @@ using CatLib;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using ZenlelinUtility.Runtime.Helper;
-using ZenlelinUtility.Runtime;
-using Zenlelin.Framework.Runtime;
-using ZenlelinMarkets.Runtime.DataCenter;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinSDK.Runtime.AdsPlatform.Type;
-using ZenlelinSDK.Runtime.AdsPlatform;
+using WingjoyUtility.Runtime.Helper;
+using WingjoyUtility.Runtime;
+using Wingjoy.Framework.Runtime;
+using WingjoyMarkets.Runtime.DataCenter;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoySDK.Runtime.AdsPlatform.Type;
+using WingjoySDK.Runtime.AdsPlatform;
 using System.Collections.Generic;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
@@ -21,7 +21,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using SecondLife.Data;
-using UnityExtension = ZenlelinUtility.Runtime.UnityExtension;
+using UnityExtension = WingjoyUtility.Runtime.UnityExtension;
 
 namespace HotFixUIForm.ProfessionHidenPanelNS
 {

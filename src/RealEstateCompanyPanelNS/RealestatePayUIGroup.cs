@@ -12,12 +12,12 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Facotries;
-using ZenlelinEventSource.Runtime.Helper;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
 namespace HotFixUIForm.RealEstateCompanyPanelNS
 {
     /// <summary>
@@ -210,8 +210,8 @@ namespace HotFixUIForm.RealEstateCompanyPanelNS
         void BuyAsset(LifePlayer player, long price, long maxPrice, bool isLoan = false)
         {
             string text = "";
-            List<IEvent> eventList = ZenlelinEventCache.GetEventList();
-            EventPlayerBuyAsset buyEvent = ZenlelinEventsFactory.CreateEvent<EventPlayerBuyAsset>(player.ID);
+            List<IEvent> eventList = WingjoyEventCache.GetEventList();
+            EventPlayerBuyAsset buyEvent = WingjoyEventsFactory.CreateEvent<EventPlayerBuyAsset>(player.ID);
             if (buyAsset is RealEstate realestate)
             {
                 // Custom parameters for a home are city and developer name; for a car they are

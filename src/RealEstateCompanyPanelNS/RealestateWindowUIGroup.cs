@@ -6,17 +6,17 @@ using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeDialog;
 using SecondLife.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Facotries;
-using ZenlelinEventSource.Runtime.Helper;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
 namespace HotFixUIForm.RealEstateCompanyPanelNS
 {
     /// <summary>

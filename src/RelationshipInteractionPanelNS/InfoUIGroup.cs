@@ -24,13 +24,13 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using ZenlelinEventSource.Runtime.API;
-using ZenlelinEventSource.Runtime.Event;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
-using ZenlelinUtility.Runtime;
-using static Zenlelin.Framework.Runtime.CoreMain;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Event;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyUtility.Runtime;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm.RelationshipInteractionPanelNS
 {

@@ -1,6 +1,6 @@
 using HotFixUIForm.SelectRoundUINamespace;
 using Newtonsoft.Json;
-using SecondLife.Api.ZenlelinSDK;
+using SecondLife.Api.WingjoySDK;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
@@ -17,10 +17,10 @@ using SecondLife.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenlelin.Framework.Locale.API;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Locale.API;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using TMPro;
 
 namespace HotFixUIForm.RelationshipInteractionPanelNS

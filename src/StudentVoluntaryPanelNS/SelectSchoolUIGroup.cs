@@ -12,8 +12,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.StudentVoluntaryPanelNS
 {

@@ -10,9 +10,9 @@ using SecondLife.Helper;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Data;
 using UnityExtension;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.File;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.File;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.StudyCareerPanelNS
 {

@@ -6,8 +6,8 @@ using SecondLife.GameLogicMono;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine.UI;
-using Zenlelin.Framework.Runtime;
-using Zenlelin.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.StudyCareerPanelNS
 {
