@@ -27,7 +27,6 @@ using SecondLife.Game.LifeShortcutKey;
 using SecondLife.Game.LifeSupermarket;
 using SecondLife.Helper;
 using SecondLife.UI;
-using TapTapAntiAddictionSDK;
 using WingjoyUtility.Runtime;
 using WingjoyUtility.Runtime.Tools;
 using WingjoyEventSource.Runtime.API;

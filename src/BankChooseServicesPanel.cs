@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using RS;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;

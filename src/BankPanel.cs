@@ -2,7 +2,6 @@ using System;
 using HotFixUIForm.BankPanelNS;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Cysharp.Threading.Tasks;
-using Wingjoy.HotFix._Framework.Runtime.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

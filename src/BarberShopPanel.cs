@@ -17,7 +17,6 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeModel;
 using SecondLife.Helper;
 using SecondLife.Helper.UIGuide;
-using UnityEngine.Profiling;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI.ConfigController;
 using Wingjoy.Framework.Runtime.HotFix.UI;

@@ -1,6 +1,5 @@
 using CatLib;
 using Cysharp.Threading.Tasks;
-using HotFixUIForm.Models;
 using SecondLife.Game;
 using SecondLife.Game.LifeAudio;
 using SecondLife;

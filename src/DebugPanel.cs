@@ -33,8 +33,6 @@ using SecondLife.UI.JuiceMachine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnorderedHelper;
-using Wheels.Unity;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.Ads;
 using Wingjoy.Framework.Runtime.HotFix;

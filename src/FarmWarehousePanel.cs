@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.U2D;
 using Cysharp.Threading.Tasks;
 using SecondLife.Game.LifeFarm;
-using WingjoyUtilities.Components.DataStorage;
 using SecondLife.Data;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Helper;

@@ -1,5 +1,4 @@
 using TMPro;
-using SecondLife.Behaviour;
 using SecondLife.Data;
 using SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
@@ -9,12 +8,10 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Helper;
 using SecondLife.UI;
-using SecondLife.UI.UIAnim;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.MessageBox;
 using Wingjoy.Framework.Runtime.Pool;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.API;
 using WingjoyEventSource.Runtime.API;
 using CancellationToken = System.Threading.CancellationToken;
 using Loc = Wingjoy.Framework.Runtime.CoreMain.Loc;

@@ -1,6 +1,5 @@
 using System.Linq;
 using SecondLife.Data;
-using RS;
 using SecondLife.Game.LifeBank;
 using SecondLife.Helper;
 using UnityEngine;

@@ -6,7 +6,6 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using HotFixUIForm.MainCanvasPanelNS;
-using Sirenix.Utilities;
 using SecondLife;
 using SecondLife.API;
 using SecondLife.Data;

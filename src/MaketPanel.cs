@@ -11,7 +11,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Linq;
-using SecondLife.Server;
 using SecondLife.API;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
@@ -20,7 +19,6 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Definition.StaticData;
 using Event = SecondLife.Game.LifeEvent.Event;
 
 namespace HotFixUIForm {

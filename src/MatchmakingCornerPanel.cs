@@ -1,7 +1,6 @@
 namespace HotFixUIForm
 {
     using System.Collections.Generic;
-    using MEC;
     using SecondLife.API;
     using SecondLife.Data;
     using SecondLife.Data.AchievementTask;

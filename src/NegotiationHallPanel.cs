@@ -18,7 +18,6 @@ using SecondLife.Definition.Extends;
 
 using System;
 using Object = UnityEngine.Object;
-using Setting;
 using SecondLife.Definition.MethodExtensions;
 using SecondLife.Definition.SaveManager;
 using SecondLife.Game.LifeMap;

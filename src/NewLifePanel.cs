@@ -1,6 +1,5 @@
 using CatLib;
 using CatLib.Container;
-using CatLib.Stl;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;

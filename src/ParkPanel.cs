@@ -25,7 +25,6 @@ using SecondLife.Data;
 using static SecondLife.Data.LifePlayer;
 using static Wingjoy.Framework.Runtime.CoreMain;
 using WingjoyEventSource.Runtime.API;
-using XCharts.Runtime;
 using Random = UnityEngine.Random;
 
 namespace HotFixUIForm

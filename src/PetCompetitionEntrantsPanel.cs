@@ -15,7 +15,6 @@ using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeModel;
-using SecondLife.Game.LifePhoto;
 using SecondLife.Game.LifePrefab;
 using SecondLife.Game.LifeProgress;
 using SecondLife.Game.LifeTimeClock;

@@ -8,7 +8,6 @@ using UnityExtension;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Sirenix.OdinInspector;
 using System;
 using SecondLife.Helper;
 using SecondLife.Data;

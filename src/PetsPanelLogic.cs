@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using RS;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.LifeActivity;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;

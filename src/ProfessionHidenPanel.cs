@@ -20,8 +20,6 @@ namespace HotFixUIForm
     using SecondLife.Game.LifeInternationalization;
     using SecondLife.Helper;
     using SecondLife.UI;
-    using JetBrains.Annotations;
-    using UnityGameFramework.Runtime;
     using SecondLife.Game.LifeEvent;
     using SecondLife.Game.LifeState.GlobalCareerState;
     using TMPro;

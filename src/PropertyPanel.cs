@@ -12,7 +12,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.Pool;
 using Wingjoy.Framework.Runtime.UI;
-using Before10;
 using CatLib;
 using SecondLife.API;
 using SecondLife.Data;

@@ -1,11 +1,9 @@
 using DG.Tweening;
-using SecondLife.Bridge.LifeBridge;
 using SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeCareer;
-using SecondLife.Game.LifeData;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;

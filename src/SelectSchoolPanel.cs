@@ -17,7 +17,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Event;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;

@@ -24,7 +24,6 @@ using SecondLife.Helper;
 using SecondLife.Helper.Ad;
 using SecondLife.Helper.Network;
 using SecondLife.Launch;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,7 +36,6 @@ using Wingjoy.Utilities.Utility;
 using Random = UnityEngine.Random;
 using Ease = DG.Tweening.Ease;
 using SecondLife.StoryManager;
-using Sirenix.Utilities;
 using Wingjoy.Framework.Runtime.Tracer;
 using WingjoyTracer;
 

@@ -4,7 +4,6 @@ using SecondLife.Data;
 using SecondLife.Definition;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeAssets;
-using WingjoyUtilities.Runtime.Extensions;
 using System;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
@@ -15,8 +14,6 @@ using SecondLife.Game.LifeDatabase;
 using UnityEngine;
 using System.Collections.Generic;
 using SecondLife.Game.LifeFarm;
-using SecondLife.GUI.UI;
-using Mosframe;
 
 namespace HotFixUIForm
 {

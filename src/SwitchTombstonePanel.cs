@@ -19,7 +19,6 @@ using Wingjoy.Framework.Runtime.Attribute;
 using Object = System.Object;
 using SecondLife.Game.LifeDatabase;
 using UnityEngine.Rendering;
-using UnityEngine.UI.Extensions;
 using UnityEngine.AddressableAssets;
 using System.Linq;
 using SecondLife.Game.LifeDialog;

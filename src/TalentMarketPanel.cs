@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using SecondLife.Server;
 using SecondLife.API;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
@@ -15,7 +14,6 @@ using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
-using SecondLife.Definition.StaticData;
 using Event = SecondLife.Game.LifeEvent.Event;
 
 namespace HotFixUIForm

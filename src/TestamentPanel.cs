@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Abstract;
-using WingjoyUtility.Core.Timer;
 using WingjoyUtility.Runtime;
 using Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;

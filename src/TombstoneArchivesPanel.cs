@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using HotFixUIForm.TombstoneArchivesPanelNS;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;

@@ -6,7 +6,6 @@ using SecondLife.Game;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeMemorialday;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Game.LifeTask;
 using SecondLife.Helper;

@@ -1,13 +1,11 @@
 using CatLib;
 using DG.Tweening;
-using Rallenex;
 using SecondLife.API;
 using SecondLife.Data.Life;
 using SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
-using SecondLife.Game.LifeStats;
 using SecondLife.Helper;
 using System.Globalization;
 using TMPro;

@@ -15,7 +15,6 @@ using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using Cysharp.Threading.Tasks.Linq;
 using SecondLife.Game.LifeBehavior.Travel;
 using TMPro;
 using UnityEngine;

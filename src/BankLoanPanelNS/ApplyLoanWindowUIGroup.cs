@@ -1,6 +1,4 @@
-using SecondLife.AssetLoader;
 using SecondLife.Data.Life;
-using SecondLife.Definition.AssetPath;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;

@@ -1,16 +1,12 @@
 using CatLib;
 using DG.Tweening;
-using HotFixUIForm.WingjoyExtensionShopPopUpNS;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SecondLife.API;
 using SecondLife.Data.Life;
-using SecondLife.Definition.Asset;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.LifeActivity;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeDice;
 using SecondLife.Helper;
 using SecondLife.UI;
 using System;
@@ -22,7 +18,6 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.HotFix.UI.Extension;
 using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm.BankLoanPanelNS

@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using HotFixUIForm.CookingPanelNS;
 using SecondLife.API;
 using SecondLife.Data.Life;
 using SecondLife.Data.Life.Assets;
@@ -12,24 +11,14 @@ using SecondLife.Data.LifePlayer.MapData;
 using SecondLife.Data.LifePlayer.ShangGu;
 using SecondLife.Data.LifePlayer.UGC;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Definition.DataStructure.More;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
-using SecondLife.Game.LifeBuilding;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeDialog.Content.Package.Elements;
-using SecondLife.Game.LifeDialog.Content.Package.Snippet;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
-using SecondLife.Game.LifeGeo;
-using SecondLife.Game.LifeManagement;
 using SecondLife.Game.LifePlayer;
-using SecondLife.Game.LifePlayer.Logic.Mining;
-using SecondLife.Game.LifePlayer.Logic.Order;
-using SecondLife.Game.LifeWorld;
 using SecondLife.Helper;
-using SecondLife.Tutorials.ConditionalTutorial;
 using SecondLife.UI;
 using System;
 using System.Collections.Generic;
@@ -38,7 +27,6 @@ using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.HotFix.DataTable;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 
 

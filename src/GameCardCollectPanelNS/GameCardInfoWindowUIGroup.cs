@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Triggers;
 using DG.Tweening;
-using NodeCanvas.Tasks.Actions;
 using SecondLife;
 using SecondLife.Data;
 using SecondLife.Game;
@@ -18,9 +17,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityExtension;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.HotFix.ResourceMgr;
-using Wingjoy.Framework.Runtime.HotFix.Tables;
-using Wingjoy.Framework.Runtime.HotFix.Timer;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.GameCardCollectPanelNS

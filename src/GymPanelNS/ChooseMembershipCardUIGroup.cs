@@ -18,8 +18,6 @@ using Newtonsoft.Json;
 using UnityEngine.EventSystems;
 using SecondLife.Game.LifeTips;
 using WingjoyFramework.Runtime.HotFix.Entity;
-using AutoGenLLKExtensions;
-using ProtoProtocols.PromotionEvent;
 using SecondLife.Game.LifeDialog;
 using SecondLife.API;
 using UnityEngine.Events;

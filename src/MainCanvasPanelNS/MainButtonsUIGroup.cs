@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using UnityGameFramework.Runtime;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;

@@ -9,7 +9,6 @@ namespace HotFixUIForm.MiddleExamPanelNS
     using CatLib.EventDispatcher;
     using Cysharp.Threading.Tasks;
     using DG.Tweening;
-    using Sirenix.Serialization;
     using SecondLife.API;
     using SecondLife.Game;
     using SecondLife.Data;

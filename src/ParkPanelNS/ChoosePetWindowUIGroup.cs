@@ -15,7 +15,6 @@ using WingjoyUtilities.Runtime;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.HotFix.Test;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using TMPro;
 namespace HotFixUIForm.ParkPanelNS

@@ -10,7 +10,6 @@ using SecondLife.Entry.LifeConfig;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Helper;
 using SecondLife.Manager.GameManager;
-using Sirenix.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

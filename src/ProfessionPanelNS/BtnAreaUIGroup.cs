@@ -5,25 +5,18 @@ namespace HotFixUIForm.ProfessionPanelNS
     using DG.Tweening;
     using SecondLife.API;
     using SecondLife.Data;
-    using SecondLife.Data.Ui;
-    using SecondLife.Data.Card;
     using SecondLife.Definition.ConstantVariable;
-    using SecondLife.Game.LifeAd;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeTime;
     using SecondLife.Helper;
     using SecondLife.UI;
-    using SecondLife.UI.LifeIdentity;
-    using SecondLife.UI.LifeIpad;
-    using SecondLife.UI.LifeManual;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
     using Wingjoy.Framework.Runtime;
     using Wingjoy.Framework.Runtime.HotFix;
     using Wingjoy.Framework.Runtime.HotFix.UI;
-    using Wingjoy.UGUI.Extension;
     
     public partial class BtnAreaUIGroup : UIGroupBase
     {

@@ -9,21 +9,14 @@ namespace HotFixUIForm.ProfessionPanelNS
     using SecondLife.Data;
     using SecondLife.UI;
     using SecondLife.Definition.ConstantVariable;
-    using SecondLife.Game.LifeAd;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeCareer;
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeEvent;
     using SecondLife.Helper;
-    using SecondLife.UI.LifeHearing;
-    using SecondLife.UI.LifeIpad;
-    using SecondLife.UI.LifeManual;
-    using SecondLife.UI.LifeMediaHearing;
-    using SecondLife.UI.LifeSpecDay;
     using Wingjoy.Framework.Runtime;
     using Wingjoy.Framework.Runtime.HotFix;
     using Wingjoy.Framework.Runtime.HotFix.UI;
-    using Wingjoy.UGUI.Extension;
     
     public partial class InfoUIGroup : UIGroupBase
     {

@@ -19,7 +19,6 @@ using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
 using SecondLife.Model3D;
 using SecondLife.UI;
-using SuperScrollView;
 using TMPro;
 using UnityEngine;
 using UnityEngine.U2D;

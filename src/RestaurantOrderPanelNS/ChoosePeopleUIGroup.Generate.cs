@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.HotFix.DataBinding;
 
 // 自动生成代码，禁止手动修改
 namespace HotFixUIForm.RestaurantOrderPanelNS

@@ -1,7 +1,5 @@
 using Cysharp.Threading.Tasks;
 using Cysharp.Threading.Tasks.Triggers;
-using Cysharp.Threading.Tasks.Linq;
-using GameLogic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -11,7 +9,6 @@ using SecondLife.Game.LifeCareer;
 using SecondLife.Data;
 using UnityExtension;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.File;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.StudyCareerPanelNS

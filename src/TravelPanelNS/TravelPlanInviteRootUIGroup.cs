@@ -4,7 +4,6 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.Achievement;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Data.Story;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -12,10 +11,8 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifeRegion;
-using SecondLife.Game.LifeRule;
 using SecondLife.Game.LifeScene;
 using SecondLife.Helper;
-using SecondLife.Model;
 using SecondLife.UI;
 using System;
 using System.Collections.Generic;
@@ -31,9 +28,7 @@ using Wingjoy.Framework.Runtime.HotFix;
 using TMPro;
 using Wingjoy.Framework.Runtime;
 using CatLib;
-using Sirenix.Utilities;
 using SecondLife.Model3D;
-using UnityEngine.Playables;
 namespace HotFixUIForm.TravelPanelNS
 {
     /// <summary>

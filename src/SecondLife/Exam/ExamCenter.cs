@@ -24,7 +24,6 @@ using SecondLife.Systems;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Helper;
 using Wingjoy.Framework.Runtime.CoreMain;

@@ -1,0 +1,43 @@
+// Stand-in for DG.Tweening.Ease: the easing curves a tween can follow (evaluated by EaseManager).
+namespace DG.Tweening
+{
+    public enum Ease
+    {
+        Unset,
+        Linear,
+        InSine,
+        OutSine,
+        InOutSine,
+        InQuad,
+        OutQuad,
+        InOutQuad,
+        InCubic,
+        OutCubic,
+        InOutCubic,
+        InQuart,
+        OutQuart,
+        InOutQuart,
+        InQuint,
+        OutQuint,
+        InOutQuint,
+        InExpo,
+        OutExpo,
+        InOutExpo,
+        InCirc,
+        OutCirc,
+        InOutCirc,
+        InElastic,
+        OutElastic,
+        InOutElastic,
+        InBack,
+        OutBack,
+        InOutBack,
+        InBounce,
+        OutBounce,
+        InOutBounce,
+        Flash,
+        InFlash,
+        OutFlash,
+        InOutFlash
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for DG.Tweening.TweenCallback: the callbacks a tween runs (OnComplete, OnKill ...).
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+
+    public delegate void TweenCallback<in T>(T value);
+}

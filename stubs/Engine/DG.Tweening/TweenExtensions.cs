@@ -1,0 +1,85 @@
+// Stand-in for DG.Tweening.TweenExtensions: control and query of a running tween (Kill, Complete, Pause, IsActive ...).
+using System;
+
+namespace DG.Tweening
+{
+    public static class TweenExtensions
+    {
+        public static void Complete(this Tween t) => Complete(t, false);
+
+        /// <summary>Sends the tween to its end (OnComplete runs); withCallbacks also runs a sequence's inner callbacks.</summary>
+        public static void Complete(this Tween t, bool withCallbacks)
+        {
+            if (t != null)
+                t.DoComplete(withCallbacks);
+        }
+
+        public static void Goto(this Tween t, float to, bool andPlay = false)
+        {
+            if (t != null)
+                t.DoGoto(to, andPlay);
+        }
+
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+                t.DoKill(complete);
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            if (t != null)
+                t.DoPause();
+            return t;
+        }
+
+        public static T Play<T>(this T t) where T : Tween
+        {
+            if (t != null)
+                t.DoPlay();
+            return t;
+        }
+
+        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1)
+        {
+            if (t != null)
+                t.DoRestart(includeDelay, changeDelayTo);
+        }
+
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (t != null)
+                t.DoRewind(includeDelay);
+        }
+
+        public static void TogglePause(this Tween t)
+        {
+            if (t == null || !t.active)
+                return;
+            if (t.isPlaying)
+                t.DoPause();
+            else
+                t.DoPlay();
+        }
+
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (t == null || !t.active)
+                return 0;
+            if (!includeLoops)
+                return t.duration;
+            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
+        }
+
+        public static float Elapsed(this Tween t, bool includeLoops = true)
+        {
+            return t == null || !t.active ? 0 : t.ElapsedTime(includeLoops);
+        }
+
+        public static bool IsActive(this Tween t) => t != null && t.active;
+
+        public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
+
+        public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for TMPro.FontStyles: the style flags of a TMP text (a stored value here).
+using System;
+
+namespace TMPro
+{
+    [Flags]
+    public enum FontStyles
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        Underline = 4,
+        LowerCase = 8,
+        UpperCase = 16,
+        SmallCaps = 32,
+        Strikethrough = 64,
+        Superscript = 128,
+        Subscript = 256,
+        Highlight = 512
+    }
+}

@@ -1,0 +1,279 @@
+// Stand-in for TMPro.TMP_Dropdown: a Selectable with a list of options and a chosen value; tapping it shows one Toggle per option, and choosing one sets the value and fires onValueChanged.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string m_Text;
+            [SerializeField] private Sprite m_Image;
+
+            public OptionData()
+            {
+            }
+
+            public OptionData(string text)
+            {
+                m_Text = text;
+            }
+
+            public OptionData(Sprite image)
+            {
+                m_Image = image;
+            }
+
+            public OptionData(string text, Sprite image)
+            {
+                m_Text = text;
+                m_Image = image;
+            }
+
+            public string text
+            {
+                get => m_Text;
+                set => m_Text = value;
+            }
+
+            public Sprite image
+            {
+                get => m_Image;
+                set => m_Image = value;
+            }
+        }
+
+        // The options live in their own object so that Object.Instantiate gives the copy its own list.
+        [Serializable]
+        public class OptionDataList : ICloneOnInstantiate
+        {
+            [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+
+            public List<OptionData> options
+            {
+                get => m_Options;
+                set => m_Options = value;
+            }
+
+            public object CloneForInstantiate()
+            {
+                var copy = new OptionDataList();
+                foreach (OptionData o in m_Options)
+                    copy.m_Options.Add(new OptionData(o.text, o.image));
+                return copy;
+            }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        [SerializeField] private RectTransform m_Template;
+        [SerializeField] private TMP_Text m_CaptionText;
+        [SerializeField] private Image m_CaptionImage;
+        [SerializeField] private Graphic m_Placeholder;
+        [SerializeField] private TMP_Text m_ItemText;
+        [SerializeField] private Image m_ItemImage;
+        [SerializeField] private int m_Value;
+        [SerializeField] private OptionDataList m_Options = new OptionDataList();
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+        private GameObject m_Dropdown;
+
+        public RectTransform template
+        {
+            get => m_Template;
+            set => m_Template = value;
+        }
+
+        public TMP_Text captionText
+        {
+            get => m_CaptionText;
+            set
+            {
+                m_CaptionText = value;
+                RefreshShownValue();
+            }
+        }
+
+        public Image captionImage
+        {
+            get => m_CaptionImage;
+            set
+            {
+                m_CaptionImage = value;
+                RefreshShownValue();
+            }
+        }
+
+        public Graphic placeholder
+        {
+            get => m_Placeholder;
+            set
+            {
+                m_Placeholder = value;
+                RefreshShownValue();
+            }
+        }
+
+        public TMP_Text itemText
+        {
+            get => m_ItemText;
+            set => m_ItemText = value;
+        }
+
+        public Image itemImage
+        {
+            get => m_ItemImage;
+            set => m_ItemImage = value;
+        }
+
+        public List<OptionData> options
+        {
+            get => m_Options.options;
+            set
+            {
+                m_Options.options = value;
+                RefreshShownValue();
+            }
+        }
+
+        public DropdownEvent onValueChanged
+        {
+            get => m_OnValueChanged;
+            set => m_OnValueChanged = value;
+        }
+
+        public int value
+        {
+            get => m_Value;
+            set => SetValue(value, true);
+        }
+
+        public void SetValueWithoutNotify(int input)
+        {
+            SetValue(input, false);
+        }
+
+        public bool IsExpanded => m_Dropdown != null;
+
+        // Like Unity: no change (and no event) for the same value or while there are no options.
+        private void SetValue(int input, bool sendCallback)
+        {
+            if (input == m_Value || options.Count == 0)
+                return;
+            m_Value = Mathf.Clamp(input, m_Placeholder != null ? -1 : 0, options.Count - 1);
+            RefreshShownValue();
+            if (sendCallback)
+                m_OnValueChanged.Invoke(m_Value);
+        }
+
+        protected override void Awake()
+        {
+            base.Awake();
+            // The default TMP dropdown shows its caption in a child named "Label"; a placeholder prefab has it too.
+            if (m_CaptionText == null)
+            {
+                Transform label = transform.Find("Label");
+                if (label != null)
+                    m_CaptionText = label.GetComponent<TextMeshProUGUI>();
+            }
+            RefreshShownValue();
+        }
+
+        public void RefreshShownValue()
+        {
+            OptionData data = m_Value >= 0 && options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
+            if (m_CaptionText != null)
+                m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
+            if (m_CaptionImage != null)
+            {
+                m_CaptionImage.sprite = data?.image;
+                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
+            }
+            if (m_Placeholder != null)
+                m_Placeholder.enabled = options.Count == 0 || m_Value == -1;
+        }
+
+        public void AddOptions(List<OptionData> options)
+        {
+            this.options.AddRange(options);
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (string s in options)
+                this.options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<Sprite> options)
+        {
+            foreach (Sprite s in options)
+                this.options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void ClearOptions()
+        {
+            options.Clear();
+            m_Value = m_Placeholder != null ? -1 : 0;
+            RefreshShownValue();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            Show();
+        }
+
+        /// <summary>
+        /// Opens the list: a child "DropdownList" holding "Item0", "Item1" ... each a Toggle (on for
+        /// the current value) with a text child "Label". Tapping an item chooses it and closes the list.
+        /// </summary>
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || m_Dropdown != null)
+                return;
+            m_Dropdown = NewNode("DropdownList", transform);
+            for (int i = 0; i < options.Count; i++)
+            {
+                GameObject item = NewNode("Item" + i, m_Dropdown.transform);
+                NewNode("Label", item.transform).AddComponent<TextMeshProUGUI>().text = options[i].text ?? string.Empty;
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                int index = i;
+                toggle.onValueChanged.AddListener(_ => OnSelectItem(index));
+            }
+        }
+
+        public void Hide()
+        {
+            if (m_Dropdown == null)
+                return;
+            GameObject list = m_Dropdown;
+            m_Dropdown = null;
+            list.SetActive(false);
+            Destroy(list);
+        }
+
+        private void OnSelectItem(int index)
+        {
+            value = index;
+            Hide();
+        }
+
+        private static GameObject NewNode(string name, Transform parent)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+    }
+}

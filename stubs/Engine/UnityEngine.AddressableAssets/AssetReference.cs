@@ -1,0 +1,90 @@
+// Stand-in for UnityEngine.AddressableAssets.AssetReference: a serialized key (AssetGUID) of an addressable asset, loaded through Addressables.
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using UnityEngine.ResourceManagement.AsyncOperations;
+
+namespace UnityEngine.AddressableAssets
+{
+    // The converter lets data files (Newtonsoft.Json) write an asset reference as its key string.
+    [Serializable]
+    [TypeConverter(typeof(AssetReferenceConverter))]
+    public class AssetReference
+    {
+        string m_AssetGUID = "";
+        string m_SubObjectName;
+        AsyncOperationHandle m_Operation;
+
+        public AssetReference()
+        {
+        }
+
+        public AssetReference(string guid)
+        {
+            m_AssetGUID = guid ?? "";
+        }
+
+        public virtual object RuntimeKey => string.IsNullOrEmpty(m_SubObjectName) ? m_AssetGUID : m_AssetGUID + "[" + m_SubObjectName + "]";
+
+        public virtual string AssetGUID => m_AssetGUID;
+
+        public virtual string SubObjectName
+        {
+            get => m_SubObjectName;
+            set => m_SubObjectName = value;
+        }
+
+        public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
+
+        public AsyncOperationHandle OperationHandle => m_Operation;
+
+        public bool IsValid() => m_Operation.IsValid();
+
+        public bool IsDone => m_Operation.IsDone;
+
+        public virtual Object Asset => m_Operation.IsValid() ? m_Operation.Result as Object : null;
+
+        public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
+        {
+            var handle = Addressables.LoadAssetAsync<TObject>(RuntimeKey);
+            m_Operation = handle;
+            return handle;
+        }
+
+        public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
+            => Addressables.InstantiateAsync(RuntimeKey, parent, instantiateInWorldSpace);
+
+        public virtual void ReleaseAsset()
+        {
+            if (!m_Operation.IsValid())
+                return;
+            Addressables.Release(m_Operation);
+            m_Operation = default;
+        }
+
+        public virtual void ReleaseInstance(GameObject obj) => Addressables.ReleaseInstance(obj);
+
+        public override string ToString() => "[" + m_AssetGUID + "]";
+    }
+
+    /// <summary>Converts an asset reference of the given type to and from its key string.</summary>
+    internal sealed class AssetReferenceConverter : TypeConverter
+    {
+        readonly Type m_Type;
+
+        public AssetReferenceConverter(Type type)
+        {
+            m_Type = type;
+        }
+
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+
+        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) => destinationType == typeof(string) || base.CanConvertTo(context, destinationType);
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+            => value is string key ? Activator.CreateInstance(m_Type, key) : base.ConvertFrom(context, culture, value);
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+            => destinationType == typeof(string) && value is AssetReference reference ? reference.AssetGUID : base.ConvertTo(context, culture, value, destinationType);
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for UnityEngine.EventSystems.BaseEventData: the data passed with a UI event, tied to its EventSystem.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        protected readonly EventSystem m_EventSystem;
+        private bool m_Used;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+            m_EventSystem = eventSystem;
+        }
+
+        public virtual bool used => m_Used;
+
+        public virtual void Use() => m_Used = true;
+
+        public virtual void Reset() => m_Used = false;
+
+        public GameObject selectedObject
+        {
+            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
+            set
+            {
+                if (m_EventSystem != null)
+                    m_EventSystem.SetSelectedGameObject(value, this);
+            }
+        }
+    }
+}

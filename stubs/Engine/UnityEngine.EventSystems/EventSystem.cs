@@ -1,0 +1,92 @@
+// Stand-in for UnityEngine.EventSystems.EventSystem: keeps the selected UI object; the pointer is never over UI here.
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : UIBehaviour
+    {
+        private static EventSystem s_Current;
+
+        private GameObject m_CurrentSelected;
+        private GameObject m_FirstSelected;
+        private bool m_SelectionGuard;
+
+        // The game's scene always has one; when none exists yet, one is made on first use.
+        public static EventSystem current
+        {
+            get
+            {
+                if (s_Current == null)
+                {
+                    var go = new GameObject("EventSystem");
+                    var es = go.AddComponent<EventSystem>();
+                    if (s_Current == null)
+                        s_Current = es;
+                }
+                return s_Current;
+            }
+            set => s_Current = value;
+        }
+
+        // The current EventSystem if there is one, without making one.
+        internal static EventSystem existing => s_Current == null ? null : s_Current;
+
+        public bool sendNavigationEvents { get; set; } = true;
+
+        public int pixelDragThreshold { get; set; } = 10;
+
+        public GameObject firstSelectedGameObject
+        {
+            get => m_FirstSelected;
+            set => m_FirstSelected = value;
+        }
+
+        public GameObject currentSelectedGameObject => m_CurrentSelected;
+
+        public bool alreadySelecting => m_SelectionGuard;
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+
+        // Like Unity: the old selection gets OnDeselect, the new one OnSelect.
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (m_SelectionGuard)
+            {
+                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
+                return;
+            }
+            m_SelectionGuard = true;
+            try
+            {
+                if (selected == m_CurrentSelected)
+                    return;
+                if (m_CurrentSelected != null)
+                    ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+                m_CurrentSelected = selected;
+                if (m_CurrentSelected != null)
+                    ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+            }
+            finally
+            {
+                m_SelectionGuard = false;
+            }
+        }
+
+        // There is no rendered UI under a real pointer here.
+        public bool IsPointerOverGameObject() => false;
+
+        public bool IsPointerOverGameObject(int pointerId) => false;
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (s_Current == null)
+                s_Current = this;
+        }
+
+        protected override void OnDisable()
+        {
+            if (ReferenceEquals(s_Current, this))
+                s_Current = null;
+            base.OnDisable();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for UnityEngine.Rendering.Volume: holds a post-processing profile and its settings; applies nothing.
+using UnityEngine.Rendering.Universal;
+
+namespace UnityEngine.Rendering
+{
+    public class Volume : MonoBehaviour
+    {
+        VolumeProfile m_InternalProfile;
+
+        public bool isGlobal { get; set; } = true;
+        public float priority { get; set; }
+        public float weight { get; set; } = 1f;
+        public float blendDistance { get; set; }
+        public VolumeProfile sharedProfile { get; set; }
+
+        /// <summary>
+        /// This volume's own profile, made on first read from sharedProfile's components. With no
+        /// shared profile (a Volume made on a placeholder), it starts as the game's global volume
+        /// does: with a DepthOfField effect.
+        /// </summary>
+        public VolumeProfile profile
+        {
+            get
+            {
+                if (m_InternalProfile == null)
+                {
+                    m_InternalProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+                    m_InternalProfile.name = (sharedProfile != null ? sharedProfile.name : "Profile") + " (Instance)";
+                    if (sharedProfile != null)
+                        m_InternalProfile.components.AddRange(sharedProfile.components);
+                    else
+                        m_InternalProfile.Add<DepthOfField>();
+                }
+                return m_InternalProfile;
+            }
+            set => m_InternalProfile = value;
+        }
+
+        public bool HasInstantiatedProfile() => m_InternalProfile != null;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Rendering.VolumeComponent: one post-processing effect inside a VolumeProfile.
+namespace UnityEngine.Rendering
+{
+    public class VolumeComponent : ScriptableObject
+    {
+        public bool active { get; set; } = true;
+        public string displayName { get; protected set; } = string.Empty;
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.UI.GraphicRaycaster: finds the graphics under the pointer; nothing is rendered, so it finds none.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        public bool ignoreReversedGraphics { get; set; } = true;
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+        }
+    }
+}

@@ -1,0 +1,146 @@
+// Stand-in for UnityEngine.UI.Image: a sprite graphic with its fill settings (fillAmount kept within 0..1).
+using System;
+
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public enum FillMethod
+        {
+            Horizontal,
+            Vertical,
+            Radial90,
+            Radial180,
+            Radial360
+        }
+
+        public enum OriginHorizontal
+        {
+            Left,
+            Right
+        }
+
+        public enum OriginVertical
+        {
+            Bottom,
+            Top
+        }
+
+        public enum Origin90
+        {
+            BottomLeft,
+            TopLeft,
+            TopRight,
+            BottomRight
+        }
+
+        public enum Origin180
+        {
+            Bottom,
+            Left,
+            Top,
+            Right
+        }
+
+        public enum Origin360
+        {
+            Bottom,
+            Right,
+            Top,
+            Left
+        }
+
+        private Sprite m_Sprite;
+        private Sprite m_OverrideSprite;
+        private Type m_Type = Type.Simple;
+        private bool m_PreserveAspect;
+        private bool m_FillCenter = true;
+        private FillMethod m_FillMethod = FillMethod.Radial360;
+        private float m_FillAmount = 1f;
+        private bool m_FillClockwise = true;
+        private int m_FillOrigin;
+        private float m_AlphaHitTestMinimumThreshold;
+
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set
+            {
+                m_Sprite = value;
+                SetAllDirty();
+            }
+        }
+
+        public Sprite overrideSprite
+        {
+            get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite;
+            set
+            {
+                m_OverrideSprite = value;
+                SetAllDirty();
+            }
+        }
+
+        public Type type
+        {
+            get => m_Type;
+            set => m_Type = value;
+        }
+
+        public bool preserveAspect
+        {
+            get => m_PreserveAspect;
+            set => m_PreserveAspect = value;
+        }
+
+        public bool fillCenter
+        {
+            get => m_FillCenter;
+            set => m_FillCenter = value;
+        }
+
+        public FillMethod fillMethod
+        {
+            get => m_FillMethod;
+            set
+            {
+                if (m_FillMethod == value)
+                    return;
+                m_FillMethod = value;
+                m_FillOrigin = 0;
+            }
+        }
+
+        public float fillAmount
+        {
+            get => m_FillAmount;
+            set => m_FillAmount = Math.Clamp(value, 0f, 1f);
+        }
+
+        public bool fillClockwise
+        {
+            get => m_FillClockwise;
+            set => m_FillClockwise = value;
+        }
+
+        public int fillOrigin
+        {
+            get => m_FillOrigin;
+            set => m_FillOrigin = value;
+        }
+
+        public float alphaHitTestMinimumThreshold
+        {
+            get => m_AlphaHitTestMinimumThreshold;
+            set => m_AlphaHitTestMinimumThreshold = value;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Avatar: an empty named rig description that animators share.
+namespace UnityEngine
+{
+    public class Avatar : Object
+    {
+        public bool isValid => true;
+        public bool isHuman { get; set; } = true;
+    }
+}

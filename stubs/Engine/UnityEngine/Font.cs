@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Font: an empty named font asset.
+namespace UnityEngine
+{
+    public class Font : Object
+    {
+        public Font()
+        {
+        }
+
+        public Font(string name)
+        {
+            this.name = name;
+        }
+
+        public bool dynamic => true;
+        public int fontSize { get; set; } = 16;
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.RenderTexture: a render target that only keeps its size; temporaries are counted so leaks show.
+namespace UnityEngine
+{
+    public class RenderTexture : Texture
+    {
+        /// <summary>Stand-in: an empty 0 x 0 render texture, for loaders that make assets by name.</summary>
+        public RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+        }
+
+        public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits)
+        {
+            descriptor = desc;
+        }
+
+        public static RenderTexture active { get; set; }
+
+        /// <summary>Stand-in helper: temporaries handed out by GetTemporary and not yet released.</summary>
+        public static int TemporaryCount { get; private set; }
+
+        public int depth { get; set; }
+        public bool sRGB => descriptor.sRGB;
+        public RenderTextureDescriptor descriptor { get; set; }
+        public bool IsCreated() => created;
+
+        bool created;
+        bool temporary;
+
+        public bool Create() => created = true;
+        public void Release() => created = false;
+
+        public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0);
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) =>
+            GetTemporary(new RenderTextureDescriptor(width, height) { depthBufferBits = depthBuffer });
+
+        public static RenderTexture GetTemporary(RenderTextureDescriptor desc)
+        {
+            TemporaryCount++;
+            return new RenderTexture(desc) { name = "TempBuffer", temporary = true, created = true };
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            if (temp == null || !temp.temporary) return;
+            temp.temporary = false;
+            temp.created = false;
+            TemporaryCount--;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.RenderTextureDescriptor: the size and format settings of a render texture, as a plain value.
+using UnityEngine.Experimental.Rendering;
+
+namespace UnityEngine
+{
+    public struct RenderTextureDescriptor
+    {
+        public RenderTextureDescriptor(int width, int height) : this(width, height, GraphicsFormat.R8G8B8A8_UNorm, 0)
+        {
+        }
+
+        public RenderTextureDescriptor(int width, int height, GraphicsFormat colorFormat, int depthBufferBits)
+        {
+            this.width = width;
+            this.height = height;
+            graphicsFormat = colorFormat;
+            this.depthBufferBits = depthBufferBits;
+            msaaSamples = 1;
+            volumeDepth = 1;
+            useMipMap = false;
+            sRGB = colorFormat == GraphicsFormat.R8G8B8A8_SRGB;
+        }
+
+        public int width { get; set; }
+        public int height { get; set; }
+        public int depthBufferBits { get; set; }
+        public GraphicsFormat graphicsFormat { get; set; }
+        public int msaaSamples { get; set; }
+        public int volumeDepth { get; set; }
+        public bool useMipMap { get; set; }
+        public bool sRGB { get; set; }
+    }
+}

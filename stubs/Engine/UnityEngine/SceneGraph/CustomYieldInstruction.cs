@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.CustomYieldInstruction: a coroutine yield that waits, frame by frame, while keepWaiting is true.
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset()
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.Screen: a 1080 x 1920 portrait screen whose safe area is the whole screen.
+namespace UnityEngine
+{
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5,
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1080;
+        public static int height { get; private set; } = 1920;
+        public static float dpi => 440f;
+        public static Rect safeArea => new Rect(0f, 0f, width, height);
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        public static bool fullScreen { get; set; } = true;
+        public static int sleepTimeout { get; set; } = -2;
+
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
+    }
+}

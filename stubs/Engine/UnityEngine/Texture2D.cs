@@ -1,0 +1,254 @@
+// Stand-in for UnityEngine.Texture2D: a CPU-side pixel buffer; EncodeToPNG writes a real RGBA PNG and LoadImage reads PNG sizes (and pixels of plain 8-bit PNGs).
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        ARGB4444 = 2,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGB565 = 7,
+        R16 = 9,
+        DXT1 = 10,
+        DXT5 = 12,
+        RGBA4444 = 13,
+        BGRA32 = 14,
+        ETC2_RGBA8 = 47,
+        ASTC_6x6 = 50,
+    }
+
+    public class Texture2D : Texture
+    {
+        Color32[] pixels = Array.Empty<Color32>();
+
+        /// <summary>Stand-in: an empty 0 x 0 texture, for the asset loaders that make textures by name.</summary>
+        public Texture2D() : this(0, 0)
+        {
+        }
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        {
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            format = textureFormat;
+            Resize(width, height);
+        }
+
+        public TextureFormat format { get; private set; }
+        public bool isReadable => true;
+
+        void Resize(int w, int h)
+        {
+            base.width = Math.Max(0, w);
+            base.height = Math.Max(0, h);
+            pixels = new Color32[base.width * base.height];
+        }
+
+        public bool Reinitialize(int width, int height)
+        {
+            Resize(width, height);
+            return true;
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height)
+                pixels[y * width + x] = color;
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (width == 0 || height == 0) return Color.clear;
+            x = Math.Clamp(x, 0, width - 1);
+            y = Math.Clamp(y, 0, height - 1);
+            return pixels[y * width + x];
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            for (int i = 0; i < pixels.Length && i < colors.Length; i++)
+                pixels[i] = colors[i];
+        }
+
+        public Color[] GetPixels()
+        {
+            var result = new Color[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
+            return result;
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
+        }
+
+        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
+
+        public void Apply()
+        {
+        }
+
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
+        {
+        }
+
+        /// <summary>Nothing is ever rendered here, so the pixels stay as they are.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            using var ms = new MemoryStream();
+            ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var ihdr = new byte[13];
+            WriteBigEndian(ihdr, 0, (uint)width);
+            WriteBigEndian(ihdr, 4, (uint)height);
+            ihdr[8] = 8; // bit depth
+            ihdr[9] = 6; // RGBA
+            WriteChunk(ms, "IHDR", ihdr);
+            using (var raw = new MemoryStream())
+            {
+                using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+                {
+                    // PNG rows run top to bottom; Texture2D rows run bottom to top.
+                    for (int y = height - 1; y >= 0; y--)
+                    {
+                        z.WriteByte(0);
+                        for (int x = 0; x < width; x++)
+                        {
+                            var p = pixels[y * width + x];
+                            z.WriteByte(p.r);
+                            z.WriteByte(p.g);
+                            z.WriteByte(p.b);
+                            z.WriteByte(p.a);
+                        }
+                    }
+                }
+                WriteChunk(ms, "IDAT", raw.ToArray());
+            }
+            WriteChunk(ms, "IEND", Array.Empty<byte>());
+            return ms.ToArray();
+        }
+
+        /// <summary>Reads a PNG: its size always; its pixels when it is 8-bit RGB/RGBA, not interlaced.</summary>
+        public bool LoadImage(byte[] data) => LoadImage(data, false);
+
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            if (data == null || data.Length < 33 || data[0] != 0x89 || data[1] != 0x50 || data[2] != 0x4E || data[3] != 0x47)
+                return false;
+            int w = (int)ReadBigEndian(data, 16);
+            int h = (int)ReadBigEndian(data, 20);
+            byte depth = data[24], colorType = data[25], interlace = data[28];
+            Resize(w, h);
+            if (depth != 8 || (colorType != 6 && colorType != 2) || interlace != 0)
+                return true;
+            try
+            {
+                DecodePixels(data, colorType == 6 ? 4 : 3);
+            }
+            catch (Exception)
+            {
+                // Keep the size; the pixels stay blank.
+            }
+            return true;
+        }
+
+        void DecodePixels(byte[] data, int bpp)
+        {
+            using var idat = new MemoryStream();
+            int pos = 8;
+            while (pos + 8 <= data.Length)
+            {
+                int len = (int)ReadBigEndian(data, pos);
+                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
+                if (type == "IDAT") idat.Write(data, pos + 8, len);
+                if (type == "IEND") break;
+                pos += 12 + len;
+            }
+            idat.Position = 0;
+            using var z = new ZLibStream(idat, CompressionMode.Decompress);
+            int stride = width * bpp;
+            var prev = new byte[stride];
+            var row = new byte[stride];
+            for (int r = 0; r < height; r++)
+            {
+                int filter = z.ReadByte();
+                z.ReadExactly(row, 0, stride);
+                for (int i = 0; i < stride; i++)
+                {
+                    int a = i >= bpp ? row[i - bpp] : 0;
+                    int b = prev[i];
+                    int c = i >= bpp ? prev[i - bpp] : 0;
+                    int add = filter switch
+                    {
+                        1 => a,
+                        2 => b,
+                        3 => (a + b) / 2,
+                        4 => Paeth(a, b, c),
+                        _ => 0,
+                    };
+                    row[i] = (byte)(row[i] + add);
+                }
+                int y = height - 1 - r;
+                for (int x = 0; x < width; x++)
+                {
+                    int o = x * bpp;
+                    pixels[y * width + x] = new Color32(row[o], row[o + 1], row[o + 2], bpp == 4 ? row[o + 3] : (byte)255);
+                }
+                (prev, row) = (row, prev);
+            }
+        }
+
+        static int Paeth(int a, int b, int c)
+        {
+            int p = a + b - c;
+            int pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
+            return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
+        }
+
+        static void WriteChunk(Stream s, string type, byte[] body)
+        {
+            var header = new byte[8];
+            WriteBigEndian(header, 0, (uint)body.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, header, 4);
+            s.Write(header);
+            s.Write(body);
+            uint crc = Crc32(header, 4, 4, 0xFFFFFFFFu);
+            crc = Crc32(body, 0, body.Length, crc) ^ 0xFFFFFFFFu;
+            var tail = new byte[4];
+            WriteBigEndian(tail, 0, crc);
+            s.Write(tail);
+        }
+
+        static uint Crc32(byte[] data, int offset, int count, uint crc)
+        {
+            for (int i = offset; i < offset + count; i++)
+            {
+                crc ^= data[i];
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+            }
+            return crc;
+        }
+
+        static void WriteBigEndian(byte[] buffer, int offset, uint value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
+
+        static uint ReadBigEndian(byte[] buffer, int offset) =>
+            (uint)(buffer[offset] << 24 | buffer[offset + 1] << 16 | buffer[offset + 2] << 8 | buffer[offset + 3]);
+    }
+}

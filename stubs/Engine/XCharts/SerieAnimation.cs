@@ -1,0 +1,46 @@
+// Stand-in for XCharts.SerieAnimation: a serie's fade-in; nothing is drawn, but fadeInFinishCallback runs once the fade-in time has passed.
+using System;
+using UnityEngine;
+
+namespace XCharts
+{
+    [Serializable]
+    public class SerieAnimation
+    {
+        public bool enable = true;
+        // Milliseconds, as in XCharts.
+        public float fadeInDuration = 1000f;
+        public float fadeInDelay;
+        public Action fadeInFinishCallback;
+        public Action fadeOutFinishCallback;
+
+        private bool m_FadeInFinished;
+
+        public bool IsFinish() => m_FadeInFinished;
+
+        /// <summary>Starts the fade-in of serie on chart: after its delay and duration in game time, the callback runs, unless the serie was removed or the chart destroyed.</summary>
+        internal void FadeIn(BaseChart chart, Serie serie)
+        {
+            m_FadeInFinished = false;
+            float end = Time.time + (enable ? (fadeInDelay + fadeInDuration) / 1000f : 0f);
+            EngineLoop.Schedule(() =>
+            {
+                if (chart == null || !chart.series.list.Contains(serie))
+                    return true;
+                if (Time.time < end)
+                    return false;
+                m_FadeInFinished = true;
+                fadeInFinishCallback?.Invoke();
+                return true;
+            });
+        }
+
+        internal SerieAnimation Clone()
+        {
+            var copy = (SerieAnimation)MemberwiseClone();
+            copy.fadeInFinishCallback = null;
+            copy.fadeOutFinishCallback = null;
+            return copy;
+        }
+    }
+}
