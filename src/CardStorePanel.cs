@@ -89,7 +89,7 @@ namespace HotFixUIForm
                                 // receives the bought count as userData.
                                 if (targetCount > 0 && SecondLife.Data.Life.CurrentLife.BuyCardPack(targetCount, targetCount * singlePrice))
                                 {
-                                    CoreHotFix.UI.Open<OpenCardPackPanel>(mode: OpenMode.TopSwitch, userData: targetCount);
+                                    CoreHotFix.UI.Open<OpenCardPackPanel>(mode: OpenMode.TopSwitch, arg: targetCount);
                                 }
                             }, false, true)
                         .AddOption(SecondLife.Definition.ConstantVariable.Constant.LocStr.Cancel)

@@ -36,7 +36,7 @@ namespace HotFixUIForm
         {
             // isRailway tells the destination panel whether the train or the coach station was
             // picked.
-            HotFix.CoreHotFix.UI.Open<ChooseDestinationPanel>(HotFix.UI.OpenMode.TopSwitch, isRailway);
+            Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<ChooseDestinationPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch, isRailway);
         }
     }
 }

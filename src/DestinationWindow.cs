@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.Abstract;
 using Wingjoy.Framework.Runtime.CoreMain;
-using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
 using Object = UnityEngine.Object;

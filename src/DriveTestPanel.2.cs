@@ -18,8 +18,6 @@ using SecondLife.UI;
 using System;
 using System.Threading;
 using TMPro;
-using UGUI.Tween.Extend;
-using UI.Buildings;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.U2D;

@@ -17,8 +17,6 @@ using SecondLife.Helper;
 using SecondLife.UI;
 using System;
 using TMPro;
-using UGUI.Tween.Extend;
-using UI.Buildings;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.U2D;

@@ -16,8 +16,6 @@ using SecondLife.Game.LifeMiniGame;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
-using UGUI.Tween.Extend;
-using UI.Buildings;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.U2D;

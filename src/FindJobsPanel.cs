@@ -76,9 +76,9 @@ namespace HotFixUIForm
                 // Every form is closed and the main canvas is opened after the identity button
                 // refresh, so the player comes back to the main screen with the new job already
                 // shown.
-                HotFix.UI.SendUIMessage("RefreshIdentityButton");
-                HotFix.UI.CloseAll(exceptMain: false);
-                HotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch);
+                CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+                CoreHotFix.UI.CloseAll(closePanelLock: false);
+                CoreHotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch);
             }
             else
             {

@@ -27,7 +27,7 @@ using UnityEngine.U2D;
 using UnityEngine.UI;
 using UnityExtension;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime.API;

@@ -68,7 +68,7 @@ namespace HotFixUIForm
                 {
                     // The panel fades out before the sub-panel opens with TopSwitch.
                     await UIAnim.HideFade(GameObject);
-                    HotFix.CoreHotFix.UI.Open<PetHospitalPanel>(HotFix.UI.OpenMode.TopSwitch);
+                    Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<PetHospitalPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace HotFixUIForm
                 if (LifePlayer.SelfPlayer.CheckHaveAlivePet())
                 {
                     await UIAnim.HideFade(GameObject);
-                    HotFix.CoreHotFix.UI.Open<PetGroomingPanel>(HotFix.UI.OpenMode.TopSwitch);
+                    Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<PetGroomingPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
                 }
                 else
                 {
@@ -108,7 +108,7 @@ namespace HotFixUIForm
                 if (LifePlayer.SelfPlayer.CheckHaveAlivePet())
                 {
                     await UIAnim.HideFade(GameObject);
-                    HotFix.CoreHotFix.UI.Open<PetCompetitionPanel>(HotFix.UI.OpenMode.TopSwitch);
+                    Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI.Open<PetCompetitionPanel>(Wingjoy.Framework.Runtime.HotFix.UI.OpenMode.TopSwitch);
                 }
                 else
                 {

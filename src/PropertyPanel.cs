@@ -81,7 +81,7 @@ namespace HotFixUIForm
             LoadGenericButton(iconAtlas.GetSprite("Img_CarShopsIcon"), Loc.GS("[OwnCarPanel.CarTitle]"), () =>
             {
               
-                HotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
+                CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
             }, EnumGenericButtonBg.BgType1, sfxAudio: EnumSfxAudio.Insert);
         }
 
@@ -92,7 +92,7 @@ namespace HotFixUIForm
                 Loc.GS("[OwnRealEstatePanel.EstateTitle]"), () =>
                 {
                    
-                    HotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
+                    CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
                 }, EnumGenericButtonBg.BgType1, sfxAudio: EnumSfxAudio.Insert);
         }
 
@@ -114,7 +114,7 @@ namespace HotFixUIForm
                     if (player.CurrentCityName == player.HoldFarmData.FarmArea.CityName &&  
                         player.HukouArea.CityName == player.HoldFarmData.FarmArea.CityName)
                     {
-                        HotFix.UI.Open<FarmMainPanel>(OpenMode.TopSwitch);
+                        CoreHotFix.UI.Open<FarmMainPanel>(OpenMode.TopSwitch);
                     }
                     else
                     {
@@ -139,7 +139,7 @@ namespace HotFixUIForm
                 // The red dot is cleared on click, before the album opens, so it stays off when
                 // the player returns.
                 CacheItems["卡册"].transform.Find("Red").gameObject.SetActive(false);
-                HotFix.UI.Open<GameCardCollectPanel>(OpenMode.TopSwitch);
+                CoreHotFix.UI.Open<GameCardCollectPanel>(OpenMode.TopSwitch);
             }, EnumGenericButtonBg.BgType1,sfxAudio: EnumSfxAudio.Insert);
         }
         
@@ -149,7 +149,7 @@ namespace HotFixUIForm
                 Loc.GS("[Property.TestamentTitle]"), () =>
                 {
                     
-                    HotFix.UI.Open<TestamentPanel>(OpenMode.TopSwitch);
+                    CoreHotFix.UI.Open<TestamentPanel>(OpenMode.TopSwitch);
                 }, EnumGenericButtonBg.BgType1, sfxAudio: EnumSfxAudio.Insert);
         }
 

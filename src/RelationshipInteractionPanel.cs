@@ -64,7 +64,7 @@ namespace HotFixUIForm
                 // UI message registrations are cancelled before closing, so the info group stops
                 // reacting after the return button is used.
                 m_InfoUIGroup.CancelRegistryUIMsgAction();
-                HotFix.UI.Close(this);
+                CoreHotFix.UI.Close(this);
             }, GameObject);
             
         }
@@ -196,7 +196,7 @@ namespace HotFixUIForm
         /// </summary>
         public void OpenPropertyWindow(Button button)
         {
-            HotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(CurrentPlayer, button));
+            CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(CurrentPlayer, button));
         }
 
         public void OpenTrainWindow(List<LifePlayer.DoingFamilyTrainingThing> things)

@@ -107,7 +107,7 @@ namespace HotFixUIForm
             // stall data.
             CustomHelper.AddListenerWithAudio(m_GeneralFarmButtonButton, delegate
             {
-                CoreHotFix.UI.Open<AcquisitionPanel>(OpenMode.Add,
+                CoreHotFix.UI.Open<AcquisitionPanel>(OpenMode.Cover,
                     new List<object>() { villageStallsData.AcquisitionNames, true, m_TopBgRectTransform.gameObject
                     });
             });

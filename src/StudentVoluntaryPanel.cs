@@ -18,7 +18,7 @@ namespace HotFixUIForm
     /// University application screen: tracks the chosen school and major, the tuition for that
     /// pair, and per-school cut-off scores by year.
     /// </summary>
-    public class StudentVoluntaryPanel : HotFix.UI.UIFormBase
+    public class StudentVoluntaryPanel : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase
     {
         #region 数据部分
         

@@ -16,7 +16,7 @@ using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyUtility.Runtime;
 using Wingjoy.Framework.Runtime.CoreMain;
-using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
 using UI = Wingjoy.Framework.Runtime.HotFix.CoreHotFix.UI;

@@ -20,7 +20,7 @@ namespace HotFixUIForm
     using SecondLife;
     using Newtonsoft.Json;
     using SecondLife.Data;
-    using Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+    using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
     using SecondLife.Data.AchievementTask;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeWeekOrder;

@@ -609,7 +609,7 @@ namespace HotFixUIForm
             
             // WeddingPanel receives its arguments by position: lover, place, people, then city.
             // Keep this order in step with the reader.
-            CoreHotFix.UI.Open<WeddingPanel>(OpenMode.SingleFrame, new List<object>()
+            CoreHotFix.UI.Open<WeddingPanel>(OpenMode.TopSwitch, new List<object>()
             {
                 LifePlayer.SelfPlayer.Lover, MarriagePlace, MarriagePeople, MarriageCity
             });

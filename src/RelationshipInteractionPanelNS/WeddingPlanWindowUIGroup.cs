@@ -141,7 +141,7 @@ namespace HotFixUIForm.RelationshipInteractionPanelNS
             // 结婚确认后事件
             Close();
             LifePlayer.WeddingConfirm(LifePlayer.SelfPlayer, SumMoney, MarriagePeople);
-            CoreHotFix.UI.Open<WeddingPanel>(OpenMode.Standard, new List<object>() { m_Parent.CurrentPlayer, MarriagePlace, MarriagePeople, MarriageCity });
+            CoreHotFix.UI.Open<WeddingPanel>(OpenMode.TopSwitch, new List<object>() { m_Parent.CurrentPlayer, MarriagePlace, MarriagePeople, MarriageCity });
         }
         #endregion
     }

@@ -1,0 +1,323 @@
+// Stand-in for the Unity player: boots the game as its scene would, runs the player loop, reads the screen under UIRoot and taps it.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using Cysharp.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace HotFixPlayer
+{
+    public sealed class GamePlayer
+    {
+        /// <summary>Game time the loop runs on after each command, at most, while work is pending.</summary>
+        public const float IdleLimitSeconds = 10f;
+
+        public const string Usage = "commands: screen | click PATH | type PATH TEXT | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces; TEXT: the rest of the line)";
+
+        static bool s_HandlersInstalled;
+
+        GamePlayer()
+        {
+        }
+
+        /// <summary>A fresh game: the engine's static state reset, the boot object created, the loop run until idle.</summary>
+        public static GamePlayer Start(string dataDir = null)
+        {
+            if (dataDir != null)
+                Environment.SetEnvironmentVariable("HOTFIX_DATA_DIR", dataDir);
+            InstallHandlers();
+            var player = new GamePlayer();
+            player.OnLoop(() =>
+            {
+                GameObject.ResetScene();
+                EngineLoop.Reset();
+                DG.Tweening.DOTween.Clear();
+                CatLib.App.That = null;
+                PlayerSynchronizationContext.Instance.Reset();
+                new GameObject("CoreMain").AddComponent<Wingjoy.Framework.Runtime.CoreMain>();
+            });
+            return player;
+        }
+
+        static void InstallHandlers()
+        {
+            if (s_HandlersInstalled)
+                return;
+            s_HandlersInstalled = true;
+            UniTaskScheduler.UnobservedTaskException += e => Debug.LogException(e);
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (sender, e) =>
+            {
+                Debug.LogException(e.Exception);
+                e.SetObserved();
+            };
+        }
+
+        // Runs a command's work with the player's SynchronizationContext on the thread (async void in the game then posts to the loop), then lets time run until idle.
+        void OnLoop(Action action)
+        {
+            var previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(PlayerSynchronizationContext.Instance);
+            PlayerSynchronizationContext.Instance.Attach();
+            try
+            {
+                action();
+                EngineLoop.RunUntilIdle(IdleLimitSeconds);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
+        // ---- The screen ----
+
+        /// <summary>Each active node under UIRoot that shows text or takes input: "PATH [Kind] text", depth first.</summary>
+        public List<string> Screen()
+        {
+            var lines = new List<string>();
+            var root = GameObject.Find("UIRoot");
+            if (root == null)
+                return lines;
+            var t = root.transform;
+            for (int i = 0; i < t.childCount; i++)
+                Describe(t.GetChild(i), null, false, lines);
+            return lines;
+        }
+
+        static void Describe(Transform node, string parentPath, bool insideControl, List<string> lines)
+        {
+            var go = node.gameObject;
+            if (!go.activeInHierarchy)
+                return;
+            string path = parentPath == null ? go.name : parentPath + "/" + go.name;
+            var button = Enabled<Button>(go);
+            var toggle = Enabled<Toggle>(go);
+            var input = Enabled<InputField>(go);
+            var tmpInput = Enabled<TMP_InputField>(go);
+            if (button != null)
+                lines.Add(Line(path, "Button", LabelOf(go)));
+            else if (toggle != null)
+                lines.Add(Line(path, toggle.isOn ? "Toggle on" : "Toggle off", LabelOf(go)));
+            else if (input != null || tmpInput != null)
+                lines.Add(Line(path, "Input", input != null ? input.text : tmpInput.text));
+            else if (!insideControl)
+            {
+                string text = TextOf(go);
+                if (!string.IsNullOrEmpty(text))
+                    lines.Add(Line(path, "Text", text));
+            }
+            bool inside = insideControl || button != null || toggle != null || input != null || tmpInput != null;
+            for (int i = 0; i < node.childCount; i++)
+                Describe(node.GetChild(i), path, inside, lines);
+        }
+
+        static string Line(string path, string kind, string text)
+        {
+            string line = path + " [" + kind + "]";
+            if (!string.IsNullOrEmpty(text))
+                line += " " + text.Replace("\r\n", "\n").Replace("\n", "\\n");
+            return line;
+        }
+
+        // GetComponents, not GetComponent: inside a placeholder prefab GetComponent would add the component.
+        static T Enabled<T>(GameObject go) where T : Behaviour
+        {
+            foreach (var c in go.GetComponents<T>())
+            {
+                if (c.enabled)
+                    return c;
+            }
+            return null;
+        }
+
+        // The text shown by the node's own Text or TMP_Text, if enabled.
+        static string TextOf(GameObject go)
+        {
+            var tmp = Enabled<TMP_Text>(go);
+            if (tmp != null)
+                return tmp.GetParsedText();
+            var text = Enabled<Text>(go);
+            return text != null ? text.text : null;
+        }
+
+        // A control's label: the first non-empty text in its active subtree (the node itself first).
+        static string LabelOf(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+                return null;
+            string text = TextOf(go);
+            if (!string.IsNullOrEmpty(text))
+                return text;
+            var t = go.transform;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                text = LabelOf(t.GetChild(i).gameObject);
+                if (!string.IsNullOrEmpty(text))
+                    return text;
+            }
+            return null;
+        }
+
+        // ---- The finger ----
+
+        /// <summary>Taps the Button or Toggle (or other Selectable) at path; refuses a missing, inactive or non-interactable one.</summary>
+        public string Click(string path)
+        {
+            var node = FindNode(path);
+            if (node == null)
+                return "no such node: " + path;
+            var selectables = node.gameObject.GetComponents<Selectable>();
+            if (selectables.Length == 0)
+                return "not clickable: " + path;
+            string refusal = Refusal(node.gameObject, selectables, path);
+            if (refusal != null)
+                return refusal;
+            OnLoop(() => SimulatedPointer.Tap(node.gameObject));
+            return "ok";
+        }
+
+        /// <summary>Sets the input field at path to text and fires its events, as a person typing would.</summary>
+        public string Type(string path, string text)
+        {
+            var node = FindNode(path);
+            if (node == null)
+                return "no such node: " + path;
+            var go = node.gameObject;
+            var tmpField = Enabled<TMP_InputField>(go);
+            var field = Enabled<InputField>(go);
+            var selectables = new List<Selectable>();
+            selectables.AddRange(go.GetComponents<TMP_InputField>());
+            selectables.AddRange(go.GetComponents<InputField>());
+            if (selectables.Count == 0)
+                return "not an input field: " + path;
+            string refusal = Refusal(go, selectables.ToArray(), path);
+            if (refusal != null)
+                return refusal;
+            if (tmpField != null && tmpField.readOnly)
+                return "read only: " + path;
+            OnLoop(() =>
+            {
+                if (tmpField != null)
+                {
+                    tmpField.TypeText(text);
+                }
+                else
+                {
+                    field.text = text;
+                    field.onEndEdit.Invoke(field.text);
+                }
+            });
+            return "ok";
+        }
+
+        static string Refusal(GameObject go, Selectable[] selectables, string path)
+        {
+            if (!go.activeInHierarchy)
+                return "inactive: " + path;
+            foreach (var s in selectables)
+            {
+                if (s.enabled && s.IsInteractable())
+                    return null;
+            }
+            return "not interactable: " + path;
+        }
+
+        /// <summary>Lets seconds of game time pass, then runs on until idle.</summary>
+        public void Wait(float seconds)
+        {
+            OnLoop(() => EngineLoop.Run(seconds));
+        }
+
+        // The node at path under UIRoot, without creating anything (Transform.Find would make missing nodes inside a placeholder prefab).
+        static Transform FindNode(string path)
+        {
+            var root = GameObject.Find("UIRoot");
+            if (root == null || string.IsNullOrEmpty(path))
+                return null;
+            var t = root.transform;
+            foreach (var part in path.Split('/'))
+            {
+                if (part.Length == 0)
+                    continue;
+                Transform next = null;
+                for (int i = 0; i < t.childCount; i++)
+                {
+                    var child = t.GetChild(i);
+                    if (child.gameObject.name == part)
+                    {
+                        next = child;
+                        break;
+                    }
+                }
+                if (next == null)
+                    return null;
+                t = next;
+            }
+            return t == root.transform ? null : t;
+        }
+
+        // ---- Commands ----
+
+        /// <summary>Runs one command line and returns the text to print; null for quit.</summary>
+        public string Execute(string line)
+        {
+            line = (line ?? string.Empty).TrimEnd('\r', '\n');
+            string rest = line.TrimStart();
+            if (rest.Length == 0)
+                return string.Empty;
+            string command = NextWord(ref rest);
+            switch (command.ToLowerInvariant())
+            {
+                case "screen":
+                    if (rest.Trim().Length > 0)
+                        break;
+                    return string.Join("\n", Screen());
+                case "click":
+                {
+                    string path = NextWord(ref rest);
+                    if (path.Length == 0 || rest.Trim().Length > 0)
+                        break;
+                    return Click(path);
+                }
+                case "type":
+                {
+                    string path = NextWord(ref rest);
+                    if (path.Length == 0)
+                        break;
+                    return Type(path, rest);
+                }
+                case "wait":
+                {
+                    string word = NextWord(ref rest);
+                    if (rest.Trim().Length > 0 || !float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)
+                        || float.IsNaN(seconds) || float.IsInfinity(seconds) || seconds < 0f)
+                        break;
+                    Wait(seconds);
+                    return "ok";
+                }
+                case "quit":
+                    if (rest.Trim().Length > 0)
+                        break;
+                    return null;
+            }
+            return Usage;
+        }
+
+        // Takes the first whitespace-free word off text; text keeps what follows, less the whitespace after the word.
+        static string NextWord(ref string text)
+        {
+            text = text.TrimStart();
+            int end = 0;
+            while (end < text.Length && !char.IsWhiteSpace(text[end]))
+                end++;
+            string word = text.Substring(0, end);
+            text = end < text.Length ? text.Substring(end + 1) : string.Empty;
+            return word;
+        }
+    }
+}
