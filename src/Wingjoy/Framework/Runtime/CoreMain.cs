@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using CatLib;
 using CatLib.EventDispatcher;
+using Newtonsoft.Json;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.Localization;
 
 namespace Wingjoy.Framework.Runtime
 {
@@ -45,6 +49,33 @@ namespace Wingjoy.Framework.Runtime
         private static void RegisterServices()
         {
             App.Singleton<IEventDispatcher, EventDispatcher>();
+        }
+
+        /// <summary>
+        /// 多语言
+        /// The texts of the current language, read from the table Data/Localization/{Language}.json.
+        /// </summary>
+        public static class Loc
+        {
+            private static Dictionary<string, string> s_Texts;
+
+            public static Language Language { get; } = Language.zh_CN;
+
+            /// <summary>The text of a key; a key the table lacks comes back as it is, and is logged.</summary>
+            public static string GS(string key)
+            {
+                if (s_Texts == null)
+                {
+                    var path = Path.Combine(AppContext.BaseDirectory, "Data", "Localization", Language + ".json");
+                    s_Texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path));
+                }
+                if (key != null && s_Texts.TryGetValue(key, out var text))
+                {
+                    return text;
+                }
+                Debug.LogWarning("No " + Language + " text for " + key);
+                return key;
+            }
         }
     }
 }

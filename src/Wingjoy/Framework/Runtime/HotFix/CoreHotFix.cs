@@ -179,9 +179,10 @@ namespace Wingjoy.Framework.Runtime.HotFix
                 }
             }
 
-            public static void ReleaseAll()
+            /// <summary>Releases every form, but the locked ones unless closePanelLock.</summary>
+            public static void ReleaseAll(bool closePanelLock = false)
             {
-                foreach (var handle in s_Forms.ToList())
+                foreach (var handle in s_Forms.Where(h => !h.Form.Lock || closePanelLock).ToList())
                 {
                     Release(handle.Form);
                 }
