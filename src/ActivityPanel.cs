@@ -8,7 +8,7 @@ using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Config;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
@@ -201,7 +201,7 @@ namespace HotFixUIForm
                             .DriveTestCenter)
                         .AddText(CoreMain.Loc
                             .GS("[DrivingTest.NoNeedTest]"))
-                        .Show(priorityType:EnumDialogPriorityType.Normal,sfxType:EnumSfxAudio.Dialog_StandardDialog);
+                        .Show(priorityType:EnumDialogPriorityType.Normal,sfxAudio:EnumSfxAudio.Dialog_StandardDialog);
                     return;
                 }
                 // The fade is awaited so this panel has finished hiding before the test center
@@ -300,7 +300,7 @@ namespace HotFixUIForm
                         App.Make<IMessageBus>().SendCommand(mCommandPlayerDeath);
                     })
                     .AddOption(Constant.LocStr.LetMeThink)
-                    .Show(priorityType:EnumDialogPriorityType.Normal,sfxType:EnumSfxAudio.Dialog_StandardDialog);
+                    .Show(priorityType:EnumDialogPriorityType.Normal,sfxAudio:EnumSfxAudio.Dialog_StandardDialog);
             };
             // This key is a localized string, not a fixed name like the other keys. CheckEndLife
             // must look it up with the same Loc.GS call, or the CacheItems lookup fails.

@@ -8,9 +8,9 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Data.Bundle;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
-using SecondLife.Definition.ConstantVariable.Constant;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
+using static SecondLife.Definition.ConstantVariable.Constant;
 using SecondLife.Game.GameSystem;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCareer;
@@ -197,7 +197,7 @@ namespace HotFixUIForm
             {
                 var d = DialogFactory.Dialog(EnumDialogType.Story);
                 d.SetTitle(Loc.GS("[RelationshipInteract.Train]")).AddText(Loc.GS("[Bank.ChooseProject]"))
-                    .Show(EnumDialogPriorityType.high, sfx: EnumSfxAudio.Mouse_2);
+                    .Show(EnumDialogPriorityType.high, sfxAudio: EnumSfxAudio.Mouse_2);
                 return;
             }
             // The first-time branch runs only while no art type has been joined; it fixes the art

@@ -766,7 +766,7 @@ namespace HotFixUIForm
                             // countCont is a shared field. The amount is read from it when the
                             // button is clicked, so it refers to the count control of the dialog
                             // opened most recently.
-                            UseItemDia.AddOption(UseItemDia.AddItemInfoCountControl(1,1, ItemCount,(n)=> { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.TakeFStrongBox]"), () =>
+                            DialogObjectExtensions.AddOption(UseItemDia.AddItemInfoCountControl(1,1, ItemCount,(n)=> { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.TakeFStrongBox]"), () =>
                             {
                                 OnBtnUnPutBox(data, info,int.Parse(countCont.Value.text));
                             });
@@ -806,7 +806,7 @@ namespace HotFixUIForm
                         }
                         else
                         {
-                            abandonedItemDia.AddOption(abandonedItemDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.DiscardT]"), () =>
+                            DialogObjectExtensions.AddOption(abandonedItemDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.DiscardT]"), () =>
                             {
                                 OnBtnSell(data, info, 0, int.Parse(countCont.Value.text));
                             });
@@ -990,7 +990,7 @@ namespace HotFixUIForm
                             }
                             else
                             {
-                                UseItemDia.AddOption(UseItemDia.AddItemInfoCountControl(1,0, ItemCount,(n)=> { }, out countCont), CoreMain.Loc.GS("[ItemInfo.Use]"), () =>
+                                DialogObjectExtensions.AddOption(UseItemDia.AddItemInfoCountControl(1,0, ItemCount,(n)=> { }, out countCont), CoreMain.Loc.GS("[ItemInfo.Use]"), () =>
                                 {
                                     OnBtnUse(data, info, int.Parse(countCont.Value.text));
                                 });
@@ -1033,7 +1033,7 @@ namespace HotFixUIForm
                         }
                         else
                         {
-                            UseItemDia.AddOption(UseItemDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.PutToStrongBoxT]"), () =>
+                            DialogObjectExtensions.AddOption(UseItemDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), CoreMain.Loc.GS("[BagPanelnPanel.PutToStrongBoxT]"), () =>
                             {
                                 OnBtnPutBox(data, info, int.Parse(countCont.Value.text));
                             });
@@ -1074,7 +1074,7 @@ namespace HotFixUIForm
                         }
                         else
                         {
-                            SellDia.AddOption(SellDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), SellInfoTitle, () =>
+                            DialogObjectExtensions.AddOption(SellDia.AddItemInfoCountControl(1,1, ItemCount,(n) => { }, out countCont), SellInfoTitle, () =>
                             {
                                 OnBtnSell(data, info, sellPrice, int.Parse(countCont.Value.text));
                             });

@@ -561,7 +561,7 @@ namespace HotFixUIForm
             // only reports the lack of money.
             if (curCost > LifePlayer.SelfPlayer.Money.Value)
             {
-                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(Loc.GS("[RealEstateDevelopersPanel.assetNotEnough]")).Show(sfx: EnumSfxAudio.Insufficient);
+                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(Loc.GS("[RealEstateDevelopersPanel.assetNotEnough]")).Show(sfxAudio: EnumSfxAudio.Insufficient);
                 return;
             }
 
@@ -572,7 +572,7 @@ namespace HotFixUIForm
             // is above zero.
             if (hasDrink < 1)
             {
-                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(Loc.GS("[Bar.LeastOneAlcohol]")).Show(sfx: EnumSfxAudio.Insufficient);
+                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(Loc.GS("[Bar.LeastOneAlcohol]")).Show(sfxAudio: EnumSfxAudio.Insufficient);
                 return;
             }
 
@@ -668,7 +668,7 @@ namespace HotFixUIForm
             // A solo order returns early, so UnlockPreference runs only when guests were invited.
             if (ChoosedPlayers.Count == 0)
             {
-                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(string.Format(Loc.GS("[BookStoreCoffeeBar.SelfOrder]"), CurCost.MoneyFormat(), curCostDishes)).Show(sfx: EnumSfxAudio.Insufficient);
+                DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(string.Format(Loc.GS("[BookStoreCoffeeBar.SelfOrder]"), CurCost.MoneyFormat(), curCostDishes)).Show(sfxAudio: EnumSfxAudio.Insufficient);
                 return;
             }
 
@@ -684,7 +684,7 @@ namespace HotFixUIForm
                     names += ChoosedPlayers[i].FullName;
                 }
             }
-            DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(string.Format(Loc.GS("[BookStoreCoffeeBar.InviteOrder]"), CurCost.MoneyFormat(), names, curCostDishes)).Show(sfx: EnumSfxAudio.Insufficient);
+            DialogFactory.Dialog().SetTitle(PanelDialogTitle).AddText(string.Format(Loc.GS("[BookStoreCoffeeBar.InviteOrder]"), CurCost.MoneyFormat(), names, curCostDishes)).Show(sfxAudio: EnumSfxAudio.Insufficient);
 
             UnlockPreference();
         }

@@ -22,7 +22,7 @@ using SecondLife;
 using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeBar;

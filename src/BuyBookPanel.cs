@@ -120,7 +120,7 @@ namespace HotFixUIForm
                                 BuyBook(book, singlePrice, num, btn);
                             })
                             .AddOption(Constant.LocStr.Cancel)
-                            .Show(priority: EnumDialogPriorityType.CurrentLife);
+                            .Show(priorityType: EnumDialogPriorityType.CurrentLife);
                         // The count callback only fires on change, so the buy-line text is written
                         // once here after Show, when cost has been assigned through the out
                         // parameter.

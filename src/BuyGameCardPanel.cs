@@ -179,11 +179,11 @@ namespace HotFixUIForm
                                               .SetTitle(CoreMain.Loc.GS("[BuyGameCardPanel.CardShopT]"))
                                               .AddGameCardUI(data, new Vector3(1.5f, 1.5f, 1f))
                                               .AddText(CoreMain.Loc.GS("[BuyGameCardPanel.SuccessfulBuyZhang]") + CustomHelper.GetEnumTextName(data.CardRarity) + data.CardName)
-                                              .Show(EnumDialogPriorityType.Middle, sfxPath: EnumSfxAudio.Button_1);
+                                              .Show(EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Button_1);
                              }
                          })
                          .AddOption(Constant.LocStr.LetMeThink)
-                         .Show(EnumDialogPriorityType.Middle, sfxPath: EnumSfxAudio.Button_1);
+                         .Show(EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Button_1);
         }
     }
 }

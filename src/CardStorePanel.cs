@@ -93,7 +93,7 @@ namespace HotFixUIForm
                                 }
                             }, false, true)
                         .AddOption(SecondLife.Definition.ConstantVariable.Constant.LocStr.Cancel)
-                        .Show(SecondLife.UI.EnumDialogPriorityType.Bottom, audio: SecondLife.Game.LifeAudio.EnumSfxAudio.Button);
+                        .Show(SecondLife.UI.EnumDialogPriorityType.Bottom, sfxAudio: SecondLife.Game.LifeAudio.EnumSfxAudio.Button);
                     // This overwrites the initial total text once cost has been assigned by the
                     // chained AddText.
                     cost.text = string.Format(CoreMain.Loc.GS("[BookStore.TotalMoneyFormat]"), targetCount,
@@ -109,7 +109,7 @@ namespace HotFixUIForm
                              CustomHelper.AutoModifyBehavior("CardPackKuCun", App.Make<IFixedRandom>().Range(2, 3, true));
                          })
                         .AddOption(SecondLife.Definition.ConstantVariable.Constant.LocStr.Cancel)
-                        .Show(SecondLife.UI.EnumDialogPriorityType.Bottom, audio: SecondLife.Game.LifeAudio.EnumSfxAudio.Button); 
+                        .Show(SecondLife.UI.EnumDialogPriorityType.Bottom, sfxAudio: SecondLife.Game.LifeAudio.EnumSfxAudio.Button); 
                 }
             }, SecondLife.API.EnumGenericButtonBg.RoundCorners);
             SetBtn("BuyCardPack", CoreMain.Loc.GS("[CardStorePanel.BuyCardBagT]"), true, true);

@@ -9,7 +9,7 @@ using SecondLife.Game.LifeSuperBrain;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Data.Life.LifeEvent;
 using SecondLife.UI;
 using System;

@@ -1,7 +1,7 @@
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;

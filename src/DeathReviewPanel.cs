@@ -7,7 +7,7 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using SecondLife.API;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDeathReview;

@@ -239,7 +239,7 @@ public partial class DriveTestPanel : UIFormBase
     {
         // Ignores a restart while a countdown is running or already finished, so repeated triggers
         // cannot restart the timer.
-        if (CheckRuning(startCountSource)|| coutDownFinish)
+        if (startCountSource.CheckRuning()|| coutDownFinish)
         {
             return;
         }
@@ -256,7 +256,7 @@ public partial class DriveTestPanel : UIFormBase
 
     void StopCountDown()
     {
-        if (CheckRuning(startCountSource))
+        if (startCountSource.CheckRuning())
         {
             Debug.Log("终止计时");
             counTransform.gameObject.SetActive(false);
@@ -299,7 +299,7 @@ public partial class DriveTestPanel : UIFormBase
                         App.Make<AchivementTaskCenter>().DriveTestTime.Record();
                         App.Make<AchivementTaskCenter>().TaskCheck(EnumTaskJudge.DriveTestTime);
                         string content = "考生10023，" + LifePlayer.SelfPlayer.FullName + "，考试完成，成绩达标，授予机动车驾驶执照，望日后严格遵守交通规则，安全行驶";
-                        DialogFactory.Dialog(EnumDialogType.Alert).SetTitle(Constant.LocStr.DriveTestCenter).AddText(content).Show(audio: EnumSfxAudio.Trumpet);
+                        DialogFactory.Dialog(EnumDialogType.Alert).SetTitle(Constant.LocStr.DriveTestCenter).AddText(content).Show(sfxAudio: EnumSfxAudio.Trumpet);
                         Life.CurrentLife.HistoryRecordAdd("考试完成，成绩达标，我被授予机动车驾驶执照");
                         // The scene instance is released a second after the dialog, and the panel
                         // a frame later, so nothing still touches the scene when the panel goes.
@@ -458,7 +458,7 @@ public partial class DriveTestPanel : UIFormBase
             {
                 // A signal already running on this side is not restarted, so holding the wheel
                 // does not replay the sound each frame.
-                if (!CheckRuning(rightLightSource))
+                if (!rightLightSource.CheckRuning())
                 {
                     CloseLeftLight();
                     rightLightSource = new CancellationTokenSource();
@@ -467,7 +467,7 @@ public partial class DriveTestPanel : UIFormBase
             }
             else if (value < 0)
             {
-                if (!CheckRuning(leftLightSource))
+                if (!leftLightSource.CheckRuning())
                 {
                     CloseRightLight();
                     leftLightSource = new CancellationTokenSource();
@@ -532,7 +532,7 @@ public partial class DriveTestPanel : UIFormBase
         CoreHotFix.UI.Open<TopInfoPanel>(OpenMode.Cover, null, (infoPanel) => {
             CoreHotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch, null, (panel) => {
                 string content = "考生10023，" + LifePlayer.SelfPlayer.FullName + "，" + reason + "，考试失败，成绩不合格";
-                DialogFactory.Dialog(EnumDialogType.Alert).SetTitle(Constant.LocStr.DriveTestCenter).AddText(content).Show(audio: EnumSfxAudio.Trumpet);
+                DialogFactory.Dialog(EnumDialogType.Alert).SetTitle(Constant.LocStr.DriveTestCenter).AddText(content).Show(sfxAudio: EnumSfxAudio.Trumpet);
                 Life.CurrentLife.HistoryRecordAdd(content);
                 Delay(1, async () =>
                {

@@ -94,7 +94,7 @@ namespace HotFixUIForm
                     DialogFactory.Dialog()
                         .SetTitle(PanelTitle)
                         .AddText(CoreMain.Loc.GS("[ExhibitionCenter.CloseNextYear]"))
-                        .Show(priority: EnumDialogPriorityType.Exhibition);
+                        .Show(priorityType: EnumDialogPriorityType.Exhibition);
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace HotFixUIForm
                             Life.CurrentLife.TriggerBehavior("GetExhibitionDataPlayAd");
                         })
                         .AddOption(Constant.LocStr.LetMeThink)
-                        .Show(priority: EnumDialogPriorityType.Exhibition);
+                        .Show(priorityType: EnumDialogPriorityType.Exhibition);
                     return;
                 }
             }
@@ -229,7 +229,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelTitle)
                     .AddText(CoreMain.Loc.GS("[ExhibitionCenter.JoinOut]"))
-                    .Show(priority: EnumDialogPriorityType.Exhibition);
+                    .Show(priorityType: EnumDialogPriorityType.Exhibition);
                 return;
             }
             var str = CoreMain.Loc.GS("[Exhibition.IsJoin]") + exhibition.Title + "\n";
@@ -241,7 +241,7 @@ namespace HotFixUIForm
                     ParticipateExhibition(exhibition);
                 })
                 .AddOption(Constant.LocStr.LetMeThink)
-                .Show(priority: EnumDialogPriorityType.Exhibition);
+                .Show(priorityType: EnumDialogPriorityType.Exhibition);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelTitle)
                     .AddText(CoreMain.Loc.GS("[ExhibitionCenter.MoneyNoe]"))
-                    .Show(priority: EnumDialogPriorityType.Exhibition);
+                    .Show(priorityType: EnumDialogPriorityType.Exhibition);
                 return;
             }
             var player = LifePlayer.SelfPlayer;

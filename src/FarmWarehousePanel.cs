@@ -227,7 +227,7 @@ namespace HotFixUIForm
             // than about 229.
             int price = (Life.CurrentLife.CropsPriceTrend[data.Name][1] * data.TimeCoefficient * 0.85f).Round() * data.HarvestCount;
             var dia = DialogFactory.Dialog(
-                     styleID: EnumDialogStyle.DialogHarvest,
+                     dialogStyle: EnumDialogStyle.DialogHarvest,
                      activitiesType: EnumActivitiesType.HotFix)
                 //设置标题
                 .SetTitle(name)
@@ -262,7 +262,7 @@ namespace HotFixUIForm
                  //添加让我想想按钮
                  .AddOption(Constant.LocStr.LetMeThink, null)
                 //显示对话框
-                 .Show(EnumDialogPriorityType.Normal, sfx: EnumSfxAudio.DialogHarvest);
+                 .Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DialogHarvest);
         }
         /// <summary>
         /// 销毁农作物
@@ -276,7 +276,7 @@ namespace HotFixUIForm
         {
             string unit = farmingSeriesDatabase.GetCropsUnit(data.CropsType);
             DialogFactory.Dialog(
-                       styleID: EnumDialogStyle.DialogHarvest,
+                       dialogStyle: EnumDialogStyle.DialogHarvest,
                        activitiesType: EnumActivitiesType.HotFix)
                    //设置标题
                   .SetTitle("销毁")
@@ -297,7 +297,7 @@ namespace HotFixUIForm
                    //添加取消按钮
                    .AddOption(Constant.LocStr.Cancel, null)
                   //显示对话框
-                  .Show(EnumDialogPriorityType.Normal, sfx: EnumSfxAudio.DialogHarvest);
+                  .Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DialogHarvest);
         }
         /// <summary>
         /// 显示农作物种子的对话框
@@ -308,7 +308,7 @@ namespace HotFixUIForm
         {
             var info = farmingSeriesDatabase.GetCropsDataByGuidAndType(data.GUID, data.CropsType);
             var dia = DialogFactory.Dialog(
-                     styleID: EnumDialogStyle.DialogHarvest,
+                     dialogStyle: EnumDialogStyle.DialogHarvest,
                      activitiesType: EnumActivitiesType.HotFix)
                 //设置标题
                 .SetTitle($"{data.Name}种子")
@@ -330,7 +330,7 @@ namespace HotFixUIForm
                  .AddOption("销毁", () =>
                  {
                      DialogFactory.Dialog(
-                    styleID: EnumDialogStyle.DialogHarvest,
+                    dialogStyle: EnumDialogStyle.DialogHarvest,
                     activitiesType: EnumActivitiesType.HotFix)
                 //设置标题
                 .SetTitle("销毁")
@@ -349,12 +349,12 @@ namespace HotFixUIForm
                   //添加取消按钮
                    .AddOption(Constant.LocStr.Cancel, null)
                 //显示对话框
-                 .Show(EnumDialogPriorityType.Normal, sfx: EnumSfxAudio.DialogHarvest);
+                 .Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DialogHarvest);
                  })
                  //添加取消按钮
                  .AddOption(Constant.LocStr.Cancel, null)
                 //显示对话框
-                 .Show(EnumDialogPriorityType.Normal, sfx: EnumSfxAudio.DialogHarvest);
+                 .Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DialogHarvest);
         }
         private void OnTog()
         {

@@ -1,6 +1,6 @@
 using TMPro;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;

@@ -366,7 +366,7 @@ namespace HotFixUIForm
                 npcFavorCount = (Dictionary<string, int>)Life.CurrentLife.GetTriggerBehaviorUserData("GiveGift" + player.FullName);
                 if (npcFavorCount[player.FullName] == 25)
                 {
-                    DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(GiveGiftTitle).AddText(string.Format(CoreMain.Loc.GS("[GiveGiftPanel.GiveGiftAway]"), player.FullName), showTime: false).Show();
+                    DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(GiveGiftTitle).AddText(string.Format(CoreMain.Loc.GS("[GiveGiftPanel.GiveGiftAway]"), player.FullName), playAudio: false).Show();
                     return;
                 }
 
@@ -502,7 +502,7 @@ namespace HotFixUIForm
             // message is skipped.
             if (!triggered)
             {
-                DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(GiveGiftTitle).AddText(string.Format(CoreMain.Loc.GS("[GiveGift.GiveOver]"), player.FullName), showTime: false).Show();
+                DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(GiveGiftTitle).AddText(string.Format(CoreMain.Loc.GS("[GiveGift.GiveOver]"), player.FullName), playAudio: false).Show();
 
             }
 
@@ -668,7 +668,7 @@ namespace HotFixUIForm
         {
             if (demandItems == null || demandItems.Count == 0)
             {
-                DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.ActText, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(player.FullName + CoreMain.Loc.GS("[GiveGiftPanel.DeDemand]")).AddText(player.FullName + CoreMain.Loc.GS("[GiveGiftPanel.NoDemand]"), showTime: false).Show();
+                DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.ActText, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(player.FullName + CoreMain.Loc.GS("[GiveGiftPanel.DeDemand]")).AddText(player.FullName + CoreMain.Loc.GS("[GiveGiftPanel.NoDemand]"), playAudio: false).Show();
                 return;
             }
             var obj = DialogFactory.Dialog(default(EnumDialogType), EnumDialogStyle.ActText, EnumActivitiesType.None, EnumAnimType.Npc0)
@@ -745,7 +745,7 @@ namespace HotFixUIForm
                     handObj.AddText(CoreMain.Loc.GS("[GiveGiftPanel.ThankGiveMoney]"))
                         .AddOption(Constant.LocStr.OK, () =>
                     {
-                        DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(CoreMain.Loc.GS("[GiveGiftPanel.Thank]")).AddText(CoreMain.Loc.GS("[GiveGiftPanel.GetMoney]") + CustomHelper.MoneyFormat(rewardMoney) + "元", showTime: false).Show();
+                        DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.None, EnumActivitiesType.None, EnumAnimType.Npc0).SetTitle(CoreMain.Loc.GS("[GiveGiftPanel.Thank]")).AddText(CoreMain.Loc.GS("[GiveGiftPanel.GetMoney]") + CustomHelper.MoneyFormat(rewardMoney) + "元", playAudio: false).Show();
                         LifePlayer.SelfPlayer.MoneyModifyEvent(rewardMoney);
                     }).AddOption(Constant.LocStr.Refuse, () =>
                     {

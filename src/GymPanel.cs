@@ -234,7 +234,7 @@ namespace HotFixUIForm
                 if (CurrentLife.IsBehaviorTriggered(Constant.YearBehavior.DoGymOrdinaryProject))
                 {
                     DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.OK, EnumActivitiesType.Phy).SetTitle(PanelDialogTitle).AddText(CoreMain.Loc.GS("[Gym.HadDoneOrdinaryProject]")).
-                        Show(EnumDialogPriorityType.Least, sfx: EnumSfxAudio.SdFailHint);
+                        Show(EnumDialogPriorityType.Least, sfxAudio: EnumSfxAudio.SdFailHint);
                     return;
                 }
                 CurrentLife.DoOrdinaryProjects(ordinaryProject, sprite);
@@ -271,7 +271,7 @@ namespace HotFixUIForm
                 if (CurrentLife.IsBehaviorTriggered(Constant.YearBehavior.DoGymSpecialProject))
                 {
                     DialogFactory.Dialog(EnumDialogType.Text, EnumDialogStyle.OK, EnumActivitiesType.Phy).SetTitle(PanelDialogTitle).AddText(CoreMain.Loc.GS("[Gym.HadDoneSpecialProject]")).
-                        Show(EnumDialogPriorityType.Least, sfx: EnumSfxAudio.SdFailHint);
+                        Show(EnumDialogPriorityType.Least, sfxAudio: EnumSfxAudio.SdFailHint);
                     return;
                 }
                 CurrentLife.DoSpecialProjects(specialProject, sprite);

@@ -70,7 +70,7 @@ namespace HotFixUIForm
                     FindAll(sick => sick.SickType == EnumSickType.Physical).Count == 0;
                 if (hasNoSick)
                 {
-                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText(Loc.GS("[ActivityPanelLogic.noDisease]")).Show(priority: EnumDialogPriorityType.Bottom);
+                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText(Loc.GS("[ActivityPanelLogic.noDisease]")).Show(priorityType: EnumDialogPriorityType.Bottom);
                     return;
                 }
 
@@ -89,7 +89,7 @@ namespace HotFixUIForm
                 }
                 else
                 {
-                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText(Loc.GS("[ActivityPanelLogic.noSpriit]")).Show(priority: EnumDialogPriorityType.Bottom);
+                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText(Loc.GS("[ActivityPanelLogic.noSpriit]")).Show(priorityType: EnumDialogPriorityType.Bottom);
                 }
             }, activable: true);
 
@@ -114,7 +114,7 @@ namespace HotFixUIForm
         private void ShowDoctors(EnumHospitalDepartment department)
         {
             var mainTypeDialog = DialogFactory.Dialog(EnumDialogType.Main).SetTitle(Loc.GS("[HospitalPanel.LineIn]")).AddText(Loc.GS("[HospitalPanel.WhichDocYouWant]")).
-                Show(priority: EnumDialogPriorityType.Bottom);
+                Show(priorityType: EnumDialogPriorityType.Bottom);
 
             var nameDatabase = DatabaseSet.GetDatabase<NameDatabase>();
 
@@ -158,7 +158,7 @@ namespace HotFixUIForm
             {
                 if (fee > player.Money.Value)
                 {
-                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText("你的钱不足以支付挂号费用！").Show(priority: EnumDialogPriorityType.Bottom);
+                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText("你的钱不足以支付挂号费用！").Show(priorityType: EnumDialogPriorityType.Bottom);
                     return;
                 }
 
@@ -174,7 +174,7 @@ namespace HotFixUIForm
             if (department == EnumHospitalDepartment.Plastic)
             {
                 var plastics = sickDatabase.Plastics;
-                var plasticTypeDialog = DialogFactory.Dialog().SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.plasticPlan]"), docName)).Show(priority: EnumDialogPriorityType.Bottom);
+                var plasticTypeDialog = DialogFactory.Dialog().SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.plasticPlan]"), docName)).Show(priorityType: EnumDialogPriorityType.Bottom);
                 foreach (var sick in plastics)
                 {
                     // Each price is rolled once when the option is built, and the callback
@@ -198,11 +198,11 @@ namespace HotFixUIForm
                 // kept.
                 if (sicks.Count < 1)
                 {
-                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.diagnoseHealthyFormat]"), docName)).Show(priority: EnumDialogPriorityType.Bottom);
+                    DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.diagnoseHealthyFormat]"), docName)).Show(priorityType: EnumDialogPriorityType.Bottom);
                     return;
                 }
 
-                var sickTypeDialog = DialogFactory.Dialog().SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.curePlanFormat]"), docName)).Show(priority: EnumDialogPriorityType.Bottom);
+                var sickTypeDialog = DialogFactory.Dialog().SetTitle(docName).AddText(string.Format(Loc.GS("[HospitalPanel.curePlanFormat]"), docName)).Show(priorityType: EnumDialogPriorityType.Bottom);
                 foreach (var sick in sicks)
                 {
                     var price = sick.RangePrice.RandomInRange();
@@ -259,12 +259,12 @@ namespace HotFixUIForm
                 // The second format argument is the fixed pronoun, and the last one is the payer
                 // text built above.
                 result = string.Format(Loc.GS("[HospitalPanel.SeeDocSuccessFormat]"), docName, "你", sick.Name, result);
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.CureSuccess]")).AddText(result).Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.CureSuccess]")).AddText(result).Show(priorityType: EnumDialogPriorityType.Bottom);
             }
             else
             {
                 result = string.Format(Loc.GS("[HospitalPanel.CureFailFormat]"), docName, sick.Name, result);
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.cureFail]")).AddText(result).Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.cureFail]")).AddText(result).Show(priorityType: EnumDialogPriorityType.Bottom);
             }
 
             Life.CurrentLife.HistoryRecordAdd(result);
@@ -279,13 +279,13 @@ namespace HotFixUIForm
 
             if (plastic.IsRepeat == false && player.IsPlasticsedBefore(plastic.Name))
             {
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.cantPlastic]")).AddText(string.Format(Loc.GS("[HospitalPanel.noRepeatFormat]"), plastic.Name)).Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.cantPlastic]")).AddText(string.Format(Loc.GS("[HospitalPanel.noRepeatFormat]"), plastic.Name)).Show(priorityType: EnumDialogPriorityType.Bottom);
                 return;
             }
             // The balance check here applies at every age, unlike the registration check.
             if (fee > LifePlayer.SelfPlayer.Money.Value)
             {
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText("你的钱不足以支付整容费用！").Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText("你的钱不足以支付整容费用！").Show(priorityType: EnumDialogPriorityType.Bottom);
                 return;
             }
 
@@ -309,14 +309,14 @@ namespace HotFixUIForm
             {
                 result = string.Format(Loc.GS("[HospitalPanel.docPlasticSuccessFormat]"), docName, plastic.Name, result);
                 influence.GetResult(plastic.SuccessResults);
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.plasticSuccess]")).AddText(result).Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.plasticSuccess]")).AddText(result).Show(priorityType: EnumDialogPriorityType.Bottom);
             }
             else
             {
                 isSucc = false;
                 result = string.Format(Loc.GS("[HospitalPanel.docPlasticFailFormat]"), docName, plastic.Name, result);
                 influence.GetResult(plastic.FailResults);
-                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.docPlasticFail]")).AddText(result).Show(priority: EnumDialogPriorityType.Bottom);
+                DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.RecoverSickOrDrug).SetTitle(Loc.GS("[HospitalPanel.docPlasticFail]")).AddText(result).Show(priorityType: EnumDialogPriorityType.Bottom);
             }
             // The plastic event is always recorded, with isSucc telling which branch ran.
             LifeEventHelper.PlasticEvent(player, plastic.Name, isSucc);

@@ -137,7 +137,7 @@ namespace HotFixUIForm
 
                 text.text = "<color=#97403B>" + text.text + "</color>";
             }
-            dia.Show(priority: EnumDialogPriorityType.CurrentLife);
+            dia.Show(priorityType: EnumDialogPriorityType.CurrentLife);
             // The buy item is given its dialog after Show, so it can refer to the displayed
             // dialog.
             lotteryBuy.dialogObject = dia;
@@ -165,7 +165,7 @@ namespace HotFixUIForm
                 dia
                     .SetTitle(crashTitle)
                     .AddLotteryCrashItem(out lotteryCrash)
-                    .Show(priority: EnumDialogPriorityType.CurrentLife);
+                    .Show(priorityType: EnumDialogPriorityType.CurrentLife);
                 // Assigned after Show so the scratch item can refer to the dialog that contains
                 // it.
                 lotteryCrash.diaCrashLottery = dia;

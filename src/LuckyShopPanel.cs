@@ -220,7 +220,7 @@ namespace HotFixUIForm
                         BuyItems(bag, singlePrice, buyNum, button);
                     }, false, true)
                     .AddOption(Constant.LocStr.Cancel)
-                    .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Click);
+                    .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
                 // Sets the total line from the starting count of 1, since the control callback has
                 // not fired yet.
                 cost.text = string.Format(CoreMain.Loc.GS("[BookStore.BuyFormat]"), buyNum, unit, CustomHelper.MoneyFormat(buyNum * singlePrice));
@@ -229,7 +229,7 @@ namespace HotFixUIForm
             {
                 dialog.AddText(CoreMain.Loc.GS("[BookStore.SoldOut]"))
                 .AddOption(Constant.LocStr.Cancel)
-                .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Click);
+                .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
             }
         }
         public void BuyItems(Item bag, int singlePrice, int num, Button btn)
@@ -241,7 +241,7 @@ namespace HotFixUIForm
                 //金钱不足
                 DialogFactory.Dialog(SecondLife.API.EnumDialogType.Warning)
                 .SetTitle(PanelDialogTitle).AddText(string.Format(CoreMain.Loc.GS("[SnackStore.CantPay]"), bag.Name))
-                .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Click);
+                .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
                 return;
             }
             // Checks the raw stock entry; a GUID with no entry throws here.
@@ -250,7 +250,7 @@ namespace HotFixUIForm
                 //已卖完
                 DialogFactory.Dialog(SecondLife.API.EnumDialogType.Warning)
                 .SetTitle(PanelDialogTitle).AddText(CoreMain.Loc.GS("[SnackStore.NoStoreNum]"))
-                .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Click);
+                .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
                 return;
             }
             string unit = descriptionDatabase.ItemUnit[bag.ItemType];
@@ -264,7 +264,7 @@ namespace HotFixUIForm
             {
                 DialogFactory.Dialog(SecondLife.API.EnumDialogType.Warning)
                 .SetTitle(PanelDialogTitle).AddText(string.Format(CoreMain.Loc.GS("[BuyItem.BuySuccessFormat]"), num, unit, bag.Name, CustomHelper.MoneyFormat(singlePrice * num)))
-                .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Click);
+                .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
                 StoreData.ProductStoreDic[bag.GUID] -= num;
                 // Greys the button only when both the raw stock and the value from
                 // GetItemStoreLeftNum reach zero.

@@ -82,7 +82,7 @@ namespace HotFixUIForm
             // AddListenerWithAudio is called on each rebuild; whether listeners accumulate on this
             // button depends on that helper.
             m_ScrollScrollRect.transform.Find("CropOrderTip/Sign").GetComponent<Button>().AddListenerWithAudio(() => {
-                DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle("保证金机制").AddText("签约订单需要支付一笔保证金，当完成了这个订单的所有供货年数时，返还保证金，若订单时间内有一年没有完成的话，订单立刻作废且没收保证金，订单是从第二年执行，签订单当年不会需求！").Show(EnumDialogPriorityType.Normal, LoadLocation: EnumSfxAudio.DIALOG_CLOSE);
+                DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle("保证金机制").AddText("签约订单需要支付一笔保证金，当完成了这个订单的所有供货年数时，返还保证金，若订单时间内有一年没有完成的话，订单立刻作废且没收保证金，订单是从第二年执行，签订单当年不会需求！").Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
             });
             // The ad refresh is offered only when the player holds no order or the held order is
             // in the Jump state, the same test that picks the offer list below.
@@ -164,7 +164,7 @@ namespace HotFixUIForm
                     // next year, so the submit panel is not opened.
                     if(data.AcceptYears == 0)
                     {
-                        DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle(data.Name).AddText("该订单明年开始生效").Show(EnumDialogPriorityType.Normal,LoadLocation: EnumSfxAudio.DIALOG_CLOSE);
+                        DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle(data.Name).AddText("该订单明年开始生效").Show(EnumDialogPriorityType.Normal,sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
                         return;
                     }
 
@@ -180,7 +180,7 @@ namespace HotFixUIForm
                         // set; the text above tells the player the deposit is kept.
                         LifeEventHelper.CropOrderEvent(LifePlayer.SelfPlayer, EnumCropsOrderState.Refresh, data, isTayFail: true);
                         LoadMarketItems();
-                    }, closeAfterEvent: true).AddOption(Constant.LocStr.Cancel, null, closeAfterEvent: true).Show(EnumDialogPriorityType.Normal, LoadLocation: EnumSfxAudio.DIALOG_CLOSE);
+                    }, isClose: true).AddOption(Constant.LocStr.Cancel, null, isClose: true).Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
                 });
                 
             }
@@ -196,7 +196,7 @@ namespace HotFixUIForm
             //是否满足签约要求
             if(data.CropsOrderLevel > LifePlayer.SelfPlayer.HoldFarmData.FameLevel)
             {
-                DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle(data.Name).AddText($"需要农场名气等级达到{farmingSeriesDatabase.GetFameLevelName(data.CropsOrderLevel)}").Show(EnumDialogPriorityType.Normal, LoadLocation: EnumSfxAudio.DIALOG_CLOSE);
+                DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle(data.Name).AddText($"需要农场名气等级达到{farmingSeriesDatabase.GetFameLevelName(data.CropsOrderLevel)}").Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
                 return;
             }
 
@@ -215,9 +215,9 @@ namespace HotFixUIForm
                         // offer list is replaced by this order.
                         LifeEventHelper.CropOrderEvent(LifePlayer.SelfPlayer, EnumCropsOrderState.SignUp, data, true);
                         LoadMarketItems();
-                    }, closeAfterEvent: true)
-                .AddOption(Constant.LocStr.Cancel, null, closeAfterEvent: true)
-                .Show(EnumDialogPriorityType.Normal, LoadLocation: EnumSfxAudio.DIALOG_CLOSE);
+                    }, isClose: true)
+                .AddOption(Constant.LocStr.Cancel, null, isClose: true)
+                .Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
         }
 
 

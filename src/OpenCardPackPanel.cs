@@ -304,7 +304,7 @@ namespace HotFixUIForm
             {
                 CustomHelper.LifeEventDispatcherRaiseEvent("ShowAssetRedPoint", false);
                 CoreHotFix.UI.Open<GameCardCollectPanel>(OpenMode.TopSwitch, true);
-            }).AddOption(LocStr.ISee, null).Show(EnumDialogPriorityType.IMPORTANT, sfx: EnumSfxAudio.STAR_CARD);
+            }).AddOption(LocStr.ISee, null).Show(EnumDialogPriorityType.IMPORTANT, sfxAudio: EnumSfxAudio.STAR_CARD);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
@@ -146,11 +146,11 @@ namespace HotFixUIForm
                             DialogFactory.Dialog(EnumDialogType.Modal, EnumDialogStyle.SellHouse)
                             .SetTitle(CoreMain.Loc.GS("[Car.Sell]"))
                             .AddText($"我以{CustomHelper.MoneyFormat(carData.Price)}元出售了{CoreMain.Loc.GS("[OwnCarPanel.CarTitle]")}{carData.Name}")
-                            .Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sound: EnumSfxAudio.buyAssets);
+                            .Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sfxAudio: EnumSfxAudio.buyAssets);
 
-                        }).AddOption(Constant.LocStr.Cancel).Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sound: EnumSfxAudio.buyAssets);
+                        }).AddOption(Constant.LocStr.Cancel).Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sfxAudio: EnumSfxAudio.buyAssets);
 
-                    }).AddOption(Constant.LocStr.Cancel).Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sound: EnumSfxAudio.buyAssets);
+                    }).AddOption(Constant.LocStr.Cancel).Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sfxAudio: EnumSfxAudio.buyAssets);
                 }, carData.Price);
             }
         }

@@ -7,9 +7,9 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Data.Bundle;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
-using SecondLife.Definition.ConstantVariable.Constant;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
+using static SecondLife.Definition.ConstantVariable.Constant;
 using SecondLife.Game.GameSystem;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCareer;
@@ -185,7 +185,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog(EnumDialogType.Story)
                     .SetTitle(Loc.GS("[Constant.LocStr.PetCompetition]")).AddText(
                         Loc.GS("[PetCompetitionEntrantsPanel.MoneyNotEnough]"))
-                    .Show(EnumDialogPriorityType.high, sfx: EnumSfxAudio.Mouse_2);
+                    .Show(EnumDialogPriorityType.high, sfxAudio: EnumSfxAudio.Mouse_2);
                 return;
             }
             // Cancels the typewriter so it does not keep writing while the procedure panel opens

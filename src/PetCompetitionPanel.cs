@@ -205,7 +205,7 @@ namespace HotFixUIForm
                         dialog.AddOption(LocStr.RequestPhone, () => OnAskNumberClick(npc));
                     }
                     dialog.AddOption(LocStr.Cancel, null)
-                        .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                        .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
                     
                 });
             }
@@ -269,7 +269,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(string.Format(CoreMain.Loc.GS("[Pet.HadJoinGame]"), LocStr.PetCompetition))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
             }
             else if (SelfPlayer.HoldPets.FindAll(o=>!o.isDead && o.Age.Value >= 2).Count > 0)
             {
@@ -281,7 +281,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(CoreMain.Loc.GS("[Pet.NoPetInCompetiotion]"))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
                 
             }
         }
@@ -299,7 +299,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(string.Format(CoreMain.Loc.GS("[Pet.HadTalk]"), npc.data.LastName, npc.data.FirstName))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
             }
             else
             {
@@ -319,7 +319,7 @@ namespace HotFixUIForm
 
                 }
                 
-                dialogObject.Show(priority:EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                dialogObject.Show(priorityType:EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
 
             }
         }
@@ -349,14 +349,14 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(CoreMain.Loc.GS("[Pet.TalkHappy]"))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
             }
             else
             {
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(CoreMain.Loc.GS("[Pet.TalkNormal]"))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
             }
             // The chat is marked done whether the answer was right or wrong, so each rival can be
             // talked to once per year.
@@ -373,7 +373,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog()
                     .SetTitle(title)
                     .AddText(CoreMain.Loc.GS("[BookStore.HadAskNumber]"))
-                    .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                    .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
             }
             else
             {
@@ -393,7 +393,7 @@ namespace HotFixUIForm
                     DialogFactory.Dialog()
                         .SetTitle(title)
                         .AddText(string.Format(CoreMain.Loc.GS("[BookStore.RefuseNumberFormat]"), npcFullName))
-                        .Show(priority: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
+                        .Show(priorityType: EnumDialogPriorityType.View, sfxAudio: EnumSfxAudio.PetCompetitionCommon);
                     Life.CurrentLife.TriggerBehavior(string.Format(Constant.YearBehavior.CompetitionGetNPCNumberFormat,npc.GUID));
                 }
             }

@@ -8,8 +8,8 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Game.LifeDatabase;
@@ -615,7 +615,7 @@ namespace HotFixUIForm
 				
 			// If no move is picked in time, the contest ends here without ranking or rewards.
 			// Closing the dialog runs UIEndProcess.
-			dialog.Show(EnumDialogPriorityType.Event, audioType: EnumSfxAudio.Dialog);
+			dialog.Show(EnumDialogPriorityType.Event, sfxAudio: EnumSfxAudio.Dialog);
 		}
 
 		private async UniTask CountDownText(TextMeshProUGUI textMeshProUgui, int time, CancellationToken token,
@@ -1428,7 +1428,7 @@ namespace HotFixUIForm
 				.AddText(resultDesc);
 				
 
-			resultDialog.Show(EnumDialogPriorityType.Event, audioType: EnumSfxAudio.Dialog);
+			resultDialog.Show(EnumDialogPriorityType.Event, sfxAudio: EnumSfxAudio.Dialog);
 
 			//记录历史记录
 			CurrentLife.HistoryRecordAdd(resultDesc);

@@ -197,7 +197,7 @@ namespace HotFixUIForm
                             EnumActivitiesType.PetGrooming, EnumAnimType.Geting, 0)
                         .SetTitle(PanelDialogTitle)
                         .AddText(CoreMain.Loc.GS("[Pet.AlreadyGroming]"))
-                        .Show(priority: EnumDialogPriorityType.High, audio: EnumSfxAudio.Null);
+                        .Show(priorityType: EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Null);
                 }
             }
             else
@@ -207,7 +207,7 @@ namespace HotFixUIForm
                         EnumActivitiesType.PetGrooming, EnumAnimType.Geting, 0)
                     .SetTitle(PanelDialogTitle)
                     .AddText(CoreMain.Loc.GS("[Pet.NoGroming]"))
-                    .Show(priority: EnumDialogPriorityType.High, audio: EnumSfxAudio.Null);
+                    .Show(priorityType: EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Null);
             }
         }
 

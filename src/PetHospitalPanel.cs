@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;

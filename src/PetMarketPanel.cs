@@ -1,7 +1,7 @@
 using HotFixUIForm.PetMarketPanelNS;
 using SecondLife.API;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifePet;

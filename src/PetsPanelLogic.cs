@@ -74,7 +74,7 @@ namespace HotFixUIForm
                 {
                     DialogFactory.Dialog(EnumDialogType.Normal).SetTitle(Constant.LocStr.PetHospital)
                         .AddText(string.Format(CoreMain.Loc.GS("[Activity.CanGetInWithNoPetFormat]"), Constant.LocStr.PetHospital))
-                        .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Action_NewBubble);
+                        .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Action_NewBubble);
                 }
             });
         }
@@ -94,7 +94,7 @@ namespace HotFixUIForm
                 {
                     DialogFactory.Dialog(EnumDialogType.Normal).SetTitle(Constant.LocStr.PetGrooming)
                         .AddText(string.Format(CoreMain.Loc.GS("[Activity.CanGetInWithNoPetFormat]"), Constant.LocStr.PetGrooming))
-                        .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Action_NewBubble);
+                        .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Action_NewBubble);
                 }
             });
         }
@@ -114,7 +114,7 @@ namespace HotFixUIForm
                 {
                     DialogFactory.Dialog(EnumDialogType.Normal).SetTitle(Constant.LocStr.PetCompetition)
                         .AddText(string.Format(CoreMain.Loc.GS("[Activity.CanGetInWithNoPetFormat]"), Constant.LocStr.PetCompetition))
-                        .Show(EnumDialogPriorityType.High, sfx: EnumSfxAudio.Action_NewBubble);
+                        .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Action_NewBubble);
                 }
             });
         }

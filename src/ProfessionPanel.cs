@@ -502,7 +502,7 @@ namespace HotFixUIForm
             DialogFactory.Dialog(EnumDialogType.Closable, EnumDialogStyle.Normal, EnumActivitiesType.Common, EnumAnimType.Normal, 0, null)
                .SetTitle(e.MiniGameConfig.Name)
                .AddText(CoreMain.Loc.GS("[StudyCareerPanelLogic.miniGameNotNow]"))
-               .Show(EnumDialogPriorityType.Highest, pannelOpeningMethod: EnumSfxAudio.Confirm);
+               .Show(EnumDialogPriorityType.Highest, sfxAudio: EnumSfxAudio.Confirm);
         }
 
         private void HandleUIDoThingsQuestion(UIEventDoThingsQuestion e)
@@ -535,7 +535,7 @@ namespace HotFixUIForm
             }
             dialogObj.AddQuestionResultConfirmOption()
                 .SetQuestionResultConfirmButtonStatus(false)
-            .Show(EnumDialogPriorityType.Highest, pannelOpeningMethod: EnumSfxAudio.Confirm);
+            .Show(EnumDialogPriorityType.Highest, sfxAudio: EnumSfxAudio.Confirm);
         }
         private void HandleThingDone(UIEventThingDone e)
         {
@@ -566,7 +566,7 @@ namespace HotFixUIForm
                            RefreshProfessionPanel();
                            SetCanDoThingStatus(e.Success);
                        })
-                       .Show(EnumDialogPriorityType.Highest, pannelOpeningMethod: EnumSfxAudio.Confirm);
+                       .Show(EnumDialogPriorityType.Highest, sfxAudio: EnumSfxAudio.Confirm);
                 }
             }
             // The result is saved straight away, even for non-question things whose UI waits on
@@ -601,7 +601,7 @@ namespace HotFixUIForm
                             m_AdRfBtnButton.gameObject.SetActive(false);
                         })
                         .AddOption(Constant.LocStr.Cancel, null)
-                        .Show(EnumDialogPriorityType.Highest, pannelOpeningMethod: EnumSfxAudio.Confirm);
+                        .Show(EnumDialogPriorityType.Highest, sfxAudio: EnumSfxAudio.Confirm);
                 });
             }
             else

@@ -15,7 +15,7 @@ using Wingjoy.Framework.Runtime.UI;
 using CatLib;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Game.LifeCareer;
 using SecondLife.UI.SettingsGroup;

@@ -47,7 +47,7 @@ namespace HotFixUIForm
                     DialogFactory.Dialog()
                         .SetTitle("捐赠现金")
                         .AddText("今年已经参加过捐款了，明年再来吧！")
-                        .Show(priority: EnumDialogPriorityType.Exhibition);
+                        .Show(priorityType: EnumDialogPriorityType.Exhibition);
                     return;
                 }
                 
@@ -58,7 +58,7 @@ namespace HotFixUIForm
                     DialogFactory.Dialog()
                         .SetTitle("捐赠现金")
                         .AddText("您的现金不足以支付这次捐款")
-                        .Show(priority: EnumDialogPriorityType.Exhibition);
+                        .Show(priorityType: EnumDialogPriorityType.Exhibition);
                     return;
                 }
                 
@@ -82,7 +82,7 @@ namespace HotFixUIForm
                         GeneralDonate(1f, 100000, new Vector2Int(15, 25));
                     })
                     .AddOption(Constant.LocStr.ISee)
-                    .Show(priority: EnumDialogPriorityType.Exhibition);
+                    .Show(priorityType: EnumDialogPriorityType.Exhibition);
             },ac:true,isOpenPanel:false);
         }
 
@@ -110,7 +110,7 @@ namespace HotFixUIForm
             // Sets the yearly flag checked at the top of the cash-donation click.
             Life.CurrentLife.TriggerBehavior("YearDonateMoney");
             Life.CurrentLife.HistoryRecordAdd("我捐赠了" + money.MoneyFormat() + "元");
-            DialogFactory.Dialog().SetTitle("捐赠现金").AddText("您成功捐赠了" + money.MoneyFormat() + "元").Show(priority: EnumDialogPriorityType.Exhibition);
+            DialogFactory.Dialog().SetTitle("捐赠现金").AddText("您成功捐赠了" + money.MoneyFormat() + "元").Show(priorityType: EnumDialogPriorityType.Exhibition);
             //世界改变
             LifeEventHelper.CommonwealValueModifyEvent(LifePlayer.SelfPlayer, money);
         }

@@ -17,8 +17,8 @@ using SecondLife.Game.LifeTask;
 using WingjoyEventSource.Runtime.Helper;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Data;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition;
 using SecondLife.Helper;
 using DG.Tweening;
@@ -168,8 +168,8 @@ namespace HotFixUIForm
             if (CurrentDevelopers != null)
             {
                 m_CompanyNameTextMeshProUGUI.text = CurrentDevelopers.Name;
-                CurrentDevelopers?.Icon.LoadSprite(m_CompanyIconImage, new Vector2(200, 200), this);
-                CurrentDevelopers?.Icon.LoadSprite(m_CompanyIcon2Image, new Vector2(200, 200), this);
+                CurrentDevelopers?.Icon.LoadSprite(m_CompanyIconImage, new Vector2(200, 200), ScopeObject: this);
+                CurrentDevelopers?.Icon.LoadSprite(m_CompanyIcon2Image, new Vector2(200, 200), ScopeObject: this);
                 m_CompanyIntroTextMeshProUGUI.text = CurrentDevelopers.Introduction;
                 var realEstateItems =
                     DatabaseSet.GetDatabase<RealEstateDatabase>().GetRealEstate(CurrentDevelopers.Name,
@@ -206,8 +206,8 @@ namespace HotFixUIForm
             else if (this.CurrentProducer != null)
             {
                 m_CompanyNameTextMeshProUGUI.text = CurrentProducer.Name;
-                CurrentProducer?.Icon.LoadSprite(m_CompanyIconImage, new Vector2(200, 200), this);
-                CurrentProducer?.Icon.LoadSprite(m_CompanyIcon2Image, new Vector2(200, 200), this);
+                CurrentProducer?.Icon.LoadSprite(m_CompanyIconImage, new Vector2(200, 200), ScopeObject: this);
+                CurrentProducer?.Icon.LoadSprite(m_CompanyIcon2Image, new Vector2(200, 200), ScopeObject: this);
                 m_CompanyIntroTextMeshProUGUI.text = CurrentProducer.Introduction;
 
                 foreach (var car in CurrentProducer.Cars)

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;

@@ -9,7 +9,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeSuperBrain;
 using SecondLife.Helper;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.API;
 using SecondLife.UI;
 using SecondLife;

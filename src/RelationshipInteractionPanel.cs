@@ -1,6 +1,6 @@
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -175,7 +175,7 @@ namespace HotFixUIForm
                 // player's money, which is at least 1000 here.
                 DialogFactory.Dialog(default(EnumDialogType)).SetTitle("给点零花钱").AddText(description).AddCountControl(100L, 100L, SelfPlayer.Money.Value, a =>
                 {
-                }, out var countControl, defaultValue:100).AddOption("打赏了", () =>
+                }, out var countControl, step:100).AddOption("打赏了", () =>
                 {
                     // The amount is read from the control's text when the option is chosen, so
                     // that text has to hold a plain integer for long.Parse to work.
@@ -183,11 +183,11 @@ namespace HotFixUIForm
                     CurrentPlayer.GiveMoney(money);
                     var toDes = string.Format("你的{0}可怜巴巴地找到你，问你要点零花钱。你对那副小表情实在没有抵抗力，给了{1}{2}元", CurrentPlayer.GetAppellationName(), CurrentPlayer.GenderProxy, CustomHelper.MoneyFormat(money));
                     DialogFactory.Dialog().SetTitle("零花钱").AddText(toDes, false, true).Show();
-                }, scopeAppellation: EnumEventType.Pop).AddOption(ConstantVariable.Constant.LocStr.Refuse, () =>
+                }, eventType: EnumEventType.Pop).AddOption(ConstantVariable.Constant.LocStr.Refuse, () =>
                 {
                     var toDes = string.Format("你考虑良久，还是狠心拒绝了{0}的零花钱要求", CurrentPlayer.GetAppellationName());
                     DialogFactory.Dialog().SetTitle("零花钱").AddText(toDes, false, true).Show();
-                }, scopeAppellation: EnumEventType.Pop).Show();
+                }, eventType: EnumEventType.Pop).Show();
             }
         }
         

@@ -460,7 +460,7 @@ namespace HotFixUIForm
             // The picker opens only when at least one candidate exists.
             if (CanChooseFamilyMembers.Count == 0 && CanChooseFriends.Count == 0 && CanChooseRelatives.Count == 0)
             {
-                DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, anim: API.EnumAnimType.OnceAnimation)
+                DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, animType: API.EnumAnimType.OnceAnimation)
                     .SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Restaurant]"))
                     .AddText("没有可邀请的亲友！")
                     .Show(SecondLife.UI.EnumDialogPriorityType.DefaultDialog, sfxAudio: EnumSfxAudio.DialogClose);
@@ -476,7 +476,7 @@ namespace HotFixUIForm
             // button state was last refreshed.
             if (curCost > LifePlayer.SelfPlayer.Money.Value)
             {
-                DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, API.EnumActivitiesType.Shopping, anim: API.EnumAnimType.OnceAnimation)
+                DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, API.EnumActivitiesType.Shopping, animType: API.EnumAnimType.OnceAnimation)
                 .SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Restaurant]"))
                 .AddText(CoreMain.Loc.GS("[Restaurant.LackMoney]"))
                 .Show(SecondLife.UI.EnumDialogPriorityType.DefaultDialog, sfxAudio: EnumSfxAudio.DialogClose);
@@ -514,7 +514,7 @@ namespace HotFixUIForm
             CoreHotFix.UI.CloseAll();
             CoreHotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch);
 
-            DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, API.EnumActivitiesType.Shopping, anim: API.EnumAnimType.OnceAnimation)
+            DialogFactory.Dialog(API.EnumDialogType.Global, API.EnumDialogStyle.Normal, API.EnumActivitiesType.Shopping, animType: API.EnumAnimType.OnceAnimation)
                 .SetTitle(dialogDescribe)
                 .AddText(describe)
                 .Show(SecondLife.UI.EnumDialogPriorityType.DefaultDialog, sfxAudio: EnumSfxAudio.DialogClose);

@@ -103,7 +103,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
             DialogFactory.Dialog(dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
                 .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.MoveHereToLive]"))
                 .AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"))
-                .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             return;
         }
         DialogFactory.Dialog(dialogType: EnumDialogType.Select, dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
@@ -117,10 +117,10 @@ public class ServiceCenterPanel : GeneralActivityUIForm
                 DialogFactory.Dialog(dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
                       .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.MoveHereToLive]"))
                       .AddText(desc)
-                      .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                      .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             }, addLifEvent: false)
             .AddOption(Constant.LocStr.LetMeThink)
-            .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+            .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
     }
 
 
@@ -147,7 +147,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
         if(Life.CurrentLife.IsBehaviorTriggered(Behavior.ChangeLastName))
         {
             DialogFactory.Dialog(activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstName]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"))
-                   .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                   .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             return;
         }
         var dialog = DialogFactory.Dialog(dialogType: EnumDialogType.Select, dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
@@ -164,7 +164,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
                 DialogFactory.Dialog(dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
                     .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstName]"))
                     .AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameCompleteDesc]"),LifePlayer.SelfPlayer.FullName))
-                      .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                      .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
                });
         }
         //母亲
@@ -178,12 +178,12 @@ public class ServiceCenterPanel : GeneralActivityUIForm
                 DialogFactory.Dialog(dialogStyle: EnumDialogStyle.Default, activitiesType: EnumActivitiesType.服务中心)
                     .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstName]"))
                     .AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameCompleteDesc]"), LifePlayer.SelfPlayer.FullName))
-                      .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                      .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             });
         }
 
         dialog.AddOption(Constant.LocStr.LetMeThink, addLifEvent: false)
-              .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+              .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
     }
 
     void OnChangelastNameClick()
@@ -194,7 +194,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
         if (Life.CurrentLife.IsBehaviorTriggered(Behavior.ChangeFirstName))
         {
             DialogFactory.Dialog(activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"))
-                   .Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                   .Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             return;
         }
         var dialog = DialogFactory.Dialog(dialogType: EnumDialogType.Select, activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]"));
@@ -217,25 +217,25 @@ public class ServiceCenterPanel : GeneralActivityUIForm
             if (nameInputField.text.Length > (Application.systemLanguage == SystemLanguage.ChineseSimplified ? 4 : 10))
             {
                 DialogFactory.Dialog(dialogType: EnumDialogType.Select, activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"))
-               .AddOption(Constant.LocStr.OK).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+               .AddOption(Constant.LocStr.OK).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             }
             else if (nameInputField.text.Length == 0)
             {
                 DialogFactory.Dialog(dialogType: EnumDialogType.Select, activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]")).AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameToNull]"))
-                .AddOption(Constant.LocStr.OK).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                .AddOption(Constant.LocStr.OK).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
 
             }
             else if (!CustomHelper.NoIllegalCharacterCheck(nameInputField.text))
             {
                 DialogFactory.Dialog().SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]")).
-                    AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]")).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                    AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]")).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
 
             }
             //不能有敏感词
             else if (SensitiveWordFilterHelper.Filter(nameInputField.text).Contains("*"))
             {
                 DialogFactory.Dialog().SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]")).
-                    AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]")).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                    AddText(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Pet.ChangeNameInvild]")).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
 
             }
             else
@@ -243,9 +243,9 @@ public class ServiceCenterPanel : GeneralActivityUIForm
                 //修改名字
                 ChangeName(nameInputField.text, isLastName:false);
                 DialogFactory.Dialog(activitiesType: EnumActivitiesType.服务中心).SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeLastName]"))
-                        .AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameCompleteDesc]"),LifePlayer.SelfPlayer.FullName)).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+                        .AddText(string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameCompleteDesc]"),LifePlayer.SelfPlayer.FullName)).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
             }
         },addLifEvent: false);
-        dialog.AddOption(Constant.LocStr.LetMeThink).Show(priorityType: EnumDialogPriorityType.TopLevel, audio: EnumSfxAudio.IconClick5);
+        dialog.AddOption(Constant.LocStr.LetMeThink).Show(priorityType: EnumDialogPriorityType.TopLevel, sfxAudio: EnumSfxAudio.IconClick5);
     }
 }

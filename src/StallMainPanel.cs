@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
@@ -224,7 +224,7 @@ namespace HotFixUIForm
                     }
                 })
                 .AddOption(Constant.LocStr.Cancel, null)
-                .Show(UIConstant.DialogPriority.Top, null, EnumSfxAudio.DiaShop);
+                .Show(EnumDialogPriorityType.Top, null, EnumSfxAudio.DiaShop);
         }
         
         
@@ -247,7 +247,7 @@ namespace HotFixUIForm
                  {
                      Refresh();
                  }
-             }).AddOption(Constant.LocStr.Cancel, null).Show(UIConstant.DialogPriority.Top, null, EnumSfxAudio.DiaShop);
+             }).AddOption(Constant.LocStr.Cancel, null).Show(EnumDialogPriorityType.Top, null, EnumSfxAudio.DiaShop);
         }
         
         public Button LoadItemtButton(AssetReferenceSprite sprite, string name, int price, System.Action callback,

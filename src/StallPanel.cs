@@ -7,7 +7,7 @@ using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Config;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFarm;

@@ -772,7 +772,7 @@ namespace HotFixUIForm
                                 })
                                 .AddOption(Constant.LocStr.Cancel, null)
                                 .Show(
-                                priority: EnumDialogPriorityType.Two);
+                                priorityType: EnumDialogPriorityType.Two);
                         });
             }            
         }
@@ -918,7 +918,7 @@ namespace HotFixUIForm
                 "#7、其中歌唱能力、舞蹈能力、表演能力三者共享同一个<b>能力上限</b>，初始上限为150，可以通过各种方式提升。\n" +
                 "#8、<b>魅力、年龄、道德以及其他属性</b>也会影响你作为明星在各个情况、阶段的收益。需要提前做好生涯规划，明确自己的擅长点。", null)
                 .AddOption(Constant.LocStr.ISee, null)
-                .Show(priority: EnumDialogPriorityType.Two);
+                .Show(priorityType: EnumDialogPriorityType.Two);
             });
 
         }

@@ -1,7 +1,7 @@
 using Cysharp.Threading.Tasks;
 using SecondLife.Helper;
 using SecondLife.Data;
-using SecondLife.Definition;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeAssets;
 using System;
@@ -167,7 +167,7 @@ namespace HotFixUIForm
                 }
                 RefreCropOrderDes();
             }, SecondLife.API.EnumEventType.AddOption_OK).
-            Show(SecondLife.Game.LifeAudio.EnumSfxAudio.DialogDecideAudio);
+            Show(sfxAudio: SecondLife.Game.LifeAudio.EnumSfxAudio.DialogDecideAudio);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using CatLib;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Definition;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAnim.TransformAnimation;
 using SecondLife.Game.LifeAssets;
@@ -356,7 +356,7 @@ namespace HotFixUIForm
                             // num is captured by reference, so the purchase uses whatever count
                             // the control held when Buy was pressed, not the starting value.
                             BuyItems(bag, singlePrice, num, button);
-                        }, autoClose: false).AddOption(
+                        }, isClose: false).AddOption(
                         ConstantVariable.Constant.LocStr.Cancel, null,
                         EnumEventType.Default);
                 dialog.Show(EnumDialogPriorityType.Important_1,

@@ -288,7 +288,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog(EnumDialogType.NpcToPlayer)
                   .SetTitle(CoreMain.Loc.GS("[TalentMarket.FindJob]"))
                   .AddText(CoreMain.Loc.GS("[TalentMarket.FindNoJod]"))
-                  .Show(EnumDialogPriorityType.Low, soundName: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
+                  .Show(EnumDialogPriorityType.Low, sfxAudio: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
                 CoreHotFix.UI.Close<TalentMarketChooseCompanyPanel>();
                 return;
             }
@@ -300,7 +300,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog(EnumDialogType.NpcToPlayer)
                   .SetTitle(CoreMain.Loc.GS("[TalentMarket.FindJob]"))
                   .AddText(CoreMain.Loc.GS("[TalentMarket.FindNoJodToCompeny]"))
-                  .Show(EnumDialogPriorityType.Low, soundName: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
+                  .Show(EnumDialogPriorityType.Low, sfxAudio: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
             }
 
             // The "choose company" header is added only when there are major-based companies to
@@ -367,7 +367,7 @@ namespace HotFixUIForm
                 DialogFactory.Dialog(EnumDialogType.NpcToPlayer)
                 .SetTitle(jobInfo.Company)
                 .AddText(string.Format(CoreMain.Loc.GS("[TalentMarketPanel.FindJobSuccessFormat]"), jobInfo.Company, jobInfo.Job.Name, jobInfo.Salary.MoneyFormat()))
-                .Show(EnumDialogPriorityType.Low, soundName: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
+                .Show(EnumDialogPriorityType.Low, sfxAudio: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
                 CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[TalentMarketPanel.FindJobSucHistoryFormat]"), jobInfo.Company, jobInfo.Job.Name, jobInfo.Salary.MoneyFormat()));
                 CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
                 // Closes every UI form, including this panel, and returns to the main canvas.
@@ -381,7 +381,7 @@ namespace HotFixUIForm
             DialogFactory.Dialog(EnumDialogType.NpcToPlayer)
             .SetTitle(jobInfo.Company)
             .AddText(string.Format(CoreMain.Loc.GS("[TalentMarketPanel.FindJobFailFormat]"), jobInfo.Company, jobInfo.Job.Name))
-            .Show(EnumDialogPriorityType.Low, soundName: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
+            .Show(EnumDialogPriorityType.Low, sfxAudio: EnumSfxAudio.SFX_NPC_GENERIC_CLOSE_OPEN);
             CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[TalentMarketPanel.FindJobFailHistoryFormat]"), jobInfo.Company, jobInfo.Job.Name));
         }
         

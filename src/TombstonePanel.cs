@@ -311,7 +311,7 @@ namespace HotFixUIForm
             foreach (Trophy holdTrophy in holdTrophies)
             {
                 RectTransform newTrophyItemRectTransform = GameObject.Instantiate(m_TrophyItemRectTransform, m_TrophysScrollRect.content);
-                await newTrophyItemRectTransform.Find("Icon").GetComponent<Image>().LoadSprite(holdTrophy.Icon, new Vector2(200, 200), null);
+                await holdTrophy.Icon.LoadSprite(newTrophyItemRectTransform.Find("Icon").GetComponent<Image>(), new Vector2(200, 200), null);
                 newTrophyItemRectTransform.Find("Name").GetComponent<TextMeshProUGUI>().text = holdTrophy.Name;
             }
             m_DescTextMeshProUGUI.text = curTombInfo.LifeSummary;

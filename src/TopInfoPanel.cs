@@ -1,8 +1,8 @@
 using CatLib;
 using DG.Tweening;
 using SecondLife.API;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;

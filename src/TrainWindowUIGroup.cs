@@ -265,7 +265,7 @@ public class TrainWindowUIGroup : UIGroupBase { [SerializeField]
                 DialogFactory.Dialog(EnumDialogType.System, EnumDialogStyle.ChantTitle, EnumActivitiesType.Skip, EnumAnimType.Skip)
                     .SetTitle(CoreMain.Loc.GS("[RelationshipInteract.Train]"))
                     .AddText(CoreMain.Loc.GS("[Bank.ChooseProject]"))
-                    .Show(EnumDialogPriorityType.Urgent, autoSfx: EnumSfxAudio.Confirm1);
+                    .Show(EnumDialogPriorityType.Urgent, sfxAudio: EnumSfxAudio.Confirm1);
 				return;
 			}
 
@@ -276,7 +276,7 @@ public class TrainWindowUIGroup : UIGroupBase { [SerializeField]
                 DialogFactory.Dialog(EnumDialogType.System, EnumDialogStyle.ChantTitle, EnumActivitiesType.Skip, EnumAnimType.Skip)
                     .SetTitle(CoreMain.Loc.GS("[RelationshipInteract.Train]"))
                     .AddText(CoreMain.Loc.GS("[Train.LackMoney]"))
-                    .Show(EnumDialogPriorityType.Urgent, autoSfx: EnumSfxAudio.Confirm1);
+                    .Show(EnumDialogPriorityType.Urgent, sfxAudio: EnumSfxAudio.Confirm1);
 				return;
 			}
 			Close();
@@ -303,7 +303,7 @@ public class TrainWindowUIGroup : UIGroupBase { [SerializeField]
 			DialogFactory.Dialog(EnumDialogType.System, EnumDialogStyle.ChantTitle, EnumActivitiesType.Skip, EnumAnimType.Skip)
 				.SetTitle(CoreMain.Loc.GS("[RelationshipInteract.Train]"))
 				.AddText(text)
-				.Show(EnumDialogPriorityType.Urgent, autoSfx: EnumSfxAudio.Confirm1);
+				.Show(EnumDialogPriorityType.Urgent, sfxAudio: EnumSfxAudio.Confirm1);
 			Life.CurrentLife.HistoryRecordAdd(text);
         }
 
@@ -317,7 +317,7 @@ public class TrainWindowUIGroup : UIGroupBase { [SerializeField]
                 DialogFactory.Dialog(EnumDialogType.System, EnumDialogStyle.ChantTitle, EnumActivitiesType.Skip, EnumAnimType.Skip)
                     .SetTitle(CoreMain.Loc.GS("[RelationshipInteract.Train]"))
                     .AddText(CoreMain.Loc.GS("[Bank.ChooseProject]"))
-                    .Show(EnumDialogPriorityType.Urgent, autoSfx: EnumSfxAudio.Confirm1);
+                    .Show(EnumDialogPriorityType.Urgent, sfxAudio: EnumSfxAudio.Confirm1);
 				return;
 			}
 
@@ -362,7 +362,7 @@ public class TrainWindowUIGroup : UIGroupBase { [SerializeField]
 			DialogFactory.Dialog(EnumDialogType.System, EnumDialogStyle.ChantTitle, EnumActivitiesType.Skip, EnumAnimType.Skip)
 				.SetTitle(CoreMain.Loc.GS("[RelationshipInteract.Train]"))
 				.AddText(text)
-				.Show(EnumDialogPriorityType.Urgent, autoSfx: EnumSfxAudio.Confirm1);
+				.Show(EnumDialogPriorityType.Urgent, sfxAudio: EnumSfxAudio.Confirm1);
 			Life.CurrentLife.HistoryRecordAdd(text);
 
 			Life.CurrentLife.TriggerBehavior("CheckSignUpArtClass");

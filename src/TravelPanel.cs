@@ -2,10 +2,10 @@ using CatLib;
 using HotFixUIForm.TravelPanelNS;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Data.LifeCity;
 using SecondLife.Data.LifeConversation;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Data.LifeToast;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
@@ -344,7 +344,7 @@ namespace HotFixUIForm
                     ++count;
                     travelButtonObj.transform.Find("Lable").GetComponent<TextMeshProUGUI>().text = travelDatas[i].Name;
                     var maskIcon = travelButtonObj.transform.Find("MaskBg/Icon").GetComponent<Image>();
-                    CustomHelper.LoadSprite(travelDatas[i].Icon, maskIcon, new Vector2(258.5f, 161.5f), null, userData: this).Forget();
+                    CustomHelper.LoadSprite(travelDatas[i].Icon, maskIcon, new Vector2(258.5f, 161.5f), null, ScopeObject: this).Forget();
                     // Copies the index so each button's click uses its own sight, not the loop's
                     // last value.
                     var idx = i;

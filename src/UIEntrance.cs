@@ -232,7 +232,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
                 UI.Open<TalentMarketChooseCompanyPanel>(OpenMode.TopSwitch, null, null);
             })
             .AddOption(Constant.LocStr.LetMeThink)
-            .Show(sound: EnumSfxAudio.Ring);
+            .Show(sfxAudio: EnumSfxAudio.Ring);
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         var ConfirmJobOrderStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyOrderContractData);
         // The stored trigger data is JSON, and the cast assumes it deserializes to this type.
         // Choosing the decline option clears the stored trigger.
-        var ConfirmJobOrder = (ConfirmJobOrder)JsonConvert.DeserializeObject(ConfirmJobOrderStr);
+        var ConfirmJobOrder = (ConfirmJobOrder)JsonConvert.DeserializeObject((string)ConfirmJobOrderStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("公司内部资源")
             .AddText(ConfirmJobOrder.Content)
@@ -262,7 +262,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     private void ShowGrowArrange(object sender, EventArgs args)
     {
         var growArrangeStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyGrowArrange);
-        var growArrange = (GrowArrange)JsonConvert.DeserializeObject(growArrangeStr);
+        var growArrange = (GrowArrange)JsonConvert.DeserializeObject((string)growArrangeStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("公司培养")
             .AddText(growArrange.Content)
@@ -279,7 +279,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     private void ShowCoStage(object sender, EventArgs args)
     {
         var starNPCStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyCoStage);
-        var starNPC = (StarNPC)JsonConvert.DeserializeObject(starNPCStr);
+        var starNPC = (StarNPC)JsonConvert.DeserializeObject((string)starNPCStr);
         var playerModelData = new ModelData(starNPC);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("内部合作")
@@ -300,7 +300,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         var companyPartStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyParty);
         // Both options call GoParty. Only the first one passes true, and its label shows Money
         // multiplied by 10000.
-        var companyPart = (CompanyPartData)JsonConvert.DeserializeObject(companyPartStr);
+        var companyPart = (CompanyPartData)JsonConvert.DeserializeObject((string)companyPartStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("周年晚会")
             .AddText(companyPart.Content)
@@ -319,7 +319,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         DialogFactory.Dialog(default, EnumDialogStyle.Funeral)
             .SetTitle(deadPlayer.DeadTitle)
             .AddDeadPhoto(deadPlayer)
-            .AddText(deadPlayer.DeadContent, closeAutoAfterTypeWord: false)
+            .AddText(deadPlayer.DeadContent, playAudio: false)
             .AddOption(Loc.GS("[Death.Join]"), () => { LifePlayer.HandleFuneral(true, deadInfo.DeadAppellation, deadInfo.DeadID); })
             .AddOption(Loc.GS("[Death.Refuse]"), () => { LifePlayer.HandleFuneral(false, deadInfo.DeadAppellation, deadInfo.DeadID); })
             .Show(EnumDialogPriorityType.Normal, null, EnumSfxAudio.Ring, true);
@@ -378,7 +378,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     {
         DialogFactory.Dialog()
             .SetTitle("给个好评！")
-            .AddText("如果有什么建议或好的想法可以告诉我们！也可以去为我们助力哦！", closeAutoAfterTypeWord: false)
+            .AddText("如果有什么建议或好的想法可以告诉我们！也可以去为我们助力哦！", playAudio: false)
             .AddOption(Constant.LocStr.OK, () =>
             {
                 CustomHelper.Jump2TapTap();

@@ -1,4 +1,4 @@
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;

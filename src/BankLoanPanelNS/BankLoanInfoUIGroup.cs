@@ -3,7 +3,7 @@ using DG.Tweening;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SecondLife.API;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeDialog;

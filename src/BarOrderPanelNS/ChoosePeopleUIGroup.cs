@@ -1,4 +1,4 @@
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using WingjoyUtilities.HelperBuiltin;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.API;
 using TMPro;
 

@@ -433,7 +433,7 @@ namespace HotFixUIForm.ChooseDestinationPanelNS
                             CoreHotFix.UI.Open<RacingVenuePanel>(OpenMode.TopSwitch);
                         })
                         .AddOption(Constant.LocStr.LetMeThink, null)
-                        .Show(priority: EnumDialogPriorityType.Medium);
+                        .Show(priorityType: EnumDialogPriorityType.Medium);
                 }
             }
         }

@@ -7,7 +7,7 @@ using DG.Tweening;
 using SecondLife.API;
 using SecondLife.Common.Game.UIForms.Scripts;
 using SecondLife.Data;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCloth;

@@ -4,7 +4,7 @@ using Cysharp.Threading.Tasks;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;
 using SecondLife.Model3D;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Data;
 using SecondLife.UI;
 using SecondLife.API;

@@ -10,7 +10,7 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;

@@ -1,11 +1,11 @@
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Data.Life.Assets;
 using SecondLife.Data.Life.Buildings;
 using SecondLife.Data.Life.JSON;
 using SecondLife.Data.Life.Npc;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Data.LifePlayer.Logic.Order;
 using SecondLife.Data.LifePlayer.MapData;
 using SecondLife.Data.LifePlayer.ShangGu;

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using AdsPlatform.Runtime;
-using SecondLife.Data.Life;
+using static SecondLife.Data.Life;
 using SecondLife.Data.SDK;
 using SecondLife.Game.EventCode;
 using SecondLife.Game.LifeEvent;

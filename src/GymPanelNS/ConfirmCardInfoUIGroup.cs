@@ -9,7 +9,7 @@ using TMPro;
 using SecondLife;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;

@@ -14,7 +14,7 @@ using WingjoyMarkets.Runtime;
 using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Definition.Datatable;
 using SecondLife.Game.LifeAudio;

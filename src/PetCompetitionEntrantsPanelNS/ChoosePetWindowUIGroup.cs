@@ -1,7 +1,7 @@
 using SecondLife.API;
 using UnityEngine.UI;
 using UnityEngine;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using Cysharp.Threading.Tasks;
 using System.Collections.Generic;
 using Wingjoy.Framework.Runtime.HotFix.UI;

@@ -1,7 +1,7 @@
 using DG.Tweening;
 using SecondLife.API;
-using SecondLife.Data.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;

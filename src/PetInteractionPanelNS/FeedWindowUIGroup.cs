@@ -153,7 +153,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
                 DialogFactory.Dialog()
                     .SetTitle(Constant.LocStr.PetFeed)
                     .AddText(string.Format(CoreMain.Loc.GS("[PetInteraction.NotEnoughMoneyBuyFormat]"), petFood.Name))
-                    .Show(priority: EnumDialogPriorityType.Top, eventAudioName: EnumSfxAudio.SFX_UI_Tips_Open);
+                    .Show(priorityType: EnumDialogPriorityType.Top, sfxAudio: EnumSfxAudio.SFX_UI_Tips_Open);
                 return;
             }
 
@@ -167,8 +167,8 @@ namespace HotFixUIForm.PetInteractionPanelNS
                         CustomHelper.MoneyFormat(price))).AddImageReferenceAfterTitle(petFood.Icon)
                     .AddOption(string.Format(Constant.LocStr.OKWithSpend, CustomHelper.MoneyFormat(price)),
                         () => { OnConfirmFood(petFood, price); })
-                    .AddOption(Constant.LocStr.LetMeThink).Show(priority: EnumDialogPriorityType.Top,
-                        eventAudioName: EnumSfxAudio.SFX_UI_Tips_Open);
+                    .AddOption(Constant.LocStr.LetMeThink).Show(priorityType: EnumDialogPriorityType.Top,
+                        sfxAudio: EnumSfxAudio.SFX_UI_Tips_Open);
                 return;
             }
 
@@ -179,8 +179,8 @@ namespace HotFixUIForm.PetInteractionPanelNS
                 .AddImageReferenceAfterTitle(petFood.Icon)
                 .AddOption(Constant.LocStr.OK,
                     () => { OnConfirmFood(petFood, price); })
-                .AddOption(Constant.LocStr.LetMeThink).Show(priority: EnumDialogPriorityType.Top,
-                    eventAudioName: EnumSfxAudio.SFX_UI_Tips_Open);
+                .AddOption(Constant.LocStr.LetMeThink).Show(priorityType: EnumDialogPriorityType.Top,
+                    sfxAudio: EnumSfxAudio.SFX_UI_Tips_Open);
         }
 
         /// <summary>

@@ -149,7 +149,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
                 : "，" + m_Parent.CurPet.Name + "学得非常认真，抓住了一些小窍门");
             DialogFactory.Dialog(EnumDialogType.Simple, EnumDialogStyle.System, EnumActivitiesType.None,
                 EnumAnimType.None, 0).SetTitle(Constant.LocStr.PetTrain).AddText(desc).Show(EnumDialogPriorityType.Important,
-                    sfx: EnumSfxAudio.deny);
+                    sfxAudio: EnumSfxAudio.deny);
             Life.CurrentLife.HistoryRecordAdd(desc, EnumDecsribeStyle.Describe);
         }
         #endregion

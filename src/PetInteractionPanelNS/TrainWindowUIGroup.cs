@@ -5,7 +5,7 @@ using CatLib;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -254,7 +254,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
             
             var iconRef = trainConfig.Icon;
             var icon = transform.Find("Icon").GetComponent<UnityEngine.UI.Image>();
-            CustomHelper.LoadSprite(iconRef, icon, new Vector2Int(0, 165), context: m_Parent).Forget();
+            CustomHelper.LoadSprite(iconRef, icon, new Vector2Int(0, 165), ScopeObject: m_Parent).Forget();
             
             // The sprite name is built from the literal "Same" or "Diffrent", which must match the
             // atlas entry names exactly as spelled.
@@ -296,7 +296,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
 
             var iconRef = trainConfig.Icon;
             var icon = transform.Find("Icon").GetComponent<UnityEngine.UI.Image>();
-            CustomHelper.LoadSprite(iconRef, icon, new Vector2Int(0, 165), context: m_Parent).Forget();
+            CustomHelper.LoadSprite(iconRef, icon, new Vector2Int(0, 165), ScopeObject: m_Parent).Forget();
             
             transform.Find("CompatibilitySameTag").GetComponent<UnityEngine.UI.Image>().sprite = iconAtlas.GetSprite($"Img_{(curPet.GetCompatibility() == trainConfig.EnumPetCompatibility ? "Same" : "Diffrent")}Compatibility");
             transform.Find("Lock").gameObject.SetActive(true);

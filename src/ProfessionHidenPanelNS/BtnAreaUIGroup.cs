@@ -56,7 +56,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                         .SetTitle(this.PanelDialogTitle)
                         .AddText(CoreMain.Loc.GS("[ProfessionPanel.HadAskForUpSalary]")).Show(EnumDialogPriorityType.Middle,
-                            sfxName: EnumSfxAudio.Choose);
+                            sfxAudio: EnumSfxAudio.Choose);
                     return;
                 }
 
@@ -68,7 +68,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                         .SetTitle(this.PanelDialogTitle)
                         .AddText(CoreMain.Loc.GS("[ProfessionPanel.AskForUpSalaryFailFormat]")).Show(EnumDialogPriorityType.Middle,
-                            sfxName: EnumSfxAudio.Choose);
+                            sfxAudio: EnumSfxAudio.Choose);
                 }
 
                 // The behaviour is marked after the request whether it succeeded or failed, so a
@@ -84,7 +84,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                         .SetTitle(this.PanelDialogTitle)
                         .AddText(CoreMain.Loc.GS("[ProfessionPanel.HadAskForPromotion]")).Show(EnumDialogPriorityType.Middle,
-                            sfxName: EnumSfxAudio.Choose);
+                            sfxAudio: EnumSfxAudio.Choose);
                     return;
                 }
 
@@ -98,7 +98,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             .SetTitle(this.PanelDialogTitle)
                             .AddText(string.Format(CoreMain.Loc.GS("[ProfessionPanel.AskPromotionFailFormat]"),
                                 CoreMain.Loc.GS("[ProfessionPanel.LackOfAbilityDesc]"))).Show(EnumDialogPriorityType.Middle,
-                                sfxName: EnumSfxAudio.Choose);
+                                sfxAudio: EnumSfxAudio.Choose);
                         break;
                     case LifePlayer.EnumPromotionResult.LackOfExp:
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
@@ -106,7 +106,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             .SetTitle(this.PanelDialogTitle)
                             .AddText(string.Format(CoreMain.Loc.GS("[ProfessionPanel.AskPromotionFailFormat]"),
                                 CoreMain.Loc.GS("[ProfessionPanel.LackOfExpDesc]"))).Show(EnumDialogPriorityType.Middle,
-                                sfxName: EnumSfxAudio.Choose);
+                                sfxAudio: EnumSfxAudio.Choose);
                         break;
                     case LifePlayer.EnumPromotionResult.LackOfCareerYear:
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
@@ -114,19 +114,19 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             .SetTitle(this.PanelDialogTitle)
                             .AddText(string.Format(CoreMain.Loc.GS("[ProfessionPanel.AskPromotionFailFormat]"),
                                 CoreMain.Loc.GS("[ProfessionPanel.LackOfYearDesc]"))).Show(EnumDialogPriorityType.Middle,
-                                sfxName: EnumSfxAudio.Choose);
+                                sfxAudio: EnumSfxAudio.Choose);
                         break;
                     case LifePlayer.EnumPromotionResult.NewProject:
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
                                 EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                             .SetTitle(this.PanelDialogTitle).AddText("你已被调到新的项目组了，熟悉一下新的工作内容吧！").Show(
-                            EnumDialogPriorityType.Middle, sfxName: EnumSfxAudio.Choose);
+                            EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Choose);
                         break;
                     case LifePlayer.EnumPromotionResult.TopLevel:
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
                                 EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                             .SetTitle(this.PanelDialogTitle).AddText(CoreMain.Loc.GS("[ProfessionPanel.TopLevelDesc]"))
-                            .Show(EnumDialogPriorityType.Middle, sfxName: EnumSfxAudio.Choose);
+                            .Show(EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Choose);
                         break;
                 }
 
@@ -151,7 +151,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
                                 EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                             .SetTitle(this.PanelDialogTitle)
-                            .AddText(desc, false, true).Show(EnumDialogPriorityType.Middle, sfxName: EnumSfxAudio.Choose);
+                            .AddText(desc, false, true).Show(EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Choose);
                         CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
                         CoreHotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch);
                     }
@@ -161,7 +161,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                         DialogFactory.Dialog(EnumDialogType.ConfirmDialog, EnumDialogStyle.Normal,
                                 EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                             .SetTitle(this.PanelDialogTitle)
-                            .AddText(desc, false, true).Show(EnumDialogPriorityType.Middle, sfxName: EnumSfxAudio.Choose);
+                            .AddText(desc, false, true).Show(EnumDialogPriorityType.Middle, sfxAudio: EnumSfxAudio.Choose);
                         this.m_Parent.RefreshJobInfo();
                     }
                 });

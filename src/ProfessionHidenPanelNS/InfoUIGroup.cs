@@ -167,7 +167,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                             EnumActivitiesType.DialogAction, EnumAnimType.Right, 0, null)
                         .SetTitle(CoreMain.Loc.GS("[Constant.LocStr.HornorThisYear]"))
                         .AddText(CoreMain.Loc.GS("[StudyCareerPanelLogic.noHornorThisYear]")).Show(EnumDialogPriorityType.Middle
-                            , sfxName: EnumSfxAudio.Choose);
+                            , sfxAudio: EnumSfxAudio.Choose);
                 }
             });
             this.m_CompanyBenefitButton.onClick.RemoveAllListeners();

@@ -3,7 +3,7 @@ using CatLib;
 using Cysharp.Threading.Tasks;
 using SecondLife.Data.Entry.Game;
 using SecondLife.Data.Entry.Life;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.DataProvider;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Entry.LifeConfig;

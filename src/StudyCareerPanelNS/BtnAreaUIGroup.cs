@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;

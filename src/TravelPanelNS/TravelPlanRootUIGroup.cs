@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using CatLib;
 using DG.Tweening;
 using SecondLife.API;
-using SecondLife.Data.LifePlayer;
+using static SecondLife.Data.LifePlayer;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;

@@ -142,10 +142,10 @@ namespace SecondLife.Exam
                                             CoreHotFix.UI.Open<HotFixUIForm.MainCanvasPanel>(UI.OpenMode.TopSwitch);
                                         });
                                     })
-                                , EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI.Click);
+                                , EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI_Click);
                             App.Make<AudioManager>().Play(EnumExamAudio.HighExamFinish);
                             App.Make<AudioManager>().PlayBGMusic();
-                        }), EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI.Click)
+                        }), EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI_Click)
                         .SetCustomAcitonOnDialogDestroy(() =>
                         {
                             LifePlayer.ShowMidHighExamNumOne(SelfPlayer, false);
@@ -178,7 +178,7 @@ namespace SecondLife.Exam
                     await UIAnim.HideFade(c.GameObject);
                     CoreHotFix.UI.Open<MiddleExamPanel>(UI.OpenMode.TopSwitch);
                 })
-                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI.Click);
+                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI_Click);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace SecondLife.Exam
             startBtn.onClick.RemoveAllListeners();
             CustomHelper.AddListenerWithAudio(startBtn, () =>
             {
-                App.Make<AudioManager>().Play(EnumSfxAudio.UI.Comfirm);
+                App.Make<AudioManager>().Play(EnumSfxAudio.UI_Comfirm);
                 // Destroy the rules panel before the first paper is created.
                 GameObject.Destroy(panel.gameObject);
                 callback?.Invoke();
@@ -413,7 +413,7 @@ namespace SecondLife.Exam
                     // Art exams do not run papers; they go straight to school selection.
                     CoreHotFix.UI.Open<SelectSchoolPanel>(UI.OpenMode.TopSwitch);
                 })
-                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI.Click);
+                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI_Click);
         }
 
         private static void StartDanceExam()
@@ -426,7 +426,7 @@ namespace SecondLife.Exam
                 {
                     CoreHotFix.UI.Open<SelectSchoolPanel>(UI.OpenMode.TopSwitch);
                 })
-                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI.Click);
+                .Show(EnumDialogPriorityType.Critical, null, EnumSfxAudio.UI_Click);
         }
     }
 }

@@ -4,6 +4,19 @@ using System.IO;
 using CatLib;
 using CatLib.EventDispatcher;
 using Newtonsoft.Json;
+using SecondLife.API;
+using SecondLife.CatlibBridge;
+using SecondLife.Data;
+using SecondLife.Data.AchievementTask;
+using SecondLife.Data.DailySign;
+using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeWeekOrder;
+using SecondLife.Helper;
+using SecondLife.UI;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.Localization;
@@ -49,6 +62,22 @@ namespace Wingjoy.Framework.Runtime
         private static void RegisterServices()
         {
             App.Singleton<IEventDispatcher, EventDispatcher>();
+            App.Singleton<IEventStore, SQLLiteEventStore>();
+            App.Singleton<IFixedRandom, FixedRandom>();
+            App.Singleton<IRepository, Repository>();
+            App.Singleton<IMessageBus, MessageBus>();
+            App.Singleton<ILifeDashboard, LifeDashboard>();
+            App.Singleton<MonoBridge>(() => new GameObject("MonoBridge").AddComponent<MonoBridge>());
+            App.Singleton<Main>(() => new GameObject("Main").AddComponent<Main>());
+            App.Singleton<PhotoHelper, PhotoHelper>();
+            App.Singleton<DailySignCenter, DailySignCenter>();
+            App.Singleton<AchivementTaskCenter, AchivementTaskCenter>();
+            App.Singleton<DialogQueue, DialogQueue>();
+            App.Singleton<UnlockData, UnlockData>();
+            App.Singleton<LifeCondition, LifeCondition>();
+            App.Singleton<Influence, Influence>();
+            App.Singleton<UIActivityEventHelper, UIActivityEventHelper>();
+            App.Singleton<AudioManager, AudioManager>();
         }
 
         /// <summary>

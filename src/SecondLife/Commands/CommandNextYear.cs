@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using CatLib;
+using SecondLife.Data;
+using SecondLife.Evnets;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Implement;
+
+namespace SecondLife.Commands
+{
+    /// <summary>
+    /// 下一年命令
+    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
+    /// living player is a year older.
+    /// </summary>
+    public class CommandNextYear : ICommand
+    {
+        public List<IEvent> Handle()
+        {
+            var life = Life.CurrentLife;
+            life.NextYear(App.Make<IFixedRandom>());
+            foreach (var player in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>())
+            {
+                if (!player.IsDead)
+                {
+                    player.Age.Value++;
+                }
+            }
+            var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
+            ev.FillData(life.GameTime);
+            return new List<IEvent> { ev };
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace SecondLife.Game.LifeAudio
+{
+    /// <summary>
+    /// 奇异梦境音效
+    /// The sounds of the strange dream.
+    /// AudioManager plays a value from the clip EnumDreamAudio/ followed by the value's name.
+    /// </summary>
+    public enum EnumDreamAudio
+    {
+        StrangeDreamClick,
+        StrangeDreamStart,
+    }
+}

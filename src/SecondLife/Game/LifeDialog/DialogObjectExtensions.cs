@@ -1,0 +1,262 @@
+using System;
+using SecondLife.API;
+using SecondLife.Game.LifeAudio;
+using SecondLife.UI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+
+namespace SecondLife.Game.LifeDialog
+{
+    /// <summary>
+    /// 对话框构建
+    /// The builders of a dialog. Each adds to the dialog (a text, a control, an option ...) and returns it, so
+    /// that they chain; Show puts the built dialog in the game's dialog queue.
+    /// </summary>
+    public static class DialogObjectExtensions
+    {
+        /// <summary>The event (IEventDispatcher) that closes the dialog up, without choosing an option.</summary>
+        public const string HideCurrentItemEvent = "DialogObjectExtensions.HideCurrentItemEvent";
+
+        public static DialogObject SetTitle(this DialogObject dialog, string title)
+        {
+            dialog.Title.text = title;
+            return dialog;
+        }
+
+        /// <summary>Adds a text (TextN).</summary>
+        /// <param name="playAudio">No caller asks for the text's sound, which this build has not got.</param>
+        /// <param name="closeDialogIcon">The dialog gets its Close button even when it has options.</param>
+        /// <param name="callback">Every caller passes null.</param>
+        public static DialogObject AddText(this DialogObject dialog, string text, bool playAudio = false, bool closeDialogIcon = false, Action callback = null)
+        {
+            AddTextNode(dialog, text);
+            dialog.CloseIcon |= closeDialogIcon;
+            return dialog;
+        }
+
+        /// <summary>Adds a text in a box of the named look (ItemPriceBox ...); the look is art, not drawn here.</summary>
+        public static DialogObject AddText(this DialogObject dialog, string text, string style, bool playAudio = false)
+        {
+            AddTextNode(dialog, text);
+            return dialog;
+        }
+
+        /// <summary>Adds a text, aligned and, when outlineWidth is above 0, that wide; textMesh is the text, to change later.</summary>
+        public static DialogObject AddText(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false,
+            TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft, float outlineWidth = 0)
+        {
+            textMesh = AddTextNode(dialog, text);
+            Shape(textMesh, alignment, outlineWidth);
+            return dialog;
+        }
+
+        /// <summary>Adds a text, aligned and, when outlineWidth is above 0, that wide.</summary>
+        public static DialogObject AddText(this DialogObject dialog, string text, TextAlignmentOptions alignment, float outlineWidth = 0)
+        {
+            Shape(AddTextNode(dialog, text), alignment, outlineWidth);
+            return dialog;
+        }
+
+        /// <summary>Adds a text that the caller changes later through textMesh.</summary>
+        public static DialogObject AddTextOut(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false)
+        {
+            return dialog.AddText(text, out textMesh, playAudio);
+        }
+
+        /// <summary>Adds an image (ImageN) of the sprite right after the title and the images already there.</summary>
+        public static DialogObject AddImageAfterTitle(this DialogObject dialog, Sprite sprite)
+        {
+            AddImageAfterTitle(dialog).sprite = sprite;
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds an image (ImageN) of the referenced sprite right after the title and the images already there;
+        /// maxHeight above 0 is its height, fullWidth stretches it across the dialog.
+        /// </summary>
+        public static DialogObject AddImageReferenceAfterTitle(this DialogObject dialog, AssetReferenceSprite reference, float maxHeight = 0, bool fullWidth = false)
+        {
+            var image = AddImageAfterTitle(dialog);
+            image.sprite = Load(reference);
+            var rect = image.rectTransform;
+            if (maxHeight > 0)
+            {
+                rect.sizeDelta = new Vector2(rect.sizeDelta.x, maxHeight);
+            }
+            if (fullWidth)
+            {
+                rect.anchorMin = new Vector2(0, rect.anchorMin.y);
+                rect.anchorMax = new Vector2(1, rect.anchorMax.y);
+            }
+            return dialog;
+        }
+
+        /// <summary>Adds an image (ImageN) of the referenced sprite, in a frame of the style's look, height high when above 0.</summary>
+        public static DialogObject AddImageReferenceWithStyle(this DialogObject dialog, AssetReferenceSprite reference, EnumDialogStyle style = EnumDialogStyle.Default, float height = 0)
+        {
+            var image = dialog.AddNode("Image").AddComponent<Image>();
+            image.sprite = Load(reference);
+            if (height > 0)
+            {
+                image.rectTransform.sizeDelta = new Vector2(image.rectTransform.sizeDelta.x, height);
+            }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds an option (OptionN): choosing it runs action, then closes the dialog unless isClose is false.
+        /// An Auto option is also chosen when the dialog's time runs out; a TimeOut option is only chosen then
+        /// and is not shown.
+        /// </summary>
+        /// <param name="addLifEvent">No caller asks for the choice to be a life event; eventDesc goes with it.</param>
+        public static DialogObject AddOption(this DialogObject dialog, string label, Action action = null, EnumEventType eventType = EnumEventType.None,
+            bool isClose = true, bool addLifEvent = false, string eventDesc = "")
+        {
+            dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>Adds an option as the other AddOption does; button is its Button, to enable or disable later.</summary>
+        /// <param name="addLifEvent">A life event of the choice is not recorded here.</param>
+        public static DialogObject AddOption(this DialogObject dialog, string label, EnumEventType eventType, out Button button, Action action = null,
+            bool isClose = true, bool addLifEvent = false)
+        {
+            button = dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>Adds an option that only closes the dialog.</summary>
+        public static DialogObject AddCloseOption(this DialogObject dialog, string label)
+        {
+            return dialog.AddOption(label);
+        }
+
+        /// <summary>
+        /// Adds an option that plays the reward ad named adName; when the ad reports it was watched, onWatched runs
+        /// and the dialog closes unless isClose is false. customCancelCallBack runs if the ad is not watched to the
+        /// end (the ad of this build always is).
+        /// </summary>
+        public static DialogObject AddAdOption(this DialogObject dialog, string label, string adName, Action onWatched, EnumEventType eventType = EnumEventType.None,
+            bool isClose = true, Action customCancelCallBack = null)
+        {
+            dialog.AddOptionButton(label, () => RewardAd.Play(adName, () =>
+            {
+                onWatched?.Invoke();
+                if (isClose)
+                {
+                    dialog.Close();
+                }
+            }), eventType, false);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a count control (CountControlN: Sub, Value, Add) that starts at start and stays within min and max;
+        /// Sub and Add move it by step. onValueChanged hears each new amount (not the start); onBeforeChange runs
+        /// before each change, so that it can set the bounds first.
+        /// </summary>
+        public static DialogObject AddCountControl(this DialogObject dialog, long start, long min, long max, Action<long> onValueChanged, out CountControl countControl,
+            int step = 1, Action onBeforeChange = null)
+        {
+            countControl = new CountControl();
+            countControl.Build(dialog.AddNode("CountControl").transform, start, min, max, step, onValueChanged, onBeforeChange);
+            return dialog;
+        }
+
+        /// <summary>The count control of an item's info (how many to buy, sell or use), as AddCountControl with step 1.</summary>
+        public static DialogObject AddItemInfoCountControl(this DialogObject dialog, long itemInfoCount, long minCount, long maxCount, Action<long> onValueChange,
+            out CountControl countControl)
+        {
+            return dialog.AddCountControl(itemInfoCount, minCount, maxCount, onValueChange, out countControl);
+        }
+
+        /// <summary>
+        /// Adds an input field (InputN) holding text: setValueAct hears each change of its text, endEditAct the
+        /// text when typing ends; placeholder shows while it is empty.
+        /// </summary>
+        public static DialogObject AddInputField(this DialogObject dialog, string text, out TMP_InputField inputField, Action<string> endEditAct = null,
+            Action<string> setValueAct = null, string placeholder = "")
+        {
+            var node = dialog.AddNode("Input");
+            inputField = node.AddComponent<TMP_InputField>();
+            var placeholderNode = new GameObject("Placeholder", typeof(RectTransform));
+            placeholderNode.transform.SetParent(node.transform, false);
+            var placeholderText = placeholderNode.AddComponent<TextMeshProUGUI>();
+            placeholderText.text = placeholder;
+            inputField.placeholder = placeholderText;
+            inputField.SetTextWithoutNotify(text);
+            if (setValueAct != null)
+            {
+                inputField.onValueChanged.AddListener(value => setValueAct(value));
+            }
+            if (endEditAct != null)
+            {
+                inputField.onEndEdit.AddListener(value => endEditAct(value));
+            }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a slider (SliderN) from min to max, in whole numbers when asked, at value; onValueChanged hears each
+        /// new value, and once at the start when notifyAtStart.
+        /// </summary>
+        public static DialogObject AddSlider(this DialogObject dialog, float value, float min, float max, bool wholeNumbers, Action<float> onValueChanged,
+            bool notifyAtStart = false)
+        {
+            var slider = dialog.AddNode("Slider").AddComponent<Slider>();
+            slider.minValue = min;
+            slider.maxValue = max;
+            slider.wholeNumbers = wholeNumbers;
+            slider.SetValueWithoutNotify(value);
+            slider.onValueChanged.AddListener(v => onValueChanged(v));
+            if (notifyAtStart)
+            {
+                onValueChanged(slider.value);
+            }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Puts the dialog in the game's dialog queue by priorityType; it comes up when its turn comes, sounding
+        /// sfxAudio. callback runs when it closes.
+        /// </summary>
+        /// <param name="dialogFadeTimeColse">Whether the dialog fades out on a time; nothing fades in this build.</param>
+        public static DialogObject Show(this DialogObject dialog, EnumDialogPriorityType priorityType = EnumDialogPriorityType.Normal, Action callback = null,
+            EnumSfxAudio sfxAudio = EnumSfxAudio.Null, bool dialogFadeTimeColse = false)
+        {
+            dialog.Enqueue(priorityType, callback, sfxAudio);
+            return dialog;
+        }
+
+        private static TextMeshProUGUI AddTextNode(DialogObject dialog, string text)
+        {
+            var textMesh = dialog.AddNode("Text").AddComponent<TextMeshProUGUI>();
+            textMesh.text = text;
+            return textMesh;
+        }
+
+        private static void Shape(TextMeshProUGUI textMesh, TextAlignmentOptions alignment, float outlineWidth)
+        {
+            textMesh.alignment = alignment;
+            if (outlineWidth > 0)
+            {
+                textMesh.rectTransform.sizeDelta = new Vector2(outlineWidth, textMesh.rectTransform.sizeDelta.y);
+            }
+        }
+
+        private static Image AddImageAfterTitle(DialogObject dialog)
+        {
+            var node = dialog.AddNode("Image");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            return node.AddComponent<Image>();
+        }
+
+        private static Sprite Load(AssetReferenceSprite icon)
+        {
+            return icon != null && icon.RuntimeKeyIsValid() ? icon.LoadAssetAsync().WaitForCompletion() : null;
+        }
+    }
+}

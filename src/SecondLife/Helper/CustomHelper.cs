@@ -1,0 +1,389 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using CatLib;
+using CatLib.EventDispatcher;
+using Cysharp.Threading.Tasks;
+using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDialog;
+using SecondLife.UI;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.AsyncOperations;
+using UnityEngine.UI;
+using Wingjoy.Framework.Runtime;
+using WingjoyEventSource.Runtime.API;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+namespace SecondLife.Helper
+{
+    /// <summary>
+    /// 通用助手
+    /// What the panels of every feature share: buttons that play their sound, money text, randoms drawn from the
+    /// world's fixed random, asset loads tied to their owner, input checks, the life event dispatcher.
+    /// </summary>
+    public static class CustomHelper
+    {
+        private const decimal TenThousand = 10000m;
+
+        private const decimal HundredMillion = 100000000m;
+
+        private const string TenThousandUnit = "万";
+
+        private const string HundredMillionUnit = "亿";
+
+        /// <summary>The assets loaded for each owner, released together by ClearAssetsInPlace.</summary>
+        private static readonly Dictionary<object, List<AsyncOperationHandle>> s_OwnedAssets =
+            new Dictionary<object, List<AsyncOperationHandle>>();
+
+        /// <summary>
+        /// 调试关闭
+        /// True in the game as players have it: the rules hold (age limits, once-a-year limits, chances). A debug
+        /// build turns it off to skip them.
+        /// </summary>
+        public static bool DebugClose { get; } = true;
+
+        /// <summary>The scene's bridge object: 3D and effect roots, coroutines.</summary>
+        public static MonoBridge MonoBridge => App.Make<MonoBridge>();
+
+        private static AudioManager Audio => App.Make<AudioManager>();
+
+        private static IEventDispatcher Dispatcher => App.Make<IEventDispatcher>();
+
+        #region Money
+
+        /// <summary>
+        /// 金钱格式
+        /// Money as the panels show it: below 10 000 the number itself (at most two decimals), from 10 000 in 万 and
+        /// from 100 000 000 in 亿 with at most two decimals. Decimals are cut, never rounded up: 15 999 is 1.59万.
+        /// </summary>
+        public static string MoneyFormat<T>(this T money)
+        {
+            decimal value = Convert.ToDecimal(money, CultureInfo.InvariantCulture);
+            decimal size = Math.Abs(value);
+            if (size >= HundredMillion)
+            {
+                return TwoDecimals(value / HundredMillion) + HundredMillionUnit;
+            }
+            if (size >= TenThousand)
+            {
+                return TwoDecimals(value / TenThousand) + TenThousandUnit;
+            }
+            return TwoDecimals(value);
+        }
+
+        private static string TwoDecimals(decimal value)
+        {
+            return (Math.Truncate(value * 100) / 100).ToString("0.##", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The nearest whole number; halves go away from zero (25.5 gives 26).</summary>
+        public static int Round(this float value)
+        {
+            return (int)Math.Round(value, MidpointRounding.AwayFromZero);
+        }
+
+        #endregion
+
+        #region Buttons
+
+        /// <summary>
+        /// A click plays the common click sound (unless needFirstAudio is false, for a button whose action plays
+        /// its own), then runs the action. The listener is added to those the button has.
+        /// </summary>
+        public static void AddListenerWithAudio(this Button button, Action action, bool needFirstAudio = true)
+        {
+            button.onClick.AddListener(() =>
+            {
+                if (needFirstAudio)
+                {
+                    Audio.Play(EnumSfxAudio.SFX_Common_Click);
+                }
+                action?.Invoke();
+            });
+        }
+
+        /// <summary>A click plays the given sound, then runs the action.</summary>
+        public static void AddBtnListenerWithAudio(this Button button, Action action,
+            EnumSfxAudio sfx = EnumSfxAudio.AudioDefaultButtonClick)
+        {
+            button.onClick.AddListener(() =>
+            {
+                Audio.Play(sfx);
+                action?.Invoke();
+            });
+        }
+
+        /// <summary>A menu button of the top bar: a click plays the open sound, then runs the action.</summary>
+        public static void AddMenuListenerWithAudio(Button button, Action action)
+        {
+            button.onClick.AddListener(() =>
+            {
+                Audio.Play(EnumSfxAudio.Sfx_OpenUI);
+                action?.Invoke();
+            });
+        }
+
+        /// <summary>
+        /// A return button: a click plays the return sound, fades the panel out when one is given, and then runs
+        /// the action (which closes the panel or goes back a page).
+        /// </summary>
+        public static void AddReturnListenerWithAudio(this Button button, Action action, GameObject panel = null)
+        {
+            button.onClick.AddListener(async () =>
+            {
+                Audio.Play(EnumSfxAudio.Back);
+                if (panel != null)
+                {
+                    await panel.HideFade();
+                }
+                action?.Invoke();
+            });
+        }
+
+        /// <summary>
+        /// A button that opens another panel over this one: a click plays sfx, runs beforeHide (such as hiding the
+        /// 3D model), fades this panel out when one is given, and then runs the action, which opens the other.
+        /// </summary>
+        public static void AddOpenPanelButtonListener(this Button button, Action action, GameObject panel = null,
+            EnumSfxAudio sfx = EnumSfxAudio.SfxUiOpenPanel, Action beforeHide = null)
+        {
+            button.onClick.AddListener(async () =>
+            {
+                Audio.Play(sfx);
+                beforeHide?.Invoke();
+                if (panel != null)
+                {
+                    await panel.HideFade();
+                }
+                action?.Invoke();
+            });
+        }
+
+        /// <summary>Shows or hides the button, and lets it take clicks or not.</summary>
+        public static void SetButtonState(this Button button, bool active, bool interactable = true)
+        {
+            button.gameObject.SetActive(active);
+            button.interactable = interactable;
+        }
+
+        #endregion
+
+        #region Children and assets
+
+        /// <summary>Destroys the children, but those named in keepNames; they leave the parent at once.</summary>
+        public static void ClearChilds(this Transform parent, List<string> keepNames = null)
+        {
+            for (int i = parent.childCount - 1; i >= 0; i--)
+            {
+                var child = parent.GetChild(i);
+                if (keepNames != null && keepNames.Contains(child.name))
+                {
+                    continue;
+                }
+                child.SetParent(null, false);
+                Object.Destroy(child.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// Loads the sprite and puts it on the image (when given), sized to size: a size with a 0 side takes that
+        /// side from the sprite's proportions. callback then gets the sprite. An owner (the panel, usually) keeps
+        /// the load until ClearAssetsInPlace(owner). A cancelled token ends the load without touching the image.
+        /// </summary>
+        public static async UniTask LoadSprite(this AssetReferenceSprite sprite, Image image = null, Vector2? size = null,
+            Action<Sprite> callback = null, CancellationToken token = default, object ScopeObject = null)
+        {
+            var handle = Addressables.LoadAssetAsync<Sprite>(sprite);
+            if (ScopeObject != null)
+            {
+                Own(ScopeObject, handle);
+            }
+            var (cancelled, loaded) = await handle.ToUniTask(cancellationToken: token).SuppressCancellationThrow();
+            if (cancelled)
+            {
+                return;
+            }
+            if (image != null)
+            {
+                image.sprite = loaded;
+                if (size.HasValue)
+                {
+                    image.rectTransform.sizeDelta = FitSize(loaded, size.Value);
+                }
+            }
+            callback?.Invoke(loaded);
+        }
+
+        private static Vector2 FitSize(Sprite sprite, Vector2 size)
+        {
+            var rect = sprite != null ? sprite.rect : default;
+            if (size.x <= 0 && rect.height > 0)
+            {
+                size.x = size.y * rect.width / rect.height;
+            }
+            else if (size.y <= 0 && rect.width > 0)
+            {
+                size.y = size.x * rect.height / rect.width;
+            }
+            return size;
+        }
+
+        /// <summary>Loads a prefab (to be instantiated by the caller).</summary>
+        public static async UniTask<GameObject> LoadGameObject(AssetReference prefab)
+        {
+            return await Addressables.LoadAssetAsync<GameObject>(prefab);
+        }
+
+        private static void Own(object owner, AsyncOperationHandle handle)
+        {
+            if (!s_OwnedAssets.TryGetValue(owner, out var handles))
+            {
+                s_OwnedAssets[owner] = handles = new List<AsyncOperationHandle>();
+            }
+            handles.Add(handle);
+        }
+
+        /// <summary>Releases every asset loaded for the owner (a panel on close, or a name such as "SignDayUnion").</summary>
+        public static void ClearAssetsInPlace(this object owner)
+        {
+            if (!s_OwnedAssets.Remove(owner, out var handles))
+            {
+                return;
+            }
+            foreach (var handle in handles)
+            {
+                Addressables.Release(handle);
+            }
+        }
+
+        #endregion
+
+        #region Random
+
+        /// <summary>A number from range.x to range.y drawn from the world's fixed random; range.y only when includeMax.</summary>
+        public static int RandomInRange(this Vector2Int range, bool includeMax = false)
+        {
+            return App.Make<IFixedRandom>().Range(range.x, range.y, includeMax);
+        }
+
+        /// <summary>A number from range.x to range.y drawn from the world's fixed random; range.y only when includeMax.</summary>
+        public static float RandomInRange(this Vector2 range, bool includeMax = false)
+        {
+            return App.Make<IFixedRandom>().Range(range.x, range.y, includeMax);
+        }
+
+        /// <summary>True with the chance probability, in percent (50 is one time in two), drawn from the world's fixed random.</summary>
+        public static bool SatisfyProbility(double probability, bool includeMax = false)
+        {
+            return App.Make<IFixedRandom>().Range(0.0, 100.0, includeMax) < probability;
+        }
+
+        /// <summary>
+        /// An element of the list drawn from random (the world's fixed random when null); isBaseH draws it from
+        /// the engine's own random instead, for what is only shown (tips, comments) and must not move the world's
+        /// random on.
+        /// </summary>
+        public static T GetRandomElement<T>(this IList<T> list, IFixedRandom random = null, bool isBaseH = false)
+        {
+            int index = isBaseH ? Random.Range(0, list.Count) : (random ?? App.Make<IFixedRandom>()).Range(0, list.Count);
+            return list[index];
+        }
+
+        /// <summary>Shuffles the list in place with the engine's own random.</summary>
+        public static void RealRandomList<T>(this IList<T> list)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = Random.Range(0, i + 1);
+                (list[i], list[j]) = (list[j], list[i]);
+            }
+        }
+
+        #endregion
+
+        #region Input
+
+        /// <summary>
+        /// 输入检查
+        /// Checks a typed text: an empty one is refused with emptyTip, one longer than maxLength characters with
+        /// overLengthTip (both have defaults). A refusal is told in a dialog under title; true when the text passes.
+        /// </summary>
+        public static bool CheckInput(this string input, string title, int maxLength, string overLengthTip = null,
+            string emptyTip = null)
+        {
+            string refusal = null;
+            if (string.IsNullOrWhiteSpace(input))
+            {
+                refusal = emptyTip ?? CoreMain.Loc.GS("[Pet.ChangeNameTip]");
+            }
+            else if (input.Length > maxLength)
+            {
+                refusal = overLengthTip ?? string.Format(CoreMain.Loc.GS("[CustomHelper.InputTooLong]"), maxLength);
+            }
+            if (refusal == null)
+            {
+                return true;
+            }
+            DialogFactory.Dialog().SetTitle(title).AddText(refusal).Show();
+            return false;
+        }
+
+        /// <summary>True when the text holds only letters (Chinese ones too) and digits: no spaces, marks or symbols.</summary>
+        public static bool NoIllegalCharacterCheck(this string text)
+        {
+            foreach (char c in text)
+            {
+                if (!char.IsLetterOrDigit(c))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        #endregion
+
+        #region Ads
+
+        /// <summary>
+        /// Plays the reward ad named adName (the reward video of the ad options); onRewarded runs when it reports
+        /// that it was watched, onFailed when it was not (the ad of this build always is).
+        /// </summary>
+        public static void ShowReward(string adName, Action onRewarded, Action onFailed = null)
+        {
+            RewardAd.Play(adName, onRewarded);
+        }
+
+        #endregion
+
+        #region Life events
+
+        /// <summary>
+        /// Adds the handler to the life event; removeBeforeAdd first takes it off (it then listens last, and once).
+        /// </summary>
+        public static void LifeEventDispatcherRegiter(this string eventName, EventHandler handler, bool removeBeforeAdd = true)
+        {
+            if (removeBeforeAdd)
+            {
+                Dispatcher.RemoveListener(eventName, handler);
+            }
+            Dispatcher.AddListener(eventName, handler);
+        }
+
+        /// <summary>Raises the life event: its handlers get sender and args.</summary>
+        public static void LifeEventDispatcherRaiseEvent(this string eventName, object sender = null, EventArgs args = null)
+        {
+            Dispatcher.Raise(eventName, sender, args);
+        }
+
+        public static void LifeEventRemoveListener(this string eventName, EventHandler handler)
+        {
+            Dispatcher.RemoveListener(eventName, handler);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,17 @@
+namespace SecondLife.Helper
+{
+    /// <summary>
+    /// 证件照类型
+    /// The pose and dress the self player is photographed in for an ID photo.
+    /// </summary>
+    public enum EnumIDPhotoType
+    {
+        Idle,
+        Custom,
+        Professional,
+        ProfessionBusinessCard,
+        PrisonPhoto,
+        Tomb,
+        InLifeWeekOrder,
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections;
+using UnityEngine;
+
+namespace SecondLife.UI
+{
+    /// <summary>
+    /// The scene's roots for what the hot-fix code puts outside UIRoot (3D models, UI effects), and the object that
+    /// runs coroutines for code that is not a MonoBehaviour.
+    /// </summary>
+    public class MonoBridge : MonoBehaviour
+    {
+        /// <summary>The root of the 3D models and their cameras.</summary>
+        public Transform Root3D { get; private set; }
+
+        /// <summary>The root of the UI effects drawn over the panels (the new-life description, transitions).</summary>
+        public Transform UIEffectRoot { get; private set; }
+
+        private void Awake()
+        {
+            Root3D = CreateRoot("Root3D");
+            UIEffectRoot = CreateRoot("UIEffectRoot");
+        }
+
+        private Transform CreateRoot(string rootName)
+        {
+            var root = new GameObject(rootName).transform;
+            root.SetParent(transform, false);
+            return root;
+        }
+
+        /// <summary>Starts the coroutine on this object; stop it with StopCoroutine.</summary>
+        public Coroutine DoCoroutine(IEnumerator routine)
+        {
+            return StartCoroutine(routine);
+        }
+    }
+}

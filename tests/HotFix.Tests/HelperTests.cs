@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using HotFixPlayer;
+using SecondLife.Helper;
+using UnityEngine;
+using UnityEngine.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using Wingjoy.Framework.Runtime.UI;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The common helpers of the panels: buttons with their sound, money text, the input check.
+    /// Each test starts a fresh game through the player.
+    /// </summary>
+    public class HelperTests
+    {
+        private static int s_Clicks;
+
+        [UIPrefabName("HelperForm")]
+        public class HelperForm : UIFormBase
+        {
+            public override void OnInit(object userData)
+            {
+                Transform.Find("Ok").GetComponent<Button>().AddListenerWithAudio(() => s_Clicks++);
+            }
+        }
+
+        private readonly GamePlayer m_Player;
+
+        public HelperTests()
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            s_Clicks = 0;
+        }
+
+        [Fact]
+        public void AButtonWithAudioPlaysTheClickAndRunsItsActionWhenTapped()
+        {
+            CoreHotFix.UI.Open<HelperForm>(OpenMode.Cover);
+            AudioSource.PlayedClips.Clear();
+
+            Assert.Equal("ok", m_Player.Click("HelperForm/Ok"));
+
+            Assert.Equal(1, s_Clicks);
+            Assert.Equal(new[] { "EnumSfxAudio/SFX_Common_Click" }, AudioSource.PlayedClips);
+        }
+
+        [Fact]
+        public void MoneyIsShownWholeBelowTenThousandThenIn万And亿CuttingToTwoDecimals()
+        {
+            Assert.Equal("9999", 9999.MoneyFormat());
+            Assert.Equal("1.59万", 15999.MoneyFormat());
+            Assert.Equal("12.34亿", 1234567890L.MoneyFormat());
+        }
+
+        [Fact]
+        public void CheckInputRefusesAnEmptyOrTooLongTextInADialogAndPassesTheRest()
+        {
+            Assert.False("  ".CheckInput("改名", 5, "名字最多五个字符", "请输入名称"));
+            m_Player.Wait(0);
+            Assert.Contains(m_Player.Screen(), line => line.StartsWith("Dialog/") && line.EndsWith("请输入名称"));
+            m_Player.Click("Dialog/Close");
+
+            Assert.False("一二三四五六".CheckInput("改名", 5, "名字最多五个字符", "请输入名称"));
+            m_Player.Wait(0);
+            Assert.Contains(m_Player.Screen(), line => line.StartsWith("Dialog/") && line.EndsWith("名字最多五个字符"));
+            m_Player.Click("Dialog/Close");
+
+            Assert.True("一二三四五".CheckInput("改名", 5, "名字最多五个字符", "请输入名称"));
+            m_Player.Wait(0);
+            Assert.DoesNotContain(m_Player.Screen(), line => line.StartsWith("Dialog"));
+        }
+    }
+}

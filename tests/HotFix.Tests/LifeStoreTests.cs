@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using Newtonsoft.Json;
+using SecondLife.API;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Helper;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The life and its save: a new life and its continuation in a second start on the same save folder, changes
+    /// that survive it, the year's behaviours, and the random sequence that goes on where it was saved.
+    /// </summary>
+    public class LifeStoreTests
+    {
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        /// <summary>A start of the game on the save folder, its systems brought up as the entrance does (a saved life is taken up).</summary>
+        private void Continue()
+        {
+            var player = GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+        }
+
+        /// <summary>A first start on an empty save folder, and a new life as the new-life panel starts it.</summary>
+        private void StartNewLife()
+        {
+            GamePlayer.Start(m_SaveDir);
+            Assert.Equal(0, App.Make<ILifeDashboard>().PlayerID);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Life.CurrentLife.FlushHistoryRecords();
+            App.Make<IRepository>().Flush();
+            (App.Make<IEventStore>() as SQLLiteEventStore)?.SaveWorldForRestore();
+        }
+
+        private static string Json(object value) => JsonConvert.SerializeObject(value);
+
+        [Fact]
+        public void ANewLifeIsSavedAndComesBackTheSameInTheNextStart()
+        {
+            StartNewLife();
+            var self = LifePlayer.SelfPlayer;
+            string selfJson = Json(self), fatherJson = Json(self.Father), motherJson = Json(self.Mother), lifeJson = Json(Life.CurrentLife);
+            Assert.Equal(0, self.Age.Value);
+            Assert.Equal(EnumAppellation.Self, self.Appellation);
+            Assert.Equal(self.Father.LastName, self.LastName);
+            Assert.Equal(self.Father.ID, self.Mother.Lover.ID);
+            Assert.Equal(new[] { self.ID }, self.Father.Children.Select(c => c.ID));
+            Assert.Equal(1, Life.CurrentLife.CurrentWeekOrder);
+
+            Continue();
+
+            Assert.Equal(self.ID, App.Make<ILifeDashboard>().PlayerID);
+            Assert.NotSame(self, LifePlayer.SelfPlayer);
+            Assert.Equal(selfJson, Json(LifePlayer.SelfPlayer));
+            Assert.Equal(fatherJson, Json(LifePlayer.SelfPlayer.Father));
+            Assert.Equal(motherJson, Json(LifePlayer.SelfPlayer.Mother));
+            Assert.Equal(lifeJson, Json(Life.CurrentLife));
+
+            // A second life is a new world of the same save: the next week order, new people.
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Assert.Equal(2, Life.CurrentLife.CurrentWeekOrder);
+            Continue();
+            Assert.Equal(2, Life.CurrentLife.CurrentWeekOrder);
+        }
+
+        [Fact]
+        public void MoneyAndAttributeChangesSurviveTheNextStartWithinTheirBounds()
+        {
+            StartNewLife();
+            var self = LifePlayer.SelfPlayer;
+            long money = self.Father.Money.Value;
+            int mood = self.Mood.Value;
+            int eq = self.EQ.Value;
+
+            self.Father.MoneyModifyEvent(-500);
+            LifeEventHelper.ModifyPropertyValueEvent(self, "Mood", -10, -10);
+            LifeEventHelper.ModifyPropertyValueEvent(self, "Health", -500, -500);
+            App.Make<IMessageBus>().SendCommand(new CommandModifyIntProperty
+            {
+                TargetID = self.ID, ModifyPropertyName = "EQ", ModifyValueMin = 50, ModifyValueMax = 50, ResultValueMin = -1, ResultValueMax = eq + 5,
+            });
+
+            Continue();
+
+            var loaded = LifePlayer.SelfPlayer;
+            Assert.Equal(money - 500, loaded.Father.Money.Value);
+            Assert.Equal(Math.Max(mood - 10, 0), loaded.Mood.Value);
+            Assert.Equal(0, loaded.Health.Value);
+            Assert.Equal(Math.Min(eq + 5, loaded.EQ.Max), loaded.EQ.Value);
+        }
+
+        [Fact]
+        public void ABehaviourHoldsWithItsDataAndCountUntilTheNextYearClearsIt()
+        {
+            StartNewLife();
+            var life = Life.CurrentLife;
+            life.TriggerBehavior("AskPromotion");
+            life.TriggerBehavior("AskPromotion", new List<int> { 3, 7 });
+            life.TriggerBehavior("AskPromotion", null, false);
+            life.TriggerBehavior("DonationThings");
+            life.ClearTirggerBehavior("DonationThings");
+            App.Make<IRepository>().Flush();
+
+            Continue();
+
+            life = Life.CurrentLife;
+            Assert.True(life.IsBehaviorTriggered("AskPromotion"));
+            Assert.Equal(2, life.GetTriggerBehaviorCount("AskPromotion"));
+            Assert.Equal(new List<int> { 3, 7 }, life.GetTriggerBehaviorUserData("AskPromotion"));
+            Assert.False(life.IsBehaviorTriggered("DonationThings"));
+            int gameTime = App.Make<ILifeDashboard>().GameTime;
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+
+            Assert.False(life.IsBehaviorTriggered("AskPromotion"));
+            Assert.Null(life.GetTriggerBehaviorUserData("AskPromotion"));
+            Assert.Equal(0, life.GetTriggerBehaviorCount("AskPromotion"));
+            Continue();
+            Assert.False(Life.CurrentLife.IsBehaviorTriggered("AskPromotion"));
+            Assert.Equal(gameTime + 1, App.Make<ILifeDashboard>().GameTime);
+            Assert.Equal(1, LifePlayer.SelfPlayer.Age.Value);
+        }
+
+        [Fact]
+        public void TheRandomSequenceGoesOnFromWhereTheLifeWasSaved()
+        {
+            StartNewLife();
+            var random = App.Make<IFixedRandom>();
+            random.Range(0, 100);
+            App.Make<IRepository>().Flush();
+            var drawn = Enumerable.Range(0, 5).Select(_ => (double)random.Range(0, 1000)).Concat(Enumerable.Range(0, 5).Select(_ => random.Value)).ToList();
+
+            Continue();
+
+            random = App.Make<IFixedRandom>();
+            var again = Enumerable.Range(0, 5).Select(_ => (double)random.Range(0, 1000)).Concat(Enumerable.Range(0, 5).Select(_ => random.Value)).ToList();
+            Assert.Equal(drawn, again);
+        }
+
+        [Fact]
+        public void RangeExcludesMaxUnlessAskedToIncludeIt()
+        {
+            GamePlayer.Start(m_SaveDir);
+            var random = App.Make<IFixedRandom>();
+            var exclusive = Enumerable.Range(0, 200).Select(_ => random.Range(3, 5)).Distinct().OrderBy(v => v);
+            var inclusive = Enumerable.Range(0, 200).Select(_ => random.Range(2, 3, true)).Distinct().OrderBy(v => v);
+
+            Assert.Equal(new[] { 3, 4 }, exclusive);
+            Assert.Equal(new[] { 2, 3 }, inclusive);
+            Assert.Equal(7, random.Range(7, 7));
+            Assert.All(Enumerable.Range(0, 200).Select(_ => random.Range(0.4, 0.48)), v => Assert.InRange(v, 0.4, 0.48 - 1e-12));
+        }
+    }
+}
