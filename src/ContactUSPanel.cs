@@ -10,7 +10,6 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;
 using static SecondLife.Data.Life;
-using SecondLife.Data.Life.LifeEvent;
 using SecondLife.UI;
 using System;
 using UnityEngine;

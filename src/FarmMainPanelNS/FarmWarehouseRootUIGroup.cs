@@ -1,15 +1,7 @@
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using static SecondLife.Data.Life;
-using SecondLife.Data.Life.Assets;
-using SecondLife.Data.Life.Buildings;
-using SecondLife.Data.Life.JSON;
-using SecondLife.Data.Life.Npc;
 using static SecondLife.Data.LifePlayer;
-using SecondLife.Data.LifePlayer.Logic.Order;
-using SecondLife.Data.LifePlayer.MapData;
-using SecondLife.Data.LifePlayer.ShangGu;
-using SecondLife.Data.LifePlayer.UGC;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
