@@ -1,4 +1,4 @@
-// Stand-in for Cysharp.Threading.Tasks.UniTask (threading part): everything stays on the player loop's one thread, so switches complete at once and "thread pool" work runs inline.
+// Stand-in for Cysharp.Threading.Tasks.UniTask (threading part): everything stays on the player loop's one thread, so "thread pool" work runs inline.
 using System;
 using System.Threading;
 
@@ -6,16 +6,6 @@ namespace Cysharp.Threading.Tasks
 {
     public readonly partial struct UniTask
     {
-        public static UniTask SwitchToMainThread(CancellationToken cancellationToken = default)
-        {
-            return cancellationToken.IsCancellationRequested ? FromCanceled(cancellationToken) : CompletedTask;
-        }
-
-        public static UniTask SwitchToThreadPool()
-        {
-            return CompletedTask;
-        }
-
         public static UniTask RunOnThreadPool(Action action, bool configureAwait = true, CancellationToken cancellationToken = default)
         {
             if (cancellationToken.IsCancellationRequested) return FromCanceled(cancellationToken);

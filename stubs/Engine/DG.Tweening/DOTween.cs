@@ -58,14 +58,6 @@ namespace DG.Tweening
             return n;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            var all = tweens.ToArray();
-            foreach (var tween in all)
-                tween.DoKill(complete);
-            return all.Length;
-        }
-
         public static int Complete(object targetOrId, bool withCallbacks = false)
         {
             int n = 0;
@@ -103,16 +95,6 @@ namespace DG.Tweening
                 n++;
             }
             return n;
-        }
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            foreach (var tween in Matching(targetOrId))
-            {
-                if (!tween.isComplete && (!alsoCheckIfIsPlaying || tween.isPlaying))
-                    return true;
-            }
-            return false;
         }
 
         /// <summary>Kills every tween without callbacks and forgets them (a fresh start).</summary>

@@ -50,26 +50,14 @@ namespace DG.Tweening
             => Vec2(target, () => target.anchoredPosition, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v.y),
                 new Vector2(0, endValue), duration, snapping);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOAnchorPos3D(this RectTransform target, Vector3 endValue, float duration, bool snapping = false)
-            => ShortcutExtensions.Vec3(target, () => target.anchoredPosition3D, v => target.anchoredPosition3D = v, endValue, duration, snapping);
-
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorMax(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
             => Vec2(target, () => target.anchorMax, v => target.anchorMax = v, endValue, duration, snapping);
 
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorMin(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
             => Vec2(target, () => target.anchorMin, v => target.anchorMin = v, endValue, duration, snapping);
 
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOPivot(this RectTransform target, Vector2 endValue, float duration)
-            => Vec2(target, () => target.pivot, v => target.pivot = v, endValue, duration, false);
-
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
             => Vec2(target, () => target.sizeDelta, v => target.sizeDelta = v, endValue, duration, snapping);
-
-        /// <summary>A deterministic shake of the anchored position that ends where it started.</summary>
-        public static Tweener DOShakeAnchorPos(this RectTransform target, float duration, float strength = 100, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
-            => ShortcutExtensions.Around(target, () => new Vector3(target.anchoredPosition.x, target.anchoredPosition.y, 0),
-                v => target.anchoredPosition = snapping ? new Vector2((float)Math.Round(v.x), (float)Math.Round(v.y)) : new Vector2(v.x, v.y),
-                Core.TweenPlugins.Shake(new Vector3(strength, strength, 0), vibrato, fadeOut), duration);
 
         static TweenerCore<Vector2, Vector2, VectorOptions> Vec2(object target, DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration, bool snapping)
         {

@@ -1,4 +1,4 @@
-// Stand-in for DG.Tweening.Sequence: a timeline of nested tweens, intervals and callbacks, played as one tween.
+// Stand-in for DG.Tweening.Sequence: a timeline of nested tweens and callbacks, played as one tween.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,7 +23,7 @@ namespace DG.Tweening
         {
         }
 
-        internal void InsertTween(float at, Tween tween, bool prepend = false)
+        internal void InsertTween(float at, Tween tween)
         {
             if (tween == null || !tween.active || tween.IsNested || tween == this)
             {
@@ -35,11 +35,7 @@ namespace DG.Tweening
             tween.isPlaying = false;
             if (tween.loops < 0)
                 tween.loops = 1;
-            var item = new SequenceSlot { start = at, tween = tween };
-            if (prepend)
-                items.Insert(0, item);
-            else
-                items.Add(item);
+            items.Add(new SequenceSlot { start = at, tween = tween });
             lastTweenInsertTime = at;
             duration = Math.Max(duration, at + tween.FullDuration);
         }
@@ -48,33 +44,10 @@ namespace DG.Tweening
 
         internal void DoJoin(Tween tween) => InsertTween(lastTweenInsertTime, tween);
 
-        internal void DoPrepend(Tween tween)
-        {
-            if (tween == null || !tween.active || tween.IsNested || tween == this)
-            {
-                InsertTween(0, tween);
-                return;
-            }
-            Shift(tween.FullDuration);
-            InsertTween(0, tween, true);
-        }
-
-        internal void DoAppendInterval(float interval) => duration += Math.Max(0, interval);
-
-        internal void DoPrependInterval(float interval) => Shift(Math.Max(0, interval));
-
         internal void DoInsertCallback(float at, TweenCallback callback)
         {
             items.Add(new SequenceSlot { start = at, callback = callback });
             duration = Math.Max(duration, at);
-        }
-
-        void Shift(float by)
-        {
-            foreach (var item in items)
-                item.start += by;
-            duration += by;
-            lastTweenInsertTime += by;
         }
 
         internal override void Startup()

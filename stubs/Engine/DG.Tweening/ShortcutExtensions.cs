@@ -14,38 +14,11 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => Vec3(target, () => target.position, v => target.position = v, endValue, duration, snapping);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-            => Vec3(target, () => target.position, v => target.position = WithX(target.position, v.x), new Vector3(endValue, 0, 0), duration, snapping);
-
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-            => Vec3(target, () => target.position, v => target.position = WithY(target.position, v.y), new Vector3(0, endValue, 0), duration, snapping);
-
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-            => Vec3(target, () => target.position, v => target.position = WithZ(target.position, v.z), new Vector3(0, 0, endValue), duration, snapping);
-
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-            => Vec3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, snapping);
-
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
             => Vec3(target, () => target.localPosition, v => target.localPosition = WithX(target.localPosition, v.x), new Vector3(endValue, 0, 0), duration, snapping);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
             => Vec3(target, () => target.localPosition, v => target.localPosition = WithY(target.localPosition, v.y), new Vector3(0, endValue, 0), duration, snapping);
-
-        /// <summary>Jumps numJumps times, jumpPower high, on the way to endValue.</summary>
-        public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
-        {
-            var move = new TweenerCore<Vector3, Vector3, VectorOptions>(() => target.position, v => target.position = snapping ? Snap(v) : v,
-                endValue, duration, TweenPlugins.Jump(jumpPower, numJumps));
-            move.easeType = Ease.Linear;
-            var sequence = DOTween.Sequence().Append(move);
-            sequence.target = target;
-            return sequence;
-        }
-
-        public static TweenerCore<Vector3, Path, PathOptions> DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear,
-            PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
-            => OnPath(target, () => target.position, v => target.position = v, new Path(pathType, path, resolution), duration);
 
         public static TweenerCore<Vector3, Path, PathOptions> DOLocalPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear,
             PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
@@ -62,12 +35,6 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, float endValue, float duration)
             => DOScale(target, new Vector3(endValue, endValue, endValue), duration);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOScaleX(this Transform target, float endValue, float duration)
-            => Vec3(target, () => target.localScale, v => target.localScale = WithX(target.localScale, v.x), new Vector3(endValue, 0, 0), duration, false);
-
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOScaleY(this Transform target, float endValue, float duration)
-            => Vec3(target, () => target.localScale, v => target.localScale = WithY(target.localScale, v.y), new Vector3(0, endValue, 0), duration, false);
-
         public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             var t = new TweenerCore<Quaternion, Vector3, QuaternionOptions>(() => target.rotation, q => target.rotation = q, endValue, duration, TweenPlugins.Rotation(mode));
@@ -75,31 +42,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static TweenerCore<Quaternion, Vector3, QuaternionOptions> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-        {
-            var t = new TweenerCore<Quaternion, Vector3, QuaternionOptions>(() => target.localRotation, q => target.localRotation = q, endValue, duration, TweenPlugins.Rotation(mode));
-            t.target = target;
-            return t;
-        }
-
-        // ---- Transform: punches and shakes (deterministic; they end where they started) ----
-
-        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false)
-            => Around(target, () => target.localPosition, v => target.localPosition = snapping ? Snap(v) : v, TweenPlugins.Punch(punch, vibrato, elasticity), duration);
-
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
-            => Around(target, () => target.localScale, v => target.localScale = v, TweenPlugins.Punch(punch, vibrato, elasticity), duration);
-
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
-            => Around(target, () => target.position, v => target.position = snapping ? Snap(v) : v,
-                TweenPlugins.Shake(new Vector3(strength, strength, strength), vibrato, fadeOut), duration);
+        // ---- Transform: shakes (deterministic; they end where they started) ----
 
         public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool fadeOut = true)
             => Around(target, () => target.localScale, v => target.localScale = v, TweenPlugins.Shake(new Vector3(strength, strength, strength), vibrato, fadeOut), duration);
-
-        public static Tweener DOShakeRotation(this Transform target, float duration, float strength = 90, int vibrato = 10, float randomness = 90, bool fadeOut = true)
-            => Around(target, () => target.localEulerAngles, v => target.localEulerAngles = v,
-                TweenPlugins.Shake(new Vector3(strength, strength, strength), vibrato, fadeOut), duration);
 
         // ---- Material ----
 
@@ -113,13 +59,6 @@ namespace DG.Tweening
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Material target, float endValue, float duration)
         {
             var t = DOTween.To(() => target.color, c => target.color = WithAlpha(target.color, c.a), new Color(0, 0, 0, endValue), duration);
-            t.target = target;
-            return t;
-        }
-
-        public static TweenerCore<float, float, FloatOptions> DOFloat(this Material target, float endValue, string property, float duration)
-        {
-            var t = DOTween.To(() => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration);
             t.target = target;
             return t;
         }
@@ -160,8 +99,6 @@ namespace DG.Tweening
         internal static Vector3 WithX(Vector3 v, float x) => new Vector3(x, v.y, v.z);
 
         internal static Vector3 WithY(Vector3 v, float y) => new Vector3(v.x, y, v.z);
-
-        internal static Vector3 WithZ(Vector3 v, float z) => new Vector3(v.x, v.y, z);
 
         internal static Color WithAlpha(Color c, float a) => new Color(c.r, c.g, c.b, a);
     }

@@ -16,7 +16,6 @@ namespace DG.Tweening
         public TweenCallback onStepComplete;
         public TweenCallback onComplete;
         public TweenCallback onKill;
-        internal TweenCallback onStart;
 
         internal float delay;
         internal float duration;
@@ -26,14 +25,12 @@ namespace DG.Tweening
         internal float easeOvershootOrAmplitude = 1.70158f;
         internal bool autoKill = true;
         internal bool isRelative;
-        internal GameObject linkTarget;
         internal Sequence sequenceParent;
 
         internal bool active = true;
         internal bool isPlaying = true;
         internal bool isComplete;
         internal bool startupDone;
-        bool playedOnce;
         bool playPending = true;
         bool delayComplete;
         float elapsedDelay;
@@ -121,11 +118,9 @@ namespace DG.Tweening
             return active && isPlaying && !isComplete;
         }
 
-        // Safe mode: a tween whose linked GameObject or target object was destroyed is killed.
+        // Safe mode: a tween whose target object was destroyed is killed.
         bool TargetGone()
         {
-            if (!ReferenceEquals(linkTarget, null) && linkTarget == null)
-                return true;
             return target is UnityEngine.Object o && o == null;
         }
 
@@ -140,12 +135,6 @@ namespace DG.Tweening
             {
                 startupDone = true;
                 Startup();
-            }
-            if (!playedOnce)
-            {
-                playedOnce = true;
-                if (own)
-                    Fire(onStart);
             }
             if (playPending)
             {
@@ -281,7 +270,6 @@ namespace DG.Tweening
                 return;
             ResetToStart();
             isPlaying = false;
-            playedOnce = false;
             playPending = true;
             if (includeDelay || !delayComplete)
             {
@@ -340,13 +328,6 @@ namespace DG.Tweening
             DOTween.Unregister(this);
             if (withCallback)
                 Fire(onKill);
-        }
-
-        internal float ElapsedTime(bool includeLoops)
-        {
-            if (includeLoops)
-                return elapsed;
-            return isComplete && duration > 0 ? duration : position;
         }
     }
 }

@@ -46,22 +46,6 @@ namespace DG.Tweening
                 t.DoRestart(includeDelay, changeDelayTo);
         }
 
-        public static void Rewind(this Tween t, bool includeDelay = true)
-        {
-            if (t != null)
-                t.DoRewind(includeDelay);
-        }
-
-        public static void TogglePause(this Tween t)
-        {
-            if (t == null || !t.active)
-                return;
-            if (t.isPlaying)
-                t.DoPause();
-            else
-                t.DoPlay();
-        }
-
         public static float Duration(this Tween t, bool includeLoops = true)
         {
             if (t == null || !t.active)
@@ -71,15 +55,6 @@ namespace DG.Tweening
             return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
         }
 
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            return t == null || !t.active ? 0 : t.ElapsedTime(includeLoops);
-        }
-
         public static bool IsActive(this Tween t) => t != null && t.active;
-
-        public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
-
-        public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
     }
 }

@@ -1,7 +1,4 @@
 // Stand-in for DG.Tweening.TweenSettingsExtensions: the chained settings of a tween and the building of sequences.
-using System;
-using UnityEngine;
-
 namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
@@ -13,25 +10,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetId<T>(this T t, object objectId) where T : Tween
-        {
-            if (t != null && t.active)
-                t.id = objectId;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             if (t != null && t.active)
                 t.target = target;
-            return t;
-        }
-
-        /// <summary>The tween is killed when gameObject is destroyed.</summary>
-        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
-        {
-            if (t != null && t.active)
-                t.linkTarget = gameObject;
             return t;
         }
 
@@ -58,22 +40,12 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (t != null && t.active && !t.startupDone)
-                t.delay = Math.Max(0, delay);
-            return t;
-        }
-
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
         {
             if (t != null && t.active && !t.startupDone)
                 t.isRelative = isRelative;
             return t;
         }
-
-        /// <summary>Independent (unscaled) update: game time is the same clock here.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
 
         /// <summary>Plays the tween from the given end value to the current one (the target jumps to it at once).</summary>
         public static T From<T>(this T t, bool isRelative = false) where T : Tweener
@@ -83,31 +55,10 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onStart = action;
-            return t;
-        }
-
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onPlay = action;
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active)
                 t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onStepComplete = action;
             return t;
         }
 
@@ -147,38 +98,10 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s != null && s.active)
-                s.DoPrepend(t);
-            return s;
-        }
-
-        public static Sequence AppendInterval(this Sequence s, float interval)
-        {
-            if (s != null && s.active)
-                s.DoAppendInterval(interval);
-            return s;
-        }
-
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            if (s != null && s.active)
-                s.DoPrependInterval(interval);
-            return s;
-        }
-
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
         {
             if (s != null && s.active)
                 s.DoInsertCallback(s.duration, callback);
-            return s;
-        }
-
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-        {
-            if (s != null && s.active)
-                s.DoInsertCallback(atPosition, callback);
             return s;
         }
     }

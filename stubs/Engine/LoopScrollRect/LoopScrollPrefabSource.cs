@@ -7,7 +7,6 @@ namespace UnityEngine.UI
     public class LoopScrollPrefabSource
     {
         public string prefabName;
-        public int poolSize = 5;
 
         /// <summary>
         /// Stand-in hook: when set, makes the cell for a scroll rect (return null to fall back to the

@@ -15,8 +15,7 @@ namespace UnityEngine.UI
         /// <summary>The game's addition to the library: called when a drag of the list ends.</summary>
         public Action EndDrag;
 
-        // Cells under content, for indices itemTypeStart .. itemTypeEnd-1.
-        protected int itemTypeStart;
+        // Cells under content, for indices 0 .. itemTypeEnd-1.
         protected int itemTypeEnd;
         // Set by RefillCells: from then on the cells follow totalCount, as the real list fills its view.
         private bool m_Filled;
@@ -35,36 +34,10 @@ namespace UnityEngine.UI
                 viewport = content.parent as RectTransform;
         }
 
-        public void ClearCells()
-        {
-            itemTypeStart = 0;
-            itemTypeEnd = 0;
-            totalCount = 0;
-            m_Filled = false;
-            if (content == null)
-                return;
-            for (int i = content.childCount - 1; i >= 0; i--)
-                ReturnCell(content.GetChild(i));
-        }
-
         /// <summary>Rebuilds every cell, 0 .. totalCount-1; offset is the index to show first.</summary>
         public void RefillCells(int offset = 0)
         {
             Refill();
-        }
-
-        public void RefillCellsFromEnd(int offset = 0)
-        {
-            Refill();
-        }
-
-        /// <summary>Has the data source fill every cell again with its index's data.</summary>
-        public void RefreshCells()
-        {
-            if (content == null)
-                return;
-            for (int i = 0; i < content.childCount && itemTypeStart + i < itemTypeEnd; i++)
-                dataSource.ProvideData(content.GetChild(i), itemTypeStart + i);
         }
 
         /// <summary>Scrolls to the cell at index; the cells first follow a changed totalCount.</summary>
@@ -97,7 +70,6 @@ namespace UnityEngine.UI
             prefabSource.owner = this;
             for (int i = content.childCount - 1; i >= 0; i--)
                 ReturnCell(content.GetChild(i));
-            itemTypeStart = 0;
             itemTypeEnd = 0;
             m_Filled = true;
             SyncCells();

@@ -161,8 +161,6 @@ namespace TMPro
             SetValue(input, false);
         }
 
-        public bool IsExpanded => m_Dropdown != null;
-
         // Like Unity: no change (and no event) for the same value or while there are no options.
         private void SetValue(int input, bool sendCallback)
         {

@@ -183,8 +183,6 @@ namespace TMPro
             set => m_ReadOnly = value;
         }
 
-        public bool multiLine => m_LineType == LineType.MultiLineNewline || m_LineType == LineType.MultiLineSubmit;
-
         // No keyboard focus here: the field is typed into as a whole (see TypeText).
         public bool isFocused => false;
 

@@ -146,19 +146,9 @@ namespace TMPro
             set => m_characterSpacing = value;
         }
 
-        /// <summary>The number of characters shown: the parsed text's length.</summary>
-        public int characterCount => GetParsedText().Length;
-
-        // Nothing is laid out, so nothing overflows.
-        public bool isTextOverflowing => false;
-
         public float preferredWidth => GetPreferredValues(m_text, float.PositiveInfinity, float.PositiveInfinity).x;
 
         public float preferredHeight => GetPreferredValues(m_text, WrapWidth(), float.PositiveInfinity).y;
-
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
-        {
-        }
 
         public Vector2 GetPreferredValues() => GetPreferredValues(m_text, float.PositiveInfinity, float.PositiveInfinity);
 

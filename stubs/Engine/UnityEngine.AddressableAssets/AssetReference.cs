@@ -36,8 +36,6 @@ namespace UnityEngine.AddressableAssets
 
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
-        public AsyncOperationHandle OperationHandle => m_Operation;
-
         public bool IsValid() => m_Operation.IsValid();
 
         public bool IsDone => m_Operation.IsDone;
@@ -53,14 +51,6 @@ namespace UnityEngine.AddressableAssets
 
         public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
             => Addressables.InstantiateAsync(RuntimeKey, parent, instantiateInWorldSpace);
-
-        public virtual void ReleaseAsset()
-        {
-            if (!m_Operation.IsValid())
-                return;
-            Addressables.Release(m_Operation);
-            m_Operation = default;
-        }
 
         public virtual void ReleaseInstance(GameObject obj) => Addressables.ReleaseInstance(obj);
 

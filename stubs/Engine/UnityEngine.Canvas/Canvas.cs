@@ -1,18 +1,9 @@
-// Stand-in for UnityEngine.Canvas: a UI canvas's render mode, camera and sorting (stored; nothing is drawn).
+// Stand-in for UnityEngine.Canvas: a UI canvas's camera, sorting and scale factor (stored; nothing is drawn).
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public sealed class Canvas : Behaviour
     {
         private int m_SortingOrder;
-
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
 
         public Camera worldCamera { get; set; }
 
@@ -27,12 +18,6 @@ namespace UnityEngine
 
         public string sortingLayerName { get; set; } = "Default";
 
-        public float planeDistance { get; set; } = 100f;
-
         public float scaleFactor { get; set; } = 1f;
-
-        public static void ForceUpdateCanvases()
-        {
-        }
     }
 }

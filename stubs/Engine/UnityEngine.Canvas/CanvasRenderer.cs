@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public void SetColor(Color color) => m_Color = color;
 
-        public float GetAlpha() => m_Color.a;
-
         public void SetAlpha(float alpha) => m_Color = new Color(m_Color.r, m_Color.g, m_Color.b, alpha);
     }
 }

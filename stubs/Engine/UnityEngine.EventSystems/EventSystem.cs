@@ -29,10 +29,6 @@ namespace UnityEngine.EventSystems
         // The current EventSystem if there is one, without making one.
         internal static EventSystem existing => s_Current == null ? null : s_Current;
 
-        public bool sendNavigationEvents { get; set; } = true;
-
-        public int pixelDragThreshold { get; set; } = 10;
-
         public GameObject firstSelectedGameObject
         {
             get => m_FirstSelected;

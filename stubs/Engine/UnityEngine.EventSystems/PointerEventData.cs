@@ -29,12 +29,9 @@ namespace UnityEngine.EventSystems
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
-        public Vector2 scrollDelta { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
         public InputButton button { get; set; }
 
@@ -49,9 +46,5 @@ namespace UnityEngine.EventSystems
                 m_PointerPress = value;
             }
         }
-
-        public bool IsPointerMoving() => delta.x != 0 || delta.y != 0;
-
-        public bool IsScrolling() => scrollDelta.x != 0 || scrollDelta.y != 0;
     }
 }

@@ -25,7 +25,5 @@ namespace UnityEngine.EventSystems
         }
 
         public virtual bool IsActive() => isActiveAndEnabled;
-
-        public bool IsDestroyed() => this == null;
     }
 }

@@ -7,10 +7,8 @@ namespace UnityEngine.Rendering
     {
         VolumeProfile m_InternalProfile;
 
-        public bool isGlobal { get; set; } = true;
         public float priority { get; set; }
         public float weight { get; set; } = 1f;
-        public float blendDistance { get; set; }
         public VolumeProfile sharedProfile { get; set; }
 
         /// <summary>
@@ -35,7 +33,5 @@ namespace UnityEngine.Rendering
             }
             set => m_InternalProfile = value;
         }
-
-        public bool HasInstantiatedProfile() => m_InternalProfile != null;
     }
 }

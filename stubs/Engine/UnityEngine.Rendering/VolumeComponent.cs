@@ -4,6 +4,5 @@ namespace UnityEngine.Rendering
     public class VolumeComponent : ScriptableObject
     {
         public bool active { get; set; } = true;
-        public string displayName { get; protected set; } = string.Empty;
     }
 }

@@ -28,19 +28,5 @@ namespace UnityEngine.Rendering
             components.RemoveAll(c => c is T);
             isDirty = true;
         }
-
-        public bool TryGet<T>(out T component) where T : VolumeComponent
-        {
-            foreach (var c in components)
-            {
-                if (c is T t)
-                {
-                    component = t;
-                    return true;
-                }
-            }
-            component = null;
-            return false;
-        }
     }
 }

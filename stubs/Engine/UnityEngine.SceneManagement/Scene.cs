@@ -18,12 +18,7 @@ namespace UnityEngine.SceneManagement
 
         public int handle => m_Handle;
 
-        public bool isLoaded => SceneManager.IsLoaded(this);
-
         public bool IsValid() => m_Handle != 0;
-
-        /// <summary>The scene's root objects (every live root of the scene graph, since scenes here are only names).</summary>
-        public GameObject[] GetRootGameObjects() => isLoaded ? SceneRuntime.Roots() : new GameObject[0];
 
         public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_Handle == rhs.m_Handle;
 

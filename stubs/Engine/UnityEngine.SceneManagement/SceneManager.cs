@@ -14,10 +14,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static Scene GetActiveScene() => s_Active;
-
-        internal static bool IsLoaded(Scene scene) => s_Loaded.Contains(scene);
-
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);

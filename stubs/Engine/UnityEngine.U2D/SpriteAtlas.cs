@@ -7,8 +7,6 @@ namespace UnityEngine.U2D
     {
         readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 
-        public int spriteCount => sprites.Count;
-        public bool isVariant => false;
         public string tag => name;
 
         public Sprite GetSprite(string name)
@@ -21,19 +19,5 @@ namespace UnityEngine.U2D
             }
             return sprite;
         }
-
-        /// <summary>Fills the array with the sprites handed out so far (the atlas has no list of its own).</summary>
-        public int GetSprites(Sprite[] sprites)
-        {
-            int i = 0;
-            foreach (var sprite in this.sprites.Values)
-            {
-                if (i >= sprites.Length) break;
-                sprites[i++] = sprite;
-            }
-            return i;
-        }
-
-        public bool CanBindTo(Sprite sprite) => sprite != null && sprites.ContainsValue(sprite);
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine.UI
 {
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
-
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
         }

@@ -50,14 +50,6 @@ namespace UnityEngine.UI
             Right
         }
 
-        public enum Origin360
-        {
-            Bottom,
-            Right,
-            Top,
-            Left
-        }
-
         private Sprite m_Sprite;
         private Sprite m_OverrideSprite;
         private Type m_Type = Type.Simple;

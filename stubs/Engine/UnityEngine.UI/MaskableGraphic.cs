@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.MaskableGraphic: a Graphic that a Mask or RectMask2D may clip.
+// Stand-in for UnityEngine.UI.MaskableGraphic: a Graphic that a Mask may clip.
 namespace UnityEngine.UI
 {
     public abstract class MaskableGraphic : Graphic
@@ -10,7 +10,5 @@ namespace UnityEngine.UI
             get => m_Maskable;
             set => m_Maskable = value;
         }
-
-        public bool isMaskingGraphic { get; set; }
     }
 }

@@ -186,8 +186,6 @@ namespace UnityEngine.UI
             m_OnValueChanged.Invoke(normalizedPosition);
         }
 
-        public virtual void StopMovement() => m_Velocity = new Vector2(0f, 0f);
-
         protected override void OnEnable()
         {
             base.OnEnable();

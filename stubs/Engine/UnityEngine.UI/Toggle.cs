@@ -7,18 +7,10 @@ namespace UnityEngine.UI
 {
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition
-        {
-            None,
-            Fade
-        }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
         }
-
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
 
         // The checkmark: shown (alpha 1) when on, hidden (alpha 0) when off.
         public Graphic graphic;

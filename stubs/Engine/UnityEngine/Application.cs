@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public static string dataPath => Path.GetFullPath(AppContext.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar);
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
 
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
@@ -51,11 +50,7 @@ namespace UnityEngine
         public static bool isFocused => true;
         public static string version { get; set; } = "1.0.0";
         public static string identifier => "com.example.secondlife";
-        public static string productName => "SecondLife";
         public static string companyName => "SecondLife";
-        public static string unityVersion => "2021.3.0f1";
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 

@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
@@ -54,6 +53,5 @@ namespace UnityEngine
         }
 
         public void Pause() => paused = true;
-        public void UnPause() => paused = false;
     }
 }

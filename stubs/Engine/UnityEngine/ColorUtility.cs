@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ColorUtility: parses HTML color strings (#RGB, #RGBA, #RRGGBB, #RRGGBBAA, names) and formats colors as hex.
+// Stand-in for UnityEngine.ColorUtility: parses HTML color strings (#RGB, #RGBA, #RRGGBB, #RRGGBBAA, names).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -65,17 +65,5 @@ namespace UnityEngine
         }
 
         static byte Byte(string hex, int start) => byte.Parse(hex.Substring(start, 2), NumberStyles.HexNumber);
-
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return $"{c.r:X2}{c.g:X2}{c.b:X2}";
-        }
-
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
-        }
     }
 }

@@ -12,9 +12,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
     }

@@ -12,7 +12,6 @@ namespace UnityEngine
             this.name = name;
         }
 
-        public bool dynamic => true;
         public int fontSize { get; set; } = 16;
     }
 }

@@ -1,77 +1,8 @@
-// Stand-in for UnityEngine.Input: no input device here, so no keys, buttons or touches are ever down.
+// Stand-in for UnityEngine.Input: no input device here; only the multi-touch switch is kept.
 namespace UnityEngine
 {
-    public enum KeyCode
-    {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Alpha0 = 48,
-        Alpha1 = 49,
-        Alpha2 = 50,
-        Alpha3 = 51,
-        Alpha4 = 52,
-        Alpha5 = 53,
-        Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
-        A = 97,
-        B = 98,
-        C = 99,
-        D = 100,
-        E = 101,
-        F = 102,
-        G = 103,
-        H = 104,
-        I = 105,
-        J = 106,
-        K = 107,
-        L = 108,
-        M = 109,
-        N = 110,
-        O = 111,
-        P = 112,
-        Q = 113,
-        R = 114,
-        S = 115,
-        T = 116,
-        U = 117,
-        V = 118,
-        W = 119,
-        X = 120,
-        Y = 121,
-        Z = 122,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        F1 = 282,
-        LeftShift = 304,
-        LeftControl = 306,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325,
-    }
-
     public static class Input
     {
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
-        public static int touchCount => 0;
-        public static bool anyKey => false;
-        public static bool anyKeyDown => false;
-        public static Vector3 mousePosition => Vector3.zero;
-
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static float GetAxis(string axisName) => 0f;
     }
 }

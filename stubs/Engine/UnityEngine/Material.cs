@@ -46,9 +46,6 @@ namespace UnityEngine
             set => SetTexture("_MainTex", value);
         }
 
-        public bool HasProperty(string name) =>
-            floats.ContainsKey(name) || ints.ContainsKey(name) || colors.ContainsKey(name) || textures.ContainsKey(name);
-
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInt(string name, int value) => ints[name] = value;

@@ -65,10 +65,7 @@ namespace UnityEngine
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
-        public bool isEmitting => isPlaying;
         public float time { get; set; }
-        public int particleCount => 0;
 
         public void Play() => Play(true);
 

@@ -104,26 +104,5 @@ namespace UnityEngine
         public static float GetFloat(string key) => GetFloat(key, 0f);
         public static string GetString(string key, string defaultValue) => Current.Strings.TryGetValue(key, out string v) ? v : defaultValue;
         public static string GetString(string key) => GetString(key, string.Empty);
-
-        public static bool HasKey(string key)
-        {
-            var s = Current;
-            return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(Current, key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            var s = Current;
-            s.Ints.Clear();
-            s.Floats.Clear();
-            s.Strings.Clear();
-            Save();
-        }
     }
 }

@@ -73,14 +73,6 @@ namespace UnityEngine
             return (float)a;
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            Vector3 n = axis.normalized;
-            double half = angle * Mathf.Deg2Rad * 0.5;
-            float s = (float)Math.Sin(half);
-            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-        }
-
         public static Quaternion Inverse(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
@@ -111,24 +103,6 @@ namespace UnityEngine
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f) return LerpUnclamped(a, b, t);
-            double theta = Math.Acos(dot);
-            double s = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - t) * theta) / s);
-            float wb = (float)(Math.Sin(t * theta) / s);
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b) =>

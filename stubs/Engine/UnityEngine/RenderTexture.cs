@@ -28,13 +28,14 @@ namespace UnityEngine
         public int depth { get; set; }
         public bool sRGB => descriptor.sRGB;
         public RenderTextureDescriptor descriptor { get; set; }
-        public bool IsCreated() => created;
 
-        bool created;
         bool temporary;
 
-        public bool Create() => created = true;
-        public void Release() => created = false;
+        public bool Create() => true;
+
+        public void Release()
+        {
+        }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0);
 
@@ -44,14 +45,13 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(RenderTextureDescriptor desc)
         {
             TemporaryCount++;
-            return new RenderTexture(desc) { name = "TempBuffer", temporary = true, created = true };
+            return new RenderTexture(desc) { name = "TempBuffer", temporary = true };
         }
 
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (temp == null || !temp.temporary) return;
             temp.temporary = false;
-            temp.created = false;
             TemporaryCount--;
         }
     }

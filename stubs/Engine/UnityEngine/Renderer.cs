@@ -17,10 +17,8 @@ namespace UnityEngine
         Slots slots = new Slots();
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
 
         public Material[] sharedMaterials
         {

@@ -12,21 +12,11 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
-        public static float dpi => 440f;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
         public static Rect safeArea => new Rect(0f, 0f, width, height);
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; } = -2;
 
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 }

@@ -28,7 +28,5 @@ namespace UnityEngine
             }
             return id;
         }
-
-        public bool isSupported => true;
     }
 }

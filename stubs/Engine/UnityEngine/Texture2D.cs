@@ -42,7 +42,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-        public bool isReadable => true;
 
         void Resize(int w, int h)
         {
@@ -51,56 +50,11 @@ namespace UnityEngine
             pixels = new Color32[base.width * base.height];
         }
 
-        public bool Reinitialize(int width, int height)
-        {
-            Resize(width, height);
-            return true;
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-                pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0) return Color.clear;
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            for (int i = 0; i < pixels.Length && i < colors.Length; i++)
-                pixels[i] = colors[i];
-        }
-
-        public Color[] GetPixels()
-        {
-            var result = new Color[pixels.Length];
-            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
-            return result;
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        }
-
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-
         public void Apply()
         {
         }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
-        {
-        }
-
-        /// <summary>Nothing is ever rendered here, so the pixels stay as they are.</summary>
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
         }
 

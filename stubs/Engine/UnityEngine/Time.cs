@@ -6,10 +6,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime => time;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount => EngineLoop.FrameCount;
 
         internal static void Advance(float step)
         {

@@ -80,7 +80,6 @@ namespace UnityEngine
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
         public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-        public static Vector2 Perpendicular(Vector2 v) => new Vector2(-v.y, v.x);
         public static Vector2 Reflect(Vector2 direction, Vector2 normal) => direction - 2f * Dot(direction, normal) * normal;
 
         public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
@@ -98,12 +97,6 @@ namespace UnityEngine
                 return 0f;
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float sign = Math.Sign(from.x * to.y - from.y * to.x);
-            return Angle(from, to) * (sign == 0 ? 1f : sign);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);

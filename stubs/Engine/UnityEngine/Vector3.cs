@@ -93,12 +93,6 @@ namespace UnityEngine
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
         public static Vector3 Reflect(Vector3 direction, Vector3 normal) => direction - 2f * Dot(direction, normal) * normal;
 
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sq = onNormal.sqrMagnitude;
-            return sq < float.Epsilon ? zero : onNormal * (Dot(vector, onNormal) / sq);
-        }
-
         public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
         {
             float sq = vector.sqrMagnitude;

@@ -8,7 +8,6 @@ namespace XCharts
         [SerializeField] protected XAxis m_XAxis0 = new XAxis();
         [SerializeField] protected YAxis m_YAxis0 = new YAxis();
 
-        public XAxis xAxis0 => m_XAxis0;
         public YAxis yAxis0 => m_YAxis0;
 
         public void AddXAxisData(string category, int xAxisIndex = 0)

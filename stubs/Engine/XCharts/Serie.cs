@@ -17,8 +17,6 @@ namespace XCharts
         public SerieAnimation animation = new SerieAnimation();
         public List<SerieData> data = new List<SerieData>();
 
-        public int dataCount => data.Count;
-
         public SerieData AddYData(double value, string dataName = null)
         {
             var serieData = new SerieData { index = data.Count, name = dataName };

@@ -14,14 +14,9 @@ namespace XCharts
         public Action fadeInFinishCallback;
         public Action fadeOutFinishCallback;
 
-        private bool m_FadeInFinished;
-
-        public bool IsFinish() => m_FadeInFinished;
-
         /// <summary>Starts the fade-in of serie on chart: after its delay and duration in game time, the callback runs, unless the serie was removed or the chart destroyed.</summary>
         internal void FadeIn(BaseChart chart, Serie serie)
         {
-            m_FadeInFinished = false;
             float end = Time.time + (enable ? (fadeInDelay + fadeInDuration) / 1000f : 0f);
             EngineLoop.Schedule(() =>
             {
@@ -29,7 +24,6 @@ namespace XCharts
                     return true;
                 if (Time.time < end)
                     return false;
-                m_FadeInFinished = true;
                 fadeInFinishCallback?.Invoke();
                 return true;
             });

@@ -11,8 +11,6 @@ namespace XCharts
         public string name;
         public List<double> data = new List<double>();
 
-        public double GetData(int index) => index >= 0 && index < data.Count ? data[index] : 0;
-
         internal SerieData Clone() => new SerieData { index = index, name = name, data = new List<double>(data) };
     }
 }

@@ -26,7 +26,6 @@ namespace XCharts
         public Vector3 offset;
         public string formatter;
         public DelegateSerieLabelFormatter formatterFunction;
-        public string numericFormatter;
 
         internal SerieLabel Clone() => (SerieLabel)MemberwiseClone();
     }

@@ -94,30 +94,13 @@ namespace DG.Tweening.Core
             };
         }
 
-        /// <summary>A vector that moves around its start by offset(t) and ends exactly at the start (shakes, punches).</summary>
+        /// <summary>A vector that moves around its start by offset(t) and ends exactly at the start (shakes).</summary>
         public static TweenPlugin<Vector3, Vector3> Around(Func<float, Vector3> offset)
         {
             return new TweenPlugin<Vector3, Vector3>
             {
                 Capture = v => v,
                 Evaluate = (s, e, t) => t >= 1f || t <= 0f ? s : Add3(s, offset(t)),
-            };
-        }
-
-        /// <summary>A move to the end value that hops numJumps times, jumpPower high, on the way.</summary>
-        public static TweenPlugin<Vector3, Vector3> Jump(float jumpPower, int numJumps)
-        {
-            return new TweenPlugin<Vector3, Vector3>
-            {
-                Capture = v => v,
-                Evaluate = (s, e, t) =>
-                {
-                    if (t >= 1f)
-                        return e;
-                    var p = Lerp(s, e, t);
-                    float hop = jumpPower * Math.Abs((float)Math.Sin(Math.Max(1, numJumps) * Math.PI * t));
-                    return new Vector3(p.x, p.y + hop, p.z);
-                },
             };
         }
 
@@ -131,18 +114,6 @@ namespace DG.Tweening.Core
                 float a = (float)Math.Sin(n * Math.PI * t) * amp;
                 float b = (float)Math.Cos(n * Math.PI * t * 1.5) * amp * (float)Math.Sin(Math.PI * t);
                 return new Vector3(strength.x * a, strength.y * b, strength.z * a * 0.5f);
-            };
-        }
-
-        /// <summary>A punch: out towards punch and back, vibrating vibrato times, damped by elasticity.</summary>
-        public static Func<float, Vector3> Punch(Vector3 punch, int vibrato, float elasticity)
-        {
-            int n = Math.Max(1, vibrato);
-            float damp = Math.Max(0f, Math.Min(1f, elasticity));
-            return t =>
-            {
-                float k = (float)(Math.Sin(n * Math.PI * t) * Math.Pow(1f - t, 1f + (1f - damp) * 2f));
-                return new Vector3(punch.x * k, punch.y * k, punch.z * k);
             };
         }
 

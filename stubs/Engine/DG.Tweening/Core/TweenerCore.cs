@@ -9,7 +9,6 @@ namespace DG.Tweening.Core
         public T2 startValue;
         public T2 endValue;
         public T2 changeValue;
-        public TPlugOptions plugOptions;
         public DOGetter<T1> getter;
         public DOSetter<T1> setter;
 

@@ -36,12 +36,5 @@ namespace UnityEngine
             m_Completed = null;
             handlers?.Invoke(this);
         }
-
-        internal static AsyncOperation CreateDone()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
     }
 }

@@ -49,14 +49,6 @@ namespace UnityEngine
 
         // ---- Placeholders (stand-in engine helpers, not Unity API) ----
 
-        /// <summary>Makes a blank placeholder hierarchy root in the scene (with a RectTransform), as a loaded prefab instance would be.</summary>
-        public static GameObject CreatePlaceholder(string name)
-        {
-            var go = new GameObject(name, true, false);
-            go.m_Placeholder = true;
-            return go;
-        }
-
         // A placeholder prefab asset (not in the scene) for the asset loaders.
         internal static GameObject CreatePlaceholderAsset(string name)
         {

@@ -28,10 +28,6 @@ namespace UnityEngine
 
         internal virtual void SetName(string value) => m_Name = value ?? "";
 
-        public int GetInstanceID() => m_InstanceID;
-
-        internal static int NextInstanceID() => ++s_NextInstanceID;
-
         // A shallow copy with a fresh identity, for Instantiate.
         internal Object CloneShallow()
         {

@@ -27,26 +27,10 @@ namespace UnityEngine
             set => m_AnchorMax = value;
         }
 
-        public Vector2 pivot
-        {
-            get => m_Pivot;
-            set => m_Pivot = value;
-        }
-
         public Vector2 anchoredPosition
         {
             get => m_AnchoredPosition;
             set => m_AnchoredPosition = value;
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
-            set
-            {
-                m_AnchoredPosition = new Vector2(value.x, value.y);
-                m_LocalPosition.z = value.z;
-            }
         }
 
         public Vector2 sizeDelta

@@ -10,7 +10,5 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type systemTypeInstance) => AssetStandIns.Load(systemTypeInstance, path) as Object;
-
-        public static AsyncOperation UnloadUnusedAssets() => AsyncOperation.CreateDone();
     }
 }

@@ -111,12 +111,6 @@ namespace UnityEngine
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public void DetachChildren()
-        {
-            foreach (var child in m_Children.ToArray())
-                child.SetParent(null, true);
-        }
-
         /// <summary>
         /// Finds a descendant by a path of child names ("a/b/c"), inactive ones included. Inside a placeholder,
         /// missing nodes are created (with a RectTransform) as the prefab would have had them.
