@@ -11,9 +11,7 @@ namespace DG.Tweening
 
         public object id;
         public object target;
-        public TweenCallback onPlay;
         public TweenCallback onUpdate;
-        public TweenCallback onStepComplete;
         public TweenCallback onComplete;
         public TweenCallback onKill;
 
@@ -24,14 +22,12 @@ namespace DG.Tweening
         internal Ease easeType;
         internal float easeOvershootOrAmplitude = 1.70158f;
         internal bool autoKill = true;
-        internal bool isRelative;
         internal Sequence sequenceParent;
 
         internal bool active = true;
         internal bool isPlaying = true;
         internal bool isComplete;
         internal bool startupDone;
-        bool playPending = true;
         bool delayComplete;
         float elapsedDelay;
         bool scheduled;
@@ -136,15 +132,6 @@ namespace DG.Tweening
                 startupDone = true;
                 Startup();
             }
-            if (playPending)
-            {
-                playPending = false;
-                if (own)
-                    Fire(onPlay);
-            }
-            if (!active)
-                return;
-
             int loopCount = duration > 0 ? loops : 1;
             float total = LoopedDuration;
             bool complete = to >= total - Epsilon;
@@ -167,7 +154,7 @@ namespace DG.Tweening
 
             if (to < elapsed)
             {
-                // Going back (Goto, or a sequence playing backwards): no loop callbacks.
+                // Going back (a sequence rewinding or playing backwards): no loop callbacks.
                 isComplete = false;
                 loopIndex = newLoop;
                 position = newPos;
@@ -182,10 +169,6 @@ namespace DG.Tweening
                     if (!active)
                         return;
                     loopIndex++;
-                    if (own)
-                        Fire(onStepComplete);
-                    if (!active)
-                        return;
                     StartLoop(loopIndex);
                 }
                 position = newPos;
@@ -202,8 +185,6 @@ namespace DG.Tweening
                 if (!IsNested)
                     isPlaying = false;
                 if (own)
-                    Fire(onStepComplete);
-                if (active && isComplete && own)
                     Fire(onComplete);
                 if (autoKill && !IsNested && active && isComplete)
                     DoKill(false);
@@ -253,7 +234,6 @@ namespace DG.Tweening
             if (!active || IsNested || isPlaying || isComplete)
                 return;
             isPlaying = true;
-            playPending = true;
             Schedule();
         }
 
@@ -270,7 +250,6 @@ namespace DG.Tweening
                 return;
             ResetToStart();
             isPlaying = false;
-            playPending = true;
             if (includeDelay || !delayComplete)
             {
                 delayComplete = false;
@@ -295,20 +274,6 @@ namespace DG.Tweening
                 return;
             delayComplete = true;
             MoveTo(LoopedDuration, withCallbacks);
-        }
-
-        internal void DoGoto(float to, bool andPlay)
-        {
-            if (!active || IsNested)
-                return;
-            delayComplete = true;
-            MoveTo(Math.Max(0, to), true);
-            if (!active)
-                return;
-            if (andPlay && !isComplete)
-                DoPlay();
-            else
-                isPlaying = false;
         }
 
         internal void DoKill(bool complete)

@@ -1,5 +1,4 @@
 // Stand-in for DG.Tweening.TweenExtensions: control and query of a running tween (Kill, Complete, Pause, IsActive ...).
-using System;
 
 namespace DG.Tweening
 {
@@ -12,12 +11,6 @@ namespace DG.Tweening
         {
             if (t != null)
                 t.DoComplete(withCallbacks);
-        }
-
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t != null)
-                t.DoGoto(to, andPlay);
         }
 
         public static void Kill(this Tween t, bool complete = false)
@@ -44,15 +37,6 @@ namespace DG.Tweening
         {
             if (t != null)
                 t.DoRestart(includeDelay, changeDelayTo);
-        }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.active)
-                return 0;
-            if (!includeLoops)
-                return t.duration;
-            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
         }
 
         public static bool IsActive(this Tween t) => t != null && t.active;

@@ -40,21 +40,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
-        {
-            if (t != null && t.active && !t.startupDone)
-                t.isRelative = isRelative;
-            return t;
-        }
-
-        /// <summary>Plays the tween from the given end value to the current one (the target jumps to it at once).</summary>
-        public static T From<T>(this T t, bool isRelative = false) where T : Tweener
-        {
-            if (t != null && t.active)
-                t.SetFrom(isRelative);
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active)

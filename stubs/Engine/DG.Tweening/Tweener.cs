@@ -7,9 +7,6 @@ namespace DG.Tweening
         {
         }
 
-        /// <summary>From(): the given end value becomes the start, the current value the end; the start is shown at once.</summary>
-        internal abstract void SetFrom(bool relative);
-
         /// <summary>Writes the value for an eased progress; incrementLoops is the number of Incremental loops done.</summary>
         internal abstract void ApplyEased(float eased, int incrementLoops);
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas: a UI canvas's camera, sorting and scale factor (stored; nothing is drawn).
+// Stand-in for UnityEngine.Canvas: a UI canvas's camera and sorting (stored; nothing is drawn).
 namespace UnityEngine
 {
     public sealed class Canvas : Behaviour
@@ -17,7 +17,5 @@ namespace UnityEngine
         }
 
         public string sortingLayerName { get; set; } = "Default";
-
-        public float scaleFactor { get; set; } = 1f;
     }
 }

@@ -4,18 +4,11 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         protected readonly EventSystem m_EventSystem;
-        private bool m_Used;
 
         public BaseEventData(EventSystem eventSystem)
         {
             m_EventSystem = eventSystem;
         }
-
-        public virtual bool used => m_Used;
-
-        public virtual void Use() => m_Used = true;
-
-        public virtual void Reset() => m_Used = false;
 
         public GameObject selectedObject
         {

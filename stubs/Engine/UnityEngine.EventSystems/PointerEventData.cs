@@ -32,7 +32,6 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
-        public bool dragging { get; set; }
         public InputButton button { get; set; }
 
         public GameObject pointerPress

@@ -5,8 +5,5 @@ namespace UnityEngine
     {
         /// <summary>Length in seconds; a stand-in loader may set it, otherwise 0.</summary>
         public float length { get; set; }
-        public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 2;
-        public int samples => (int)(length * frequency);
     }
 }

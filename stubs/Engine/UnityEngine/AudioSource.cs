@@ -14,9 +14,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
 
         /// <summary>Playing until the clip's length has passed in game time (for ever when looping).</summary>

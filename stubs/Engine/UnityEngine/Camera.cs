@@ -43,11 +43,6 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float depth { get; set; }
 
-        /// <summary>Stand-in helper: how many times Render was called.</summary>
-        public int RenderCount { get; private set; }
-
-        public void Render() => RenderCount++;
-
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
 }

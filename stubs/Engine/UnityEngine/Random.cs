@@ -14,7 +14,7 @@ namespace UnityEngine
             internal uint s3;
         }
 
-        // A fixed start seed keeps runs reproducible; the game may call InitState for another one.
+        // A fixed start seed keeps runs reproducible.
         static State current = Seeded(0x2545F491);
 
         public static State state
@@ -22,8 +22,6 @@ namespace UnityEngine
             get => current;
             set => current = value;
         }
-
-        public static void InitState(int seed) => current = Seeded(seed);
 
         static State Seeded(int seed)
         {

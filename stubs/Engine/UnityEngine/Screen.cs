@@ -1,21 +1,11 @@
 // Stand-in for UnityEngine.Screen: a 1080 x 1920 portrait screen whose safe area is the whole screen.
 namespace UnityEngine
 {
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-    }
-
     public static class Screen
     {
         public static int width { get; } = 1080;
         public static int height { get; } = 1920;
         public static Rect safeArea => new Rect(0f, 0f, width, height);
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Shader: an empty named shader; Find gives the same shader for the same name, PropertyToID a stable id.
+// Stand-in for UnityEngine.Shader: an empty named shader; Find gives the same shader for the same name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
 
         public static Shader Find(string name)
         {
@@ -17,16 +16,6 @@ namespace UnityEngine
                 shaders[name] = shader;
             }
             return shader;
-        }
-
-        public static int PropertyToID(string name)
-        {
-            if (!propertyIds.TryGetValue(name, out int id))
-            {
-                id = propertyIds.Count + 1;
-                propertyIds[name] = id;
-            }
-            return id;
         }
     }
 }

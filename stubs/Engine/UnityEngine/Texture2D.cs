@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture2D: a CPU-side pixel buffer; EncodeToPNG writes a real RGBA PNG and LoadImage reads PNG sizes (and pixels of plain 8-bit PNGs).
+// Stand-in for UnityEngine.Texture2D: a CPU-side pixel buffer; LoadImage reads PNG sizes (and pixels of plain 8-bit PNGs).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -56,40 +56,6 @@ namespace UnityEngine
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
         {
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            using var ms = new MemoryStream();
-            ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            var ihdr = new byte[13];
-            WriteBigEndian(ihdr, 0, (uint)width);
-            WriteBigEndian(ihdr, 4, (uint)height);
-            ihdr[8] = 8; // bit depth
-            ihdr[9] = 6; // RGBA
-            WriteChunk(ms, "IHDR", ihdr);
-            using (var raw = new MemoryStream())
-            {
-                using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-                {
-                    // PNG rows run top to bottom; Texture2D rows run bottom to top.
-                    for (int y = height - 1; y >= 0; y--)
-                    {
-                        z.WriteByte(0);
-                        for (int x = 0; x < width; x++)
-                        {
-                            var p = pixels[y * width + x];
-                            z.WriteByte(p.r);
-                            z.WriteByte(p.g);
-                            z.WriteByte(p.b);
-                            z.WriteByte(p.a);
-                        }
-                    }
-                }
-                WriteChunk(ms, "IDAT", raw.ToArray());
-            }
-            WriteChunk(ms, "IEND", Array.Empty<byte>());
-            return ms.ToArray();
         }
 
         /// <summary>Reads a PNG: its size always; its pixels when it is 8-bit RGB/RGBA, not interlaced.</summary>
@@ -167,39 +133,6 @@ namespace UnityEngine
             int p = a + b - c;
             int pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
             return pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-        }
-
-        static void WriteChunk(Stream s, string type, byte[] body)
-        {
-            var header = new byte[8];
-            WriteBigEndian(header, 0, (uint)body.Length);
-            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, header, 4);
-            s.Write(header);
-            s.Write(body);
-            uint crc = Crc32(header, 4, 4, 0xFFFFFFFFu);
-            crc = Crc32(body, 0, body.Length, crc) ^ 0xFFFFFFFFu;
-            var tail = new byte[4];
-            WriteBigEndian(tail, 0, crc);
-            s.Write(tail);
-        }
-
-        static uint Crc32(byte[] data, int offset, int count, uint crc)
-        {
-            for (int i = offset; i < offset + count; i++)
-            {
-                crc ^= data[i];
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
-            }
-            return crc;
-        }
-
-        static void WriteBigEndian(byte[] buffer, int offset, uint value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
         }
 
         static uint ReadBigEndian(byte[] buffer, int offset) =>

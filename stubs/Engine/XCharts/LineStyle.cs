@@ -10,7 +10,6 @@ namespace XCharts
         public bool show = true;
         public Color color;
         public float width = 2f;
-        public float opacity = 1f;
 
         internal LineStyle Clone() => (LineStyle)MemberwiseClone();
     }

@@ -14,7 +14,7 @@ namespace DG.Tweening.Core
         /// <summary>Optional: fixes the end value once the start is known (shortest rotation, path origin).</summary>
         public Func<T2, T2, T2> Prepare;
 
-        // Arithmetic for SetRelative and Incremental loops; null where the value has none.
+        // Arithmetic for Incremental loops; null where the value has none.
         public Func<T2, T2, T2> Add;
         public Func<T2, T2, T2> Subtract;
         public Func<T2, int, T2> Scale;

@@ -26,24 +26,9 @@ namespace DG.Tweening.Core
         internal override void Startup()
         {
             startValue = plugin.Capture(getter());
-            if (isRelative && plugin.Add != null)
-                endValue = plugin.Add(startValue, endValue);
             if (plugin.Prepare != null)
                 endValue = plugin.Prepare(startValue, endValue);
             changeValue = plugin.Subtract != null ? plugin.Subtract(endValue, startValue) : endValue;
-        }
-
-        internal override void SetFrom(bool relative)
-        {
-            if (startupDone)
-                return;
-            startupDone = true;
-            T2 current = plugin.Capture(getter());
-            T2 from = (relative || isRelative) && plugin.Add != null ? plugin.Add(current, endValue) : endValue;
-            startValue = from;
-            endValue = plugin.Prepare != null ? plugin.Prepare(from, current) : current;
-            changeValue = plugin.Subtract != null ? plugin.Subtract(endValue, startValue) : endValue;
-            ApplyEased(0f, 0);
         }
 
         internal override void ApplyEased(float eased, int incrementLoops)
