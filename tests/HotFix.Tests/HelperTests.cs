@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using HotFixPlayer;
+using SecondLife.API;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,6 +56,53 @@ namespace HotFix.Tests
             Assert.Equal("9999", 9999.MoneyFormat());
             Assert.Equal("1.59万", 15999.MoneyFormat());
             Assert.Equal("12.34亿", 1234567890L.MoneyFormat());
+        }
+
+        [Fact]
+        public void AStockChangeHasTwoDecimalsAndAPlusSignWhenItRises()
+        {
+            Assert.Equal("+1.50", CustomHelper.ConvertToStockNumFormat(1.5));
+            Assert.Equal("-0.25", CustomHelper.ConvertToStockNumFormat(-0.25));
+            Assert.Equal("0.00", CustomHelper.ConvertToStockNumFormat(0));
+        }
+
+        [Theory]
+        [InlineData(0, "零")]
+        [InlineData(7, "七")]
+        [InlineData(15, "十五")]
+        [InlineData(21, "二十一")]
+        [InlineData(110, "一百一十")]
+        [InlineData(1001, "一千零一")]
+        public void NumbersReadInChineseNumerals(int number, string chinese)
+        {
+            Assert.Equal(chinese, number.ArabToChinese());
+        }
+
+        [Fact]
+        public void GenderWordsNameTheGenderOrWithIsOppositeThePartners()
+        {
+            Assert.Equal("他", EnumGender.Male.GetThirdStr());
+            Assert.Equal("她", CustomHelper.GetThirdStr(EnumGender.Female, false));
+            Assert.Equal("她", EnumGender.Male.GetThirdStr(true));
+            Assert.Equal("女", CustomHelper.GetGenderStr(EnumGender.Female));
+        }
+
+        [Fact]
+        public void ADistanceIsInMetresAlongTheEarthLatitudeFirst()
+        {
+            Assert.Equal(111319.5, CustomHelper.GetDistance(0, 0, 0, 1), 1);
+            Assert.Equal(55659.2, CustomHelper.GetDistance(60, 0, 60, 1), 1);
+        }
+
+        [Fact]
+        public void RandomSpecificElementsAreDifferentOnesOfTheList()
+        {
+            var list = Enumerable.Range(0, 10).ToList();
+
+            var drawn = list.GetRandomSpecificNumElement(6);
+
+            Assert.Equal(6, drawn.Distinct().Count());
+            Assert.All(drawn, n => Assert.Contains(n, list));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeRegion;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Implement;
@@ -13,7 +14,8 @@ namespace SecondLife.Commands
     /// <summary>
     /// 新人生命令
     /// Starts a new world in the store and a new life in it: a newborn self player and the parents, named from the
-    /// name table and with rolled attributes; they become Life.CurrentLife and LifePlayer.SelfPlayer.
+    /// name table, with rolled attributes and living in a city drawn from the city table, where the self player is
+    /// born; they become Life.CurrentLife and LifePlayer.SelfPlayer.
     /// </summary>
     public class CommandCreateNewLife : ICommand
     {
@@ -23,6 +25,7 @@ namespace SecondLife.Commands
             var random = App.Make<IFixedRandom>();
             repository.CreateWorld();
             var names = DatabaseSet.GetDatabase<NameDatabase>();
+            var city = DatabaseSet.GetDatabase<CityDatabase>().GetRandomCity();
 
             var life = repository.CreateInstance<Life>();
             var father = repository.CreateInstance<LifePlayer>();
@@ -30,12 +33,12 @@ namespace SecondLife.Commands
             var self = repository.CreateInstance<LifePlayer>();
             string familyName = names.GetRandomLastName();
 
-            var fatherEvent = RollPlayer(random, father, EnumAppellation.Father, EnumGender.Male, familyName, names.GetRandomMaleName(), random.Range(22, 40, true));
+            var fatherEvent = RollPlayer(random, city, father, EnumAppellation.Father, EnumGender.Male, familyName, names.GetRandomMaleName(), random.Range(22, 40, true));
             fatherEvent.LoverID = mother.ID;
-            var motherEvent = RollPlayer(random, mother, EnumAppellation.Mother, EnumGender.Female, names.GetRandomLastName(), names.GetRandomFemaleName(), random.Range(20, 38, true));
+            var motherEvent = RollPlayer(random, city, mother, EnumAppellation.Mother, EnumGender.Female, names.GetRandomLastName(), names.GetRandomFemaleName(), random.Range(20, 38, true));
             motherEvent.LoverID = father.ID;
             var gender = random.Range(0, 2) == 0 ? EnumGender.Male : EnumGender.Female;
-            var selfEvent = RollPlayer(random, self, EnumAppellation.Self, gender, familyName,
+            var selfEvent = RollPlayer(random, city, self, EnumAppellation.Self, gender, familyName,
                 gender == EnumGender.Male ? names.GetRandomMaleName() : names.GetRandomFemaleName(), 0);
             selfEvent.Money = 0;
             selfEvent.FatherID = father.ID;
@@ -55,8 +58,8 @@ namespace SecondLife.Commands
             return new List<IEvent> { lifeEvent, fatherEvent, motherEvent, selfEvent };
         }
 
-        /// <summary>The creation event of a player with rolled attributes, cash and favorability.</summary>
-        private static EventPlayerInit RollPlayer(IFixedRandom random, LifePlayer player, EnumAppellation appellation, EnumGender gender,
+        /// <summary>The creation event of a player of the city with rolled attributes, cash and favorability.</summary>
+        private static EventPlayerInit RollPlayer(IFixedRandom random, LifeCityDefinition city, LifePlayer player, EnumAppellation appellation, EnumGender gender,
             string lastName, string firstName, int age)
         {
             var ev = WingjoyEventsFactory.CreateEvent<EventPlayerInit>(player.ID);
@@ -73,6 +76,8 @@ namespace SecondLife.Commands
             ev.Virtue = random.Range(40, 80, true);
             ev.Favorability = random.Range(60, 100, true);
             ev.Money = random.Range(10, 200, true) * 1000L;
+            ev.Region = city.Region;
+            ev.CityName = city.Name;
             return ev;
         }
     }

@@ -3,7 +3,12 @@ using System.Linq;
 using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Data.LifeCity;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeRegion;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
@@ -15,8 +20,8 @@ namespace SecondLife.Data
     /// <summary>
     /// 人生角色
     /// A person of the life, the self player or one of the people around them: name, gender, age, attributes,
-    /// money and family ties (kept as IDs, the players read from the repository). Kept by the repository and saved
-    /// with the world.
+    /// money, family ties (kept as IDs, the players read from the repository) and the places of their life (where
+    /// they live, were born and are registered). Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class LifePlayer : AggregateRoot
@@ -92,6 +97,29 @@ namespace SecondLife.Data
         [JsonProperty]
         public int LoverID { get; private set; }
 
+        /// <summary>Where the player lives.</summary>
+        [JsonProperty]
+        public AreaData CurrentArea { get; private set; }
+
+        /// <summary>Where the player's household is registered (户籍).</summary>
+        [JsonProperty]
+        public AreaData HukouArea { get; private set; }
+
+        [JsonProperty]
+        public AreaData BirthArea { get; private set; }
+
+        public string CurrentCityName => CurrentArea.CityName;
+
+        public EnumRegion CurrentRegion => CurrentArea.Region;
+
+        /// <summary>The city the player lives in, from the city table.</summary>
+        public LifeCityDefinition CurrentCityDefinition => DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(CurrentCityName);
+
+        public EnumCityLevel CurrentCityLevel => CurrentCityDefinition.Level;
+
+        /// <summary>他 or 她, as the player's gender.</summary>
+        public string GenderProxy => Gender.GetThirdStr();
+
         public EnumLifeStage LifeStage
         {
             get
@@ -122,6 +150,40 @@ namespace SecondLife.Data
         {
             var lover = Lover;
             return lover == null || lover.IsDead;
+        }
+
+        /// <summary>True when the other player lives in the same city of the same region.</summary>
+        public bool IsPlayerSameCurrentArea(LifePlayer other)
+        {
+            return CurrentArea.Region == other.CurrentArea.Region && CurrentArea.CityName == other.CurrentArea.CityName;
+        }
+
+        /// <summary>
+        /// The word for what this player is to the self player (父亲, 女儿, 妻子, 朋友 …). An appellation that
+        /// leaves the gender open takes the word of the player's gender (a Child is 儿子 or 女儿, a Spouse 丈夫 or
+        /// 妻子); a parent-in-law is named as the self player's gender calls them (岳父 or 公公).
+        /// </summary>
+        public string GetAppellationName()
+        {
+            return CoreMain.Loc.GS("[Appellation." + AppellationWord() + "]");
+        }
+
+        /// <summary>The appellation as a label of the player as they stand: the name, marked 已故 for the dead.</summary>
+        public string GetAppellationDescribe()
+        {
+            return IsDead ? string.Format(CoreMain.Loc.GS("[Appellation.DeadFormat]"), GetAppellationName()) : GetAppellationName();
+        }
+
+        /// <summary>The appellation followed by the full name (父亲王伟).</summary>
+        public string GetAppellationAndName()
+        {
+            return GetAppellationName() + FullName;
+        }
+
+        /// <summary>The full name with the appellation after it (王伟（父亲）).</summary>
+        public string GetNameAndAppellation()
+        {
+            return string.Format(CoreMain.Loc.GS("[Appellation.NameAndAppellationFormat]"), FullName, GetAppellationName());
         }
 
         /// <summary>The other players whose appellation is one of these.</summary>
@@ -160,6 +222,7 @@ namespace SecondLife.Data
             FatherID = ev.FatherID;
             MotherID = ev.MotherID;
             LoverID = ev.LoverID;
+            CurrentArea = HukouArea = BirthArea = new AreaData(ev.Region, ev.CityName);
         }
 
         /// <summary>The attribute of this name (Health, Mood, IQ, EQ, Looks, Virtue, Favorability …); null for none.</summary>
@@ -167,6 +230,81 @@ namespace SecondLife.Data
         {
             var property = typeof(LifePlayer).GetProperty(name);
             return property?.PropertyType == typeof(IntField) ? (IntField)property.GetValue(this) : null;
+        }
+
+        /// <summary>
+        /// The key word of the appellation's text: the gendered word for an appellation that leaves the gender open,
+        /// the English name for one that stands under several names or a Chinese one.
+        /// </summary>
+        private string AppellationWord()
+        {
+            bool male = Gender == EnumGender.Male;
+            switch (Appellation)
+            {
+                case EnumAppellation.Self:
+                    return "Self";
+                case EnumAppellation.Parent:
+                    return male ? "Father" : "Mother";
+                case EnumAppellation.JoinParent:
+                    return male ? "StepFather" : "StepMother";
+                case EnumAppellation.Husband:
+                case EnumAppellation.夫:
+                    return "Husband";
+                case EnumAppellation.Wife:
+                case EnumAppellation.妻:
+                    return "Wife";
+                case EnumAppellation.Spouse:
+                    return male ? "Husband" : "Wife";
+                case EnumAppellation.Boyfriend:
+                    return "Boyfriend";
+                case EnumAppellation.Girlfriend:
+                    return "Girlfriend";
+                case EnumAppellation.Lover:
+                case EnumAppellation.情侣:
+                    return male ? "Boyfriend" : "Girlfriend";
+                case EnumAppellation.Partner:
+                case EnumAppellation.伴侣:
+                    return "Partner";
+                case EnumAppellation.Child:
+                    return male ? "Son" : "Daughter";
+                case EnumAppellation.Boy:
+                case EnumAppellation.BabyBoy:
+                    return "Son";
+                case EnumAppellation.Girl:
+                case EnumAppellation.BabyGirl:
+                    return "Daughter";
+                case EnumAppellation.FatherInLaw:
+                    return SelfPlayer?.Gender == EnumGender.Female ? "HusbandFather" : "FatherInLaw";
+                case EnumAppellation.MotherInLaw:
+                    return SelfPlayer?.Gender == EnumGender.Female ? "HusbandMother" : "MotherInLaw";
+                case EnumAppellation.儿媳:
+                    return "DaughterInLaw";
+                case EnumAppellation.女婿:
+                    return "SonInLaw";
+                case EnumAppellation.孙媳:
+                    return "GrandsonWife";
+                case EnumAppellation.孙婿:
+                    return "GranddaughterHusband";
+                case EnumAppellation.曾孙媳:
+                    return "GreatGrandsonWife";
+                case EnumAppellation.曾孙婿:
+                    return "GreatGranddaughterHusband";
+                case EnumAppellation.同居者:
+                    return "Cohabitant";
+                case EnumAppellation.暧昧对象:
+                    return "Flirt";
+                case EnumAppellation.暗恋对象:
+                    return "Crush";
+                case EnumAppellation.单恋对象:
+                    return "OneSidedLove";
+                case EnumAppellation.未婚未育:
+                case EnumAppellation.未婚有育:
+                    return "BlindDate";
+                case EnumAppellation.调解师:
+                    return "Mediator";
+                default:
+                    return Appellation.ToString();
+            }
         }
 
         private static LifePlayer Find(int id)

@@ -1,11 +1,13 @@
 using SecondLife.API;
+using SecondLife.Data.LifeCity;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Evnets
 {
     /// <summary>
     /// 角色创建事件
-    /// A player came into the life with these name, appellation, age, attributes, cash and family ties.
+    /// A player came into the life with these name, appellation, age, attributes, cash and family ties, living in
+    /// this city of this region, where they were born and are registered.
     /// </summary>
     public class EventPlayerInit : IEvent
     {
@@ -42,5 +44,9 @@ namespace SecondLife.Evnets
         public int MotherID { get; set; }
 
         public int LoverID { get; set; }
+
+        public EnumRegion Region { get; set; }
+
+        public string CityName { get; set; }
     }
 }

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Text;
 using System.Threading;
 using CatLib;
 using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
+using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.UI;
@@ -14,6 +18,7 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
@@ -33,6 +38,14 @@ namespace SecondLife.Helper
         private const string TenThousandUnit = "万";
 
         private const string HundredMillionUnit = "亿";
+
+        private const string ChineseDigits = "零一二三四五六七八九";
+
+        /// <summary>The Chinese units of the ones, tens, hundreds and thousands.</summary>
+        private static readonly string[] s_ChineseUnits = { "", "十", "百", "千" };
+
+        /// <summary>The earth's radius in metres, as GetDistance takes it.</summary>
+        private const double EarthRadius = 6378137;
 
         /// <summary>The assets loaded for each owner, released together by ClearAssetsInPlace.</summary>
         private static readonly Dictionary<object, List<AsyncOperationHandle>> s_OwnedAssets =
@@ -83,6 +96,105 @@ namespace SecondLife.Helper
         public static int Round(this float value)
         {
             return (int)Math.Round(value, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>
+        /// A change of a stock or fund price or rate, with two decimals: a rise has a plus sign (+1.50), a fall its
+        /// minus sign (-0.25), no change neither (0.00).
+        /// </summary>
+        public static string ConvertToStockNumFormat(double num)
+        {
+            string text = num.ToString("0.00", CultureInfo.InvariantCulture);
+            return num > 0 ? "+" + text : text;
+        }
+
+        #endregion
+
+        #region Numbers
+
+        /// <summary>
+        /// 阿拉伯数字转中文
+        /// A number from 0 to 9999 in Chinese numerals, as counts and ordinals read (第三天, 共十二级): 0 is 零,
+        /// 10 to 19 begin with 十 alone (十五), zeros inside are one 零 (一千零一) and zeros at the end are not
+        /// read (一百一十).
+        /// </summary>
+        public static string ArabToChinese(this int number)
+        {
+            if (number == 0)
+            {
+                return ChineseDigits[0].ToString();
+            }
+            string digits = number.ToString(CultureInfo.InvariantCulture);
+            var text = new StringBuilder();
+            bool zeroBefore = false;
+            for (int i = 0; i < digits.Length; i++)
+            {
+                int digit = digits[i] - '0';
+                int unit = digits.Length - 1 - i;
+                if (digit == 0)
+                {
+                    zeroBefore = true;
+                    continue;
+                }
+                if (zeroBefore)
+                {
+                    text.Append(ChineseDigits[0]);
+                    zeroBefore = false;
+                }
+                if (digit != 1 || unit != 1 || i != 0)
+                {
+                    text.Append(ChineseDigits[digit]);
+                }
+                text.Append(s_ChineseUnits[unit]);
+            }
+            return text.ToString();
+        }
+
+        /// <summary>The letter of an answer option by its index: 0 is A, 1 is B, and so on.</summary>
+        public static string GetEnlishStrByIndex(int index)
+        {
+            return ((char)('A' + index)).ToString();
+        }
+
+        /// <summary>
+        /// The distance in metres between two places on the earth, given by latitude and longitude in degrees
+        /// (a city's LatitudeLongitudea x and y), along the earth's surface.
+        /// </summary>
+        public static double GetDistance(double lat1, double lng1, double lat2, double lng2)
+        {
+            double radLat1 = lat1 * Math.PI / 180;
+            double radLat2 = lat2 * Math.PI / 180;
+            double latDiff = radLat1 - radLat2;
+            double lngDiff = (lng1 - lng2) * Math.PI / 180;
+            double h = Math.Pow(Math.Sin(latDiff / 2), 2)
+                       + Math.Cos(radLat1) * Math.Cos(radLat2) * Math.Pow(Math.Sin(lngDiff / 2), 2);
+            return 2 * Math.Asin(Math.Sqrt(h)) * EarthRadius;
+        }
+
+        #endregion
+
+        #region Players
+
+        /// <summary>
+        /// The third-person word for the gender: 他 for a man, 她 for a woman; isOpposite gives the word for the other
+        /// gender, the partner of a couple (the wedding vow speaks to one of them about the other).
+        /// </summary>
+        public static string GetThirdStr(this EnumGender gender, bool isOpposite = false)
+        {
+            bool male = gender == EnumGender.Male;
+            return CoreMain.Loc.GS(male != isOpposite ? "[CustomHelper.He]" : "[CustomHelper.She]");
+        }
+
+        /// <summary>The word of the gender: 男 or 女 (性别：男, 小女孩).</summary>
+        public static string GetGenderStr(EnumGender gender)
+        {
+            return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
+        }
+
+        /// <summary>The first player of the life that matches, the dead ones too; null when none does.</summary>
+        public static LifePlayer FindPlayer(Func<LifePlayer, bool> match)
+        {
+            return ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().FirstOrDefault(match);
         }
 
         #endregion
@@ -231,6 +343,14 @@ namespace SecondLife.Helper
             return size;
         }
 
+        /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
+        public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
+        {
+            var handle = Addressables.LoadAssetAsync<Texture2D>(texture);
+            Own(owner, handle);
+            return await handle;
+        }
+
         /// <summary>Loads a prefab (to be instantiated by the caller).</summary>
         public static async UniTask<GameObject> LoadGameObject(AssetReference prefab)
         {
@@ -290,6 +410,28 @@ namespace SecondLife.Helper
         {
             int index = isBaseH ? Random.Range(0, list.Count) : (random ?? App.Make<IFixedRandom>()).Range(0, list.Count);
             return list[index];
+        }
+
+        /// <summary>
+        /// count different elements of the list, in the order drawn (all of them when it has fewer), drawn from
+        /// random (the world's fixed random when null); isBaseH draws them from the engine's own random instead.
+        /// </summary>
+        public static List<T> GetRandomSpecificNumElement<T>(this IList<T> list, int count, IFixedRandom random = null,
+            bool isBaseH = false)
+        {
+            if (!isBaseH)
+            {
+                random ??= App.Make<IFixedRandom>();
+            }
+            var left = new List<T>(list);
+            var drawn = new List<T>();
+            while (drawn.Count < count && left.Count > 0)
+            {
+                int index = isBaseH ? Random.Range(0, left.Count) : random.Range(0, left.Count);
+                drawn.Add(left[index]);
+                left.RemoveAt(index);
+            }
+            return drawn;
         }
 
         /// <summary>Shuffles the list in place with the engine's own random.</summary>

@@ -1,0 +1,21 @@
+using Newtonsoft.Json;
+using SecondLife.API;
+using SecondLife.Data.LifeCity;
+
+namespace SecondLife.Game.LifeRegion
+{
+    /// <summary>
+    /// 城市定义
+    /// A city of the city table: its name, the region it lies in and its level.
+    /// </summary>
+    public class LifeCityDefinition
+    {
+        public string Name;
+
+        public EnumRegion Region;
+
+        /// <summary>The level of the list the city stands in (CityDatabase).</summary>
+        [JsonIgnore]
+        public EnumCityLevel Level;
+    }
+}
