@@ -94,11 +94,6 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
             m_Receivers.Clear();
         }
 
-        protected static T Instantiate<T>(T original) where T : UnityEngine.Object
-        {
-            return UnityEngine.Object.Instantiate(original);
-        }
-
         protected static T Instantiate<T>(T original, Transform parent) where T : UnityEngine.Object
         {
             return UnityEngine.Object.Instantiate(original, parent);

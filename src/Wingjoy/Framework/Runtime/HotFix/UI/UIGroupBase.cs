@@ -157,11 +157,6 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
             CoreHotFix.UI.SendUIMessage(message, userData);
         }
 
-        protected static T Instantiate<T>(T original) where T : Object
-        {
-            return Object.Instantiate(original);
-        }
-
         protected static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return Object.Instantiate(original, parent);
