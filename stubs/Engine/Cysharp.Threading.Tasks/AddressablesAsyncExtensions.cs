@@ -11,17 +11,13 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask<T>.Awaiter GetAwaiter<T>(this AsyncOperationHandle<T> handle) => handle.ToUniTask().GetAwaiter();
 
-        // The handle is watched once a frame, so it counts as pending work until it is done; a failed handle throws its exception.
+        // The handle is watched once a frame, so it counts as pending work until it is done.
         public static UniTask ToUniTask(this AsyncOperationHandle handle, IProgress<float> progress = null,
             PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
             if (cancellationToken.IsCancellationRequested) return UniTask.FromCanceled(cancellationToken);
             var promise = new UniTaskPromise();
-            WhenDone(() => handle.IsDone, () => progress?.Report(handle.PercentComplete), () =>
-            {
-                if (handle.Status == AsyncOperationStatus.Failed) promise.TrySetException(Failure(handle.OperationException));
-                else promise.TrySetResult();
-            }, promise, cancellationToken);
+            WhenDone(() => handle.IsDone, () => progress?.Report(handle.PercentComplete), () => promise.TrySetResult(), promise, cancellationToken);
             return new UniTask(promise);
         }
 
@@ -30,15 +26,9 @@ namespace Cysharp.Threading.Tasks
         {
             if (cancellationToken.IsCancellationRequested) return UniTask.FromCanceled<T>(cancellationToken);
             var promise = new UniTaskPromise<T>();
-            WhenDone(() => handle.IsDone, () => progress?.Report(handle.PercentComplete), () =>
-            {
-                if (handle.Status == AsyncOperationStatus.Failed) promise.TrySetException(Failure(handle.OperationException));
-                else promise.TrySetResult(handle.Result);
-            }, promise, cancellationToken);
+            WhenDone(() => handle.IsDone, () => progress?.Report(handle.PercentComplete), () => promise.TrySetResult(handle.Result), promise, cancellationToken);
             return new UniTask<T>(promise);
         }
-
-        static Exception Failure(Exception e) => e ?? new Exception("The Addressables operation failed.");
 
         static void WhenDone(Func<bool> isDone, Action report, Action finish, UniTaskPromise promise, CancellationToken cancellationToken)
         {

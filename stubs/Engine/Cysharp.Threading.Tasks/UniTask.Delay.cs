@@ -56,16 +56,6 @@ namespace Cysharp.Threading.Tasks
             return Poll(() => true, cancellationToken, cancelImmediately);
         }
 
-        public static UniTask NextFrame(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
-        {
-            return DelayFrame(1, timing, cancellationToken, cancelImmediately);
-        }
-
-        public static UniTask NextFrame(CancellationToken cancellationToken, bool cancelImmediately = false)
-        {
-            return DelayFrame(1, PlayerLoopTiming.Update, cancellationToken, cancelImmediately);
-        }
-
         /// <summary>Completes at the end of this frame's work (the next scheduled pass).</summary>
         public static UniTask WaitForEndOfFrame(CancellationToken cancellationToken = default)
         {

@@ -1,5 +1,4 @@
-// Stand-in for Cysharp.Threading.Tasks.UniTask (factory part): tasks that are already completed, failed or canceled.
-using System;
+// Stand-in for Cysharp.Threading.Tasks.UniTask (factory part): tasks that are already completed or canceled.
 using System.Threading;
 
 namespace Cysharp.Threading.Tasks
@@ -9,20 +8,6 @@ namespace Cysharp.Threading.Tasks
         public static readonly UniTask CompletedTask = new UniTask();
 
         public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
-
-        public static UniTask FromException(Exception exception)
-        {
-            var p = new UniTaskPromise();
-            p.TrySetException(exception);
-            return new UniTask(p);
-        }
-
-        public static UniTask<T> FromException<T>(Exception exception)
-        {
-            var p = new UniTaskPromise<T>();
-            p.TrySetException(exception);
-            return new UniTask<T>(p);
-        }
 
         public static UniTask FromCanceled(CancellationToken cancellationToken = default)
         {

@@ -13,12 +13,5 @@ namespace Cysharp.Threading.Tasks
             if (predicate == null) throw new ArgumentNullException(nameof(predicate));
             return Poll(predicate, cancellationToken, cancelImmediately);
         }
-
-        public static UniTask WaitWhile(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update,
-            CancellationToken cancellationToken = default, bool cancelImmediately = false)
-        {
-            if (predicate == null) throw new ArgumentNullException(nameof(predicate));
-            return Poll(() => !predicate(), cancellationToken, cancelImmediately);
-        }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Cysharp.Threading.Tasks.UniTaskCompletionSource<T>: a UniTask<T> completed by hand; awaiting code resumes at once when it is set.
-using System;
 using System.Threading;
 
 namespace Cysharp.Threading.Tasks
@@ -13,7 +12,5 @@ namespace Cysharp.Threading.Tasks
         public bool TrySetResult(T result) => promise.TrySetResult(result);
 
         public bool TrySetCanceled(CancellationToken cancellationToken = default) => promise.TrySetCanceled(cancellationToken);
-
-        public bool TrySetException(Exception exception) => promise.TrySetException(exception);
     }
 }

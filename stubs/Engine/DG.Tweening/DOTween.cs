@@ -1,5 +1,4 @@
 // Stand-in for DG.Tweening.DOTween: makes tweens and sequences and controls the running ones by target or id.
-using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
@@ -53,19 +52,6 @@ namespace DG.Tweening
             foreach (var tween in Matching(targetOrId))
             {
                 tween.DoKill(complete);
-                n++;
-            }
-            return n;
-        }
-
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            int n = 0;
-            foreach (var tween in Matching(targetOrId))
-            {
-                if (tween.isComplete)
-                    continue;
-                tween.DoComplete(withCallbacks);
                 n++;
             }
             return n;

@@ -7,13 +7,6 @@ namespace DG.Tweening
 {
     public static class DOTweenModuleSprite
     {
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this SpriteRenderer target, Color endValue, float duration)
-        {
-            var t = DOTween.To(() => target.color, c => target.color = c, endValue, duration);
-            t.target = target;
-            return t;
-        }
-
         /// <summary>Fades the alpha of the colour only; the other channels stay as they are.</summary>
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
         {

@@ -16,13 +16,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
-        {
-            var t = DOTween.To(() => target.color, c => target.color = c, endValue, duration);
-            t.target = target;
-            return t;
-        }
-
         /// <summary>Fades the alpha of the colour only; the other channels stay as they are.</summary>
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
         {

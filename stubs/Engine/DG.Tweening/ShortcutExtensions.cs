@@ -49,13 +49,6 @@ namespace DG.Tweening
 
         // ---- Material ----
 
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Material target, Color endValue, float duration)
-        {
-            var t = DOTween.To(() => target.color, c => target.color = c, endValue, duration);
-            t.target = target;
-            return t;
-        }
-
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Material target, float endValue, float duration)
         {
             var t = DOTween.To(() => target.color, c => target.color = WithAlpha(target.color, c.a), new Color(0, 0, 0, endValue), duration);

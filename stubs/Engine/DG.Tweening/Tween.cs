@@ -15,7 +15,6 @@ namespace DG.Tweening
         public TweenCallback onComplete;
         public TweenCallback onKill;
 
-        internal float delay;
         internal float duration;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
@@ -28,11 +27,9 @@ namespace DG.Tweening
         internal bool isPlaying = true;
         internal bool isComplete;
         internal bool startupDone;
-        bool delayComplete;
-        float elapsedDelay;
         bool scheduled;
 
-        // Time since the start (delay excluded, loops included), the current loop and the time inside it.
+        // Time since the start (loops included), the current loop and the time inside it.
         internal float elapsed;
         internal int loopIndex;
         internal float position;
@@ -44,8 +41,8 @@ namespace DG.Tweening
             Schedule();
         }
 
-        /// <summary>Time this tween takes inside a sequence: its delay and all its loops.</summary>
-        internal float FullDuration => delay + duration * Math.Max(loops, 1);
+        /// <summary>Time this tween takes inside a sequence: all its loops.</summary>
+        internal float FullDuration => duration * Math.Max(loops, 1);
 
         internal float LoopedDuration => duration <= 0 ? 0 : loops < 0 ? float.PositiveInfinity : duration * loops;
 
@@ -101,15 +98,6 @@ namespace DG.Tweening
                 DoKill(false);
                 return false;
             }
-            if (!delayComplete)
-            {
-                elapsedDelay += dt;
-                if (elapsedDelay < delay - Epsilon)
-                    return true;
-                dt = Math.Max(0, elapsedDelay - delay);
-                elapsedDelay = delay;
-                delayComplete = true;
-            }
             MoveTo(elapsed + dt, true);
             return active && isPlaying && !isComplete;
         }
@@ -120,7 +108,7 @@ namespace DG.Tweening
             return target is UnityEngine.Object o && o == null;
         }
 
-        /// <summary>Moves to the time `to` (delay excluded), running the callbacks of the time passed.
+        /// <summary>Moves to the time `to`, running the callbacks of the time passed.
         /// callbacks: whether a sequence's inner callbacks and its nested tweens' callbacks run.</summary>
         internal void MoveTo(float to, bool callbacks)
         {
@@ -196,21 +184,20 @@ namespace DG.Tweening
         {
         }
 
-        /// <summary>Driven by a parent sequence: local is the time since this tween's slot began (delay included).</summary>
+        /// <summary>Driven by a parent sequence: local is the time since this tween's slot began.</summary>
         internal void GotoLocal(float local, bool callbacks)
         {
             if (!active)
                 return;
-            float inner = local - delay;
-            if (inner < 0)
+            if (local < 0)
             {
                 if (startupDone && (elapsed > 0 || isComplete))
                     MoveTo(0, callbacks);
                 return;
             }
-            if (isComplete && inner >= LoopedDuration)
+            if (isComplete && local >= LoopedDuration)
                 return;
-            MoveTo(inner, callbacks);
+            MoveTo(local, callbacks);
         }
 
         internal static void Fire(TweenCallback callback)
@@ -244,35 +231,10 @@ namespace DG.Tweening
             isPlaying = false;
         }
 
-        internal void DoRewind(bool includeDelay)
-        {
-            if (!active || IsNested)
-                return;
-            ResetToStart();
-            isPlaying = false;
-            if (includeDelay || !delayComplete)
-            {
-                delayComplete = false;
-                elapsedDelay = 0;
-            }
-        }
-
-        internal void DoRestart(bool includeDelay, float changeDelayTo)
-        {
-            if (!active || IsNested)
-                return;
-            if (changeDelayTo >= 0)
-                delay = changeDelayTo;
-            DoRewind(includeDelay);
-            isPlaying = true;
-            Schedule();
-        }
-
         internal void DoComplete(bool withCallbacks)
         {
             if (!active || IsNested || (loops < 0 && duration > 0))
                 return;
-            delayComplete = true;
             MoveTo(LoopedDuration, withCallbacks);
         }
 

@@ -1,11 +1,8 @@
 // Stand-in for DG.Tweening.TweenExtensions: control and query of a running tween (Kill, Complete, Pause, IsActive ...).
-
 namespace DG.Tweening
 {
     public static class TweenExtensions
     {
-        public static void Complete(this Tween t) => Complete(t, false);
-
         /// <summary>Sends the tween to its end (OnComplete runs); withCallbacks also runs a sequence's inner callbacks.</summary>
         public static void Complete(this Tween t, bool withCallbacks)
         {
@@ -31,12 +28,6 @@ namespace DG.Tweening
             if (t != null)
                 t.DoPlay();
             return t;
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1)
-        {
-            if (t != null)
-                t.DoRestart(includeDelay, changeDelayTo);
         }
 
         public static bool IsActive(this Tween t) => t != null && t.active;

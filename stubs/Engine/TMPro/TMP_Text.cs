@@ -146,15 +146,7 @@ namespace TMPro
             set => m_characterSpacing = value;
         }
 
-        public float preferredWidth => GetPreferredValues(m_text, float.PositiveInfinity, float.PositiveInfinity).x;
-
         public float preferredHeight => GetPreferredValues(m_text, WrapWidth(), float.PositiveInfinity).y;
-
-        public Vector2 GetPreferredValues() => GetPreferredValues(m_text, float.PositiveInfinity, float.PositiveInfinity);
-
-        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues(m_text, width, height);
-
-        public Vector2 GetPreferredValues(string text) => GetPreferredValues(text, float.PositiveInfinity, float.PositiveInfinity);
 
         /// <summary>
         /// An estimate of the laid-out size: wide (CJK) characters take one em, others half an em,

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.AddressableAssets.Addressables: loads and instantiates by key at once — prefabs are placeholder hierarchies, other assets empty named objects.
-using System;
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
@@ -16,7 +15,7 @@ namespace UnityEngine.AddressableAssets
         {
             string k = KeyOf(key);
             var asset = AssetStandIns.Load(typeof(TObject), k);
-            return new AsyncOperationHandle<TObject>(new AsyncOperationState(asset is TObject ? asset : null, k));
+            return new AsyncOperationHandle<TObject>(new AsyncOperationState(asset is TObject ? asset : null));
         }
 
         /// <summary>Instantiates the placeholder prefab of key under parent (local values kept unless instantiateInWorldSpace).</summary>
@@ -26,7 +25,7 @@ namespace UnityEngine.AddressableAssets
             var prefab = (GameObject)AssetStandIns.Load(typeof(GameObject), k);
             var instance = Object.Instantiate(prefab, parent, instantiateInWorldSpace);
             s_Instances.Add(instance);
-            return new AsyncOperationHandle<GameObject>(new AsyncOperationState(instance, k));
+            return new AsyncOperationHandle<GameObject>(new AsyncOperationState(instance));
         }
 
         public static void Release<TObject>(TObject obj)

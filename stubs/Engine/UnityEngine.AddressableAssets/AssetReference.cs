@@ -36,8 +36,6 @@ namespace UnityEngine.AddressableAssets
 
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
-        public bool IsValid() => m_Operation.IsValid();
-
         public bool IsDone => m_Operation.IsDone;
 
         public virtual Object Asset => m_Operation.IsValid() ? m_Operation.Result as Object : null;

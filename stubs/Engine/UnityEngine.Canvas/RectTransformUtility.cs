@@ -14,16 +14,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local))
-                return false;
-            var r = rect.rect;
-            return local.x >= r.x && local.x <= r.x + r.width && local.y >= r.y && local.y <= r.y + r.height;
-        }
-
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => new Vector2(worldPoint.x, worldPoint.y);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: keeps the selected UI object; the pointer is never over UI here.
+// Stand-in for UnityEngine.EventSystems.EventSystem: keeps the selected UI object and tells the old and the new one (OnDeselect, OnSelect).
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
@@ -65,11 +65,6 @@ namespace UnityEngine.EventSystems
                 m_SelectionGuard = false;
             }
         }
-
-        // There is no rendered UI under a real pointer here.
-        public bool IsPointerOverGameObject() => false;
-
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         protected override void OnEnable()
         {

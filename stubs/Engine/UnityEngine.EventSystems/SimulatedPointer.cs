@@ -15,16 +15,7 @@ namespace UnityEngine.EventSystems
             if (target == null || !target.activeInHierarchy)
                 return false;
             var eventSystem = EventSystem.current;
-            var data = new PointerEventData(eventSystem)
-            {
-                button = PointerEventData.InputButton.Left,
-                eligibleForClick = true,
-                clickCount = 1,
-                clickTime = Time.unscaledTime,
-                pointerCurrentRaycast = new RaycastResult { gameObject = target },
-            };
-            data.pressPosition = data.position;
-            data.pointerPressRaycast = data.pointerCurrentRaycast;
+            var data = new PointerEventData(eventSystem) { button = PointerEventData.InputButton.Left };
 
             // Enter: every object from target up to the root.
             var entered = new List<GameObject>();
@@ -33,8 +24,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
                 entered.Add(t.gameObject);
             }
-            data.pointerEnter = target;
-            data.hovered.AddRange(entered);
 
             // Press: a selection elsewhere is dropped first, as Unity does.
             var selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(target);
@@ -45,22 +34,17 @@ namespace UnityEngine.EventSystems
             if (pressed == null)
                 pressed = clickHandler;
             data.pointerPress = pressed;
-            data.rawPointerPress = target;
-            data.pointerClick = clickHandler;
-            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
-            if (data.pointerDrag != null)
-                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+            var dragHandler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            if (dragHandler != null)
+                ExecuteEvents.Execute(dragHandler, data, ExecuteEvents.initializePotentialDrag);
 
             // Release: up to the pressed object, click when it is also the click handler.
             bool clicked = false;
             if (data.pointerPress != null)
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+            if (data.pointerPress != null && data.pointerPress == clickHandler)
                 clicked = ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
-            data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
-            data.pointerDrag = null;
 
             // The finger lifts: exit from every object it entered.
             foreach (var go in entered)
@@ -68,8 +52,6 @@ namespace UnityEngine.EventSystems
                 if (go != null)
                     ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
             }
-            data.pointerEnter = null;
-            data.hovered.Clear();
             return clicked;
         }
     }

@@ -1,13 +1,7 @@
-// Stand-in for UnityEngine.Events.UnityAction: the listener delegates of UnityEvents (0 to 4 arguments).
+// Stand-in for UnityEngine.Events.UnityAction: the listener delegates of UnityEvents (0 or 1 argument).
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 }

@@ -9,12 +9,10 @@ namespace UnityEngine.Rendering
 
         public float priority { get; set; }
         public float weight { get; set; } = 1f;
-        public VolumeProfile sharedProfile { get; set; }
 
         /// <summary>
-        /// This volume's own profile, made on first read from sharedProfile's components. With no
-        /// shared profile (a Volume made on a placeholder), it starts as the game's global volume
-        /// does: with a DepthOfField effect.
+        /// This volume's own profile, made on first read. It starts as the game's global volume does:
+        /// with a DepthOfField effect.
         /// </summary>
         public VolumeProfile profile
         {
@@ -23,11 +21,8 @@ namespace UnityEngine.Rendering
                 if (m_InternalProfile == null)
                 {
                     m_InternalProfile = ScriptableObject.CreateInstance<VolumeProfile>();
-                    m_InternalProfile.name = (sharedProfile != null ? sharedProfile.name : "Profile") + " (Instance)";
-                    if (sharedProfile != null)
-                        m_InternalProfile.components.AddRange(sharedProfile.components);
-                    else
-                        m_InternalProfile.Add<DepthOfField>();
+                    m_InternalProfile.name = "Profile (Instance)";
+                    m_InternalProfile.Add<DepthOfField>();
                 }
                 return m_InternalProfile;
             }

@@ -8,8 +8,6 @@ namespace UnityEngine.Rendering
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
-        public bool isDirty { get; set; }
-
         public T Add<T>(bool overrides = false) where T : VolumeComponent
         {
             if (Has<T>())
@@ -17,7 +15,6 @@ namespace UnityEngine.Rendering
             var component = ScriptableObject.CreateInstance<T>();
             component.name = typeof(T).Name;
             components.Add(component);
-            isDirty = true;
             return component;
         }
 
@@ -26,7 +23,6 @@ namespace UnityEngine.Rendering
         public void Remove<T>() where T : VolumeComponent
         {
             components.RemoveAll(c => c is T);
-            isDirty = true;
         }
     }
 }

@@ -1,13 +1,9 @@
-// Stand-in for UnityEngine.UI.GraphicRaycaster: finds the graphics under the pointer; nothing is rendered, so it finds none.
-using System.Collections.Generic;
+// Stand-in for UnityEngine.UI.GraphicRaycaster: the component that finds the graphics under the pointer; nothing is rendered, so it has nothing to find.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class GraphicRaycaster : BaseRaycaster
     {
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-        {
-        }
     }
 }

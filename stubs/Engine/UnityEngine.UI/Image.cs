@@ -64,21 +64,13 @@ namespace UnityEngine.UI
         public Sprite sprite
         {
             get => m_Sprite;
-            set
-            {
-                m_Sprite = value;
-                SetAllDirty();
-            }
+            set => m_Sprite = value;
         }
 
         public Sprite overrideSprite
         {
             get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite;
-            set
-            {
-                m_OverrideSprite = value;
-                SetAllDirty();
-            }
+            set => m_OverrideSprite = value;
         }
 
         public Type type

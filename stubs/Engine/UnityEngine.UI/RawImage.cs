@@ -9,11 +9,7 @@ namespace UnityEngine.UI
         public Texture texture
         {
             get => m_Texture;
-            set
-            {
-                m_Texture = value;
-                SetVerticesDirty();
-            }
+            set => m_Texture = value;
         }
 
         public Rect uvRect

@@ -19,10 +19,6 @@ namespace UnityEngine.UI
         private Graphic m_TargetGraphic;
         private bool m_Interactable = true;
 
-        protected bool isPointerInside { get; set; }
-        protected bool isPointerDown { get; set; }
-        protected bool hasSelection { get; set; }
-
         public Navigation navigation
         {
             get => m_Navigation;
@@ -102,30 +98,27 @@ namespace UnityEngine.UI
                 return;
             if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
+        // Nothing is drawn, so the pointer and selection states change no tint.
         public virtual void OnPointerUp(PointerEventData eventData)
         {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-                return;
-            isPointerDown = false;
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
-
-        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
-
-        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
-
-        protected override void OnDisable()
+        public virtual void OnPointerEnter(PointerEventData eventData)
         {
-            isPointerInside = false;
-            isPointerDown = false;
-            hasSelection = false;
-            base.OnDisable();
+        }
+
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+        }
+
+        public virtual void OnDeselect(BaseEventData eventData)
+        {
         }
     }
 }

@@ -17,12 +17,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get => m_Text;
-            set
-            {
-                m_Text = value ?? string.Empty;
-                SetVerticesDirty();
-                SetLayoutDirty();
-            }
+            set => m_Text = value ?? string.Empty;
         }
 
         public Font font

@@ -12,9 +12,6 @@ namespace UnityEngine.UI
         {
         }
 
-        // The checkmark: shown (alpha 1) when on, hidden (alpha 0) when off.
-        public Graphic graphic;
-
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         private ToggleGroup m_Group;
@@ -43,19 +40,12 @@ namespace UnityEngine.UI
             base.OnEnable();
             SetToggleGroup(m_Group, false);
             AdoptPlaceholderGroup(false);
-            PlayEffect();
         }
 
         protected override void OnDisable()
         {
             SetToggleGroup(null, false);
             base.OnDisable();
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            PlayEffect();
         }
 
         private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
@@ -111,15 +101,8 @@ namespace UnityEngine.UI
                     m_Group.NotifyToggleOn(this, sendCallback);
                 }
             }
-            PlayEffect();
             if (sendCallback)
                 onValueChanged.Invoke(m_IsOn);
-        }
-
-        private void PlayEffect()
-        {
-            if (graphic != null)
-                graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, 0f, true);
         }
 
         private void InternalToggle()

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public class AudioSource : Behaviour
     {
-        /// <summary>Stand-in helper: the names of all clips played by any source (Play and PlayOneShot), in order.</summary>
+        /// <summary>Stand-in helper: the names of all clips played by any source, in order.</summary>
         public static readonly List<string> PlayedClips = new List<string>();
 
         float startedAt;
@@ -13,12 +13,11 @@ namespace UnityEngine
         bool paused;
 
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
 
-        /// <summary>Playing until the clip's length has passed in game time (for ever when looping).</summary>
-        public bool isPlaying => playing && !paused && clip != null && (loop || Time.time - startedAt < clip.length);
+        /// <summary>Clips have no length here (nothing is loaded), so only a looping source stays playing.</summary>
+        public bool isPlaying => playing && !paused && clip != null && loop;
 
         public float time
         {
@@ -36,13 +35,6 @@ namespace UnityEngine
         }
 
         public void Play(ulong delay) => Play();
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip != null) PlayedClips.Add(clip.name);
-        }
 
         public void Stop()
         {

@@ -3,6 +3,5 @@ namespace UnityEngine
 {
     public class Avatar : Object
     {
-        public bool isValid => true;
     }
 }

@@ -6,8 +6,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         /// <summary>
-        /// The first active and enabled camera that stands as the main camera: one with isMainCamera
-        /// set (the stand-in for the MainCamera tag) or on a GameObject named "Main Camera"; else null.
+        /// The first active and enabled camera that stands as the main camera (the stand-in for the
+        /// MainCamera tag): one on a GameObject named "Main Camera"; else null.
         /// </summary>
         public static Camera main
         {
@@ -15,7 +15,7 @@ namespace UnityEngine
             {
                 foreach (var cam in allCameras)
                 {
-                    if (cam.isMainCamera || cam.gameObject.name == "Main Camera")
+                    if (cam.gameObject.name == "Main Camera")
                         return cam;
                 }
                 return null;
@@ -35,9 +35,6 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-
-        /// <summary>Stand-in for the MainCamera tag.</summary>
-        public bool isMainCamera { get; set; }
 
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);

@@ -15,24 +15,19 @@ namespace UnityEngine
         {
         }
 
+        // The shader is not kept: nothing is drawn.
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
-            renderQueue = source.renderQueue;
             foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
             foreach (var kv in source.ints) ints[kv.Key] = kv.Value;
             foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
             foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
         }
-
-        public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
 
         public Color color
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: emits nothing; tracks its own playing/paused/stopped state (not its children's) and its main module settings.
+// Stand-in for UnityEngine.ParticleSystem: emits nothing; tracks whether it is playing (not its children) and its main module settings.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -64,7 +64,6 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
         public float time { get; set; }
 
         public void Play() => Play(true);
@@ -72,7 +71,6 @@ namespace UnityEngine
         public void Play(bool withChildren)
         {
             isPlaying = true;
-            isPaused = false;
         }
 
         public void Stop() => Stop(true);
@@ -80,18 +78,13 @@ namespace UnityEngine
         public void Stop(bool withChildren)
         {
             isPlaying = false;
-            isPaused = false;
         }
 
         public void Pause() => Pause(true);
 
         public void Pause(bool withChildren)
         {
-            if (isPlaying)
-            {
-                isPlaying = false;
-                isPaused = true;
-            }
+            isPlaying = false;
         }
 
         public void Clear() => Clear(true);
@@ -100,12 +93,11 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Moves the system's time to t (from 0 when restart) and leaves it paused, as Unity does.</summary>
+        /// <summary>Moves the system's time to t (from 0 when restart) and leaves it not playing (paused), as Unity does.</summary>
         public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
         {
             time = restart ? t : time + t;
             isPlaying = false;
-            isPaused = true;
         }
     }
 }

@@ -82,29 +82,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)(Math.Acos(dot) * 2.0 * Mathf.Rad2Deg);
-        }
-
-        public Quaternion normalized
-        {
-            get
-            {
-                float m = (float)Math.Sqrt(Dot(this, this));
-                return m < float.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m);
-            }
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b) =>
             new Quaternion(
                 a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

@@ -22,8 +22,6 @@ namespace UnityEngine
         public int right { get; set; }
         public int top { get; set; }
         public int bottom { get; set; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
 
         public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RenderTexture: a render target that only keeps its size; temporaries are counted so leaks show.
+// Stand-in for UnityEngine.RenderTexture: a render target that only keeps its size and descriptor; temporaries are plain new ones.
 namespace UnityEngine
 {
     public class RenderTexture : Texture
@@ -22,14 +22,9 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        /// <summary>Stand-in helper: temporaries handed out by GetTemporary and not yet released.</summary>
-        public static int TemporaryCount { get; private set; }
-
         public int depth { get; set; }
         public bool sRGB => descriptor.sRGB;
         public RenderTextureDescriptor descriptor { get; set; }
-
-        bool temporary;
 
         public bool Create() => true;
 
@@ -44,15 +39,11 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(RenderTextureDescriptor desc)
         {
-            TemporaryCount++;
-            return new RenderTexture(desc) { name = "TempBuffer", temporary = true };
+            return new RenderTexture(desc) { name = "TempBuffer" };
         }
 
         public static void ReleaseTemporary(RenderTexture temp)
         {
-            if (temp == null || !temp.temporary) return;
-            temp.temporary = false;
-            TemporaryCount--;
         }
     }
 }

@@ -13,21 +13,13 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            graphicsFormat = colorFormat;
             this.depthBufferBits = depthBufferBits;
-            msaaSamples = 1;
-            volumeDepth = 1;
-            useMipMap = false;
             sRGB = colorFormat == GraphicsFormat.R8G8B8A8_SRGB;
         }
 
         public int width { get; set; }
         public int height { get; set; }
         public int depthBufferBits { get; set; }
-        public GraphicsFormat graphicsFormat { get; set; }
-        public int msaaSamples { get; set; }
-        public int volumeDepth { get; set; }
-        public bool useMipMap { get; set; }
         public bool sRGB { get; set; }
     }
 }

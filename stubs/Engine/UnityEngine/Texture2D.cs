@@ -50,14 +50,6 @@ namespace UnityEngine
             pixels = new Color32[base.width * base.height];
         }
 
-        public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
-        {
-        }
-
         /// <summary>Reads a PNG: its size always; its pixels when it is 8-bit RGB/RGBA, not interlaced.</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
 

@@ -29,12 +29,6 @@ namespace XCharts
             return m_Series.GetSerie(serieName)?.AddYData(data, dataName);
         }
 
-        /// <summary>Empties every serie's data, keeping the series.</summary>
-        public virtual void ClearData()
-        {
-            m_Series.ClearData();
-        }
-
         /// <summary>Removes all series and their data.</summary>
         public virtual void RemoveData()
         {

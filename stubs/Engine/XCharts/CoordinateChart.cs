@@ -16,13 +16,6 @@ namespace XCharts
                 m_XAxis0.AddData(category);
         }
 
-        public override void ClearData()
-        {
-            base.ClearData();
-            m_XAxis0.ClearData();
-            m_YAxis0.ClearData();
-        }
-
         /// <summary>Removes all series and the axes' category data.</summary>
         public override void RemoveData()
         {

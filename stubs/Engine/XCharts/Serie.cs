@@ -26,11 +26,6 @@ namespace XCharts
             return serieData;
         }
 
-        public void ClearData()
-        {
-            data.Clear();
-        }
-
         internal Serie Clone()
         {
             var copy = (Serie)MemberwiseClone();

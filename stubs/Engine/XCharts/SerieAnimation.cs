@@ -7,17 +7,15 @@ namespace XCharts
     [Serializable]
     public class SerieAnimation
     {
-        public bool enable = true;
-        // Milliseconds, as in XCharts.
-        public float fadeInDuration = 1000f;
-        public float fadeInDelay;
-        public Action fadeInFinishCallback;
-        public Action fadeOutFinishCallback;
+        // XCharts' default fade-in: no delay, 1000 ms.
+        const float FadeInSeconds = 1f;
 
-        /// <summary>Starts the fade-in of serie on chart: after its delay and duration in game time, the callback runs, unless the serie was removed or the chart destroyed.</summary>
+        public Action fadeInFinishCallback;
+
+        /// <summary>Starts the fade-in of serie on chart: after its duration in game time, the callback runs, unless the serie was removed or the chart destroyed.</summary>
         internal void FadeIn(BaseChart chart, Serie serie)
         {
-            float end = Time.time + (enable ? (fadeInDelay + fadeInDuration) / 1000f : 0f);
+            float end = Time.time + FadeInSeconds;
             EngineLoop.Schedule(() =>
             {
                 if (chart == null || !chart.series.list.Contains(serie))
@@ -33,7 +31,6 @@ namespace XCharts
         {
             var copy = (SerieAnimation)MemberwiseClone();
             copy.fadeInFinishCallback = null;
-            copy.fadeOutFinishCallback = null;
             return copy;
         }
     }

@@ -34,12 +34,6 @@ namespace XCharts
             m_Series.Clear();
         }
 
-        public void ClearData()
-        {
-            foreach (Serie serie in m_Series)
-                serie.ClearData();
-        }
-
         public object CloneForInstantiate()
         {
             var copy = new Series();

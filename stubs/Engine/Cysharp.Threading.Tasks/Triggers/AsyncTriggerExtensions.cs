@@ -7,8 +7,6 @@ namespace Cysharp.Threading.Tasks.Triggers
     {
         public static AsyncDestroyTrigger GetAsyncDestroyTrigger(this GameObject gameObject) => GetOrAdd<AsyncDestroyTrigger>(gameObject);
 
-        public static AsyncDestroyTrigger GetAsyncDestroyTrigger(this Component component) => GetOrAdd<AsyncDestroyTrigger>(component.gameObject);
-
         public static AsyncBeginDragTrigger GetAsyncBeginDragTrigger(this Component component) => GetOrAdd<AsyncBeginDragTrigger>(component.gameObject);
 
         public static AsyncDragTrigger GetAsyncDragTrigger(this Component component) => GetOrAdd<AsyncDragTrigger>(component.gameObject);

@@ -17,15 +17,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone => m_State != null;
 
-        public AsyncOperationStatus Status => m_State?.Status ?? AsyncOperationStatus.None;
+        public AsyncOperationStatus Status => m_State != null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.None;
 
         public float PercentComplete => IsDone ? 1f : 0f;
-
-        public Exception OperationException => m_State?.Exception;
-
-        public string DebugName => m_State?.DebugName ?? "InvalidHandle";
-
-        public bool IsValid() => m_State != null && m_State.Valid;
 
         /// <summary>The operation is already complete, so a handler runs at once.</summary>
         public event Action<AsyncOperationHandle<TObject>> Completed

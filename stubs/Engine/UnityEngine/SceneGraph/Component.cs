@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 
         public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
@@ -35,21 +33,5 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_GameObject.GetComponentsInChildren(includeInactive, results);
-
-        public void GetComponentsInChildren<T>(List<T> results) => m_GameObject.GetComponentsInChildren(false, results);
-
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
-
-        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool m_Placeholder;
         // Root of a loaded prefab asset: not in the scene, so no lifecycle runs and Find does not see it.
         internal bool m_IsAsset;
-        internal bool m_DontDestroyOnLoad;
 
         public GameObject() : this("New Game Object")
         {
@@ -62,14 +61,13 @@ namespace UnityEngine
 
         /// <summary>
         /// For a fresh start (stand-in engine helper, not Unity API): destroys every object of the scene at once
-        /// (OnDisable/OnDestroy run), drops pending destroys, forgets the loaded stand-in assets and resets SceneManager.
+        /// (OnDisable/OnDestroy run), drops pending destroys and forgets the loaded stand-in assets.
         /// Call EngineLoop.Reset() as well to drop scheduled frame work.
         /// </summary>
         public static void ResetScene()
         {
             SceneRuntime.DestroyAll();
             AssetStandIns.Clear();
-            SceneManagement.SceneManager.Reset();
             AddressableAssets.Addressables.Reset();
         }
 
@@ -165,12 +163,6 @@ namespace UnityEngine
             return found;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         internal Component FindComponent(Type type)
         {
             foreach (var c in m_Components)
@@ -240,71 +232,6 @@ namespace UnityEngine
                     return c;
             }
             return null;
-        }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            CollectInChildren(this, includeInactive, list);
-            return list.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(this, includeInactive, results);
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-
-        static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !go.activeInHierarchy)
-                return;
-            foreach (var c in go.m_Components)
-            {
-                if (c is T t && !c.m_Destroyed)
-                    list.Add(t);
-            }
-            foreach (var child in go.m_Transform.m_Children.ToArray())
-                CollectInChildren(child.m_GameObject, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-            {
-                var go = t.m_GameObject;
-                if (!includeInactive && !go.activeInHierarchy)
-                    continue;
-                var c = go.FindComponent(typeof(T));
-                if (!ReferenceEquals(c, null))
-                    return (T)(object)c;
-            }
-            return default;
-        }
-
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (var t = m_Transform; !ReferenceEquals(t, null); t = t.m_Parent)
-            {
-                var go = t.m_GameObject;
-                if (!includeInactive && !go.activeInHierarchy)
-                    continue;
-                foreach (var c in go.m_Components)
-                {
-                    if (c is T x && !c.m_Destroyed)
-                        list.Add(x);
-                }
-            }
-            return list.ToArray();
         }
 
         // ---- Find ----

@@ -63,11 +63,9 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => SceneRuntime.DestroyNow(obj);
 
+        // There is one scene and no scene load here, so nothing has to be kept through one.
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (!ReferenceEquals(go, null))
-                go.transform.root.gameObject.m_DontDestroyOnLoad = true;
         }
 
         // ---- Find ----
@@ -88,8 +86,6 @@ namespace UnityEngine
                 list.Add((T)o);
             return list.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(SceneRuntime.FindObjects(type)).ToArray();
 
         // ---- fake null ----
 

@@ -260,8 +260,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 forward => rotation * new Vector3(0f, 0f, 1f);
-
         public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
 
         public Vector3 up => rotation * new Vector3(0f, 1f, 0f);
