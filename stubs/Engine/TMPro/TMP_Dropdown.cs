@@ -77,9 +77,7 @@ namespace TMPro
 
         [SerializeField] private RectTransform m_Template;
         [SerializeField] private TMP_Text m_CaptionText;
-        [SerializeField] private Image m_CaptionImage;
         [SerializeField] private Graphic m_Placeholder;
-        [SerializeField] private TMP_Text m_ItemText;
         [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
@@ -92,26 +90,6 @@ namespace TMPro
             set => m_Template = value;
         }
 
-        public TMP_Text captionText
-        {
-            get => m_CaptionText;
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image captionImage
-        {
-            get => m_CaptionImage;
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
         public Graphic placeholder
         {
             get => m_Placeholder;
@@ -120,12 +98,6 @@ namespace TMPro
                 m_Placeholder = value;
                 RefreshShownValue();
             }
-        }
-
-        public TMP_Text itemText
-        {
-            get => m_ItemText;
-            set => m_ItemText = value;
         }
 
         public Image itemImage
@@ -190,11 +162,6 @@ namespace TMPro
             OptionData data = m_Value >= 0 && options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
             if (m_CaptionText != null)
                 m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
-            if (m_CaptionImage != null)
-            {
-                m_CaptionImage.sprite = data?.image;
-                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
-            }
             if (m_Placeholder != null)
                 m_Placeholder.enabled = options.Count == 0 || m_Value == -1;
         }

@@ -1,5 +1,5 @@
 // Stand-in for TMPro.TMP_InputField: a single-line Selectable that holds the typed text (only an integer for IntegerNumber,
-// cut to characterLimit), shows it in its text component and fires onValueChanged and onEndEdit.
+// cut to characterLimit), shows its placeholder while empty and fires onValueChanged and onEndEdit.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -25,7 +25,6 @@ namespace TMPro
         {
         }
 
-        [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private int m_CharacterLimit;
@@ -43,16 +42,6 @@ namespace TMPro
         public void SetTextWithoutNotify(string input)
         {
             SetText(input, false);
-        }
-
-        public TMP_Text textComponent
-        {
-            get => m_TextComponent;
-            set
-            {
-                m_TextComponent = value;
-                UpdateLabel();
-            }
         }
 
         public Graphic placeholder
@@ -147,11 +136,9 @@ namespace TMPro
             UpdateLabel();
         }
 
-        // Shows the text in the text component, and the placeholder when empty.
+        // Shows the placeholder when the text is empty.
         protected void UpdateLabel()
         {
-            if (m_TextComponent != null)
-                m_TextComponent.text = m_Text;
             if (m_Placeholder != null)
                 m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }

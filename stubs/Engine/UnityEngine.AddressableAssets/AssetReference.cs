@@ -12,7 +12,6 @@ namespace UnityEngine.AddressableAssets
     public class AssetReference
     {
         string m_AssetGUID = "";
-        string m_SubObjectName;
         AsyncOperationHandle m_Operation;
 
         public AssetReference()
@@ -24,21 +23,13 @@ namespace UnityEngine.AddressableAssets
             m_AssetGUID = guid ?? "";
         }
 
-        public virtual object RuntimeKey => string.IsNullOrEmpty(m_SubObjectName) ? m_AssetGUID : m_AssetGUID + "[" + m_SubObjectName + "]";
+        public virtual object RuntimeKey => m_AssetGUID;
 
         public virtual string AssetGUID => m_AssetGUID;
-
-        public virtual string SubObjectName
-        {
-            get => m_SubObjectName;
-            set => m_SubObjectName = value;
-        }
 
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
         public bool IsDone => m_Operation.IsDone;
-
-        public virtual Object Asset => m_Operation.IsValid() ? m_Operation.Result as Object : null;
 
         public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
         {

@@ -6,7 +6,6 @@ namespace UnityEngine.EventSystems
         private static EventSystem s_Current;
 
         private GameObject m_CurrentSelected;
-        private GameObject m_FirstSelected;
         private bool m_SelectionGuard;
 
         // The game's scene always has one; when none exists yet, one is made on first use.
@@ -28,12 +27,6 @@ namespace UnityEngine.EventSystems
 
         // The current EventSystem if there is one, without making one.
         internal static EventSystem existing => s_Current == null ? null : s_Current;
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
-        }
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 

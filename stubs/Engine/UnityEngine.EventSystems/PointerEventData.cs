@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.PointerEventData: where the pointer (finger) is and what it pressed.
+// Stand-in for UnityEngine.EventSystems.PointerEventData: where the pointer (finger) is and which button it uses.
 namespace UnityEngine.EventSystems
 {
     public class PointerEventData : BaseEventData
@@ -16,6 +16,5 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 }

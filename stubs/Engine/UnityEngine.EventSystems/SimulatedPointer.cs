@@ -33,18 +33,16 @@ namespace UnityEngine.EventSystems
             var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             if (pressed == null)
                 pressed = clickHandler;
-            data.pointerPress = pressed;
             var dragHandler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
             if (dragHandler != null)
                 ExecuteEvents.Execute(dragHandler, data, ExecuteEvents.initializePotentialDrag);
 
             // Release: up to the pressed object, click when it is also the click handler.
             bool clicked = false;
-            if (data.pointerPress != null)
-                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            if (data.pointerPress != null && data.pointerPress == clickHandler)
-                clicked = ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
-            data.pointerPress = null;
+            if (pressed != null)
+                ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
+            if (pressed != null && pressed == clickHandler)
+                clicked = ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerClickHandler);
 
             // The finger lifts: exit from every object it entered.
             foreach (var go in entered)

@@ -8,8 +8,6 @@ namespace UnityEngine.Rendering
         VolumeProfile m_InternalProfile;
 
         public float priority { get; set; }
-        public float weight { get; set; } = 1f;
-
         /// <summary>
         /// This volume's own profile, made on first read. It starts as the game's global volume does:
         /// with a DepthOfField effect.

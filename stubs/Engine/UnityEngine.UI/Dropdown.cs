@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Dropdown: a list of options and the chosen index; onValueChanged fires on change, the caption shows the choice.
+// Stand-in for UnityEngine.UI.Dropdown: a list of options and the chosen index; onValueChanged fires on change.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -73,42 +73,14 @@ namespace UnityEngine.UI
         {
         }
 
-        private Text m_CaptionText;
         private int m_Value;
         private OptionDataList m_Options = new OptionDataList();
         private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        private bool m_LookedForCaption;
-
-        // A prefab's dropdown shows its choice in the child "Label"; inside a placeholder Find makes it, in
-        // objects made in code it is only found if there.
-        public Text captionText
-        {
-            get
-            {
-                if (m_CaptionText == null && !m_LookedForCaption)
-                {
-                    m_LookedForCaption = true;
-                    var label = transform.Find("Label");
-                    m_CaptionText = label != null ? label.GetComponent<Text>() : null;
-                    RefreshShownValue();
-                }
-                return m_CaptionText;
-            }
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
 
         public List<OptionData> options
         {
             get => m_Options.options;
-            set
-            {
-                m_Options.options = value;
-                RefreshShownValue();
-            }
+            set => m_Options.options = value;
         }
 
         public DropdownEvent onValueChanged
@@ -131,49 +103,28 @@ namespace UnityEngine.UI
             if (input == m_Value || options.Count == 0)
                 return;
             m_Value = Math.Clamp(input, 0, options.Count - 1);
-            RefreshShownValue();
             if (sendCallback)
                 m_OnValueChanged.Invoke(m_Value);
         }
 
-        protected override void Awake()
-        {
-            base.Awake();
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
-        {
-            var data = options.Count > 0 && m_Value >= 0 && m_Value < options.Count ? options[m_Value] : null;
-            if (m_CaptionText != null)
-                m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
-            RefreshShownValue();
-        }
+        public void AddOptions(List<OptionData> options) => this.options.AddRange(options);
 
         public void AddOptions(List<string> options)
         {
             foreach (var text in options)
                 this.options.Add(new OptionData(text));
-            RefreshShownValue();
         }
 
         public void AddOptions(List<Sprite> options)
         {
             foreach (var image in options)
                 this.options.Add(new OptionData(image));
-            RefreshShownValue();
         }
 
         public void ClearOptions()
         {
             options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
         // The list can't be drawn: Show and Hide do nothing; the player sets value to choose.

@@ -53,13 +53,9 @@ namespace UnityEngine.UI
         private Sprite m_Sprite;
         private Sprite m_OverrideSprite;
         private Type m_Type = Type.Simple;
-        private bool m_PreserveAspect;
-        private bool m_FillCenter = true;
         private FillMethod m_FillMethod = FillMethod.Radial360;
         private float m_FillAmount = 1f;
-        private bool m_FillClockwise = true;
         private int m_FillOrigin;
-        private float m_AlphaHitTestMinimumThreshold;
 
         public Sprite sprite
         {
@@ -77,18 +73,6 @@ namespace UnityEngine.UI
         {
             get => m_Type;
             set => m_Type = value;
-        }
-
-        public bool preserveAspect
-        {
-            get => m_PreserveAspect;
-            set => m_PreserveAspect = value;
-        }
-
-        public bool fillCenter
-        {
-            get => m_FillCenter;
-            set => m_FillCenter = value;
         }
 
         public FillMethod fillMethod
@@ -109,22 +93,10 @@ namespace UnityEngine.UI
             set => m_FillAmount = Math.Clamp(value, 0f, 1f);
         }
 
-        public bool fillClockwise
-        {
-            get => m_FillClockwise;
-            set => m_FillClockwise = value;
-        }
-
         public int fillOrigin
         {
             get => m_FillOrigin;
             set => m_FillOrigin = value;
-        }
-
-        public float alphaHitTestMinimumThreshold
-        {
-            get => m_AlphaHitTestMinimumThreshold;
-            set => m_AlphaHitTestMinimumThreshold = value;
         }
     }
 }

@@ -16,22 +16,11 @@ namespace UnityEngine.UI
         {
         }
 
-        private Text m_TextComponent;
         private Graphic m_Placeholder;
         private int m_CharacterLimit;
         private string m_Text = string.Empty;
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public Text textComponent
-        {
-            get => m_TextComponent;
-            set
-            {
-                m_TextComponent = value;
-                UpdateLabel();
-            }
-        }
 
         public Graphic placeholder
         {
@@ -82,11 +71,9 @@ namespace UnityEngine.UI
             UpdateLabel();
         }
 
-        // The label shows the text; the placeholder shows only while it is empty.
+        // The placeholder shows only while the text is empty.
         private void UpdateLabel()
         {
-            if (m_TextComponent != null)
-                m_TextComponent.text = m_Text;
             if (m_Placeholder != null)
                 m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }

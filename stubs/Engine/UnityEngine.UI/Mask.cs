@@ -1,16 +1,9 @@
-// Stand-in for UnityEngine.UI.Mask: clips children to its graphic (nothing is drawn; the flag is stored).
+// Stand-in for UnityEngine.UI.Mask: clips children to its graphic (nothing is drawn).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public class Mask : UIBehaviour
     {
-        private bool m_ShowMaskGraphic = true;
-
-        public bool showMaskGraphic
-        {
-            get => m_ShowMaskGraphic;
-            set => m_ShowMaskGraphic = value;
-        }
     }
 }

@@ -3,12 +3,5 @@ namespace UnityEngine.UI
 {
     public abstract class MaskableGraphic : Graphic
     {
-        private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect: a scroll view whose content, viewport and normalized position are stored; nothing moves by itself.
+// Stand-in for UnityEngine.UI.ScrollRect: a scroll view whose content, viewport and horizontal position (moved by its horizontal bar) are stored; nothing moves by itself.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -17,15 +17,11 @@ namespace UnityEngine.UI
         private bool m_Horizontal = true;
         private bool m_Vertical = true;
         private Scrollbar m_HorizontalScrollbar;
-        private Scrollbar m_VerticalScrollbar;
         private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        private Vector2 m_Velocity;
-        // Starts at the top left, where a freshly laid out scroll view shows its content.
+        // Starts at the left, where a freshly laid out scroll view shows its content.
         private float m_HorizontalPosition;
-        private float m_VerticalPosition = 1f;
         private bool m_LookedForParts;
         private bool m_LookedForHorizontalBar;
-        private bool m_LookedForVerticalBar;
 
         // A prefab's scroll view has Viewport/Content: inside a placeholder Find makes them; in objects made in
         // code Find only finds what is there, so a bare ScrollRect keeps a null content, as in Unity.
@@ -98,39 +94,24 @@ namespace UnityEngine.UI
                 if (m_HorizontalScrollbar == null && !m_LookedForHorizontalBar)
                 {
                     m_LookedForHorizontalBar = true;
-                    SetBar(ref m_HorizontalScrollbar, LookForBar("Scrollbar Horizontal"), 0);
+                    SetBar(LookForBar("Scrollbar Horizontal"));
                 }
                 return m_HorizontalScrollbar;
             }
-            set => SetBar(ref m_HorizontalScrollbar, value, 0);
+            set => SetBar(value);
         }
 
-        public Scrollbar verticalScrollbar
+        // Like Unity: moving the bar scrolls the view; the listener is a runtime one, so OnEnable adds it again on a copy.
+        private void SetBar(Scrollbar bar)
         {
-            get
-            {
-                if (m_VerticalScrollbar == null && !m_LookedForVerticalBar)
-                {
-                    m_LookedForVerticalBar = true;
-                    SetBar(ref m_VerticalScrollbar, LookForBar("Scrollbar Vertical"), 1);
-                }
-                return m_VerticalScrollbar;
-            }
-            set => SetBar(ref m_VerticalScrollbar, value, 1);
-        }
-
-        // Like Unity: moving a bar scrolls the view; the listener is a runtime one, so OnEnable adds it again on a copy.
-        private void SetBar(ref Scrollbar field, Scrollbar bar, int axis)
-        {
-            UnityAction<float> listener = axis == 0 ? SetHorizontalNormalizedPosition : SetVerticalNormalizedPosition;
-            if (field != null)
-                field.onValueChanged.RemoveListener(listener);
-            field = bar;
-            if (field == null)
+            if (m_HorizontalScrollbar != null)
+                m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
+            m_HorizontalScrollbar = bar;
+            if (bar == null)
                 return;
-            field.SetValueWithoutNotify(axis == 0 ? m_HorizontalPosition : m_VerticalPosition);
+            bar.SetValueWithoutNotify(m_HorizontalPosition);
             if (isActiveAndEnabled)
-                field.onValueChanged.AddListener(listener);
+                bar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
         }
 
         public ScrollRectEvent onValueChanged
@@ -139,51 +120,16 @@ namespace UnityEngine.UI
             set => m_OnValueChanged = value;
         }
 
-        public Vector2 velocity
+        // Stores the position, moves the bar to match and reports the change through onValueChanged
+        // (the vertical position stays at the top, 1).
+        protected virtual void SetHorizontalNormalizedPosition(float value)
         {
-            get => m_Velocity;
-            set => m_Velocity = value;
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(m_HorizontalPosition, m_VerticalPosition);
-            set
-            {
-                SetNormalizedPosition(value.x, 0);
-                SetNormalizedPosition(value.y, 1);
-            }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get => m_HorizontalPosition;
-            set => SetNormalizedPosition(value, 0);
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get => m_VerticalPosition;
-            set => SetNormalizedPosition(value, 1);
-        }
-
-        protected virtual void SetHorizontalNormalizedPosition(float value) => SetNormalizedPosition(value, 0);
-
-        protected virtual void SetVerticalNormalizedPosition(float value) => SetNormalizedPosition(value, 1);
-
-        // Stores the position, moves the bar of that axis to match and reports the change through onValueChanged.
-        protected virtual void SetNormalizedPosition(float value, int axis)
-        {
-            if (axis == 0 ? m_HorizontalPosition == value : m_VerticalPosition == value)
+            if (m_HorizontalPosition == value)
                 return;
-            if (axis == 0)
-                m_HorizontalPosition = value;
-            else
-                m_VerticalPosition = value;
-            var bar = axis == 0 ? m_HorizontalScrollbar : m_VerticalScrollbar;
-            if (bar != null)
-                bar.SetValueWithoutNotify(value);
-            m_OnValueChanged.Invoke(normalizedPosition);
+            m_HorizontalPosition = value;
+            if (m_HorizontalScrollbar != null)
+                m_HorizontalScrollbar.SetValueWithoutNotify(value);
+            m_OnValueChanged.Invoke(new Vector2(m_HorizontalPosition, 1f));
         }
 
         protected override void OnEnable()
@@ -191,22 +137,19 @@ namespace UnityEngine.UI
             base.OnEnable();
             if (m_HorizontalScrollbar != null)
                 m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
-            if (m_VerticalScrollbar != null)
-                m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
         }
 
         protected override void OnDisable()
         {
             if (m_HorizontalScrollbar != null)
                 m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
-            if (m_VerticalScrollbar != null)
-                m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
-            m_Velocity = new Vector2(0f, 0f);
             base.OnDisable();
         }
 
-        // Drags carry no layout here: they only stop any motion, so handlers that listen (triggers) get their events.
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => m_Velocity = new Vector2(0f, 0f);
+        // Drags carry no layout (and nothing moves) here; the handlers exist so that listeners (triggers) get their events.
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
+        {
+        }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Scrollbar: a 0..1 value (in steps if numberOfSteps > 1); onValueChanged fires on change.
+// Stand-in for UnityEngine.UI.Scrollbar: a 0..1 value; onValueChanged fires on change.
 using System;
 using UnityEngine.Events;
 
@@ -12,29 +12,12 @@ namespace UnityEngine.UI
         }
 
         private float m_Value;
-        private int m_NumberOfSteps;
         private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public float value
         {
-            get
-            {
-                float v = m_Value;
-                if (m_NumberOfSteps > 1)
-                    v = MathF.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-                return v;
-            }
+            get => m_Value;
             set => Set(value);
-        }
-
-        public int numberOfSteps
-        {
-            get => m_NumberOfSteps;
-            set
-            {
-                m_NumberOfSteps = value;
-                Set(m_Value);
-            }
         }
 
         public ScrollEvent onValueChanged

@@ -13,34 +13,14 @@ namespace UnityEngine.UI
             Animation
         }
 
-        private Navigation m_Navigation = Navigation.defaultNavigation;
         private Transition m_Transition = Transition.ColorTint;
-        private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         private Graphic m_TargetGraphic;
         private bool m_Interactable = true;
-
-        public Navigation navigation
-        {
-            get => m_Navigation;
-            set => m_Navigation = value;
-        }
 
         public Transition transition
         {
             get => m_Transition;
             set => m_Transition = value;
-        }
-
-        public ColorBlock colors
-        {
-            get => m_Colors;
-            set => m_Colors = value;
-        }
-
-        public Graphic targetGraphic
-        {
-            get => m_TargetGraphic;
-            set => m_TargetGraphic = value;
         }
 
         public Image image
@@ -96,7 +76,7 @@ namespace UnityEngine.UI
         {
             if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
                 return;
-            if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
+            if (IsInteractable() && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
 

@@ -59,12 +59,6 @@ namespace UnityEngine.UI
             set => Set(value);
         }
 
-        public float normalizedValue
-        {
-            get => m_MinValue == m_MaxValue ? 0f : Math.Clamp((value - m_MinValue) / (m_MaxValue - m_MinValue), 0f, 1f);
-            set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * value;
-        }
-
         public SliderEvent onValueChanged
         {
             get => m_OnValueChanged;

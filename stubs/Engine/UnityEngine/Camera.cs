@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Camera: renders nothing; keeps its settings and target texture. WorldToScreenPoint is the identity.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -13,26 +11,12 @@ namespace UnityEngine
         {
             get
             {
-                foreach (var cam in allCameras)
+                foreach (var cam in FindObjectsOfType<Camera>())
                 {
-                    if (cam.gameObject.name == "Main Camera")
+                    if (cam != null && cam.isActiveAndEnabled && cam.gameObject.name == "Main Camera")
                         return cam;
                 }
                 return null;
-            }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (var cam in FindObjectsOfType<Camera>())
-                {
-                    if (cam != null && cam.isActiveAndEnabled)
-                        list.Add(cam);
-                }
-                return list.ToArray();
             }
         }
 

@@ -35,12 +35,6 @@ namespace UnityEngine
             set => SetColor("_Color", value);
         }
 
-        public Texture mainTexture
-        {
-            get => GetTexture("_MainTex");
-            set => SetTexture("_MainTex", value);
-        }
-
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInt(string name, int value) => ints[name] = value;

@@ -48,19 +48,12 @@ namespace UnityEngine
                 get => system.playOnAwake;
                 set => system.playOnAwake = value;
             }
-
-            public float simulationSpeed
-            {
-                get => system.simulationSpeed;
-                set => system.simulationSpeed = value;
-            }
         }
 
         MinMaxGradient startColor = new MinMaxGradient(Color.white);
         float duration = 5f;
         bool loop = true;
         bool playOnAwake = true;
-        float simulationSpeed = 1f;
 
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }

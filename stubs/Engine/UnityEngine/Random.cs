@@ -58,15 +58,5 @@ namespace UnityEngine
             // As Unity: with max < min the result lies in (max, min].
             return minInclusive - (int)(NextUInt() % (uint)(minInclusive - maxExclusive));
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, Mathf.PI * 2f);
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
-        }
     }
 }

@@ -55,70 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 center
-        {
-            get => new Vector2(x + m_Width / 2f, y + m_Height / 2f);
-            set
-            {
-                m_XMin = value.x - m_Width / 2f;
-                m_YMin = value.y - m_Height / 2f;
-            }
-        }
-
-        public float xMin
-        {
-            get => Math.Min(m_XMin, m_XMin + m_Width);
-            set
-            {
-                float oldxmax = xMax;
-                m_XMin = value;
-                m_Width = oldxmax - m_XMin;
-            }
-        }
-
-        public float yMin
-        {
-            get => Math.Min(m_YMin, m_YMin + m_Height);
-            set
-            {
-                float oldymax = yMax;
-                m_YMin = value;
-                m_Height = oldymax - m_YMin;
-            }
-        }
-
-        public float xMax
-        {
-            get => Math.Max(m_XMin, m_XMin + m_Width);
-            set => m_Width = value - m_XMin;
-        }
-
-        public float yMax
-        {
-            get => Math.Max(m_YMin, m_YMin + m_Height);
-            set => m_Height = value - m_YMin;
-        }
-
-        public Vector2 min
-        {
-            get => new Vector2(xMin, yMin);
-            set
-            {
-                xMin = value.x;
-                yMin = value.y;
-            }
-        }
-
-        public Vector2 max
-        {
-            get => new Vector2(xMax, yMax);
-            set
-            {
-                xMax = value.x;
-                yMax = value.y;
-            }
-        }
-
         public void Set(float x, float y, float width, float height)
         {
             m_XMin = x;
@@ -126,9 +62,6 @@ namespace UnityEngine
             m_Width = width;
             m_Height = height;
         }
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        public bool Contains(Vector3 point) => Contains((Vector2)point);
 
         public static bool operator ==(Rect lhs, Rect rhs) =>
             lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;

@@ -26,8 +26,6 @@ namespace UnityEngine
         public bool sRGB => descriptor.sRGB;
         public RenderTextureDescriptor descriptor { get; set; }
 
-        public bool Create() => true;
-
         public void Release()
         {
         }

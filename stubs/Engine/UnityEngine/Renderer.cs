@@ -20,22 +20,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
 
-        public Material[] sharedMaterials
-        {
-            get => (Material[])slots.materials.Clone();
-            set
-            {
-                slots.materials = value != null ? (Material[])value.Clone() : Array.Empty<Material>();
-                slots.owned = new bool[slots.materials.Length];
-            }
-        }
-
-        public Material sharedMaterial
-        {
-            get => slots.materials.Length > 0 ? slots.materials[0] : null;
-            set => SetSlot(0, value);
-        }
-
         /// <summary>This renderer's own copy of its first material, made on first read (a fresh one when it had none).</summary>
         public Material material
         {
@@ -56,7 +40,11 @@ namespace UnityEngine
                 for (int i = 0; i < slots.materials.Length; i++) Instance(i);
                 return (Material[])slots.materials.Clone();
             }
-            set => sharedMaterials = value;
+            set
+            {
+                slots.materials = value != null ? (Material[])value.Clone() : Array.Empty<Material>();
+                slots.owned = new bool[slots.materials.Length];
+            }
         }
 
         void SetSlot(int index, Material value)

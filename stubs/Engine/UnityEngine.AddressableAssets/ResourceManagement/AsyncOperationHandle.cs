@@ -23,13 +23,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsValid() => m_State != null && m_State.Valid;
 
-        /// <summary>The operation is already complete, so a handler runs at once.</summary>
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add => value?.Invoke(this);
-            remove { }
-        }
-
         public Task<object> Task => System.Threading.Tasks.Task.FromResult(Result);
 
         public object WaitForCompletion() => Result;

@@ -21,13 +21,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public float PercentComplete => IsDone ? 1f : 0f;
 
-        /// <summary>The operation is already complete, so a handler runs at once.</summary>
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add => value?.Invoke(this);
-            remove { }
-        }
-
         public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
 
         public TObject WaitForCompletion() => Result;
