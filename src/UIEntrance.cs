@@ -243,13 +243,13 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     private void ShowOrderContract(object sender, EventArgs args)
     {
         var ConfirmJobOrderStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyOrderContractData);
-        // The stored trigger data is JSON, and the cast assumes it deserializes to this type.
+        // The stored trigger data is JSON of this type.
         // Choosing the decline option clears the stored trigger.
-        var ConfirmJobOrder = (ConfirmJobOrder)JsonConvert.DeserializeObject((string)ConfirmJobOrderStr);
+        var confirmJobOrder = JsonConvert.DeserializeObject<ConfirmJobOrder>((string)ConfirmJobOrderStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("公司内部资源")
-            .AddText(ConfirmJobOrder.Content)
-            .AddOption("努力争取", () => { ConfirmJobOrder.TryGetOrder(LifePlayer.SelfPlayer); })
+            .AddText(confirmJobOrder.Content)
+            .AddOption("努力争取", () => { confirmJobOrder.TryGetOrder(LifePlayer.SelfPlayer); })
             .AddOption("算了，我没兴趣", () => { Life.CurrentLife.ClearTirggerBehavior(Constant.LocStr.BigCompanyOrderContractData); })
             .Show(EnumDialogPriorityType.High);
     }
@@ -262,7 +262,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     private void ShowGrowArrange(object sender, EventArgs args)
     {
         var growArrangeStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyGrowArrange);
-        var growArrange = (GrowArrange)JsonConvert.DeserializeObject((string)growArrangeStr);
+        var growArrange = JsonConvert.DeserializeObject<GrowArrange>((string)growArrangeStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("公司培养")
             .AddText(growArrange.Content)
@@ -279,7 +279,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     private void ShowCoStage(object sender, EventArgs args)
     {
         var starNPCStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyCoStage);
-        var starNPC = (StarNPC)JsonConvert.DeserializeObject((string)starNPCStr);
+        var starNPC = JsonConvert.DeserializeObject<StarNPC>((string)starNPCStr);
         var playerModelData = new ModelData(starNPC);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("内部合作")
@@ -300,7 +300,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         var companyPartStr = Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.BigCompanyParty);
         // Both options call GoParty. Only the first one passes true, and its label shows Money
         // multiplied by 10000.
-        var companyPart = (CompanyPartData)JsonConvert.DeserializeObject((string)companyPartStr);
+        var companyPart = JsonConvert.DeserializeObject<CompanyPartData>((string)companyPartStr);
         DialogFactory.Dialog(default, EnumDialogStyle.Survivor)
             .SetTitle("周年晚会")
             .AddText(companyPart.Content)
