@@ -14,7 +14,6 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
 
             public OptionData()
             {
@@ -25,27 +24,10 @@ namespace TMPro
                 m_Text = text;
             }
 
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
-
             public string text
             {
                 get => m_Text;
                 set => m_Text = value;
-            }
-
-            public Sprite image
-            {
-                get => m_Image;
-                set => m_Image = value;
             }
         }
 
@@ -65,7 +47,7 @@ namespace TMPro
             {
                 var copy = new OptionDataList();
                 foreach (OptionData o in m_Options)
-                    copy.m_Options.Add(new OptionData(o.text, o.image));
+                    copy.m_Options.Add(new OptionData(o.text));
                 return copy;
             }
         }
@@ -75,36 +57,11 @@ namespace TMPro
         {
         }
 
-        [SerializeField] private RectTransform m_Template;
         [SerializeField] private TMP_Text m_CaptionText;
-        [SerializeField] private Graphic m_Placeholder;
-        [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
         private GameObject m_Dropdown;
-
-        public RectTransform template
-        {
-            get => m_Template;
-            set => m_Template = value;
-        }
-
-        public Graphic placeholder
-        {
-            get => m_Placeholder;
-            set
-            {
-                m_Placeholder = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image itemImage
-        {
-            get => m_ItemImage;
-            set => m_ItemImage = value;
-        }
 
         public List<OptionData> options
         {
@@ -138,7 +95,7 @@ namespace TMPro
         {
             if (input == m_Value || options.Count == 0)
                 return;
-            m_Value = Mathf.Clamp(input, m_Placeholder != null ? -1 : 0, options.Count - 1);
+            m_Value = Mathf.Clamp(input, 0, options.Count - 1);
             RefreshShownValue();
             if (sendCallback)
                 m_OnValueChanged.Invoke(m_Value);
@@ -157,13 +114,11 @@ namespace TMPro
             RefreshShownValue();
         }
 
-        public void RefreshShownValue()
+        private void RefreshShownValue()
         {
             OptionData data = m_Value >= 0 && options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
             if (m_CaptionText != null)
                 m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
-            if (m_Placeholder != null)
-                m_Placeholder.enabled = options.Count == 0 || m_Value == -1;
         }
 
         public void AddOptions(List<OptionData> options)
@@ -172,24 +127,10 @@ namespace TMPro
             RefreshShownValue();
         }
 
-        public void AddOptions(List<string> options)
-        {
-            foreach (string s in options)
-                this.options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (Sprite s in options)
-                this.options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
         public void ClearOptions()
         {
             options.Clear();
-            m_Value = m_Placeholder != null ? -1 : 0;
+            m_Value = 0;
             RefreshShownValue();
         }
 
