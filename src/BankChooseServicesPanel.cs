@@ -8,6 +8,7 @@ using SecondLife.Game.LifeAudio;
 using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
 using static SecondLife.Game.LifeDialog.DialogFactory;
 using CatLib;
 using SecondLife.Game.LifeDialog;

@@ -185,7 +185,7 @@ namespace HotFixUIForm
         public Button LoadGenericButton(Sprite sprite, string label, Action callback,
             EnumGenericButtonBg genericButtonBg = EnumGenericButtonBg.Brown1, bool needCache = true,
             float customWeight = 470, int customSize = 60, TextAlignmentOptions alignment =
-                TextAlignmentOptions.Left, bool isInActivity = true,bool isHidePanel = false,EnumSfxAudio sfx= EnumSfxAudio.SFX_Common_Click)
+                TextAlignmentOptions.Left, bool isInActivity = true,bool isHidePanel = false,EnumSfxAudio sfxAudio= EnumSfxAudio.SFX_Common_Click)
         {
             Button newButton = Instantiate(GenericButton, m_ScrollScrollRect.content).GetComponent<Button>();
             if (needCache)
@@ -214,7 +214,7 @@ namespace HotFixUIForm
                         Life.CurrentLife.TriggerBehavior(Life.EnteredActivity, false);
                     }
                     callback?.Invoke();
-                }),GameObject,sfx);
+                }),GameObject,sfxAudio);
             }
             else
             {
@@ -377,8 +377,8 @@ namespace HotFixUIForm
         /// the player is really in the city, and the key.
         /// </summary>
         public void CheckActivityInCity(string activityKeyName, string btnLabel,
-            List<EnumActivitiesType> activiesInActivity, bool bSkipCityCheck = false,
-            Action<bool, bool, string> checkResultCB = null)
+            List<EnumActivitiesType> activiesInActivity, bool isOnlyContain = false,
+            Action<bool, bool, string> callBack = null)
         {
             Button newButton = CacheItems[activityKeyName];
             TextMeshProUGUI onceLabel = newButton.transform.Find($"Label").GetComponent<TextMeshProUGUI>();
@@ -387,13 +387,13 @@ namespace HotFixUIForm
             // passed.
             if (!(bool)(CustomHelper.DebugClose))
             {
-                bSkipCityCheck = true;
+                isOnlyContain = true;
             }
 
-            var (canEnter, bRealInCity) = CustomHelper.SetActivityButtonState(newButton, activiesInActivity,bSkipCityCheck);
+            var (canEnter, bRealInCity) = CustomHelper.SetActivityButtonState(newButton, activiesInActivity,isOnlyContain);
      
             
-            checkResultCB?.Invoke(canEnter, bRealInCity, activityKeyName);
+            callBack?.Invoke(canEnter, bRealInCity, activityKeyName);
         }
 
         /// <summary>

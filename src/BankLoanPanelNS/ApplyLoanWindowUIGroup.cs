@@ -207,7 +207,7 @@ namespace HotFixUIForm.BankLoanPanelNS
 		    base.DisposeSubUIGroup();
 		}
 
-		public virtual void BindParent(HotFixUIForm.BankLoanPanelNS.BankLoanPanel parent)
+		public virtual void BindParent(HotFixUIForm.BankLoanPanel parent)
 		{
 			this.m_Parent = parent;
 		}

@@ -15,7 +15,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using static Wingjoy.Framework.Runtime.CoreMain;
@@ -141,7 +140,7 @@ namespace HotFixUIForm.BankLoanPanelNS
 		    base.DisposeSubUIGroup();
 		}
 
-		public virtual void BindParent(HotFixUIForm.BankLoanPanelNS.BankLoanPanel parent)
+		public virtual void BindParent(HotFixUIForm.BankLoanPanel parent)
 		{
 			this.m_Parent = parent;
 		}

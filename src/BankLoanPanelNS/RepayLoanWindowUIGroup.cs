@@ -5,14 +5,12 @@ using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using SecondLife.Define;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using TMPro;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.HotFix.Event;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm.BankLoanPanelNS

@@ -2,13 +2,10 @@ using CatLib;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using WingjoyUtility.Runtime.Helper;
 using WingjoyUtility.Runtime;
 using Wingjoy.Framework.Runtime;
-using WingjoyMarkets.Runtime.DataCenter;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using WingjoySDK.Runtime.AdsPlatform.Type;
-using WingjoySDK.Runtime.AdsPlatform;
 using SecondLife.Data;
 using SecondLife.Helper;
 

@@ -17,7 +17,7 @@ namespace HotFixPlayer
         /// <summary>Game time the loop runs on after each command, at most, while work is pending.</summary>
         public const float IdleLimitSeconds = 10f;
 
-        public const string Usage = "commands: screen | click PATH | type PATH TEXT | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces; TEXT: the rest of the line)";
+        public const string Usage = "commands: screen | click PATH | type PATH TEXT | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces, the second of a name as name#2 ...; TEXT: the rest of the line)";
 
         static bool s_HandlersInstalled;
 
@@ -94,7 +94,7 @@ namespace HotFixPlayer
             var go = node.gameObject;
             if (!go.activeInHierarchy)
                 return;
-            string path = parentPath == null ? go.name : parentPath + "/" + go.name;
+            string path = parentPath == null ? Segment(node) : parentPath + "/" + Segment(node);
             var button = Enabled<Button>(go);
             var toggle = Enabled<Toggle>(go);
             var input = Enabled<InputField>(go);
@@ -114,6 +114,19 @@ namespace HotFixPlayer
             bool inside = insideControl || button != null || toggle != null || input != null || tmpInput != null;
             for (int i = 0; i < node.childCount; i++)
                 Describe(node.GetChild(i), path, inside, lines);
+        }
+
+        // A node's name in a path; later siblings of the same name are told apart as name#2, name#3 ...
+        static string Segment(Transform node)
+        {
+            var parent = node.parent;
+            int same = 0;
+            for (int i = 0; parent != null && parent.GetChild(i) != node; i++)
+            {
+                if (parent.GetChild(i).gameObject.name == node.gameObject.name)
+                    same++;
+            }
+            return same == 0 ? node.gameObject.name : node.gameObject.name + "#" + (same + 1);
         }
 
         static string Line(string path, string kind, string text)
@@ -248,7 +261,7 @@ namespace HotFixPlayer
                 for (int i = 0; i < t.childCount; i++)
                 {
                     var child = t.GetChild(i);
-                    if (child.gameObject.name == part)
+                    if (Segment(child) == part)
                     {
                         next = child;
                         break;

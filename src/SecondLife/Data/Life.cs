@@ -5,10 +5,17 @@ using System.Runtime.Serialization;
 using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Evnets;
+using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Helper;
 using UnityEngine;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
 using WingjoyEventSource.Runtime.Implement;
 
 namespace SecondLife.Data
@@ -16,8 +23,8 @@ namespace SecondLife.Data
     /// <summary>
     /// 人生
     /// The one life being played: its self player, the years it has run, the behaviours triggered this year (each
-    /// with a count and the data it left), its history and the self player's bank account. Kept by the repository
-    /// and saved with the world.
+    /// with a count and the data it left), its history, the year's bill, the self player's bank account and its
+    /// market of stocks and funds. Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class Life : AggregateRoot
@@ -39,6 +46,14 @@ namespace SecondLife.Data
 
         public const string SignRaceContractBackToMain = "Life.SignRaceContractBackToMain";
 
+        /// <summary>The behaviour of the year that the player went into an activity.</summary>
+        public const string EnteredActivity = "Life.EnteredActivity";
+
+        /// <summary>Event names raised on the event dispatcher when the player's stocks or funds change; the sender is the stock's or fund's name.</summary>
+        public const string StockModifyEvent = "Life.StockModifyEvent";
+
+        public const string FundsModifyEvent = "Life.FundsModifyEvent";
+
         /// <summary>The lowest and highest yearly deposit rate.</summary>
         private const double MinDepositRate = 0.01;
 
@@ -52,6 +67,9 @@ namespace SecondLife.Data
 
         [JsonProperty]
         private List<HistoryRecord> m_NewHistoryRecords = new List<HistoryRecord>();
+
+        [JsonProperty]
+        private StockMarket m_StockMarket;
 
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
@@ -75,6 +93,28 @@ namespace SecondLife.Data
         /// <summary>The interest the bank pays this year, as a fraction of the balance.</summary>
         [JsonProperty]
         public double DepositRate { get; private set; }
+
+        /// <summary>The year's income by the bill entry's text.</summary>
+        [JsonProperty]
+        public Dictionary<string, long> IncomeDictionary { get; private set; } = new Dictionary<string, long>();
+
+        /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
+        [JsonProperty]
+        public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>The market, opened the first time it is asked for.</summary>
+        private StockMarket Market => m_StockMarket ??= StockMarket.Create(DatabaseSet.GetDatabase<StockDatabase>(), App.Make<IFixedRandom>());
+
+        public Dictionary<string, StockInfo> StockMarketDetail => Market.Stocks;
+
+        public Dictionary<string, StockFondsInfo> FondsMarketDetail => Market.Funds;
+
+        public Dictionary<string, HoldStock> HoldStockDetail => Market.HoldStocks;
+
+        public Dictionary<string, HoldFunds> HoldFundsDetail => Market.HoldFunds;
+
+        /// <summary>What the player's funds earned in all.</summary>
+        public long TotalEarn => Market.TotalEarn;
 
         /// <summary>
         /// Takes up the life the store's current world holds: Life.CurrentLife and LifePlayer.SelfPlayer come from
@@ -175,6 +215,136 @@ namespace SecondLife.Data
             m_NewHistoryRecords.Clear();
         }
 
+        /// <summary>Adds money to the year's bill under the entry: income when it is positive, spending when negative.</summary>
+        public void RecordBill(EnumBillEntry entry, long money, bool isFamily = false)
+        {
+            string name = CoreMain.Loc.GS("[EnumBillEntry." + entry + "]");
+            if (money >= 0)
+            {
+                IncomeDictionary.TryGetValue(name, out long income);
+                IncomeDictionary[name] = income + money;
+                return;
+            }
+            ExpenditureDictionary.TryGetValue(name, out var expenditure);
+            ExpenditureDictionary[name] = new KeyValuePair<long, bool>(expenditure.Key - money, isFamily);
+        }
+
+        public long GetTotalIncome()
+        {
+            return IncomeDictionary.Values.Sum();
+        }
+
+        public long GetTotalExpenditure()
+        {
+            return ExpenditureDictionary.Values.Sum(expenditure => expenditure.Key);
+        }
+
+        /// <summary>Puts money from the self player's cash into the bank; false for no money or more than the cash.</summary>
+        public bool Ersparnisse(long money)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (money <= 0 || money > player.Money.Value)
+            {
+                return false;
+            }
+            player.Money.Value -= money;
+            PlayerBank.Money += money;
+            SaveBankTransfer(player, money);
+            return true;
+        }
+
+        /// <summary>Takes money from the bank into the self player's cash; false for no money or more than the balance.</summary>
+        public bool Abheben(long money)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (money <= 0 || money > PlayerBank.Money)
+            {
+                return false;
+            }
+            PlayerBank.Money -= money;
+            player.Money.Value += money;
+            SaveBankTransfer(player, -money);
+            return true;
+        }
+
+        private static void SaveBankTransfer(LifePlayer player, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventBankTransfer>(player.ID);
+            ev.FillData(money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The years the stock can't be traded: 0 when it can.</summary>
+        public int CheckStockState(string stockName)
+        {
+            return Market.CheckStockState(stockName);
+        }
+
+        /// <summary>
+        /// The self player buys num shares of the stock for money, or sells them for it (less the fee): 0 when done,
+        /// else the years the stock can't be traded, or StockMarket.NotTraded.
+        /// </summary>
+        public static int BuyStock(Life life, string stockName, int num, long money, bool isBuy = true)
+        {
+            var player = LifePlayer.SelfPlayer;
+            int result = life.Market.TradeStock(player, stockName, num, money, isBuy);
+            if (result == 0)
+            {
+                SaveInvestment(player, stockName, num, money, isBuy);
+                StockModifyEvent.LifeEventDispatcherRaiseEvent(stockName);
+            }
+            return result;
+        }
+
+        /// <summary>The self player puts money into the fund (less the fee), or takes it out.</summary>
+        public static void BuyFunds(Life life, string fundName, long money, bool isBuy = true)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (life.Market.TradeFunds(player, fundName, money, isBuy))
+            {
+                SaveInvestment(player, fundName, 0, money, isBuy);
+                FundsModifyEvent.LifeEventDispatcherRaiseEvent(fundName);
+            }
+        }
+
+        private static void SaveInvestment(LifePlayer player, string name, int num, long money, bool isBuy)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventInvestment>(player.ID);
+            ev.FillData(name, num, money, isBuy);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The market index of each year on the chart, the last this year's.</summary>
+        public List<float> GetStockMarketTotalData()
+        {
+            return new List<float>(Market.IndexDatas);
+        }
+
+        public float GetAllStockCurrentPrice()
+        {
+            return Market.IndexDatas[Market.IndexDatas.Count - 1];
+        }
+
+        public float GetAllStockYesterdayPrice()
+        {
+            var index = Market.IndexDatas;
+            return index[Math.Max(0, index.Count - 2)];
+        }
+
+        public float GetAllStockHighestPrice()
+        {
+            return Market.IndexDatas.Max();
+        }
+
+        public float GetAllStockLowestPrice()
+        {
+            return Market.IndexDatas.Min();
+        }
+
         /// <summary>Rolls this year's deposit rate.</summary>
         internal void RollDepositRate(IFixedRandom random)
         {
@@ -182,15 +352,19 @@ namespace SecondLife.Data
         }
 
         /// <summary>
-        /// The turn of the year: the behaviours of the year are forgotten, the bank balance earns this year's
-        /// interest and the next year's rate is rolled.
+        /// The turn of the year: the behaviours and the bill of the year are forgotten, the bank balance earns this
+        /// year's interest, the loans take their part of the year, the next year's rate is rolled and the market moves.
         /// </summary>
         internal void NextYear(IFixedRandom random)
         {
             GameTime++;
             m_Behaviors.Clear();
+            IncomeDictionary.Clear();
+            ExpenditureDictionary.Clear();
             PlayerBank.Money += (long)Math.Round(PlayerBank.Money * DepositRate);
+            PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
+            m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
         }
 
         /// <summary>A behaviour's count and data.</summary>
@@ -235,6 +409,14 @@ namespace SecondLife.Data
                 }
                 UserData = JsonConvert.DeserializeObject(DataJson, type);
             }
+        }
+
+        /// <summary>A purchase of shares: what they cost in all (Price) and how many (Number).</summary>
+        public class TransactionRecord
+        {
+            public long Price;
+
+            public int Number;
         }
 
         /// <summary>A line of the history.</summary>

@@ -1,15 +1,106 @@
+using System;
+using System.Collections.Generic;
+using CatLib;
 using Newtonsoft.Json;
+using SecondLife.Evnets;
+using SecondLife.Game.LifeBank;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Facotries;
+using WingjoyEventSource.Runtime.Helper;
 
 namespace SecondLife.Data
 {
     /// <summary>
     /// 银行账户
-    /// The self player's bank account; its balance earns the life's deposit rate each year.
+    /// The self player's bank account; its balance earns the life's deposit rate each year. It lends too: at most
+    /// two loans at a time, one application a year, each within the player's credit, paid back at each turn of the
+    /// year from the cash and then the balance.
     /// </summary>
     public class LifeBank
     {
+        /// <summary>The behaviour of the year that a loan was applied for.</summary>
+        public const string ApplyLoanBehavior = "ApplyLoan";
+
+        private const int MaxLoans = 2;
+
+        /// <summary>The credit of a player with nothing: a loan up to it is granted, and up to ten times the cash and savings above it.</summary>
+        private const long MinCredit = 50000;
+
+        private const int CreditTimes = 10;
+
         /// <summary>The balance.</summary>
         [JsonProperty]
         public long Money { get; internal set; }
+
+        /// <summary>The loans not yet paid back, oldest first.</summary>
+        [JsonProperty]
+        public List<Loan> Loans { get; private set; } = new List<Loan>();
+
+        /// <summary>The yearly rate in percent of a loan of this many years.</summary>
+        private static float LoanRate(int years)
+        {
+            return years <= 1 ? 4.35f : years <= 5 ? 4.75f : 4.9f;
+        }
+
+        /// <summary>
+        /// Applies for a loan of money for years, paid out to the self player's cash; counts as this year's
+        /// application. Refused (false) with two loans running, or beyond the player's credit.
+        /// </summary>
+        public bool Loan(string description, long money, int years)
+        {
+            var player = LifePlayer.SelfPlayer;
+            Life.CurrentLife.TriggerBehavior(ApplyLoanBehavior);
+            long credit = Math.Max(MinCredit, (player.Money.Value + Money) * CreditTimes);
+            if (Loans.Count >= MaxLoans || money <= 0 || years <= 0 || money > credit)
+            {
+                return false;
+            }
+            Loans.Add(new Loan(description, null, money, years, LoanRate(years)));
+            player.Money.Value += money;
+            SaveLoanEvent(player, description, money);
+            return true;
+        }
+
+        /// <summary>Pays back the whole of the loan that is value owed from the cash; false when there is none such or the cash is short.</summary>
+        public bool PrepaymentLoan(string description, long value, string assetGuid)
+        {
+            var player = LifePlayer.SelfPlayer;
+            var loan = Loans.Find(o => o.Description == description && o.AssetGUID == assetGuid && o.Value == value);
+            if (loan == null || player.Money.Value < value)
+            {
+                return false;
+            }
+            player.Money.Value -= value;
+            Loans.Remove(loan);
+            SaveLoanEvent(player, description, -value);
+            return true;
+        }
+
+        /// <summary>The turn of the year: each loan's part of the year is paid from the cash, then the balance, as far as they go.</summary>
+        internal void NextYear(LifePlayer player)
+        {
+            foreach (var loan in Loans.ToArray())
+            {
+                long fromCash = Math.Min(loan.LoanMoneyThisYear, Math.Max(0, player.Money.Value));
+                long fromBank = Math.Min(loan.LoanMoneyThisYear - fromCash, Money);
+                player.Money.Value -= fromCash;
+                Money -= fromBank;
+                loan.PaidMoney += fromCash + fromBank;
+                loan.Years++;
+                if (loan.Value == 0)
+                {
+                    Loans.Remove(loan);
+                }
+            }
+        }
+
+        private static void SaveLoanEvent(LifePlayer player, string description, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventLoan>(player.ID);
+            ev.FillData(description, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
     }
 }

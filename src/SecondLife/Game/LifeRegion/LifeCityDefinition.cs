@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data.LifeCity;
@@ -6,7 +7,7 @@ namespace SecondLife.Game.LifeRegion
 {
     /// <summary>
     /// 城市定义
-    /// A city of the city table: its name, the region it lies in and its level.
+    /// A city of the city table: its name, the region it lies in, its level and the activities it offers.
     /// </summary>
     public class LifeCityDefinition
     {
@@ -17,5 +18,7 @@ namespace SecondLife.Game.LifeRegion
         /// <summary>The level of the list the city stands in (CityDatabase).</summary>
         [JsonIgnore]
         public EnumCityLevel Level;
+
+        public List<EnumActivitiesType> AviliableActivities = new List<EnumActivitiesType>();
     }
 }

@@ -113,7 +113,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Finds a descendant by a path of child names ("a/b/c"), inactive ones included. Inside a placeholder,
-        /// missing nodes are created (with a RectTransform) as the prefab would have had them.
+        /// missing nodes are created (with a RectTransform) as the prefab would have had them: a pop-up window
+        /// (a node named "…Window") hidden until its panel shows it.
         /// </summary>
         public Transform Find(string n)
         {
@@ -165,6 +166,7 @@ namespace UnityEngine
         {
             var go = new GameObject(childName, true, true);
             go.m_Placeholder = true;
+            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal);
             var t = go.m_Transform;
             t.m_Parent = this;
             m_Children.Add(t);

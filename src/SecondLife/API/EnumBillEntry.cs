@@ -1,0 +1,19 @@
+namespace SecondLife.API
+{
+    /// <summary>
+    /// 账单条目
+    /// What a line of the year's bill is for; its text is "[EnumBillEntry.Name]" in the localization table.
+    /// </summary>
+    public enum EnumBillEntry
+    {
+        Restaurant,
+        Recharge,
+        CoffeeShopConsumption,
+        BuyExhibitionTicket,
+        SuperBrain,
+        WatchMovie,
+        CareerProjectBonus,
+        Phone,
+        TravelMoneyBill,
+    }
+}
