@@ -8,7 +8,6 @@ namespace HotFixUIForm.ProfessionPanelNS
     using SecondLife.Definition.ConstantVariable;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDialog;
-    using SecondLife.Game.LifeTime;
     using SecondLife.Helper;
     using SecondLife.UI;
     using TMPro;

@@ -2,7 +2,6 @@ using System;
 using Cysharp.Threading.Tasks;
 using CatLib;
 using CatLib.EventDispatcher;
-using SecondLife.Common.Game.UIForms.Scripts;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;

@@ -15,5 +15,8 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+
+        /// <summary>The year's salary.</summary>
+        Salary,
     }
 }

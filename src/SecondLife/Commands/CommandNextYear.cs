@@ -11,7 +11,7 @@ namespace SecondLife.Commands
     /// <summary>
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
-    /// living player is a year older.
+    /// living player is a year older and is paid for the year's work.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -24,6 +24,7 @@ namespace SecondLife.Commands
                 if (!player.IsDead)
                 {
                     player.Age.Value++;
+                    player.CareerNextYear(life.GameTime);
                 }
             }
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);

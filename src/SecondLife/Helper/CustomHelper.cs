@@ -396,6 +396,12 @@ namespace SecondLife.Helper
 
         #endregion
 
+        /// <summary>Where the player lives, as the region and the city (东部沿海上海).</summary>
+        public static string GetSpecificLocationDesc(LifePlayer player)
+        {
+            return player.CurrentArea.FullAreaName;
+        }
+
         #region Random
 
         /// <summary>A number from range.x to range.y drawn from the world's fixed random; range.y only when includeMax.</summary>

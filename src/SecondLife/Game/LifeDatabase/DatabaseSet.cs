@@ -11,7 +11,7 @@ namespace SecondLife.Game.LifeDatabase
     /// The game's data tables and named assets. A table is read once from Data/{table's type name}.json and
     /// kept; an asset is loaded by its name.
     /// </summary>
-    public static class DatabaseSet
+    public static partial class DatabaseSet
     {
         private static readonly Dictionary<Type, object> s_Databases = new Dictionary<Type, object>();
 

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using CatLib;
+using SecondLife.Game.LifeCareer;
+using WingjoyEventSource.Runtime.API;
+
+namespace SecondLife.Game.LifeDatabase
+{
+    /// <summary>
+    /// 数据库集合：职业
+    /// The work things of a career.
+    /// </summary>
+    public static partial class DatabaseSet
+    {
+        /// <summary>
+        /// The work things of the year for the job of the career: one, or two (different) with a chance of
+        /// importantRate percent; none when the career has no thing for the job.
+        /// </summary>
+        public static List<CareerThing> GetRandomAvailableCareerThings(string careerId, int jobId, int importantRate)
+        {
+            var random = App.Make<IFixedRandom>();
+            var available = GetDatabase<CareerDatabase>().FindCareer(careerId).Things.FindAll(thing => thing.MinJobId <= jobId);
+            int count = random.Range(0, 100) < importantRate ? 2 : 1;
+            var things = new List<CareerThing>();
+            while (things.Count < count && available.Count > 0)
+            {
+                var thing = available[random.Range(0, available.Count)];
+                available.Remove(thing);
+                things.Add(thing);
+            }
+            return things;
+        }
+
+        /// <summary>The work thing of this Id in the career.</summary>
+        public static CareerThing GetSpecificCareerThing(this int thingId, string careerGuid)
+        {
+            return GetDatabase<CareerDatabase>().FindCareer(careerGuid).Things.Find(thing => thing.Id == thingId);
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using HotFixUIForm;
+using Newtonsoft.Json;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeDatabase;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The working life: the year's honours shown by ShowHonorPanel, and the rules of the job (salary, work things,
+    /// promotion, resigning, the save).
+    /// </summary>
+    public class CareerTests
+    {
+        private const string Accountant = "career_accountant";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Me => LifePlayer.SelfPlayer;
+
+        private static Career Career => DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(Accountant);
+
+        /// <summary>A new life of 22, hired as the accountant's first job at 70,000 a year.</summary>
+        private void Hire()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Me.Age.Value = 22;
+            LifePlayer.PlayerGetJobEvent(Me, Accountant, 0, "信达会计师事务所", 70000);
+        }
+
+        private static void NextYear()
+        {
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+        }
+
+        [Fact]
+        public void AWorkThingDoneWellBringsTheYearsHonourThatShowHonorPanelShows()
+        {
+            Hire();
+            Career.Things[0].HandleResult(1);
+            NextYear();
+            var honors = Me.GetCareerRewardsThisYear();
+            Assert.Equal(new[] { "优秀员工" }, honors.ConvertAll(h => h.Name));
+
+            CoreHotFix.UI.Open<ShowHonorPanel>(OpenMode.Cover, honors);
+            m_Player.Wait(1);
+            var screen = string.Join("\n", m_Player.Screen());
+            Assert.Contains("ShowHonorPanel/Root/AllRewardContent [Text] " + string.Format(CoreMain.Loc.GS("[ShowYearRewardUIGroupLogic.totalHonorThisYearFormat]"), "一"), screen);
+            Assert.Contains("RewardIcon/RewardLabel [Text] 优秀员工", screen);
+            Assert.Equal("ok", m_Player.Execute("click ShowHonorPanel/Root/YearRewardConfirm"));
+            m_Player.Wait(1);
+            Assert.False(CoreHotFix.UI.Has<ShowHonorPanel>());
+
+            NextYear();
+            Assert.Empty(Me.GetCareerRewardsThisYear());
+        }
+
+        [Fact]
+        public void TheYearPaysTheSalaryAndPromotionWaitsForTheYearsAndTheComprehensionOfTheJob()
+        {
+            Hire();
+            Me.IQ.Value = 50;
+            Me.EQ.Value = 30;
+            Assert.False(Job.IsJobRequirementReached(Me, Career.Jobs[1], Career));
+            Assert.False(Me.Resignation());
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoWorkTime, LifePlayer.AskForPromotion(Me, true));
+
+            Career.Things[0].HandleResult(0);
+            Assert.Equal(0, Me.GetComprehensionValue(Accountant));
+            long cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash + 70000, Me.Money.Value);
+            Assert.Equal(1, Me.CareerPathData.CurrentJobWorkTime());
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoEnoughExp, LifePlayer.AskForPromotion(Me, true));
+
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Assert.Equal(LifePlayer.EnumPromotionResult.Success, LifePlayer.AskForPromotion(Me, true));
+            Assert.Equal("会计", Me.CareerPathData.CurrentJobData.Name);
+            Assert.True(Me.CareerPathData.CurrentJobData.Salary >= 100000);
+            Assert.Equal(0, Me.CareerPathData.CurrentJobWorkTime());
+
+            string saved = JsonConvert.SerializeObject(Me);
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            Assert.Equal(saved, JsonConvert.SerializeObject(Me));
+
+            Assert.True(Me.Resignation());
+            Assert.Null(Me.CareerPathData.CurrentJobData);
+            cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash, Me.Money.Value);
+        }
+
+        [Fact]
+        public void TheTopJobCantBePromotedAndTheNextJobAsksItsIQ()
+        {
+            Hire();
+            Me.IQ.Value = 30;
+            Me.EQ.Value = 100;
+            NextYear();
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoThisJob, LifePlayer.AskForPromotion(Me, false));
+
+            LifePlayer.PlayerGetJobEvent(Me, Accountant, 2, "信达会计师事务所", 250000);
+            Assert.Equal(LifePlayer.EnumPromotionResult.TopLevel, LifePlayer.AskForPromotion(Me, false));
+        }
+    }
+}
