@@ -25,6 +25,7 @@ namespace SecondLife.Commands
                 {
                     player.Age.Value++;
                     player.CareerNextYear(life.GameTime);
+                    player.StarNextYear();
                 }
             }
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);

@@ -11,6 +11,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -400,6 +401,18 @@ namespace SecondLife.Helper
         public static string GetSpecificLocationDesc(LifePlayer player)
         {
             return player.CurrentArea.FullAreaName;
+        }
+
+        /// <summary>The name of the schedule board's place (公司, 练习室 …).</summary>
+        public static string GetSchedulePlaceDesc(this EnumSchedulePlace place)
+        {
+            return CoreMain.Loc.GS("[EnumSchedulePlace." + place + "]");
+        }
+
+        /// <summary>The name of the kind of work order (交流通告 …).</summary>
+        public static string GetJobOrderDesc(EnumJobOrder jobOrder)
+        {
+            return CoreMain.Loc.GS("[EnumJobOrder." + jobOrder + "]");
         }
 
         #region Random

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SecondLife.Game.LifeStarCareer;
 
 namespace SecondLife.Game.LifeDatabase
 {
@@ -10,5 +11,15 @@ namespace SecondLife.Game.LifeDatabase
     {
         /// <summary>The lines of which one is shown while a new life begins.</summary>
         public List<string> StartNewLifeDescList = new List<string>();
+
+        /// <summary>The texts of the star's schedule board's places; a text may take the company's name as {0}.</summary>
+        public List<SchedulePlaceDes> schedulePlaceDes = new List<SchedulePlaceDes>();
+
+        public class SchedulePlaceDes
+        {
+            public EnumSchedulePlace enumSchedulePlace;
+
+            public string des;
+        }
     }
 }

@@ -1,0 +1,95 @@
+using System;
+using CatLib;
+using Newtonsoft.Json;
+using SecondLife.Game.LifeStarCareer;
+using SecondLife.Helper;
+using WingjoyEventSource.Runtime.API;
+
+namespace SecondLife.Data
+{
+    /// <summary>
+    /// 人生角色：明星事业
+    /// The player's star career and what the places of its schedule board do: a raise or guidance at the company,
+    /// professional guidance, the company's night party, the practice room and the company's requirement.
+    /// </summary>
+    public partial class LifePlayer
+    {
+        [JsonProperty]
+        public StarCoreValue StarCore { get; private set; } = new StarCoreValue();
+
+        /// <summary>True for a star on their own or under contract.</summary>
+        public bool IsStar()
+        {
+            return StarCore.StarState == EnumStarState.Freelancer || StarCore.StarState == EnumStarState.Employee;
+        }
+
+        /// <summary>
+        /// A star under contract asks the company for a raise: granted with a chance of 20% and 10% more a heat level,
+        /// by 5% to 20% of the salary (raisePercent 0 when refused).
+        /// </summary>
+        public static (bool satisfyRaise, int raisePercent) TryRaiseStarSalary(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            if (contract == null || !CustomHelper.SatisfyProbility(20 + 10 * (int)player.StarCore.StarHeatLv))
+            {
+                return (false, 0);
+            }
+            int percent = App.Make<IFixedRandom>().Range(5, 20, true);
+            contract.Salary += contract.Salary * percent / 100;
+            player.StarCore.Save(player, "TryRaiseStarSalary");
+            return (true, percent);
+        }
+
+        /// <summary>The company's guidance raises an ability by 2 to 5; what came of it.</summary>
+        public static string CompanyGetGuide(LifePlayer player)
+        {
+            player.StarCore.RaiseAbility(player, 2, 5, out string name, out int value);
+            return string.Format("公司为你安排了{0}方面的指导，你的{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>Professional guidance raises an ability by 3 to 6 (strengthDes: which); what came of it.</summary>
+        public static string StarProGuide(LifePlayer player, out string strengthDes)
+        {
+            player.StarCore.RaiseAbility(player, 3, 6, out strengthDes, out int value);
+            return string.Format("专业指导让你的{0}提升了{1}点", strengthDes, value);
+        }
+
+        /// <summary>The company's night party: the mood rises and the star is seen, 5 to 15 heat; what came of it.</summary>
+        public static string GoCompanyNightParty(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), 2, 5);
+            int heat = App.Make<IFixedRandom>().Range(5, 15, true);
+            player.StarCore.AddHeat(player, heat, "GoCompanyNightParty");
+            return string.Format("你参加了公司的晚会，结识了不少圈内人，热度提升了{0}", heat);
+        }
+
+        /// <summary>The practice room raises an ability by 1 to 3 at a little health; what came of it.</summary>
+        public static string StarPractice(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Health), -2, 0);
+            player.StarCore.RaiseAbility(player, 1, 3, out string name, out int value);
+            return string.Format("你在练习室苦练{0}，{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>The company's requirement is met: the heat it brings is added and the requirement is done.</summary>
+        public static void StarFinishCompanyReq(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            var req = contract.CompanyReq;
+            contract.CompanyReq = null;
+            player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The turn of the year for a star: the orders of the year are done with and a contract pays its salary.</summary>
+        internal void StarNextYear()
+        {
+            StarCore.NextYear();
+            if (StarCore.Contract != null)
+            {
+                Money.Value += StarCore.Contract.Salary;
+                StarCore.Save(this, "Salary");
+            }
+        }
+    }
+}

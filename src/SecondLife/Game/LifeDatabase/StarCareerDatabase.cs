@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using CatLib;
+using SecondLife.Data;
+using SecondLife.Game.LifeStarCareer;
+using WingjoyEventSource.Runtime.API;
+
+namespace SecondLife.Game.LifeDatabase
+{
+    /// <summary>
+    /// 明星事业表
+    /// The star career's table (Data/StarCareerDatabase.json): the chances and dangers of the schedule board and the
+    /// orders it offers.
+    /// </summary>
+    public class StarCareerDatabase
+    {
+        public List<DangerChance> Chances = new List<DangerChance>();
+
+        public List<StarOrder> Orders = new List<StarOrder>();
+
+        /// <summary>A danger (isDanger) or a chance, at random.</summary>
+        public DangerChance DrawDangerChance(bool isDanger)
+        {
+            return Draw(Chances.FindAll(chance => chance.IsDanger == isDanger), 1)[0];
+        }
+
+        /// <summary>Up to count work orders of the kind that the star's heat is enough for.</summary>
+        public List<StarOrder> DrawJobOrder(LifePlayer player, EnumJobOrder jobOrder, int count)
+        {
+            return Draw(Orders.FindAll(order => !order.IsCommercial && !order.IsTelevision && order.JobOrder == jobOrder
+                && order.MinHeat <= player.StarCore.Heat.Value), count);
+        }
+
+        /// <summary>Up to count commercial orders of the kind that the star's heat is enough for.</summary>
+        public List<StarOrder> DrawCommercialOrder(LifePlayer player, EnumCommercialOrder commercialOrder, int count)
+        {
+            return Draw(Orders.FindAll(order => order.IsCommercial && order.CommercialOrder == commercialOrder
+                && order.MinHeat <= player.StarCore.Heat.Value), count);
+        }
+
+        /// <summary>Two or three television orders that the star's heat is enough for.</summary>
+        public List<StarOrder> DrawTelevisionConfirmJobOrders(LifePlayer player)
+        {
+            int count = App.Make<IFixedRandom>().Range(2, 3, true);
+            return Draw(Orders.FindAll(order => order.IsTelevision && order.MinHeat <= player.StarCore.Heat.Value), count);
+        }
+
+        private static List<T> Draw<T>(List<T> pool, int count)
+        {
+            var random = App.Make<IFixedRandom>();
+            var drawn = new List<T>();
+            while (drawn.Count < count && pool.Count > 0)
+            {
+                var item = pool[random.Range(0, pool.Count)];
+                pool.Remove(item);
+                drawn.Add(item);
+            }
+            return drawn;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace SecondLife.Game.LifeStarCareer
+{
+    /// <summary>
+    /// 艺人合约
+    /// A star's contract with a company: the company, the level, the yearly salary and the company's standing
+    /// requirement (none when met).
+    /// </summary>
+    public class StarContract
+    {
+        public string CompanyName;
+
+        public EnumContractLv ContractLv;
+
+        public long Salary;
+
+        public CompanyReq CompanyReq;
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using Newtonsoft.Json;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeStarCareer;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The star career's schedule board (GridData), landed on as StarCareerPanel does: the company, the order
+    /// cells and the company's requirement, the chances; and the star's year.
+    /// </summary>
+    public class StarCareerTests
+    {
+        private GamePlayer m_Player;
+
+        private static LifePlayer Me => LifePlayer.SelfPlayer;
+
+        /// <summary>A new life, a star under contract whose company asks for a communication order.</summary>
+        private void SignStar()
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Me.StarCore.StarState = EnumStarState.Employee;
+            Me.StarCore.Contract = new StarContract
+            {
+                CompanyName = "星光娱乐", ContractLv = EnumContractLv.Normal, Salary = 100000,
+                CompanyReq = new CompanyReq { ReqDesc = "参加一次交流通告", SchedulePlace = EnumSchedulePlace.CommunicationOrder, RewardHeat = 30 },
+            };
+        }
+
+        private GridData Land(int number)
+        {
+            var grid = new GridData(number, 0, 0);
+            grid.ShowPlaceThing();
+            m_Player.Wait(1);
+            return grid;
+        }
+
+        private string Shown(string path)
+        {
+            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
+            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
+        }
+
+        [Fact]
+        public void AnOrderCellPaysTheTakenOrderMeetsTheCompanysRequirementAndIsRefusedTheSecondTime()
+        {
+            SignStar();
+            var grid = Land(6);
+            Assert.Equal("交流通告", Shown("LifeStarOrder/Title"));
+            Assert.True(ConfirmPlaceData.Check());
+            Assert.Equal("ok", m_Player.Execute("click LifeStarOrder/Order0"));
+
+            var order = Assert.Single(Me.StarCore.Orders);
+            Assert.True(grid.Done);
+            Assert.False(ConfirmPlaceData.Check());
+            Assert.Equal(order.Pay, Me.Money.Value);
+            Assert.Equal(order.Heat + 30, Me.StarCore.Heat.Value);
+            Assert.Null(Me.StarCore.Contract.CompanyReq);
+
+            grid = Land(6);
+            Assert.Equal("当前已经有交流通告了，接单失败", Shown("Dialog/Text0"));
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Close"));
+            Assert.True(grid.Done);
+            Assert.Equal(order.Pay, Me.Money.Value);
+        }
+
+        [Fact]
+        public void TheCompanyCellOffersARaiseAndEveryPlaceRecordsTheYearsSchedule()
+        {
+            SignStar();
+            var grid = Land(0);
+            Assert.Equal("你来到了星光娱乐，经纪人问你今天有什么需要。", Shown("Dialog/Text0"));
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Options/Option0"));
+
+            Assert.True(grid.Done);
+            var schedule = JsonConvert.DeserializeObject<ScheduleData>((string)Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.ScheduleYearKey));
+            Assert.Equal(EnumSchedulePlace.Company, schedule.Place);
+            Assert.Equal("尝试加薪", schedule.FirstContent);
+            long salary = Me.StarCore.Contract.Salary;
+            Assert.Equal(salary > 100000, schedule.SecondContent.StartsWith("你工作努力"));
+
+            grid = Land(10);
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Close"));
+            Assert.True(grid.Done);
+            Assert.Contains(Me.StarCore.Abilities.Values, value => value >= 3);
+        }
+
+        [Fact]
+        public void TheHeatSetsTheLevelAndTheYearPaysTheContractAndEndsTheOrders()
+        {
+            SignStar();
+            Assert.Equal(EnumStarHeat.Unknown, Me.StarCore.StarHeatLv);
+            Me.StarCore.TakeOrder(Me, new StarOrder { Name = "饮料代言", IsCommercial = true, Pay = 200000, Heat = 120 });
+            Assert.Equal(EnumStarHeat.HeathTwo, Me.StarCore.StarHeatLv);
+            Assert.True(Me.StarCore.CheckHadOrder(EnumCommercialOrder.Endorsement));
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Equal(300000, Me.Money.Value);
+            Assert.False(Me.StarCore.CheckHadOrder(EnumCommercialOrder.Endorsement));
+        }
+    }
+}
