@@ -16,7 +16,6 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Framework.Runtime.UI.HotFix;
 using static SecondLife.Data.LifePlayer;
 using static SecondLife.Data.Life;
 

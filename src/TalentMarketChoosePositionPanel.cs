@@ -18,7 +18,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.Rendering;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.CoreMain;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
 using Object = UnityEngine.Object;

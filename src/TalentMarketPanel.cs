@@ -14,7 +14,6 @@ using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
-using Event = SecondLife.Game.LifeEvent.Event;
 
 namespace HotFixUIForm
 {
