@@ -96,7 +96,7 @@ namespace HotFixUIForm
                         .Show(SecondLife.UI.EnumDialogPriorityType.Bottom, sfxAudio: SecondLife.Game.LifeAudio.EnumSfxAudio.Button);
                     // This overwrites the initial total text once cost has been assigned by the
                     // chained AddText.
-                    cost.text = string.Format(CoreMain.Loc.GS("[BookStore.TotalMoneyFormat]"), targetCount,
+                    cost.text = string.Format(CoreMain.Loc.GS("[BookStore.TotalMoneyFormat]"),
                         CustomHelper.MoneyFormat(targetCount * singlePrice));
                 }
                 else

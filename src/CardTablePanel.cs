@@ -595,16 +595,13 @@ namespace HotFixUIForm
                    ins.transform.Find("Test").gameObject.SetActive(false);
                }
                cardData.CardConfig.Icon.LoadSprite(ins.GetComponent<Image>(), new Vector2(222, 310)).Forget();
-               // The hold index is captured when the card is created. The play event later sends
-               // this position, even if earlier cards have since left the hand.
-               var idx = player.HoldCards.Count - 1;
                myHandCardDatas.Add(new HandCardData(
                    player, 
                    cardData,
                    ins,
                    () =>
                    {
-                       CardGameEvent.RaiseEvent(CardGameEvent.PlayCard,player,idx,false);
+                       CardGameEvent.RaiseEvent(CardGameEvent.PlayCard,player,player.HoldCards.IndexOf(cardData),false);
                    RefreshAllMyHandCardsPlayMode();
                    },
                    m_CardTablePanelCanvas.GetComponent<RectTransform>(),

@@ -1,6 +1,6 @@
+using CatLib;
 using Cysharp.Threading.Tasks;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Framework.Runtime.Wind;
 using Wingjoy.Framework.Runtime;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,7 +9,7 @@ namespace HotFixUIForm
     /// <summary>
     /// 自动生成 GameCardCollectPanel 的字段类。
     /// </summary>
-    public partial class GameCardCollectPanel
+    public partial class GameCardCollectPanel : UIFormBase
     {
 #pragma warning disable 0414
         /// <summary>

@@ -222,7 +222,7 @@ namespace HotFixUIForm
             allcards.AddRange(cards);
             // Gold light when any card is EPIC, white light otherwise, so the glow reveals a
             // top-rarity card before the cards are shown.
-            var needWhite = cards.Find(o => o.CardRarity == EnumCardRarity.EPIC) == null;
+            var needWhite = cards.Find(o => o.CardRarity == EnumCardRarity.Limit) == null;
             m_WhiteLightRectTransform.gameObject.SetActive(needWhite);
             m_GoldLightRectTransform.gameObject.SetActive(!needWhite);
             m_PackBgAnimator.Play("CardPackOpen", 0, 0);
@@ -265,7 +265,7 @@ namespace HotFixUIForm
             }
 
             CoreHotFix.UI.Close(this);
-            var allNormal = allcards.FindAll(o => o.CardRarity == EnumCardRarity.COMMON);
+            var allNormal = allcards.FindAll(o => o.CardRarity == EnumCardRarity.Normal);
             var str = "本次开包你获得了";
 
             // Matched by reference, so the separator is left off only after the final card object.
@@ -273,7 +273,7 @@ namespace HotFixUIForm
             foreach (var one in allcards)
             {
                 var isLast = (one == lastItem);
-                if (one.CardRarity == EnumCardRarity.COMMON)
+                if (one.CardRarity == EnumCardRarity.Normal)
                 {
                     str += one.CardName + (isLast ? "" : "、");
                 }

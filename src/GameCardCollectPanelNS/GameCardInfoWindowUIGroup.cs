@@ -303,7 +303,7 @@ namespace HotFixUIForm.GameCardCollectPanelNS
 
 
             CardData cardConfig = gameCardItemData.CardConfig;
-            var dialogIns = GameObject.Instantiate(m_Parent.GetDialogPrefab(), m_GameCardInfoWindowRectTransform);
+            var dialogIns = GameObject.Instantiate(m_Parent.DialogPrefabRectTransform, m_GameCardInfoWindowRectTransform);
 
             CustomHelper.LoadGameCardUI(gameCardItemData, dialogIns.Find("TopInfoRoot"), new Vector3(1.2f, 1.2f, 1), new Vector2(-263.9f, 0));
             dialogIns.Find("TopInfoRoot/CardName").GetComponent<TextMeshProUGUI>().text = "<b>卡名：</b>" + cardConfig.Name;

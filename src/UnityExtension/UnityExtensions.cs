@@ -21,6 +21,16 @@ namespace UnityExtension
             return component;
         }
 
+        /// <summary>Destroys the T on the GameObject, when it has one.</summary>
+        public static void RemoveComponent<T>(this GameObject gameObject) where T : Component
+        {
+            var component = gameObject.GetComponent<T>();
+            if (component != null)
+            {
+                Object.Destroy(component);
+            }
+        }
+
         /// <summary>The direct children, first to last, taken when called (changes afterwards don't show).</summary>
         public static List<Transform> GetChildren(this Transform parent)
         {

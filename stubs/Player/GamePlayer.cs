@@ -17,7 +17,7 @@ namespace HotFixPlayer
         /// <summary>Game time the loop runs on after each command, at most, while work is pending.</summary>
         public const float IdleLimitSeconds = 10f;
 
-        public const string Usage = "commands: screen | click PATH | type PATH TEXT | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces, the second of a name as name#2 ...; TEXT: the rest of the line)";
+        public const string Usage = "commands: screen | click PATH | type PATH TEXT | drag PATH DX DY | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces, the second of a name as name#2 ...; TEXT: the rest of the line)";
 
         static bool s_HandlersInstalled;
 
@@ -240,6 +240,19 @@ namespace HotFixPlayer
             return "not interactable: " + path;
         }
 
+        /// <summary>Drags the node at path by dx, dy screen units (a swipe), as a finger would.</summary>
+        public string Drag(string path, float dx, float dy)
+        {
+            var node = FindNode(path);
+            if (node == null)
+                return "no such node: " + path;
+            if (!node.gameObject.activeInHierarchy)
+                return "inactive: " + path;
+            bool dragged = false;
+            OnLoop(() => dragged = SimulatedPointer.Drag(node.gameObject, new Vector2(dx, dy)));
+            return dragged ? "ok" : "not draggable: " + path;
+        }
+
         /// <summary>Lets seconds of game time pass, then runs on until idle.</summary>
         public void Wait(float seconds)
         {
@@ -303,6 +316,15 @@ namespace HotFixPlayer
                     if (path.Length == 0)
                         break;
                     return Type(path, rest);
+                }
+                case "drag":
+                {
+                    string path = NextWord(ref rest);
+                    string[] d = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    if (path.Length == 0 || d.Length != 2 || !float.TryParse(d[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
+                        || !float.TryParse(d[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+                        break;
+                    return Drag(path, dx, dy);
                 }
                 case "wait":
                 {

@@ -15,5 +15,6 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+        GameCard,
     }
 }

@@ -7,9 +7,13 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeCardGame;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Helper;
+using SecondLife.Definition.ConstantVariable;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
@@ -70,6 +74,9 @@ namespace SecondLife.Data
 
         [JsonProperty]
         private StockMarket m_StockMarket;
+
+        [JsonProperty]
+        private GameCardCollection m_GameCards = new GameCardCollection();
 
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
@@ -316,6 +323,111 @@ namespace SecondLife.Data
             ev.FillData(name, num, money, isBuy);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The card store's name, as the activity buttons show it.</summary>
+        public string GameCardStoreName => CoreMain.Loc.GS("[BuyGameCardPanel.CardShopT]");
+
+        /// <summary>The game cards the self player holds, newest last.</summary>
+        public List<GameCardItemData> HoldGameCardItems => m_GameCards.Cards;
+
+        /// <summary>The card packs the self player holds and has not opened.</summary>
+        public int HoldCardPackNum => m_GameCards.PackNum;
+
+        /// <summary>
+        /// The self player buys count card packs for money from the store's stock of the year (behaviour
+        /// "CardPackKuCun"); false when the stock has fewer or the cash is short (the player is told).
+        /// </summary>
+        public bool BuyCardPack(int count, long money)
+        {
+            int stock = GetTriggerBehaviorUserData("CardPackKuCun") is int left ? left : 0;
+            if (count <= 0 || count > stock || !PayGameCard(money, CoreMain.Loc.GS("[CardStorePanel.HeroCardT]")))
+            {
+                return false;
+            }
+            ChangeTriggerBehaviorData("CardPackKuCun", stock - count);
+            m_GameCards.AddPacks(count);
+            SaveGameCard(count, -money, new List<GameCardItemData>());
+            return true;
+        }
+
+        /// <summary>Opens num of the card packs held: the cards drawn, now held (none when fewer packs are held).</summary>
+        public List<GameCardItemData> OpenCardPack(int num)
+        {
+            var cards = m_GameCards.OpenPacks(num, DatabaseSet.GetDatabase<CardGameDatabase>());
+            if (cards.Count > 0)
+            {
+                SaveGameCard(-num, 0, cards);
+            }
+            return cards;
+        }
+
+        /// <summary>The self player buys a copy of the store's card for its price; false when the cash is short (the player is told).</summary>
+        public bool StoreBuyGameCard(GameCardItemData data)
+        {
+            if (!PayGameCard(data.BuyPrice, data.CardName))
+            {
+                return false;
+            }
+            var card = data.Copy();
+            m_GameCards.Cards.Add(card);
+            SaveGameCard(0, -data.BuyPrice, new List<GameCardItemData> { card });
+            return true;
+        }
+
+        public void SellGameCard(GameCardItemData card)
+        {
+            SellGameCard(new List<GameCardItemData> { card });
+        }
+
+        /// <summary>Sells the held copies among these cards, each for its sell price.</summary>
+        public void SellGameCard(List<GameCardItemData> cards)
+        {
+            var sold = m_GameCards.Remove(cards);
+            if (sold.Count == 0)
+            {
+                return;
+            }
+            long money = sold.Sum(o => o.SellPrice);
+            LifePlayer.SelfPlayer.Money.Value += money;
+            RecordBill(EnumBillEntry.GameCard, money);
+            SaveGameCard(0, money, sold, true);
+        }
+
+        /// <summary>Sells every held card of these rarities.</summary>
+        public void SellGameCardByRarity(List<EnumCardRarity> rarities)
+        {
+            SellGameCard(HoldGameCardItems.FindAll(o => rarities.Contains(o.CardRarity)));
+        }
+
+        /// <summary>The collection's progress among the cards of the type given (all cards with none): its text, the different cards held, the cards there are.</summary>
+        public (string, int, int) GetCurCollectDesc(params object[] paras)
+        {
+            return m_GameCards.GetCollectDesc(DatabaseSet.GetDatabase<CardGameDatabase>(), paras.Length == 0 ? null : (EnumCardType?)paras[0]);
+        }
+
+        private bool PayGameCard(long money, string what)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (money > player.Money.Value)
+            {
+                DialogFactory.Dialog().SetTitle(GameCardStoreName).AddText(string.Format(CoreMain.Loc.GS("[BuyItem.MoneyNotEnough]"), what))
+                    .AddOption(Constant.LocStr.OK).Show();
+                return false;
+            }
+            player.Money.Value -= money;
+            RecordBill(EnumBillEntry.GameCard, -money);
+            return true;
+        }
+
+        private static void SaveGameCard(int packs, long money, List<GameCardItemData> cards, bool sold = false)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventGameCard>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(packs, money, cards.Select(o => o.CardID), sold);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            Constant.UIMsg.HoldGameCardsChanged.LifeEventDispatcherRaiseEvent();
         }
 
         /// <summary>The market index of each year on the chart, the last this year's.</summary>

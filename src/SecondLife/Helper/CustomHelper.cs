@@ -10,7 +10,9 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeItem;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -21,6 +23,7 @@ using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
+using TMPro;
 
 namespace SecondLife.Helper
 {
@@ -358,6 +361,42 @@ namespace SecondLife.Helper
             return size;
         }
 
+        /// <summary>Loads the sprite and hands its texture to callback (for a material's map).</summary>
+        public static async UniTask ConvertTex(this AssetReferenceSprite sprite, Action<Texture2D> callback)
+        {
+            var loaded = await Addressables.LoadAssetAsync<Sprite>(sprite);
+            callback?.Invoke(loaded != null ? loaded.texture : null);
+        }
+
+        /// <summary>
+        /// Puts a game card (asset "GameCardUI": its art, name, rarity and sell price) under parent at scale, at
+        /// position when given; onClick makes it a button. The rarity and sell price lines show as asked, and its
+        /// sprite renderers react to sprite masks as maskInteraction says.
+        /// </summary>
+        public static Transform LoadGameCardUI(GameCardItemData data, Transform parent, Vector3 scale, Vector2? position = null,
+            Action onClick = null, bool showRarity = true, bool showSellPrice = true,
+            SpriteMaskInteraction maskInteraction = SpriteMaskInteraction.VisibleInsideMask)
+        {
+            var card = Object.Instantiate(DatabaseSet.GetAsset<GameObject>("GameCardUI"), parent).transform;
+            card.localScale = scale;
+            if (position.HasValue)
+            {
+                card.GetComponent<RectTransform>().anchoredPosition = position.Value;
+            }
+            data.CardConfig.Icon.LoadSprite(card.Find("Icon").GetComponent<Image>()).Forget();
+            card.Find("Name").GetComponent<TextMeshProUGUI>().text = data.CardName;
+            card.Find("Rarity").gameObject.SetActive(showRarity);
+            card.Find("Rarity").GetComponent<TextMeshProUGUI>().text = data.CardRarity.GetEnumTextName();
+            card.Find("SellPrice").gameObject.SetActive(showSellPrice);
+            card.Find("SellPrice").GetComponent<TextMeshProUGUI>().text = data.SellPrice.MoneyFormat() + Definition.ConstantVariable.Constant.LocStr.Yuan;
+            card.Find("Bling").GetComponent<SpriteRenderer>().maskInteraction = maskInteraction;
+            if (onClick != null)
+            {
+                card.gameObject.AddComponent<Button>().AddListenerWithAudio(onClick);
+            }
+            return card;
+        }
+
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
         public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
         {
@@ -395,6 +434,57 @@ namespace SecondLife.Helper
         }
 
         #endregion
+
+        #region Behaviours
+
+        /// <summary>
+        /// The number the year's behaviour keeps: drawn from min to max (both in) and kept the first time it is asked
+        /// for in a year, the same number afterwards.
+        /// </summary>
+        public static int AutoRecordBehavior(string key, int min, int max)
+        {
+            var life = Life.CurrentLife;
+            if (life.GetTriggerBehaviorUserData(key) is int recorded)
+            {
+                return recorded;
+            }
+            int value = App.Make<IFixedRandom>().Range(min, max, true);
+            life.TriggerBehavior(key, value);
+            return value;
+        }
+
+        /// <summary>Sets the number the year's behaviour keeps.</summary>
+        public static void AutoModifyBehavior(string key, int value)
+        {
+            Life.CurrentLife.TriggerBehavior(key, value, false);
+        }
+
+        #endregion
+
+        /// <summary>The enum value's text: "[EnumType.Value]" in the localization table.</summary>
+        public static string GetEnumTextName(this Enum value)
+        {
+            return CoreMain.Loc.GS("[" + value.GetType().Name + "." + value + "]");
+        }
+
+        /// <summary>True when value lies within region.x to region.y, both ends in.</summary>
+        public static bool SatisfyRegion(float value, Vector2 region)
+        {
+            return value >= region.x && value <= region.y;
+        }
+
+        /// <summary>count flags in a random order, trueCount of them true (all when trueCount is more), drawn from the world's fixed random.</summary>
+        public static List<bool> GetRandomBox(int count, int trueCount)
+        {
+            var box = Enumerable.Range(0, count).Select(i => i < trueCount).ToList();
+            var random = App.Make<IFixedRandom>();
+            for (int i = box.Count - 1; i > 0; i--)
+            {
+                int j = random.Range(0, i + 1);
+                (box[i], box[j]) = (box[j], box[i]);
+            }
+            return box;
+        }
 
         #region Random
 

@@ -52,5 +52,25 @@ namespace UnityEngine.EventSystems
             }
             return clicked;
         }
+
+        /// <summary>
+        /// Drags target by delta (screen units) from the screen's middle: begin, one move, end, each sent to the
+        /// drag handler up the hierarchy as Unity's input module does. Returns false when nothing there takes a drag.
+        /// </summary>
+        public static bool Drag(GameObject target, Vector2 delta)
+        {
+            var handler = target == null || !target.activeInHierarchy ? null : ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            if (handler == null)
+                return false;
+            var start = new Vector2(540, 960);
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = start };
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
+            data.position = start + delta;
+            ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            return true;
+        }
     }
 }

@@ -4,5 +4,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; }
+        public Texture2D texture { get; }
     }
 }

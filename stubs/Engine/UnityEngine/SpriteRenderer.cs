@@ -6,5 +6,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public Vector2 size { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
     }
 }

@@ -44,6 +44,12 @@ namespace SecondLife.Data.AchievementTask
             PlayerPrefs.Save();
         }
 
+        /// <summary>How many times the judge has happened.</summary>
+        public int GetProgress(EnumTaskJudge judge)
+        {
+            return m_Progress.TryGetValue(judge, out var times) ? times : 0;
+        }
+
         /// <summary>
         /// Adds num diamonds (a negative num spends them), saves them and tells the open panels (UI message
         /// RefreshDiamondNum); with showTip a dialog tells the player how many were gained.

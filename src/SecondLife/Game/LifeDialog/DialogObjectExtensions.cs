@@ -1,6 +1,8 @@
 using System;
 using SecondLife.API;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeItem;
+using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -90,6 +92,13 @@ namespace SecondLife.Game.LifeDialog
                 rect.anchorMin = new Vector2(0, rect.anchorMin.y);
                 rect.anchorMax = new Vector2(1, rect.anchorMax.y);
             }
+            return dialog;
+        }
+
+        /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
+        public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
+        {
+            CustomHelper.LoadGameCardUI(data, dialog.AddNode("GameCard").transform, scale, null, null, true, false);
             return dialog;
         }
 

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.API;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCardGame;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeItem;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>The game cards: the card store, packs, the collection and its sale, the collection book, the card table's match.</summary>
+    public class CardsTests
+    {
+        private const string Store = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-cards-" + Guid.NewGuid());
+
+        private GamePlayer NewLife(long cash)
+        {
+            var player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
+            return player;
+        }
+
+        private static void Ok(GamePlayer player, string line)
+        {
+            Assert.Equal("ok", player.Execute(line));
+        }
+
+        private static string Path0(GamePlayer player, string text)
+        {
+            return player.Screen().First(o => o.Contains(text)).Split(' ')[0];
+        }
+
+        [Fact]
+        public void BuyingTwoPacksOpensThemAndTheCardsStayAfterAReload()
+        {
+            var player = NewLife(5000);
+            CoreHotFix.UI.Open<CardStorePanel>(OpenMode.TopSwitch);
+            Ok(player, "click " + Store);
+            int stock = (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun");
+            long price = (int)Life.CurrentLife.GetTriggerBehaviorUserData("RandomCardPackPrice");
+            Ok(player, "click Dialog/CountControl0/Sub");
+            Assert.Equal("not interactable: Dialog/Options/Option0", player.Execute("click Dialog/Options/Option0"));
+            Ok(player, "click Dialog/CountControl0/Add");
+            Ok(player, "click Dialog/Options/Option0");
+            Assert.Equal(5000 - price, LifePlayer.SelfPlayer.Money.Value);
+            Assert.Equal(stock - 1, (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun"));
+
+            Ok(player, "drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            Assert.Contains(player.Screen(), o => o.StartsWith("OpenCardPackPanel/Display/Name [Text] "));
+            Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
+            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Ok(player, "click OpenCardPackPanel/Display/Skip");
+            Ok(player, "click Dialog/Options/Option1");
+            Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
+            var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
+
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            Assert.Equal(ids, Life.CurrentLife.HoldGameCardItems.Select(o => o.ID));
+        }
+
+        [Fact]
+        public void AStoreCardIsBoughtOnceAndShortCashBuysNothing()
+        {
+            var player = NewLife(100);
+            CoreHotFix.UI.Open<CardStorePanel>(OpenMode.TopSwitch);
+            Ok(player, "click " + Store);
+            Ok(player, "click Dialog/Options/Option0");
+            Ok(player, "click Dialog/Options/Option1");
+            Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
+            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Assert.Equal(100, LifePlayer.SelfPlayer.Money.Value);
+            Ok(player, "click Dialog/Options/Option0");
+
+            LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
+            Ok(player, "click " + Store + "#2");
+            var stock = JsonOf();
+            string tile = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/GameCardProductItem(Clone)";
+            Ok(player, "click " + tile);
+            Ok(player, "click Dialog/Options/Option0");
+            Assert.Equal(100100 - stock.Cards[0].BuyPrice, LifePlayer.SelfPlayer.Money.Value);
+            Assert.Equal(stock.Cards[0].CardID, Life.CurrentLife.HoldGameCardItems.Single().CardID);
+            Assert.Equal("not interactable: " + tile, player.Execute("click " + tile));
+            Assert.True(JsonOf().CheckSold(stock.Cards[0]));
+        }
+
+        private static GameCardStore JsonOf()
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<GameCardStore>((string)Life.CurrentLife.GetTriggerBehaviorUserData("GameCardStoreDataDic"));
+        }
+
+        [Fact]
+        public void TheCollectionSellsACardOrTheChosenRarities()
+        {
+            var player = NewLife(100000);
+            var life = Life.CurrentLife;
+            life.TriggerBehavior("CardPackKuCun", 3);
+            Assert.True(life.BuyCardPack(3, 0));
+            var cards = life.OpenCardPack(3);
+            Assert.Equal(15, cards.Count);
+            Assert.Empty(life.OpenCardPack(1));
+            var panel = CoreHotFix.UI.Open<GameCardCollectPanel>(OpenMode.TopSwitch);
+
+            var card = cards[0];
+            long cash = LifePlayer.SelfPlayer.Money.Value;
+            panel.GameCardInfoWindowUIGroup.Open(new KeyValuePair<List<GameCardItemData>, GameCardItemData>(cards, card));
+            player.Wait(0.1f);
+            Ok(player, "click GameCardCollectPanel/GameCardInfoWindow/DialogPrefab(Clone)/BtnRoot/Sell");
+            Assert.Equal(cash + card.SellPrice, LifePlayer.SelfPlayer.Money.Value);
+            Assert.DoesNotContain(life.HoldGameCardItems, o => o.ID == card.ID);
+
+            panel.SellWindowUIGroup.Open();
+            player.Wait(0.1f);
+            var all = "GameCardCollectPanel/SellWindow/Root/Container/Rid/All";
+            Ok(player, "click " + all);
+            Ok(player, "click " + all);
+            Ok(player, "click GameCardCollectPanel/SellWindow/Root/Container/Confirm");
+            Assert.Equal(14, life.HoldGameCardItems.Count);
+
+            var rarity = life.HoldGameCardItems[0].CardRarity;
+            var kept = life.HoldGameCardItems.FindAll(o => o.CardRarity != rarity);
+            cash = LifePlayer.SelfPlayer.Money.Value;
+            long gain = life.HoldGameCardItems.FindAll(o => o.CardRarity == rarity).Sum(o => o.SellPrice);
+            life.SellGameCardByRarity(new List<EnumCardRarity> { rarity });
+            Assert.Equal(kept.Select(o => o.ID), life.HoldGameCardItems.Select(o => o.ID));
+            Assert.Equal(cash + gain, LifePlayer.SelfPlayer.Money.Value);
+            var (_, held, total) = life.GetCurCollectDesc(EnumCardType.Prop);
+            Assert.Equal(kept.Where(o => o.CardType == EnumCardType.Prop).Select(o => o.CardID).Distinct().Count(), held);
+            Assert.Equal(DatabaseSet.GetDatabase<CardGameDatabase>().Cards.Count(o => o.CardType == EnumCardType.Prop), total);
+        }
+
+        [Fact]
+        public void TheCollectionBookShowsASetsCardsWithTheirLevels()
+        {
+            var player = NewLife(0);
+            var center = App.Make<SecondLife.Data.AchievementTask.AchivementTaskCenter>();
+            center.TaskCheck(SecondLife.Data.AchievementTask.EnumTaskJudge.BuyItem);
+            CoreHotFix.UI.Open<CollectBookPanel>(OpenMode.TopSwitch);
+            Ok(player, "click CollectBookPanel/Scroll/Viewport/Content/AchievementUnionItem(Clone)");
+            var screen = player.Screen();
+            Assert.Contains("CollectCardsPanel/UnionInfo/Name [Text] 生活达人", screen);
+            Assert.Contains("CollectCardsPanel/ItemRoot/CardsScroll/Viewport/Content/AchieveCardItem(Clone)/LV [Text] Lv1", screen);
+            Assert.Contains("CollectCardsPanel/ItemRoot/CardsScroll/Viewport/Content/AchieveCardItem(Clone)/Desc [Text] 购买10次商品", screen);
+            Assert.Contains("CollectCardsPanel/ItemRoot/CardsScroll/Viewport/Content/AchieveCardItem(Clone)#2/LV [Text] Lv0", screen);
+        }
+
+        [Fact]
+        public void AtTheCardTableTheHarvestTakesCoinsAndTheTurnPassesToTheNPC()
+        {
+            var player = NewLife(0);
+            var panel = CoreHotFix.UI.Open<CardTablePanel>(OpenMode.TopSwitch, LifePlayer.SelfPlayer.Father);
+            var game = (CardGameProcedure)typeof(CardTablePanel).GetField("CardGame",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+            for (int i = 0; i < 120 && !(game.CurrentPlayer.IsPlayerSelf && game.GameRunningStateMachine?.CurStateID == CardGameProcedure.EnumGamePeriod.StartHarvest); i++)
+            {
+                player.Wait(1);
+            }
+            Assert.Equal(CardGameProcedure.EnumGamePeriod.StartHarvest, game.GameRunningStateMachine.CurStateID);
+            int coins = game.SelfPlayer.Money.Value, bank = game.LeftMoney.Value;
+            Ok(player, "click CardTablePanel/HarvestRoot/GetCoin");
+            Assert.Equal(coins + 3, game.SelfPlayer.Money.Value);
+            Assert.Equal(bank - 3, game.LeftMoney.Value);
+            Assert.Equal(CardGameProcedure.EnumGamePeriod.PlayCard, game.GameRunningStateMachine.CurStateID);
+            player.Wait(6);
+            Ok(player, "click CardTablePanel/Me/SelfInfo/RoundEnd");
+            Assert.False(game.CurrentPlayer.IsPlayerSelf);
+            Assert.Equal("not interactable: CardTablePanel/Me/SelfInfo/RoundEnd", player.Execute("click CardTablePanel/Me/SelfInfo/RoundEnd"));
+            Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
+            Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
+        }
+    }
+}
