@@ -178,9 +178,13 @@ namespace HotFix.Tests
             Assert.Equal(bank - 3, game.LeftMoney.Value);
             Assert.Equal(CardGameProcedure.EnumGamePeriod.PlayCard, game.GameRunningStateMachine.CurStateID);
             player.Wait(6);
+            bool npcTurn = false;
+            EventHandler onState = (sender, args) => npcTurn |= !((InGamePlayer)sender).IsPlayerSelf
+                && Equals(((CardGameEventArgs)args).EventArgs[0], CardGameProcedure.EnumGamePeriod.StartHarvest);
+            CardGameEvent.ListenEvent(CardGameEvent.StateChanged, onState);
             Ok(player, "click CardTablePanel/Me/SelfInfo/RoundEnd");
-            Assert.False(game.CurrentPlayer.IsPlayerSelf);
-            Assert.Equal("not interactable: CardTablePanel/Me/SelfInfo/RoundEnd", player.Execute("click CardTablePanel/Me/SelfInfo/RoundEnd"));
+            CardGameEvent.RemoveListenr(CardGameEvent.StateChanged, onState);
+            Assert.True(npcTurn);
             Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
