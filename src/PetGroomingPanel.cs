@@ -17,24 +17,15 @@ using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeEvent.Event3DComponent;
 using SecondLife.Game.LifePet;
-using SecondLife.Game.LifeProcessBase;
-using SecondLife.Game.LifeUITips;
 using SecondLife.Helper;
 using SecondLife.Model3D;
-using SecondLife.Model3D.Camera;
-using SecondLife.MonoCustom;
-using SecondLife.MonoCustom.Controller;
-using SecondLife.MonoCustom.LoadProcessor;
 using SecondLife.UI;
 using TMPro;
 using EventHandler = System.EventHandler;
 using UnityExtension;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.AssetBundle;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.Native;
 using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm

@@ -1,11 +1,11 @@
 using HotFixUIForm.PetMarketPanelNS;
 using SecondLife.API;
+using SecondLife.Data;
 using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifePet;
-using SecondLife.HotFix.Manager;
 using SecondLife.Model3D;
 using Cysharp.Threading.Tasks;
 using System;

@@ -5,7 +5,6 @@ using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifePet;
 using SecondLife.Helper;
 using System;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using WingjoyUtilities.HelperBuiltin;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 
@@ -425,7 +423,7 @@ namespace HotFixUIForm.PetGroomingPanelNS
             {
                 DialogFactory.Dialog()
                 .SetTitle($"{Constant.LocStr.PetGrooming}")
-                .AddText(string.Format(Client.Loc.GS("[Pet.ChoseGroming]"), (price).MoneyFormat(), CurPet.Name, project.Name))
+                .AddText(string.Format(CoreMain.Loc.GS("[Pet.ChoseGroming]"), (price).MoneyFormat(), CurPet.Name, project.Name))
                 .AddOption($"{Constant.LocStr.OK}",()=> {
                     // The panel closes and the behavior is recorded only when PetHadGrooming
                     // succeeds; if it fails, the panel stays open.

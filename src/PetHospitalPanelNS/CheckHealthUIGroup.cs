@@ -19,8 +19,6 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.Resource;
-using Wingjoy.Framework.Runtime.Utility;
 
 namespace HotFixUIForm.PetHospitalPanelNS
 {

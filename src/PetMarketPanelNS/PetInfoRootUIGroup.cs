@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using SecondLife.Game.LifeStatistics;
 using UnityEngine.U2D;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
@@ -14,15 +13,12 @@ using SecondLife.UI;
 using SecondLife.Game.LifeDialog;
 using WingjoyEventSource.Runtime.API;
 using SecondLife.Model3D;
-using SecondLife.Data.LifePetShop;
 using SecondLife.Game.LifePet;
 using SecondLife.Data;
 using Wingjoy.Framework.Runtime.HotFix;
-using SecondLife.Data.UIControl;
 using SecondLife.Game.LifeAudio;
 using SecondLife.API;
 using SecondLife.Game.LifeDatabase;
-using SecondLife.Game.LifeTask;
 using CatLib;
 
 namespace HotFixUIForm.PetMarketPanelNS

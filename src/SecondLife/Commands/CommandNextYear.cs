@@ -10,8 +10,8 @@ namespace SecondLife.Commands
 {
     /// <summary>
     /// 下一年命令
-    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
-    /// living player is a year older.
+    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
+    /// living player is a year older and so are their pets.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -25,6 +25,7 @@ namespace SecondLife.Commands
                 {
                     player.Age.Value++;
                 }
+                player.PetsNextYear(App.Make<IFixedRandom>());
             }
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);

@@ -29,7 +29,7 @@ namespace SecondLife.Helper
     /// What the panels of every feature share: buttons that play their sound, money text, randoms drawn from the
     /// world's fixed random, asset loads tied to their owner, input checks, the life event dispatcher.
     /// </summary>
-    public static class CustomHelper
+    public static partial class CustomHelper
     {
         private const decimal TenThousand = 10000m;
 
