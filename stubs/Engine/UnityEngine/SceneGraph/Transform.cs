@@ -114,7 +114,8 @@ namespace UnityEngine
         /// <summary>
         /// Finds a descendant by a path of child names ("a/b/c"), inactive ones included. Inside a placeholder,
         /// missing nodes are created (with a RectTransform) as the prefab would have had them: a pop-up window
-        /// (a node named "…Window") hidden until its panel shows it.
+        /// (a node named "…Window" or "…Screen", or one of the pop-ups named otherwise) and a
+        /// selection mark ("Choosed", "ChooseMark") hidden until its panel shows it.
         /// </summary>
         public Transform Find(string n)
         {
@@ -162,11 +163,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
+        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "Choosed", "ChooseMark" };
+
         internal Transform CreatePlaceholderChild(string childName)
         {
             var go = new GameObject(childName, true, true);
             go.m_Placeholder = true;
-            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal);
+            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal) && !childName.EndsWith("Screen", StringComparison.Ordinal)
+                && Array.IndexOf(s_PopUps, childName) < 0;
             var t = go.m_Transform;
             t.m_Parent = this;
             m_Children.Add(t);
