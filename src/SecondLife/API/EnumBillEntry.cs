@@ -18,5 +18,7 @@ namespace SecondLife.API
 
         /// <summary>The year's salary.</summary>
         Salary,
+
+        GameCard,
     }
 }

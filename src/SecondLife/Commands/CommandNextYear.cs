@@ -10,8 +10,8 @@ namespace SecondLife.Commands
 {
     /// <summary>
     /// 下一年命令
-    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
-    /// living player is a year older and is paid for the year's work.
+    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
+    /// living player is a year older and is paid for the year's work, and so are their pets older.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -27,6 +27,7 @@ namespace SecondLife.Commands
                     player.CareerNextYear(life.GameTime);
                     player.StarNextYear();
                 }
+                player.PetsNextYear(App.Make<IFixedRandom>());
             }
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
