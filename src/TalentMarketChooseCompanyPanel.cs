@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using SecondLife.API;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;

@@ -11,6 +11,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -82,7 +83,7 @@ namespace HotFixUIForm
                 LoadTalentMarketJob(position, job =>
                 {
                     ChooseJob(job);
-                });
+                }, false);
             }
         }
         private void ChooseJob(FindJobInfo jobInfo)

@@ -14,6 +14,7 @@ using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm
 {
@@ -47,7 +48,7 @@ namespace HotFixUIForm
             LoadGenericButton(iconAtlas.GetSprite("Img_TalentMarket_Study"),
                 Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[TalentMarketPanel.Study]"),
                 () => { CoreHotFix.UI.Open<StudentVoluntaryPanel>(UI.OpenMode.TopSwitch); },
-                forceHide: false);
+                isHidePanel: false);
         }
 
         /// <summary>

@@ -55,6 +55,31 @@ namespace SecondLife.Data
             return App.Make<IFixedRandom>().Range(salaryRange.x, salaryRange.y, true);
         }
 
+        /// <summary>
+        /// The jobs the talent market offers the player this time: up to bigCount at the big companies of the player's
+        /// city, the rest at a career's own companies, count in all, each of one company once.
+        /// </summary>
+        public List<FindJobInfo> FindAvailableJobs(int count = 6, int bigCount = 2)
+        {
+            var random = App.Make<IFixedRandom>();
+            var careers = DatabaseSet.GetDatabase<CareerDatabase>().Tables;
+            var bigCompanies = DatabaseSet.GetDatabase<CityCompanyDatabase>().Tables.FindAll(company => company.CityName == CurrentCityName);
+            var jobs = new List<FindJobInfo>();
+            for (int tries = 0; jobs.Count < count && tries < count * 10; tries++)
+            {
+                bool big = jobs.Count(job => job.IsBigCompany) < bigCount && bigCompanies.Count > 0;
+                var bigCompany = big ? bigCompanies.GetRandomElement(random) : null;
+                var career = big ? bigCompany.Careers.GetRandomElement(random) : careers.GetRandomElement(random);
+                string company = big ? bigCompany.Name : career.CompanyNames.GetRandomElement(random);
+                var job = career.Jobs.GetRandomElement(random);
+                if (jobs.All(other => other.Company != company))
+                {
+                    jobs.Add(new FindJobInfo(career, job, company, GetRandomJobSalary(job.SalaryRange), big));
+                }
+            }
+            return jobs;
+        }
+
         /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
         public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
         {

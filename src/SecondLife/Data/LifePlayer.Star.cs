@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using CatLib;
 using Newtonsoft.Json;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Data
@@ -14,6 +18,10 @@ namespace SecondLife.Data
     /// </summary>
     public partial class LifePlayer
     {
+        /// <summary>The variety-show ability (综艺), trained in the star career.</summary>
+        [JsonProperty]
+        public IntField VarietyAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
         [JsonProperty]
         public StarCoreValue StarCore { get; private set; } = new StarCoreValue();
 
@@ -21,6 +29,55 @@ namespace SecondLife.Data
         public bool IsStar()
         {
             return StarCore.StarState == EnumStarState.Freelancer || StarCore.StarState == EnumStarState.Employee;
+        }
+
+        /// <summary>
+        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a normal
+        /// artist's from 50 heat or a trained ability over 40, a key artist's from 400 heat, a first-line artist's from
+        /// 1600 heat.
+        /// </summary>
+        public List<EnumContractLv> SupplyContract()
+        {
+            var levels = new List<EnumContractLv>();
+            int heat = StarCore.Heat.Value;
+            if (Age.Value < 30)
+            {
+                levels.Add(EnumContractLv.Trainee);
+            }
+            if (heat >= 50 || StarCore.GetAllAbilityDescs().Any(ability => int.Parse(ability.Split('：')[1]) > 40))
+            {
+                levels.Add(EnumContractLv.Normal);
+            }
+            if (heat >= 400)
+            {
+                levels.Add(EnumContractLv.Key);
+            }
+            if (heat >= 1600)
+            {
+                levels.Add(EnumContractLv.First);
+            }
+            return levels;
+        }
+
+        /// <summary>The contract level's name (练习生合约 …).</summary>
+        public string GetContractLvDesc(EnumContractLv contractLv)
+        {
+            return CoreMain.Loc.GS("[EnumContractLv." + contractLv + "]");
+        }
+
+        /// <summary>The player signs the contract of the level with the company: a star under contract, with its salary and a first requirement.</summary>
+        public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
+        {
+            player.StarCore.StarState = EnumStarState.Employee;
+            player.StarCore.Contract = new StarContract
+            {
+                CompanyName = company.Name,
+                ContractLv = contractLv,
+                Salary = company.GetSalary(contractLv),
+                CompanyReq = DatabaseSet.GetDatabase<StarCareerDatabase>().DrawCompanyReq(),
+            };
+            player.StarCore.Save(player, "SignContract");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}签订了{1}。", company.Name, player.GetContractLvDesc(contractLv)));
         }
 
         /// <summary>

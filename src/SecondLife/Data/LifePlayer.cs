@@ -9,6 +9,7 @@ using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
@@ -350,6 +351,12 @@ namespace SecondLife.Data
                 Company = company;
                 Salary = salary;
                 IsBigCompany = isBigCompany;
+            }
+
+            /// <summary>The logo of a big company; the job's icon at a career's own company.</summary>
+            public AssetReferenceSprite GetCompanySprite()
+            {
+                return IsBigCompany ? DatabaseSet.GetDatabase<CityCompanyDatabase>().FindCompany(Company)?.Icon : Job.Icon;
             }
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Game.LifeStarCareer;
+using UnityEngine.AddressableAssets;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -9,13 +10,38 @@ namespace SecondLife.Game.LifeDatabase
     /// <summary>
     /// 明星事业表
     /// The star career's table (Data/StarCareerDatabase.json): the chances and dangers of the schedule board and the
-    /// orders it offers.
+    /// orders it offers, the entertainment companies and the requirements they set.
     /// </summary>
     public class StarCareerDatabase
     {
         public List<DangerChance> Chances = new List<DangerChance>();
 
         public List<StarOrder> Orders = new List<StarOrder>();
+
+        public List<StarFindCompanyInfo> Companys = new List<StarFindCompanyInfo>();
+
+        /// <summary>The requirements a company may set its artist.</summary>
+        public List<CompanyReq> CompanyReqs = new List<CompanyReq>();
+
+        /// <summary>The logo of the entertainment industry, shown for a company without its own.</summary>
+        public AssetReferenceSprite Icon;
+
+        /// <summary>One or two entertainment companies recruiting this year.</summary>
+        public List<StarFindCompanyInfo> DrawCompanys(LifePlayer player)
+        {
+            return Draw(new List<StarFindCompanyInfo>(Companys), App.Make<IFixedRandom>().Range(1, 2, true));
+        }
+
+        /// <summary>A requirement for a new contract, at random (a copy, so that it can be marked).</summary>
+        public CompanyReq DrawCompanyReq()
+        {
+            var req = Draw(new List<CompanyReq>(CompanyReqs), 1)[0];
+            return new CompanyReq
+            {
+                GroupName = req.GroupName, ReqDesc = req.ReqDesc, SchedulePlace = req.SchedulePlace, LimitYears = req.LimitYears,
+                Fine = req.Fine, RewardHeat = req.RewardHeat,
+            };
+        }
 
         /// <summary>A danger (isDanger) or a chance, at random.</summary>
         public DangerChance DrawDangerChance(bool isDanger)

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
@@ -133,6 +136,16 @@ namespace SecondLife.Game.LifeDialog
             bool isClose = true, bool addLifEvent = false)
         {
             button = dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>Adds a text a contract level the company offers the player: its name and yearly salary.</summary>
+        public static DialogObject AddContracts(this DialogObject dialog, LifePlayer player, StarFindCompanyInfo company, List<EnumContractLv> contractLvs)
+        {
+            foreach (var contractLv in contractLvs)
+            {
+                dialog.AddText(string.Format("{0}：年薪{1}元", player.GetContractLvDesc(contractLv), company.GetSalary(contractLv).MoneyFormat()));
+            }
             return dialog;
         }
 

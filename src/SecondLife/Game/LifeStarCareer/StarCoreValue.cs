@@ -3,6 +3,7 @@ using System.Linq;
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Evnets;
+using SecondLife.Helper;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
@@ -12,10 +13,16 @@ namespace SecondLife.Game.LifeStarCareer
     /// <summary>
     /// 明星核心数据
     /// A star's career: where they stand, the contract, the heat (热度) and its level, the star weight (咖力) that
-    /// face cards cost, the performing abilities, and the orders taken this year (one of each kind).
+    /// face cards cost, and the orders taken this year (one of each kind).
     /// </summary>
     public class StarCoreValue
     {
+        /// <summary>The player's performing abilities that the star career trains: the attribute and its name.</summary>
+        private static readonly (string Field, string Name)[] s_Abilities =
+        {
+            ("SingAbility", "唱歌"), ("DanceAbility", "舞蹈"), ("ActAbility", "表演"), ("VarietyAbility", "综艺"),
+        };
+
         /// <summary>The heat at which each level after Unknown begins.</summary>
         private static readonly int[] s_HeatLevels = { 10, 50, 100, 200, 400, 800, 1600 };
 
@@ -26,9 +33,6 @@ namespace SecondLife.Game.LifeStarCareer
         public IntField Heat = new IntField(0, 0, int.MaxValue);
 
         public IntField StarWeight = new IntField(0, 0, 100);
-
-        /// <summary>The performing abilities by name (唱歌, 舞蹈, 表演, 综艺), each from 0 to 100.</summary>
-        public Dictionary<string, int> Abilities = new Dictionary<string, int> { { "唱歌", 0 }, { "舞蹈", 0 }, { "表演", 0 }, { "综艺", 0 } };
 
         public List<StarOrder> Orders = new List<StarOrder>();
 
@@ -55,10 +59,10 @@ namespace SecondLife.Game.LifeStarCareer
             return Orders.Any(order => order.IsCommercial && order.CommercialOrder == commercialOrder);
         }
 
-        /// <summary>Each ability as 唱歌：35.</summary>
+        /// <summary>Each of the self player's performing abilities as 唱歌：35.</summary>
         public List<string> GetAllAbilityDescs()
         {
-            return Abilities.Select(ability => ability.Key + "：" + ability.Value).ToList();
+            return Abilities(LifePlayer.SelfPlayer).Select(ability => ability.Name + "：" + ability.Field.Value).ToList();
         }
 
         /// <summary>The heat changes by value, saved.</summary>
@@ -77,14 +81,21 @@ namespace SecondLife.Game.LifeStarCareer
             Save(player, order.Name);
         }
 
-        /// <summary>A random ability rises by min to max (name: which one), saved.</summary>
+        /// <summary>A random performing ability of the player rises by min to max (name: which one), saved.</summary>
         internal void RaiseAbility(LifePlayer player, int min, int max, out string name, out int value)
         {
             var random = App.Make<IFixedRandom>();
-            name = Abilities.Keys.ElementAt(random.Range(0, Abilities.Count));
+            var abilities = Abilities(player);
+            var ability = abilities[random.Range(0, abilities.Count)];
+            name = ability.Name;
             value = random.Range(min, max, true);
-            Abilities[name] = System.Math.Min(100, Abilities[name] + value);
-            Save(player, name);
+            LifeEventHelper.ModifyPropertyValueEvent(player, ability.FieldName, value, value);
+        }
+
+        private static List<(IntField Field, string FieldName, string Name)> Abilities(LifePlayer player)
+        {
+            return s_Abilities.Select(ability => (player.GetIntField(ability.Field), ability.Field, ability.Name))
+                .Where(ability => ability.Item1 != null).ToList();
         }
 
         /// <summary>The turn of the year: the orders of the year are done with.</summary>
