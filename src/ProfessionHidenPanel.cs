@@ -1,30 +1,27 @@
 namespace HotFixUIForm
 {
     using System;
-    using WingjoyAlgorithm.Runtime.NumberHelper;
     using UnityEngine;
     using UnityEngine.UI;
     using CatLib;
     using Wingjoy.Framework.Runtime;
+    using Wingjoy.Framework.Runtime.HotFix;
     using Wingjoy.Framework.Runtime.HotFix.UI;
     using Wingjoy.Framework.Runtime.UI;
     using SecondLife.API;
     using SecondLife.Data;
-    using SecondLife.Data.LifePlayer;
+    using Data = SecondLife.Data;
+    using static SecondLife.Data.LifePlayer;
     using SecondLife.Definition.ConstantVariable;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDatabase;
     using SecondLife.Game.LifeCareer;
     using SecondLife.Game.LifeCustomTip;
     using SecondLife.Game.LifeDialog;
-    using SecondLife.Game.LifeInternationalization;
     using SecondLife.Helper;
     using SecondLife.UI;
     using SecondLife.Game.LifeEvent;
-    using SecondLife.Game.LifeState.GlobalCareerState;
     using TMPro;
-    using WingjoyAlgorithm.Runtime.LnkLib;
-    using WingjoyMarkets.Runtime.AudioLib;
     using HotFixUIForm.ProfessionHidenPanelNS;
     
     /// <summary>
@@ -45,7 +42,7 @@ namespace HotFixUIForm
             }
         }
         
-        public CareerPlayTemplate CareerPlay;
+        public CareerPlayTemplate CareerPlay = Data.LifePlayer.GetCareerPlay(SelfPlayer.CareerPathData.CurrentJobData?.CareerId);
 
         CareerDatabase careerDatabase;
         bool careerPorjectForceRefresh;
@@ -455,7 +452,7 @@ namespace HotFixUIForm
         
         void RegistryMsg()
         {
-            CustomHelper.LifeEventDispatcherRegiter(string.Format(Constant.UIMsg.CurrentJobChangeFormat, SelfPlayer.ID), OnJobChange);
+            CustomHelper.LifeEventDispatcherRegiter(string.Format(Constant.UIMsg.PlayerCurrentJobChangeFormat, SelfPlayer.ID), OnJobChange);
             CustomHelper.LifeEventDispatcherRegiter(string.Format("Player{0}RefreshCareerProject", SelfPlayer.ID), OnRefreshCareerProject, true);
             CustomHelper.LifeEventDispatcherRegiter(string.Format("Player{0}CareerCardChoose", SelfPlayer.ID), OnCareerCardChoose);
             RegisterUIMessageReceiver(Constant.UIMsg.RefreshSelfCoreValue, RefreshSelfCoreValueReceiver);
@@ -463,7 +460,7 @@ namespace HotFixUIForm
         
         void RemoveMsg()
         {
-            CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.CurrentJobChangeFormat, SelfPlayer.ID), OnJobChange);
+            CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PlayerCurrentJobChangeFormat, SelfPlayer.ID), OnJobChange);
             CustomHelper.LifeEventRemoveListener(string.Format("Player{0}RefreshCareerProject", SelfPlayer.ID), OnRefreshCareerProject);
             CustomHelper.LifeEventRemoveListener(string.Format("Player{0}CareerCardChoose", SelfPlayer.ID), OnCareerCardChoose);
             RemoveUIMessageReceiver(Constant.UIMsg.RefreshSelfCoreValue, RefreshSelfCoreValueReceiver);

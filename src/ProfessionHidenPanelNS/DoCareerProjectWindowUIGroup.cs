@@ -672,7 +672,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
 
                 moneyReward = projectTpls.FinishMoneyRewardRange.RandomInRange(false);
                 SelfPlayer.MoneyModifyEvent(moneyReward);
-                Life.CurrentLife.RecordBill(EnumBillEntry.CareerProjectBonus, moneyReward, false, false, 0);
+                Life.CurrentLife.RecordBill(EnumBillEntry.CareerProjectBonus, moneyReward, false);
 
                 yearTotalResultDesc = SelfPlayer.GetCareerProjectFinishiResultDesc();
                 if (!string.IsNullOrEmpty(yearTotalResultDesc))

@@ -1,26 +1,16 @@
 using System;
 using CatLib;
 using Cysharp.Threading.Tasks;
-using SecondLife.Data.Entry.Game;
-using SecondLife.Data.Entry.Life;
 using static SecondLife.Data.LifePlayer;
-using SecondLife.DataProvider;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Entry.LifeConfig;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Helper;
-using SecondLife.Manager.GameManager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.Abstract;
-using WingjoyEventSystem.Runtime.EventInfo;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Audio;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.ResourceExtend;
-using SecondLife.Definition.SystemOptionTab;
-using WingjoyUtilities;
 using CoreMain = Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm.ProfessionHidenPanelNS

@@ -124,5 +124,56 @@ namespace HotFix.Tests
             LifePlayer.PlayerGetJobEvent(Me, Accountant, 2, "信达会计师事务所", 250000);
             Assert.Equal(LifePlayer.EnumPromotionResult.TopLevel, LifePlayer.AskForPromotion(Me, false));
         }
+
+        [Fact]
+        public void AProjectJobPlaysCardsOnItsProjectAndAFinishedOrExpiredProjectGivesWayToANewOne()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            LifePlayer.PlayerGetJobEvent(Me, "career_researcher", 0, "中科新材研究所", 100000);
+            var project = Me.CareerPathData.CurrentJobData.CareerProject;
+            Assert.Equal(3, project.CurCards.Count);
+            Assert.NotNull(Me.CareerPathData.BusinessCard.PhoneNumber);
+
+            var card = new CareerCard { Title = "请教专家", ResourceCost = -8, Value1Result = 30, Value2Result = 30 };
+            int resources = project.ResourceNum;
+            LifePlayer.UseCareerCard(Me, Me.CareerPathData.CurrentJobData, card, 1);
+            Assert.Equal(resources - 8, project.ResourceNum);
+            Assert.Equal(30, project.CurProjectValue1);
+            Assert.Equal(project.GetTotalProgress(), project.CardChoosed[0].Progress);
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("CareerChooseOneCard"));
+
+            var play = LifePlayer.GetCareerPlay("career_researcher");
+            var template = play.Projects.Find(t => t.Name == project.Name);
+            LifePlayer.FinishProject(Me, template, 1);
+            LifePlayer.ClearFinshedCareerProject();
+            Assert.Equal(template.CoreValueReward, Me.CareerCoreValue);
+            NextYear();
+            var next = Me.CareerPathData.CurrentJobData.CareerProject;
+            Assert.NotSame(project, next);
+            Assert.Empty(next.CardChoosed);
+
+            for (int year = next.YearLimit; year > 0; year--)
+            {
+                Assert.Same(next, Me.CareerPathData.CurrentJobData.CareerProject);
+                NextYear();
+            }
+            Assert.NotSame(next, Me.CareerPathData.CurrentJobData.CareerProject);
+        }
+
+        [Fact]
+        public void ACompanyBenefitChangesTheAttributesItNamesAndBigCompaniesOfferMore()
+        {
+            Hire();
+            var database = DatabaseSet.GetDatabase<CompanyBenefitsDatabase>();
+            Assert.DoesNotContain(database.GetCompanyBenefits(10, false), b => b.BigCompanyOnly);
+            Assert.Equal(database.Tables.Count, database.GetCompanyBenefits(10, true).Count);
+
+            var benefit = database.Tables.Find(b => b.GUID == "benefit_dinner");
+            Me.Mood.Value = 50;
+            LifePlayer.UseCompanyBenefit(Me, benefit);
+            Assert.InRange(Me.Mood.Value, 53, 56);
+            Assert.Equal("心情+" + (Me.Mood.Value - 50), Me.GetChooseBenefitResultDesc());
+        }
     }
 }

@@ -97,6 +97,8 @@ namespace SecondLife.Data
             };
             player.CareerPathData.JobData.Add(jobData);
             player.CareerPathData.CurrentJobData = jobData;
+            player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            player.StartCareerProject(jobData);
             player.SaveCareerEvent("Hire");
         }
 
@@ -134,7 +136,8 @@ namespace SecondLife.Data
         /// <summary>
         /// The player asks for the next job of the career: refused at the top, before the years the job asks, without
         /// full comprehension of the job, or without the IQ and EQ the next job asks; else promoted, at the next
-        /// job's salary when it is more. With record, the history tells of a promotion.
+        /// job's salary when it is more, and a project-based job starts a new project (NewProject). With record, the
+        /// history tells of a promotion.
         /// </summary>
         public static EnumPromotionResult AskForPromotion(LifePlayer player, bool record)
         {
@@ -167,12 +170,17 @@ namespace SecondLife.Data
             jobData.Name = next.Name;
             jobData.WorkYears = 0;
             jobData.Salary = Math.Max(jobData.Salary, GetRandomJobSalary(next.SalaryRange));
+            bool newProject = jobData.CareerProject != null;
+            if (newProject)
+            {
+                player.StartCareerProject(jobData);
+            }
             player.SaveCareerEvent("Promotion");
             if (record)
             {
                 Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.PromotionHistory]"), jobData.CompanyName, next.Name));
             }
-            return EnumPromotionResult.Success;
+            return newProject ? EnumPromotionResult.NewProject : EnumPromotionResult.Success;
         }
 
         /// <summary>The player leaves the job; refused in the year the player was hired. True when the player left.</summary>
@@ -221,6 +229,7 @@ namespace SecondLife.Data
                 Life.CurrentLife.RecordBill(EnumBillEntry.Salary, jobData.Salary);
             }
             jobData.WorkYears++;
+            CareerProjectNextYear(jobData);
             path.AddComprehension(jobData.CareerId, YearComprehension + IQ.Value / 20);
             if (path.DoneWellThisYear)
             {
@@ -268,8 +277,9 @@ namespace SecondLife.Data
 
         /// <summary>
         /// 职业生涯
-        /// The jobs a player has held, the current one (null while not employed), the comprehension of each career
-        /// worked in, and the honours given at the turn of the year.
+        /// The jobs a player has held, the current one (null while not employed), the comprehension and core value of
+        /// each career worked in, the business card, the honours given at the turn of the year, and what the last
+        /// project and company benefit came to.
         /// </summary>
         public class CareerPath
         {
@@ -278,6 +288,19 @@ namespace SecondLife.Data
             public JobData CurrentJobData;
 
             public Dictionary<string, int> Comprehensions = new Dictionary<string, int>();
+
+            /// <summary>The core value (学术声望 …) of each project-based career worked in.</summary>
+            public Dictionary<string, int> CoreValues = new Dictionary<string, int>();
+
+            public BusinessCard BusinessCard;
+
+            /// <summary>What finishing the last project came to.</summary>
+            public string ProjectResultDesc;
+
+            /// <summary>The company benefit about to be taken, and what the last one taken came to.</summary>
+            public string BenefitGuid;
+
+            public string BenefitResultDesc;
 
             /// <summary>Whether a work thing of this year went well.</summary>
             public bool DoneWellThisYear;
@@ -319,6 +342,16 @@ namespace SecondLife.Data
             {
                 Comprehensions[careerId] = Math.Max(0, GetComprehension(careerId) + value);
             }
+
+            public int GetCoreValue(string careerId)
+            {
+                return CoreValues.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddCoreValue(string careerId, int value)
+            {
+                CoreValues[careerId] = GetCoreValue(careerId) + value;
+            }
         }
 
         /// <summary>
@@ -345,6 +378,15 @@ namespace SecondLife.Data
             public int WorkYears;
 
             public int HiredYear = Life.CurrentLife?.GameTime ?? 0;
+
+            /// <summary>The play and project template of a project-based job, and its project (null for other jobs).</summary>
+            public string CareerPlayId;
+
+            public string CareerProjectId;
+
+            public CareerProject CareerProject;
+
+            public int FinishedProjects;
         }
     }
 }

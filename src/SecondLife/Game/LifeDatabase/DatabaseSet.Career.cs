@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using CatLib;
+using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeCareer;
 using WingjoyEventSource.Runtime.API;
 
@@ -7,7 +9,7 @@ namespace SecondLife.Game.LifeDatabase
 {
     /// <summary>
     /// 数据库集合：职业
-    /// The work things of a career.
+    /// The work things of a career, and what kind of company and career the self player works in.
     /// </summary>
     public static partial class DatabaseSet
     {
@@ -28,6 +30,20 @@ namespace SecondLife.Game.LifeDatabase
                 things.Add(thing);
             }
             return things;
+        }
+
+        /// <summary>True when the self player works for the career at one of the big companies.</summary>
+        public static bool CheckIsBigCompany(string careerId)
+        {
+            var jobData = LifePlayer.SelfPlayer.CareerPathData.CurrentJobData;
+            return GetDatabase<CityCompanyDatabase>().Tables.Exists(company => company.Name == jobData?.CompanyName && company.CareerIds.Contains(careerId));
+        }
+
+        /// <summary>True for a career of the hidden-profession screen (Academic or Carrier), whose companies offer benefits.</summary>
+        public static bool CheckIsProHiden(string careerId)
+        {
+            var type = GetDatabase<CareerDatabase>().FindCareer(careerId)?.CareerType;
+            return type == EnumCareerType.Academic || type == EnumCareerType.Carrier;
         }
 
         /// <summary>The work thing of this Id in the career.</summary>

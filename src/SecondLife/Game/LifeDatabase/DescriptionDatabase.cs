@@ -15,6 +15,22 @@ namespace SecondLife.Game.LifeDatabase
         /// <summary>The texts of the star's schedule board's places; a text may take the company's name as {0}.</summary>
         public List<SchedulePlaceDes> schedulePlaceDes = new List<SchedulePlaceDes>();
 
+        /// <summary>The texts that explain the working screens.</summary>
+        public CareerDesc CareerDescConfig = new CareerDesc();
+
+        public class CareerDesc
+        {
+            public JobDesc JobDescription = new JobDesc();
+        }
+
+        /// <summary>What a project-based job's core value is, and how a project's steps are worked.</summary>
+        public class JobDesc
+        {
+            public string CareerCoreValueDesc;
+
+            public string ProjectStageDesc;
+        }
+
         public class SchedulePlaceDes
         {
             public EnumSchedulePlace enumSchedulePlace;
