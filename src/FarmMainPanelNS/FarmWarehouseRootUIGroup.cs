@@ -9,7 +9,6 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
-using SecondLife.Game.LifePlayer;
 using SecondLife.Helper;
 using SecondLife.UI;
 using System;

@@ -11,7 +11,6 @@ namespace HotFixUIForm.PetInteractionPanelNS
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeEvent;
     using SecondLife.Game.LifePet;
-    using SecondLife.Game.LifePlayer;
     using SecondLife.Helper;
     using System;
     using System.Collections.Generic;

@@ -9,7 +9,6 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeModel;
-using SecondLife.Game.LifePlayer;
 using SecondLife.Helper;
 using SecondLife.Model3D;
 using TMPro;
