@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.UI;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDialog;
 using SecondLife.UI;
 using SecondLife.Helper;
@@ -129,13 +128,13 @@ namespace HotFixUIForm
                 // Base buying price is the second entry of this crop's price trend scaled by the
                 // harvest's time coefficient, rounded to a whole amount. A missing crop name in
                 // the trend table throws here, so every held crop needs an entry.
-                int price = CustomHelper.Round(Data.Life.CurrentLife.CropsPriceTrend[data.Name][1] * data.TimeCoefficient);
+                int price = CustomHelper.Round(Life.CurrentLife.CropsPriceTrend[data.Name][1] * data.TimeCoefficient);
 
                 if (!isStall)
                 {
                     // Outside a stall the buyer pays 85 percent, e.g. trend 20 with coefficient
                     // 1.5 gives 30 at a stall and Round(25.5) here.
-                    price = CustomHelper.Round(Data.Life.CurrentLife.CropsPriceTrend[data.Name][1] * data.TimeCoefficient * 0.85f);
+                    price = CustomHelper.Round(Life.CurrentLife.CropsPriceTrend[data.Name][1] * data.TimeCoefficient * 0.85f);
                 }
 
                 t.Find("PriceLable").GetComponent<TextMeshProUGUI>().text = "收购价:" + CustomHelper.MoneyFormat(price) + "元/" + unit;

@@ -99,11 +99,11 @@ namespace HotFixUIForm
             m_FarmLandRootUIGroup.BindParent(this);
 
             m_RentFarmLandRootUIGroup = new FarmMainPanelNS.RentFarmLandRootUIGroup();
-            m_RentFarmLandRootUIGroup.BindGameObject(node:Transform.Find("Root/RentFarmLandRoot").gameObject);
+            m_RentFarmLandRootUIGroup.BindGameObject(Transform.Find("Root/RentFarmLandRoot").gameObject);
             m_RentFarmLandRootUIGroup.BindParent(this);
 
             m_FarmWarehouseRootUIGroup = new FarmMainPanelNS.FarmWarehouseRootUIGroup();
-            m_FarmWarehouseRootUIGroup.BindGameObject(node:Transform.Find("Root/FarmWarehouseRoot").gameObject);
+            m_FarmWarehouseRootUIGroup.BindGameObject(Transform.Find("Root/FarmWarehouseRoot").gameObject);
             m_FarmWarehouseRootUIGroup.BindParent(this);
 
             m_TitleLabelTextMeshProUGUI = Transform.Find("Root/Title/TitleLabel").GetComponent<TextMeshProUGUI>();
@@ -229,17 +229,17 @@ namespace HotFixUIForm
             {
                 // Within a single land the checks run Harvest, then BadHealthy, then HealthyMode.
                 // A land in any other state is skipped and the scan moves on.
-                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.Harvest)
+                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.CanHarvest)
                 {
                     m_FarmInfoStateLableTextMeshProUGUI.SetText(CoreMain.Loc.GS("[FarmMainPanel.CurState]") + "：" + CoreMain.Loc.GS("[FarmMainPanel.CropCanHar]"));
                     break;
                 }
-                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.BadHealthy)
+                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.Bad)
                 {
                     m_FarmInfoStateLableTextMeshProUGUI.SetText(CoreMain.Loc.GS("[FarmMainPanel.CurState]") + "：" + CoreMain.Loc.GS("[FarmMainPanel.CropBaded]"));
                     break;
                 }
-                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.HealthyMode)
+                if (farmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.Planted)
                 {
                     m_FarmInfoStateLableTextMeshProUGUI.SetText(CoreMain.Loc.GS("[FarmMainPanel.CurState]") + "：" + CoreMain.Loc.GS("[FarmMainPanel.CropPlanting]"));
                     break;
@@ -662,7 +662,7 @@ namespace HotFixUIForm
         {
             for (int i = 0; i < LifePlayer.SelfPlayer.HoldFarmData.HoldFarmLandDatas.Count; i++)
             {
-                if (LifePlayer.SelfPlayer.HoldFarmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.Harvest)
+                if (LifePlayer.SelfPlayer.HoldFarmData.HoldFarmLandDatas[i].Crop.PlantState == EnumPlantSate.CanHarvest)
                 {
                     return true;
                 }

@@ -56,7 +56,7 @@ namespace HotFixUIForm
             base.OnInit(userData);
             // This matches the Null branch of LoadCropsTypeBtn, so the list is valid before the
             // first load.
-            cropsTypes = new() { EnumCropsType.fruits, EnumCropsType.grain, EnumCropsType.vegetables, EnumCropsType.flowers };
+            cropsTypes = new() { EnumCropsType.Fruit, EnumCropsType.Grain, EnumCropsType.Vegetable, EnumCropsType.Flower };
             cropPriceRangeItem = DatabaseSet.GetAsset<GameObject>("CropPriceRangeItem");
             warehouseEmptyItem = DatabaseSet.GetAsset<GameObject>("WarehouseEmptyItem");
             farmingSeriesDatabase = DatabaseSet.GetDatabase<FarmingSeriesDatabase>();
@@ -99,11 +99,11 @@ namespace HotFixUIForm
             // Any type other than these five leaves cropsTypes as it was from the previous call.
             switch (cropsType)
             {
-                case EnumCropsType.fruits: cropsTypes = new() { cropsType }; break;
-                case EnumCropsType.grain: cropsTypes = new() { cropsType }; break;
-                case EnumCropsType.vegetables: cropsTypes = new() { cropsType }; break;
-                case EnumCropsType.flowers: cropsTypes = new() { cropsType }; break;
-                case EnumCropsType.Null: cropsTypes = new() { EnumCropsType.fruits, EnumCropsType.grain, EnumCropsType.vegetables, EnumCropsType.flowers }; break;
+                case EnumCropsType.Fruit: cropsTypes = new() { cropsType }; break;
+                case EnumCropsType.Grain: cropsTypes = new() { cropsType }; break;
+                case EnumCropsType.Vegetable: cropsTypes = new() { cropsType }; break;
+                case EnumCropsType.Flower: cropsTypes = new() { cropsType }; break;
+                case EnumCropsType.Null: cropsTypes = new() { EnumCropsType.Fruit, EnumCropsType.Grain, EnumCropsType.Vegetable, EnumCropsType.Flower }; break;
             }
 
             // The list is rebuilt from scratch on every call (tab change, open, or after a
@@ -359,10 +359,10 @@ namespace HotFixUIForm
         private void OnTog()
         {
             m_TogAllToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn());
-            m_TogFlowersToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.flowers));
-            m_TogFruitsToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.fruits));
-            m_TogGrainToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.grain));
-            m_TogVegetablesToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.vegetables));
+            m_TogFlowersToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.Flower));
+            m_TogFruitsToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.Fruit));
+            m_TogGrainToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.Grain));
+            m_TogVegetablesToggle.AddTogListenerWithAudio(() => LoadCropsTypeBtn(EnumCropsType.Vegetable));
         }
         /// <summary>
         /// This binds the serialized fields by path under this panel's transform, so renaming a

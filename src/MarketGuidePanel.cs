@@ -109,19 +109,19 @@ namespace HotFixUIForm
                 // back to Sign1, the same marker as 粮食, so the prefab needs only four signs.
                 switch (Life.CurrentLife.InfluenceCropsTypeName[i])
                 {
-                    case EnumCropsType.粮食:
+                    case EnumCropsType.Grain:
                         m_StallItem.transform.Find("Sign1").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.经济作物:
+                    case EnumCropsType.Flower:
                         m_StallItem.transform.Find("Sign2").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.蔬菜:
+                    case EnumCropsType.Vegetable:
                         m_StallItem.transform.Find("Sign3").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.果树:
+                    case EnumCropsType.Fruit:
                         m_StallItem.transform.Find("Sign4").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.特产:
+                    case EnumCropsType.Medicine:
                         m_StallItem.transform.Find("Sign1").gameObject.SetActive(true);
                         break;
                     default:
@@ -138,19 +138,19 @@ namespace HotFixUIForm
                 m_StallItem.transform.Find("NameLable").GetComponent<TextMeshProUGUI>().text = nextStalls[i].Name;
                 switch (nextStalls[i].VillageStallType)
                 {
-                    case EnumCropsType.粮食:
+                    case EnumCropsType.Grain:
                         m_StallItem.transform.Find("Sign1").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.经济作物:
+                    case EnumCropsType.Flower:
                         m_StallItem.transform.Find("Sign2").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.蔬菜:
+                    case EnumCropsType.Vegetable:
                         m_StallItem.transform.Find("Sign3").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.果树:
+                    case EnumCropsType.Fruit:
                         m_StallItem.transform.Find("Sign4").gameObject.SetActive(true);
                         break;
-                    case EnumCropsType.特产:
+                    case EnumCropsType.Medicine:
                         m_StallItem.transform.Find("Sign1").gameObject.SetActive(true);
                         break;
                     default:

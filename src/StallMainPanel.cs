@@ -5,7 +5,6 @@ using SecondLife.Data;
 using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using SecondLife;
 using SecondLife.API;
 using SecondLife.Commands;
-using SecondLife.Config;
 using SecondLife.Data;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
@@ -22,6 +21,7 @@ using WingjoyEventSource.Runtime.API;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm
 {
@@ -74,7 +74,7 @@ namespace HotFixUIForm
                 var icon = obj.transform.Find("Icon").GetComponent<Image>();
                 switch (mData[i].VillageStallType)
                 {
-                    case EnumCropsType.Wheat:
+                    case EnumCropsType.Grain:
                         icon.sprite = iconAtlas.GetSprite("icon_GuidanceWheat");
                         break;
                     case EnumCropsType.Vegetable:
@@ -86,7 +86,7 @@ namespace HotFixUIForm
                     case EnumCropsType.Flower:
                         icon.sprite = iconAtlas.GetSprite("icon_GuidanceFlower");
                         break;
-                    case EnumCropsType.Tea:
+                    case EnumCropsType.Medicine:
                         // Tea, and any type not listed here, reuse the wheat icon.
                         icon.sprite = iconAtlas.GetSprite("icon_GuidanceWheat");
                         break;

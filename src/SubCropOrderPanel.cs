@@ -3,7 +3,6 @@ using SecondLife.Helper;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeAssets;
 using System;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
@@ -109,6 +108,7 @@ namespace HotFixUIForm
                         name = $"{data.Age}年前产{data.Name}";
                     objTra.Find("NameLable").GetComponent<TextMeshProUGUI>().text = name;
                     objTra.Find("CountLable").GetComponent<TextMeshProUGUI>().text = $"{data.HarvestCount}{unit}";
+                    objTra.Find("SelectedCountBg/Lable").GetComponent<TextMeshProUGUI>().text = "0";
                     // The dialog receives the crop's price trend entry at index 1, rounded.
                     CustomHelper.AddListenerWithAudio(objTra.Find("Button").GetComponent<Button>(), () => { ShowDiaChooseCrops(name, data, info, CustomHelper.Round(Life.CurrentLife.CropsPriceTrend[data.Name][1]), objTra.gameObject); });
                     anyCrops = false;
@@ -226,6 +226,7 @@ namespace HotFixUIForm
         /// </summary>
         private void OnSubBtn()
         {
+            m_ButtonButton.onClick.RemoveAllListeners();
             CustomHelper.AddListenerWithAudio(m_ButtonButton, () =>
             {
                 foreach(var crops in selectedCrops)

@@ -7,9 +7,9 @@ using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Data;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
-using SecondLife.Game.LifePlayer;
 using SecondLife.Helper;
 using SecondLife.UI;
 using System;
@@ -40,7 +40,7 @@ namespace HotFixUIForm.FarmMainPanelNS
             base.OnInit(userData);
             // This order sets the order of the category sections on screen; a crop type missing
             // from this list is never shown.
-            this.cropsTypes = new List<EnumCropsType> { EnumCropsType.CASH, EnumCropsType.EDIBLE, EnumCropsType.FEED, EnumCropsType.OFFICIAL };
+            this.cropsTypes = new List<EnumCropsType> { EnumCropsType.Grain, EnumCropsType.Vegetable, EnumCropsType.Fruit, EnumCropsType.Flower };
             this.cropPriceRangeItem = DatabaseSet.GetAsset<GameObject>("CropPriceRangeItem");
             this.warehouseEmptyItem = DatabaseSet.GetAsset<GameObject>("WarehouseEmptyItem");
             this.cropsTypeTitleItem = DatabaseSet.GetAsset<GameObject>("CropsTypeTitleItem");

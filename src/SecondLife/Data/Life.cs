@@ -7,7 +7,9 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Helper;
 using UnityEngine;
@@ -71,6 +73,9 @@ namespace SecondLife.Data
         [JsonProperty]
         private StockMarket m_StockMarket;
 
+        [JsonProperty]
+        private FarmMarket m_FarmMarket;
+
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
 
@@ -115,6 +120,24 @@ namespace SecondLife.Data
 
         /// <summary>What the player's funds earned in all.</summary>
         public long TotalEarn => Market.TotalEarn;
+
+        /// <summary>The farming year, opened the first time it is asked for.</summary>
+        public FarmMarket FarmMarket => m_FarmMarket ??= FarmMarket.Create(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+
+        /// <summary>Each crop's prices: last year, this year, next year's forecast, the base price, the cost of sowing an acre.</summary>
+        public Dictionary<string, List<float>> CropsPriceTrend => FarmMarket.CropsPriceTrend;
+
+        public List<string> InfluenceCropsName => FarmMarket.InfluenceCropsName;
+
+        public List<EnumCropsType> InfluenceCropsTypeName => FarmMarket.InfluenceCropsTypeName;
+
+        public List<VillageStallsData> ThisVillageStalls => FarmMarket.ThisVillageStalls;
+
+        public List<VillageStallsData> NextYearVillageStalls => FarmMarket.NextYearVillageStalls;
+
+        public List<CropsOrderData> YearsCropsOrderData => FarmMarket.YearsCropsOrderData;
+
+        public Dictionary<EnumFarmUpLevelConditionMehod, Dictionary<string, int>> CropsStatistics => FarmMarket.CropsStatistics;
 
         /// <summary>
         /// Takes up the life the store's current world holds: Life.CurrentLife and LifePlayer.SelfPlayer come from
@@ -345,6 +368,36 @@ namespace SecondLife.Data
             return Market.IndexDatas.Min();
         }
 
+        /// <summary>This year's weather on the farm.</summary>
+        public Weather GetCurrentWeatherInfo()
+        {
+            return FarmMarket.GetWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>());
+        }
+
+        /// <summary>The farm's statistic of the level-up condition, all crops together.</summary>
+        public int GetCropsStatistics(EnumFarmUpLevelConditionMehod condition)
+        {
+            return FarmMarket.GetStatistics(condition);
+        }
+
+        /// <summary>Saves the farming year after a change that follows a farm event already saved (an offer taken).</summary>
+        internal void SaveFarm()
+        {
+            App.Make<IEventStore>().Save(WingjoyEventCache.GetEventList());
+        }
+
+        /// <summary>A new farming year: prices, weather, stalls, seeds and plots.</summary>
+        public void RefreshFarmSeasonAndWeather()
+        {
+            FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>New offers in the negotiation hall.</summary>
+        public void RefreshYearsCropsOrderData()
+        {
+            FarmMarket.RefreshOrders(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>Rolls this year's deposit rate.</summary>
         internal void RollDepositRate(IFixedRandom random)
         {
@@ -365,6 +418,11 @@ namespace SecondLife.Data
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
+            {
+                LifePlayer.SelfPlayer.FarmDataUpdate();
+                FarmMarket.NextYear(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), random);
+            }
         }
 
         /// <summary>A behaviour's count and data.</summary>

@@ -7,6 +7,7 @@ using SecondLife.Data.LifeCity;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
@@ -191,6 +192,63 @@ namespace SecondLife.Data
         public List<LifePlayer> GetPlayers(List<EnumAppellation> appellations)
         {
             return AllPlayers().Where(p => p != this && appellations.Contains(p.Appellation)).ToList();
+        }
+
+        /// <summary>The player's farm (not built until IsUnlockFarm), the seeds held and the harvested lots in the warehouse.</summary>
+        [JsonProperty]
+        public HoldFarmData HoldFarmData { get; private set; } = new HoldFarmData();
+
+        [JsonProperty]
+        public List<CropsSeedData> HoldCropsSeeds { get; private set; } = new List<CropsSeedData>();
+
+        [JsonProperty]
+        public List<CropsHarvestData> HoldCropsHarves { get; private set; } = new List<CropsHarvestData>();
+
+        /// <summary>The acres of all the farm's plots.</summary>
+        public int GetAllLandCapcity()
+        {
+            return HoldFarmData.HoldFarmLandDatas.Sum(land => land.Acres);
+        }
+
+        /// <summary>This year's rent of the plots that pay rent.</summary>
+        public int GetAllLandRent()
+        {
+            return HoldFarmData.HoldFarmLandDatas.Where(land => land.RentFreeYears == 0).Sum(land => land.ThisYearRent);
+        }
+
+        /// <summary>
+        /// The turn of the year for the player's farm: the lots in the warehouse age (their price falls a tenth a
+        /// year, to half) and spoil, seeds age and spoil, and the farm's plots and order move on (HoldFarmData.NextYear).
+        /// </summary>
+        public void FarmDataUpdate()
+        {
+            foreach (var lot in HoldCropsHarves)
+            {
+                lot.Age++;
+                lot.TimeOut--;
+                lot.TimeCoefficient = System.Math.Max(0.5f, 1 - 0.1f * lot.Age);
+            }
+            HoldCropsHarves.RemoveAll(lot => lot.TimeOut < 0);
+            HoldCropsSeeds.ForEach(seed => seed.TimeOutSeed--);
+            HoldCropsSeeds.RemoveAll(seed => seed.TimeOutSeed < 0);
+            HoldFarmData.NextYear(this, DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), Life.CurrentLife.GetCurrentWeatherInfo(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>
+        /// The farm gains fame experience (loses it when negative, not below 0); each time it reaches the need of its
+        /// fame level it rises a level and takes that level's bonuses.
+        /// </summary>
+        public void FarmFameExpUp(int exp)
+        {
+            var table = DatabaseSet.GetDatabase<FarmingSeriesDatabase>();
+            var farm = HoldFarmData;
+            farm.Exp = System.Math.Max(0, farm.Exp + exp);
+            while (farm.FameLevel < EnumFameLevel.Level3 && farm.Exp >= table.GetFarmFameLevel(farm.FameLevel).ExpNeed)
+            {
+                farm.Exp -= table.GetFarmFameLevel(farm.FameLevel).ExpNeed;
+                farm.FameLevel++;
+                farm.FarmFameResults = new Dictionary<EnumFarmFameResult, int>(table.GetFarmFameLevel(farm.FameLevel).Results);
+            }
         }
 
         /// <summary>Changes the cash by this amount (a cost is negative), recorded as an event and saved.</summary>

@@ -217,6 +217,19 @@ namespace SecondLife.Helper
             });
         }
 
+        /// <summary>Switching the toggle on plays the common click sound, then runs the action.</summary>
+        public static void AddTogListenerWithAudio(this Toggle toggle, Action action)
+        {
+            toggle.onValueChanged.AddListener(isOn =>
+            {
+                if (isOn)
+                {
+                    Audio.Play(EnumSfxAudio.SFX_Common_Click);
+                    action?.Invoke();
+                }
+            });
+        }
+
         /// <summary>A click plays the given sound, then runs the action.</summary>
         public static void AddBtnListenerWithAudio(this Button button, Action action,
             EnumSfxAudio sfx = EnumSfxAudio.AudioDefaultButtonClick)

@@ -4,7 +4,11 @@ using System.Runtime.Serialization;
 using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Data;
+using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -12,7 +16,8 @@ namespace SecondLife.Game.LifeDatabase
     /// <summary>
     /// 城市表
     /// The cities of the game, one list per level: villages, cities, big cities and metropolises
-    /// (Data/CityDatabase.json). A city's level is the list it stands in.
+    /// (Data/CityDatabase.json). A city's level is the list it stands in. The farmland: the kinds of plot each region
+    /// has and the names plots go by.
     /// </summary>
     public class CityDatabase
     {
@@ -27,6 +32,73 @@ namespace SecondLife.Game.LifeDatabase
 
         [JsonProperty("Metropolis")]
         private List<LifeCityDefinition> m_Metropolis = new List<LifeCityDefinition>();
+
+        /// <summary>The kinds of plot of the regions, and the names a town's plots go by.</summary>
+        public List<FarmlandTemplate> FarmLands = new List<FarmlandTemplate>();
+
+        public List<string> FarmLandNames = new List<string>();
+
+        /// <summary>The plots a town offers for rent in a year.</summary>
+        private const int YearsRentFarmLandCount = 3;
+
+        /// <summary>The kind of plot of this template.</summary>
+        public FarmlandTemplate GetFarmLandDataByFarmLandData(string guid)
+        {
+            return FarmLands.Find(land => land.GUID == guid);
+        }
+
+        /// <summary>The plot that comes with a farm built in the city: the first kind of its region.</summary>
+        public FarmlandTemplate GetBuildRewardFarmLandByCityName(string cityName)
+        {
+            var region = FindCityDefinitionByName(cityName).Region;
+            return FarmLands.Find(land => land.Regions.Contains(region));
+        }
+
+        /// <summary>A name for a plot of the self player's town.</summary>
+        public string GetFarmLandNameByCityName()
+        {
+            return LifePlayer.SelfPlayer.CurrentCityName + FarmLandNames.GetRandomElement();
+        }
+
+        /// <summary>
+        /// The plots the self player's town offers for rent this year, rolled the first time they are asked for: of
+        /// the kinds of its region, with their acres, fertility and a year's rent.
+        /// </summary>
+        public List<FarmLandYearsData> GetYearsRentFarmLandData()
+        {
+            var player = LifePlayer.SelfPlayer;
+            var offers = Life.CurrentLife.FarmMarket.YearsRentFarmLands;
+            if (!offers.TryGetValue(player.CurrentCityName, out var lands))
+            {
+                lands = new List<FarmLandYearsData>();
+                var kinds = FarmLands.FindAll(land => land.Regions.Contains(player.CurrentRegion));
+                int number = player.HoldFarmData.HoldFarmLandDatas.Count;
+                for (int i = 0; i < YearsRentFarmLandCount && kinds.Count > 0; i++)
+                {
+                    var kind = kinds.GetRandomElement();
+                    int acres = kind.AcresRange.RandomInRange(true);
+                    lands.Add(new FarmLandYearsData
+                    {
+                        GUID = kind.GUID,
+                        Name = GetFarmLandNameByCityName(),
+                        ModuleName = CoreMain.Loc.GS("[FarmMainPanel.LandMoudle]") + (number + i + 1),
+                        FarmlandType = kind.FarmlandType,
+                        Acres = acres,
+                        Fertile = kind.FertilePowerRange.RandomInRange(true),
+                        ThisYearRent = CustomHelper.Round(kind.PriceRange.RandomInRange(true) * acres * player.HoldFarmData.GetFarmFameResult(EnumFarmFameResult.RentLandCostBuff)),
+                    });
+                }
+                offers[player.CurrentCityName] = lands;
+            }
+            return lands;
+        }
+
+        /// <summary>The plot was rented: the town offers it no more this year.</summary>
+        public void SetYearsRentFarmLandData(FarmLandYearsData data)
+        {
+            GetYearsRentFarmLandData().Remove(data);
+            Life.CurrentLife.SaveFarm();
+        }
 
         /// <summary>The city of this name; null for none.</summary>
         public LifeCityDefinition FindCityDefinitionByName(string name)

@@ -1,6 +1,8 @@
 using System;
 using SecondLife.API;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -102,6 +104,17 @@ namespace SecondLife.Game.LifeDialog
             {
                 image.rectTransform.sizeDelta = new Vector2(image.rectTransform.sizeDelta.x, height);
             }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the farm block (DiaFarmItemN, the prefab of the farm item's type: titles, state lines, a description,
+        /// a warning sign, the fame bar and a list) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddDiaFarmItem(this DialogObject dialog, out GameObject item, EnumFarmItemType farmItemType = EnumFarmItemType.Normal)
+        {
+            var node = dialog.AddNode("DiaFarmItem");
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
             return dialog;
         }
 

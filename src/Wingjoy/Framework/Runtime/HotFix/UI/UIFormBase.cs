@@ -98,5 +98,10 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
         {
             return UnityEngine.Object.Instantiate(original, parent);
         }
+
+        protected static void Destroy(UnityEngine.Object obj)
+        {
+            UnityEngine.Object.Destroy(obj);
+        }
     }
 }

@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using HotFixUIForm;
+using Newtonsoft.Json;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCropsOrder;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime.HotFix;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The farm and the village: the buying post, the negotiation hall and its deliveries, the stalls, the market
+    /// guide and the seed shop, played through the screen; and the farm's year (growth, harvest, spoiling, rent,
+    /// orders, fame) and its save.
+    /// </summary>
+    public class FarmTests
+    {
+        private const string List = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        private static FarmingSeriesDatabase Table => DatabaseSet.GetDatabase<FarmingSeriesDatabase>();
+
+        /// <summary>A new life with cash and a farm in the hukou town, holding a lot of wheat.</summary>
+        private void StartFarm(long cash, int wheat = 50)
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Self.MoneyModifyEvent(cash);
+            LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
+            Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = wheat, TimeOut = 2 });
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private string Shown(string path)
+        {
+            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
+            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
+        }
+
+        private static int Price(string crop) => Life.CurrentLife.CropsPriceTrend[crop][1].Round();
+
+        [Fact]
+        public void TheBuyingPostPaysEightyFivePercentAndTheStallFullPrice()
+        {
+            StartFarm(0);
+            Life.CurrentLife.CropsPriceTrend["小麦"][1] = 20;
+            CoreHotFix.UI.Open<AcquisitionPanel>();
+            m_Player.Wait(1);
+            Assert.Equal("收购价:17元/斤", Shown(List + "AcquisitionItem(Clone)/PriceLable"));
+            Run("click " + List + "AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 10");
+            Assert.Equal("出售可得: 170元", Shown("Dialog/Text1"));
+            Run("click Dialog/Options/Option0");
+            Assert.Equal(170, Self.Money.Value);
+            Assert.Equal("40斤", Shown(List + "AcquisitionItem(Clone)/CountLable"));
+
+            Assert.False(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 41, 17));
+            Assert.True(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 40, 17));
+            Assert.Empty(Self.HoldCropsHarves);
+            CoreHotFix.UI.Close<AcquisitionPanel>();
+            CoreHotFix.UI.Open<AcquisitionPanel>();
+            m_Player.Wait(1);
+            Assert.Equal("当前没有可以收购的作物", Shown(List + "WarehouseEmptyItem(Clone)/Lable"));
+        }
+
+        [Fact]
+        public void AStallSellsItsCropsAndSeedsAndBuysAtFullPrice()
+        {
+            StartFarm(0, 0);
+            Self.HoldCropsHarves.Clear();
+            var stall = Life.CurrentLife.ThisVillageStalls[0];
+            var lot = stall.HoldCropsHarves[0];
+            int price = (Life.CurrentLife.CropsPriceTrend[lot.Name][1] * 1.25f).Round();
+            CoreHotFix.UI.Open<StallPanel>();
+            m_Player.Wait(1);
+            Assert.Equal(stall.Name, Shown(List + "GeneralFarmButton(Clone)"));
+            Run("click " + List + "GeneralFarmButton(Clone)", "wait 1", "click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)",
+                "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
+            Assert.Equal("钱不够", Shown("Dialog/Title"));
+            Run("click Dialog/Options/Option0");
+            Assert.Empty(Self.HoldCropsHarves);
+
+            Self.MoneyModifyEvent(10000);
+            int left = lot.HarvestCount;
+            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
+            Assert.Equal(10000 - 5 * price, Self.Money.Value);
+            Assert.Equal(left - 5, lot.HarvestCount);
+            Assert.Equal(5, Self.HoldCropsHarves.Single(h => h.Name == lot.Name).HarvestCount);
+
+            var seed = stall.HoldCropsSeeds[0];
+            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)#" + (stall.HoldCropsHarves.Count + 1), "click Dialog/Options/Option0");
+            Assert.Equal(seed.Name, Self.HoldCropsSeeds.Single().Name);
+            Assert.Empty(stall.HoldCropsSeeds);
+
+            Run("click StallMainPanel/Root/GeneralFarmButton", "wait 1");
+            Assert.Equal($"收购价:{Price(lot.Name)}元/{Table.GetCropsUnit(lot.CropsType)}", Shown("GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/PriceLable"));
+        }
+
+        [Fact]
+        public void AnOrderIsSignedForItsBondDeliveredThroughTheHallAndPaid()
+        {
+            StartFarm(1000, 600);
+            Life.CurrentLife.YearsCropsOrderData.Clear();
+            Life.CurrentLife.YearsCropsOrderData.AddRange(Table.Orders.Take(3).Select(o => JsonConvert.DeserializeObject<CropsOrderData>(JsonConvert.SerializeObject(o))));
+            CoreHotFix.UI.Open<NegotiationHallPanel>();
+            m_Player.Wait(1);
+            Run("click " + List + "CropOrderItem(Clone)#3");
+            Assert.Equal("需要农场名气等级达到铜星", Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal("钱不够", Shown("Dialog/Title"));
+            Assert.Null(Self.HoldFarmData.HoldOrderData);
+
+            Run("click Dialog/Options/Option0");
+            Self.MoneyModifyEvent(1000);
+            Run("click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(0, Self.Money.Value);
+            Assert.Equal("面粉厂订单(持续3年，剩余3年)", Shown(List + "CropOrderItem(Clone)/TitleLable"));
+            Run("click " + List + "GeneralFarmButton(Clone)");
+            Assert.Equal("该订单明年开始生效", Shown("Dialog/Text0"));
+
+            Run("click Dialog/Close");
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Equal(EnumCropsOrderState.Orders, Self.HoldFarmData.HoldOrderData.CropsOrderState);
+            CoreHotFix.UI.Close<NegotiationHallPanel>();
+            CoreHotFix.UI.Open<NegotiationHallPanel>();
+            Run("wait 1", "click " + List + "GeneralFarmButton(Clone)", "wait 1");
+            Assert.Equal("需要：小麦0/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
+            Run("click SubCropOrderPanel/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 900", "click Dialog/Options/Option0");
+            Assert.Equal("需要：小麦500/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
+            Run("click SubCropOrderPanel/Root/CropOrderBg/Button", "wait 1");
+            Assert.Equal(2500, Self.Money.Value);
+            Assert.Equal(100, Self.HoldCropsHarves.Single().HarvestCount);
+            Assert.Equal(EnumCropsOrderState.Successed, Self.HoldFarmData.HoldOrderData.CropsOrderState);
+            Assert.Equal(1, Life.CurrentLife.GetCropsStatistics(EnumFarmUpLevelConditionMehod.SuccessOrderCount));
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Equal(2, Self.HoldFarmData.HoldOrderData.AcceptYears);
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Null(Self.HoldFarmData.HoldOrderData);
+        }
+
+        [Fact]
+        public void TheGuideAndTheSeedShopShowTheYearsMarket()
+        {
+            StartFarm(100000);
+            CoreHotFix.UI.Open<MarketGuidePanel>();
+            m_Player.Wait(1);
+            string first = Life.CurrentLife.InfluenceCropsName[0];
+            Assert.Equal(first, Shown("MarketGuidePanel/TopBg/GuideBg/CropsRoot/Viewport/CropsRootContent/CropGuideItem(Clone)/Bg/NameLable"));
+            Assert.Equal(Life.CurrentLife.NextYearVillageStalls[0].Name, Shown("MarketGuidePanel/DownBg/StallRoot/Viewport/StallContent/CropStallItem(Clone)/NameLable"));
+            CoreHotFix.UI.Close<MarketGuidePanel>();
+
+            var seed = Table.GetYearsCropsSeed()[0];
+            CoreHotFix.UI.Open<CropsSeedShopPanel>();
+            m_Player.Wait(1);
+            Assert.Equal(seed.Name + "种子", Shown(List + "ItemButton(Clone)"));
+            Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(100000 - seed.CropsPrice, Self.Money.Value);
+            Assert.DoesNotContain(Table.GetYearsCropsSeed(), s => s.Name == seed.Name);
+            Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
+        }
+
+        [Fact]
+        public void ACropGrowsIntoALotThatIsHarvestedAgesAndSpoilsAndThePlotPaysRent()
+        {
+            StartFarm(100000, 0);
+            Self.HoldCropsHarves.Clear();
+            var kind = DatabaseSet.GetDatabase<CityDatabase>().FarmLands[0];
+            Assert.False(LifeEventHelper.RentFarmLandModifyEvent(Self, kind.GUID, kind.FarmlandType, "地", "地块1", kind.PriceRange, 7, 0, kind.FertilePowerChangeRange, 500, 0, true));
+            Assert.True(LifeEventHelper.RentFarmLandModifyEvent(Self, kind.GUID, kind.FarmlandType, "地", "地块1", kind.PriceRange, 3, 0, kind.FertilePowerChangeRange, 500, 1, true));
+            Assert.Equal(99500, Self.Money.Value);
+            var land = Self.HoldFarmData.HoldFarmLandDatas.Single();
+            var wheat = Table.GetCropsDataByName("小麦");
+            LifeEventHelper.FarmPlantModifyEvent(Self, land, new CropsPlantingData
+            {
+                GUID = wheat.GUID, Name = wheat.Name, CropsType = wheat.cropsType, CropsGrowYears = 1, PlantState = EnumPlantSate.Planted,
+            });
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            land = Self.HoldFarmData.HoldFarmLandDatas.Single();
+            Assert.Equal(EnumPlantSate.CanHarvest, land.Crop.PlantState);
+            int count = land.Crop.CropsHarvestDatas.Single().HarvestCount;
+            Assert.True(count > 0);
+            Assert.Equal(99500 - land.ThisYearRent, Self.Money.Value);
+
+            LifeEventHelper.FarmHarvestModifyEvent(Self, land);
+            Assert.Equal(EnumPlantSate.Unknown, land.Crop.PlantState);
+            Assert.Equal(count, Self.HoldCropsHarves.Single().HarvestCount);
+            Assert.Equal(count, Life.CurrentLife.GetCropsStatistics(EnumFarmUpLevelConditionMehod.TotalHarvestCountByCrop));
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Equal(0.9f, Self.HoldCropsHarves.Single().TimeCoefficient, 3);
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Empty(Self.HoldCropsHarves);
+        }
+
+        [Fact]
+        public void FameRisesWithItsExperienceAndTheFarmComesBackInTheNextStart()
+        {
+            StartFarm(0);
+            Self.FarmFameExpUp(350);
+            Assert.Equal(EnumFameLevel.Level2, Self.HoldFarmData.FameLevel);
+            Assert.Equal(50, Self.HoldFarmData.Exp);
+            Assert.Equal(0.9f, Self.HoldFarmData.GetFarmFameResult(EnumFarmFameResult.PlantPrice), 3);
+            Assert.True(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 10, 3));
+            string saved = JsonConvert.SerializeObject(Self);
+            string market = JsonConvert.SerializeObject(Life.CurrentLife.FarmMarket);
+
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            Assert.Equal(saved, JsonConvert.SerializeObject(Self));
+            Assert.Equal(market, JsonConvert.SerializeObject(Life.CurrentLife.FarmMarket));
+            Assert.Equal(40, Self.HoldCropsHarves.Single().HarvestCount);
+        }
+    }
+}
