@@ -1,18 +1,23 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data.LifeCity;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
-using WingjoyEventSource.Runtime.Abstract;
+using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
 using WingjoyEventSource.Runtime.Implement;
@@ -26,7 +31,7 @@ namespace SecondLife.Data
     /// they live, were born and are registered). Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public partial class LifePlayer : AggregateRoot
+    public class LifePlayer : AggregateRoot
     {
         /// <summary>Raised on the event dispatcher when someone of the self player's circle dies; the sender is a DeadInfo.</summary>
         public const string OtherDeathEvent = "LifePlayer.OtherDeathEvent";
@@ -409,6 +414,596 @@ namespace SecondLife.Data
                 Salary = salary;
                 IsBigCompany = isBigCompany;
             }
+        }
+
+        /// <summary>
+        /// 宠物数据
+        /// A pet of a player: its species and breed, name, sex, age and years of life, attributes (favour towards its
+        /// owner, mood, health, IQ, looks), illnesses, vaccines, sterilization, the dress it wears, the skills it has
+        /// learnt, its parents and what it wishes for this year. Each attribute's change is raised on the event
+        /// dispatcher as Constant.UIMsg.Pet…ChangeFormat (owner's ID, pet's ID) with the pet as sender.
+        /// </summary>
+        [JsonObject(MemberSerialization.OptIn)]
+        public class PetData
+        {
+            private const int AttributeMax = 100;
+
+            private const int AgeMax = 100;
+
+            /// <summary>The pet's number among its owner's pets.</summary>
+            [JsonProperty]
+            public int Id { get; internal set; }
+
+            [JsonProperty]
+            public int OwnerId { get; internal set; }
+
+            /// <summary>The GUID of the market pet it was bought or adopted as; empty for one born at home.</summary>
+            [JsonProperty]
+            public string MarketId { get; internal set; }
+
+            [JsonProperty]
+            public string Name { get; internal set; }
+
+            [JsonProperty]
+            public EnumPetGender Gender { get; internal set; }
+
+            [JsonProperty]
+            public string SpeciesId { get; internal set; }
+
+            [JsonProperty]
+            public string BreedId { get; internal set; }
+
+            [JsonProperty]
+            public IntField Age { get; private set; } = new IntField(0, 0, AgeMax);
+
+            [JsonProperty]
+            public IntField Favorbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Mood { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Health { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField IQ { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Looks { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            /// <summary>The age the pet dies at.</summary>
+            [JsonProperty]
+            public int Lifetime { get; internal set; }
+
+            /// <summary>What the pet cost its owner.</summary>
+            [JsonProperty]
+            public int BuyPrice { get; internal set; }
+
+            [JsonProperty]
+            public bool isDead { get; internal set; }
+
+            [JsonProperty]
+            public bool Sterilization { get; internal set; }
+
+            /// <summary>The vaccines the pet has had, by the vaccine's GUID, with its age then.</summary>
+            [JsonProperty]
+            public Dictionary<string, int> VaccineDic { get; private set; } = new Dictionary<string, int>();
+
+            /// <summary>The GUIDs of the illnesses the pet has.</summary>
+            [JsonProperty]
+            public List<string> Sicks { get; private set; } = new List<string>();
+
+            /// <summary>The dress the pet wears; null for none.</summary>
+            [JsonProperty]
+            public PetDress CurDress { get; internal set; }
+
+            [JsonProperty]
+            public List<PetTrainData> TrainDatas { get; private set; } = new List<PetTrainData>();
+
+            [JsonProperty]
+            public int FatherOwnerId { get; internal set; }
+
+            [JsonProperty]
+            public int FatherPetId { get; internal set; }
+
+            [JsonProperty]
+            public int MotherOwnerId { get; internal set; }
+
+            [JsonProperty]
+            public int MotherPetId { get; internal set; }
+
+            [JsonProperty]
+            private EnumPetWill m_Will;
+
+            [JsonProperty]
+            private string m_WillItemGuid;
+
+            public PetData()
+            {
+                BindFieldMessages();
+            }
+
+            /// <summary>The key of the pet's model and of its yearly behaviours: owner's ID and pet's ID.</summary>
+            public string GetPetModelKey()
+            {
+                return OwnerId + "_" + Id;
+            }
+
+            /// <summary>The name with the owner's family name before it.</summary>
+            public string GetFullName()
+            {
+                var owner = Find(OwnerId);
+                return owner == null ? Name : owner.LastName + Name;
+            }
+
+            public PetSpecies GetSpeciesData()
+            {
+                return DatabaseSet.GetDatabase<PetDatabase>().FindSpecies(SpeciesId);
+            }
+
+            public PetBreed GetBreedData()
+            {
+                return DatabaseSet.GetDatabase<PetDatabase>().FindPetBreed(SpeciesId, BreedId);
+            }
+
+            /// <summary>The name with the breed and age, for lists.</summary>
+            public string GetDesc()
+            {
+                return string.Format(CoreMain.Loc.GS("[Pet.DescFormat]"), Name, GetBreedData().Name, Age.Value);
+            }
+
+            /// <summary>The age and the breed.</summary>
+            public string GetAgeBreedDesc()
+            {
+                return string.Format(CoreMain.Loc.GS("[Pet.AgeBreedFormat]"), Age.Value, GetBreedData().Name);
+            }
+
+            /// <summary>The talent kind of the pet's breed.</summary>
+            public EnumPetCompatibility GetCompatibility()
+            {
+                return GetBreedData().Compatibility;
+            }
+
+            public List<PetSick> GetIhaveSicks()
+            {
+                var database = DatabaseSet.GetDatabase<PetSickDatabase>();
+                return Sicks.ConvertAll(database.FindSick);
+            }
+
+            /// <summary>True when the pet wishes for something this year.</summary>
+            public bool CheckWill()
+            {
+                return !isDead && m_Will != EnumPetWill.None;
+            }
+
+            public EnumPetWill GetWillType()
+            {
+                return m_Will;
+            }
+
+            /// <summary>The GUID of the toy or dress the pet wishes for.</summary>
+            public string GetWillItemGuid()
+            {
+                return m_WillItemGuid;
+            }
+
+            /// <summary>The pet learns the skill, with no practice yet; saved as an event.</summary>
+            public void PetLearnTrain(string trainGuid)
+            {
+                if (TrainDatas.Exists(o => o.PetTrainConfigGUID == trainGuid))
+                {
+                    return;
+                }
+                TrainDatas.Add(new PetTrainData { PetTrainConfigGUID = trainGuid });
+                SavePetEvent(OwnerId, "LearnTrain", Id, 0);
+            }
+
+            public List<PetTrainData> GetAllTrainData()
+            {
+                return TrainDatas;
+            }
+
+            /// <summary>The attribute of this name (Age, Favorbility, Mood, Health, IQ, Looks); null for none.</summary>
+            internal IntField GetIntField(string name)
+            {
+                var property = typeof(PetData).GetProperty(name);
+                return property?.PropertyType == typeof(IntField) ? (IntField)property.GetValue(this) : null;
+            }
+
+            /// <summary>Sets what the pet wishes for: a toy or dress of this GUID, or nothing.</summary>
+            internal void SetWill(EnumPetWill will, string itemGuid)
+            {
+                m_Will = will;
+                m_WillItemGuid = itemGuid;
+            }
+
+            /// <summary>A wish is granted: the pet likes its owner more and wishes for nothing more this year.</summary>
+            internal void FulfilWill(EnumPetWill will, string itemGuid)
+            {
+                if (m_Will == will && m_WillItemGuid == itemGuid)
+                {
+                    Favorbility.Value += 5;
+                    Mood.Value += 5;
+                    SetWill(EnumPetWill.None, null);
+                }
+            }
+
+            private void BindFieldMessages()
+            {
+                Bind(Age, Constant.UIMsg.PetAgeChangeFormat);
+                Bind(Favorbility, Constant.UIMsg.PetFavorbilityChangeFormat);
+                Bind(Mood, Constant.UIMsg.PetMoodChangeFormat);
+                Bind(Health, Constant.UIMsg.PetHealthChangeFormat);
+                Bind(IQ, Constant.UIMsg.PetIQChangeFormat);
+                Bind(Looks, Constant.UIMsg.PetLooksChangeFormat);
+            }
+
+            private void Bind(IntField field, string format)
+            {
+                field.UIMsgAction = change => string.Format(format, OwnerId, Id).LifeEventDispatcherRaiseEvent(this);
+            }
+
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context)
+            {
+                BindFieldMessages();
+            }
+        }
+
+        /// <summary>
+        /// 宠物训练数据
+        /// A skill a pet has learnt and how well it has it, in percent.
+        /// </summary>
+        public class PetTrainData
+        {
+            public string PetTrainConfigGUID;
+
+            public int Proficiency;
+
+            public PetTrain GetPetTrainConfig()
+            {
+                return DatabaseSet.GetDatabase<PetTrainDataBase>().FindTrain(PetTrainConfigGUID);
+            }
+
+            public int GetProficiencyPercent()
+            {
+                return Math.Clamp(Proficiency, 0, 100);
+            }
+        }
+
+        /// <summary>The most living pets a player keeps.</summary>
+        public const int MaxPetNum = 6;
+
+        /// <summary>The chance in percent that a healthy pet falls ill in a year.</summary>
+        private const int PetSickChance = 15;
+
+        [JsonProperty]
+        private List<PetInteractItem> m_PetInteractItems = new List<PetInteractItem>();
+
+        [JsonProperty]
+        private int m_LastPetId;
+
+        /// <summary>The pets of the player, the dead ones too.</summary>
+        [JsonProperty]
+        public List<PetData> HoldPets { get; private set; } = new List<PetData>();
+
+        /// <summary>How many more living pets the player can keep.</summary>
+        public int CalLeftPetLitterNum()
+        {
+            return MaxPetNum - HoldPets.Count(o => !o.isDead);
+        }
+
+        public bool CheckHaveAlivePet()
+        {
+            return HoldPets.Exists(o => !o.isDead);
+        }
+
+        /// <summary>The living dogs of the player: the pets that can be walked.</summary>
+        public List<PetData> GetCanWalkPets()
+        {
+            return HoldPets.FindAll(o => !o.isDead && o.GetSpeciesData().Name == "狗");
+        }
+
+        /// <summary>
+        /// The player gets a pet (bought, adopted or born at home) for price from the cash; intimacy is added to its
+        /// favour. Born pets name their parents by owner and ID.
+        /// </summary>
+        public static PetData GetPet(LifePlayer player, string speciesId, string breedId, string name, EnumPetGender gender,
+            string marketId, int age, int favorbility, int mood, int iq, int health, int looks, int lifetime, int price,
+            int intimacy, int fatherOwnerId = 0, int fatherPetId = 0, int motherOwnerId = 0, int motherPetId = 0)
+        {
+            var pet = new PetData
+            {
+                Id = ++player.m_LastPetId,
+                OwnerId = player.ID,
+                MarketId = marketId,
+                Name = name,
+                Gender = gender,
+                SpeciesId = speciesId,
+                BreedId = breedId,
+                Lifetime = lifetime,
+                BuyPrice = price,
+                FatherOwnerId = fatherOwnerId,
+                FatherPetId = fatherPetId,
+                MotherOwnerId = motherOwnerId,
+                MotherPetId = motherPetId,
+            };
+            pet.Age.Value = age;
+            pet.Favorbility.Value = favorbility + intimacy;
+            pet.Mood.Value = mood;
+            pet.IQ.Value = iq;
+            pet.Health.Value = health;
+            pet.Looks.Value = looks;
+            player.HoldPets.Add(pet);
+            player.Money.Value -= price;
+            SavePetEvent(player.ID, "GetPet", pet.Id, -price);
+            RaiseHoldPetsChange(player);
+            return pet;
+        }
+
+        /// <summary>The pet leaves the player for good.</summary>
+        public static void AbandonPet(LifePlayer player, PetData pet)
+        {
+            player.HoldPets.Remove(pet);
+            SavePetEvent(player.ID, "AbandonPet", pet.Id, 0);
+            RaiseHoldPetsChange(player);
+        }
+
+        /// <summary>The player feeds the pet the food, paying price: the food's favour, mood and health go to the pet.</summary>
+        public static void FeedPet(LifePlayer player, PetData pet, PetFood food, int price)
+        {
+            player.Money.Value -= price;
+            pet.Favorbility.Value += food.FavorChange;
+            pet.Mood.Value += food.MoodChange;
+            pet.Health.Value += food.HealthChange;
+            SavePetEvent(player.ID, "FeedPet", pet.Id, -price);
+        }
+
+        public static void ChangePetName(LifePlayer player, PetData pet, string name)
+        {
+            pet.Name = name;
+            SavePetEvent(player.ID, "ChangePetName", pet.Id, 0);
+            CoreHotFix.UI.SendUIMessage(string.Format(Constant.UIMsg.PetNameChangeFormat, pet.OwnerId, pet.Id), pet);
+        }
+
+        /// <summary>
+        /// Counts what was done with the pet this year; the first three pats of a year make it like its owner a
+        /// little more.
+        /// </summary>
+        public static void RecordPetBehavior(PetData pet, EnumPetBehavior behavior)
+        {
+            string key = "PetBehavior_" + pet.GetPetModelKey() + "_" + behavior;
+            Life.CurrentLife.TriggerBehavior(key);
+            if (behavior == EnumPetBehavior.Click && Life.CurrentLife.GetTriggerBehaviorCount(key) <= 3)
+            {
+                pet.Favorbility.Value++;
+                SavePetEvent(pet.OwnerId, "Click", pet.Id, 0);
+            }
+        }
+
+        /// <summary>
+        /// A lesson of the skill: the chance is half the pet's IQ and 30 more, 20 more again when the skill is of
+        /// the pet's talent; a good lesson adds 10 to 20 to the pet's proficiency, a poor one 2 to 5. The outcome is
+        /// raised as Constant.UIMsg.PetTrainFailFormat with true for a good lesson.
+        /// </summary>
+        public static void TrainPet(PetData pet, string trainGuid)
+        {
+            var data = pet.TrainDatas.Find(o => o.PetTrainConfigGUID == trainGuid);
+            var random = App.Make<IFixedRandom>();
+            int chance = pet.IQ.Value / 2 + 30 + (data.GetPetTrainConfig().EnumPetCompatibility == pet.GetCompatibility() ? 20 : 0);
+            bool success = CustomHelper.SatisfyProbility(chance);
+            data.Proficiency = System.Math.Min(100, data.Proficiency + (success ? random.Range(10, 20, true) : random.Range(2, 5, true)));
+            pet.Mood.Value -= 2;
+            SavePetEvent(pet.OwnerId, "TrainPet", pet.Id, 0);
+            string.Format(Constant.UIMsg.PetTrainFailFormat, pet.GetPetModelKey()).LifeEventDispatcherRaiseEvent(success);
+        }
+
+        /// <summary>A walk in the park: the pet's mood and health rise and it likes its owner more.</summary>
+        public static void WalkPet(LifePlayer owner, PetData pet)
+        {
+            var random = App.Make<IFixedRandom>();
+            pet.Mood.Value += random.Range(3, 6, true);
+            pet.Health.Value += random.Range(1, 3, true);
+            pet.Favorbility.Value += 2;
+            SavePetEvent(owner.ID, "WalkPet", pet.Id, 0);
+        }
+
+        /// <summary>Grooms the pet with the project for price; false when the cash is short.</summary>
+        public static bool PetHadGrooming(LifePlayer player, int price, int petId, PetGrooming grooming, PetGroomingProject project)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Looks.Value += project.LooksChange;
+            pet.Mood.Value += project.MoodChange;
+            SavePetEvent(player.ID, "Grooming", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.GroomingFormat]"), pet.Name, grooming.Name, project.Name));
+            return true;
+        }
+
+        /// <summary>Cures the pet of the illness for price: it is well of it and a third of the way back to full health.</summary>
+        public static bool CurePetSick(LifePlayer player, int price, int petId, string sickGuid)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || !pet.Sicks.Contains(sickGuid) || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Sicks.Remove(sickGuid);
+            pet.Health.Value += (pet.Health.Max - pet.Health.Value) / 3;
+            SavePetEvent(player.ID, "CureSick", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.CureSickFormat]"), pet.Name,
+                DatabaseSet.GetDatabase<PetSickDatabase>().FindSick(sickGuid).Name));
+            return true;
+        }
+
+        /// <summary>Gives the pet the vaccine for price; false when the cash is short or it had it.</summary>
+        public static bool PetInjectVaccine(LifePlayer player, int price, int petId, string vaccineGuid)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || pet.VaccineDic.ContainsKey(vaccineGuid) || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.VaccineDic[vaccineGuid] = pet.Age.Value;
+            SavePetEvent(player.ID, "Vaccine", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.VaccineFormat]"), pet.Name,
+                DatabaseSet.GetDatabase<PetVaccineDatabase>().FindVaccine(vaccineGuid).Name));
+            return true;
+        }
+
+        /// <summary>Sterilizes the pet for price; false when the cash is short or it is already.</summary>
+        public static bool PetSterilize(LifePlayer player, int price, int petId)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || pet.Sterilization || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Sterilization = true;
+            SavePetEvent(player.ID, "Sterilize", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.SterilizeFormat]"), pet.Name));
+            return true;
+        }
+
+        /// <summary>The toys or the dresses the player keeps.</summary>
+        public List<PetInteractItem> GetMyPetInteractItems(EnumPetItem type)
+        {
+            return m_PetInteractItems.FindAll(o => o.ItemType == type);
+        }
+
+        /// <summary>Buys a toy or a dress for price into the bag; a toy lasts its table's number of games.</summary>
+        public void GetPetInteractItem(string guid, EnumPetItem type, int price)
+        {
+            int durability = type == EnumPetItem.Play ? DatabaseSet.GetDatabase<PetInteractionDatabase>().FindPetInteraction(guid).Durability : 0;
+            m_PetInteractItems.Add(new PetInteractItem { ItemGUID = guid, ItemType = type, Durability = durability });
+            Money.Value -= price;
+            SavePetEvent(ID, "Get" + type, 0, -price);
+            RaisePetInteractItemChange(type);
+        }
+
+        /// <summary>
+        /// Uses a kept toy or dress on the pet. A game with a toy brings the toy's favour and mood and uses it up by
+        /// one game: true when it is worn out and gone. A dress is taken off any pet of the family that wears it and
+        /// put on this one, which pleases it. A wish for the thing is granted.
+        /// </summary>
+        public bool UsePetInteractItem(string guid, EnumPetItem type, PetData pet)
+        {
+            var item = m_PetInteractItems.Find(o => o.ItemGUID == guid && o.ItemType == type);
+            if (item == null)
+            {
+                return false;
+            }
+            bool destroy = false;
+            if (type == EnumPetItem.Play)
+            {
+                var toy = DatabaseSet.GetDatabase<PetInteractionDatabase>().FindPetInteraction(guid);
+                pet.Favorbility.Value += toy.FavorChange;
+                pet.Mood.Value += toy.MoodChange;
+                pet.FulfilWill(EnumPetWill.PlayInteractItem, guid);
+                destroy = --item.Durability <= 0;
+                if (destroy)
+                {
+                    m_PetInteractItems.Remove(item);
+                }
+            }
+            else
+            {
+                var family = new List<LifePlayer> { this, Father, Mother };
+                foreach (var other in family.Where(o => o != null).SelectMany(o => o.HoldPets))
+                {
+                    if (other.CurDress?.Guid == guid)
+                    {
+                        other.CurDress = null;
+                    }
+                }
+                pet.CurDress = new PetDress { Guid = guid };
+                pet.Mood.Value += 2;
+                pet.FulfilWill(EnumPetWill.CanChangeDress, guid);
+            }
+            SavePetEvent(ID, "Use" + type, pet.Id, 0);
+            if (destroy)
+            {
+                RaisePetInteractItemChange(type);
+            }
+            return destroy;
+        }
+
+        /// <summary>
+        /// The pets' year: each living pet is a year older and dies past its years of life or with no health left;
+        /// an illness takes its health, a healthy pet may fall ill with one it has no vaccine against, and it wishes
+        /// anew for a toy or a dress of its species, or for nothing.
+        /// </summary>
+        internal void PetsNextYear(IFixedRandom random)
+        {
+            var sickDatabase = DatabaseSet.GetDatabase<PetSickDatabase>();
+            var vaccineDatabase = DatabaseSet.GetDatabase<PetVaccineDatabase>();
+            foreach (var pet in HoldPets.Where(o => !o.isDead))
+            {
+                pet.Age.Value++;
+                foreach (var sick in pet.GetIhaveSicks())
+                {
+                    pet.Health.Value -= sick.HealthChange;
+                }
+                if (pet.Age.Value > pet.Lifetime || pet.Health.Value <= 0)
+                {
+                    pet.isDead = true;
+                    Constant.UIMsg.PetDeadMsg.LifeEventDispatcherRaiseEvent(pet);
+                    continue;
+                }
+                var prevented = pet.VaccineDic.Keys.Select(o => vaccineDatabase.FindVaccine(o)?.PreventSick).ToList();
+                var catchable = sickDatabase.Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId) && !prevented.Contains(o.GUID));
+                if (pet.Sicks.Count == 0 && catchable.Count > 0 && random.Range(0, 100) < PetSickChance)
+                {
+                    pet.Sicks.Add(catchable.GetRandomElement(random).GUID);
+                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(pet);
+                }
+                RollPetWill(pet, random);
+            }
+        }
+
+        private static void RollPetWill(PetData pet, IFixedRandom random)
+        {
+            int roll = random.Range(0, 100);
+            var toys = DatabaseSet.GetDatabase<PetInteractionDatabase>().Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId));
+            var dresses = DatabaseSet.GetDatabase<PetDressUpDatabase>().Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId));
+            if (roll < 30 && toys.Count > 0)
+            {
+                pet.SetWill(EnumPetWill.PlayInteractItem, toys.GetRandomElement(random).GUID);
+            }
+            else if (roll < 50 && dresses.Count > 0)
+            {
+                pet.SetWill(EnumPetWill.CanChangeDress, dresses.GetRandomElement(random).GUID);
+            }
+            else
+            {
+                pet.SetWill(EnumPetWill.None, null);
+            }
+        }
+
+        private void RaisePetInteractItemChange(EnumPetItem type)
+        {
+            string.Format(Constant.UIMsg.PetInteractItemChangeFormat, ID, type).LifeEventDispatcherRaiseEvent(this);
+        }
+
+        private static void RaiseHoldPetsChange(LifePlayer player)
+        {
+            string.Format(Constant.UIMsg.HoldPetsChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
+        }
+
+        private static void SavePetEvent(int playerId, string action, int petId, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPet>(playerId);
+            ev.FillData(action, petId, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
     }
 }
