@@ -5,7 +5,6 @@ using SecondLife.Game.LifeAudio;
 using SecondLife;
 using SecondLife.Data;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeSuperBrain;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Helper;

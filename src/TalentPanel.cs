@@ -7,7 +7,6 @@ using DG.Tweening;
 using SecondLife.API;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.Background;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Game.LifeDatabase;

@@ -15,7 +15,7 @@ namespace SecondLife.Commands
     /// 新人生命令
     /// Starts a new world in the store and a new life in it: a newborn self player and the parents, named from the
     /// name table, with rolled attributes and living in a city drawn from the city table, where the self player is
-    /// born; they become Life.CurrentLife and LifePlayer.SelfPlayer.
+    /// born; they become Life.CurrentLife and LifePlayer.SelfPlayer. The tombstone styles of the last life are kept.
     /// </summary>
     public class CommandCreateNewLife : ICommand
     {
@@ -49,6 +49,11 @@ namespace SecondLife.Commands
 
             life.PlayerID = self.ID;
             life.CurrentWeekOrder = ((SQLLiteEventStore)App.Make<IEventStore>()).CurrentWorldID;
+            if (Life.CurrentLife != null)
+            {
+                life.TombstonePanelIdx = Life.CurrentLife.TombstonePanelIdx;
+                life.UnlockTombstonePanelIdx = new List<int>(Life.CurrentLife.UnlockTombstonePanelIdx);
+            }
             life.RollDepositRate(random);
             var lifeEvent = WingjoyEventsFactory.CreateEvent<EventNewLife>(life.ID);
             lifeEvent.FillData(self.ID, life.DepositRate);

@@ -9,6 +9,7 @@ using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
@@ -85,6 +86,14 @@ namespace SecondLife.Data
         /// <summary>Which life of the save this is (周目): 1 for the first, one more for each new life.</summary>
         [JsonProperty]
         public int CurrentWeekOrder { get; internal set; }
+
+        /// <summary>The index of the tombstone style in use (TombstoneTypeDataBase), handed on from life to life.</summary>
+        [JsonProperty]
+        public int TombstonePanelIdx { get; internal set; }
+
+        /// <summary>The indexes of the tombstone styles unlocked, handed on from life to life.</summary>
+        [JsonProperty]
+        public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
@@ -213,6 +222,19 @@ namespace SecondLife.Data
                 m_HistoryRecords.Add(record);
             }
             m_NewHistoryRecords.Clear();
+        }
+
+        /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
+        internal void ApplyTombstone(EventTombstone ev)
+        {
+            if (ev.TombstoneEvent == EnumTombstoneEvent.ChangeTombStone)
+            {
+                TombstonePanelIdx = ev.Idx;
+            }
+            else if (!UnlockTombstonePanelIdx.Contains(ev.Idx))
+            {
+                UnlockTombstonePanelIdx.Add(ev.Idx);
+            }
         }
 
         /// <summary>Adds money to the year's bill under the entry: income when it is positive, spending when negative.</summary>

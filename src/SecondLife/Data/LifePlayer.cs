@@ -1,13 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
 using CatLib;
+using CatLib.EventDispatcher;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeDream;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
+using SecondLife.Systems;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
@@ -96,6 +103,10 @@ namespace SecondLife.Data
         /// <summary>The ID of the partner (lover or spouse); 0 for none.</summary>
         [JsonProperty]
         public int LoverID { get; private set; }
+
+        /// <summary>True once the player has dreamt the strange dream (once a life).</summary>
+        [JsonProperty]
+        public bool StrangeDreamed { get; private set; }
 
         /// <summary>Where the player lives.</summary>
         [JsonProperty]
@@ -201,6 +212,57 @@ namespace SecondLife.Data
             Money.Value += ev.Money;
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
+        /// given as events, and the dream is done for this life.
+        /// </summary>
+        public void SelectDreamLots(StrangeDreamLots lot)
+        {
+            StrangeDreamed = true;
+            foreach (var result in lot.Results)
+            {
+                if (result.Property == Constant.Property.Money)
+                {
+                    MoneyModifyEvent(result.Value);
+                }
+                else
+                {
+                    LifeEventHelper.ModifyPropertyValueEvent(this, result.Property, result.Value, result.Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts a new life: at once when this life has ended, else after the player confirms giving it up. The new
+        /// self player is given what the equipped talents promise, and the new world is kept among the saved lives.
+        /// </summary>
+        public void ContinueOrNewLife()
+        {
+            if (IsDead)
+            {
+                StartNewLife();
+                return;
+            }
+            DialogFactory.Dialog()
+                .SetTitle(CoreMain.Loc.GS("[LifePlayer.NewLifeTitle]"))
+                .AddText(CoreMain.Loc.GS("[LifePlayer.GiveUpLife]"))
+                .AddOption(Constant.LocStr.OK, StartNewLife)
+                .AddOption(Constant.LocStr.Cancel)
+                .Show();
+        }
+
+        private static void StartNewLife()
+        {
+            var dispatcher = App.Make<IEventDispatcher>();
+            dispatcher.Raise(PlayerSystem.InitGame, true);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Life.CurrentLife.FlushHistoryRecords();
+            App.Make<TalentCenter>().ApplyLoadedTalents(SelfPlayer);
+            App.Make<IRepository>().Flush();
+            ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
+            dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>

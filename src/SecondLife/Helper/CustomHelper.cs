@@ -358,6 +358,26 @@ namespace SecondLife.Helper
             return size;
         }
 
+        /// <summary>
+        /// Loads the sprite into the sprite renderer without waiting (the owner keeps the load until
+        /// ClearAssetsInPlace(owner)); with show, the renderer's object is shown once it is in.
+        /// </summary>
+        public static void Load2SpriteRender(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            LoadSpriteRenderAsync(sprite, renderer, owner, show).Forget();
+        }
+
+        private static async UniTaskVoid LoadSpriteRenderAsync(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            var handle = Addressables.LoadAssetAsync<Sprite>(sprite);
+            Own(owner, handle);
+            renderer.sprite = await handle.ToUniTask();
+            if (show)
+            {
+                renderer.gameObject.SetActive(true);
+            }
+        }
+
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
         public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
         {
@@ -499,6 +519,48 @@ namespace SecondLife.Helper
                 }
             }
             return true;
+        }
+
+        #endregion
+
+        #region Enums and collections
+
+        /// <summary>The text of an enum value: the localization of [EnumType.Value].</summary>
+        public static string GetEnumTextName(this Enum value)
+        {
+            return CoreMain.Loc.GS("[" + value.GetType().Name + "." + value + "]");
+        }
+
+        /// <summary>The entry at this place of the dictionary's order.</summary>
+        public static KeyValuePair<TKey, TValue> GetKeyValueByIndex<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, int index)
+        {
+            return dictionary.ElementAt(index);
+        }
+
+        #endregion
+
+        #region Contact
+
+        /// <summary>The address the players' save files are mailed to.</summary>
+        private const string FeedbackMail = "feedback@studio.example";
+
+        /// <summary>The game's ID in the TapTap store.</summary>
+        private const string TapTapAppID = "100000";
+
+        /// <summary>
+        /// Hands the save file at dbPath, with the world's ID and the player's words, to the phone's mail composer,
+        /// addressed to the studio.
+        /// </summary>
+        public static UniTask SendEmail(string dbPath, int worldID, string content)
+        {
+            NativePlugins.NativeMail.Send(FeedbackMail, "SaveDB World " + worldID, content, dbPath);
+            return UniTask.CompletedTask;
+        }
+
+        /// <summary>Opens the game's page in the TapTap store, where the player can rate it.</summary>
+        public static void Jump2TapTap()
+        {
+            NativePlugins.NativeStore.OpenStorePage("TapTap", TapTapAppID);
         }
 
         #endregion

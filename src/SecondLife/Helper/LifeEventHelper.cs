@@ -2,6 +2,7 @@ using System;
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeTombstone;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
@@ -53,6 +54,20 @@ namespace SecondLife.Helper
             var ev = WingjoyEventsFactory.CreateEvent<EventModifyIntProperty>(player.ID);
             ev.FillData(propertyName, value, field.Value);
             return ev;
+        }
+
+        /// <summary>
+        /// The player's tombstone style of index idx is unlocked, or put in use (kept by the current life, which
+        /// hands it on to the next), recorded as an event and saved.
+        /// </summary>
+        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventTombstone>(player.ID);
+            ev.FillData(idx, tombstoneEvent);
+            Life.CurrentLife.ApplyTombstone(ev);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
     }
 }

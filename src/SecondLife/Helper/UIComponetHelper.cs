@@ -71,5 +71,19 @@ namespace SecondLife.Helper
         {
             image.fillAmount = Mathf.Clamp01(value);
         }
+
+        /// <summary>Shows the sprite in the image, sized to fit within width x height and keep its shape.</summary>
+        public static void UseSpriteAndAdaptSize(this Image image, Sprite sprite, float width, float height)
+        {
+            image.sprite = sprite;
+            var rect = sprite != null ? sprite.rect : default;
+            if (rect.width <= 0 || rect.height <= 0)
+            {
+                image.rectTransform.sizeDelta = new Vector2(width, height);
+                return;
+            }
+            float scale = Mathf.Min(width / rect.width, height / rect.height);
+            image.rectTransform.sizeDelta = new Vector2(rect.width * scale, rect.height * scale);
+        }
     }
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public Avatar avatar { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {

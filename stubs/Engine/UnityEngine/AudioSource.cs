@@ -15,6 +15,8 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
+        public float volume { get; set; } = 1f;
+        public bool mute { get; set; }
 
         /// <summary>Clips have no length here (nothing is loaded), so only a looping source stays playing.</summary>
         public bool isPlaying => playing && !paused && clip != null && loop;

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
+using CatLib;
+using SecondLife.Data.AchievementTask;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifePlayerTalent;
+using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTombstone;
+using SecondLife.Helper;
 
 namespace SecondLife.Data.DailySign
 {
@@ -48,6 +55,42 @@ namespace SecondLife.Data.DailySign
             PlayerPrefs.SetString(SaveKey, JsonConvert.SerializeObject(m_State));
             PlayerPrefs.Save();
             return UniTask.FromResult(true);
+        }
+
+        /// <summary>
+        /// Claims the rewards of the day of this week: diamonds, a talent, or a tombstone style unlocked for the
+        /// current life. False when the day is not offered yet or was claimed.
+        /// </summary>
+        public bool GetSignReward(int day)
+        {
+            if (!m_State.Days.TryGetValue(day, out bool claimed) || claimed)
+            {
+                return false;
+            }
+            m_State.Days[day] = true;
+            PlayerPrefs.SetString(SaveKey, JsonConvert.SerializeObject(m_State));
+            PlayerPrefs.Save();
+            var union = DatabaseSet.GetDatabase<SignDatabase>().SignDayUnions.Find(u => u.ID == day);
+            foreach (var effect in union.SignEffectValues)
+            {
+                switch (effect.Para)
+                {
+                    case CustomSignEffTalent talent:
+                        App.Make<TalentCenter>().AddTalent(talent.IsBigTalent, talent.TalentGuid);
+                        break;
+                    case CustomSignEffTombstone tombstone:
+                        int idx = DatabaseSet.GetDatabase<TombstoneTypeDataBase>().TombstoneTypeItems.FindIndex(t => t.GUID == tombstone.TombstoneGuid);
+                        if (idx >= 0 && Life.CurrentLife != null)
+                        {
+                            LifeEventHelper.CommonwealValueModifyEvent(LifePlayer.SelfPlayer, idx, EnumTombstoneEvent.UnlockTombStone);
+                        }
+                        break;
+                    default:
+                        App.Make<AchivementTaskCenter>().ChangeDiamondNum(effect.Num);
+                        break;
+                }
+            }
+            return true;
         }
 
         /// <summary>What is saved: the day the sign-in was last offered and this week's days.</summary>

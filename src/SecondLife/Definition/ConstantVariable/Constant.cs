@@ -252,6 +252,7 @@ namespace SecondLife.Definition.ConstantVariable
         public static class Property
         {
             public const string Mood = "Mood";
+            public const string Money = "Money";
             public const string Virtue = "Virtue";
         }
 

@@ -83,6 +83,24 @@ namespace SecondLife.Game.LifeAudio
             m_MusicSource.Stop();
         }
 
+        /// <summary>The sources playing now, the music among them.</summary>
+        public List<AudioPlayer> GetAllRuningPlayer()
+        {
+            var players = new List<AudioPlayer>();
+            if (m_MusicSource.isPlaying)
+            {
+                players.Add(new AudioPlayer(m_MusicSource));
+            }
+            foreach (var source in m_SoundSources)
+            {
+                if (source.isPlaying)
+                {
+                    players.Add(new AudioPlayer(source));
+                }
+            }
+            return players;
+        }
+
         private AudioClip ClipOf(Enum audio)
         {
             return Load(audio.GetType().Name + "/" + audio);

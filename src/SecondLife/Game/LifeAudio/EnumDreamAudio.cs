@@ -9,5 +9,9 @@ namespace SecondLife.Game.LifeAudio
     {
         StrangeDreamClick,
         StrangeDreamStart,
+        DreamNature,
+        DreamDesert,
+        DreamFutureCity,
+        DreamClouds,
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SecondLife.Game.LifeWeekOrder;
+using UnityEngine.AddressableAssets;
 
 namespace SecondLife.Game.LifeDatabase
 {
@@ -19,6 +20,11 @@ namespace SecondLife.Game.LifeDatabase
             public EnumWeekOrderUnlock Unlock;
 
             public string Desc;
+
+            /// <summary>The picture while locked, and once unlocked.</summary>
+            public AssetReferenceSprite Icon;
+
+            public AssetReferenceSprite UnlockIcon;
         }
     }
 }

@@ -12,8 +12,10 @@ using SecondLife.Data.DailySign;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
+using SecondLife.Systems;
 using SecondLife.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
@@ -78,6 +80,8 @@ namespace Wingjoy.Framework.Runtime
             App.Singleton<Influence, Influence>();
             App.Singleton<UIActivityEventHelper, UIActivityEventHelper>();
             App.Singleton<AudioManager, AudioManager>();
+            App.Singleton<TalentCenter, TalentCenter>();
+            LifeSpecialSystem.Register();
         }
 
         /// <summary>

@@ -1,0 +1,12 @@
+namespace SecondLife.Game.LifeTombstone
+{
+    /// <summary>
+    /// 墓碑事件
+    /// What happens to a tombstone style: it is unlocked, or put in use.
+    /// </summary>
+    public enum EnumTombstoneEvent
+    {
+        UnlockTombStone,
+        ChangeTombStone,
+    }
+}
