@@ -355,6 +355,7 @@ namespace HotFixUIForm
             
             // The chooser receives the slot type, the whole loaded set and this slot's current
             // talent. That current talent is the default value when the slot is empty.
+            btn.onClick.RemoveAllListeners();
             btn.AddBtnListenerWithAudio(() =>
                     CustomTipFactory.Show<LifeChooseTalent>(new ChooseTalentMsg(talentType,loadedTalentsDic,talentData)), 
                 EnumSfxAudio.AudioDefaultButtonClick);

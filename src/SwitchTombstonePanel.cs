@@ -99,6 +99,7 @@ namespace HotFixUIForm
         public void RefreshPanel()
         {
             var unLockidx = UnLockTombstoneIdx();
+            m_LockBtnButton.onClick.RemoveAllListeners();
             // Both the lock label and the ad icon are reset on every refresh, because the previous
             // design may have been an ad unlock that hid the label and showed the icon.
             m_LockLabelTextMeshProUGUI.gameObject.SetActive(true);

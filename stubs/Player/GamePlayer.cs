@@ -99,7 +99,7 @@ namespace HotFixPlayer
             var toggle = Enabled<Toggle>(go);
             var input = Enabled<InputField>(go);
             var tmpInput = Enabled<TMP_InputField>(go);
-            if (button != null)
+            if (button != null || (toggle == null && TapTaker(go) != null))
                 lines.Add(Line(path, "Button", LabelOf(go)));
             else if (toggle != null)
                 lines.Add(Line(path, toggle.isOn ? "Toggle on" : "Toggle off", LabelOf(go)));
@@ -111,7 +111,7 @@ namespace HotFixPlayer
                 if (!string.IsNullOrEmpty(text))
                     lines.Add(Line(path, "Text", text));
             }
-            bool inside = insideControl || button != null || toggle != null || input != null || tmpInput != null;
+            bool inside = insideControl || button != null || TapTaker(go) != null || toggle != null || input != null || tmpInput != null;
             for (int i = 0; i < node.childCount; i++)
                 Describe(node.GetChild(i), path, inside, lines);
         }
@@ -148,6 +148,17 @@ namespace HotFixPlayer
             return null;
         }
 
+        // A sprite of the scene that takes taps itself (an enabled behaviour with a click handler, not a Selectable).
+        static Behaviour TapTaker(GameObject go)
+        {
+            foreach (var c in go.GetComponents<Behaviour>())
+            {
+                if (c.enabled && c is IPointerClickHandler && !(c is Selectable))
+                    return c;
+            }
+            return null;
+        }
+
         // The text shown by the node's own Text or TMP_Text, if enabled.
         static string TextOf(GameObject go)
         {
@@ -178,13 +189,20 @@ namespace HotFixPlayer
 
         // ---- The finger ----
 
-        /// <summary>Taps the Button or Toggle (or other Selectable) at path; refuses a missing, inactive or non-interactable one.</summary>
+        /// <summary>Taps the Button or Toggle (or other Selectable, or a sprite that takes taps) at path; refuses a missing, inactive or non-interactable one.</summary>
         public string Click(string path)
         {
             var node = FindNode(path);
             if (node == null)
                 return "no such node: " + path;
             var selectables = node.gameObject.GetComponents<Selectable>();
+            if (selectables.Length == 0 && TapTaker(node.gameObject) != null)
+            {
+                if (!node.gameObject.activeInHierarchy)
+                    return "inactive: " + path;
+                OnLoop(() => SimulatedPointer.Tap(node.gameObject));
+                return "ok";
+            }
             if (selectables.Length == 0)
                 return "not clickable: " + path;
             string refusal = Refusal(node.gameObject, selectables, path);

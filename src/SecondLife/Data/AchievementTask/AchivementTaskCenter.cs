@@ -61,14 +61,14 @@ namespace SecondLife.Data.AchievementTask
 
         /// <summary>
         /// Adds num diamonds (a negative num spends them), saves them and tells the open panels (UI message
-        /// RefreshDiamondNum); with showTip a dialog tells the player how many were gained.
+        /// RefreshDiamondNum, with the new number); with showTip a dialog tells the player how many were gained.
         /// </summary>
         public void ChangeDiamondNum(long num, bool showTip = false)
         {
             DiamondNum += num;
             PlayerPrefs.SetString(DiamondKey, DiamondNum.ToString());
             PlayerPrefs.Save();
-            CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshDiamondNum);
+            CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshDiamondNum, DiamondNum);
             if (showTip)
             {
                 DialogFactory.Dialog()

@@ -1,0 +1,222 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using NativePlugins;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Data.AchievementTask;
+using SecondLife.Data.DailySign;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeTalent;
+using UnityEngine;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The menu's pages: the week-order rewards, the settings, feedback, the sign-in, the talents and the star map,
+    /// the tombstone styles, the tasks and the strange dream, played through the player.
+    /// </summary>
+    public class LifeEndTests
+    {
+        private readonly GamePlayer m_Player;
+
+        /// <summary>A second life (talents are unlocked from the second) with diamonds to spend.</summary>
+        public LifeEndTests()
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Diamonds.ChangeDiamondNum(500);
+        }
+
+        private static AchivementTaskCenter Diamonds => App.Make<AchivementTaskCenter>();
+
+        private void Open<T>() where T : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase, new()
+        {
+            CoreHotFix.UI.Open<T>(OpenMode.Cover);
+            m_Player.Wait(1);
+        }
+
+        private string Do(string line) => m_Player.Execute(line);
+
+        private string Screen => string.Join("\n", m_Player.Screen());
+
+        [Fact]
+        public void WeekOrderRewardsAreSplitByThePlaythrough()
+        {
+            Open<WeekOrderPanel>();
+            Assert.Contains("UnlockRoot/WeekOrderItem(Clone)/Title [Text] 二周目奖励", Screen);
+            Assert.Contains("lockRoot/WeekOrderItem(Clone)/Title [Text] 三周目奖励", Screen);
+            Assert.Contains("DiamondNum [Text] 500", Screen);
+        }
+
+        [Fact]
+        public void SettingsAreSavedOnOk()
+        {
+            Open<SettingPanel>();
+            Assert.Equal("ok", Do("click SettingPanel/Root/VibrationSetting/VibrationButton"));
+            Assert.Contains("VibrationLable [Text] 震动 关", Screen);
+            Assert.Equal("ok", Do("click SettingPanel/Root/MusicVolumeSlider/MusicVolumeToggle"));
+            Do("click SettingPanel/Root/ButtonOk");
+            Assert.Equal(0, PlayerPrefs.GetInt("vibration", 1));
+            Assert.Equal(0, PlayerPrefs.GetInt("musicon", 1));
+            Assert.DoesNotContain("SettingPanel", Screen);
+        }
+
+        [Fact]
+        public void FeedbackIsRefusedEmptyAndASaveReportIsMailed()
+        {
+            Open<ContactUSPanel>();
+            Do("click ContactUSPanel/BgRoot/SubButton");
+            Assert.Contains("Dialog/Text0 [Text] 请输入你的意见或建议。", Screen);
+            Do("click Dialog/Close");
+            int mails = NativeMail.Outbox.Count;
+            Do("type ContactUSPanel/BgRoot/SubBg/InputField ##存档坏了");
+            Do("click ContactUSPanel/BgRoot/SubButton");
+            Assert.Contains("感谢你的反馈", Screen);
+            Assert.Equal("##存档坏了", NativeMail.Outbox.Last().Body);
+            Assert.Equal(mails + 1, NativeMail.Outbox.Count);
+        }
+
+        [Fact]
+        public void TheDayOfTheSignInIsClaimedOnce()
+        {
+            var sign = App.Make<DailySignCenter>();
+            sign.CheckShowSign();
+            Open<SignPanel>();
+            Assert.StartsWith("not interactable", Do("click SignPanel/Root/Six/SmallTemplate(Clone)#2"));
+            Assert.Equal("ok", Do("click SignPanel/Root/Six/SmallTemplate(Clone)"));
+            Assert.Equal(520, Diamonds.DiamondNum);
+            Assert.False(sign.GetSignReward(1));
+        }
+
+        [Fact]
+        public void ATalentIsDrawnForDiamondsAndEquippedOnTheStarMap()
+        {
+            Open<TalentPanel>();
+            Do("click TalentPanel/StarMap/SideCircle/TgGroup/StarBody");
+            Do("click TalentPanel/StarMap/SideCircle/TgGroup/Predit");
+            m_Player.Wait(1);
+            Do("click TalentPanel/Draw");
+            m_Player.Wait(7);
+            Assert.Equal(440, Diamonds.DiamondNum);
+            Assert.Contains("TalentInfo/Title [Text] 预兆·", Screen);
+            var omen = App.Make<TalentCenter>().GetTalentsData(false).Single();
+
+            Open<StarMapPreditPanel>();
+            var slot = TalentCenter.SlotOf(omen) == EnumTalent.GodlySpeech ? "PowerChoose" : TalentCenter.SlotOf(omen) == EnumTalent.MidasTouch ? "WealthChoose" : "LifeChoose";
+            Assert.StartsWith("not interactable", Do("click StarMapPreditPanel/MapRoot/StarChoose"));
+            Do("click StarMapPreditPanel/MapRoot/" + slot);
+            Do("click LifeChooseTalent/Talent0");
+            Assert.Contains("PreditDesc [Text] " + omen.GetSmallLvDesc(1), Screen);
+
+            Diamonds.ChangeDiamondNum(-Diamonds.DiamondNum);
+            Open<TalentPanel>();
+            Do("click TalentPanel/Draw");
+            Assert.Contains("Dialog/Text0 [Text] 钻石不足", Screen);
+        }
+
+        [Fact]
+        public void ATombstoneStyleIsUnlockedForDiamondsAndPutInUse()
+        {
+            Open<SwitchTombstonePanel>();
+            for (int i = 0; i < 4; i++)
+            {
+                Do("click SwitchTombstonePanel/MainBg/RightBtn");
+            }
+            Do("click SwitchTombstonePanel/MainBg/DownBg/LockBtn");
+            Do("click Dialog/Options/Option0");
+            Assert.Contains("所需钻石不足", Screen);
+            Do("click Dialog/Close");
+            for (int i = 0; i < 3; i++)
+            {
+                Do("click SwitchTombstonePanel/MainBg/LeftBtn");
+            }
+            Do("click SwitchTombstonePanel/MainBg/DownBg/LockBtn");
+            Do("click Dialog/Options/Option0");
+            Do("click Dialog/Close");
+            Assert.Contains("LockBtn [Button] 更换", Screen);
+            Do("click SwitchTombstonePanel/MainBg/DownBg/LockBtn");
+            Assert.Equal(200, Diamonds.DiamondNum);
+            Assert.Equal(1, Life.CurrentLife.TombstonePanelIdx);
+            Assert.Equal(new[] { 1 }, Life.CurrentLife.UnlockTombstonePanelIdx);
+            // The next life keeps the styles.
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Assert.Equal(1, Life.CurrentLife.TombstonePanelIdx);
+        }
+
+        [Fact]
+        public void ADoneTaskIsClaimedOnceAndTheDailyTasksAreRedrawnByAnAd()
+        {
+            Open<TaskPanel>();
+            const string item = "click TaskPanel/Root/Special/SpecialScroll/Viewport/Content/SpecialTaskItem(Clone)";
+            Assert.Equal("ok", Do(item));
+            m_Player.Wait(5);
+            Assert.Contains("TaskPanel/Root/DiamondNum [Text] 520", Screen);
+            Assert.StartsWith("not interactable", Do(item));
+            Assert.Equal(520, Diamonds.DiamondNum);
+            Do("click TaskPanel/Root/Diamond");
+            Assert.Equal(550, Diamonds.DiamondNum);
+        }
+
+        [Fact]
+        public void TheStrangeDreamGivesThePickedItem()
+        {
+            var self = LifePlayer.SelfPlayer;
+            Open<WonderfulDreamPanel>();
+            Do("click WonderfulDreamPanel/DreamLandRoot/LandBtnRoot/FirstLand");
+            m_Player.Wait(1);
+            Do("click WonderfulDreamPanel/Mubu");
+            var icon = m_Player.Screen().First(l => l.Contains("ItemIcon")).Split(' ')[0];
+            Assert.Equal("ok", Do("click " + icon));
+            m_Player.Wait(3);
+            string result = m_Player.Screen().First(l => l.Contains("ResultLabel"));
+            var lot = DatabaseSet.GetDatabase<SecondLife.Game.LifeDream.StrangeDreamDatabase>().StrangeDreamlands
+                .SelectMany(l => l.DreamLots).First(l => result.EndsWith(l.Content));
+            long money = self.Money.Value;
+            int mood = self.Mood.Value;
+            Do("click WonderfulDreamPanel/Mubu");
+            m_Player.Wait(3);
+            Assert.DoesNotContain("WonderfulDreamPanel", Screen);
+            Assert.Equal(lot.Results != null, self.StrangeDreamed);
+            var change = lot.Results?.Find(r => r.Property == "Money" || r.Property == "Mood");
+            if (change?.Property == "Money")
+            {
+                Assert.Equal(money + change.Value, self.Money.Value);
+            }
+        }
+
+        [Fact]
+        public void DrawsRaiseHeldTalentsPayBackAtTheTopAndMakeANewOneSure()
+        {
+            var center = App.Make<TalentCenter>();
+            var database = DatabaseSet.GetDatabase<TalentDatabase>();
+            Diamonds.ChangeDiamondNum(100000);
+            int draws = 0;
+            while (database.CheckMustLeftTalent(true))
+            {
+                var result = center.DrawTalents(true);
+                draws++;
+                Assert.True(result.Feedback != EnumDrawTalentFeedback.Repeat || result.PaybackDiamond == database.StarBodyPrice / 2);
+                Assert.True(result.MustTimeLeft >= 1 && result.MustTimeLeft <= database.MustDrawTimes);
+                Assert.True(draws <= database.BigTalentConfigs.Count * database.MustDrawTimes);
+            }
+            while (database.CheckLeftTalent(true))
+            {
+                center.DrawTalents(true);
+            }
+            Assert.All(database.BigTalentConfigs, c => Assert.Equal(c.MaxLv, center.GetTalentLv(c.GUID)));
+            long before = Diamonds.DiamondNum;
+            var repeat = center.DrawTalents(true);
+            Assert.Equal(EnumDrawTalentFeedback.Repeat, repeat.Feedback);
+            Assert.Equal(before - database.StarBodyPrice / 2, Diamonds.DiamondNum);
+        }
+    }
+}
