@@ -1,6 +1,10 @@
 using System;
 using SecondLife.API;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeItem;
+using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -93,6 +97,13 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
+        public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
+        {
+            CustomHelper.LoadGameCardUI(data, dialog.AddNode("GameCard").transform, scale, null, null, true, false);
+            return dialog;
+        }
+
         /// <summary>Adds an image (ImageN) of the referenced sprite, in a frame of the style's look, height high when above 0.</summary>
         public static DialogObject AddImageReferenceWithStyle(this DialogObject dialog, AssetReferenceSprite reference, EnumDialogStyle style = EnumDialogStyle.Default, float height = 0)
         {
@@ -102,6 +113,17 @@ namespace SecondLife.Game.LifeDialog
             {
                 image.rectTransform.sizeDelta = new Vector2(image.rectTransform.sizeDelta.x, height);
             }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the farm block (DiaFarmItemN, the prefab of the farm item's type: titles, state lines, a description,
+        /// a warning sign, the fame bar and a list) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddDiaFarmItem(this DialogObject dialog, out GameObject item, EnumFarmItemType farmItemType = EnumFarmItemType.Normal)
+        {
+            var node = dialog.AddNode("DiaFarmItem");
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
             return dialog;
         }
 
