@@ -6,6 +6,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeTombstone;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -442,6 +443,20 @@ namespace SecondLife.Helper
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventFarm>(player.ID);
             ev.FillData(action, target, count, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The player's tombstone style of index idx is unlocked, or put in use (kept by the current life, which
+        /// hands it on to the next), recorded as an event and saved.
+        /// </summary>
+        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventTombstone>(player.ID);
+            ev.FillData(idx, tombstoneEvent);
+            Life.CurrentLife.ApplyTombstone(ev);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }
