@@ -3,41 +3,25 @@ using System.Collections.Generic;
 using CatLib;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using SecondLife.AnimationModule;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Definition.ConstantVariable;
+using LifeDatabase = SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeGalgame;
-using SecondLife.Game.LifeInterface;
-using SecondLife.Game.LifePerk;
-using SecondLife.Game.LifeSchedule;
-using SecondLife.Game.LifeSystem;
 using SecondLife.Game.LifeTalent;
-using SecondLife.Game.LifeTimeline;
-using SecondLife.Game.LifeTimeTree;
 using SecondLife.Helper;
-using SecondLife.Helper.Ad;
-using SecondLife.Helper.Network;
-using SecondLife.Launch;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.EventManager;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.Logger;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Utilities.Utility;
 using Random = UnityEngine.Random;
 using Ease = DG.Tweening.Ease;
-using SecondLife.StoryManager;
-using Wingjoy.Framework.Runtime.Tracer;
-using WingjoyTracer;
 
 namespace HotFixUIForm
 {
@@ -371,6 +355,7 @@ namespace HotFixUIForm
             
             // The chooser receives the slot type, the whole loaded set and this slot's current
             // talent. That current talent is the default value when the slot is empty.
+            btn.onClick.RemoveAllListeners();
             btn.AddBtnListenerWithAudio(() =>
                     CustomTipFactory.Show<LifeChooseTalent>(new ChooseTalentMsg(talentType,loadedTalentsDic,talentData)), 
                 EnumSfxAudio.AudioDefaultButtonClick);

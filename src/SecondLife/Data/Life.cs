@@ -8,10 +8,13 @@ using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeCardGame;
+using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
 using UnityEngine;
@@ -76,6 +79,9 @@ namespace SecondLife.Data
         private StockMarket m_StockMarket;
 
         [JsonProperty]
+        private FarmMarket m_FarmMarket;
+
+        [JsonProperty]
         private GameCardCollection m_GameCards = new GameCardCollection();
 
         /// <summary>The life in play; null before one is created or loaded.</summary>
@@ -92,6 +98,14 @@ namespace SecondLife.Data
         /// <summary>Which life of the save this is (周目): 1 for the first, one more for each new life.</summary>
         [JsonProperty]
         public int CurrentWeekOrder { get; internal set; }
+
+        /// <summary>The index of the tombstone style in use (TombstoneTypeDataBase), handed on from life to life.</summary>
+        [JsonProperty]
+        public int TombstonePanelIdx { get; internal set; }
+
+        /// <summary>The indexes of the tombstone styles unlocked, handed on from life to life.</summary>
+        [JsonProperty]
+        public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
@@ -122,6 +136,24 @@ namespace SecondLife.Data
 
         /// <summary>What the player's funds earned in all.</summary>
         public long TotalEarn => Market.TotalEarn;
+
+        /// <summary>The farming year, opened the first time it is asked for.</summary>
+        public FarmMarket FarmMarket => m_FarmMarket ??= FarmMarket.Create(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+
+        /// <summary>Each crop's prices: last year, this year, next year's forecast, the base price, the cost of sowing an acre.</summary>
+        public Dictionary<string, List<float>> CropsPriceTrend => FarmMarket.CropsPriceTrend;
+
+        public List<string> InfluenceCropsName => FarmMarket.InfluenceCropsName;
+
+        public List<EnumCropsType> InfluenceCropsTypeName => FarmMarket.InfluenceCropsTypeName;
+
+        public List<VillageStallsData> ThisVillageStalls => FarmMarket.ThisVillageStalls;
+
+        public List<VillageStallsData> NextYearVillageStalls => FarmMarket.NextYearVillageStalls;
+
+        public List<CropsOrderData> YearsCropsOrderData => FarmMarket.YearsCropsOrderData;
+
+        public Dictionary<EnumFarmUpLevelConditionMehod, Dictionary<string, int>> CropsStatistics => FarmMarket.CropsStatistics;
 
         /// <summary>
         /// Takes up the life the store's current world holds: Life.CurrentLife and LifePlayer.SelfPlayer come from
@@ -220,6 +252,19 @@ namespace SecondLife.Data
                 m_HistoryRecords.Add(record);
             }
             m_NewHistoryRecords.Clear();
+        }
+
+        /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
+        internal void ApplyTombstone(EventTombstone ev)
+        {
+            if (ev.TombstoneEvent == EnumTombstoneEvent.ChangeTombStone)
+            {
+                TombstonePanelIdx = ev.Idx;
+            }
+            else if (!UnlockTombstonePanelIdx.Contains(ev.Idx))
+            {
+                UnlockTombstonePanelIdx.Add(ev.Idx);
+            }
         }
 
         /// <summary>Adds money to the year's bill under the entry: income when it is positive, spending when negative.</summary>
@@ -457,6 +502,36 @@ namespace SecondLife.Data
             return Market.IndexDatas.Min();
         }
 
+        /// <summary>This year's weather on the farm.</summary>
+        public Weather GetCurrentWeatherInfo()
+        {
+            return FarmMarket.GetWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>());
+        }
+
+        /// <summary>The farm's statistic of the level-up condition, all crops together.</summary>
+        public int GetCropsStatistics(EnumFarmUpLevelConditionMehod condition)
+        {
+            return FarmMarket.GetStatistics(condition);
+        }
+
+        /// <summary>Saves the farming year after a change that follows a farm event already saved (an offer taken).</summary>
+        internal void SaveFarm()
+        {
+            App.Make<IEventStore>().Save(WingjoyEventCache.GetEventList());
+        }
+
+        /// <summary>A new farming year: prices, weather, stalls, seeds and plots.</summary>
+        public void RefreshFarmSeasonAndWeather()
+        {
+            FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>New offers in the negotiation hall.</summary>
+        public void RefreshYearsCropsOrderData()
+        {
+            FarmMarket.RefreshOrders(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>Rolls this year's deposit rate.</summary>
         internal void RollDepositRate(IFixedRandom random)
         {
@@ -477,6 +552,11 @@ namespace SecondLife.Data
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
+            {
+                LifePlayer.SelfPlayer.FarmDataUpdate();
+                FarmMarket.NextYear(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), random);
+            }
         }
 
         /// <summary>A behaviour's count and data.</summary>

@@ -1,18 +1,32 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using CatLib;
+using CatLib.EventDispatcher;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeDream;
+using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Game.LifeStarCareer;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Helper;
+using SecondLife.Systems;
+using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
-using WingjoyEventSource.Runtime.Abstract;
+using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
 using WingjoyEventSource.Runtime.Implement;
@@ -26,7 +40,7 @@ namespace SecondLife.Data
     /// they live, were born and are registered). Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public partial class LifePlayer : AggregateRoot
+    public class LifePlayer : AggregateRoot
     {
         /// <summary>Raised on the event dispatcher when someone of the self player's circle dies; the sender is a DeadInfo.</summary>
         public const string OtherDeathEvent = "LifePlayer.OtherDeathEvent";
@@ -98,6 +112,10 @@ namespace SecondLife.Data
         /// <summary>The ID of the partner (lover or spouse); 0 for none.</summary>
         [JsonProperty]
         public int LoverID { get; private set; }
+
+        /// <summary>True once the player has dreamt the strange dream (once a life).</summary>
+        [JsonProperty]
+        public bool StrangeDreamed { get; private set; }
 
         /// <summary>Where the player lives.</summary>
         [JsonProperty]
@@ -194,6 +212,63 @@ namespace SecondLife.Data
             return AllPlayers().Where(p => p != this && appellations.Contains(p.Appellation)).ToList();
         }
 
+        /// <summary>The player's farm (not built until IsUnlockFarm), the seeds held and the harvested lots in the warehouse.</summary>
+        [JsonProperty]
+        public HoldFarmData HoldFarmData { get; private set; } = new HoldFarmData();
+
+        [JsonProperty]
+        public List<CropsSeedData> HoldCropsSeeds { get; private set; } = new List<CropsSeedData>();
+
+        [JsonProperty]
+        public List<CropsHarvestData> HoldCropsHarves { get; private set; } = new List<CropsHarvestData>();
+
+        /// <summary>The acres of all the farm's plots.</summary>
+        public int GetAllLandCapcity()
+        {
+            return HoldFarmData.HoldFarmLandDatas.Sum(land => land.Acres);
+        }
+
+        /// <summary>This year's rent of the plots that pay rent.</summary>
+        public int GetAllLandRent()
+        {
+            return HoldFarmData.HoldFarmLandDatas.Where(land => land.RentFreeYears == 0).Sum(land => land.ThisYearRent);
+        }
+
+        /// <summary>
+        /// The turn of the year for the player's farm: the lots in the warehouse age (their price falls a tenth a
+        /// year, to half) and spoil, seeds age and spoil, and the farm's plots and order move on (HoldFarmData.NextYear).
+        /// </summary>
+        public void FarmDataUpdate()
+        {
+            foreach (var lot in HoldCropsHarves)
+            {
+                lot.Age++;
+                lot.TimeOut--;
+                lot.TimeCoefficient = System.Math.Max(0.5f, 1 - 0.1f * lot.Age);
+            }
+            HoldCropsHarves.RemoveAll(lot => lot.TimeOut < 0);
+            HoldCropsSeeds.ForEach(seed => seed.TimeOutSeed--);
+            HoldCropsSeeds.RemoveAll(seed => seed.TimeOutSeed < 0);
+            HoldFarmData.NextYear(this, DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), Life.CurrentLife.GetCurrentWeatherInfo(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>
+        /// The farm gains fame experience (loses it when negative, not below 0); each time it reaches the need of its
+        /// fame level it rises a level and takes that level's bonuses.
+        /// </summary>
+        public void FarmFameExpUp(int exp)
+        {
+            var table = DatabaseSet.GetDatabase<FarmingSeriesDatabase>();
+            var farm = HoldFarmData;
+            farm.Exp = System.Math.Max(0, farm.Exp + exp);
+            while (farm.FameLevel < EnumFameLevel.Level3 && farm.Exp >= table.GetFarmFameLevel(farm.FameLevel).ExpNeed)
+            {
+                farm.Exp -= table.GetFarmFameLevel(farm.FameLevel).ExpNeed;
+                farm.FameLevel++;
+                farm.FarmFameResults = new Dictionary<EnumFarmFameResult, int>(table.GetFarmFameLevel(farm.FameLevel).Results);
+            }
+        }
+
         /// <summary>Changes the cash by this amount (a cost is negative), recorded as an event and saved.</summary>
         public void MoneyModifyEvent(long money)
         {
@@ -203,6 +278,57 @@ namespace SecondLife.Data
             Money.Value += ev.Money;
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
+        /// given as events, and the dream is done for this life.
+        /// </summary>
+        public void SelectDreamLots(StrangeDreamLots lot)
+        {
+            StrangeDreamed = true;
+            foreach (var result in lot.Results)
+            {
+                if (result.Property == Constant.Property.Money)
+                {
+                    MoneyModifyEvent(result.Value);
+                }
+                else
+                {
+                    LifeEventHelper.ModifyPropertyValueEvent(this, result.Property, result.Value, result.Value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts a new life: at once when this life has ended, else after the player confirms giving it up. The new
+        /// self player is given what the equipped talents promise, and the new world is kept among the saved lives.
+        /// </summary>
+        public void ContinueOrNewLife()
+        {
+            if (IsDead)
+            {
+                StartNewLife();
+                return;
+            }
+            DialogFactory.Dialog()
+                .SetTitle(CoreMain.Loc.GS("[LifePlayer.NewLifeTitle]"))
+                .AddText(CoreMain.Loc.GS("[LifePlayer.GiveUpLife]"))
+                .AddOption(Constant.LocStr.OK, StartNewLife)
+                .AddOption(Constant.LocStr.Cancel)
+                .Show();
+        }
+
+        private static void StartNewLife()
+        {
+            var dispatcher = App.Make<IEventDispatcher>();
+            dispatcher.Raise(PlayerSystem.InitGame, true);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Life.CurrentLife.FlushHistoryRecords();
+            App.Make<TalentCenter>().ApplyLoadedTalents(SelfPlayer);
+            App.Make<IRepository>().Flush();
+            ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
+            dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -357,6 +483,1259 @@ namespace SecondLife.Data
             public AssetReferenceSprite GetCompanySprite()
             {
                 return IsBigCompany ? DatabaseSet.GetDatabase<CityCompanyDatabase>().FindCompany(Company)?.Icon : Job.Icon;
+            }
+        }
+
+        /// <summary>
+        /// 宠物数据
+        /// A pet of a player: its species and breed, name, sex, age and years of life, attributes (favour towards its
+        /// owner, mood, health, IQ, looks), illnesses, vaccines, sterilization, the dress it wears, the skills it has
+        /// learnt, its parents and what it wishes for this year. Each attribute's change is raised on the event
+        /// dispatcher as Constant.UIMsg.Pet…ChangeFormat (owner's ID, pet's ID) with the pet as sender.
+        /// </summary>
+        [JsonObject(MemberSerialization.OptIn)]
+        public class PetData
+        {
+            private const int AttributeMax = 100;
+
+            private const int AgeMax = 100;
+
+            /// <summary>The pet's number among its owner's pets.</summary>
+            [JsonProperty]
+            public int Id { get; internal set; }
+
+            [JsonProperty]
+            public int OwnerId { get; internal set; }
+
+            /// <summary>The GUID of the market pet it was bought or adopted as; empty for one born at home.</summary>
+            [JsonProperty]
+            public string MarketId { get; internal set; }
+
+            [JsonProperty]
+            public string Name { get; internal set; }
+
+            [JsonProperty]
+            public EnumPetGender Gender { get; internal set; }
+
+            [JsonProperty]
+            public string SpeciesId { get; internal set; }
+
+            [JsonProperty]
+            public string BreedId { get; internal set; }
+
+            [JsonProperty]
+            public IntField Age { get; private set; } = new IntField(0, 0, AgeMax);
+
+            [JsonProperty]
+            public IntField Favorbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Mood { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Health { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField IQ { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            [JsonProperty]
+            public IntField Looks { get; private set; } = new IntField(0, 0, AttributeMax);
+
+            /// <summary>The age the pet dies at.</summary>
+            [JsonProperty]
+            public int Lifetime { get; internal set; }
+
+            /// <summary>What the pet cost its owner.</summary>
+            [JsonProperty]
+            public int BuyPrice { get; internal set; }
+
+            [JsonProperty]
+            public bool isDead { get; internal set; }
+
+            [JsonProperty]
+            public bool Sterilization { get; internal set; }
+
+            /// <summary>The vaccines the pet has had, by the vaccine's GUID, with its age then.</summary>
+            [JsonProperty]
+            public Dictionary<string, int> VaccineDic { get; private set; } = new Dictionary<string, int>();
+
+            /// <summary>The GUIDs of the illnesses the pet has.</summary>
+            [JsonProperty]
+            public List<string> Sicks { get; private set; } = new List<string>();
+
+            /// <summary>The dress the pet wears; null for none.</summary>
+            [JsonProperty]
+            public PetDress CurDress { get; internal set; }
+
+            [JsonProperty]
+            public List<PetTrainData> TrainDatas { get; private set; } = new List<PetTrainData>();
+
+            [JsonProperty]
+            public int FatherOwnerId { get; internal set; }
+
+            [JsonProperty]
+            public int FatherPetId { get; internal set; }
+
+            [JsonProperty]
+            public int MotherOwnerId { get; internal set; }
+
+            [JsonProperty]
+            public int MotherPetId { get; internal set; }
+
+            [JsonProperty]
+            private EnumPetWill m_Will;
+
+            [JsonProperty]
+            private string m_WillItemGuid;
+
+            public PetData()
+            {
+                BindFieldMessages();
+            }
+
+            /// <summary>The key of the pet's model and of its yearly behaviours: owner's ID and pet's ID.</summary>
+            public string GetPetModelKey()
+            {
+                return OwnerId + "_" + Id;
+            }
+
+            /// <summary>The name with the owner's family name before it.</summary>
+            public string GetFullName()
+            {
+                var owner = Find(OwnerId);
+                return owner == null ? Name : owner.LastName + Name;
+            }
+
+            public PetSpecies GetSpeciesData()
+            {
+                return DatabaseSet.GetDatabase<PetDatabase>().FindSpecies(SpeciesId);
+            }
+
+            public PetBreed GetBreedData()
+            {
+                return DatabaseSet.GetDatabase<PetDatabase>().FindPetBreed(SpeciesId, BreedId);
+            }
+
+            /// <summary>The name with the breed and age, for lists.</summary>
+            public string GetDesc()
+            {
+                return string.Format(CoreMain.Loc.GS("[Pet.DescFormat]"), Name, GetBreedData().Name, Age.Value);
+            }
+
+            /// <summary>The age and the breed.</summary>
+            public string GetAgeBreedDesc()
+            {
+                return string.Format(CoreMain.Loc.GS("[Pet.AgeBreedFormat]"), Age.Value, GetBreedData().Name);
+            }
+
+            /// <summary>The talent kind of the pet's breed.</summary>
+            public EnumPetCompatibility GetCompatibility()
+            {
+                return GetBreedData().Compatibility;
+            }
+
+            public List<PetSick> GetIhaveSicks()
+            {
+                var database = DatabaseSet.GetDatabase<PetSickDatabase>();
+                return Sicks.ConvertAll(database.FindSick);
+            }
+
+            /// <summary>True when the pet wishes for something this year.</summary>
+            public bool CheckWill()
+            {
+                return !isDead && m_Will != EnumPetWill.None;
+            }
+
+            public EnumPetWill GetWillType()
+            {
+                return m_Will;
+            }
+
+            /// <summary>The GUID of the toy or dress the pet wishes for.</summary>
+            public string GetWillItemGuid()
+            {
+                return m_WillItemGuid;
+            }
+
+            /// <summary>The pet learns the skill, with no practice yet; saved as an event.</summary>
+            public void PetLearnTrain(string trainGuid)
+            {
+                if (TrainDatas.Exists(o => o.PetTrainConfigGUID == trainGuid))
+                {
+                    return;
+                }
+                TrainDatas.Add(new PetTrainData { PetTrainConfigGUID = trainGuid });
+                SavePetEvent(OwnerId, "LearnTrain", Id, 0);
+            }
+
+            public List<PetTrainData> GetAllTrainData()
+            {
+                return TrainDatas;
+            }
+
+            /// <summary>The attribute of this name (Age, Favorbility, Mood, Health, IQ, Looks); null for none.</summary>
+            internal IntField GetIntField(string name)
+            {
+                var property = typeof(PetData).GetProperty(name);
+                return property?.PropertyType == typeof(IntField) ? (IntField)property.GetValue(this) : null;
+            }
+
+            /// <summary>Sets what the pet wishes for: a toy or dress of this GUID, or nothing.</summary>
+            internal void SetWill(EnumPetWill will, string itemGuid)
+            {
+                m_Will = will;
+                m_WillItemGuid = itemGuid;
+            }
+
+            /// <summary>A wish is granted: the pet likes its owner more and wishes for nothing more this year.</summary>
+            internal void FulfilWill(EnumPetWill will, string itemGuid)
+            {
+                if (m_Will == will && m_WillItemGuid == itemGuid)
+                {
+                    Favorbility.Value += 5;
+                    Mood.Value += 5;
+                    SetWill(EnumPetWill.None, null);
+                }
+            }
+
+            private void BindFieldMessages()
+            {
+                Bind(Age, Constant.UIMsg.PetAgeChangeFormat);
+                Bind(Favorbility, Constant.UIMsg.PetFavorbilityChangeFormat);
+                Bind(Mood, Constant.UIMsg.PetMoodChangeFormat);
+                Bind(Health, Constant.UIMsg.PetHealthChangeFormat);
+                Bind(IQ, Constant.UIMsg.PetIQChangeFormat);
+                Bind(Looks, Constant.UIMsg.PetLooksChangeFormat);
+            }
+
+            private void Bind(IntField field, string format)
+            {
+                field.UIMsgAction = change => string.Format(format, OwnerId, Id).LifeEventDispatcherRaiseEvent(this);
+            }
+
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context)
+            {
+                BindFieldMessages();
+            }
+        }
+
+        /// <summary>
+        /// 宠物训练数据
+        /// A skill a pet has learnt and how well it has it, in percent.
+        /// </summary>
+        public class PetTrainData
+        {
+            public string PetTrainConfigGUID;
+
+            public int Proficiency;
+
+            public PetTrain GetPetTrainConfig()
+            {
+                return DatabaseSet.GetDatabase<PetTrainDataBase>().FindTrain(PetTrainConfigGUID);
+            }
+
+            public int GetProficiencyPercent()
+            {
+                return Math.Clamp(Proficiency, 0, 100);
+            }
+        }
+
+        /// <summary>The most living pets a player keeps.</summary>
+        public const int MaxPetNum = 6;
+
+        /// <summary>The chance in percent that a healthy pet falls ill in a year.</summary>
+        private const int PetSickChance = 15;
+
+        [JsonProperty]
+        private List<PetInteractItem> m_PetInteractItems = new List<PetInteractItem>();
+
+        [JsonProperty]
+        private int m_LastPetId;
+
+        /// <summary>The pets of the player, the dead ones too.</summary>
+        [JsonProperty]
+        public List<PetData> HoldPets { get; private set; } = new List<PetData>();
+
+        /// <summary>How many more living pets the player can keep.</summary>
+        public int CalLeftPetLitterNum()
+        {
+            return MaxPetNum - HoldPets.Count(o => !o.isDead);
+        }
+
+        public bool CheckHaveAlivePet()
+        {
+            return HoldPets.Exists(o => !o.isDead);
+        }
+
+        /// <summary>The living dogs of the player: the pets that can be walked.</summary>
+        public List<PetData> GetCanWalkPets()
+        {
+            return HoldPets.FindAll(o => !o.isDead && o.GetSpeciesData().Name == "狗");
+        }
+
+        /// <summary>
+        /// The player gets a pet (bought, adopted or born at home) for price from the cash; intimacy is added to its
+        /// favour. Born pets name their parents by owner and ID.
+        /// </summary>
+        public static PetData GetPet(LifePlayer player, string speciesId, string breedId, string name, EnumPetGender gender,
+            string marketId, int age, int favorbility, int mood, int iq, int health, int looks, int lifetime, int price,
+            int intimacy, int fatherOwnerId = 0, int fatherPetId = 0, int motherOwnerId = 0, int motherPetId = 0)
+        {
+            var pet = new PetData
+            {
+                Id = ++player.m_LastPetId,
+                OwnerId = player.ID,
+                MarketId = marketId,
+                Name = name,
+                Gender = gender,
+                SpeciesId = speciesId,
+                BreedId = breedId,
+                Lifetime = lifetime,
+                BuyPrice = price,
+                FatherOwnerId = fatherOwnerId,
+                FatherPetId = fatherPetId,
+                MotherOwnerId = motherOwnerId,
+                MotherPetId = motherPetId,
+            };
+            pet.Age.Value = age;
+            pet.Favorbility.Value = favorbility + intimacy;
+            pet.Mood.Value = mood;
+            pet.IQ.Value = iq;
+            pet.Health.Value = health;
+            pet.Looks.Value = looks;
+            player.HoldPets.Add(pet);
+            player.Money.Value -= price;
+            SavePetEvent(player.ID, "GetPet", pet.Id, -price);
+            RaiseHoldPetsChange(player);
+            return pet;
+        }
+
+        /// <summary>The pet leaves the player for good.</summary>
+        public static void AbandonPet(LifePlayer player, PetData pet)
+        {
+            player.HoldPets.Remove(pet);
+            SavePetEvent(player.ID, "AbandonPet", pet.Id, 0);
+            RaiseHoldPetsChange(player);
+        }
+
+        /// <summary>The player feeds the pet the food, paying price: the food's favour, mood and health go to the pet.</summary>
+        public static void FeedPet(LifePlayer player, PetData pet, PetFood food, int price)
+        {
+            player.Money.Value -= price;
+            pet.Favorbility.Value += food.FavorChange;
+            pet.Mood.Value += food.MoodChange;
+            pet.Health.Value += food.HealthChange;
+            SavePetEvent(player.ID, "FeedPet", pet.Id, -price);
+        }
+
+        public static void ChangePetName(LifePlayer player, PetData pet, string name)
+        {
+            pet.Name = name;
+            SavePetEvent(player.ID, "ChangePetName", pet.Id, 0);
+            CoreHotFix.UI.SendUIMessage(string.Format(Constant.UIMsg.PetNameChangeFormat, pet.OwnerId, pet.Id), pet);
+        }
+
+        /// <summary>
+        /// Counts what was done with the pet this year; the first three pats of a year make it like its owner a
+        /// little more.
+        /// </summary>
+        public static void RecordPetBehavior(PetData pet, EnumPetBehavior behavior)
+        {
+            string key = "PetBehavior_" + pet.GetPetModelKey() + "_" + behavior;
+            Life.CurrentLife.TriggerBehavior(key);
+            if (behavior == EnumPetBehavior.Click && Life.CurrentLife.GetTriggerBehaviorCount(key) <= 3)
+            {
+                pet.Favorbility.Value++;
+                SavePetEvent(pet.OwnerId, "Click", pet.Id, 0);
+            }
+        }
+
+        /// <summary>
+        /// A lesson of the skill: the chance is half the pet's IQ and 30 more, 20 more again when the skill is of
+        /// the pet's talent; a good lesson adds 10 to 20 to the pet's proficiency, a poor one 2 to 5. The outcome is
+        /// raised as Constant.UIMsg.PetTrainFailFormat with true for a good lesson.
+        /// </summary>
+        public static void TrainPet(PetData pet, string trainGuid)
+        {
+            var data = pet.TrainDatas.Find(o => o.PetTrainConfigGUID == trainGuid);
+            var random = App.Make<IFixedRandom>();
+            int chance = pet.IQ.Value / 2 + 30 + (data.GetPetTrainConfig().EnumPetCompatibility == pet.GetCompatibility() ? 20 : 0);
+            bool success = CustomHelper.SatisfyProbility(chance);
+            data.Proficiency = System.Math.Min(100, data.Proficiency + (success ? random.Range(10, 20, true) : random.Range(2, 5, true)));
+            pet.Mood.Value -= 2;
+            SavePetEvent(pet.OwnerId, "TrainPet", pet.Id, 0);
+            string.Format(Constant.UIMsg.PetTrainFailFormat, pet.GetPetModelKey()).LifeEventDispatcherRaiseEvent(success);
+        }
+
+        /// <summary>A walk in the park: the pet's mood and health rise and it likes its owner more.</summary>
+        public static void WalkPet(LifePlayer owner, PetData pet)
+        {
+            var random = App.Make<IFixedRandom>();
+            pet.Mood.Value += random.Range(3, 6, true);
+            pet.Health.Value += random.Range(1, 3, true);
+            pet.Favorbility.Value += 2;
+            SavePetEvent(owner.ID, "WalkPet", pet.Id, 0);
+        }
+
+        /// <summary>Grooms the pet with the project for price; false when the cash is short.</summary>
+        public static bool PetHadGrooming(LifePlayer player, int price, int petId, PetGrooming grooming, PetGroomingProject project)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Looks.Value += project.LooksChange;
+            pet.Mood.Value += project.MoodChange;
+            SavePetEvent(player.ID, "Grooming", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.GroomingFormat]"), pet.Name, grooming.Name, project.Name));
+            return true;
+        }
+
+        /// <summary>Cures the pet of the illness for price: it is well of it and a third of the way back to full health.</summary>
+        public static bool CurePetSick(LifePlayer player, int price, int petId, string sickGuid)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || !pet.Sicks.Contains(sickGuid) || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Sicks.Remove(sickGuid);
+            pet.Health.Value += (pet.Health.Max - pet.Health.Value) / 3;
+            SavePetEvent(player.ID, "CureSick", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.CureSickFormat]"), pet.Name,
+                DatabaseSet.GetDatabase<PetSickDatabase>().FindSick(sickGuid).Name));
+            return true;
+        }
+
+        /// <summary>Gives the pet the vaccine for price; false when the cash is short or it had it.</summary>
+        public static bool PetInjectVaccine(LifePlayer player, int price, int petId, string vaccineGuid)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || pet.VaccineDic.ContainsKey(vaccineGuid) || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.VaccineDic[vaccineGuid] = pet.Age.Value;
+            SavePetEvent(player.ID, "Vaccine", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.VaccineFormat]"), pet.Name,
+                DatabaseSet.GetDatabase<PetVaccineDatabase>().FindVaccine(vaccineGuid).Name));
+            return true;
+        }
+
+        /// <summary>Sterilizes the pet for price; false when the cash is short or it is already.</summary>
+        public static bool PetSterilize(LifePlayer player, int price, int petId)
+        {
+            var pet = player.HoldPets.Find(o => o.Id == petId);
+            if (pet == null || pet.Sterilization || player.Money.Value < price)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            pet.Sterilization = true;
+            SavePetEvent(player.ID, "Sterilize", petId, -price);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Pet.SterilizeFormat]"), pet.Name));
+            return true;
+        }
+
+        /// <summary>The toys or the dresses the player keeps.</summary>
+        public List<PetInteractItem> GetMyPetInteractItems(EnumPetItem type)
+        {
+            return m_PetInteractItems.FindAll(o => o.ItemType == type);
+        }
+
+        /// <summary>Buys a toy or a dress for price into the bag; a toy lasts its table's number of games.</summary>
+        public void GetPetInteractItem(string guid, EnumPetItem type, int price)
+        {
+            int durability = type == EnumPetItem.Play ? DatabaseSet.GetDatabase<PetInteractionDatabase>().FindPetInteraction(guid).Durability : 0;
+            m_PetInteractItems.Add(new PetInteractItem { ItemGUID = guid, ItemType = type, Durability = durability });
+            Money.Value -= price;
+            SavePetEvent(ID, "Get" + type, 0, -price);
+            RaisePetInteractItemChange(type);
+        }
+
+        /// <summary>
+        /// Uses a kept toy or dress on the pet. A game with a toy brings the toy's favour and mood and uses it up by
+        /// one game: true when it is worn out and gone. A dress is taken off any pet of the family that wears it and
+        /// put on this one, which pleases it. A wish for the thing is granted.
+        /// </summary>
+        public bool UsePetInteractItem(string guid, EnumPetItem type, PetData pet)
+        {
+            var item = m_PetInteractItems.Find(o => o.ItemGUID == guid && o.ItemType == type);
+            if (item == null)
+            {
+                return false;
+            }
+            bool destroy = false;
+            if (type == EnumPetItem.Play)
+            {
+                var toy = DatabaseSet.GetDatabase<PetInteractionDatabase>().FindPetInteraction(guid);
+                pet.Favorbility.Value += toy.FavorChange;
+                pet.Mood.Value += toy.MoodChange;
+                pet.FulfilWill(EnumPetWill.PlayInteractItem, guid);
+                destroy = --item.Durability <= 0;
+                if (destroy)
+                {
+                    m_PetInteractItems.Remove(item);
+                }
+            }
+            else
+            {
+                var family = new List<LifePlayer> { this, Father, Mother };
+                foreach (var other in family.Where(o => o != null).SelectMany(o => o.HoldPets))
+                {
+                    if (other.CurDress?.Guid == guid)
+                    {
+                        other.CurDress = null;
+                    }
+                }
+                pet.CurDress = new PetDress { Guid = guid };
+                pet.Mood.Value += 2;
+                pet.FulfilWill(EnumPetWill.CanChangeDress, guid);
+            }
+            SavePetEvent(ID, "Use" + type, pet.Id, 0);
+            if (destroy)
+            {
+                RaisePetInteractItemChange(type);
+            }
+            return destroy;
+        }
+
+        /// <summary>
+        /// The pets' year: each living pet is a year older and dies past its years of life or with no health left;
+        /// an illness takes its health, a healthy pet may fall ill with one it has no vaccine against, and it wishes
+        /// anew for a toy or a dress of its species, or for nothing.
+        /// </summary>
+        internal void PetsNextYear(IFixedRandom random)
+        {
+            var sickDatabase = DatabaseSet.GetDatabase<PetSickDatabase>();
+            var vaccineDatabase = DatabaseSet.GetDatabase<PetVaccineDatabase>();
+            foreach (var pet in HoldPets.Where(o => !o.isDead))
+            {
+                pet.Age.Value++;
+                foreach (var sick in pet.GetIhaveSicks())
+                {
+                    pet.Health.Value -= sick.HealthChange;
+                }
+                if (pet.Age.Value > pet.Lifetime || pet.Health.Value <= 0)
+                {
+                    pet.isDead = true;
+                    Constant.UIMsg.PetDeadMsg.LifeEventDispatcherRaiseEvent(pet);
+                    continue;
+                }
+                var prevented = pet.VaccineDic.Keys.Select(o => vaccineDatabase.FindVaccine(o)?.PreventSick).ToList();
+                var catchable = sickDatabase.Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId) && !prevented.Contains(o.GUID));
+                if (pet.Sicks.Count == 0 && catchable.Count > 0 && random.Range(0, 100) < PetSickChance)
+                {
+                    pet.Sicks.Add(catchable.GetRandomElement(random).GUID);
+                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(pet);
+                }
+                RollPetWill(pet, random);
+            }
+        }
+
+        private static void RollPetWill(PetData pet, IFixedRandom random)
+        {
+            int roll = random.Range(0, 100);
+            var toys = DatabaseSet.GetDatabase<PetInteractionDatabase>().Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId));
+            var dresses = DatabaseSet.GetDatabase<PetDressUpDatabase>().Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId));
+            if (roll < 30 && toys.Count > 0)
+            {
+                pet.SetWill(EnumPetWill.PlayInteractItem, toys.GetRandomElement(random).GUID);
+            }
+            else if (roll < 50 && dresses.Count > 0)
+            {
+                pet.SetWill(EnumPetWill.CanChangeDress, dresses.GetRandomElement(random).GUID);
+            }
+            else
+            {
+                pet.SetWill(EnumPetWill.None, null);
+            }
+        }
+
+        private void RaisePetInteractItemChange(EnumPetItem type)
+        {
+            string.Format(Constant.UIMsg.PetInteractItemChangeFormat, ID, type).LifeEventDispatcherRaiseEvent(this);
+        }
+
+        private static void RaiseHoldPetsChange(LifePlayer player)
+        {
+            string.Format(Constant.UIMsg.HoldPetsChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
+        }
+
+        private static void SavePetEvent(int playerId, string action, int petId, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPet>(playerId);
+            ev.FillData(action, petId, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The chance of a raise before comprehension and EQ count, in percent.</summary>
+        private const int RaiseBaseChance = 20;
+
+        /// <summary>The comprehension a year of work adds, before the IQ's share.</summary>
+        private const int YearComprehension = 5;
+
+        [JsonProperty]
+        public CareerPath CareerPathData { get; private set; } = new CareerPath();
+
+        /// <summary>The major of the player's university; empty for none.</summary>
+        [JsonProperty]
+        public string MajorName { get; internal set; }
+
+        /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
+        public int GetComprehensionValue(string careerId)
+        {
+            return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The honours the career gave at the turn of this year.</summary>
+        public List<LifeReward> GetCareerRewardsThisYear()
+        {
+            return CareerPathData.RewardsYear == Life.CurrentLife.GameTime ? new List<LifeReward>(CareerPathData.Rewards) : new List<LifeReward>();
+        }
+
+        /// <summary>A yearly salary in the range, both ends included.</summary>
+        public static long GetRandomJobSalary(Vector2Int salaryRange)
+        {
+            return App.Make<IFixedRandom>().Range(salaryRange.x, salaryRange.y, true);
+        }
+
+        /// <summary>
+        /// The jobs the talent market offers the player this time: up to bigCount at the big companies of the player's
+        /// city, the rest at a career's own companies, count in all, each of one company once.
+        /// </summary>
+        public List<FindJobInfo> FindAvailableJobs(int count = 6, int bigCount = 2)
+        {
+            var random = App.Make<IFixedRandom>();
+            var careers = DatabaseSet.GetDatabase<CareerDatabase>().Tables;
+            var bigCompanies = DatabaseSet.GetDatabase<CityCompanyDatabase>().Tables.FindAll(company => company.CityName == CurrentCityName);
+            var jobs = new List<FindJobInfo>();
+            for (int tries = 0; jobs.Count < count && tries < count * 10; tries++)
+            {
+                bool big = jobs.Count(job => job.IsBigCompany) < bigCount && bigCompanies.Count > 0;
+                var bigCompany = big ? bigCompanies.GetRandomElement(random) : null;
+                var career = big ? bigCompany.Careers.GetRandomElement(random) : careers.GetRandomElement(random);
+                string company = big ? bigCompany.Name : career.CompanyNames.GetRandomElement(random);
+                var job = career.Jobs.GetRandomElement(random);
+                if (jobs.All(other => other.Company != company))
+                {
+                    jobs.Add(new FindJobInfo(career, job, company, GetRandomJobSalary(job.SalaryRange), big));
+                }
+            }
+            return jobs;
+        }
+
+        /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
+        public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
+        {
+            var career = DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(careerGuid);
+            var job = career.Jobs[jobId];
+            var jobData = new JobData
+            {
+                CareerId = careerGuid,
+                JobId = jobId,
+                Name = job.Name,
+                CompanyName = company,
+                Salary = salary,
+                CareerType = career.CareerType,
+                JobPlace = new List<string> { player.CurrentCityName },
+            };
+            player.CareerPathData.JobData.Add(jobData);
+            player.CareerPathData.CurrentJobData = jobData;
+            player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            player.StartCareerProject(jobData);
+            player.SaveCareerEvent("Hire");
+        }
+
+        public void PlayerGetJobEvent(string careerGuid, int jobId, string company, long salary)
+        {
+            PlayerGetJobEvent(this, careerGuid, jobId, company, salary);
+        }
+
+        /// <summary>
+        /// The player asks for a raise: granted by a chance that grows with the comprehension of the job and the EQ,
+        /// the salary then rises by 5% to 15%. True when granted; with record, the history tells of it.
+        /// </summary>
+        public static bool AskRaiseMoney(LifePlayer player, bool record)
+        {
+            var jobData = player.CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return false;
+            }
+            var random = App.Make<IFixedRandom>();
+            double chance = RaiseBaseChance + Math.Min(1, player.CareerPathData.GetCurComprehensionPercent()) * 50 + player.EQ.Value / 5.0;
+            bool granted = random.Range(0, 100) < chance;
+            if (granted)
+            {
+                jobData.Salary += (long)Math.Round(jobData.Salary * random.Range(0.05, 0.15, true));
+                player.SaveCareerEvent("Raise");
+            }
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(granted ? "[Career.RaiseHistory]" : "[Career.RaiseFailHistory]"), jobData.CompanyName, jobData.Salary.MoneyFormat()));
+            }
+            return granted;
+        }
+
+        /// <summary>
+        /// The player asks for the next job of the career: refused at the top, before the years the job asks, without
+        /// full comprehension of the job, or without the IQ and EQ the next job asks; else promoted, at the next
+        /// job's salary when it is more, and a project-based job starts a new project (NewProject). With record, the
+        /// history tells of a promotion.
+        /// </summary>
+        public static EnumPromotionResult AskForPromotion(LifePlayer player, bool record)
+        {
+            var path = player.CareerPathData;
+            var jobData = path.CurrentJobData;
+            if (jobData == null)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            var career = path.GetCareer();
+            var job = path.GetJob();
+            if (job.Id + 1 >= career.Jobs.Count)
+            {
+                return EnumPromotionResult.TopLevel;
+            }
+            if (jobData.WorkYears < job.NeedWorkYears)
+            {
+                return EnumPromotionResult.NoWorkTime;
+            }
+            if (path.GetComprehension(jobData.CareerId) < job.Comprehension)
+            {
+                return EnumPromotionResult.NoEnoughExp;
+            }
+            var next = career.Jobs[job.Id + 1];
+            if (player.IQ.Value < next.NeedIQ || player.EQ.Value < next.NeedEQ)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            jobData.JobId = next.Id;
+            jobData.Name = next.Name;
+            jobData.WorkYears = 0;
+            jobData.Salary = Math.Max(jobData.Salary, GetRandomJobSalary(next.SalaryRange));
+            bool newProject = jobData.CareerProject != null;
+            if (newProject)
+            {
+                player.StartCareerProject(jobData);
+            }
+            player.SaveCareerEvent("Promotion");
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.PromotionHistory]"), jobData.CompanyName, next.Name));
+            }
+            return newProject ? EnumPromotionResult.NewProject : EnumPromotionResult.Success;
+        }
+
+        /// <summary>The player leaves the job; refused in the year the player was hired. True when the player left.</summary>
+        public bool Resignation()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null || jobData.HiredYear == Life.CurrentLife.GameTime)
+            {
+                return false;
+            }
+            CareerPathData.CurrentJobData = null;
+            SaveCareerEvent("Resign");
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.ResignHistory]"), jobData.CompanyName, jobData.Name));
+            return true;
+        }
+
+        /// <summary>
+        /// A work thing of the current career ended: the comprehension changes by value and a thing done well counts
+        /// for the year's honours. Returns its event, not saved yet.
+        /// </summary>
+        internal EventCareer CareerThingDone(int value, bool doneWell)
+        {
+            CareerPathData.AddComprehension(CareerPathData.CurrentJobData.CareerId, value);
+            CareerPathData.DoneWellThisYear |= doneWell;
+            return CreateCareerEvent("Thing");
+        }
+
+        /// <summary>
+        /// The turn of the year for a working player: the salary is paid into the cash, the year counts in the job,
+        /// the comprehension grows with the IQ, and the career's honours go to a player who did the year's work thing
+        /// well.
+        /// </summary>
+        internal void CareerNextYear(int gameTime)
+        {
+            var path = CareerPathData;
+            var jobData = path.CurrentJobData;
+            path.Rewards.Clear();
+            path.RewardsYear = gameTime;
+            if (jobData == null)
+            {
+                return;
+            }
+            Money.Value += jobData.Salary;
+            if (IsPlayerSelf)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.Salary, jobData.Salary);
+            }
+            jobData.WorkYears++;
+            CareerProjectNextYear(jobData);
+            path.AddComprehension(jobData.CareerId, YearComprehension + IQ.Value / 20);
+            if (path.DoneWellThisYear)
+            {
+                int comprehension = path.GetComprehension(jobData.CareerId);
+                path.Rewards.AddRange(path.GetCareer().Honors.Where(honor => comprehension >= honor.MinComprehension)
+                    .Select(honor => new LifeReward { Name = honor.Name, BackGround = honor.BackGround }));
+            }
+            path.DoneWellThisYear = false;
+            SaveCareerEvent("Year");
+        }
+
+        private void SaveCareerEvent(string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+            if (action != "Year")
+            {
+                string.Format(Constant.UIMsg.PlayerCurrentJobChangeFormat, ID).LifeEventDispatcherRaiseEvent();
+            }
+        }
+
+        private EventCareer CreateCareerEvent(string action)
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            var ev = WingjoyEventsFactory.CreateEvent<EventCareer>(ID);
+            ev.FillData(action, jobData?.CareerId, jobData?.JobId ?? -1, jobData?.Salary ?? 0,
+                jobData == null ? 0 : CareerPathData.GetComprehension(jobData.CareerId));
+            return ev;
+        }
+
+        /// <summary>The answer to a request for promotion; the hidden-profession screen names some of them otherwise.</summary>
+        public enum EnumPromotionResult
+        {
+            Success,
+            NoThisJob,
+            NoEnoughExp,
+            NoWorkTime,
+            TopLevel,
+            NewProject,
+            Illegal = NoThisJob,
+            LackOfExp = NoEnoughExp,
+            LackOfCareerYear = NoWorkTime,
+        }
+
+        /// <summary>
+        /// 职业生涯
+        /// The jobs a player has held, the current one (null while not employed), the comprehension and core value of
+        /// each career worked in, the business card, the honours given at the turn of the year, and what the last
+        /// project and company benefit came to.
+        /// </summary>
+        public class CareerPath
+        {
+            public List<JobData> JobData = new List<JobData>();
+
+            public JobData CurrentJobData;
+
+            public Dictionary<string, int> Comprehensions = new Dictionary<string, int>();
+
+            /// <summary>The core value (学术声望 …) of each project-based career worked in.</summary>
+            public Dictionary<string, int> CoreValues = new Dictionary<string, int>();
+
+            public BusinessCard BusinessCard;
+
+            /// <summary>What finishing the last project came to.</summary>
+            public string ProjectResultDesc;
+
+            /// <summary>The company benefit about to be taken, and what the last one taken came to.</summary>
+            public string BenefitGuid;
+
+            public string BenefitResultDesc;
+
+            /// <summary>Whether a work thing of this year went well.</summary>
+            public bool DoneWellThisYear;
+
+            public List<LifeReward> Rewards = new List<LifeReward>();
+
+            /// <summary>The year (Life.GameTime) the rewards were given.</summary>
+            public int RewardsYear = -1;
+
+            public Career GetCareer()
+            {
+                return CurrentJobData == null ? null : DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(CurrentJobData.CareerId);
+            }
+
+            public Job GetJob()
+            {
+                return GetCareer()?.Jobs[CurrentJobData.JobId];
+            }
+
+            /// <summary>The full years in the current job.</summary>
+            public int CurrentJobWorkTime()
+            {
+                return CurrentJobData?.WorkYears ?? 0;
+            }
+
+            /// <summary>The comprehension of the current career as a share of what the current job asks.</summary>
+            public double GetCurComprehensionPercent()
+            {
+                var job = GetJob();
+                return job == null || job.Comprehension <= 0 ? 1 : (double)GetComprehension(CurrentJobData.CareerId) / job.Comprehension;
+            }
+
+            public int GetComprehension(string careerId)
+            {
+                return careerId != null && Comprehensions.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddComprehension(string careerId, int value)
+            {
+                Comprehensions[careerId] = Math.Max(0, GetComprehension(careerId) + value);
+            }
+
+            public int GetCoreValue(string careerId)
+            {
+                return CoreValues.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddCoreValue(string careerId, int value)
+            {
+                CoreValues[careerId] = GetCoreValue(careerId) + value;
+            }
+        }
+
+        /// <summary>
+        /// 工作
+        /// A job held: the career and job, its name, the company, the yearly salary, the career's kind, the cities it
+        /// is done in, the full years worked in it and the year (Life.GameTime) of hiring.
+        /// </summary>
+        public class JobData
+        {
+            public string CareerId;
+
+            public int JobId;
+
+            public string Name;
+
+            public string CompanyName;
+
+            public long Salary;
+
+            public EnumCareerType CareerType;
+
+            public List<string> JobPlace = new List<string>();
+
+            public int WorkYears;
+
+            public int HiredYear = Life.CurrentLife?.GameTime ?? 0;
+
+            /// <summary>The play and project template of a project-based job, and its project (null for other jobs).</summary>
+            public string CareerPlayId;
+
+            public string CareerProjectId;
+
+            public CareerProject CareerProject;
+
+            public int FinishedProjects;
+        }
+
+        /// <summary>The core value (学术声望 …) of the current career.</summary>
+        public int CareerCoreValue => CareerPathData.CurrentJobData == null ? 0 : CareerPathData.GetCoreValue(CareerPathData.CurrentJobData.CareerId);
+
+        /// <summary>How the career is played; null for a career without projects.</summary>
+        public static CareerPlayTemplate GetCareerPlay(string careerId)
+        {
+            return DatabaseSet.GetDatabase<CareerPlayDatabase>().FindPlayByCareer(careerId);
+        }
+
+        /// <summary>The card is played on the step of the job's project: its resources and values are added.</summary>
+        public static void UseCareerCard(LifePlayer player, JobData jobData, CareerCard careerCard, int stepIndex)
+        {
+            var project = jobData.CareerProject;
+            project.ResourceNum += careerCard.ResourceCost;
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+            var play = GetCareerPlay(jobData.CareerId);
+            player.WorkOnProject(careerCard.Title, careerCard.Value1Result, careerCard.Value2Result,
+                string.Format("{0}带领团队{1}，{2}+{3}，{4}+{5}。\n", project.ManagerName, careerCard.Title, play.ProjectValueName1,
+                    careerCard.Value1Result, play.ProjectValueName2, careerCard.Value2Result));
+        }
+
+        /// <summary>The player works the step alone: all the team's resources go, the values rise by value1 and value2.</summary>
+        public static void UseSelfWorkingCard(LifePlayer player, int value1, int value2, int stepIndex)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum = 0;
+            var play = GetCareerPlay(player.CareerPathData.CurrentJobData.CareerId);
+            player.WorkOnProject("亲自上阵", value1, value2,
+                string.Format("你亲自上阵，{0}+{1}，{2}+{3}。\n", play.ProjectValueName1, value1, play.ProjectValueName2, value2));
+        }
+
+        /// <summary>The team's resources change by value (a cost is negative), saved.</summary>
+        public static void ModifyCareerProjectResourceNum(LifePlayer player, int value)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum += value;
+            SaveCareerProject(player, "Resource");
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+        }
+
+        /// <summary>One more project finished in the job.</summary>
+        public static void CareerProjectFinish(JobData jobData)
+        {
+            jobData.FinishedProjects++;
+        }
+
+        /// <summary>The project of the template is finished: the career's core value grows by what it brings; the history tells of it.</summary>
+        public static void FinishProject(LifePlayer player, CareerProjectTemplate template, int stepIndex)
+        {
+            var path = player.CareerPathData;
+            var play = GetCareerPlay(path.CurrentJobData.CareerId);
+            path.AddCoreValue(path.CurrentJobData.CareerId, template.CoreValueReward);
+            path.ProjectResultDesc = string.Format("项目「{0}」顺利完成，{1}+{2}", template.Name, play.CoreValueName, template.CoreValueReward);
+            Life.CurrentLife.HistoryRecordAdd(path.ProjectResultDesc);
+            CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfCoreValue);
+        }
+
+        /// <summary>The self player is done with the finished project: a new one comes with the next year.</summary>
+        public static void ClearFinshedCareerProject()
+        {
+            var player = SelfPlayer;
+            player.CareerPathData.CurrentJobData.CareerProject.Finished = true;
+            SaveCareerProject(player, "Finish");
+        }
+
+        /// <summary>The comprehension of the current career grows by exp, saved.</summary>
+        public static void CareerExp(LifePlayer player, int exp)
+        {
+            var path = player.CareerPathData;
+            path.AddComprehension(path.CurrentJobData.CareerId, exp);
+            SaveCareerProject(player, "Exp");
+            string.Format(Constant.UIMsg.RefreshComprehensionFormat, player.ID, path.CurrentJobData.CareerId)
+                .LifeEventDispatcherRaiseEvent(path.GetComprehension(path.CurrentJobData.CareerId));
+        }
+
+        /// <summary>What finishing the last project came to.</summary>
+        public string GetCareerProjectFinishiResultDesc()
+        {
+            return CareerPathData.ProjectResultDesc;
+        }
+
+        /// <summary>The benefit about to be taken, so that its result can be told.</summary>
+        public void PreRecordBenefitResult(string benefitGuid)
+        {
+            CareerPathData.BenefitGuid = benefitGuid;
+        }
+
+        /// <summary>The player takes the company's benefit: its results change the player's attributes, saved.</summary>
+        public static void UseCompanyBenefit(LifePlayer player, CompanyBenefit benefit)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var changes = new List<string>();
+            foreach (var result in benefit.Results)
+            {
+                var ev = LifeEventHelper.ModifyIntProperty(player, result.Property, result.Min, result.Max, -1, -1);
+                events.Add(ev);
+                changes.Add(string.Format("{0}{1:+#;-#;0}", CoreMain.Loc.GS("[LifePlayer." + result.Property + "]"), ev.Value));
+            }
+            App.Make<IEventStore>().Save(events);
+            player.CareerPathData.BenefitResultDesc = string.Join("\n", changes);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你享受了公司福利「{0}」。", benefit.Title));
+        }
+
+        /// <summary>What the last benefit taken came to, a line an attribute.</summary>
+        public string GetChooseBenefitResultDesc()
+        {
+            return CareerPathData.BenefitResultDesc;
+        }
+
+        /// <summary>A new project for the job, of its career's play (none for a career without projects).</summary>
+        internal void StartCareerProject(JobData jobData)
+        {
+            var play = GetCareerPlay(jobData.CareerId);
+            if (play == null)
+            {
+                return;
+            }
+            var template = play.Projects.GetRandomElement(App.Make<IFixedRandom>());
+            jobData.CareerPlayId = play.GUID;
+            jobData.CareerProjectId = template.GUID;
+            jobData.CareerProject = CareerProject.Create(play, template);
+        }
+
+        /// <summary>
+        /// The turn of the year for the project: a year less to go; a finished or expired project gives way to a new
+        /// one, and the screen is told whether it expired.
+        /// </summary>
+        private void CareerProjectNextYear(JobData jobData)
+        {
+            var project = jobData.CareerProject;
+            if (project == null)
+            {
+                return;
+            }
+            project.YearLimit--;
+            if (project.Finished || project.YearLimit <= 0)
+            {
+                bool expired = !project.Finished;
+                StartCareerProject(jobData);
+                string.Format("Player{0}RefreshCareerProject", ID).LifeEventDispatcherRaiseEvent(expired);
+            }
+        }
+
+        private void WorkOnProject(string cardTitle, int value1, int value2, string procedure)
+        {
+            var project = CareerPathData.CurrentJobData.CareerProject;
+            int pre1 = project.CurProjectValue1;
+            int pre2 = project.CurProjectValue2;
+            project.CurProjectValue1 += value1;
+            project.CurProjectValue2 += value2;
+            project.ProcedureDesc.Add(procedure);
+            project.CardChoosed.Add(new CareerProject.CardChooseProgress { CardTitle = cardTitle, Progress = project.GetTotalProgress() });
+            Life.CurrentLife.TriggerBehavior("CareerChooseOneCard");
+            SaveCareerProject(this, "Card");
+            string.Format("Player{0}RefreshCareerProjectValue1", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre1, project.CurProjectValue1));
+            string.Format("Player{0}RefreshCareerProjectValue2", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre2, project.CurProjectValue2));
+            string.Format("Player{0}ProcedureDescRefresh", ID).LifeEventDispatcherRaiseEvent(new List<string> { procedure });
+            string.Format("Player{0}CareerCardChoose", ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        internal static void SaveCareerProject(LifePlayer player, string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(player.CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The variety-show ability (综艺), trained in the star career.</summary>
+        [JsonProperty]
+        public IntField VarietyAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        [JsonProperty]
+        public StarCoreValue StarCore { get; private set; } = new StarCoreValue();
+
+        /// <summary>True for a star on their own or under contract.</summary>
+        public bool IsStar()
+        {
+            return StarCore.StarState == EnumStarState.Freelancer || StarCore.StarState == EnumStarState.Employee;
+        }
+
+        /// <summary>
+        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a normal
+        /// artist's from 50 heat or a trained ability over 40, a key artist's from 400 heat, a first-line artist's from
+        /// 1600 heat.
+        /// </summary>
+        public List<EnumContractLv> SupplyContract()
+        {
+            var levels = new List<EnumContractLv>();
+            int heat = StarCore.Heat.Value;
+            if (Age.Value < 30)
+            {
+                levels.Add(EnumContractLv.Trainee);
+            }
+            if (heat >= 50 || StarCore.GetAllAbilityDescs().Any(ability => int.Parse(ability.Split('：')[1]) > 40))
+            {
+                levels.Add(EnumContractLv.Normal);
+            }
+            if (heat >= 400)
+            {
+                levels.Add(EnumContractLv.Key);
+            }
+            if (heat >= 1600)
+            {
+                levels.Add(EnumContractLv.First);
+            }
+            return levels;
+        }
+
+        /// <summary>The contract level's name (练习生合约 …).</summary>
+        public string GetContractLvDesc(EnumContractLv contractLv)
+        {
+            return CoreMain.Loc.GS("[EnumContractLv." + contractLv + "]");
+        }
+
+        /// <summary>The player signs the contract of the level with the company: a star under contract, with its salary and a first requirement.</summary>
+        public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
+        {
+            player.StarCore.StarState = EnumStarState.Employee;
+            player.StarCore.Contract = new StarContract
+            {
+                CompanyName = company.Name,
+                ContractLv = contractLv,
+                Salary = company.GetSalary(contractLv),
+                CompanyReq = DatabaseSet.GetDatabase<StarCareerDatabase>().DrawCompanyReq(),
+            };
+            player.StarCore.Save(player, "SignContract");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}签订了{1}。", company.Name, player.GetContractLvDesc(contractLv)));
+        }
+
+        /// <summary>
+        /// A star under contract asks the company for a raise: granted with a chance of 20% and 10% more a heat level,
+        /// by 5% to 20% of the salary (raisePercent 0 when refused).
+        /// </summary>
+        public static (bool satisfyRaise, int raisePercent) TryRaiseStarSalary(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            if (contract == null || !CustomHelper.SatisfyProbility(20 + 10 * (int)player.StarCore.StarHeatLv))
+            {
+                return (false, 0);
+            }
+            int percent = App.Make<IFixedRandom>().Range(5, 20, true);
+            contract.Salary += contract.Salary * percent / 100;
+            player.StarCore.Save(player, "TryRaiseStarSalary");
+            return (true, percent);
+        }
+
+        /// <summary>The company's guidance raises an ability by 2 to 5; what came of it.</summary>
+        public static string CompanyGetGuide(LifePlayer player)
+        {
+            player.StarCore.RaiseAbility(player, 2, 5, out string name, out int value);
+            return string.Format("公司为你安排了{0}方面的指导，你的{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>Professional guidance raises an ability by 3 to 6 (strengthDes: which); what came of it.</summary>
+        public static string StarProGuide(LifePlayer player, out string strengthDes)
+        {
+            player.StarCore.RaiseAbility(player, 3, 6, out strengthDes, out int value);
+            return string.Format("专业指导让你的{0}提升了{1}点", strengthDes, value);
+        }
+
+        /// <summary>The company's night party: the mood rises and the star is seen, 5 to 15 heat; what came of it.</summary>
+        public static string GoCompanyNightParty(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), 2, 5);
+            int heat = App.Make<IFixedRandom>().Range(5, 15, true);
+            player.StarCore.AddHeat(player, heat, "GoCompanyNightParty");
+            return string.Format("你参加了公司的晚会，结识了不少圈内人，热度提升了{0}", heat);
+        }
+
+        /// <summary>The practice room raises an ability by 1 to 3 at a little health; what came of it.</summary>
+        public static string StarPractice(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Health), -2, 0);
+            player.StarCore.RaiseAbility(player, 1, 3, out string name, out int value);
+            return string.Format("你在练习室苦练{0}，{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>The company's requirement is met: the heat it brings is added and the requirement is done.</summary>
+        public static void StarFinishCompanyReq(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            var req = contract.CompanyReq;
+            contract.CompanyReq = null;
+            player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The turn of the year for a star: the orders of the year are done with and a contract pays its salary.</summary>
+        internal void StarNextYear()
+        {
+            StarCore.NextYear();
+            if (StarCore.Contract != null)
+            {
+                Money.Value += StarCore.Contract.Salary;
+                StarCore.Save(this, "Salary");
             }
         }
     }

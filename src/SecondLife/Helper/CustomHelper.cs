@@ -13,8 +13,13 @@ using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeStarCareer;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeModel;
+using SecondLife.Game.LifePet;
+using SecondLife.Model3D;
 using SecondLife.UI;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -24,7 +29,6 @@ using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using TMPro;
 
 namespace SecondLife.Helper
 {
@@ -33,7 +37,7 @@ namespace SecondLife.Helper
     /// What the panels of every feature share: buttons that play their sound, money text, randoms drawn from the
     /// world's fixed random, asset loads tied to their owner, input checks, the life event dispatcher.
     /// </summary>
-    public static partial class CustomHelper
+    public static class CustomHelper
     {
         private const decimal TenThousand = 10000m;
 
@@ -221,6 +225,19 @@ namespace SecondLife.Helper
             });
         }
 
+        /// <summary>Switching the toggle on plays the common click sound, then runs the action.</summary>
+        public static void AddTogListenerWithAudio(this Toggle toggle, Action action)
+        {
+            toggle.onValueChanged.AddListener(isOn =>
+            {
+                if (isOn)
+                {
+                    Audio.Play(EnumSfxAudio.SFX_Common_Click);
+                    action?.Invoke();
+                }
+            });
+        }
+
         /// <summary>A click plays the given sound, then runs the action.</summary>
         public static void AddBtnListenerWithAudio(this Button button, Action action,
             EnumSfxAudio sfx = EnumSfxAudio.AudioDefaultButtonClick)
@@ -360,6 +377,26 @@ namespace SecondLife.Helper
                 size.y = size.x * rect.height / rect.width;
             }
             return size;
+        }
+
+        /// <summary>
+        /// Loads the sprite into the sprite renderer without waiting (the owner keeps the load until
+        /// ClearAssetsInPlace(owner)); with show, the renderer's object is shown once it is in.
+        /// </summary>
+        public static void Load2SpriteRender(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            LoadSpriteRenderAsync(sprite, renderer, owner, show).Forget();
+        }
+
+        private static async UniTaskVoid LoadSpriteRenderAsync(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            var handle = Addressables.LoadAssetAsync<Sprite>(sprite);
+            Own(owner, handle);
+            renderer.sprite = await handle.ToUniTask();
+            if (show)
+            {
+                renderer.gameObject.SetActive(true);
+            }
         }
 
         /// <summary>Loads the sprite and hands its texture to callback (for a material's map).</summary>
@@ -612,6 +649,42 @@ namespace SecondLife.Helper
 
         #endregion
 
+        #region Collections
+
+        /// <summary>The entry at this place of the dictionary's order.</summary>
+        public static KeyValuePair<TKey, TValue> GetKeyValueByIndex<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, int index)
+        {
+            return dictionary.ElementAt(index);
+        }
+
+        #endregion
+
+        #region Contact
+
+        /// <summary>The address the players' save files are mailed to.</summary>
+        private const string FeedbackMail = "feedback@studio.example";
+
+        /// <summary>The game's ID in the TapTap store.</summary>
+        private const string TapTapAppID = "100000";
+
+        /// <summary>
+        /// Hands the save file at dbPath, with the world's ID and the player's words, to the phone's mail composer,
+        /// addressed to the studio.
+        /// </summary>
+        public static UniTask SendEmail(string dbPath, int worldID, string content)
+        {
+            NativePlugins.NativeMail.Send(FeedbackMail, "SaveDB World " + worldID, content, dbPath);
+            return UniTask.CompletedTask;
+        }
+
+        /// <summary>Opens the game's page in the TapTap store, where the player can rate it.</summary>
+        public static void Jump2TapTap()
+        {
+            NativePlugins.NativeStore.OpenStorePage("TapTap", TapTapAppID);
+        }
+
+        #endregion
+
         #region Ads
 
         /// <summary>
@@ -651,5 +724,84 @@ namespace SecondLife.Helper
         }
 
         #endregion
+
+        /// <summary>
+        /// Loads the pet's model and films it with the camera of this kind into raw (the whole model when expand, its
+        /// upper half else); the model goes into recyclePets so the panel can let its camera go, and act gets it.
+        /// </summary>
+        public static async UniTask AsyncLoadPet(LifePlayer.PetData pet, RawImage raw, List<PetModelData> recyclePets,
+            EnumPetModelCamera camera = EnumPetModelCamera.Default, bool expand = false, Action<PetModelData> act = null)
+        {
+            var model = await PetModelFactory.GetUIModel(pet);
+            ShowPetModel(model, camera, raw, recyclePets, expand, act);
+        }
+
+        /// <summary>Loads the model of a pet on sale and films it into raw, as AsyncLoadPet does.</summary>
+        public static async UniTask AsyncLoadMarketPet(MarketPetInfo info, RawImage raw, List<PetModelData> recyclePets,
+            Action<PetModelData> act = null)
+        {
+            var model = await PetModelFactory.GetMarketModel(info);
+            ShowPetModel(model, EnumPetModelCamera.Default, raw, recyclePets, false, act);
+        }
+
+        /// <summary>Shows what the model's camera of this kind films in raw.</summary>
+        public static void SetCameraRT(PetModelData model, EnumPetModelCamera camera, RawImage raw)
+        {
+            raw.texture = model.GetCamera(camera).targetTexture;
+        }
+
+        /// <summary>
+        /// True when the two pets may have young together: neither is the other's parent and they have no parent in
+        /// common.
+        /// </summary>
+        public static bool PetHaveBabaEthicalCheck(LifePlayer.PetData mother, LifePlayer.PetData father)
+        {
+            bool IsParent(LifePlayer.PetData child, LifePlayer.PetData parent)
+            {
+                return (child.FatherOwnerId == parent.OwnerId && child.FatherPetId == parent.Id)
+                       || (child.MotherOwnerId == parent.OwnerId && child.MotherPetId == parent.Id);
+            }
+
+            bool sameFather = mother.FatherPetId != 0 && mother.FatherOwnerId == father.FatherOwnerId && mother.FatherPetId == father.FatherPetId;
+            bool sameMother = mother.MotherPetId != 0 && mother.MotherOwnerId == father.MotherOwnerId && mother.MotherPetId == father.MotherPetId;
+            return !IsParent(mother, father) && !IsParent(father, mother) && !sameFather && !sameMother;
+        }
+
+        /// <summary>The players of the life that match, the dead ones too.</summary>
+        public static List<LifePlayer> FindPlayers(Func<LifePlayer, bool> match)
+        {
+            return ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(match).ToList();
+        }
+
+        /// <summary>The value, or min when it is lower.</summary>
+        public static int SetMinLimit(int value, int min)
+        {
+            return Math.Max(value, min);
+        }
+
+        /// <summary>The conditions as the player reads them, one a line.</summary>
+        public static string GetConditionDesc(List<LifeConditionData> conditions)
+        {
+            return string.Join("\n", conditions.Select(o => string.Format(CoreMain.Loc.GS("[LifeCondition." + o.Property + "Format]"), o.Min)));
+        }
+
+        /// <summary>Takes every handler off the life event.</summary>
+        public static void LifeEventRemoveAllListeners(string eventName)
+        {
+            Dispatcher.RemoveListener(eventName);
+        }
+
+        private static void ShowPetModel(PetModelData model, EnumPetModelCamera camera, RawImage raw, List<PetModelData> recyclePets,
+            bool expand, Action<PetModelData> act)
+        {
+            var cam = model.GetCamera(camera);
+            cam.rect = expand ? new Rect(0f, 0f, 1f, 1f) : new Rect(0f, 0.5f, 1f, 0.5f);
+            raw.texture = cam.targetTexture;
+            if (!recyclePets.Contains(model))
+            {
+                recyclePets.Add(model);
+            }
+            act?.Invoke(model);
+        }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
@@ -114,6 +116,17 @@ namespace SecondLife.Game.LifeDialog
             {
                 image.rectTransform.sizeDelta = new Vector2(image.rectTransform.sizeDelta.x, height);
             }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the farm block (DiaFarmItemN, the prefab of the farm item's type: titles, state lines, a description,
+        /// a warning sign, the fame bar and a list) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddDiaFarmItem(this DialogObject dialog, out GameObject item, EnumFarmItemType farmItemType = EnumFarmItemType.Normal)
+        {
+            var node = dialog.AddNode("DiaFarmItem");
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
             return dialog;
         }
 
