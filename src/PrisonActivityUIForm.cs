@@ -1,6 +1,5 @@
 using CatLib;
 using Cysharp.Threading.Tasks;
-using HotFixLogic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SecondLife;
@@ -25,7 +24,6 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.Start;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime;
 using WingjoyEventSource.Runtime.API;
@@ -397,7 +395,7 @@ namespace HotFixUIForm
             YearPrisonWorkResData resArrangeData;
             if (triggerData != null)
             {
-                resArrangeData = (YearPrisonWorkResData)JsonConvert.DeserializeObject((string)triggerData);
+                resArrangeData = JsonConvert.DeserializeObject<YearPrisonWorkResData>((string)triggerData);
             }
             else
             {
@@ -501,7 +499,7 @@ namespace HotFixUIForm
             YearPrisonMulMediaResData mulMedData;
             if (triggerData != null)
             {
-                mulMedData = (YearPrisonMulMediaResData)JsonConvert.DeserializeObject((string)triggerData);
+                mulMedData = JsonConvert.DeserializeObject<YearPrisonMulMediaResData>((string)triggerData);
             }
             else
             {
@@ -567,7 +565,7 @@ namespace HotFixUIForm
             YearPrisonItemData prisonItemData;
             if (triggerData != null)
             {
-                prisonItemData = (YearPrisonItemData)JsonConvert.DeserializeObject((string)triggerData);
+                prisonItemData = JsonConvert.DeserializeObject<YearPrisonItemData>((string)triggerData);
             }
             else
             {

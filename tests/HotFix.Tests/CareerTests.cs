@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CatLib;
 using Cysharp.Threading.Tasks;
 using HotFixPlayer;
@@ -174,6 +175,32 @@ namespace HotFix.Tests
             LifePlayer.UseCompanyBenefit(Me, benefit);
             Assert.InRange(Me.Mood.Value, 53, 56);
             Assert.Equal("心情+" + (Me.Mood.Value - 50), Me.GetChooseBenefitResultDesc());
+        }
+
+        [Fact]
+        public void PrisonPointsAndTermStayAboveNothingAndTheYearsLaboursAndClassesComeFromThePrisonTable()
+        {
+            Hire();
+            var prison = Me.InPrisonData;
+            prison.CurPrisonterm = 3;
+            Me.EventPrisonScore(30);
+            Me.EventPrisonScore(-50);
+            Assert.Equal(0, prison.Score);
+            Me.EventPrisonTime(-5);
+            Assert.Equal(0, prison.CurPrisonterm);
+
+            var database = DatabaseSet.GetDatabase<PrisonDatabase>();
+            var works = database.GetYearWorkData();
+            Assert.Equal(3, works.Select(w => w.Guid).Distinct().Count());
+            foreach (var work in works)
+            {
+                var reform = database.Reforms.Find(r => r.Guid == work.Guid);
+                Assert.InRange(work.Rect, reform.SuccessRate.x, reform.SuccessRate.y);
+            }
+            var classes = database.GetYearMulMediaData().ResArranges;
+            Assert.All(classes, c => Assert.Contains(c.Name, database.Multimedias.Find(m => m.GUID == c.Guid).Lessons));
+            Me.Favorability.Value = 80;
+            Assert.Contains(database.GetCallDesc(Me), database.CallWarmDescriptions);
         }
     }
 }

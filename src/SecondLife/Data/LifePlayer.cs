@@ -15,6 +15,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeInPrison;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeStarCareer;
@@ -1439,6 +1440,33 @@ namespace SecondLife.Data
             public CareerProject CareerProject;
 
             public int FinishedProjects;
+        }
+
+        /// <summary>The player's prison term and points; its records hold the sentences served.</summary>
+        [JsonProperty]
+        public InPrisonData InPrisonData { get; private set; } = new InPrisonData();
+
+        /// <summary>The prison points change by score (a cost is negative, never below 0), saved.</summary>
+        public void EventPrisonScore(int score)
+        {
+            InPrisonData.Score = Math.Max(0, InPrisonData.Score + score);
+            SavePrisonEvent(score, 0);
+        }
+
+        /// <summary>The years left of the term change by years (a commutation is negative, never below 0), saved.</summary>
+        public void EventPrisonTime(int years)
+        {
+            InPrisonData.CurPrisonterm = Math.Max(0, InPrisonData.CurPrisonterm + years);
+            SavePrisonEvent(0, years);
+        }
+
+        private void SavePrisonEvent(int score, int years)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPrison>(ID);
+            ev.FillData(score, years, InPrisonData.Score, InPrisonData.CurPrisonterm);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
 
         /// <summary>The core value (学术声望 …) of the current career.</summary>
