@@ -91,7 +91,7 @@ namespace HotFix.Tests
             grid = Land(10);
             Assert.Equal("ok", m_Player.Execute("click Dialog/Close"));
             Assert.True(grid.Done);
-            Assert.Contains(Me.StarCore.GetAllAbilityDescs(), ability => int.Parse(ability.Split('：')[1]) >= 3);
+            Assert.True(Me.StarCore.GetBestAbility(Me) >= 3);
         }
 
         [Fact]

@@ -1650,9 +1650,9 @@ namespace SecondLife.Data
         }
 
         /// <summary>
-        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a normal
-        /// artist's from 50 heat or a trained ability over 40, a key artist's from 400 heat, a first-line artist's from
-        /// 1600 heat.
+        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a new
+        /// artist's from 50 heat or a trained ability over 40, an artist's from 200 heat, a first-line artist's from
+        /// 800 heat.
         /// </summary>
         public List<EnumContractLv> SupplyContract()
         {
@@ -1662,17 +1662,17 @@ namespace SecondLife.Data
             {
                 levels.Add(EnumContractLv.Trainee);
             }
-            if (heat >= 50 || StarCore.GetAllAbilityDescs().Any(ability => int.Parse(ability.Split('：')[1]) > 40))
+            if (heat >= 50 || StarCore.GetBestAbility(this) > 40)
+            {
+                levels.Add(EnumContractLv.First);
+            }
+            if (heat >= 200)
             {
                 levels.Add(EnumContractLv.Normal);
             }
-            if (heat >= 400)
+            if (heat >= 800)
             {
                 levels.Add(EnumContractLv.Key);
-            }
-            if (heat >= 1600)
-            {
-                levels.Add(EnumContractLv.First);
             }
             return levels;
         }
@@ -1694,6 +1694,7 @@ namespace SecondLife.Data
                 Salary = company.GetSalary(contractLv),
                 CompanyReq = DatabaseSet.GetDatabase<StarCareerDatabase>().DrawCompanyReq(),
             };
+            player.StarCore.BusinessCard = BusinessCard.Create(player, company.Name);
             player.StarCore.Save(player, "SignContract");
             Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}签订了{1}。", company.Name, player.GetContractLvDesc(contractLv)));
         }
@@ -1712,6 +1713,7 @@ namespace SecondLife.Data
             int percent = App.Make<IFixedRandom>().Range(5, 20, true);
             contract.Salary += contract.Salary * percent / 100;
             player.StarCore.Save(player, "TryRaiseStarSalary");
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
             return (true, percent);
         }
 
@@ -1756,10 +1758,50 @@ namespace SecondLife.Data
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
         }
 
-        /// <summary>The turn of the year for a star: the orders of the year are done with and a contract pays its salary.</summary>
+        /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
+        public static void ChooseFaceEffect(LifePlayer player, EnumFaceEffect faceEffect)
+        {
+            var core = player.StarCore;
+            int cost = StarCoreValue.FaceEffectCost(faceEffect);
+            core.StarWeight.Value -= cost;
+            core.WeightFace = new StarWeightFace { FaceEffect = faceEffect, Cost = cost };
+            core.Save(player, "ChooseFaceEffect");
+        }
+
+        /// <summary>The star's piece moves to the cell of the schedule board; saved.</summary>
+        public static void StarPieceUpdate(LifePlayer player, int pieceIndex)
+        {
+            player.StarCore.PieceIndex = pieceIndex;
+            player.StarCore.Save(player, "StarPieceUpdate");
+        }
+
+        /// <summary>The company's requirement has been shown by itself.</summary>
+        public static void ShowComReq(LifePlayer player)
+        {
+            player.StarCore.Contract.CompanyReq.HadAutoShow = true;
+        }
+
+        /// <summary>The star leaves the company, paying the termination fund, and goes on alone; saved.</summary>
+        public static void StarTermination(LifePlayer player)
+        {
+            var core = player.StarCore;
+            long fund = core.CalTerminationFund();
+            string company = core.Contract.CompanyName;
+            core.Contract = null;
+            core.StarState = EnumStarState.Freelancer;
+            if (fund > 0)
+            {
+                player.MoneyModifyEvent(-fund);
+            }
+            core.Save(player, "StarTermination");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}解约，支付违约金{1}元，成为了自由艺人。", company, fund.MoneyFormat()));
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        /// <summary>The turn of the year for a star (StarCoreValue.NextYear), and a contract pays its salary.</summary>
         internal void StarNextYear()
         {
-            StarCore.NextYear();
+            StarCore.NextYear(this);
             if (StarCore.Contract != null)
             {
                 Money.Value += StarCore.Contract.Salary;

@@ -485,6 +485,12 @@ namespace SecondLife.Helper
             return CoreMain.Loc.GS("[EnumSchedulePlace." + place + "]");
         }
 
+        /// <summary>The label of the schedule board's place, its name.</summary>
+        public static string GetLabelTextName(this EnumSchedulePlace place)
+        {
+            return place.GetSchedulePlaceDesc();
+        }
+
         /// <summary>The name of the kind of work order (交流通告 …).</summary>
         public static string GetJobOrderDesc(EnumJobOrder jobOrder)
         {

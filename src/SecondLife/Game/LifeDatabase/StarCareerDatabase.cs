@@ -32,6 +32,15 @@ namespace SecondLife.Game.LifeDatabase
             return Draw(new List<StarFindCompanyInfo>(Companys), App.Make<IFixedRandom>().Range(1, 2, true));
         }
 
+        /// <summary>The resources a company or a freelancer's team may offer in a year.</summary>
+        public List<YearCompanyResData.ResArrange> ResArranges = new List<YearCompanyResData.ResArrange>();
+
+        /// <summary>Three resources of the year, none chosen yet.</summary>
+        public YearCompanyResData DrawResArrange(LifePlayer player)
+        {
+            return new YearCompanyResData { ChooseGuid = string.Empty, ResArranges = Draw(new List<YearCompanyResData.ResArrange>(ResArranges), 3) };
+        }
+
         /// <summary>A requirement for a new contract, at random (a copy, so that it can be marked).</summary>
         public CompanyReq DrawCompanyReq()
         {

@@ -152,6 +152,12 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the rules of a career as a text, its colour tag (colorPrefix, as "<color=#32323E>") before it.</summary>
+        public static DialogObject AddStarInfo(this DialogObject dialog, string text, string colorPrefix)
+        {
+            return dialog.AddText(colorPrefix + text + "</color>");
+        }
+
         /// <summary>Adds a text a contract level the company offers the player: its name and yearly salary.</summary>
         public static DialogObject AddContracts(this DialogObject dialog, LifePlayer player, StarFindCompanyInfo company, List<EnumContractLv> contractLvs)
         {
