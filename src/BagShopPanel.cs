@@ -24,8 +24,6 @@ namespace HotFixUIForm
 
     using SecondLife.Game.LifeTask;
 
-    using SecondLife.Game.Service;
-
     using SecondLife.Helper;
 
     using SecondLife.UI;
@@ -189,7 +187,7 @@ namespace HotFixUIForm
             }
         }
 
-        private void ShowOneItem(int itemIndex, bool isSpecial, bool isBox = false)
+        private void ShowOneItem(int itemIndex, bool isSpecial = false, bool isBox = false)
         {
             Item item;
             StoreBase storeT;
@@ -338,16 +336,16 @@ namespace HotFixUIForm
                         case EnumBackpackItemType.Books:
                             result += "，" + string.Format(this.bagDesS, CoreMain.Loc.GS("[BagItem.Book]"), bag.SpecializationCapacity);
                             break;
-                        case EnumBackpackItemType.Clothes:
+                        case EnumBackpackItemType.Cloths:
                             result += "，" + string.Format(this.bagDesS, CoreMain.Loc.GS("[BagItem.Cloth]"), bag.SpecializationCapacity);
                             break;
-                        case EnumBackpackItemType.Equipments:
+                        case EnumBackpackItemType.Equip:
                             result += "，" + string.Format(this.bagDesS, CoreMain.Loc.GS("[BagItem.Euiqment]"), bag.SpecializationCapacity);
                             break;
                         case EnumBackpackItemType.Food:
                             result += "，" + string.Format(this.bagDesS, CoreMain.Loc.GS("[BagItem.Food]"), bag.SpecializationCapacity);
                             break;
-                        case EnumBackpackItemType.Others:
+                        case EnumBackpackItemType.Sundry:
                             result += "，" + string.Format(this.bagDesS, CoreMain.Loc.GS("[BagItem.Sundry]"), bag.SpecializationCapacity);
                             break;
                         default:

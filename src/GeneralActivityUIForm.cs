@@ -236,8 +236,8 @@ namespace HotFixUIForm
         /// get their own layout, and null or any other count uses TagBg0 with no tag text. The
         /// price and the special-offer marker are then placed under that background and the icon.
         /// </summary>
-        public Button LoadItemtButton(AssetReferenceSprite sprite, string name, int price, Action callback,
-            bool IsSpecialOffer, List<string> tags = null)
+        public Button LoadItemtButton(AssetReferenceSprite sprite, string name, int price, Action callback = null,
+            bool IsSpecialOffer = false, List<string> tags = null)
         {
             Button newButton = Instantiate(ItemButton, m_ScrollScrollRect.content).GetComponent<Button>();
             Image iconImage = newButton.transform.Find("Icon").GetComponent<Image>();

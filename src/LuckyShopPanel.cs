@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
-using SecondLife.Game.ArchiveObject;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeItem;
-using SecondLife.Game.LifeStatus;
 using SecondLife.Game.LifeStore;
 using SecondLife.Game.LifeTask;
 using SecondLife.UI;
@@ -17,14 +15,12 @@ using WingjoyEventSource.Runtime.API;
 using CatLib;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Framework.Runtime.Wind;
 using UnityEngine.Events;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Helper;
 using SecondLife.Data;
 using System.Linq;
-using SecondLife.Game.LifeProfession;
 using Wingjoy.Framework.Runtime.HotFix;
 namespace HotFixUIForm
 {

@@ -1,13 +1,10 @@
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Data.Save;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeItem;
-using SecondLife.Game.LifeLocation;
-using SecondLife.Game.LifePlot;
 using SecondLife.Game.LifeStore;
 using SecondLife.Game.LifeTask;
 using SecondLife.Helper;
@@ -20,12 +17,10 @@ using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.Core;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime.API;
 using Wingjoy.Framework.Runtime;
 using SecondLife.Game.LifeAudio;
-using WingjoyMarkets.Runtime.Service;
 
 namespace HotFixUIForm
 {

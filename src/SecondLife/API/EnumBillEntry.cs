@@ -8,6 +8,7 @@ namespace SecondLife.API
     {
         Restaurant,
         Recharge,
+        Shopping,
         CoffeeShopConsumption,
         BuyExhibitionTicket,
         SuperBrain,

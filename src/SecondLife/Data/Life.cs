@@ -8,6 +8,8 @@ using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Helper;
 using UnityEngine;
@@ -71,6 +73,9 @@ namespace SecondLife.Data
         [JsonProperty]
         private StockMarket m_StockMarket;
 
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
+        private List<ItemData> m_HoldItems = new List<ItemData>();
+
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
 
@@ -101,6 +106,9 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>The items the life holds, one entry for each item and name.</summary>
+        public List<ItemData> HoldItems => m_HoldItems;
 
         /// <summary>The market, opened the first time it is asked for.</summary>
         private StockMarket Market => m_StockMarket ??= StockMarket.Create(DatabaseSet.GetDatabase<StockDatabase>(), App.Make<IFixedRandom>());
@@ -274,6 +282,61 @@ namespace SecondLife.Data
             ev.FillData(money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The self player buys num of the item under the name for price each: the cash goes down (with showTips a
+        /// tip says when it is short, and nothing is bought), the items go into the bag and, with recordBill, onto the
+        /// year's bill; des is kept with them. Items got in prison (isPrison) are paid for by the caller in prison points and kept apart.
+        /// </summary>
+        public bool BuyItem(string name, Item item, int price, int num = 1, string des = "", bool showTips = true,
+            bool recordBill = true, bool isPrison = false)
+        {
+            var player = LifePlayer.SelfPlayer;
+            long total = (long)price * num;
+            if (num <= 0)
+            {
+                return false;
+            }
+            if (!isPrison && total > player.Money.Value)
+            {
+                if (showTips)
+                {
+                    DialogFactory.Dialog().SetTitle(name)
+                        .AddText(string.Format(CoreMain.Loc.GS("[SnackStore.CantPay]"), name))
+                        .Show();
+                }
+                return false;
+            }
+            if (!isPrison)
+            {
+                player.Money.Value -= total;
+                if (recordBill)
+                {
+                    RecordBill(EnumBillEntry.Shopping, -total);
+                }
+            }
+            var held = m_HoldItems.Find(o => o.GUID == item.GUID && o.Name == name && o.IsPrison == isPrison);
+            if (held == null)
+            {
+                held = new ItemData
+                {
+                    GUID = item.GUID,
+                    ItemType = item.ItemType,
+                    Name = name,
+                    backpackItemType = ItemData.GetBackpackItemType(item.ItemType),
+                    IsPrison = isPrison,
+                    Des = des,
+                };
+                m_HoldItems.Add(held);
+            }
+            held.HoldCount += num;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventBuyItem>(player.ID);
+            ev.FillData(name, item, price, num, isPrison);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            return true;
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>

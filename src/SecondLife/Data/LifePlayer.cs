@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data.LifeCity;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
@@ -107,6 +108,10 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public AreaData BirthArea { get; private set; }
+
+        /// <summary>The homes the player owns.</summary>
+        [JsonProperty]
+        public List<RealEstate> RealEstates { get; private set; } = new List<RealEstate>();
 
         public string CurrentCityName => CurrentArea.CityName;
 

@@ -11,6 +11,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeItem;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -447,6 +448,14 @@ namespace SecondLife.Helper
                 left.RemoveAt(index);
             }
             return drawn;
+        }
+
+        /// <summary>Puts the rarest goods first: the dearest at the base price, goods of one price keeping their order.</summary>
+        public static void SortExotic<T>(List<T> items) where T : Item
+        {
+            var sorted = items.OrderByDescending(item => item.Price.Base).ToList();
+            items.Clear();
+            items.AddRange(sorted);
         }
 
         /// <summary>Shuffles the list in place with the engine's own random.</summary>

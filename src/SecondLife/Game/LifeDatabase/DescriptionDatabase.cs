@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SecondLife.Game.LifeItem;
 
 namespace SecondLife.Game.LifeDatabase
 {
@@ -10,5 +11,8 @@ namespace SecondLife.Game.LifeDatabase
     {
         /// <summary>The lines of which one is shown while a new life begins.</summary>
         public List<string> StartNewLifeDescList = new List<string>();
+
+        /// <summary>The unit each type of item is counted in (个, 本, 盒 …).</summary>
+        public Dictionary<EnumItemType, string> ItemUnit = new Dictionary<EnumItemType, string>();
     }
 }

@@ -19,9 +19,10 @@ namespace SecondLife.Game.LifeDialog
         /// <summary>The event (IEventDispatcher) that closes the dialog up, without choosing an option.</summary>
         public const string HideCurrentItemEvent = "DialogObjectExtensions.HideCurrentItemEvent";
 
-        public static DialogObject SetTitle(this DialogObject dialog, string title)
+        /// <summary>Sets the title; a subtitle stands on its own line under it.</summary>
+        public static DialogObject SetTitle(this DialogObject dialog, string title, string subTitle = null)
         {
-            dialog.Title.text = title;
+            dialog.Title.text = subTitle == null ? title : title + "\n" + subTitle;
             return dialog;
         }
 

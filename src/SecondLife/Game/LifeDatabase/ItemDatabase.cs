@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.Linq;
+using CatLib;
+using SecondLife.API;
+using SecondLife.Game.LifeItem;
+using SecondLife.Helper;
+using UnityEngine.AddressableAssets;
+using WingjoyEventSource.Runtime.API;
+
+namespace SecondLife.Game.LifeDatabase
+{
+    /// <summary>
+    /// 物品数据库
+    /// The item table (Data/ItemDatabase.json): the goods of each shop, and the draws the shops make from them for
+    /// a year. Draws use the world's fixed random.
+    /// </summary>
+    public class ItemDatabase
+    {
+        public List<SnacksItem> Snacks = new List<SnacksItem>();
+
+        public List<SupermarketItem> SupermarketItems = new List<SupermarketItem>();
+
+        public List<BagItem> Bags = new List<BagItem>();
+
+        public List<StrongBoxItem> StrongBoxItems = new List<StrongBoxItem>();
+
+        public List<LuckyItem> Luckys = new List<LuckyItem>();
+
+        public List<MedicineItem> Medicines = new List<MedicineItem>();
+
+        public List<DigitalItem> DigitalProducts = new List<DigitalItem>();
+
+        /// <summary>The icon of the pharmacy's scales.</summary>
+        public AssetReferenceSprite Weight;
+
+        private static IFixedRandom Random => App.Make<IFixedRandom>();
+
+        public List<BagItem> GetRandomBags(int count)
+        {
+            return Bags.GetRandomSpecificNumElement(count, Random);
+        }
+
+        public List<StrongBoxItem> GetRandomStrongBox(int count)
+        {
+            return StrongBoxItems.GetRandomSpecificNumElement(count, Random);
+        }
+
+        public List<LuckyItem> GetRandomLuckys(int count)
+        {
+            return Luckys.GetRandomSpecificNumElement(count, Random);
+        }
+
+        public List<MedicineItem> GetRandomMedicines(int count)
+        {
+            return Medicines.GetRandomSpecificNumElement(count, Random);
+        }
+
+        /// <summary>
+        /// The supermarket's goods on special terms this year: disCount to be sold cheaper, then upCount dearer, drawn
+        /// from the snacks and bags it gets in (never from its everyday goods, which GetRandomSupermarket draws).
+        /// </summary>
+        public List<Item> GetRandomSupermarketDiscountAndPriceMarkup(int disCount, int upCount)
+        {
+            var pool = new List<Item>(Snacks);
+            pool.AddRange(Bags);
+            return pool.GetRandomSpecificNumElement(disCount + upCount, Random);
+        }
+
+        /// <summary>count of the supermarket's everyday goods.</summary>
+        public List<SupermarketItem> GetRandomSupermarket(int count)
+        {
+            return SupermarketItems.GetRandomSpecificNumElement(count, Random);
+        }
+
+        /// <summary>A good the supermarket may sell: an everyday good, a snack or a bag.</summary>
+        public Item GetSupermarketItemByGUID(string guid)
+        {
+            return (Item)SupermarketItems.Find(o => o.GUID == guid) ?? (Item)Snacks.Find(o => o.GUID == guid) ?? Bags.Find(o => o.GUID == guid);
+        }
+
+        /// <summary>The digital store's products this year: the whole regular range and one limited edition.</summary>
+        public List<DigitalItem> Get3CStoreDigitalProduct()
+        {
+            var products = DigitalProducts.FindAll(o => o.TimeStyle == EnumDigitalTimeStyle.Normal);
+            products.AddRange(DigitalProducts.FindAll(o => o.TimeStyle == EnumDigitalTimeStyle.Limit).GetRandomSpecificNumElement(1, Random));
+            return products;
+        }
+
+        /// <summary>The item of this type and GUID; null for none.</summary>
+        public Item GetItemWithTypeAndID(EnumItemType itemType, string guid)
+        {
+            return AllItems().FirstOrDefault(o => o.ItemType == itemType && o.GUID == guid);
+        }
+
+        private IEnumerable<Item> AllItems()
+        {
+            return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
+                .Concat(Medicines).Concat(DigitalProducts);
+        }
+    }
+}
