@@ -16,5 +16,6 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+        GameCard,
     }
 }
