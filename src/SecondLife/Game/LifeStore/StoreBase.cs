@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using CatLib;
 using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeTalent;
 
 namespace SecondLife.Game.LifeStore
 {
@@ -10,6 +14,11 @@ namespace SecondLife.Game.LifeStore
     /// </summary>
     public class StoreBase
     {
+        /// <summary>What each level of the equipped wealth omen takes off the prices, and the most it takes.</summary>
+        private const double WealthDiscountPerLv = 0.05;
+
+        private const double MaxWealthDiscount = 0.5;
+
         public StoreBase(EnumItemType itemType)
         {
             ItemType = itemType;
@@ -40,10 +49,23 @@ namespace SecondLife.Game.LifeStore
             return ProductStoreDic.TryGetValue(item.GUID, out int num) ? num : 0;
         }
 
-        /// <summary>Applies the self player's talents to the year's prices and stock.</summary>
+        /// <summary>
+        /// Applies the player's talents to the year's prices: the wealth omen (MidasTouch) equipped and usable takes
+        /// 5% off every price for each level it works at, half of it at most.
+        /// </summary>
         public void HandleTalent()
         {
-            // TALENT-PENDING
+            var talentCenter = App.Make<TalentCenter>();
+            var loaded = talentCenter.GetLoadedTalents(true);
+            if (!loaded.TryGetValue(EnumTalent.MidasTouch, out var wealth))
+            {
+                return;
+            }
+            double discount = Math.Min(MaxWealthDiscount, WealthDiscountPerLv * talentCenter.GetFinalLv(wealth, loaded));
+            foreach (var guid in PriceDic.Keys.ToList())
+            {
+                PriceDic[guid] = (int)(PriceDic[guid] * (1 - discount));
+            }
         }
     }
 }
