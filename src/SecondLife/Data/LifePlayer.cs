@@ -11,6 +11,7 @@ using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
@@ -128,6 +129,10 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public AreaData BirthArea { get; private set; }
+
+        /// <summary>The homes the player owns.</summary>
+        [JsonProperty]
+        public List<RealEstate> RealEstates { get; private set; } = new List<RealEstate>();
 
         public string CurrentCityName => CurrentArea.CityName;
 

@@ -601,6 +601,14 @@ namespace SecondLife.Helper
             return drawn;
         }
 
+        /// <summary>Puts the rarest goods first: the dearest at the base price, goods of one price keeping their order.</summary>
+        public static void SortExotic<T>(List<T> items) where T : Item
+        {
+            var sorted = items.OrderByDescending(item => item.Price.Base).ToList();
+            items.Clear();
+            items.AddRange(sorted);
+        }
+
         /// <summary>Shuffles the list in place with the engine's own random.</summary>
         public static void RealRandomList<T>(this IList<T> list)
         {

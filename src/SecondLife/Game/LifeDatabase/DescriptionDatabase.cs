@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStarCareer;
 
 namespace SecondLife.Game.LifeDatabase
@@ -11,6 +12,9 @@ namespace SecondLife.Game.LifeDatabase
     {
         /// <summary>The lines of which one is shown while a new life begins.</summary>
         public List<string> StartNewLifeDescList = new List<string>();
+
+        /// <summary>The unit each type of item is counted in (个, 本, 盒 …).</summary>
+        public Dictionary<EnumItemType, string> ItemUnit = new Dictionary<EnumItemType, string>();
 
         /// <summary>The texts of the star's schedule board's places; a text may take the company's name as {0}.</summary>
         public List<SchedulePlaceDes> schedulePlaceDes = new List<SchedulePlaceDes>();
