@@ -1451,6 +1451,12 @@ namespace SecondLife.Data
         [JsonProperty]
         public InPrisonData InPrisonData { get; private set; } = new InPrisonData();
 
+        /// <summary>True while the player serves a term.</summary>
+        public bool IsPrisoner()
+        {
+            return InPrisonData.CurPrisonterm > 0;
+        }
+
         /// <summary>The prison points change by score (a cost is negative, never below 0), saved.</summary>
         public void EventPrisonScore(int score)
         {

@@ -14,6 +14,9 @@ namespace SecondLife.Game.LifeItem
         /// <summary>The price in a city of the central section.</summary>
         public long Base;
 
+        /// <summary>The lowest price, the base before the region and the city count.</summary>
+        public long Min => Base;
+
         /// <summary>The price where the self player lives now.</summary>
         public long GetRegionPrice()
         {
