@@ -102,10 +102,10 @@ namespace HotFix.Tests
             Run("click Dialog/Options/Option0");
             Assert.Empty(Self.HoldCropsHarves);
 
-            Self.MoneyModifyEvent(10000);
+            Self.MoneyModifyEvent(100000);
             int left = lot.HarvestCount;
             Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
-            Assert.Equal(10000 - 5 * price, Self.Money.Value);
+            Assert.Equal(100000 - 5 * price, Self.Money.Value);
             Assert.Equal(left - 5, lot.HarvestCount);
             Assert.Equal(5, Self.HoldCropsHarves.Single(h => h.Name == lot.Name).HarvestCount);
 
