@@ -20,11 +20,9 @@ using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Framework.Runtime.Utility;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm

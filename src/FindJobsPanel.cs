@@ -9,8 +9,6 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
-using Wingjoy.Framework.Runtime.MessageBox;
-using Wingjoy.Framework.Runtime.Pool;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime.API;
 using CancellationToken = System.Threading.CancellationToken;

@@ -7,15 +7,11 @@ using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.LifeAnim.TransformAnimation;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
-using SecondLife.Game.LifeCalendar;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeDialog.DialogHandler;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeEvent.EventDetailConfig;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStore;
@@ -26,7 +22,6 @@ using TMPro;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.HotFix.Behavior;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime.API;
 using Button = UnityEngine.UI.Button;
@@ -78,7 +73,7 @@ namespace HotFixUIForm
             bool isOpen = LifePlayer.SelfPlayer.HoldFarmData.Level >= 3 ||
                           (int)LifePlayer.SelfPlayer.HoldFarmData.FameLevel >= 1 ||
                           !CustomHelper.DebugClose; //京城村名气等级达到铜星或者三级农场解锁
-            CustomHelper.ClearChilds(m_ScrollScrollRect.content);
+            ClearScrollAndCache();
 
             //洽谈大厅
             LoadGenericButton(iconAtlas.GetSprite("Img_VillageMaket_Negotiation"),
@@ -98,21 +93,21 @@ namespace HotFixUIForm
                         dialogObject.Show(EnumDialogPriorityType.Important_1, null, EnumSfxAudio.Back,
                             dialogFadeTimeColse: false);
                     }
-                }, isWorking: isOpen);
+                });
             //收购处
             LoadGenericButton(iconAtlas.GetSprite("Img_VillageMaket_Sub"), "收购处",
                 () =>
                 {
                     CoreHotFix.UI.Open<AcquisitionPanel>();
                     App.Make<AudioManager>().Play(EnumSfxAudio.MaterialClick);
-                }, isWorkingSound: EnumSfxAudio.Popup);
+                }, sfxAudio: EnumSfxAudio.Popup);
             //市场指导处
             LoadGenericButton(iconAtlas.GetSprite("Img_VillageMaket_Guide"), "市场指导处",
                 () =>
                 {
                     CoreHotFix.UI.Open<MarketGuidePanel>();
                     App.Make<AudioManager>().Play(EnumSfxAudio.MaterialClick);
-                }, isWorkingSound: EnumSfxAudio.Popup);
+                }, sfxAudio: EnumSfxAudio.Popup);
             // 设置间距~
             Object.Instantiate(stallLine, m_ScrollScrollRect.content);
         }
@@ -275,7 +270,7 @@ namespace HotFixUIForm
             // untagged layout.
             if (tags is { Count: 0 })
                 tags = null;
-            var button = LoadItemtButton(item.Icon, name, price, tags: tags, isSpecial: isSpecial);
+            var button = LoadItemtButton(item.Icon, name, price, tags: tags, IsSpecialOffer: isSpecial);
             // Old listeners are cleared before the buy handler is attached, so a reused button
             // never fires more than one purchase dialog.
             button.onClick.RemoveAllListeners();

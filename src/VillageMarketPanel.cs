@@ -344,7 +344,7 @@ namespace HotFixUIForm
                     // The loop variable is captured directly, which is safe in C# foreach since
                     // each iteration gets its own variable.
                     CoreHotFix.UI.Open<RestaurantOrderPanel>(OpenMode.TopSwitch, restaurant);
-                }, EnumGenericButtonBg.Primary, false,placeType:EnumSfxAudio.sfx_Restaurant1);
+                }, EnumGenericButtonBg.Primary, false,sfxAudio:EnumSfxAudio.sfx_Restaurant1);
 
                 // Restaurant buttons go into VillageItems so the cleanup at the start of
                 // LoadYearsStoreItems also removes them.

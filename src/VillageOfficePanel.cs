@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using SecondLife.Data;
+using static SecondLife.Data.Life;
 using UnityEngine;
 using UnityEngine.UI;
 using SecondLife.Definition.ConstantVariable;
-using Wingjoy.Framework.Runtime.Loc;
 using SecondLife.Game.LifeAudio;
-using SecondLife.Game.LifeScene;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeDatabase;
 using System;

@@ -14,18 +14,13 @@ using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
-using SecondLife.Game.LifeChinaHistory;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
-using SecondLife.Game.LifePolitics;
 using SecondLife.Helper;
-using SecondLife.Internal;
 using SecondLife.UI;
-using SecondLife.UI.UIViews.ActivitiesUI;
-using SecondLife.UI.UIViews.CharacterInfoPanelUI;
 using TMPro;
 
 namespace HotFixUIForm.FarmMainPanelNS

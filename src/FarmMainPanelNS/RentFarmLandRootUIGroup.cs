@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Define;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeDatabase;
@@ -15,7 +14,6 @@ using TMPro;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using System.Collections.Generic;
-using Wingjoy.Framework.Runtime.HotFix.Event;
 using SecondLife.Definition.ConstantVariable;
 
 namespace HotFixUIForm.FarmMainPanelNS

@@ -12,8 +12,10 @@ using SecondLife.Data;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeStore;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
 using Xunit;
 
@@ -180,6 +182,71 @@ namespace HotFix.Tests
             Assert.Equal(100000 - seed.CropsPrice, Self.Money.Value);
             Assert.DoesNotContain(Table.GetYearsCropsSeed(), s => s.Name == seed.Name);
             Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
+        }
+
+        [Fact]
+        public void TheCoopSellsTheYearsGoodsAndSeedsAndKeepsTheStockOfTheYear()
+        {
+            StartFarm(0);
+            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
+            m_Player.Wait(1);
+            int seeds = Table.GetYearsCropsSeed().Count;
+            var store = (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData("StallGoods" + Self.CurrentCityName);
+            string guid = store.SellingItemGUID[0], tile = List + "ItemButton(Clone)#" + (seeds + 1);
+            int stock = store.ProductStoreDic[guid], price = store.PriceDic[guid];
+            Assert.Equal(DatabaseSet.GetDatabase<ItemDatabase>().GetStallItemByGUID(guid).Name, Shown(tile));
+            Run("click " + tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1");
+            Assert.StartsWith("你的钱不够买", Shown("Dialog/Text0"));
+            Assert.Empty(Life.CurrentLife.HoldItems);
+
+            Self.MoneyModifyEvent(100000);
+            Run("click Dialog/Close", "click " + tile, "type Dialog/CountControl0/Value " + stock, "click Dialog/Options/Option0", "click Dialog/Options/Option1", "click Dialog/Close", "click " + tile);
+            Assert.Null(Shown("Dialog/Title"));
+            Assert.Equal(100000 - stock * price, Self.Money.Value);
+            Assert.Equal(stock, Life.CurrentLife.HoldItems.Single().HoldCount);
+
+            var seed = Table.GetYearsCropsSeed()[0];
+            Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(100000 - stock * price - seed.CropsPrice, Self.Money.Value);
+            Assert.Equal(seed.Name, Self.HoldCropsSeeds.Single().Name);
+            Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
+            Assert.NotEqual(seed.Name + "种子", Shown(List + "ItemButton(Clone)"));
+
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
+            m_Player.Wait(1);
+            store = (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData("StallGoods" + Self.CurrentCityName);
+            Assert.Equal(0, store.ProductStoreDic[guid]);
+            Run("click " + List + "ItemButton(Clone)#" + seeds);
+            Assert.Null(Shown("Dialog/Title"));
+        }
+
+        [Fact]
+        public void TheCoopOpensTheHallToAKnownFarmAndLeadsToThePostAndTheGuide()
+        {
+            StartFarm(0);
+            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
+            m_Player.Wait(1);
+            Run("click " + List + "GenericButton(Clone)");
+            Assert.Equal("需要三级农场或者农场名气等级达到铜星才可以解锁洽谈大厅！", Shown("Dialog/Text0"));
+            Assert.False(CoreHotFix.UI.Has<NegotiationHallPanel>());
+
+            Run("click Dialog/Close", "click " + List + "GenericButton(Clone)#2", "wait 1");
+            Assert.True(CoreHotFix.UI.Has<AcquisitionPanel>());
+            CoreHotFix.UI.Close<AcquisitionPanel>();
+            string coop = List.Replace("Form/", "Form#2/");
+            Run("wait 1", "click " + coop + "GenericButton(Clone)#3", "wait 1");
+            Assert.True(CoreHotFix.UI.Has<MarketGuidePanel>());
+            CoreHotFix.UI.Close<MarketGuidePanel>();
+
+            Self.FarmFameExpUp(100);
+            CoreHotFix.UI.Close<SupplyandSellPanel>();
+            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click " + coop + "GenericButton(Clone)", "wait 1");
+            Assert.True(CoreHotFix.UI.Has<NegotiationHallPanel>());
         }
 
         [Fact]

@@ -78,6 +78,23 @@ namespace SecondLife.Game.LifeDatabase
             return (Item)SupermarketItems.Find(o => o.GUID == guid) ?? (Item)Snacks.Find(o => o.GUID == guid) ?? Bags.Find(o => o.GUID == guid);
         }
 
+        /// <summary>count different goods of the village co-op (供销社) for a year: its everyday goods, snacks and medicines.</summary>
+        public List<Item> GetRandomStallItems(int count)
+        {
+            return StallItems().ToList().GetRandomSpecificNumElement(count, Random);
+        }
+
+        /// <summary>A good the co-op may sell; null for none.</summary>
+        public Item GetStallItemByGUID(string guid)
+        {
+            return StallItems().FirstOrDefault(o => o.GUID == guid);
+        }
+
+        private IEnumerable<Item> StallItems()
+        {
+            return SupermarketItems.Cast<Item>().Concat(Snacks).Concat(Medicines);
+        }
+
         /// <summary>The digital store's products this year: the whole regular range and one limited edition.</summary>
         public List<DigitalItem> Get3CStoreDigitalProduct()
         {
