@@ -22,7 +22,7 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The farm and the village: the buying post, the negotiation hall and its deliveries, the stalls, the market
+    /// The farm and the village: the co-op, the buying post, the negotiation hall and its deliveries, the stalls, the market
     /// guide and the seed shop, played through the screen; and the farm's year (growth, harvest, spoiling, rent,
     /// orders, fame) and its save.
     /// </summary>
@@ -104,10 +104,10 @@ namespace HotFix.Tests
             Run("click Dialog/Options/Option0");
             Assert.Empty(Self.HoldCropsHarves);
 
-            Self.MoneyModifyEvent(10000);
+            Self.MoneyModifyEvent(100000);
             int left = lot.HarvestCount;
             Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
-            Assert.Equal(10000 - 5 * price, Self.Money.Value);
+            Assert.Equal(100000 - 5 * price, Self.Money.Value);
             Assert.Equal(left - 5, lot.HarvestCount);
             Assert.Equal(5, Self.HoldCropsHarves.Single(h => h.Name == lot.Name).HarvestCount);
 
@@ -193,8 +193,9 @@ namespace HotFix.Tests
             int seeds = Table.GetYearsCropsSeed().Count;
             var store = (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData("StallGoods" + Self.CurrentCityName);
             string guid = store.SellingItemGUID[0], tile = List + "ItemButton(Clone)#" + (seeds + 1);
+            string name = DatabaseSet.GetDatabase<ItemDatabase>().GetStallItemByGUID(guid).Name;
             int stock = store.ProductStoreDic[guid], price = store.PriceDic[guid];
-            Assert.Equal(DatabaseSet.GetDatabase<ItemDatabase>().GetStallItemByGUID(guid).Name, Shown(tile));
+            Assert.Equal(name, Shown(tile));
             Run("click " + tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1");
             Assert.StartsWith("你的钱不够买", Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
@@ -210,7 +211,7 @@ namespace HotFix.Tests
             Assert.Equal(100000 - stock * price - seed.CropsPrice, Self.Money.Value);
             Assert.Equal(seed.Name, Self.HoldCropsSeeds.Single().Name);
             Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
-            Assert.NotEqual(seed.Name + "种子", Shown(List + "ItemButton(Clone)"));
+            Assert.Equal(name, Shown(List + "ItemButton(Clone)#" + seeds));
 
             GamePlayer.Start(m_SaveDir);
             var init = App.Make<Main>().InitSystems();
