@@ -9,6 +9,7 @@ namespace SecondLife.API
     public enum EnumLifeStage
     {
         None = -1,
+        NONE = None,
         Baby = 0,
         Child = 1,
         Young = 2,

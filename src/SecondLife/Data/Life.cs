@@ -8,6 +8,7 @@ using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeCardGame;
+using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -18,6 +19,7 @@ using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
@@ -387,6 +389,68 @@ namespace SecondLife.Data
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             return true;
+        }
+
+        /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>
+        private const string ClothShopYearData = "ClothShopPanelYearData";
+
+        /// <summary>The names the shops of the market hall go by.</summary>
+        public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
+
+        public string Store3CName => Constant.LocStr.Store3C;
+
+        public string StoreSnackName => Constant.LocStr.SnackStore;
+
+        public string StoreClothName => CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
+
+        public string BagClothName => CoreMain.Loc.GS("[Constant.LocStr.BagStore]");
+
+        /// <summary>
+        /// The clothes shop's outfits this year, per gender and life stage, drawn on first need and kept for the year:
+        /// the everyday outfits and a random three or more of the others, at the price where the self player lives
+        /// (the discounted ones, Other, at four fifths).
+        /// </summary>
+        public Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> ClothShopDatas
+        {
+            get
+            {
+                if (GetTriggerBehaviorUserData(ClothShopYearData) is Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> datas)
+                {
+                    return datas;
+                }
+                var random = App.Make<IFixedRandom>();
+                var table = DatabaseSet.GetDatabase<ClothDatabase>();
+                datas = new Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>>();
+                foreach (var gender in new[] { EnumGender.Male, EnumGender.Female })
+                {
+                    datas[gender] = new Dictionary<EnumLifeStage, List<ClothYearData>>();
+                    foreach (var stage in table.MaleJacketResources.Keys)
+                    {
+                        var suits = table.Suits.FindAll(o => o.Gender == gender && o.Stages.Contains(stage));
+                        var others = suits.FindAll(o => o.TimeType != EnumClothTimeType.None);
+                        var onSale = suits.FindAll(o => o.TimeType == EnumClothTimeType.None);
+                        onSale.AddRange(others.GetRandomSpecificNumElement(random.Range(Math.Min(3, others.Count), others.Count, true), random));
+                        datas[gender][stage] = onSale.ConvertAll(o => new ClothYearData
+                        {
+                            ClothName = o.Name,
+                            Gender = gender,
+                            LifeStage = stage,
+                            ModelIndex = o.ModelIndex,
+                            Version = o.Version,
+                            Price = (int)(o.Price.GetRegionPrice() * (o.TimeType == EnumClothTimeType.Other ? 0.8 : 1)),
+                            TimeType = o.TimeType,
+                        });
+                    }
+                }
+                TriggerBehavior(ClothShopYearData, datas);
+                return datas;
+            }
+        }
+
+        /// <summary>The icon of the outfit the clothes are of.</summary>
+        public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
+        {
+            return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>

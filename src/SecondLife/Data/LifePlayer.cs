@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using CatLib;
 using CatLib.EventDispatcher;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Commands;
@@ -14,9 +15,12 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
@@ -142,6 +146,12 @@ namespace SecondLife.Data
         /// <summary>他 or 她, as the player's gender.</summary>
         public string GenderProxy => Gender.GetThirdStr();
 
+        /// <summary>他 or 她, how the story speaks of the player.</summary>
+        public string GetThirdName()
+        {
+            return GenderProxy;
+        }
+
         public EnumLifeStage LifeStage
         {
             get
@@ -212,6 +222,132 @@ namespace SecondLife.Data
         public List<LifePlayer> GetPlayers(List<EnumAppellation> appellations)
         {
             return AllPlayers().Where(p => p != this && appellations.Contains(p.Appellation)).ToList();
+        }
+
+        [JsonProperty]
+        private LifeAvatar m_Avatar;
+
+        [JsonProperty]
+        private ClothData m_CurrentCloth;
+
+        /// <summary>The player's looks: drawn after their gender, stage and looks when first needed, grown into each new life stage.</summary>
+        public LifeAvatar Avatar
+        {
+            get
+            {
+                var avatars = DatabaseSet.GetDatabase<AvatarDatabase>();
+                if (m_Avatar == null)
+                {
+                    m_Avatar = avatars.GetRandomAvatar(Gender, LifeStage, Looks.Value);
+                }
+                else if (m_Avatar.LifeStage != LifeStage)
+                {
+                    avatars.GrowAvatar(m_Avatar, LifeStage);
+                }
+                return m_Avatar;
+            }
+        }
+
+        /// <summary>The clothes the player wears: everyday clothes of their gender and stage until they put on others, and again once they outgrow them.</summary>
+        public ClothData CurrentCloth
+        {
+            get
+            {
+                if (m_CurrentCloth == null || m_CurrentCloth.LifeStage != LifeStage)
+                {
+                    m_CurrentCloth = DatabaseSet.GetDatabase<ClothDatabase>().GetRandomDefaultCloth(LifeStage, Gender);
+                }
+                return m_CurrentCloth;
+            }
+        }
+
+        /// <summary>
+        /// Shows the player's model with the hairstyle (its place among the stage's) in the colour (a texture of it): a
+        /// look tried on. The player keeps it only through LifeEventHelper.HairModifeEvent.
+        /// </summary>
+        public void ModifyHair(int hairId, int hairTexId)
+        {
+            ModelFactory.GetPlayerModel(this).ChangeHair(hairId, hairTexId);
+        }
+
+        /// <summary>
+        /// 服装数据
+        /// A set of clothes: the outfit's gender and stage, its cut (ModelIndex; a one-piece is negative, -1 - its
+        /// variant) and version, the variant worn of each component of the jacket, trousers and shoes, and whether it is
+        /// a job's work clothes.
+        /// </summary>
+        public class ClothData
+        {
+            /// <summary>The name of the node under a model's root that holds the clothes it wears.</summary>
+            public const string NodeName = "Cloth";
+
+            public EnumGender Gender;
+
+            public EnumLifeStage LifeStage;
+
+            public int ModelIndex;
+
+            public int Version;
+
+            public List<int> JacketIndexs = new List<int>();
+
+            public List<int> PantIndexs = new List<int>();
+
+            public List<int> ShoeIndexs = new List<int>();
+
+            public bool IsCareerCloth;
+
+            public ClothData Clone()
+            {
+                var clone = (ClothData)MemberwiseClone();
+                clone.JacketIndexs = new List<int>(JacketIndexs);
+                clone.PantIndexs = new List<int>(PantIndexs);
+                clone.ShoeIndexs = new List<int>(ShoeIndexs);
+                return clone;
+            }
+
+            /// <summary>
+            /// Dresses the model under root in these clothes: a node Cloth under it holds one node for each component
+            /// worn, named {component}_{variant} (Skin_{variant} for a one-piece); then onEquipped runs.
+            /// </summary>
+            public UniTask EquipCloth(UnityEngine.Transform root, Action onEquipped = null, bool isUI = false)
+            {
+                UnEquipCloth(root);
+                var cloth = new UnityEngine.GameObject(NodeName).transform;
+                cloth.SetParent(root, false);
+                if (ModelIndex < 0)
+                {
+                    new UnityEngine.GameObject($"{ClothSuit.BodySkinKey}_{-1 - ModelIndex}").transform.SetParent(cloth, false);
+                }
+                else
+                {
+                    var model = DatabaseSet.GetDatabase<ClothDatabase>().Models[ModelIndex];
+                    Wear(cloth, model.JacketComponents, JacketIndexs);
+                    Wear(cloth, model.PantComponents, PantIndexs);
+                    Wear(cloth, model.ShoeComponents, ShoeIndexs);
+                }
+                onEquipped?.Invoke();
+                return UniTask.CompletedTask;
+            }
+
+            /// <summary>Takes the clothes off the model under root.</summary>
+            public void UnEquipCloth(UnityEngine.Transform root)
+            {
+                var cloth = root.Find(NodeName);
+                if (cloth != null)
+                {
+                    cloth.SetParent(null);
+                    UnityEngine.Object.Destroy(cloth.gameObject);
+                }
+            }
+
+            private static void Wear(UnityEngine.Transform cloth, List<string> components, List<int> variants)
+            {
+                for (int i = 0; i < components.Count; i++)
+                {
+                    new UnityEngine.GameObject($"{components[i]}_{variants[i]}").transform.SetParent(cloth, false);
+                }
+            }
         }
 
         /// <summary>The player's farm (not built until IsUnlockFarm), the seeds held and the harvested lots in the warehouse.</summary>

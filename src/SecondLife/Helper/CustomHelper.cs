@@ -739,6 +739,12 @@ namespace SecondLife.Helper
             raw.texture = model.GetCamera(camera).targetTexture;
         }
 
+        /// <summary>Shows what the person's model camera of this kind films in raw.</summary>
+        public static void SetCameraRT(ModelData model, EnumPlayerModelCamera camera, RawImage raw)
+        {
+            model.SetCameraRT(camera, raw);
+        }
+
         /// <summary>
         /// True when the two pets may have young together: neither is the other's parent and they have no parent in
         /// common.

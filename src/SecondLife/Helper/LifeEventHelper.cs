@@ -11,6 +11,7 @@ using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeItem;
 using SecondLife.UI;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
@@ -459,6 +460,62 @@ namespace SecondLife.Helper
             Life.CurrentLife.ApplyTombstone(ev);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The player has their hair done: the hairstyle (its place among the stage's) in the colour is theirs from now
+        /// on, shown on their model, recorded as an event and saved.
+        /// </summary>
+        public static void HairModifeEvent(LifePlayer player, int hairId, int hairTexId)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventModifyHair>(player.ID);
+            ev.FillData(hairId, hairTexId);
+            player.Avatar.HairID = ev.HairID;
+            player.Avatar.HairTexID = ev.HairTexID;
+            player.ModifyHair(ev.HairID, ev.HairTexID);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The self player buys the clothes for price, packed in the clothes bag (an item of ItemDatabase.ClothBags)
+        /// under the name, for themself or for forPlayer: the cash goes down and onto the year's bill, the outfit goes
+        /// into the bag and the history, recorded as an event and saved. With too little cash a dialog says so and
+        /// nothing is bought (false).
+        /// </summary>
+        public static bool BuyCloth(LifePlayer.ClothData clothData, Item bag, string name, int price, LifePlayer forPlayer = null)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var life = Life.CurrentLife;
+            if (self.Money.Value < price)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[Constant.LocStr.ClothStore]"))
+                    .AddText(string.Format(CoreMain.Loc.GS("[SnackStore.CantPay]"), name))
+                    .Show();
+                return false;
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventBuyCloth>(self.ID);
+            ev.FillData(name, clothData.ModelIndex, clothData.Version, price, forPlayer?.ID ?? 0);
+            self.Money.Value -= ev.Price;
+            life.RecordBill(EnumBillEntry.Shopping, -ev.Price);
+            life.HoldItems.Add(new ClothBagData
+            {
+                GUID = bag.GUID,
+                ItemType = EnumItemType.Clothing,
+                Name = ev.Name,
+                HoldCount = 1,
+                backpackItemType = ItemData.GetBackpackItemType(EnumItemType.Clothing),
+                Des = forPlayer == null ? string.Empty : forPlayer.GetAppellationAndName(),
+                Cloth = clothData.Clone(),
+            });
+            life.HistoryRecordAdd(forPlayer == null
+                ? string.Format(CoreMain.Loc.GS("[LifeEventHelper.BuyCloth]"), price.MoneyFormat(), ev.Name)
+                : string.Format(CoreMain.Loc.GS("[LifeEventHelper.BuyClothFor]"), forPlayer.GetAppellationAndName(), price.MoneyFormat(), ev.Name));
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            return true;
         }
     }
 }

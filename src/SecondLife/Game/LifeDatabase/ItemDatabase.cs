@@ -30,6 +30,9 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<DigitalItem> DigitalProducts = new List<DigitalItem>();
 
+        /// <summary>The bags the clothes shop packs an outfit in.</summary>
+        public DatabaseCollection<Item> ClothBags = new DatabaseCollection<Item>();
+
         /// <summary>The icon of the pharmacy's scales.</summary>
         public AssetReferenceSprite Weight;
 

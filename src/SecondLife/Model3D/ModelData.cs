@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using SecondLife.API;
+using SecondLife.Data;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFacial;
+using SecondLife.Helper;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace SecondLife.Model3D
+{
+    /// <summary>
+    /// 角色模型数据
+    /// The 3D model of a person in the model scene (nothing is drawn): its root, the looks and clothes it shows (its hair
+    /// a node Hair/{style}_{colour} under the root, its clothes the node Cloth), where it stands on the main screen, and
+    /// the cameras that film it into the panels, one of each kind, made when first asked for and let go by RecycleCamera.
+    /// </summary>
+    public class ModelData
+    {
+        private const string HairNode = "Hair";
+
+        private readonly Dictionary<EnumPlayerModelCamera, Camera> m_Cameras = new Dictionary<EnumPlayerModelCamera, Camera>();
+
+        public ModelData(string modelKey, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            ModelKey = modelKey;
+            Root = new GameObject("Model_" + modelKey).transform;
+            ResetPosition();
+            Dress(avatar, cloth);
+        }
+
+        public string ModelKey { get; }
+
+        public Transform Root { get; }
+
+        /// <summary>The looks the model shows.</summary>
+        public LifeAvatar Avatar { get; private set; }
+
+        /// <summary>The clothes the model wears (ClothData.EquipCloth puts changes on it).</summary>
+        public LifePlayer.ClothData ClothData { get; set; }
+
+        public EnumGender Gender => Avatar.Gender;
+
+        public EnumLifeStage LifeStage => Avatar.LifeStage;
+
+        /// <summary>Where the model stands in the model scene when not shown in a panel's scene.</summary>
+        public Vector3 LocalPosition { get; set; }
+
+        /// <summary>Shows these looks and clothes.</summary>
+        public void Dress(LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            Avatar = avatar;
+            ShowHair();
+            ClothData?.UnEquipCloth(Root);
+            ClothData = cloth;
+            ClothData.EquipCloth(Root);
+        }
+
+        /// <summary>Shows the hairstyle (its place among the stage's hairstyles) in the colour.</summary>
+        public void ChangeHair(int hairId, int hairTexId)
+        {
+            Avatar.HairID = hairId;
+            Avatar.HairTexID = hairTexId;
+            ShowHair();
+        }
+
+        /// <summary>The camera of this kind filming the model, made on first use with its own render texture.</summary>
+        public Camera GetCamera(EnumPlayerModelCamera cameraType)
+        {
+            if (!m_Cameras.TryGetValue(cameraType, out var cam))
+            {
+                var go = new GameObject("Camera_" + cameraType);
+                go.transform.SetParent(Root, false);
+                cam = go.AddComponent<Camera>();
+                cam.targetTexture = new RenderTexture(512, 512, 16) { name = ModelKey + "_" + cameraType };
+                m_Cameras[cameraType] = cam;
+            }
+            return cam;
+        }
+
+        /// <summary>Shows in raw what the model's camera of this kind films.</summary>
+        public void SetCameraRT(EnumPlayerModelCamera cameraType, RawImage raw)
+        {
+            raw.texture = GetCamera(cameraType).targetTexture;
+        }
+
+        /// <summary>Lets the camera of this kind go; None lets all of them go.</summary>
+        public void RecycleCamera(EnumPlayerModelCamera cameraType = EnumPlayerModelCamera.None)
+        {
+            foreach (var key in new List<EnumPlayerModelCamera>(m_Cameras.Keys))
+            {
+                if (cameraType == EnumPlayerModelCamera.None || key == cameraType)
+                {
+                    m_Cameras[key].targetTexture.Release();
+                    Object.Destroy(m_Cameras[key].gameObject);
+                    m_Cameras.Remove(key);
+                }
+            }
+        }
+
+        /// <summary>Puts the model into a panel's scene.</summary>
+        public void SetParent(Transform parent)
+        {
+            Root.SetParent(parent, false);
+        }
+
+        /// <summary>Places the model: each value given is set, the others are left as they are.</summary>
+        public void SetModelTrans(Vector3? position, Vector3? scale, Vector3? rotation)
+        {
+            if (position.HasValue)
+            {
+                Root.localPosition = position.Value;
+            }
+            if (scale.HasValue)
+            {
+                Root.localScale = scale.Value;
+            }
+            if (rotation.HasValue)
+            {
+                Root.localEulerAngles = rotation.Value;
+            }
+        }
+
+        /// <summary>Puts the model back in the model scene where it stands, upright and at its own size.</summary>
+        public void ResetPosition()
+        {
+            Root.SetParent(CustomHelper.MonoBridge.Root3D, false);
+            Root.localPosition = LocalPosition;
+            Root.localEulerAngles = Vector3.zero;
+            Root.localScale = Vector3.one;
+        }
+
+        private void ShowHair()
+        {
+            var hair = Root.Find(HairNode);
+            if (hair == null)
+            {
+                hair = new GameObject(HairNode).transform;
+                hair.SetParent(Root, false);
+            }
+            hair.ClearChilds();
+            new GameObject($"{Avatar.HairID}_{Avatar.HairTexID}").transform.SetParent(hair, false);
+        }
+    }
+}
