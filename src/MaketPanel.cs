@@ -19,7 +19,7 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Data;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
-using Event = SecondLife.Game.LifeEvent.Event;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFixUIForm {
     [UIPrefabName("GeneralActivityUIForm")]
@@ -93,7 +93,7 @@ namespace HotFixUIForm {
             // In work clothes the button stays visible but BarberShopCB shows a refusal dialog
             // instead of opening the shop.
             LoadGenericButton(iconAtlas.GetSprite("Img_market_barberShop"), "BarberShop", BarberShopCB,
-                forceHide: !SecondLife.Data.LifePlayer.SelfPlayer.CurrentCloth.IsCareerCloth);
+                isHidePanel: !SecondLife.Data.LifePlayer.SelfPlayer.CurrentCloth.IsCareerCloth);
         }
 
         private void BarberShopCB() {

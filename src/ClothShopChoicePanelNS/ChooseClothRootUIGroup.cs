@@ -5,7 +5,6 @@ using CatLib;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;
-using SecondLife.Common.Game.UIForms.Scripts;
 using SecondLife.Data;
 using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
@@ -20,9 +19,7 @@ using UnityEngine.UI;
 using UnityExtension;
 using WingjoyEventSource.Runtime.API;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.FSM;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.Util;
 using WingjoyEventSource.Runtime.Abstract;
 
 

@@ -18,7 +18,6 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource;
-using WingjoyMarkets.Core.Runtime;
 using TMPro;
 using WingjoyEventSource.Runtime;
 using WingjoyEventSource.Runtime.API;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.CoreMain;
 using TMPro;
 using SecondLife.API;
 using SecondLife.Data;

@@ -146,6 +146,12 @@ namespace SecondLife.Data
         /// <summary>他 or 她, as the player's gender.</summary>
         public string GenderProxy => Gender.GetThirdStr();
 
+        /// <summary>True while the activity is switched on (CityDatabase.DisabledActivities does not list it).</summary>
+        public bool IsActivityEnabled(EnumActivitiesType activity)
+        {
+            return !DatabaseSet.GetDatabase<CityDatabase>().DisabledActivities.Contains(activity);
+        }
+
         /// <summary>他 or 她, how the story speaks of the player.</summary>
         public string GetThirdName()
         {

@@ -74,6 +74,12 @@ namespace SecondLife.Helper
 
         #region Money
 
+        /// <summary>The text without its rich-text colour tags.</summary>
+        public static string RemoveTextColor(this string text)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text, "</?color[^>]*>", string.Empty);
+        }
+
         /// <summary>
         /// 金钱格式
         /// Money as the panels show it: below 10 000 the number itself (at most two decimals), from 10 000 in 万 and

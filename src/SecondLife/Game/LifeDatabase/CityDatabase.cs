@@ -33,6 +33,9 @@ namespace SecondLife.Game.LifeDatabase
         [JsonProperty("Metropolis")]
         private List<LifeCityDefinition> m_Metropolis = new List<LifeCityDefinition>();
 
+        /// <summary>The activities switched off for now in every city, whatever the cities offer.</summary>
+        public List<EnumActivitiesType> DisabledActivities = new List<EnumActivitiesType>();
+
         /// <summary>The kinds of plot of the regions, and the names a town's plots go by.</summary>
         public List<FarmlandTemplate> FarmLands = new List<FarmlandTemplate>();
 

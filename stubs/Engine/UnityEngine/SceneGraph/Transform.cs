@@ -167,7 +167,7 @@ namespace UnityEngine
         }
 
         /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
-        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "Choosed", "ChooseMark" };
+        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign" };
 
         internal Transform CreatePlaceholderChild(string childName)
         {

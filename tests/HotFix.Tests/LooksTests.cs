@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCloth;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeModel;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// People's looks: a haircut at the barber's, played from its panel, and the clothes (the shop's outfits of the
+    /// year, buying an outfit) with the save under them.
+    /// </summary>
+    public class LooksTests
+    {
+        private const string Barber = "BarberShopPanel/Root/BarberShopRoot/";
+
+        private const string HairItem = Barber + "DownBg/ScrollHairItem/Viewport/Content/HairItem(Clone)";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        private void StartTeenWithCash(long cash)
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            for (int i = 0; i < 14; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Self.MoneyModifyEvent(cash - Self.Money.Value);
+        }
+
+        private void Continue()
+        {
+            var self = Self;
+            m_Player = GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            Assert.NotSame(self, Self);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private static string Item(int index) => index == 0 ? HairItem : HairItem + "#" + (index + 1);
+
+        /// <summary>Picks a new hairstyle in its first colour and pays: 3000 is taken and the hair is kept, also after a reload.</summary>
+        [Fact]
+        public void AHaircutIsPaidForAndKept()
+        {
+            StartTeenWithCash(5000);
+            int style = (Self.Avatar.HairID + 1) % 3;
+            CoreHotFix.UI.Open<BarberShopPanel>(OpenMode.TopSwitch);
+            Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item(style), "wait 2");
+            Assert.Contains(m_Player.Screen(), l => l.Contains("更换发型需花费3000元"));
+            Run("click " + Barber + "DownBg/BtnOk", "click " + Item(0), "wait 2", "click " + Barber + "DownBg/BtnOk");
+            Assert.Contains(m_Player.Screen(), l => l.Contains("费用总计：3000元"));
+            Run("click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
+
+            Assert.Contains(m_Player.Screen(), l => l.Contains("你花费了3000元理发"));
+            Assert.Equal((2000L, style, 0), (Self.Money.Value, Self.Avatar.HairID, Self.Avatar.HairTexID));
+            App.Make<IRepository>().Flush();
+            Continue();
+            Assert.Equal((2000L, style, 0), (Self.Money.Value, Self.Avatar.HairID, Self.Avatar.HairTexID));
+        }
+
+        /// <summary>Short of cash the haircut is refused: nothing is paid and the look tried on is undone.</summary>
+        [Fact]
+        public void AHaircutWithoutTheCashIsRefused()
+        {
+            StartTeenWithCash(100);
+            var before = (Self.Avatar.HairID, Self.Avatar.HairTexID);
+            CoreHotFix.UI.Open<BarberShopPanel>(OpenMode.TopSwitch);
+            Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item((before.HairID + 1) % 3), "wait 2",
+                "click " + Barber + "DownBg/BtnOk", "click " + Barber + "DownBg/BtnOk", "click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
+
+            Assert.Contains(m_Player.Screen(), l => l.Contains("你的钱不足以支付理发费用"));
+            Assert.Equal(100, Self.Money.Value);
+            Assert.Equal(before, (Self.Avatar.HairID, Self.Avatar.HairTexID));
+            var model = ModelFactory.GetPlayerModel(Self);
+            Assert.Equal(before, (model.Avatar.HairID, model.Avatar.HairTexID));
+        }
+
+        /// <summary>
+        /// The shop's outfits are drawn once a year (the everyday ones always among them); an outfit is bought only with
+        /// the cash for it, goes into the bag as it was dressed, and is still there after a reload.
+        /// </summary>
+        [Fact]
+        public void OutfitsOfTheYearAndBuyingOne()
+        {
+            StartTeenWithCash(1000);
+            var datas = Life.CurrentLife.ClothShopDatas;
+            Assert.Same(datas, Life.CurrentLife.ClothShopDatas);
+            var young = datas[Self.Gender][Self.LifeStage];
+            Assert.Contains(young, o => o.TimeType == EnumClothTimeType.None);
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.NotSame(datas, Life.CurrentLife.ClothShopDatas);
+
+            var cloth = DatabaseSet.GetDatabase<ClothDatabase>().GetClothDataForClothShopByModelAndVersion(Self.LifeStage, Self.Gender, 1, 1);
+            cloth.JacketIndexs[0] = 3;
+            var bag = DatabaseSet.GetDatabase<ItemDatabase>().ClothBags.Values[1];
+            Assert.False(LifeEventHelper.BuyCloth(cloth, bag, "风衣", 2000));
+            Assert.Empty(Life.CurrentLife.HoldItems);
+            Assert.True(LifeEventHelper.BuyCloth(cloth, bag, "风衣", 600));
+            cloth.JacketIndexs[0] = 0;
+
+            App.Make<IRepository>().Flush();
+            Continue();
+            var held = Assert.IsType<ClothBagData>(Assert.Single(Life.CurrentLife.HoldItems));
+            Assert.Equal((400L, "风衣", bag.GUID, 1, 3), (Self.Money.Value, held.Name, held.GUID, held.Cloth.ModelIndex, held.Cloth.JacketIndexs[0]));
+        }
+    }
+}
