@@ -12,6 +12,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
@@ -477,6 +478,30 @@ namespace SecondLife.Helper
         }
 
         #endregion
+
+        /// <summary>Where the player lives, as the region and the city (东部沿海上海).</summary>
+        public static string GetSpecificLocationDesc(LifePlayer player)
+        {
+            return player.CurrentArea.FullAreaName;
+        }
+
+        /// <summary>The name of the schedule board's place (公司, 练习室 …).</summary>
+        public static string GetSchedulePlaceDesc(this EnumSchedulePlace place)
+        {
+            return CoreMain.Loc.GS("[EnumSchedulePlace." + place + "]");
+        }
+
+        /// <summary>The label of the schedule board's place, its name.</summary>
+        public static string GetLabelTextName(this EnumSchedulePlace place)
+        {
+            return place.GetSchedulePlaceDesc();
+        }
+
+        /// <summary>The name of the kind of work order (交流通告 …).</summary>
+        public static string GetJobOrderDesc(EnumJobOrder jobOrder)
+        {
+            return CoreMain.Loc.GS("[EnumJobOrder." + jobOrder + "]");
+        }
 
         #region Behaviours
 

@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using HotFixUIForm;
+using Newtonsoft.Json;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeDatabase;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The working life: the year's honours shown by ShowHonorPanel, and the rules of the job (salary, work things,
+    /// promotion, resigning, the save).
+    /// </summary>
+    public class CareerTests
+    {
+        private const string Accountant = "career_accountant";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Me => LifePlayer.SelfPlayer;
+
+        private static Career Career => DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(Accountant);
+
+        /// <summary>A new life of 22, hired as the accountant's first job at 70,000 a year.</summary>
+        private void Hire()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Me.Age.Value = 22;
+            LifePlayer.PlayerGetJobEvent(Me, Accountant, 0, "信达会计师事务所", 70000);
+        }
+
+        private static void NextYear()
+        {
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+        }
+
+        [Fact]
+        public void AWorkThingDoneWellBringsTheYearsHonourThatShowHonorPanelShows()
+        {
+            Hire();
+            Career.Things[0].HandleResult(1);
+            NextYear();
+            var honors = Me.GetCareerRewardsThisYear();
+            Assert.Equal(new[] { "优秀员工" }, honors.ConvertAll(h => h.Name));
+
+            CoreHotFix.UI.Open<ShowHonorPanel>(OpenMode.Cover, honors);
+            m_Player.Wait(1);
+            var screen = string.Join("\n", m_Player.Screen());
+            Assert.Contains("ShowHonorPanel/Root/AllRewardContent [Text] " + string.Format(CoreMain.Loc.GS("[ShowYearRewardUIGroupLogic.totalHonorThisYearFormat]"), "一"), screen);
+            Assert.Contains("RewardIcon/RewardLabel [Text] 优秀员工", screen);
+            Assert.Equal("ok", m_Player.Execute("click ShowHonorPanel/Root/YearRewardConfirm"));
+            m_Player.Wait(1);
+            Assert.False(CoreHotFix.UI.Has<ShowHonorPanel>());
+
+            NextYear();
+            Assert.Empty(Me.GetCareerRewardsThisYear());
+        }
+
+        [Fact]
+        public void TheYearPaysTheSalaryAndPromotionWaitsForTheYearsAndTheComprehensionOfTheJob()
+        {
+            Hire();
+            Me.IQ.Value = 50;
+            Me.EQ.Value = 30;
+            Assert.False(Job.IsJobRequirementReached(Me, Career.Jobs[1], Career));
+            Assert.False(Me.Resignation());
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoWorkTime, LifePlayer.AskForPromotion(Me, true));
+
+            Career.Things[0].HandleResult(0);
+            Assert.Equal(0, Me.GetComprehensionValue(Accountant));
+            long cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash + 70000, Me.Money.Value);
+            Assert.Equal(1, Me.CareerPathData.CurrentJobWorkTime());
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoEnoughExp, LifePlayer.AskForPromotion(Me, true));
+
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Assert.Equal(LifePlayer.EnumPromotionResult.Success, LifePlayer.AskForPromotion(Me, true));
+            Assert.Equal("会计", Me.CareerPathData.CurrentJobData.Name);
+            Assert.True(Me.CareerPathData.CurrentJobData.Salary >= 100000);
+            Assert.Equal(0, Me.CareerPathData.CurrentJobWorkTime());
+
+            string saved = JsonConvert.SerializeObject(Me);
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            Assert.Equal(saved, JsonConvert.SerializeObject(Me));
+
+            Assert.True(Me.Resignation());
+            Assert.Null(Me.CareerPathData.CurrentJobData);
+            cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash, Me.Money.Value);
+        }
+
+        [Fact]
+        public void TheTopJobCantBePromotedAndTheNextJobAsksItsIQ()
+        {
+            Hire();
+            Me.IQ.Value = 30;
+            Me.EQ.Value = 100;
+            NextYear();
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Career.Things[1].HandleResult(1);
+            Assert.Equal(LifePlayer.EnumPromotionResult.NoThisJob, LifePlayer.AskForPromotion(Me, false));
+
+            LifePlayer.PlayerGetJobEvent(Me, Accountant, 2, "信达会计师事务所", 250000);
+            Assert.Equal(LifePlayer.EnumPromotionResult.TopLevel, LifePlayer.AskForPromotion(Me, false));
+        }
+
+        [Fact]
+        public void AProjectJobPlaysCardsOnItsProjectAndAFinishedOrExpiredProjectGivesWayToANewOne()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            LifePlayer.PlayerGetJobEvent(Me, "career_researcher", 0, "中科新材研究所", 100000);
+            var project = Me.CareerPathData.CurrentJobData.CareerProject;
+            Assert.Equal(3, project.CurCards.Count);
+            Assert.NotNull(Me.CareerPathData.BusinessCard.PhoneNumber);
+
+            var card = new CareerCard { Title = "请教专家", ResourceCost = -8, Value1Result = 30, Value2Result = 30 };
+            int resources = project.ResourceNum;
+            LifePlayer.UseCareerCard(Me, Me.CareerPathData.CurrentJobData, card, 1);
+            Assert.Equal(resources - 8, project.ResourceNum);
+            Assert.Equal(30, project.CurProjectValue1);
+            Assert.Equal(project.GetTotalProgress(), project.CardChoosed[0].Progress);
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("CareerChooseOneCard"));
+
+            var play = LifePlayer.GetCareerPlay("career_researcher");
+            var template = play.Projects.Find(t => t.Name == project.Name);
+            LifePlayer.FinishProject(Me, template, 1);
+            LifePlayer.ClearFinshedCareerProject();
+            Assert.Equal(template.CoreValueReward, Me.CareerCoreValue);
+            NextYear();
+            var next = Me.CareerPathData.CurrentJobData.CareerProject;
+            Assert.NotSame(project, next);
+            Assert.Empty(next.CardChoosed);
+
+            for (int year = next.YearLimit; year > 0; year--)
+            {
+                Assert.Same(next, Me.CareerPathData.CurrentJobData.CareerProject);
+                NextYear();
+            }
+            Assert.NotSame(next, Me.CareerPathData.CurrentJobData.CareerProject);
+        }
+
+        [Fact]
+        public void ACompanyBenefitChangesTheAttributesItNamesAndBigCompaniesOfferMore()
+        {
+            Hire();
+            var database = DatabaseSet.GetDatabase<CompanyBenefitsDatabase>();
+            Assert.DoesNotContain(database.GetCompanyBenefits(10, false), b => b.BigCompanyOnly);
+            Assert.Equal(database.Tables.Count, database.GetCompanyBenefits(10, true).Count);
+
+            var benefit = database.Tables.Find(b => b.GUID == "benefit_dinner");
+            Me.Mood.Value = 50;
+            LifePlayer.UseCompanyBenefit(Me, benefit);
+            Assert.InRange(Me.Mood.Value, 53, 56);
+            Assert.Equal("心情+" + (Me.Mood.Value - 50), Me.GetChooseBenefitResultDesc());
+        }
+
+        [Fact]
+        public void PrisonPointsAndTermStayAboveNothingAndTheYearsLaboursAndClassesComeFromThePrisonTable()
+        {
+            Hire();
+            var prison = Me.InPrisonData;
+            prison.CurPrisonterm = 3;
+            Me.EventPrisonScore(30);
+            Me.EventPrisonScore(-50);
+            Assert.Equal(0, prison.Score);
+            Me.EventPrisonTime(-5);
+            Assert.Equal(0, prison.CurPrisonterm);
+
+            var database = DatabaseSet.GetDatabase<PrisonDatabase>();
+            var works = database.GetYearWorkData();
+            Assert.Equal(3, works.Select(w => w.Guid).Distinct().Count());
+            foreach (var work in works)
+            {
+                var reform = database.Reforms.Find(r => r.Guid == work.Guid);
+                Assert.InRange(work.Rect, reform.SuccessRate.x, reform.SuccessRate.y);
+            }
+            var classes = database.GetYearMulMediaData().ResArranges;
+            Assert.All(classes, c => Assert.Contains(c.Name, database.Multimedias.Find(m => m.GUID == c.Guid).Lessons));
+            Me.Favorability.Value = 80;
+            Assert.Contains(database.GetCallDesc(Me), database.CallWarmDescriptions);
+        }
+    }
+}
