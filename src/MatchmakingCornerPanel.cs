@@ -6,7 +6,6 @@ namespace HotFixUIForm
     using SecondLife.Data.AchievementTask;
     using SecondLife.Definition;
     using SecondLife.Definition.ConstantVariable;
-    using SecondLife.Game.LifeDataForm;
     using SecondLife.Game.LifeDatabase;
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeEvent;
@@ -15,6 +14,7 @@ namespace HotFixUIForm
     using SecondLife.Model3D;
     using UnityEngine;
     using UnityEngine.UI;
+    using UI = SecondLife.UI;
     using WingjoyEventSource.Runtime.API;
     using Wingjoy.Framework.Runtime;
     using Wingjoy.Framework.Runtime.UI;

@@ -15,7 +15,6 @@ using UnityEngine.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyUtility.Runtime;
-using Wingjoy.Framework.Runtime.CoreMain;
 using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;

@@ -110,6 +110,42 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
+        /// <summary>The ID of the player who inherits the money when the self player dies; 0 for none chosen.</summary>
+        [JsonProperty]
+        public int TestamentID { get; set; }
+
+        /// <summary>True when the heir was found by the default rule (spouse, eldest child, father, mother), not chosen.</summary>
+        [JsonProperty]
+        public bool IsTestamentDefaultRule { get; private set; }
+
+        /// <summary>
+        /// Those who can be named heir of the player's money: first null (the default rule), then the player's living
+        /// relatives and partner, the nearest first.
+        /// </summary>
+        public static List<LifePlayer> GetTestamentList(LifePlayer player)
+        {
+            var relatives = new List<LifePlayer> { player.Lover };
+            relatives.AddRange(player.Children.OrderByDescending(p => p.Age.Value));
+            relatives.Add(player.Father);
+            relatives.Add(player.Mother);
+            var list = new List<LifePlayer> { null };
+            list.AddRange(relatives.Where(p => p != null && !p.IsDead).Distinct());
+            return list;
+        }
+
+        /// <summary>Names the heir (0 for none), found by the default rule or chosen; saved as an event.</summary>
+        public static void ChangeTestamentPlayer(Life life, bool isDefaultRule, int testamentId)
+        {
+            life.IsTestamentDefaultRule = isDefaultRule;
+            life.TestamentID = testamentId;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventTestament>(life.ID);
+            ev.IsDefaultRule = isDefaultRule;
+            ev.TestamentID = testamentId;
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
         public LifeBank PlayerBank { get; private set; } = new LifeBank();

@@ -109,7 +109,7 @@ namespace SecondLife.Data
 
         /// <summary>The ID of the partner (lover or spouse); 0 for none.</summary>
         [JsonProperty]
-        public int LoverID { get; private set; }
+        public int LoverID { get; internal set; }
 
         /// <summary>True once the player has dreamt the strange dream (once a life).</summary>
         [JsonProperty]
@@ -353,6 +353,112 @@ namespace SecondLife.Data
             MotherID = ev.MotherID;
             LoverID = ev.LoverID;
             CurrentArea = HukouArea = BirthArea = new AreaData(ev.Region, ev.CityName);
+            EmotionalState = ev.LoverID != 0 ? EnumEmotionalState.Lover : ev.Age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single;
+        }
+
+        /// <summary>Where the player stands in love.</summary>
+        [JsonProperty]
+        public EnumEmotionalState EmotionalState { get; internal set; }
+
+        /// <summary>True while the player carries a baby.</summary>
+        [JsonProperty]
+        public bool IsPregnant { get; internal set; }
+
+        /// <summary>The stranger's data this player joined the life from; null for the family the life began with.</summary>
+        [JsonProperty]
+        public StrangerData StrangerInitData { get; private set; }
+
+        /// <summary>
+        /// Sets up a person who joins the life from a stranger's data: name, gender, age, looks and health drawn from
+        /// its ranges, the other attributes rolled, living in a city of the region and level (the self player's city
+        /// when it is one), with these parents and partner. isNpcInit rolls the cash too.
+        /// </summary>
+        public void InitPlayer(EnumAppellation appellation, EnumGender gender, EnumRegion region, EnumCityLevel cityLevel, int fatherId,
+            int motherId, bool isSelf, StrangerData stranger, int loverId, bool isNpcInit, bool fromStranger)
+        {
+            var random = App.Make<IFixedRandom>();
+            StrangerInitData = stranger;
+            FirstName = stranger.FirstName;
+            LastName = stranger.LastName;
+            Gender = gender;
+            Appellation = isSelf ? EnumAppellation.Self : appellation;
+            Age.Value = random.Range(stranger.AgeRange.x, stranger.AgeRange.y, true);
+            Looks.Value = random.Range(stranger.Looks.x, stranger.Looks.y, true);
+            Health.Value = random.Range(stranger.Health.x, stranger.Health.y, true);
+            Mood.Value = random.Range(60, 100, true);
+            IQ.Value = random.Range(20, 100, true);
+            EQ.Value = random.Range(20, 100, true);
+            Virtue.Value = random.Range(40, 80, true);
+            Money.Value = isNpcInit ? random.Range(10, 200, true) * 1000L : 0;
+            EmotionalState = stranger.EmotionalState;
+            FatherID = fatherId;
+            MotherID = motherId;
+            LoverID = loverId;
+            var self = SelfPlayer?.CurrentCityDefinition;
+            var city = self != null && self.Region == region && self.Level == cityLevel
+                ? self
+                : DatabaseSet.GetDatabase<CityDatabase>().FindCity(region, cityLevel);
+            CurrentArea = HukouArea = BirthArea = new AreaData(city.Region, city.Name);
+        }
+
+        /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>
+        public void ChangeAppellationLogic(EnumAppellation appellation, int value, bool isShowDialog, bool isHistory)
+        {
+            Appellation = appellation;
+            Favorability.Value = value;
+            if (isHistory)
+            {
+                Life.CurrentLife.HistoryRecordAdd(GetNameAndAppellation());
+            }
+            if (isShowDialog)
+            {
+                DialogFactory.Dialog().SetTitle(FullName).AddText(GetNameAndAppellation()).AddOption(Constant.LocStr.OK).Show();
+            }
+        }
+
+        /// <summary>
+        /// The child starts dating (married: marries) the person partnerId, or breaks up with the partner, as an event
+        /// for the caller to save.
+        /// </summary>
+        public static IEvent CreateChildMarriageEvent(LifePlayer child, bool isMarried, bool isDating, bool isBreakUp, int partnerId)
+        {
+            var partner = Find(partnerId);
+            var ev = WingjoyEventsFactory.CreateEvent<EventChildMarriage>(child.ID);
+            ev.PartnerID = partnerId;
+            ev.IsMarried = isMarried;
+            ev.IsDating = isDating;
+            ev.IsBreakUp = isBreakUp;
+            var state = isBreakUp ? EnumEmotionalState.Single : isMarried ? EnumEmotionalState.Lover : EnumEmotionalState.Dating;
+            child.LoverID = isBreakUp ? 0 : partnerId;
+            child.EmotionalState = state;
+            if (partner != null)
+            {
+                partner.LoverID = isBreakUp ? 0 : child.ID;
+                partner.EmotionalState = state;
+            }
+            return ev;
+        }
+
+        /// <summary>True when the player owns a home for a baby to grow up in.</summary>
+        public bool CheckSelfHaveRoomForBaby()
+        {
+            return RealEstates.Count > 0;
+        }
+
+        /// <summary>The key of the place the player lives in (region and city).</summary>
+        public string GetCurPlace()
+        {
+            return CurrentArea.Region + "_" + CurrentArea.CityName;
+        }
+
+        /// <summary>
+        /// How well off the player is, 0 to 3: the cash (with the bank savings for the self player) under 10000,
+        /// under 100000, under 1000000, or more.
+        /// </summary>
+        public int GetEconomicAbility()
+        {
+            long wealth = Money.Value + (IsPlayerSelf ? Life.CurrentLife.PlayerBank.Money : 0);
+            return wealth < 10000 ? 0 : wealth < 100000 ? 1 : wealth < 1000000 ? 2 : 3;
         }
 
         /// <summary>The attribute of this name (Health, Mood, IQ, EQ, Looks, Virtue, Favorability …); null for none.</summary>

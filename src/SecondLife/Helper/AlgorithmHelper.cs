@@ -1,5 +1,8 @@
+using System;
+using CatLib;
 using SecondLife.API;
 using SecondLife.Data;
+using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Helper
 {
@@ -19,6 +22,31 @@ namespace SecondLife.Helper
             int age = player.Age.Value;
             float usual = age >= 18 ? adult : 3.3f + (adult - 3.3f) * age / 18f;
             return usual * (0.85f + 0.3f * player.Health.Value / 100f);
+        }
+
+        /// <summary>
+        /// The chance in percent that a stranger wants to get to know the player: 40, and the more so the better the
+        /// player looks beside the stranger and the higher the player's EQ; each earlier try this year takes 5 off
+        /// (5 to 95).
+        /// </summary>
+        public static float GetMakeFriendRate(LifePlayer player, StrangerData stranger, int tryTimes)
+        {
+            float rate = 40 + (player.Looks.Value - stranger.Looks.x) / 2f + (player.EQ.Value - 50) / 5f - tryTimes * 5;
+            return Math.Clamp(rate, 5f, 95f);
+        }
+
+        /// <summary>
+        /// How much a stranger of the gender met at this activity likes the player's kind, in percent: drawn from 20
+        /// to 80, 10 more where people come to find a partner (the matchmaking corner, the park).
+        /// </summary>
+        public static int CalLikePercent(EnumGender gender, EnumActivitiesType activity)
+        {
+            int like = App.Make<IFixedRandom>().Range(20, 80, true);
+            if (activity == EnumActivitiesType.CornerMatchmaking || activity == EnumActivitiesType.MatchmackingCorner || activity == EnumActivitiesType.Park)
+            {
+                like += 10;
+            }
+            return like;
         }
     }
 }

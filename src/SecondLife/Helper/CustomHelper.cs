@@ -9,6 +9,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
+using SecondLife.Data.LifeCity;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -511,11 +512,11 @@ namespace SecondLife.Helper
         }
 
         /// <summary>count flags in a random order, trueCount of them true (all when trueCount is more), drawn from the world's fixed random.</summary>
-        public static List<bool> GetRandomBox(int count, int trueCount)
+        public static bool[] GetRandomBox(int count, int trueCount)
         {
-            var box = Enumerable.Range(0, count).Select(i => i < trueCount).ToList();
+            var box = Enumerable.Range(0, count).Select(i => i < trueCount).ToArray();
             var random = App.Make<IFixedRandom>();
-            for (int i = box.Count - 1; i > 0; i--)
+            for (int i = box.Length - 1; i > 0; i--)
             {
                 int j = random.Range(0, i + 1);
                 (box[i], box[j]) = (box[j], box[i]);
@@ -779,6 +780,159 @@ namespace SecondLife.Helper
         {
             Dispatcher.RemoveListener(eventName);
         }
+
+        #region Strangers
+
+        /// <summary>The youngest age a man (22) or a woman (20) may marry at.</summary>
+        public static int GetLimitMarrigeAge(EnumGender gender)
+        {
+            return gender == EnumGender.Male ? 22 : 20;
+        }
+
+        /// <summary>True when one of the gender is too young at this age to marry.</summary>
+        public static bool NotSatisfyMarrigeAge(EnumGender gender, int age)
+        {
+            return age < GetLimitMarrigeAge(gender);
+        }
+
+        /// <summary>The words for a family's wealth, 0 (poor) to 3 (rich).</summary>
+        public static string GetFamilyConditionDesc(int familyCondition)
+        {
+            return CoreMain.Loc.GS("[FamilyCondition." + familyCondition + "]");
+        }
+
+        /// <summary>The words for a love state.</summary>
+        public static string GetEmotionStateStr(this EnumEmotionalState state)
+        {
+            return CoreMain.Loc.GS("[EnumEmotionalState." + state + "]");
+        }
+
+        /// <summary>The region and the city level of the place the self player lives in (the same whether or not self).</summary>
+        public static (EnumRegion, EnumCityLevel) GetRegionAndCityLv(bool self)
+        {
+            var player = LifePlayer.SelfPlayer;
+            return (player.CurrentRegion, player.CurrentCityLevel);
+        }
+
+        /// <summary>
+        /// A stranger of this age and gender, who likes the self player's kind likePercent percent, with looks about
+        /// looks and the personality given (one drawn when empty). carryPet brings a pet of a species along, withJob
+        /// gives a job and its salary from the stranger table, useTemplate dresses them in the outfit modelIndex of
+        /// version; checkSameLastName keeps their family name apart from relatedPlayer's, lastName gives it.
+        /// checkNPCExists keeps their name apart from the people of the life and the strangers met this year, and
+        /// insertToDatabase counts them among those strangers.
+        /// </summary>
+        public static SpecificStrangerData GetSpecificStrangerData(int age, EnumGender gender, int likePercent, string personality, int looks,
+            bool carryPet = false, bool withJob = false, bool useTemplate = false, int version = 0, int modelIndex = 0,
+            bool checkSameLastName = false, LifePlayer relatedPlayer = null, string lastName = null, bool insertToDatabase = true,
+            bool checkNPCExists = true)
+        {
+            var random = App.Make<IFixedRandom>();
+            var names = DatabaseSet.GetDatabase<NameDatabase>();
+            var met = Life.CurrentLife.GetTriggerBehaviorUserData(StrangerNamesKey) as List<string> ?? new List<string>();
+            string first, last;
+            int tries = 0;
+            do
+            {
+                first = gender == EnumGender.Male ? names.GetRandomMaleName() : names.GetRandomFemaleName();
+                last = string.IsNullOrEmpty(lastName) ? names.GetRandomLastName() : lastName;
+                while (checkSameLastName && relatedPlayer != null && last == relatedPlayer.LastName && string.IsNullOrEmpty(lastName))
+                {
+                    last = names.GetRandomLastName();
+                }
+            }
+            while (checkNPCExists && ++tries < 20 && (met.Contains(last + first) || FindPlayer(p => p.FullName == last + first) != null));
+
+            var lifeStage = age < 3 ? EnumLifeStage.Baby : age < 12 ? EnumLifeStage.Child : age < 36 ? EnumLifeStage.Young : age < 60 ? EnumLifeStage.Middle : EnumLifeStage.Old;
+            var data = new StrangerData
+            {
+                FirstName = first,
+                LastName = last,
+                Gender = gender,
+                AgeRange = new Vector2Int(age, age),
+                Looks = new Vector2Int(Math.Clamp(looks, 0, 100), Math.Clamp(looks, 0, 100)),
+                Health = new Vector2Int(random.Range(50, 80), 100),
+                PersonalityName = personality,
+                EmotionalState = age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single,
+                Avatar = AvatarData.Roll(gender, lifeStage, random),
+                ClothData = useTemplate ? new PlayerClothData { Version = version, ModelIndex = modelIndex } : new PlayerClothData { Version = random.Range(0, 3), ModelIndex = random.Range(0, 6) },
+            };
+            data.InitPersonalityStuff();
+            if (withJob)
+            {
+                var job = DatabaseSet.GetDatabase<StrangerDatabase>().Jobs.GetRandomElement(random);
+                data.JobName = job.Name;
+                data.Salary = random.Range(job.Salary.x, job.Salary.y, true);
+            }
+            var stranger = new SpecificStrangerData
+            {
+                GUID = Guid.NewGuid().ToString("N"),
+                Age = age,
+                LikePercent = likePercent,
+                FamilyCondition = random.Range(0, 4),
+                data = data,
+            };
+            if (carryPet)
+            {
+                var species = DatabaseSet.GetDatabase<PetDatabase>().Tables.GetRandomElement(random);
+                stranger.CarryPet = new LifePlayer.PetData
+                {
+                    Name = species.SpeciesNameLibrary.GetRandomElement(random),
+                    SpeciesId = species.GUID,
+                    BreedId = species.PetBreeds.GetRandomElement(random).GUID,
+                };
+                stranger.CarryPet.Age.Value = random.Range(1, 10, true);
+            }
+            if (insertToDatabase)
+            {
+                met.Add(stranger.GetFullName());
+                Life.CurrentLife.TriggerBehavior(StrangerNamesKey, met, false);
+            }
+            return stranger;
+        }
+
+        /// <summary>
+        /// A stranger for a blind date with the player, of the gender: of this age (when 0, the player's age give or
+        /// take 3, at least the age one may marry at), with a job, looks from 25 to 90 and a family.
+        /// </summary>
+        public static SpecificStrangerData GetBlindDataNpcData(LifePlayer player, EnumGender gender, int age = 0)
+        {
+            var random = App.Make<IFixedRandom>();
+            if (age == 0)
+            {
+                age = Math.Max(player.Age.Value + random.Range(-3, 3, true), GetLimitMarrigeAge(gender));
+            }
+            int likePercent = AlgorithmHelper.CalLikePercent(gender, EnumActivitiesType.CornerMatchmaking);
+            return GetSpecificStrangerData(age, gender, likePercent, string.Empty, random.Range(25, 90), false, true, false, 0, 0, true, player);
+        }
+
+        /// <summary>Loads the stranger's model and films it with the camera of this kind into raw; the model goes into recycleModels.</summary>
+        public static async UniTask AsyncLoadStranger(SpecificStrangerData stranger, RawImage raw, Dictionary<SpecificStrangerData, ModelData> recycleModels,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.Tile)
+        {
+            var model = await ModelFactory.GetStrangerUIModel(stranger);
+            SetCameraRT(model, camera, raw);
+            recycleModels[stranger] = model;
+        }
+
+        /// <summary>Loads the model of the child of the orphanage and films it into raw; the model goes into recycleModels.</summary>
+        public static async UniTask AsyncLoadAdoptChild(AdoptChildData child, RawImage raw, Dictionary<AdoptChildData, ModelData> recycleModels)
+        {
+            var model = await ModelFactory.GetAdoptUIModel(child);
+            SetCameraRT(model, EnumPlayerModelCamera.CommonModel, raw);
+            recycleModels[child] = model;
+        }
+
+        /// <summary>Shows what the model's camera of this kind films in raw.</summary>
+        public static void SetCameraRT(ModelData model, EnumPlayerModelCamera camera, RawImage raw)
+        {
+            raw.texture = model.GetCamera(camera).targetTexture;
+        }
+
+        /// <summary>The behaviour that keeps the names of the strangers met this year.</summary>
+        private const string StrangerNamesKey = "StrangerNamesThisYear";
+
+        #endregion
 
         private static void ShowPetModel(PetModelData model, EnumPetModelCamera camera, RawImage raw, List<PetModelData> recyclePets,
             bool expand, Action<PetModelData> act)

@@ -5,6 +5,7 @@ using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
+using SecondLife.Data.LifeCity;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
@@ -111,6 +112,18 @@ namespace SecondLife.Game.LifeDatabase
         {
             var cities = AllCities().ToList();
             return cities[App.Make<IFixedRandom>().Range(0, cities.Count)];
+        }
+
+        /// <summary>A city of the region and level drawn at random; of the level anywhere when the region has none, else any city.</summary>
+        public LifeCityDefinition FindCity(EnumRegion region, EnumCityLevel level)
+        {
+            var random = App.Make<IFixedRandom>();
+            var cities = AllCities().Where(c => c.Region == region && c.Level == level).ToList();
+            if (cities.Count == 0)
+            {
+                cities = AllCities().Where(c => c.Level == level).ToList();
+            }
+            return cities.Count > 0 ? cities[random.Range(0, cities.Count)] : GetRandomCity();
         }
 
         private IEnumerable<LifeCityDefinition> AllCities()

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using CatLib;
 using Newtonsoft.Json;
+using SecondLife.API;
+using SecondLife.Helper;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -33,6 +35,12 @@ namespace SecondLife.Game.LifeDatabase
         public string GetRandomFemaleName()
         {
             return Draw(m_FemaleNames);
+        }
+
+        /// <summary>count different given names of children of the gender.</summary>
+        public List<string> GetRandomChildNames(EnumGender gender, int count)
+        {
+            return (gender == EnumGender.Male ? m_MaleNames : m_FemaleNames).GetRandomSpecificNumElement(count);
         }
 
         private static string Draw(List<string> names)

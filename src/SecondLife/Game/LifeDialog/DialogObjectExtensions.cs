@@ -1,15 +1,19 @@
 using System;
+using Cysharp.Threading.Tasks;
 using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeModel;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
+using Wingjoy.Framework.Runtime;
 
 namespace SecondLife.Game.LifeDialog
 {
@@ -251,6 +255,75 @@ namespace SecondLife.Game.LifeDialog
         {
             dialog.Enqueue(priorityType, callback, sfxAudio);
             return dialog;
+        }
+
+        /// <summary>Adds the head of the stranger (RawImageN, filmed by the camera of this kind) right after the title and the images already there.</summary>
+        public static DialogObject AddStrangerHeadRawImageAfterTitle(this DialogObject dialog, SpecificStrangerData stranger,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.StrangerHeadPortraitCamera)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetStrangerUIModel(stranger), camera, raw).Forget();
+            return dialog;
+        }
+
+        /// <summary>Adds the head of the orphanage child (RawImageN) right after the title and the images already there.</summary>
+        public static DialogObject AddAdoptChildHeadAfterTitle(this DialogObject dialog, AdoptChildData child)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetAdoptUIModel(child), EnumPlayerModelCamera.UI_Head, raw).Forget();
+            return dialog;
+        }
+
+        /// <summary>Adds the orphanage child's card: age, looks and fondness, a text each.</summary>
+        public static DialogObject AddAdoptChidItem(this DialogObject dialog, AdoptChildData child)
+        {
+            return dialog.AddText(string.Format(CoreMain.Loc.GS("[AdoptPanel.AgeFormat]"), child.Age))
+                .AddText(string.Format(CoreMain.Loc.GS("[AdoptPanel.LooksFormat]"), child.Looks))
+                .AddText(string.Format(CoreMain.Loc.GS("[AdoptPanel.LikeFormat]"), child.LikePercent));
+        }
+
+        /// <summary>
+        /// Adds the choice of the family name (GenderToggleN: the toggles Father, on at first, and Mother, one of them
+        /// on); onFather or onMother runs when that one is switched on.
+        /// </summary>
+        public static DialogObject AddGenderToggle(this DialogObject dialog, Action onFather, Action onMother)
+        {
+            var node = dialog.AddNode("GenderToggle");
+            var group = node.AddComponent<ToggleGroup>();
+            Toggle MakeToggle(string name, string label, Action onOn)
+            {
+                var go = new GameObject(name, typeof(RectTransform));
+                go.transform.SetParent(node.transform, false);
+                var toggle = go.AddComponent<Toggle>();
+                var text = new GameObject("Label", typeof(RectTransform));
+                text.transform.SetParent(go.transform, false);
+                text.AddComponent<TextMeshProUGUI>().text = label;
+                toggle.group = group;
+                toggle.onValueChanged.AddListener(on =>
+                {
+                    if (on)
+                    {
+                        onOn?.Invoke();
+                    }
+                });
+                return toggle;
+            }
+            MakeToggle("Father", CoreMain.Loc.GS("[AdoptPanel.FatherLastName]"), onFather).SetIsOnWithoutNotify(true);
+            MakeToggle("Mother", CoreMain.Loc.GS("[AdoptPanel.MotherLastName]"), onMother);
+            return dialog;
+        }
+
+        private static async UniTaskVoid Film(UniTask<Model3D.ModelData> loading, EnumPlayerModelCamera camera, RawImage raw)
+        {
+            CustomHelper.SetCameraRT(await loading, camera, raw);
+        }
+
+        private static RawImage AddRawImageAfterTitle(DialogObject dialog)
+        {
+            var node = dialog.AddNode("RawImage");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            return node.AddComponent<RawImage>();
         }
 
         private static TextMeshProUGUI AddTextNode(DialogObject dialog, string text)

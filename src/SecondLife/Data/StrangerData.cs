@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using CatLib;
+using SecondLife.API;
+using SecondLife.Game.LifeDatabase;
+using UnityEngine;
+
+namespace SecondLife.Data
+{
+    /// <summary>
+    /// 陌生人数据
+    /// What a person not yet of the life is made from when they join it (a new friend, an adopted child, a match):
+    /// name, gender, the ranges their age, looks and health are drawn from, personality, job and salary, love state
+    /// and look.
+    /// </summary>
+    public class StrangerData
+    {
+        public string FirstName;
+
+        public string LastName;
+
+        public EnumGender Gender;
+
+        public Vector2Int AgeRange;
+
+        public Vector2Int Looks;
+
+        public Vector2Int Health = new Vector2Int(60, 100);
+
+        public string PersonalityName;
+
+        public string JobName;
+
+        public long Salary;
+
+        public EnumEmotionalState EmotionalState;
+
+        public AvatarData Avatar;
+
+        public PlayerClothData ClothData;
+
+        /// <summary>Gives the stranger a personality when none was given (not the special ones strangers do not get).</summary>
+        public void InitPersonalityStuff()
+        {
+            if (string.IsNullOrEmpty(PersonalityName))
+            {
+                PersonalityName = DatabaseSet.GetDatabase<PersonalityDatabase>().GetRandomPersonality(1, new List<int> { 17 })[0];
+            }
+        }
+    }
+}
