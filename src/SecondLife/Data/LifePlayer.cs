@@ -356,9 +356,15 @@ namespace SecondLife.Data
             EmotionalState = ev.LoverID != 0 ? EnumEmotionalState.Lover : ev.Age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single;
         }
 
-        /// <summary>Where the player stands in love.</summary>
+        /// <summary>Where the player stands in love; a child is single from 18.</summary>
+        public EnumEmotionalState EmotionalState
+        {
+            get => m_EmotionalState == EnumEmotionalState.Child && Age.Value >= 18 ? EnumEmotionalState.Single : m_EmotionalState;
+            internal set => m_EmotionalState = value;
+        }
+
         [JsonProperty]
-        public EnumEmotionalState EmotionalState { get; internal set; }
+        private EnumEmotionalState m_EmotionalState;
 
         /// <summary>True while the player carries a baby.</summary>
         [JsonProperty]

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.API;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// Strangers and family, played from their panels: the matchmaking corner, the orphanage and the testament; and
+    /// the rules under them.
+    /// </summary>
+    public class RelationsTests
+    {
+        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        private void StartAged(int age, long cash)
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            for (int i = 0; i < age; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Self.MoneyModifyEvent(cash);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+
+        private static int People => CustomHelper.FindPlayers(p => true).Count;
+
+        /// <summary>Hello to a stranger of the corner: befriended at once or refused; a refused one is befriended behind the ad.</summary>
+        [Fact]
+        public void TheMatchmakingCornerMakesAFriendOfAStranger()
+        {
+            StartAged(25, 0);
+            CoreHotFix.UI.Open<MatchmakingCornerPanel>(OpenMode.TopSwitch, true);
+            int strangers = m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)"));
+            Assert.InRange(strangers, 3, 4);
+            Run("click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+            if (Shows("拒绝了你"))
+            {
+                Run("click Dialog/Close", "click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+            }
+            Assert.Equal(4, People);
+            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Parents);
+            Assert.InRange(friend.Favorability.Value, 40, 70);
+            Assert.NotEqual(Self.Gender, friend.Gender);
+            Assert.Equal(strangers - 1, m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)")));
+
+            Run("click " + Content + "SubmissionDataButton(Clone)");
+            if (Shows("接受"))
+            {
+                Run("click Dialog/Options/Option0");
+                Assert.Equal(5, People);
+            }
+            else
+            {
+                Run("click Dialog/Close");
+            }
+            Run("click " + Content + "SubmissionDataButton(Clone)");
+            Assert.True(Shows("今年已经提交过资料"));
+        }
+
+        /// <summary>An adoption refused for age; a grown player with a home adopts a child (behind the ad when the child says no) and names it.</summary>
+        [Fact]
+        public void TheOrphanageGivesAChildToAGrownPlayerWithAHome()
+        {
+            StartAged(12, 0);
+            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            Assert.True(Shows("太年轻"));
+            Run("click Dialog/Close");
+            CoreHotFix.UI.CloseAll();
+
+            StartAged(30, 100000);
+            Self.RealEstates.Add(new RealEstate { GUID = "home" });
+            Self.Virtue.Value = 60;
+            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            if (!Shows("我们回家吧"))
+            {
+                Run("click Dialog/Close", "click " + Content + "AdoptChildButton(Clone)");
+                Assert.True(Shows("看广告"));
+                Run("click Dialog/Options/Option1");
+            }
+            Run("type Dialog/Input0 " + Self.LastName + "小宝", "click Dialog/Options/Option0");
+            var child = Assert.Single(Self.Children);
+            Assert.Equal(Self.LastName + "小宝", child.FullName);
+            Assert.Contains(child.Appellation, new[] { EnumAppellation.BabyBoy, EnumAppellation.BabyGirl });
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("AdoptChildThisYear"));
+        }
+
+        /// <summary>The default rule names the father heir; a chosen heir is kept as chosen.</summary>
+        [Fact]
+        public void TheTestamentNamesAnHeir()
+        {
+            StartAged(20, 0);
+            CoreHotFix.UI.Open<TestamentPanel>(OpenMode.TopSwitch);
+            Assert.True(Shows("还未决定受益人"));
+            Run("click TestamentPanel/Root/TestamentBg/TestamentBtnArea", "click Dialog/Options/Option0");
+            Assert.Equal(Self.Father.ID, Life.CurrentLife.TestamentID);
+            Assert.True(Life.CurrentLife.IsTestamentDefaultRule);
+
+            Life.ChangeTestamentPlayer(Life.CurrentLife, false, Self.Mother.ID);
+            Assert.Equal(new[] { null, Self.Father, Self.Mother }, Life.GetTestamentList(Self));
+            Assert.False(Life.CurrentLife.IsTestamentDefaultRule);
+        }
+    }
+}
