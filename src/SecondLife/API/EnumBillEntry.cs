@@ -16,6 +16,10 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+
+        /// <summary>The year's salary.</summary>
+        Salary,
+
         GameCard,
     }
 }

@@ -10,17 +10,21 @@ using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
-using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeDream;
-using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeInPrison;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Game.LifeStarCareer;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Helper;
 using SecondLife.Systems;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
@@ -591,6 +595,12 @@ namespace SecondLife.Data
                 Company = company;
                 Salary = salary;
                 IsBigCompany = isBigCompany;
+            }
+
+            /// <summary>The logo of a big company; the job's icon at a career's own company.</summary>
+            public AssetReferenceSprite GetCompanySprite()
+            {
+                return IsBigCompany ? DatabaseSet.GetDatabase<CityCompanyDatabase>().FindCompany(Company)?.Icon : Job.Icon;
             }
         }
 
@@ -1182,6 +1192,744 @@ namespace SecondLife.Data
             ev.FillData(action, petId, money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The chance of a raise before comprehension and EQ count, in percent.</summary>
+        private const int RaiseBaseChance = 20;
+
+        /// <summary>The comprehension a year of work adds, before the IQ's share.</summary>
+        private const int YearComprehension = 5;
+
+        [JsonProperty]
+        public CareerPath CareerPathData { get; private set; } = new CareerPath();
+
+        /// <summary>The major of the player's university; empty for none.</summary>
+        [JsonProperty]
+        public string MajorName { get; internal set; }
+
+        /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
+        public int GetComprehensionValue(string careerId)
+        {
+            return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The honours the career gave at the turn of this year.</summary>
+        public List<LifeReward> GetCareerRewardsThisYear()
+        {
+            return CareerPathData.RewardsYear == Life.CurrentLife.GameTime ? new List<LifeReward>(CareerPathData.Rewards) : new List<LifeReward>();
+        }
+
+        /// <summary>A yearly salary in the range, both ends included.</summary>
+        public static long GetRandomJobSalary(Vector2Int salaryRange)
+        {
+            return App.Make<IFixedRandom>().Range(salaryRange.x, salaryRange.y, true);
+        }
+
+        /// <summary>
+        /// The jobs the talent market offers the player this time: up to bigCount at the big companies of the player's
+        /// city, the rest at a career's own companies, count in all, each of one company once.
+        /// </summary>
+        public List<FindJobInfo> FindAvailableJobs(int count = 6, int bigCount = 2)
+        {
+            var random = App.Make<IFixedRandom>();
+            var careers = DatabaseSet.GetDatabase<CareerDatabase>().Tables;
+            var bigCompanies = DatabaseSet.GetDatabase<CityCompanyDatabase>().Tables.FindAll(company => company.CityName == CurrentCityName);
+            var jobs = new List<FindJobInfo>();
+            for (int tries = 0; jobs.Count < count && tries < count * 10; tries++)
+            {
+                bool big = jobs.Count(job => job.IsBigCompany) < bigCount && bigCompanies.Count > 0;
+                var bigCompany = big ? bigCompanies.GetRandomElement(random) : null;
+                var career = big ? bigCompany.Careers.GetRandomElement(random) : careers.GetRandomElement(random);
+                string company = big ? bigCompany.Name : career.CompanyNames.GetRandomElement(random);
+                var job = career.Jobs.GetRandomElement(random);
+                if (jobs.All(other => other.Company != company))
+                {
+                    jobs.Add(new FindJobInfo(career, job, company, GetRandomJobSalary(job.SalaryRange), big));
+                }
+            }
+            return jobs;
+        }
+
+        /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
+        public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
+        {
+            var career = DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(careerGuid);
+            var job = career.Jobs[jobId];
+            var jobData = new JobData
+            {
+                CareerId = careerGuid,
+                JobId = jobId,
+                Name = job.Name,
+                CompanyName = company,
+                Salary = salary,
+                CareerType = career.CareerType,
+                JobPlace = new List<string> { player.CurrentCityName },
+            };
+            player.CareerPathData.JobData.Add(jobData);
+            player.CareerPathData.CurrentJobData = jobData;
+            player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            player.StartCareerProject(jobData);
+            player.SaveCareerEvent("Hire");
+        }
+
+        public void PlayerGetJobEvent(string careerGuid, int jobId, string company, long salary)
+        {
+            PlayerGetJobEvent(this, careerGuid, jobId, company, salary);
+        }
+
+        /// <summary>
+        /// The player asks for a raise: granted by a chance that grows with the comprehension of the job and the EQ,
+        /// the salary then rises by 5% to 15%. True when granted; with record, the history tells of it.
+        /// </summary>
+        public static bool AskRaiseMoney(LifePlayer player, bool record)
+        {
+            var jobData = player.CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return false;
+            }
+            var random = App.Make<IFixedRandom>();
+            double chance = RaiseBaseChance + Math.Min(1, player.CareerPathData.GetCurComprehensionPercent()) * 50 + player.EQ.Value / 5.0;
+            bool granted = random.Range(0, 100) < chance;
+            if (granted)
+            {
+                jobData.Salary += (long)Math.Round(jobData.Salary * random.Range(0.05, 0.15, true));
+                player.SaveCareerEvent("Raise");
+            }
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(granted ? "[Career.RaiseHistory]" : "[Career.RaiseFailHistory]"), jobData.CompanyName, jobData.Salary.MoneyFormat()));
+            }
+            return granted;
+        }
+
+        /// <summary>
+        /// The player asks for the next job of the career: refused at the top, before the years the job asks, without
+        /// full comprehension of the job, or without the IQ and EQ the next job asks; else promoted, at the next
+        /// job's salary when it is more, and a project-based job starts a new project (NewProject). With record, the
+        /// history tells of a promotion.
+        /// </summary>
+        public static EnumPromotionResult AskForPromotion(LifePlayer player, bool record)
+        {
+            var path = player.CareerPathData;
+            var jobData = path.CurrentJobData;
+            if (jobData == null)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            var career = path.GetCareer();
+            var job = path.GetJob();
+            if (job.Id + 1 >= career.Jobs.Count)
+            {
+                return EnumPromotionResult.TopLevel;
+            }
+            if (jobData.WorkYears < job.NeedWorkYears)
+            {
+                return EnumPromotionResult.NoWorkTime;
+            }
+            if (path.GetComprehension(jobData.CareerId) < job.Comprehension)
+            {
+                return EnumPromotionResult.NoEnoughExp;
+            }
+            var next = career.Jobs[job.Id + 1];
+            if (player.IQ.Value < next.NeedIQ || player.EQ.Value < next.NeedEQ)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            jobData.JobId = next.Id;
+            jobData.Name = next.Name;
+            jobData.WorkYears = 0;
+            jobData.Salary = Math.Max(jobData.Salary, GetRandomJobSalary(next.SalaryRange));
+            bool newProject = jobData.CareerProject != null;
+            if (newProject)
+            {
+                player.StartCareerProject(jobData);
+            }
+            player.SaveCareerEvent("Promotion");
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.PromotionHistory]"), jobData.CompanyName, next.Name));
+            }
+            return newProject ? EnumPromotionResult.NewProject : EnumPromotionResult.Success;
+        }
+
+        /// <summary>The player leaves the job; refused in the year the player was hired. True when the player left.</summary>
+        public bool Resignation()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null || jobData.HiredYear == Life.CurrentLife.GameTime)
+            {
+                return false;
+            }
+            CareerPathData.CurrentJobData = null;
+            SaveCareerEvent("Resign");
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.ResignHistory]"), jobData.CompanyName, jobData.Name));
+            return true;
+        }
+
+        /// <summary>
+        /// A work thing of the current career ended: the comprehension changes by value and a thing done well counts
+        /// for the year's honours. Returns its event, not saved yet.
+        /// </summary>
+        internal EventCareer CareerThingDone(int value, bool doneWell)
+        {
+            CareerPathData.AddComprehension(CareerPathData.CurrentJobData.CareerId, value);
+            CareerPathData.DoneWellThisYear |= doneWell;
+            return CreateCareerEvent("Thing");
+        }
+
+        /// <summary>
+        /// The turn of the year for a working player: the salary is paid into the cash, the year counts in the job,
+        /// the comprehension grows with the IQ, and the career's honours go to a player who did the year's work thing
+        /// well.
+        /// </summary>
+        internal void CareerNextYear(int gameTime)
+        {
+            var path = CareerPathData;
+            var jobData = path.CurrentJobData;
+            path.Rewards.Clear();
+            path.RewardsYear = gameTime;
+            if (jobData == null)
+            {
+                return;
+            }
+            Money.Value += jobData.Salary;
+            if (IsPlayerSelf)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.Salary, jobData.Salary);
+            }
+            jobData.WorkYears++;
+            CareerProjectNextYear(jobData);
+            path.AddComprehension(jobData.CareerId, YearComprehension + IQ.Value / 20);
+            if (path.DoneWellThisYear)
+            {
+                int comprehension = path.GetComprehension(jobData.CareerId);
+                path.Rewards.AddRange(path.GetCareer().Honors.Where(honor => comprehension >= honor.MinComprehension)
+                    .Select(honor => new LifeReward { Name = honor.Name, BackGround = honor.BackGround }));
+            }
+            path.DoneWellThisYear = false;
+            SaveCareerEvent("Year");
+        }
+
+        private void SaveCareerEvent(string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+            if (action != "Year")
+            {
+                string.Format(Constant.UIMsg.PlayerCurrentJobChangeFormat, ID).LifeEventDispatcherRaiseEvent();
+            }
+        }
+
+        private EventCareer CreateCareerEvent(string action)
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            var ev = WingjoyEventsFactory.CreateEvent<EventCareer>(ID);
+            ev.FillData(action, jobData?.CareerId, jobData?.JobId ?? -1, jobData?.Salary ?? 0,
+                jobData == null ? 0 : CareerPathData.GetComprehension(jobData.CareerId));
+            return ev;
+        }
+
+        /// <summary>The answer to a request for promotion; the hidden-profession screen names some of them otherwise.</summary>
+        public enum EnumPromotionResult
+        {
+            Success,
+            NoThisJob,
+            NoEnoughExp,
+            NoWorkTime,
+            TopLevel,
+            NewProject,
+            Illegal = NoThisJob,
+            LackOfExp = NoEnoughExp,
+            LackOfCareerYear = NoWorkTime,
+        }
+
+        /// <summary>
+        /// 职业生涯
+        /// The jobs a player has held, the current one (null while not employed), the comprehension and core value of
+        /// each career worked in, the business card, the honours given at the turn of the year, and what the last
+        /// project and company benefit came to.
+        /// </summary>
+        public class CareerPath
+        {
+            public List<JobData> JobData = new List<JobData>();
+
+            public JobData CurrentJobData;
+
+            public Dictionary<string, int> Comprehensions = new Dictionary<string, int>();
+
+            /// <summary>The core value (学术声望 …) of each project-based career worked in.</summary>
+            public Dictionary<string, int> CoreValues = new Dictionary<string, int>();
+
+            public BusinessCard BusinessCard;
+
+            /// <summary>What finishing the last project came to.</summary>
+            public string ProjectResultDesc;
+
+            /// <summary>The company benefit about to be taken, and what the last one taken came to.</summary>
+            public string BenefitGuid;
+
+            public string BenefitResultDesc;
+
+            /// <summary>Whether a work thing of this year went well.</summary>
+            public bool DoneWellThisYear;
+
+            public List<LifeReward> Rewards = new List<LifeReward>();
+
+            /// <summary>The year (Life.GameTime) the rewards were given.</summary>
+            public int RewardsYear = -1;
+
+            public Career GetCareer()
+            {
+                return CurrentJobData == null ? null : DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(CurrentJobData.CareerId);
+            }
+
+            public Job GetJob()
+            {
+                return GetCareer()?.Jobs[CurrentJobData.JobId];
+            }
+
+            /// <summary>The full years in the current job.</summary>
+            public int CurrentJobWorkTime()
+            {
+                return CurrentJobData?.WorkYears ?? 0;
+            }
+
+            /// <summary>The comprehension of the current career as a share of what the current job asks.</summary>
+            public double GetCurComprehensionPercent()
+            {
+                var job = GetJob();
+                return job == null || job.Comprehension <= 0 ? 1 : (double)GetComprehension(CurrentJobData.CareerId) / job.Comprehension;
+            }
+
+            public int GetComprehension(string careerId)
+            {
+                return careerId != null && Comprehensions.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddComprehension(string careerId, int value)
+            {
+                Comprehensions[careerId] = Math.Max(0, GetComprehension(careerId) + value);
+            }
+
+            public int GetCoreValue(string careerId)
+            {
+                return CoreValues.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddCoreValue(string careerId, int value)
+            {
+                CoreValues[careerId] = GetCoreValue(careerId) + value;
+            }
+        }
+
+        /// <summary>
+        /// 工作
+        /// A job held: the career and job, its name, the company, the yearly salary, the career's kind, the cities it
+        /// is done in, the full years worked in it and the year (Life.GameTime) of hiring.
+        /// </summary>
+        public class JobData
+        {
+            public string CareerId;
+
+            public int JobId;
+
+            public string Name;
+
+            public string CompanyName;
+
+            public long Salary;
+
+            public EnumCareerType CareerType;
+
+            public List<string> JobPlace = new List<string>();
+
+            public int WorkYears;
+
+            public int HiredYear = Life.CurrentLife?.GameTime ?? 0;
+
+            /// <summary>The play and project template of a project-based job, and its project (null for other jobs).</summary>
+            public string CareerPlayId;
+
+            public string CareerProjectId;
+
+            public CareerProject CareerProject;
+
+            public int FinishedProjects;
+        }
+
+        /// <summary>The player's prison term and points; its records hold the sentences served.</summary>
+        [JsonProperty]
+        public InPrisonData InPrisonData { get; private set; } = new InPrisonData();
+
+        /// <summary>True while the player serves a term.</summary>
+        public bool IsPrisoner()
+        {
+            return InPrisonData.CurPrisonterm > 0;
+        }
+
+        /// <summary>The prison points change by score (a cost is negative, never below 0), saved.</summary>
+        public void EventPrisonScore(int score)
+        {
+            InPrisonData.Score = Math.Max(0, InPrisonData.Score + score);
+            SavePrisonEvent(score, 0);
+        }
+
+        /// <summary>The years left of the term change by years (a commutation is negative, never below 0), saved.</summary>
+        public void EventPrisonTime(int years)
+        {
+            InPrisonData.CurPrisonterm = Math.Max(0, InPrisonData.CurPrisonterm + years);
+            SavePrisonEvent(0, years);
+        }
+
+        private void SavePrisonEvent(int score, int years)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPrison>(ID);
+            ev.FillData(score, years, InPrisonData.Score, InPrisonData.CurPrisonterm);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The core value (学术声望 …) of the current career.</summary>
+        public int CareerCoreValue => CareerPathData.CurrentJobData == null ? 0 : CareerPathData.GetCoreValue(CareerPathData.CurrentJobData.CareerId);
+
+        /// <summary>How the career is played; null for a career without projects.</summary>
+        public static CareerPlayTemplate GetCareerPlay(string careerId)
+        {
+            return DatabaseSet.GetDatabase<CareerPlayDatabase>().FindPlayByCareer(careerId);
+        }
+
+        /// <summary>The card is played on the step of the job's project: its resources and values are added.</summary>
+        public static void UseCareerCard(LifePlayer player, JobData jobData, CareerCard careerCard, int stepIndex)
+        {
+            var project = jobData.CareerProject;
+            project.ResourceNum += careerCard.ResourceCost;
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+            var play = GetCareerPlay(jobData.CareerId);
+            player.WorkOnProject(careerCard.Title, careerCard.Value1Result, careerCard.Value2Result,
+                string.Format("{0}带领团队{1}，{2}+{3}，{4}+{5}。\n", project.ManagerName, careerCard.Title, play.ProjectValueName1,
+                    careerCard.Value1Result, play.ProjectValueName2, careerCard.Value2Result));
+        }
+
+        /// <summary>The player works the step alone: all the team's resources go, the values rise by value1 and value2.</summary>
+        public static void UseSelfWorkingCard(LifePlayer player, int value1, int value2, int stepIndex)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum = 0;
+            var play = GetCareerPlay(player.CareerPathData.CurrentJobData.CareerId);
+            player.WorkOnProject("亲自上阵", value1, value2,
+                string.Format("你亲自上阵，{0}+{1}，{2}+{3}。\n", play.ProjectValueName1, value1, play.ProjectValueName2, value2));
+        }
+
+        /// <summary>The team's resources change by value (a cost is negative), saved.</summary>
+        public static void ModifyCareerProjectResourceNum(LifePlayer player, int value)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum += value;
+            SaveCareerProject(player, "Resource");
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+        }
+
+        /// <summary>One more project finished in the job.</summary>
+        public static void CareerProjectFinish(JobData jobData)
+        {
+            jobData.FinishedProjects++;
+        }
+
+        /// <summary>The project of the template is finished: the career's core value grows by what it brings; the history tells of it.</summary>
+        public static void FinishProject(LifePlayer player, CareerProjectTemplate template, int stepIndex)
+        {
+            var path = player.CareerPathData;
+            var play = GetCareerPlay(path.CurrentJobData.CareerId);
+            path.AddCoreValue(path.CurrentJobData.CareerId, template.CoreValueReward);
+            path.ProjectResultDesc = string.Format("项目「{0}」顺利完成，{1}+{2}", template.Name, play.CoreValueName, template.CoreValueReward);
+            Life.CurrentLife.HistoryRecordAdd(path.ProjectResultDesc);
+            CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfCoreValue);
+        }
+
+        /// <summary>The self player is done with the finished project: a new one comes with the next year.</summary>
+        public static void ClearFinshedCareerProject()
+        {
+            var player = SelfPlayer;
+            player.CareerPathData.CurrentJobData.CareerProject.Finished = true;
+            SaveCareerProject(player, "Finish");
+        }
+
+        /// <summary>The comprehension of the current career grows by exp, saved.</summary>
+        public static void CareerExp(LifePlayer player, int exp)
+        {
+            var path = player.CareerPathData;
+            path.AddComprehension(path.CurrentJobData.CareerId, exp);
+            SaveCareerProject(player, "Exp");
+            string.Format(Constant.UIMsg.RefreshComprehensionFormat, player.ID, path.CurrentJobData.CareerId)
+                .LifeEventDispatcherRaiseEvent(path.GetComprehension(path.CurrentJobData.CareerId));
+        }
+
+        /// <summary>What finishing the last project came to.</summary>
+        public string GetCareerProjectFinishiResultDesc()
+        {
+            return CareerPathData.ProjectResultDesc;
+        }
+
+        /// <summary>The benefit about to be taken, so that its result can be told.</summary>
+        public void PreRecordBenefitResult(string benefitGuid)
+        {
+            CareerPathData.BenefitGuid = benefitGuid;
+        }
+
+        /// <summary>The player takes the company's benefit: its results change the player's attributes, saved.</summary>
+        public static void UseCompanyBenefit(LifePlayer player, CompanyBenefit benefit)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var changes = new List<string>();
+            foreach (var result in benefit.Results)
+            {
+                var ev = LifeEventHelper.ModifyIntProperty(player, result.Property, result.Min, result.Max, -1, -1);
+                events.Add(ev);
+                changes.Add(string.Format("{0}{1:+#;-#;0}", CoreMain.Loc.GS("[LifePlayer." + result.Property + "]"), ev.Value));
+            }
+            App.Make<IEventStore>().Save(events);
+            player.CareerPathData.BenefitResultDesc = string.Join("\n", changes);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你享受了公司福利「{0}」。", benefit.Title));
+        }
+
+        /// <summary>What the last benefit taken came to, a line an attribute.</summary>
+        public string GetChooseBenefitResultDesc()
+        {
+            return CareerPathData.BenefitResultDesc;
+        }
+
+        /// <summary>A new project for the job, of its career's play (none for a career without projects).</summary>
+        internal void StartCareerProject(JobData jobData)
+        {
+            var play = GetCareerPlay(jobData.CareerId);
+            if (play == null)
+            {
+                return;
+            }
+            var template = play.Projects.GetRandomElement(App.Make<IFixedRandom>());
+            jobData.CareerPlayId = play.GUID;
+            jobData.CareerProjectId = template.GUID;
+            jobData.CareerProject = CareerProject.Create(play, template);
+        }
+
+        /// <summary>
+        /// The turn of the year for the project: a year less to go; a finished or expired project gives way to a new
+        /// one, and the screen is told whether it expired.
+        /// </summary>
+        private void CareerProjectNextYear(JobData jobData)
+        {
+            var project = jobData.CareerProject;
+            if (project == null)
+            {
+                return;
+            }
+            project.YearLimit--;
+            if (project.Finished || project.YearLimit <= 0)
+            {
+                bool expired = !project.Finished;
+                StartCareerProject(jobData);
+                string.Format("Player{0}RefreshCareerProject", ID).LifeEventDispatcherRaiseEvent(expired);
+            }
+        }
+
+        private void WorkOnProject(string cardTitle, int value1, int value2, string procedure)
+        {
+            var project = CareerPathData.CurrentJobData.CareerProject;
+            int pre1 = project.CurProjectValue1;
+            int pre2 = project.CurProjectValue2;
+            project.CurProjectValue1 += value1;
+            project.CurProjectValue2 += value2;
+            project.ProcedureDesc.Add(procedure);
+            project.CardChoosed.Add(new CareerProject.CardChooseProgress { CardTitle = cardTitle, Progress = project.GetTotalProgress() });
+            Life.CurrentLife.TriggerBehavior("CareerChooseOneCard");
+            SaveCareerProject(this, "Card");
+            string.Format("Player{0}RefreshCareerProjectValue1", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre1, project.CurProjectValue1));
+            string.Format("Player{0}RefreshCareerProjectValue2", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre2, project.CurProjectValue2));
+            string.Format("Player{0}ProcedureDescRefresh", ID).LifeEventDispatcherRaiseEvent(new List<string> { procedure });
+            string.Format("Player{0}CareerCardChoose", ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        internal static void SaveCareerProject(LifePlayer player, string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(player.CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The variety-show ability (综艺), trained in the star career.</summary>
+        [JsonProperty]
+        public IntField VarietyAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        [JsonProperty]
+        public StarCoreValue StarCore { get; private set; } = new StarCoreValue();
+
+        /// <summary>True for a star on their own or under contract.</summary>
+        public bool IsStar()
+        {
+            return StarCore.StarState == EnumStarState.Freelancer || StarCore.StarState == EnumStarState.Employee;
+        }
+
+        /// <summary>
+        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a new
+        /// artist's from 50 heat or a trained ability over 40, an artist's from 200 heat, a first-line artist's from
+        /// 800 heat.
+        /// </summary>
+        public List<EnumContractLv> SupplyContract()
+        {
+            var levels = new List<EnumContractLv>();
+            int heat = StarCore.Heat.Value;
+            if (Age.Value < 30)
+            {
+                levels.Add(EnumContractLv.Trainee);
+            }
+            if (heat >= 50 || StarCore.GetBestAbility(this) > 40)
+            {
+                levels.Add(EnumContractLv.First);
+            }
+            if (heat >= 200)
+            {
+                levels.Add(EnumContractLv.Normal);
+            }
+            if (heat >= 800)
+            {
+                levels.Add(EnumContractLv.Key);
+            }
+            return levels;
+        }
+
+        /// <summary>The contract level's name (练习生合约 …).</summary>
+        public string GetContractLvDesc(EnumContractLv contractLv)
+        {
+            return CoreMain.Loc.GS("[EnumContractLv." + contractLv + "]");
+        }
+
+        /// <summary>The player signs the contract of the level with the company: a star under contract, with its salary and a first requirement.</summary>
+        public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
+        {
+            player.StarCore.StarState = EnumStarState.Employee;
+            player.StarCore.Contract = new StarContract
+            {
+                CompanyName = company.Name,
+                ContractLv = contractLv,
+                Salary = company.GetSalary(contractLv),
+                CompanyReq = DatabaseSet.GetDatabase<StarCareerDatabase>().DrawCompanyReq(),
+            };
+            player.StarCore.BusinessCard = BusinessCard.Create(player, company.Name);
+            player.StarCore.Save(player, "SignContract");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}签订了{1}。", company.Name, player.GetContractLvDesc(contractLv)));
+        }
+
+        /// <summary>
+        /// A star under contract asks the company for a raise: granted with a chance of 20% and 10% more a heat level,
+        /// by 5% to 20% of the salary (raisePercent 0 when refused).
+        /// </summary>
+        public static (bool satisfyRaise, int raisePercent) TryRaiseStarSalary(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            if (contract == null || !CustomHelper.SatisfyProbility(20 + 10 * (int)player.StarCore.StarHeatLv))
+            {
+                return (false, 0);
+            }
+            int percent = App.Make<IFixedRandom>().Range(5, 20, true);
+            contract.Salary += contract.Salary * percent / 100;
+            player.StarCore.Save(player, "TryRaiseStarSalary");
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+            return (true, percent);
+        }
+
+        /// <summary>The company's guidance raises an ability by 2 to 5; what came of it.</summary>
+        public static string CompanyGetGuide(LifePlayer player)
+        {
+            player.StarCore.RaiseAbility(player, 2, 5, out string name, out int value);
+            return string.Format("公司为你安排了{0}方面的指导，你的{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>Professional guidance raises an ability by 3 to 6 (strengthDes: which); what came of it.</summary>
+        public static string StarProGuide(LifePlayer player, out string strengthDes)
+        {
+            player.StarCore.RaiseAbility(player, 3, 6, out strengthDes, out int value);
+            return string.Format("专业指导让你的{0}提升了{1}点", strengthDes, value);
+        }
+
+        /// <summary>The company's night party: the mood rises and the star is seen, 5 to 15 heat; what came of it.</summary>
+        public static string GoCompanyNightParty(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), 2, 5);
+            int heat = App.Make<IFixedRandom>().Range(5, 15, true);
+            player.StarCore.AddHeat(player, heat, "GoCompanyNightParty");
+            return string.Format("你参加了公司的晚会，结识了不少圈内人，热度提升了{0}", heat);
+        }
+
+        /// <summary>The practice room raises an ability by 1 to 3 at a little health; what came of it.</summary>
+        public static string StarPractice(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Health), -2, 0);
+            player.StarCore.RaiseAbility(player, 1, 3, out string name, out int value);
+            return string.Format("你在练习室苦练{0}，{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>The company's requirement is met: the heat it brings is added and the requirement is done.</summary>
+        public static void StarFinishCompanyReq(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            var req = contract.CompanyReq;
+            contract.CompanyReq = null;
+            player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
+        public static void ChooseFaceEffect(LifePlayer player, EnumFaceEffect faceEffect)
+        {
+            var core = player.StarCore;
+            int cost = StarCoreValue.FaceEffectCost(faceEffect);
+            core.StarWeight.Value -= cost;
+            core.WeightFace = new StarWeightFace { FaceEffect = faceEffect, Cost = cost };
+            core.Save(player, "ChooseFaceEffect");
+        }
+
+        /// <summary>The star's piece moves to the cell of the schedule board; saved.</summary>
+        public static void StarPieceUpdate(LifePlayer player, int pieceIndex)
+        {
+            player.StarCore.PieceIndex = pieceIndex;
+            player.StarCore.Save(player, "StarPieceUpdate");
+        }
+
+        /// <summary>The company's requirement has been shown by itself.</summary>
+        public static void ShowComReq(LifePlayer player)
+        {
+            player.StarCore.Contract.CompanyReq.HadAutoShow = true;
+        }
+
+        /// <summary>The star leaves the company, paying the termination fund, and goes on alone; saved.</summary>
+        public static void StarTermination(LifePlayer player)
+        {
+            var core = player.StarCore;
+            long fund = core.CalTerminationFund();
+            string company = core.Contract.CompanyName;
+            core.Contract = null;
+            core.StarState = EnumStarState.Freelancer;
+            if (fund > 0)
+            {
+                player.MoneyModifyEvent(-fund);
+            }
+            core.Save(player, "StarTermination");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}解约，支付违约金{1}元，成为了自由艺人。", company, fund.MoneyFormat()));
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        /// <summary>The turn of the year for a star (StarCoreValue.NextYear), and a contract pays its salary.</summary>
+        internal void StarNextYear()
+        {
+            StarCore.NextYear(this);
+            if (StarCore.Contract != null)
+            {
+                Money.Value += StarCore.Contract.Salary;
+                StarCore.Save(this, "Salary");
+            }
         }
     }
 }

@@ -1,15 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using CatLib;
 using Newtonsoft.Json;
+using SecondLife.API;
+using SecondLife.Data;
+using SecondLife.Game.LifeCareer;
 using UnityEngine;
+using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
 {
     /// <summary>
     /// 数据库集合
-    /// The game's data tables and named assets. A table is read once from Data/{table's type name}.json and
-    /// kept; an asset is loaded by its name.
+    /// The game's data tables and named assets, and the lookups of the careers' tables. A table is read once from
+    /// Data/{table's type name}.json and kept; an asset is loaded by its name.
     /// </summary>
     public static class DatabaseSet
     {
@@ -31,6 +36,45 @@ namespace SecondLife.Game.LifeDatabase
         public static T GetAsset<T>(string name) where T : UnityEngine.Object
         {
             return Resources.Load<T>(name);
+        }
+
+        /// <summary>
+        /// The work things of the year for the job of the career: one, or two (different) with a chance of
+        /// importantRate percent; none when the career has no thing for the job.
+        /// </summary>
+        public static List<CareerThing> GetRandomAvailableCareerThings(string careerId, int jobId, int importantRate)
+        {
+            var random = App.Make<IFixedRandom>();
+            var available = GetDatabase<CareerDatabase>().FindCareer(careerId).Things.FindAll(thing => thing.MinJobId <= jobId);
+            int count = random.Range(0, 100) < importantRate ? 2 : 1;
+            var things = new List<CareerThing>();
+            while (things.Count < count && available.Count > 0)
+            {
+                var thing = available[random.Range(0, available.Count)];
+                available.Remove(thing);
+                things.Add(thing);
+            }
+            return things;
+        }
+
+        /// <summary>True when the self player works for the career at one of the big companies.</summary>
+        public static bool CheckIsBigCompany(string careerId)
+        {
+            var jobData = LifePlayer.SelfPlayer.CareerPathData.CurrentJobData;
+            return GetDatabase<CityCompanyDatabase>().Tables.Exists(company => company.Name == jobData?.CompanyName && company.CareerIds.Contains(careerId));
+        }
+
+        /// <summary>True for a career of the hidden-profession screen (Academic or Carrier), whose companies offer benefits.</summary>
+        public static bool CheckIsProHiden(string careerId)
+        {
+            var type = GetDatabase<CareerDatabase>().FindCareer(careerId)?.CareerType;
+            return type == EnumCareerType.Academic || type == EnumCareerType.Carrier;
+        }
+
+        /// <summary>The work thing of this Id in the career.</summary>
+        public static CareerThing GetSpecificCareerThing(this int thingId, string careerGuid)
+        {
+            return GetDatabase<CareerDatabase>().FindCareer(careerGuid).Things.Find(thing => thing.Id == thingId);
         }
     }
 }
