@@ -15,15 +15,12 @@ using Wingjoy.Framework.Runtime.HotFix;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.API;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Bridge.LifeEvent;
 using Random = System.Random;
 using SecondLife.Model3D;
 using SecondLife.Helper;
 using SecondLife.Game.LifeModel;
-using SecondLife.Game.LifeConditionJudge;
 using UnityEngine.U2D;
 using SecondLife.Game.LifeItem;
-using SecondLife.Game.LifeDataRecord;
 using SecondLife.Game.LifeHobbyKey;
 
 namespace HotFixUIForm

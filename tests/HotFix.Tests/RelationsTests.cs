@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CatLib;
@@ -9,6 +10,9 @@ using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Helper;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
@@ -50,6 +54,63 @@ namespace HotFix.Tests
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 
         private static int People => CustomHelper.FindPlayers(p => true).Count;
+
+        private static Transform Card(string path) => GameObject.Find("UIRoot").transform.Find("PropertyWindow/" + path);
+
+        private void OpenCard(LifePlayer player, Button opener)
+        {
+            CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(player, opener));
+            Run("wait 1");
+            if (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+        }
+
+        /// <summary>The mother's card: her name, the likings her favorability has found out first and the rest as "?", her gift wishes; a tap closes it.</summary>
+        [Fact]
+        public void APersonsCardShowsWhatTheFavorabilityFoundOut()
+        {
+            StartAged(10, 0);
+            var mother = Self.Mother;
+            mother.Favorability.Value = 80;
+            var opener = new GameObject("JobButton").AddComponent<Button>();
+            opener.enabled = false;
+            OpenCard(mother, opener);
+            Assert.Equal(mother.FullName, Card("PropertyRoot/NameBg/NameProperty").GetComponent<TextMeshProUGUI>().text);
+            var likings = Self.GetPreferencesList(mother);
+            var tags = Card("PropertyRoot/favorTagBg");
+            Assert.Equal(likings.Count, tags.childCount);
+            var shown = Enumerable.Range(0, tags.childCount).Select(i => tags.GetChild(i).Find("tp").GetComponent<TextMeshProUGUI>().text).ToList();
+            Assert.Equal(likings.Where((l, i) => mother.PreferencesIsUnlock[i]), shown.Take(3));
+            Assert.All(shown.Skip(3), t => Assert.Equal("?", t));
+            Assert.Contains("/", mother.AgestageHobbyKey);
+            Assert.InRange(Card("DownBg/ScrollView/Viewport/Content").childCount, 1, 2);
+
+            Run("click PropertyWindow");
+            Assert.True(opener.enabled);
+            Assert.False(Card("").gameObject.activeSelf);
+        }
+
+        /// <summary>Likings found out by band (25: one, 50: two, 75: three, 100: five), never more on a second look; none on one's own card.</summary>
+        [Fact]
+        public void TheFavorabilityBandsFindOutLikings()
+        {
+            StartAged(10, 0);
+            var father = Self.Father;
+            var opener = new GameObject("JobButton").AddComponent<Button>();
+            foreach (var (favor, found) in new[] { (10, 0), (30, 1), (30, 1), (60, 2), (100, 5) })
+            {
+                father.Favorability.Value = favor;
+                OpenCard(father, opener);
+                Run("click PropertyWindow");
+                Assert.Equal((favor, Math.Min(found, father.PreferencesIsUnlock.Count)), (favor, father.PreferencesIsUnlock.Count(u => u)));
+            }
+            OpenCard(Self, opener);
+            Assert.DoesNotContain(true, Self.PreferencesIsUnlock);
+            Assert.False(Card("DownBg").gameObject.activeSelf);
+            Assert.False(Card("PropertyRoot/favorTagBg").gameObject.activeSelf);
+        }
 
         /// <summary>Hello to a stranger of the corner: befriended at once or refused; a refused one is befriended behind the ad.</summary>
         [Fact]

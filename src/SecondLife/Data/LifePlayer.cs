@@ -19,6 +19,8 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeHobbyKey;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeInPrison;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifePet;
@@ -100,6 +102,25 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>What the player likes, by kind of thing.</summary>
+        [JsonProperty]
+        public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
+
+        /// <summary>For each liking of Preferences, kind by kind in order: whether the self player has found it out.</summary>
+        [JsonProperty]
+        public List<bool> PreferencesIsUnlock { get; private set; } = new List<bool>();
+
+        /// <summary>The player's hobby, "age stage/hobby" of the hobby table; empty until one is drawn.</summary>
+        [JsonProperty]
+        public string AgestageHobbyKey { get; internal set; }
+
+        /// <summary>Draws what the new player likes, none of it found out yet.</summary>
+        private void RollPreferences()
+        {
+            Preferences = DatabaseSet.GetDatabase<HobbyKeyDataBase>().RollPreferences();
+            PreferencesIsUnlock = Enumerable.Repeat(false, Preferences.Values.Sum(o => o.Count)).ToList();
+        }
 
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
@@ -428,6 +449,12 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>What the other player likes, all kinds together in the order of PreferencesIsUnlock.</summary>
+        public List<string> GetPreferencesList(LifePlayer other)
+        {
+            return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.
@@ -499,6 +526,7 @@ namespace SecondLife.Data
             MotherID = ev.MotherID;
             LoverID = ev.LoverID;
             CurrentArea = HukouArea = BirthArea = new AreaData(ev.Region, ev.CityName);
+            RollPreferences();
             EmotionalState = ev.LoverID != 0 ? EnumEmotionalState.Lover : ev.Age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single;
         }
 
@@ -553,6 +581,7 @@ namespace SecondLife.Data
                 ? self
                 : DatabaseSet.GetDatabase<CityDatabase>().FindCity(region, cityLevel);
             CurrentArea = HukouArea = BirthArea = new AreaData(city.Region, city.Name);
+            RollPreferences();
         }
 
         /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>

@@ -48,5 +48,14 @@ namespace SecondLife.Helper
             }
             return like;
         }
+
+        /// <summary>
+        /// The IQ or EQ a person under 18 shows: the value as grown by the age, from a third of it at birth to all of
+        /// it at 18.
+        /// </summary>
+        public static int GetShowValueBefore18(int age, int value)
+        {
+            return value * (6 + Math.Clamp(age, 0, 18)) / 24;
+        }
     }
 }

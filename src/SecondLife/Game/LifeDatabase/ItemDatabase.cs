@@ -112,6 +112,12 @@ namespace SecondLife.Game.LifeDatabase
             return AllItems().FirstOrDefault(o => o.ItemType == itemType && o.GUID == guid);
         }
 
+        /// <summary>The item of this type and name; null for none.</summary>
+        public Item GetItemWithTypeAndName(EnumItemType itemType, string name)
+        {
+            return AllItems().FirstOrDefault(o => o.ItemType == itemType && o.Name == name);
+        }
+
         private IEnumerable<Item> AllItems()
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
