@@ -23,7 +23,6 @@ using Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeEvent;
 using SecondLife.UI;
-using Event3DConfig = SecondLife.Game.LifeEvent.Event3DConfig;
 
 namespace HotFixUIForm
 {

@@ -7,18 +7,11 @@ using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
 using CatLib;
 using SecondLife.API;
-using Wingjoy.Framework.Runtime.ResourceManage;
 using CatLib.EventDispatcher;
 using SecondLife.UI;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Data;
-using SecondLife.DataTable.Dynamic;
-using SecondLife.Game.LifeCharacterEditor;
-using SecondLife.DataProcedure;
-using SecondLife.UI.BubbleUp;
-using SecondLife.Game.LifeShop;
-using WingjoyMarkets.Runtime;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeAudio;
@@ -31,14 +24,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.SceneManagement;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.Helper;
-using SecondLife.DataProcedure.LifeBuy;
-using Wingjoy.Framework.Runtime.CoreMain;
-using SecondLife.Helper.TouchDetection;
-using SecondLife.Helper.DateTimeHelper;
-using SecondLife.Definition.LifeData;
-using SecondLife.Convert.LifeStory;
-using SecondLife.Service;
-using SecondLife.Model3D.Helper;
+using static Wingjoy.Framework.Runtime.CoreMain;
 
 namespace HotFixUIForm
 {

@@ -6,7 +6,6 @@ using SecondLife.API;
 using SecondLife.Data;
 using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
-using SecondLife.Data.LifeStructure;
 using SecondLife.Definition;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
@@ -24,7 +23,6 @@ using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.API;
-using WingjoyEventSource.Runtime.Event;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
@@ -1152,7 +1150,7 @@ namespace HotFixUIForm.RelationshipInteractionPanelNS
                 }
 
                 LifePlayer.SelfPlayer.MoneyModifyEvent(-10L);
-                Life.CurrentLife.RecordBill(EnumBillEntry.Phone, -10L, false, false);
+                Life.CurrentLife.RecordBill(EnumBillEntry.Phone, -10L, false);
             }
 
             RelationshipActionDescription closeDesc = descDatabase.GetCloseDesc(m_Parent.CurrentPlayer);

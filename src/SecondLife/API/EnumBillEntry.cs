@@ -21,5 +21,11 @@ namespace SecondLife.API
         Salary,
 
         GameCard,
+
+        Wedding,
+
+        GiveMoney,
+
+        FamilyTrain,
     }
 }

@@ -26,9 +26,11 @@ namespace SecondLife.Commands
                     player.Age.Value++;
                     player.CareerNextYear(life.GameTime);
                     player.StarNextYear();
+                    player.FamilyTrainNextYear();
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());
             }
+            LifePlayer.BirthNextYear();
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
             return new List<IEvent> { ev };

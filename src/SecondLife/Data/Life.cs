@@ -11,6 +11,7 @@ using SecondLife.Game.LifeCardGame;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
@@ -163,6 +164,10 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>What the life's special talents change in the activities.</summary>
+        [JsonProperty]
+        public TalentValue TalentValue { get; private set; } = new TalentValue();
 
         /// <summary>The items the life holds, one entry for each item and name.</summary>
         public List<ItemData> HoldItems => m_HoldItems;

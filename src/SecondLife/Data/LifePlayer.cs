@@ -48,7 +48,7 @@ namespace SecondLife.Data
     /// they live, were born and are registered). Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class LifePlayer : AggregateRoot
+    public partial class LifePlayer : AggregateRoot
     {
         /// <summary>Raised on the event dispatcher when someone of the self player's circle dies; the sender is a DeadInfo.</summary>
         public const string OtherDeathEvent = "LifePlayer.OtherDeathEvent";
@@ -534,7 +534,11 @@ namespace SecondLife.Data
         public EnumEmotionalState EmotionalState
         {
             get => m_EmotionalState == EnumEmotionalState.Child && Age.Value >= 18 ? EnumEmotionalState.Single : m_EmotionalState;
-            internal set => m_EmotionalState = value;
+            internal set
+            {
+                m_EmotionalState = value;
+                OnEmotionalStateChange?.Invoke(value);
+            }
         }
 
         [JsonProperty]
@@ -558,6 +562,7 @@ namespace SecondLife.Data
         {
             var random = App.Make<IFixedRandom>();
             StrangerInitData = stranger;
+            PersonalityName = stranger.PersonalityName;
             m_Avatar = stranger.Avatar?.Clone();
             m_CurrentCloth = stranger.ClothData?.Clone();
             FirstName = stranger.FirstName;
