@@ -542,6 +542,12 @@ namespace SecondLife.Helper
             return value >= region.x && value <= region.y;
         }
 
+        /// <summary>True when value lies from range.x to range.y, both included.</summary>
+        public static bool IsInRange(this Vector2Int range, int value)
+        {
+            return range.x <= value && value <= range.y;
+        }
+
         /// <summary>count flags in a random order, trueCount of them true (all when trueCount is more), drawn from the world's fixed random.</summary>
         public static bool[] GetRandomBox(int count, int trueCount)
         {
