@@ -931,7 +931,7 @@ namespace HotFixUIForm
 					// partly ensures.
 					do
 					{
-						hostContent = nextAdvertising.AdvertisingDesc.GetRandomElement(true);
+						hostContent = nextAdvertising.AdvertisingDesc.GetRandomElement(null, true);
 					} while (hostContent == advertisingDesc);
 				}
 				
@@ -1443,7 +1443,7 @@ namespace HotFixUIForm
 			// released one frame after the main canvas opens, and async work started from it can
 			// still be running.
 			UI.CloseAll();
-			UI.Open<TopInfoPanel>(OpenMode.Cover, introText: null
+			UI.Open<TopInfoPanel>(OpenMode.Cover, arg: null
 				,callback: infoPanel =>
 				{
 					UI.Open<MainCanvasPanel>(OpenMode.TopSwitch, callback: async (panel) =>

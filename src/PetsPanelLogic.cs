@@ -8,6 +8,7 @@ using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
 using static SecondLife.Game.LifeDialog.DialogFactory;
 using static SecondLife.Game.LifeDialog.DialogObjectExtensions;
 

@@ -3,8 +3,8 @@ namespace HotFixUIForm.PetInteractionPanelNS
     using Cysharp.Threading.Tasks;
     using DG.Tweening;
     using SecondLife.API;
-    using SecondLife.Data.Life;
-    using SecondLife.Data.LifePlayer;
+    using static SecondLife.Data.Life;
+    using static SecondLife.Data.LifePlayer;
     using SecondLife.Definition.ConstantVariable;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDatabase;

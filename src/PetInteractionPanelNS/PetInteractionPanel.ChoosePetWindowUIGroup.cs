@@ -151,7 +151,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
                 var priceTransForm = itemNode.Find("Price");
                 priceTransForm.gameObject.SetActive(true);
                 var priceLabel = priceTransForm.Find("PriceLabel").GetComponent<TextMeshProUGUI>();
-                var isMyPet = item.Id == LifePlayer.SelfPlayer.ID;
+                var isMyPet = item.OwnerId == LifePlayer.SelfPlayer.ID;
                 // Returns partway through the list, so items already built stay on screen and the
                 // rest are not added.
                 if (m_Parent.CurPet.OwnerId != LifePlayer.SelfPlayer.ID)

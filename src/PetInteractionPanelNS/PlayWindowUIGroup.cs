@@ -6,35 +6,24 @@ using UnityEngine.Events;
 using UnityEngine.U2D;
 using WingjoyEventSource.Runtime.Abstract;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.HotFix.Entity;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.Procedure;
 using Wingjoy.Framework.Runtime.UI;
 using SecondLife.API;
-using SecondLife.Data.DialyDataBase;
+using SecondLife.Data;
 using static SecondLife.Data.Life;
-using SecondLife.Data.LifeDlc;
-using SecondLife.Data.LifePass;
 using static SecondLife.Data.LifePlayer;
-using SecondLife.Data.WorkshopDataBase;
 using SecondLife.Definition;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeLevel;
 using SecondLife.Game.LifeModel;
-using SecondLife.Game.LifePass;
 using SecondLife.Game.LifePet;
-using SecondLife.Game.LifeStatus;
-using SecondLife.Game.LifeTime;
-using SecondLife.Game.LifeWorkshop;
 using SecondLife.Helper;
 using SecondLife.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using SecondLife.Data.LifeLevel;
 using DG.Tweening;
 using TMPro;
 using Object = UnityEngine.Object;
@@ -288,7 +277,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
             // that receives no interaction; a second use before that notice reuses whichever toy
             // was stored last.
             delayPetInteraction = petInteraction;
-            var destroy = SelfPlayer.UsePetInteractItem(SelfPlayer, petInteraction.GUID, EnumPetItem.Play,
+            var destroy = SelfPlayer.UsePetInteractItem(petInteraction.GUID, EnumPetItem.Play,
                 m_Parent.CurPet);
             var randomDesc = string.Format(CustomHelper
                 .GetRandomElement(DatabaseSet.GetDatabase<DescriptionDatabase>().PetDescConfig
@@ -361,7 +350,7 @@ namespace HotFixUIForm.PetInteractionPanelNS
                 .AddText(string.Format(CoreMain.Loc.GS("[Pay.Confirm]"), CustomHelper.MoneyFormat(price),
                     petInteraction.Name))
                 .AddText(CoreMain.Loc.GS("[Pet.InteractItemCanUseInBag]"))
-                .AddOption(Constant.LocStr.OK, () => { SelfPlayer.GetPetInteractItem(SelfPlayer, petInteraction.GUID, EnumPetItem.Play, price); })
+                .AddOption(Constant.LocStr.OK, () => { SelfPlayer.GetPetInteractItem(petInteraction.GUID, EnumPetItem.Play, price); })
                 .AddOption(Constant.LocStr.LetMeThink)
                 .Show(EnumDialogPriorityType.NORMAL, null, EnumSfxAudio.OpenDialog);
         }

@@ -10,6 +10,12 @@ namespace UnityExtension
     /// </summary>
     public static class UnityExtensions
     {
+        /// <summary>The value held within min and max.</summary>
+        public static int Clamp(this int value, int min, int max)
+        {
+            return Mathf.Clamp(value, min, max);
+        }
+
         /// <summary>The T on the GameObject, added first when it has none.</summary>
         public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
         {

@@ -12,6 +12,11 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
 using Xunit;
+using System.Collections.Generic;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifePet;
+using UnityEngine;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 
 namespace HotFix.Tests
 {
@@ -153,6 +158,207 @@ namespace HotFix.Tests
             m_Player?.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
             Assert.Equal(json, Newtonsoft.Json.JsonConvert.SerializeObject(Self.HoldPets));
+        }
+
+        private const string Home = "PetInteractionPanel/Root/ScrollBg/";
+
+        private const string Park = "ParkPanel/Root/Scroll/";
+
+        /// <summary>A grown-up life with cash and the corgi, at home in the pet's own panel.</summary>
+        private LifePlayer.PetData OpenPetHome(long cash)
+        {
+            var pet = StartWithPet(cash);
+            pet.Sicks.Clear();
+            CoreHotFix.UI.Open<PetInteractionPanel>(OpenMode.TopSwitch, pet);
+            Run("wait 1");
+            return pet;
+        }
+
+        private void Item(string window, int n)
+        {
+            Run("click PetInteractionPanel/" + window + "/Viewport/Content/" + (window.StartsWith("Train") ? "PetTrainItem" : "PetInteractGennericItem")
+                + "(Clone)" + (n > 1 ? "#" + n : ""));
+        }
+
+        [Fact]
+        public void FeedingPaysForTheFoodAndIsRefusedWithoutCashOrASecondTimeAYear()
+        {
+            var pet = OpenPetHome(10);
+            Run("click " + Home + "PetModelArea/Feed");
+            Item("FeedWindow/FeedRoot/PetFoodRoot", 3);
+            Assert.Equal(CoreMain.Loc.GS("[PetInteraction.NotEnoughMoneyBuyFormat]").Replace("{0}", "罐头"), Shown("Dialog/Text0"));
+
+            Self.MoneyModifyEvent(1000);
+            Run("click Dialog/Close");
+            Item("FeedWindow/FeedRoot/PetFoodRoot", 2);
+            Run("click Dialog/Options/Option0", "wait 3");
+            Assert.InRange(1010 - Self.Money.Value, 80, 150);
+            Assert.Equal(53, pet.Mood.Value);
+            Assert.Equal("53", Shown(Home + "PetInfo/PetMood"));
+            Run("click " + Home + "PetModelArea/Feed");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadBreedingThisYearFormat]"), "旺财"), Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void AToyIsBoughtInTheShopAndPlayedWithFromTheBag()
+        {
+            var pet = OpenPetHome(1000);
+            Run("click " + Home + "PetModelArea/Play", "click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Shop");
+            Item("PlayWindow/PlayRoot/PetPlayRoot", 1);
+            Run("click Dialog/Options/Option0");
+            Assert.True(Self.Money.Value < 1000);
+            Run("click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Bag");
+            Item("PlayWindow/PlayRoot/PetPlayRoot", 1);
+            Assert.True(pet.Favorbility.Value > 50 && pet.Mood.Value > 50);
+            Assert.Contains("旺财", Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void ABoughtDressIsWornByThePet()
+        {
+            var pet = OpenPetHome(1000);
+            Run("click " + Home + "PetModelArea/DressUp", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpShop");
+            Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
+            Run("click Dialog/Options/Option0", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpBag");
+            Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
+            Assert.Equal("dress-scarf", pet.CurDress.Guid);
+            Assert.Contains("小围巾", Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void ASkillIsLearntOnceAYearAndPractisedOnceMoreAfterAnAd()
+        {
+            var pet = OpenPetHome(0);
+            Run("click " + Home + "PetModelArea/Train", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Study");
+            Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
+            Run("click Dialog/Close");
+            Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
+            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.StudySkillOut]"), Shown("Dialog/Text0"));
+            var skill = Assert.Single(pet.TrainDatas);
+
+            Run("click Dialog/Close", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Had");
+            Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
+            Assert.Contains("你试图教旺财", Shown("Dialog/Text0"));
+            int once = skill.Proficiency;
+            Assert.True(once >= 2);
+            Run("click Dialog/Close", "click " + Home + "PetModelArea/Train");
+            Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
+            Run("click Dialog/Options/Option0", "click Dialog/Close", "click " + Home + "PetModelArea/Train");
+            Assert.True(skill.Proficiency > once);
+            Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
+            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.TrainOut]"), Shown("Dialog/Text0"));
+            Assert.Null(Shown("Dialog/Options/Option0"));
+        }
+
+        [Fact]
+        public void APetIsRenamedOnceAYearWithinFiveCharacters()
+        {
+            var pet = OpenPetHome(0);
+            Run("click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 abcdefg", "click Dialog/Options/Option0");
+            Assert.Equal("名字最多五个字符", Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 小黑", "click Dialog/Options/Option0",
+                "click Dialog/Options/Option0");
+            Assert.Equal("小黑", pet.Name);
+            Assert.Equal("小黑", Shown(Home + "PetInfo/TopInfo/PetNameLabel"));
+            Run("click " + Home + "PetInfo/TopInfo/ChangeName");
+            Assert.Equal(CoreMain.Loc.GS("[Pet.HadChangeName]"), Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void TwoOwnPetsThatLikeTheOwnerAlikeAlwaysHaveYoung()
+        {
+            var pet = OpenPetHome(0);
+            LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 3, 50, 50, 50, 50, 50, 12, 0, 0);
+            Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetBreeding",
+                "click PetInteractionPanel/MoreWindow/MoreRoot/ChooseBreedingRoot/ChoosePet",
+                "click PetInteractionPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
+                "click PetInteractionPanel/ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet",
+                "click PetInteractionPanel/MoreWindow/MoreRoot/ChooseBreedingRoot/ConfirmChoose", "click Dialog/Options/Option0");
+            Assert.True(Self.HoldPets.Count > 2);
+            var young = Self.HoldPets[2];
+            Assert.Equal((0, pet.Id, 0), (young.Age.Value, young.FatherPetId, (int)Self.Money.Value));
+        }
+
+        [Fact]
+        public void AnAbandonedPetLeavesItsOwner()
+        {
+            OpenPetHome(0);
+            Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetAbandon",
+                "click Dialog/Options/Option0");
+            Assert.Empty(Self.HoldPets);
+            Assert.False(CoreHotFix.UI.Has<PetInteractionPanel>());
+        }
+
+        [Fact]
+        public void TheDogIsWalkedInTheParkOnceAYear()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            } while (Self.CurrentCityDefinition.AviliableActivities.Count < 10);
+            for (int year = 0; year < 3; year++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
+            CoreHotFix.UI.Open<PetInteractionPanel>(OpenMode.TopSwitch, pet);
+            Run("wait 1", "click " + Home + "PetModelArea/PetRaw/Walk", "click " + Park + "ConstantBtnRoot/PetsSquare",
+                "click ParkPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
+                "click ParkPanel/ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
+            Assert.Contains("旺财", Shown("Dialog/Text0"));
+            Assert.Equal(52, pet.Favorbility.Value);
+            Run("click Dialog/Close", "click " + Park + "ConstantBtnRoot/PetsSquare");
+            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.AllPetsWalked]"), Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void TheParkOffersAChatAFriendAndExerciseOnceAYear()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            } while (Self.CurrentCityDefinition.AviliableActivities.Count < 10);
+            CoreHotFix.UI.Open<ParkPanel>();
+            Run("wait 1", "click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
+            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.ExeOut]"), Shown("Dialog/Text0"));
+
+            string npc = Park + "Viewport/Content/NpcButton(Clone)";
+            string name = Shown(npc);
+            Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option0", "click Dialog/Close", "click " + npc, "click Dialog/Options/Option0");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[ParkPanel.HadCommunicateWithForamt]"), name), Shown("Dialog/Text0"));
+
+            int friends = SecondLife.Helper.CustomHelper.FindPlayers(p => true).Count;
+            Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
+            if (Shown(npc) == name)
+            {
+                // Refused: the ad befriends for sure.
+                Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
+            }
+            Assert.NotEqual(name, Shown(npc));
+            Assert.Equal(friends + 1, SecondLife.Helper.CustomHelper.FindPlayers(p => true).Count);
+        }
+
+        [Fact]
+        public void ContestEntriesRankByScoreAndTheMedalPaysTheOwner()
+        {
+            var pet = StartWithPet(0);
+            var ranks = new List<PetCompetitionRankData> { new PetCompetitionRankData(70, 1, "打滚"), new PetCompetitionRankData { Score = 95 },
+                new PetCompetitionRankData(80, 2, "跳圈") };
+            ranks[0].LoadResources(Vector3.zero, pet.PetSpecies);
+            ranks.Sort();
+            Assert.Equal(new[] { 95, 80, 70 }, ranks.ConvertAll(o => o.Score));
+            Assert.True(ranks[0].IsSelf && !ranks[2].IsSelf && ranks[2].Cam != null);
+            Assert.Equal(EnumGameMedal.Copper, (EnumGameMedal)3);
+
+            Assert.Equal(3000, pet.PetGetMedal(EnumGameMedal.Silver, 5));
+            Assert.Equal((3000L, 61), (Self.Money.Value, pet.Mood.Value));
+
+            var chat = DatabaseSet.GetDatabase<PetDatabase>().GetRandomChatList(pet);
+            var right = DatabaseSet.GetDatabase<PetDatabase>().FindSpecies("dog").ChatTopics.ConvertAll(o => string.Format(o.RightAnswer, "旺财"));
+            Assert.Contains(chat.Key[chat.Value], right);
+            Assert.Equal(3, chat.Key.Count);
         }
     }
 }

@@ -965,9 +965,28 @@ namespace SecondLife.Data
                 SavePetEvent(OwnerId, "LearnTrain", Id, 0);
             }
 
-            public List<PetTrainData> GetAllTrainData()
+            /// <summary>The skills the pet has learnt, each with its proficiency in percent.</summary>
+            public List<KeyValuePair<int, PetTrain>> GetAllTrainData()
             {
-                return TrainDatas;
+                return TrainDatas.ConvertAll(o => new KeyValuePair<int, PetTrain>(o.GetProficiencyPercent(), o.GetPetTrainConfig()));
+            }
+
+            /// <summary>The species of the pet.</summary>
+            public EnumSpecies PetSpecies => Enum.Parse<EnumSpecies>(SpeciesId);
+
+            /// <summary>
+            /// The pet wins the medal at the contest: its owner gets the prize money (5000 for the champion, 3000 for
+            /// the second, 1000 for the third) and the pet's mood rises (10, 6 or 3, and extraMood more); returns the
+            /// prize.
+            /// </summary>
+            public long PetGetMedal(EnumGameMedal medal, int extraMood)
+            {
+                long prize = medal == EnumGameMedal.Champion ? 5000 : medal == EnumGameMedal.Silver ? 3000 : medal == EnumGameMedal.Copper ? 1000 : 0;
+                int mood = medal == EnumGameMedal.Champion ? 10 : medal == EnumGameMedal.Silver ? 6 : medal == EnumGameMedal.Copper ? 3 : 0;
+                Find(OwnerId).Money.Value += prize;
+                Mood.Value += mood + extraMood;
+                SavePetEvent(OwnerId, "Medal" + medal, Id, prize);
+                return prize;
             }
 
             /// <summary>The attribute of this name (Age, Favorbility, Mood, Health, IQ, Looks); null for none.</summary>
@@ -2267,6 +2286,10 @@ namespace SecondLife.Data
             return Part(lover, "BreakUp", 90);
         }
 
+        /// <summary>How many times the player has divorced.</summary>
+        [JsonProperty]
+        public int DivorceTimes { get; internal set; }
+
         /// <summary>
         /// The self player divorces the spouse; a spouse who likes the player 80 or more refuses half the time. The
         /// spouse takes half the self player's cash.
@@ -2274,7 +2297,7 @@ namespace SecondLife.Data
         public static UniTask<bool> Divorce(LifePlayer spouse)
         {
             long share = Math.Max(0, SelfPlayer.Money.Value / 2);
-            bool done = Part(spouse, "Divorce", 80, share);
+            bool done = Part(spouse, nameof(Divorce), 80, share);
             if (done && share > 0)
             {
                 SelfPlayer.MoneyModifyEvent(-share);
@@ -2533,6 +2556,10 @@ namespace SecondLife.Data
             {
                 Uncouple(SelfPlayer, partner);
                 partner.Favorability.Value -= 30;
+                if (action == nameof(Divorce))
+                {
+                    SelfPlayer.DivorceTimes++;
+                }
             }
             SaveRelation(SelfPlayer, done ? action : action + "Refused", partner, done ? money : 0);
             return done;

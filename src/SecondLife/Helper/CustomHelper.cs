@@ -582,6 +582,19 @@ namespace SecondLife.Helper
         }
 
         /// <summary>
+        /// 多愁善感: after a chat, a life with the talent is moved by it, its mood swinging by up to the talent's
+        /// MoodSwing either way; without the talent nothing happens.
+        /// </summary>
+        public static void DouChouShanGanEvent()
+        {
+            int swing = Life.CurrentLife.TalentValue.SpecialDouChouShanGan.MoodSwing;
+            if (swing > 0)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.Mood), -swing, swing);
+            }
+        }
+
+        /// <summary>
         /// An element of the list drawn from random (the world's fixed random when null); isBaseH draws it from
         /// the engine's own random instead, for what is only shown (tips, comments) and must not move the world's
         /// random on.

@@ -13,7 +13,8 @@ namespace SecondLife.Model3D
     /// 宠物模型数据
     /// The 3D model of a pet in the model scene: its root, the cameras that film it into the panels (one of each kind,
     /// made when first asked for and recycled when a panel lets it go), its wish bubble and the animation it plays.
-    /// Each animation raises "Pet{model key}AnimPlayDoneTime" on the event dispatcher with its length in seconds.
+    /// Each animation the pet performs (not idling or sleeping) tells its length in seconds once to those waiting on
+    /// "Pet{model key}AnimPlayDoneTime" on the event dispatcher.
     /// </summary>
     public class PetModelData
     {
@@ -89,7 +90,12 @@ namespace SecondLife.Model3D
         {
             CurrentAnim = anim;
             CurrentAnimUse = use;
-            ("Pet" + ModelKey + "AnimPlayDoneTime").LifeEventDispatcherRaiseEvent(AnimDuration);
+            if (use != EnumPetAnimUse.Idle && use != EnumPetAnimUse.Sleep)
+            {
+                string doneTime = "Pet" + ModelKey + "AnimPlayDoneTime";
+                doneTime.LifeEventDispatcherRaiseEvent(AnimDuration);
+                CustomHelper.LifeEventRemoveAllListeners(doneTime);
+            }
             await UniTask.Delay(TimeSpan.FromSeconds(AnimDuration));
             if (!waitDone && CurrentAnim == anim && use != EnumPetAnimUse.Sleep)
             {
@@ -113,6 +119,18 @@ namespace SecondLife.Model3D
         public void PlayRandomAnim()
         {
             PlayAnim(s_IdleAnims.GetRandomElement(), EnumPetAnimUse.Interact).Forget();
+        }
+
+        /// <summary>The pet stands ready on the contest's stage, looking about, until its turn.</summary>
+        public UniTask SetPetContestAnimState()
+        {
+            return PlayAnim("Contest_Ready", EnumPetAnimUse.Idle, true);
+        }
+
+        /// <summary>The pet performs the skill at the contest: one of its lesson's moves when it succeeds, a muddle else.</summary>
+        public UniTask PlayContestResultAnim(PetTrain train, bool success)
+        {
+            return PlayAnim(success ? train.TrainAnimList.GetRandomElement() : "Origin_Confused", EnumPetAnimUse.Once, true);
         }
 
         /// <summary>The pet falls asleep and sleeps until woken.</summary>

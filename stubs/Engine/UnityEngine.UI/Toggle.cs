@@ -62,7 +62,7 @@ namespace UnityEngine.UI
 
         // Placeholders: the prefab's toggles sat in the ToggleGroup of their parent. A placeholder toggle joins the
         // ToggleGroup on its placeholder parent, one that code asks for (create) or one the parent's name calls for
-        // ("ToggleGroup", "TogPlaceGroup", "TgGroup" ...); the group takes in the sibling toggles too (ToggleGroup.OnEnable).
+        // ("ToggleGroup", "TogPlaceGroup", "TgGroup", "PlayToggleRoot" ...); the group takes in the sibling toggles too (ToggleGroup.OnEnable).
         // Objects made in code keep the group they are given, as in Unity.
         private void AdoptPlaceholderGroup(bool create)
         {
@@ -79,8 +79,8 @@ namespace UnityEngine.UI
         }
 
         private static bool LooksLikeToggleGroup(string name) =>
-            name != null && (name.StartsWith("Tog", StringComparison.OrdinalIgnoreCase) || name.StartsWith("Tg", StringComparison.OrdinalIgnoreCase))
-            && name.EndsWith("Group", StringComparison.OrdinalIgnoreCase);
+            name != null && ((name.StartsWith("Tog", StringComparison.OrdinalIgnoreCase) || name.StartsWith("Tg", StringComparison.OrdinalIgnoreCase))
+            && name.EndsWith("Group", StringComparison.OrdinalIgnoreCase) || name.EndsWith("ToggleRoot", StringComparison.Ordinal));
 
         internal void JoinPlaceholderGroup(ToggleGroup found)
         {

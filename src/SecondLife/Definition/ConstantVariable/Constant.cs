@@ -68,6 +68,7 @@ namespace SecondLife.Definition.ConstantVariable
             public static string Chinese => CoreMain.Loc.GS("[Constant.LocStr.Chinese]");
             public static string ChoiceMade => CoreMain.Loc.GS("[Constant.LocStr.ChoiceMade]");
             public static string ClassActivity => CoreMain.Loc.GS("[Constant.LocStr.ClassActivity]");
+            public static string Close => CoreMain.Loc.GS("[Constant.LocStr.Close]");
             public static string Communicate => CoreMain.Loc.GS("[Constant.LocStr.Communicate]");
             public static string Comprehensive => CoreMain.Loc.GS("[Constant.LocStr.Comprehensive]");
             public static string Credit => CoreMain.Loc.GS("[Constant.LocStr.Credit]");

@@ -5,6 +5,7 @@ using SecondLife.Game.LifeRealtionship;
 using SecondLife.Helper;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStarCareer;
+using UnityEngine;
 
 namespace SecondLife.Game.LifeDatabase
 {
@@ -47,6 +48,28 @@ namespace SecondLife.Game.LifeDatabase
 
         /// <summary>How a child flatters a parent of the gender when asking for pocket money.</summary>
         public Dictionary<EnumGender, List<string>> GiveMoneyDes = new Dictionary<EnumGender, List<string>>();
+
+        /// <summary>The texts of the pets' doings.</summary>
+        public PetDesc PetDescConfig = new PetDesc();
+
+        /// <summary>The chats with a stranger in the park, by the stranger's age ({0} the stranger's name, {1} he or she).</summary>
+        public List<AgeRangeDesc> ParkChatDescList = new List<AgeRangeDesc>();
+
+        /// <summary>How a rise (or a fall) of an attribute feels, by the attribute's name.</summary>
+        public List<PropertyChangeDesc> PropertyChangeDescList = new List<PropertyChangeDesc>();
+
+        /// <summary>A chat in the park with a stranger of this age, drawn at random.</summary>
+        public string GetParkRandomChatDesc(int age)
+        {
+            return ParkChatDescList.Find(o => o.AgeRange.IsInRange(age)).Descs.GetRandomElement();
+        }
+
+        /// <summary>A text of the attribute's rise (positiveDesc) or fall, drawn at random.</summary>
+        public string GetPropertyChangeDesc(string propertyName, bool positiveDesc)
+        {
+            var desc = PropertyChangeDescList.Find(o => o.Property == propertyName);
+            return (positiveDesc ? desc.PositiveDescs : desc.NegativeDescs).GetRandomElement();
+        }
 
         public RelationshipActionDescription GetCloseDesc(LifePlayer player)
         {
@@ -92,6 +115,37 @@ namespace SecondLife.Game.LifeDatabase
             public string CareerCoreValueDesc;
 
             public string ProjectStageDesc;
+        }
+
+        public class PetDesc
+        {
+            /// <summary>A walk in the park ({0} the pet's name).</summary>
+            public List<string> WalkPetDescription = new List<string>();
+
+            /// <summary>A game with a toy ({0} the pet's name).</summary>
+            public List<string> PlayWithPetDescription = new List<string>();
+
+            /// <summary>A new dress ({0} the pet's name, {1} the dress).</summary>
+            public List<string> DressUpPetDescription = new List<string>();
+
+            /// <summary>A rival of the pet contest tells of the pet ({0} he or she, {1} the pet's age, {2} its breed and name).</summary>
+            public List<string> NPCInfoDescription = new List<string>();
+        }
+
+        public class AgeRangeDesc
+        {
+            public Vector2Int AgeRange;
+
+            public List<string> Descs = new List<string>();
+        }
+
+        public class PropertyChangeDesc
+        {
+            public string Property;
+
+            public List<string> PositiveDescs = new List<string>();
+
+            public List<string> NegativeDescs = new List<string>();
         }
 
         public class SchedulePlaceDes

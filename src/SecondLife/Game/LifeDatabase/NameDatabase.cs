@@ -37,6 +37,12 @@ namespace SecondLife.Game.LifeDatabase
             return Draw(m_FemaleNames);
         }
 
+        /// <summary>A family name and a given name of the gender.</summary>
+        public string GetRandomFullNameWithGender(EnumGender gender)
+        {
+            return GetRandomLastName() + (gender == EnumGender.Male ? GetRandomMaleName() : GetRandomFemaleName());
+        }
+
         /// <summary>count different given names of children of the gender.</summary>
         public List<string> GetRandomChildNames(EnumGender gender, int count)
         {

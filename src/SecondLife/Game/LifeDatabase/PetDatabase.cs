@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using CatLib;
+using SecondLife.Data;
 using SecondLife.Game.LifePet;
 using SecondLife.Helper;
+using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
 {
@@ -21,6 +24,20 @@ namespace SecondLife.Game.LifeDatabase
         public PetBreed FindPetBreed(string speciesId, string breedId)
         {
             return FindSpecies(speciesId)?.PetBreeds.Find(o => o.GUID == breedId);
+        }
+
+        /// <summary>
+        /// The answers of a chat about the pet, drawn from its species' topics: the right one put among the wrong
+        /// ones at random, and its index.
+        /// </summary>
+        public KeyValuePair<List<string>, int> GetRandomChatList(LifePlayer.PetData pet)
+        {
+            var random = App.Make<IFixedRandom>();
+            var topic = FindSpecies(pet.SpeciesId).ChatTopics.GetRandomElement(random);
+            var answers = topic.WrongAnswers.ConvertAll(o => string.Format(o, pet.Name));
+            int right = random.Range(0, answers.Count + 1);
+            answers.Insert(right, string.Format(topic.RightAnswer, pet.Name));
+            return new KeyValuePair<List<string>, int>(answers, right);
         }
 
         /// <summary>The names of the species and of the breed.</summary>

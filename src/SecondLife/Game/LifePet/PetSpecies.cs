@@ -17,5 +17,8 @@ namespace SecondLife.Game.LifePet
         public List<string> SpeciesNameLibrary = new List<string>();
 
         public List<PetBreed> PetBreeds = new List<PetBreed>();
+
+        /// <summary>What the owners of the species like to chat about.</summary>
+        public List<PetChatTopic> ChatTopics = new List<PetChatTopic>();
     }
 }

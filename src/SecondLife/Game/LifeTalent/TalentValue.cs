@@ -16,10 +16,19 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
 
+        /// <summary>多愁善感: a chat moves the mood.</summary>
+        public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
+
         public class JingDaXiSuan
         {
             /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
             public int FamilyTrainPercent;
+        }
+
+        public class DouChouShanGan
+        {
+            /// <summary>The most the mood swings after a chat, either way.</summary>
+            public int MoodSwing;
         }
 
         public class TianYanMiYu
