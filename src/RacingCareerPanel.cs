@@ -866,7 +866,8 @@ namespace HotFixUIForm
             SetSpeedOrDurGrid(true, performance.Speed.Value, performance.Speed.Max,8);
             SetSpeedOrDurGrid(false, performance.Durability.Value, performance.Durability.Max,8);
 
-            // AddListenerWithAudio is called on every refresh of this page.
+            // The listener is set anew on every refresh of this page.
+            m_SysMainBtnButton.onClick.RemoveAllListeners();
             CustomHelper.AddListenerWithAudio(m_SysMainBtnButton, () =>
             {
                 IsShowItems(0);
@@ -1016,7 +1017,8 @@ namespace HotFixUIForm
             obj1.transform.Find("Name").GetComponent<TextMeshProUGUI>().text = name;
             obj1.transform.Find("State").GetComponent<TextMeshProUGUI>().text = state;
             obj1.transform.Find("Time").GetComponent<TextMeshProUGUI>().text = time;
-            // AddListenerWithAudio is called again each time a row is reused.
+            // A reused row drops its earlier action.
+            obj1.GetComponent<Button>().onClick.RemoveAllListeners();
             CustomHelper.AddListenerWithAudio(obj1.GetComponent<Button>(),()=>
             {
                 action?.Invoke();
@@ -1465,7 +1467,7 @@ namespace HotFixUIForm
                     action();
                     RefreshPreMainInfo();
 
-                }, show: true)
+                })
                 .AddOption(Constant.LocStr.Cancel)
                 .Show(priorityType: EnumDialogPriorityType.Important, callback: AkEng.MainPlayNotify);
         }

@@ -6,40 +6,26 @@ using Cysharp.Threading.Tasks;
 using CatLib;
 using DG.Tweening;
 using Newtonsoft.Json;
-using SecondLife.Action;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Definition.Json;
-using SecondLife.Game.LifeActions.Branchs;
-using SecondLife.Game.LifeActions.Branchs.RunModel;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCarRace;
-using SecondLife.Game.LifeCondition;
-using SecondLife.Game.LifeDatadriven;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifePrefabObjects;
 using SecondLife.Game.LifeQuestion;
-using SecondLife.Game.LifeRobot;
 using SecondLife.Game.LifeYearData;
 using SecondLife.Helper;
-using SecondLife.Helper.LitJSON;
-using SecondLife.Modules.BreakingLaw;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Data;
-using Wingjoy.Framework.Runtime.Define;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyEventSource.Runtime;
 using WingjoyEventSource.Runtime.API;
-using WingjoyUtilities.Runtime;
-using WingjoyUtilities.Runtime.Encipher;
 using Random = UnityEngine.Random;
 
 namespace HotFixUIForm
@@ -397,7 +383,7 @@ namespace HotFixUIForm
             {
                 tempDialog.AddAdOption("再考一遍", "入队考试", GotoCarRaceExam)
                             .AddOption(ConstantVariable.Constant.LocStr.LetMeThink);
-                Life.CurrentLife.HistoryRecordAdd(resultContent, EnumDecsribeStyle.Default, false);
+                Life.CurrentLife.HistoryRecordAdd(resultContent, EnumDecsribeStyle.Default);
             }
             else
             {

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeStarCareer;
 using WingjoyEventSource.Runtime.API;
 using Xunit;
@@ -29,7 +30,7 @@ namespace HotFix.Tests
             m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Me.StarCore.StarState = EnumStarState.Employee;
-            Me.StarCore.Contract = new StarContract
+            Me.StarCore.Contract = new StarCareer
             {
                 CompanyName = "星光娱乐", ContractLv = EnumContractLv.Normal, Salary = 100000,
                 CompanyReq = new CompanyReq { ReqDesc = "参加一次交流通告", SchedulePlace = EnumSchedulePlace.CommunicationOrder, RewardHeat = 30 },

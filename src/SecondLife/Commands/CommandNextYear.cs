@@ -26,6 +26,7 @@ namespace SecondLife.Commands
                     player.Age.Value++;
                     player.CareerNextYear(life.GameTime);
                     player.StarNextYear();
+                    player.CarRaceNextYear();
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());
             }

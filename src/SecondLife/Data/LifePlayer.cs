@@ -14,6 +14,7 @@ using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
@@ -1840,7 +1841,7 @@ namespace SecondLife.Data
         public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
         {
             player.StarCore.StarState = EnumStarState.Employee;
-            player.StarCore.Contract = new StarContract
+            player.StarCore.Contract = new StarCareer
             {
                 CompanyName = company.Name,
                 ContractLv = contractLv,
@@ -1959,6 +1960,203 @@ namespace SecondLife.Data
             {
                 Money.Value += StarCore.Contract.Salary;
                 StarCore.Save(this, "Salary");
+            }
+        }
+            /// <summary>The player's racing career.</summary>
+        [JsonProperty]
+        public CarRaceCoreValue carRaceCore { get; private set; } = new CarRaceCoreValue();
+
+        /// <summary>True while the player races for the team.</summary>
+        public bool IsCarRacer()
+        {
+            return carRaceCore.RacerState == EnumCarRacerState.CarRacer;
+        }
+
+        /// <summary>The races of the year the player signed up for that are open in the city the player is in.</summary>
+        public List<CarRaceMatch> GetCityMatchs()
+        {
+            return carRaceCore.CarRaceMatchData.YearsMatch.FindAll(match => match.CityName == CurrentCityName && match.MatchState == EnumCarRaceMatchState.Open);
+        }
+
+        public bool IsCurCityCarMatch()
+        {
+            return IsCarRacer() && GetCityMatchs().Count > 0;
+        }
+
+        public RaceCarInfo GetRaceCarInfo()
+        {
+            return carRaceCore.RaceCarInfo;
+        }
+
+        /// <summary>The durability left of the racer's car.</summary>
+        public OnIntChanged GetRaceCarHp()
+        {
+            return carRaceCore.RaceCarInfo.CurDurableLifeValue;
+        }
+
+        /// <summary>Whether the team would take the player: 18 to 40, in good health (60), free of a job, a star's career and prison.</summary>
+        public bool CheckBeCarRacerCondition()
+        {
+            return !IsCarRacer() && Age.Value >= 18 && Age.Value <= 40 && Health.Value >= 60 && CareerPathData.CurrentJobData == null
+                && !IsStar() && !IsPrisoner();
+        }
+
+        /// <summary>A karting race at the race track, in a kart of the track.</summary>
+        public CarRaceData GetCarKartingRaceData()
+        {
+            var database = DatabaseSet.GetDatabase<CarRaceDatabase>();
+            var venue = database.Venue;
+            return new CarRaceData(venue.KartingName, venue.KartingCircleCount, database.FindMap(venue.KartingMap).LapSeconds, 2, 3);
+        }
+
+        /// <summary>
+        /// The team signs the player (isFirstSign: after the exam; the new racer is told and sent back to the main
+        /// screen), or, when the contract ran out, offers the contract of the player's standing to renew or to leave.
+        /// </summary>
+        public void CarRaceSignContract(LifePlayer player, bool isFirstSign = false)
+        {
+            var core = player.carRaceCore;
+            if (isFirstSign)
+            {
+                core.SignContract(player);
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你加入了{0}，成为了一名赛车手。", core.FleetName));
+                DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}签订了{1}，年薪{2}元，合约{3}年。", core.FleetName,
+                        core.Contract.ContractName, core.Contract.Salary.Value.MoneyFormat(), core.Contract.TotalYears))
+                    .AddOption(Constant.LocStr.OK, () => App.Make<IEventDispatcher>().Raise(Life.SignRaceContractBackToMain)).Show();
+                return;
+            }
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().GetContractConfig(core.RacingScoreLevel);
+            DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}的合约到期了。车队按你的积分提出续签{1}，合约{2}年，是否续约？",
+                    core.FleetName, config.ContractName, config.Years))
+                .AddOption("续约", () =>
+                {
+                    core.SignContract(player);
+                    Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}续签了{1}。", core.FleetName, core.Contract.ContractName));
+                })
+                .AddOption("离开车队", () => ChangeCarRaceCareer(player, EnumCarRacerState.CultivateFollowFleet)).Show();
+        }
+
+        /// <summary>The racer leaves the team (or comes to the state): a contract with years left costs its breach payment; saved.</summary>
+        public static void ChangeCarRaceCareer(LifePlayer player, EnumCarRacerState state)
+        {
+            var core = player.carRaceCore;
+            if (core.RacerState == EnumCarRacerState.CarRacer && state != EnumCarRacerState.CarRacer)
+            {
+                if (core.Contract.SurplusYears > 0)
+                {
+                    player.MoneyModifyEvent(-core.Contract.RescindPayment);
+                }
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你离开了{0}。", core.FleetName));
+            }
+            core.RacerState = state;
+            core.Save(player, "Career." + state);
+        }
+
+        /// <summary>The salary rises by value, never past the contract's cap; saved.</summary>
+        public static void ChangeCarRaceSalary(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.Salary.Value += value;
+            player.carRaceCore.Save(player, "Salary");
+        }
+
+        /// <summary>The team budget changes by value (a payment is negative); saved.</summary>
+        public static void ChangeCarRaceBudget(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.RaceBudget.Value += value;
+            player.carRaceCore.Save(player, "Budget");
+        }
+
+        /// <summary>The car's durability changes by value, within 0 and its full; saved.</summary>
+        public static void ChangeCarDurability(LifePlayer player, int value)
+        {
+            player.GetRaceCarHp().Value += value;
+            player.carRaceCore.Save(player, "Durability");
+        }
+
+        /// <summary>
+        /// The racer signs up for the race of this year's calendar: refused for a race signed already and past the
+        /// year's two races. True when signed; saved.
+        /// </summary>
+        public static bool SignUpCarRace(LifePlayer player, string matchGuid)
+        {
+            var data = player.carRaceCore.CarRaceMatchData;
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().FindMatch(matchGuid);
+            if (config == null || data.YearsMatch.Count >= CarRaceCoreValue.YearMatchMax || data.YearsMatch.Exists(match => match.Guid == matchGuid))
+            {
+                return false;
+            }
+            data.YearsMatch.Add(new CarRaceMatch
+            {
+                Guid = config.GUID, Name = config.MatchName, CityName = config.MatchPlace, RacingMatchLevel = config.RacingMatchLevel,
+                MatchState = EnumCarRaceMatchState.Open,
+            });
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你报名参加了在{0}举行的{1}。", config.MatchPlace, config.MatchName));
+            player.carRaceCore.Save(player, "SignUp");
+            return true;
+        }
+
+        /// <summary>The race ends at the place (see CarRaceCoreValue.EndRace); the racer is told what came of it.</summary>
+        public static void EndCarRaceAndRecord(LifePlayer player, int rank, string matchName, RaceEndMsg msg)
+        {
+            string desc = player.carRaceCore.EndRace(player, rank, matchName, msg);
+            if (desc == null)
+            {
+                return;
+            }
+            Life.CurrentLife.HistoryRecordAdd(desc);
+            DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[LifePlayerCarRace.MatchT]")).AddText(desc).Show();
+        }
+
+        /// <summary>An upgrade of the car made at once: the ability rises by value (the limits, for UpgradeCombinedAbility); saved.</summary>
+        public static void ChangeRaceCarPerformance(LifePlayer player, int value, EnumEventCarRaceCareer change)
+        {
+            player.carRaceCore.ChangePerformance(value, change);
+            player.carRaceCore.Save(player, "Performance." + change);
+        }
+
+        /// <summary>An upgrade goes into research for years; it changes the car when they have passed; saved.</summary>
+        public static void RecordRaceCarResearchTip(LifePlayer player, int years, string name, EnumEventCarRaceCareer change, int value)
+        {
+            player.GetRaceCarInfo().Performance.RaceCarTipResearchData.Add(new RaceCarResearchTip { name = name, eventCarRaceCareer = change, years = years, value = value });
+            player.carRaceCore.Save(player, "Research");
+        }
+
+        /// <summary>The limits of speed and durability rise by value; saved.</summary>
+        public static void PromoteCarSpeedAndDurValue(LifePlayer player, int value)
+        {
+            ChangeRaceCarPerformance(player, value, EnumEventCarRaceCareer.UpgradeCombinedAbility);
+        }
+
+        /// <summary>The car reaches the class and its type's name; saved.</summary>
+        public static void PromoteCarQuality(LifePlayer player, RacingCarLevel level)
+        {
+            var car = player.GetRaceCarInfo();
+            car.carLevel = level;
+            car.CarTypeName = DatabaseSet.GetDatabase<CarRaceDatabase>().carBodyConfigure.racingCarQualities.Find(quality => quality.racingCarLevel == level)?.TypeName ?? car.CarTypeName;
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你的赛车升级为{0}。", car.CarTypeName));
+            player.carRaceCore.Save(player, "Quality");
+        }
+
+        /// <summary>A team resource's change to the racing career; saved.</summary>
+        public static void MakeCarRaceInfluce(LifePlayer player, EnumRaceResult result, int value)
+        {
+            player.carRaceCore.Influence(player, result, value);
+        }
+
+        /// <summary>The player pays the fee to watch a race, and the mood rises by mood.</summary>
+        public static void GoWatchCarRace(LifePlayer player, int fee, int mood)
+        {
+            player.MoneyModifyEvent(-fee);
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), mood, mood);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你花费{0}元在赛车场观看了一场赛车比赛。", fee.MoneyFormat()));
+        }
+
+        /// <summary>The turn of the year for a racer (CarRaceCoreValue.NextYear); a contract run out is offered for renewal.</summary>
+        internal void CarRaceNextYear()
+        {
+            if (carRaceCore.NextYear(this) && IsPlayerSelf)
+            {
+                App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.CarRaceRenewalThing);
             }
         }
     }

@@ -101,6 +101,12 @@ namespace SecondLife.Helper
             return TwoDecimals(value);
         }
 
+        /// <summary>A time in milliseconds as minutes, seconds and milliseconds: 83456 is 01:23.456.</summary>
+        public static string GetTimeDisplay(int milliseconds)
+        {
+            return string.Format("{0:00}:{1:00}.{2:000}", milliseconds / 60000, milliseconds / 1000 % 60, milliseconds % 1000);
+        }
+
         private static string TwoDecimals(decimal value)
         {
             return (Math.Truncate(value * 100) / 100).ToString("0.##", CultureInfo.InvariantCulture);

@@ -171,6 +171,12 @@ namespace SecondLife.Game.LifeDialog
             m_GameObject.transform.SetParent(null, false);
         }
 
+        /// <summary>Closes the dialog without an option (Close).</summary>
+        public void DestroyDialog()
+        {
+            Close();
+        }
+
         /// <summary>Destroys the dialog, runs its destroy action and Show callback, and lets the next one come up.</summary>
         internal void Close()
         {

@@ -67,6 +67,21 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>
+        /// Adds a line of an exam's progress: for each of the total questions, 对 or 错 for those answered so far
+        /// (results, in order), ○ for the rest.
+        /// </summary>
+        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int total, List<bool> results)
+        {
+            var marks = new System.Text.StringBuilder();
+            for (int i = 0; i < total; i++)
+            {
+                marks.Append(i < results.Count ? (results[i] ? "对" : "错") : "○");
+            }
+            AddTextNode(dialog, string.Format("答题进度：{0}（答对{1}/{2}）", marks, results.FindAll(right => right).Count, total));
+            return dialog;
+        }
+
         /// <summary>Adds a text that the caller changes later through textMesh.</summary>
         public static DialogObject AddTextOut(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false)
         {

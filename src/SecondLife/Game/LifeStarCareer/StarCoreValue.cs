@@ -36,7 +36,7 @@ namespace SecondLife.Game.LifeStarCareer
 
         public EnumStarState StarState;
 
-        public StarContract Contract;
+        public StarCareer Contract;
 
         public IntField Heat = new IntField(0, 0, int.MaxValue);
 

@@ -1,11 +1,13 @@
-namespace SecondLife.Game.LifeStarCareer
+using SecondLife.Game.LifeStarCareer;
+
+namespace SecondLife.Game.LifeCareer
 {
     /// <summary>
     /// 艺人合约
     /// A star's contract with a company: the company, the level, the yearly salary and the company's standing
     /// requirement (none when met).
     /// </summary>
-    public class StarContract
+    public class StarCareer
     {
         public string CompanyName;
 

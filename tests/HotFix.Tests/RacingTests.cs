@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using CatLib;
+using CatLib.EventDispatcher;
+using Cysharp.Threading.Tasks;
+using HotFixPlayer;
+using Newtonsoft.Json;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeCarRace;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeYearData;
+using SecondLife.Systems;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// The racing career that RacingCareerPanel and RacingVenuePanel rest on: joining the team, the contract and its
+    /// year, signing up for races and what the places bring, the car's upgrades and wear, the race itself and the
+    /// race track's year.
+    /// </summary>
+    public class RacingTests
+    {
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Me => LifePlayer.SelfPlayer;
+
+        private static CarRaceDatabase Database => DatabaseSet.GetDatabase<CarRaceDatabase>();
+
+        /// <summary>A new life of 20 in good health, in Luoyang, where races of the low and the high tier are held.</summary>
+        private void Start()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Me.CurrentCityName != "洛阳");
+            Me.Age.Value = 20;
+            Me.Health.Value = 90;
+        }
+
+        /// <summary>A new racer, the signing dialog closed.</summary>
+        private void SignRacer()
+        {
+            Start();
+            Me.CarRaceSignContract(Me, true);
+            m_Player.Wait(0.1f);
+            m_Player.Execute("click Dialog/Options/Option0");
+        }
+
+        private static void NextYear()
+        {
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+        }
+
+        private static string Match(EnumRacingMatchLevel level, bool here)
+        {
+            return Database.MatchConfigs.Find(match => match.RacingMatchLevel == level && (match.MatchPlace == Me.CurrentCityName) == here).GUID;
+        }
+
+        [Fact]
+        public void TheTeamTakesAnAdultInGoodHealthOnTheLowestContractKeptOverAReload()
+        {
+            Start();
+            Me.Age.Value = 17;
+            Assert.False(Me.CheckBeCarRacerCondition());
+            Me.Age.Value = 20;
+            Me.Health.Value = 50;
+            Assert.False(Me.CheckBeCarRacerCondition());
+            Me.Health.Value = 90;
+            Assert.True(Me.CheckBeCarRacerCondition());
+
+            bool backToMain = false;
+            App.Make<IEventDispatcher>().AddListener(Life.SignRaceContractBackToMain, (sender, e) => backToMain = true);
+            Me.CarRaceSignContract(Me, true);
+            m_Player.Wait(0.1f);
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Options/Option0"));
+            Assert.True(backToMain);
+            Assert.True(Me.IsCarRacer());
+            Assert.False(Me.CheckBeCarRacerCondition());
+            var contract = Me.carRaceCore.Contract;
+            Assert.Equal("新秀车手合约", contract.ContractName);
+            Assert.InRange(contract.Salary.Value, 150000, 200000);
+            Assert.Equal(contract.Salary.Value, contract.RescindPayment);
+            Assert.Equal(500000, contract.RaceBudget.Value);
+            Assert.Equal(RacingCarLevel.Di, Me.GetRaceCarInfo().carLevel);
+            Assert.Equal(100, Me.GetRaceCarHp().Value);
+            Assert.NotNull(Me.StarCore.BusinessCard);
+
+            LifePlayer.SignUpCarRace(Me, Match(EnumRacingMatchLevel.Di, true));
+            string saved = JsonConvert.SerializeObject(Me);
+            GamePlayer.Start(m_SaveDir);
+            var init = App.Make<Main>().InitSystems();
+            m_Player.Wait(0.1f);
+            Assert.Equal(UniTaskStatus.Succeeded, init.Status);
+            Assert.Equal(saved, JsonConvert.SerializeObject(Me));
+            Assert.True(Me.IsCurCityCarMatch());
+        }
+
+        [Fact]
+        public void TwoRacesAYearAndThePlacesBringPointsPrizesAndFines()
+        {
+            SignRacer();
+            string mid = Match(EnumRacingMatchLevel.Mid, false);
+            string high = Match(EnumRacingMatchLevel.High, true);
+            Assert.True(LifePlayer.SignUpCarRace(Me, mid));
+            Assert.False(LifePlayer.SignUpCarRace(Me, mid));
+            Assert.True(LifePlayer.SignUpCarRace(Me, high));
+            Assert.False(LifePlayer.SignUpCarRace(Me, Match(EnumRacingMatchLevel.Di, true)));
+            Assert.Equal(new[] { Database.FindMatch(high).MatchName }, Me.GetCityMatchs().ConvertAll(match => match.Name));
+
+            long cash = Me.Money.Value;
+            string midName = Database.FindMatch(mid).MatchName;
+            var msg = new RaceEndMsg { TotalTime = TimeSpan.FromSeconds(300), FastestCircleTime = TimeSpan.FromSeconds(70) };
+            LifePlayer.EndCarRaceAndRecord(Me, 1, midName, msg);
+            Assert.Equal(120, Me.carRaceCore.Integral.Value);
+            Assert.Equal(cash + 80000, Me.Money.Value);
+            Assert.Equal(300000, Me.carRaceCore.CarRaceMatchData.RaceMatchTotalTime[mid]);
+            LifePlayer.EndCarRaceAndRecord(Me, 1, midName, msg);
+            Assert.Equal(120, Me.carRaceCore.Integral.Value);
+
+            LifePlayer.EndCarRaceAndRecord(Me, 5, Database.FindMatch(high).MatchName, new RaceEndMsg { AutoGame = true });
+            Assert.Equal(90, Me.carRaceCore.Integral.Value);
+            Assert.Equal(cash + 30000, Me.Money.Value);
+            Assert.Equal(50, Me.carRaceCore.TopThreeRates());
+            Assert.False(Me.IsCurCityCarMatch());
+
+            NextYear();
+            Assert.Empty(Me.carRaceCore.CarRaceMatchData.YearsMatch);
+            Assert.True(LifePlayer.SignUpCarRace(Me, mid));
+            LifePlayer.EndCarRaceAndRecord(Me, 2, midName, new RaceEndMsg { TotalTime = TimeSpan.FromSeconds(310), FastestCircleTime = TimeSpan.FromSeconds(65) });
+            Assert.Equal(300000, Me.carRaceCore.CarRaceMatchData.RaceMatchTotalTime[mid]);
+            Assert.Equal(65000, Me.carRaceCore.CarRaceMatchData.RaceMatchCircleTime[mid]);
+        }
+
+        [Fact]
+        public void PointsSetTheStandingTheWorldRankAndTheContractOfferedAtRenewal()
+        {
+            SignRacer();
+            Assert.Equal(EnumRacingScoreLevel.Di, Me.carRaceCore.RacingScoreLevel);
+            Assert.Equal("未进入世界排名", Me.carRaceCore.GetWorldRankDes());
+            LifePlayer.MakeCarRaceInfluce(Me, EnumRaceResult.Integral, 2310);
+            Assert.Equal(EnumRacingScoreLevel.High, Me.carRaceCore.RacingScoreLevel);
+            Assert.Equal(12, Me.carRaceCore.WorldRanK);
+            Assert.Equal("世界排名第12", Me.carRaceCore.GetWorldRankDes());
+
+            LifePlayer.MakeCarRaceInfluce(Me, EnumRaceResult.Salary, 1000000);
+            Assert.Equal(300000, Me.carRaceCore.Contract.Salary.Value);
+
+            bool renewal = false;
+            App.Make<IEventDispatcher>().AddListener(LifeSpecialSystem.CarRaceRenewalThing, (sender, e) => renewal = true);
+            LifePlayer.ChangeCarRaceBudget(Me, -200000);
+            long cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash + 300000, Me.Money.Value);
+            Assert.Equal(500000, Me.carRaceCore.Contract.RaceBudget.Value);
+            Assert.Equal(1, Me.carRaceCore.Contract.SurplusYears);
+            Assert.False(renewal);
+            NextYear();
+            Assert.True(renewal);
+
+            Me.CarRaceSignContract(Me);
+            m_Player.Wait(0.1f);
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Options/Option0"));
+            Assert.Equal("主力车手合约", Me.carRaceCore.Contract.ContractName);
+            Assert.Equal(3, Me.carRaceCore.Contract.SurplusYears);
+
+            cash = Me.Money.Value;
+            LifePlayer.ChangeCarRaceCareer(Me, EnumCarRacerState.CultivateFollowFleet);
+            Assert.Equal(cash - Me.carRaceCore.Contract.RescindPayment, Me.Money.Value);
+            Assert.False(Me.IsCarRacer());
+            cash = Me.Money.Value;
+            NextYear();
+            Assert.Equal(cash, Me.Money.Value);
+        }
+
+        [Fact]
+        public void TheCarsAbilitiesStayWithinLimitsAndResearchEndsWithItsYears()
+        {
+            SignRacer();
+            var performance = Me.GetRaceCarInfo().Performance;
+            LifePlayer.ChangeRaceCarPerformance(Me, 5, EnumEventCarRaceCareer.ChangeCarSpeed);
+            Assert.Equal(3, performance.Speed.Value);
+            LifePlayer.PromoteCarSpeedAndDurValue(Me, 2);
+            LifePlayer.PromoteCarSpeedAndDurValue(Me, 2);
+            LifePlayer.PromoteCarSpeedAndDurValue(Me, 2);
+            Assert.Equal(8, performance.Speed.Max);
+            Assert.Equal(8, performance.Durability.Max);
+
+            LifePlayer.RecordRaceCarResearchTip(Me, 2, "喷气冷却Lv2", EnumEventCarRaceCareer.ChangeSprayValue, 1);
+            NextYear();
+            Assert.Equal(1, performance.SprayCool.Value);
+            NextYear();
+            Assert.Equal(2, performance.SprayCool.Value);
+            Assert.Empty(performance.RaceCarTipResearchData);
+
+            LifePlayer.ChangeCarDurability(Me, -150);
+            Assert.Equal(0, Me.GetRaceCarHp().Value);
+            LifePlayer.ChangeCarDurability(Me, 30);
+            Assert.Equal(30, Me.GetRaceCarHp().Value);
+            LifePlayer.PromoteCarQuality(Me, RacingCarLevel.Mid);
+            Assert.Equal("进阶赛车", Me.GetRaceCarInfo().CarTypeName);
+        }
+
+        [Fact]
+        public void AFastCarWinsAndAWornOneIsRepairedUntilItIsGivenUp()
+        {
+            SignRacer();
+            LifePlayer.PromoteCarSpeedAndDurValue(Me, 5);
+            LifePlayer.ChangeRaceCarPerformance(Me, 7, EnumEventCarRaceCareer.ChangeCarSpeed);
+            LifePlayer.SignUpCarRace(Me, Match(EnumRacingMatchLevel.Di, true));
+            var data = new CarRaceData(Me.GetCityMatchs()[0]);
+            Assert.Equal(CarRaceData.RivalCount, data._alDatas.Count);
+            var race = new CarRace(data).GameOver();
+            m_Player.Wait(10);
+            var msg = race.GetAwaiter().GetResult();
+            Assert.Equal(1, msg.Rank);
+            Assert.False(msg.IsGiveUp);
+            Assert.InRange(msg.CurHp, 1, 100);
+            Assert.True(msg.FastestCircleTime <= msg.TotalTime);
+
+            data.Speed = 1;
+            data.Durability = 0;
+            data.Hp = 10;
+            data.CircleCount = 40;
+            race = new CarRace(data).GameOver();
+            m_Player.Wait(60);
+            msg = race.GetAwaiter().GetResult();
+            Assert.True(msg.IsGiveUp);
+            Assert.Equal(4, msg.RelifeTimes);
+            Assert.Equal(7, msg.Rank);
+            Assert.Null(msg.TotalTime);
+        }
+
+        [Fact]
+        public void TheRaceTrackAllowsOneVisitAYearAndKartingOpensTheTeamsExam()
+        {
+            Start();
+            var venue = YearData<RacingVenueYearData>.Instance;
+            Assert.InRange(venue.WatchRaceFee, 500, 1500);
+            Assert.True(venue.CanShowTicketWindowDialog());
+            venue.RecordPlayKarting();
+            Assert.False(YearData<RacingVenueYearData>.Instance.CanShowTicketWindowDialog());
+            Assert.True(YearData<RacingVenueYearData>.Instance.FleetExamRateAccess);
+            var questions = DatabaseSet.GetDatabase<QuestionDatabase>().GetFleetOfficeQuestions();
+            Assert.Equal(3, new HashSet<string>(questions.ConvertAll(question => question.Content)).Count);
+
+            long cash = Me.Money.Value;
+            LifePlayer.GoWatchCarRace(Me, 800, 5);
+            Assert.Equal(cash - 800, Me.Money.Value);
+            NextYear();
+            Assert.True(YearData<RacingVenueYearData>.Instance.CanShowTicketWindowDialog());
+        }
+    }
+}
