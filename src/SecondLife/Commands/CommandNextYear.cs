@@ -27,9 +27,11 @@ namespace SecondLife.Commands
                     player.CareerNextYear(life.GameTime);
                     player.StarNextYear();
                     player.CarRaceNextYear();
+                    player.FamilyTrainNextYear();
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());
             }
+            LifePlayer.BirthNextYear();
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
             return new List<IEvent> { ev };

@@ -11,6 +11,7 @@ using SecondLife.Game.LifeCardGame;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
@@ -112,6 +113,42 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
+        /// <summary>The ID of the player who inherits the money when the self player dies; 0 for none chosen.</summary>
+        [JsonProperty]
+        public int TestamentID { get; set; }
+
+        /// <summary>True when the heir was found by the default rule (spouse, eldest child, father, mother), not chosen.</summary>
+        [JsonProperty]
+        public bool IsTestamentDefaultRule { get; private set; }
+
+        /// <summary>
+        /// Those who can be named heir of the player's money: first null (the default rule), then the player's living
+        /// relatives and partner, the nearest first.
+        /// </summary>
+        public static List<LifePlayer> GetTestamentList(LifePlayer player)
+        {
+            var relatives = new List<LifePlayer> { player.Lover };
+            relatives.AddRange(player.Children.OrderByDescending(p => p.Age.Value));
+            relatives.Add(player.Father);
+            relatives.Add(player.Mother);
+            var list = new List<LifePlayer> { null };
+            list.AddRange(relatives.Where(p => p != null && !p.IsDead).Distinct());
+            return list;
+        }
+
+        /// <summary>Names the heir (0 for none), found by the default rule or chosen; saved as an event.</summary>
+        public static void ChangeTestamentPlayer(Life life, bool isDefaultRule, int testamentId)
+        {
+            life.IsTestamentDefaultRule = isDefaultRule;
+            life.TestamentID = testamentId;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventTestament>(life.ID);
+            ev.IsDefaultRule = isDefaultRule;
+            ev.TestamentID = testamentId;
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
         public LifeBank PlayerBank { get; private set; } = new LifeBank();
@@ -127,6 +164,10 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>What the life's special talents change in the activities.</summary>
+        [JsonProperty]
+        public TalentValue TalentValue { get; private set; } = new TalentValue();
 
         /// <summary>The items the life holds, one entry for each item and name.</summary>
         public List<ItemData> HoldItems => m_HoldItems;

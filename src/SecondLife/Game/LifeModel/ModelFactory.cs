@@ -8,8 +8,9 @@ namespace SecondLife.Game.LifeModel
 {
     /// <summary>
     /// 角色模型工厂
-    /// Makes the model of a player or of a stranger once and gives the same one back after, until it is removed. A
-    /// player's model, whenever a panel asks for it, shows the player's looks and clothes as they are now.
+    /// Makes the model of a player, of a stranger or of a child of the orphanage once and gives the same one back
+    /// after, until it is removed. A player's model, whenever a panel asks for it, shows the player's looks and clothes
+    /// as they are now.
     /// </summary>
     public static class ModelFactory
     {
@@ -68,6 +69,17 @@ namespace SecondLife.Game.LifeModel
             Remove(StrangerKey(npc));
         }
 
+        /// <summary>The model of the child of the orphanage.</summary>
+        public static UniTask<ModelData> GetAdoptUIModel(AdoptChildData child)
+        {
+            return UniTask.FromResult(GetModel(AdoptKey(child), () => new ModelData(AdoptKey(child), child.Avatar.Clone(), child.ClothData.Clone())));
+        }
+
+        public static void RemoveAdoptModel(AdoptChildData child)
+        {
+            Remove(AdoptKey(child));
+        }
+
         /// <summary>Removes every model, as when another life is taken up.</summary>
         public static void ClearAllModels()
         {
@@ -85,6 +97,11 @@ namespace SecondLife.Game.LifeModel
         private static string StrangerKey(SpecificStrangerData npc)
         {
             return "Stranger_" + npc.GUID;
+        }
+
+        private static string AdoptKey(AdoptChildData child)
+        {
+            return "Adopt_" + child.GUID;
         }
 
         private static ModelData GetModel(string key, System.Func<ModelData> make)
