@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HotFixUtils;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;

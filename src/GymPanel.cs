@@ -3,7 +3,7 @@ namespace HotFixUIForm
     using CatLib;
     using Cysharp.Threading.Tasks;
     using SecondLife.API;
-    using SecondLife.Data.Life;
+    using static SecondLife.Data.Life;
     using SecondLife.Definition.ConstantVariable;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDatabase;

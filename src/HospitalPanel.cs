@@ -9,10 +9,8 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 using CatLib;
 
-using Wingjoy.Framework.HotFix.AB;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.HotFix.Core;
 using Wingjoy.Framework.Runtime.UI;
 using static Wingjoy.Framework.Runtime.CoreMain;
 
@@ -26,11 +24,9 @@ using SecondLife.Data;
 using SecondLife.Definition;
 using SecondLife.Definition.ConstantVariable;
 
-using SecondLife.Event;
 using SecondLife.Evnets;
 
 using SecondLife.Game.LifeAudio;
-using SecondLife.Game.LifeCity;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeSick;
@@ -75,7 +71,7 @@ namespace HotFixUIForm
                 }
 
                 ShowDoctors(EnumHospitalDepartment.Patient);
-            }, activable: true);
+            }, isInActivity: true);
 
             LoadGenericButton(iconAtlas.GetSprite("Img_hospital_spirit"), "spirit", () =>
             {
@@ -91,12 +87,12 @@ namespace HotFixUIForm
                 {
                     DialogFactory.Dialog(EnumDialogType.Leave, EnumDialogStyle.Ordinary, EnumActivitiesType.TryRestSelf).SetTitle(Constant.LocStr.Hospital).AddText(Loc.GS("[ActivityPanelLogic.noSpriit]")).Show(priorityType: EnumDialogPriorityType.Bottom);
                 }
-            }, activable: true);
+            }, isInActivity: true);
 
             LoadGenericButton(iconAtlas.GetSprite("Img_hospital_plastic"), "plastic", () =>
             {
                 ShowDoctors(EnumHospitalDepartment.Plastic);
-            }, activable: true);
+            }, isInActivity: true);
 
             LoadPharmacy();
         }
@@ -329,7 +325,7 @@ namespace HotFixUIForm
             LoadGenericButton(iconAtlas.GetSprite("Img_PharmacyIcon"), "Pharmacy", () =>
             {
                 CoreHotFix.UI.Open<PharmacyPanel>();
-            }, activable: true, playSoundEffect: true, audio: EnumSfxAudio.Drink_Press);
+            }, isInActivity: true, sfxAudio: EnumSfxAudio.Drink_Press);
         }
 
         private void CheckPharmacy()

@@ -2,26 +2,18 @@ using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.CoreMain;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using AdsPlatform.Runtime;
 using static SecondLife.Data.Life;
-using SecondLife.Data.SDK;
-using SecondLife.Game.EventCode;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.NormalEvent;
 using SecondLife.Helper;
 using SecondLife.UI;
-using WingjoyMarkets.Runtime;
 using SecondLife.Game.LifeAudio;
 using Newtonsoft.Json;
 using UnityEngine.EventSystems;
-using SecondLife.Game.LifeTips;
-using WingjoyFramework.Runtime.HotFix.Entity;
 using SecondLife.Game.LifeDialog;
 using SecondLife.API;
 using UnityEngine.Events;
-using SecondLife.Game.LifeAnim;
 
 namespace HotFixUIForm.GymPanelNS
 {

@@ -1,7 +1,5 @@
 using Cysharp.Threading.Tasks;
-using WingjoyUtilities.Runtime;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using DG.Tweening;
@@ -18,7 +16,6 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
-using WingjoyEventSource.Runtime.Event;
 namespace HotFixUIForm.GymPanelNS
 {
     /// <summary>
@@ -65,7 +62,7 @@ namespace HotFixUIForm.GymPanelNS
             // label.
             m_CardTenYearChoosedImage.gameObject.SetActive(false);
             m_ConfirmCardLabelTextMeshProUGUI.text = SecondLife.Definition.ConstantVariable.Constant.LocStr.ISee;
-            bool isLifeCard = m_Parent.MyMembersipInfo.MembershipCardType == EnumGymMembershipCard.LifetimeVIP;
+            bool isLifeCard = m_Parent.MyMembersipInfo.MembershipCardType == EnumGymMembershipCard.Lifetime;
             // Holders of the lifetime card see no sale banner and no upgrade button.
             m_LimitedTimeSaleRectTransform.gameObject.SetActive(!isLifeCard);
             m_CardLifeTimeButton.gameObject.SetActive(!isLifeCard);

@@ -17,5 +17,11 @@ namespace SecondLife.API
         Phone,
         TravelMoneyBill,
         GameCard,
+        Hospital,
+        Gym,
+        Donation,
+        BuyAsset,
+        SellAsset,
+        SellItem,
     }
 }

@@ -11,13 +11,17 @@ using SecondLife.Game.LifeCardGame;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeGym;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
@@ -125,6 +129,18 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>The year's spending that the family paid, by the bill entry's text: who paid it and how much.</summary>
+        [JsonProperty]
+        public Dictionary<string, KeyValuePair<string, long>> FamilyExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<string, long>>();
+
+        /// <summary>The gym membership card the self player holds; null for none.</summary>
+        [JsonProperty]
+        public GymMembersipInfo GymCard { get; private set; }
+
+        /// <summary>The gyms closed, by name, with the years they stay closed.</summary>
+        [JsonProperty]
+        public Dictionary<string, int> ClosedGym { get; private set; } = new Dictionary<string, int>();
 
         /// <summary>The items the life holds, one entry for each item and name.</summary>
         public List<ItemData> HoldItems => m_HoldItems;
@@ -287,6 +303,14 @@ namespace SecondLife.Data
             ExpenditureDictionary[name] = new KeyValuePair<long, bool>(expenditure.Key - money, isFamily);
         }
 
+        /// <summary>Adds what a family member (payer) paid to the year's family spending under the entry.</summary>
+        internal void RecordFamilyBill(EnumBillEntry entry, string payer, long money)
+        {
+            string name = CoreMain.Loc.GS("[EnumBillEntry." + entry + "]");
+            FamilyExpenditureDictionary.TryGetValue(name, out var expenditure);
+            FamilyExpenditureDictionary[name] = new KeyValuePair<string, long>(payer, expenditure.Value + money);
+        }
+
         public long GetTotalIncome()
         {
             return IncomeDictionary.Values.Sum();
@@ -323,6 +347,21 @@ namespace SecondLife.Data
             player.Money.Value += money;
             SaveBankTransfer(player, -money);
             return true;
+        }
+
+        /// <summary>
+        /// The bank lends money for years to pay for the asset named (none for a loan paid out in cash): without
+        /// interest when interestFree. Refused (false) with two loans running or beyond the player's credit;
+        /// onLoan runs when it is granted.
+        /// </summary>
+        public bool Loan(string description, long money, int years, Action onLoan = null, LifeAsset asset = null, bool interestFree = false)
+        {
+            bool granted = asset == null ? PlayerBank.Loan(description, money, years) : PlayerBank.AssetLoan(description, asset.GUID, money, years, interestFree);
+            if (granted)
+            {
+                onLoan?.Invoke();
+            }
+            return granted;
         }
 
         private static void SaveBankTransfer(LifePlayer player, long money)
@@ -536,6 +575,125 @@ namespace SecondLife.Data
             Constant.UIMsg.HoldGameCardsChanged.LifeEventDispatcherRaiseEvent();
         }
 
+        /// <summary>The pharmacy's name, as the activity buttons show it.</summary>
+        public string PharmacyName => CoreMain.Loc.GS("[PharmacyPanel.pharmacy]");
+
+        /// <summary>The gym of the city the self player is in.</summary>
+        public string GymName => string.Format(CoreMain.Loc.GS("[Gym.NameFormat]"), LifePlayer.SelfPlayer.CurrentCityName);
+
+        public List<GymOrdinaryProject> OrdinaryProjects => DatabaseSet.GetDatabase<GymDataBase>().OrdinaryProjects;
+
+        public List<GymSpecialProject> SpecialProjects => DatabaseSet.GetDatabase<GymDataBase>().SpecialProjects;
+
+        /// <summary>
+        /// The self player buys the membership card of the type (EnumMembershipCardType's value); a card bought while
+        /// one is held takes its place. False when the cash is short (the player is told); refresh runs when it is bought.
+        /// </summary>
+        public bool BuyCard(int type, Action refresh)
+        {
+            var card = DatabaseSet.GetDatabase<GymDataBase>().GetMembershipCard((EnumGymMembershipCard)type);
+            if (!PayGym(card.Price, card.Name))
+            {
+                return false;
+            }
+            GymCard = new GymMembersipInfo
+            {
+                MembershipCardType = card.Type, MembershipCardName = card.Name, YearLeft = card.Years,
+                ExperienceCardNum = card.ExperienceCardNum, LeftExperienceCardNum = card.ExperienceCardNum,
+            };
+            HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Gym.BuyCardFormat]"), GymName, card.Name));
+            SaveGym(card.Name, -card.Price);
+            refresh?.Invoke();
+            return true;
+        }
+
+        /// <summary>The self player does the workout of the year: free for a member, else paid for (refused when the cash is short).</summary>
+        public void DoOrdinaryProjects(GymOrdinaryProject project, AssetReferenceSprite sprite)
+        {
+            long price = GymCard != null ? 0 : project.Price;
+            if (PayGym(price, project.Name))
+            {
+                TriggerBehavior(Constant.YearBehavior.DoGymOrdinaryProject);
+                DoGymProject(project, sprite, price);
+            }
+        }
+
+        /// <summary>The self player does the special workout of the year: free with a lifetime card or a free use left (one is used), else paid for.</summary>
+        public void DoSpecialProjects(GymSpecialProject project, AssetReferenceSprite sprite)
+        {
+            bool lifetime = GymCard != null && GymCard.MembershipCardType == EnumGymMembershipCard.Lifetime;
+            bool useFree = !lifetime && GymCard != null && GymCard.LeftExperienceCardNum > 0;
+            long price = lifetime || useFree ? 0 : project.Price;
+            if (!PayGym(price, project.Name))
+            {
+                return;
+            }
+            if (useFree)
+            {
+                GymCard.LeftExperienceCardNum--;
+                Constant.UIMsg.GymLeftExperienceNumChange.LifeEventDispatcherRaiseEvent();
+            }
+            TriggerBehavior(Constant.YearBehavior.DoGymSpecialProject);
+            DoGymProject(project, sprite, price);
+        }
+
+        private bool PayGym(long price, string what)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (price > player.Money.Value)
+            {
+                DialogFactory.Dialog().SetTitle(GymName).AddText(string.Format(CoreMain.Loc.GS("[BuyItem.MoneyNotEnough]"), what))
+                    .AddOption(Constant.LocStr.OK).Show();
+                return false;
+            }
+            player.Money.Value -= price;
+            if (price > 0)
+            {
+                RecordBill(EnumBillEntry.Gym, -price);
+            }
+            return true;
+        }
+
+        private void DoGymProject(GymOrdinaryProject project, AssetReferenceSprite sprite, long price)
+        {
+            var condition = App.Make<LifeCondition>();
+            condition.InitCurrentPlayer(LifePlayer.SelfPlayer);
+            App.Make<Influence>().GetResult(project.Results);
+            string text = string.Format(CoreMain.Loc.GS("[Gym.DoProjectFormat]"), GymName, project.Name);
+            HistoryRecordAdd(text);
+            SaveGym(project.Name, -price);
+            DialogFactory.Dialog().SetTitle(GymName).AddImageReferenceAfterTitle(sprite).AddText(text).AddOption(Constant.LocStr.OK).Show();
+        }
+
+        private static void SaveGym(string name, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventGym>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(name, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The turn of the gym's year: cards run a year down (a lifetime card never), closed gyms near their opening, and the city's gym may close.</summary>
+        private void GymNextYear(IFixedRandom random)
+        {
+            if (GymCard != null && GymCard.MembershipCardType != EnumGymMembershipCard.Lifetime && --GymCard.YearLeft <= 0)
+            {
+                GymCard = null;
+            }
+            foreach (var gym in ClosedGym.Keys.ToList())
+            {
+                if (--ClosedGym[gym] <= 0)
+                {
+                    ClosedGym.Remove(gym);
+                }
+            }
+            if (random.Range(0, 100) < DatabaseSet.GetDatabase<GymDataBase>().CloseProbability)
+            {
+                ClosedGym[GymName] = 1;
+            }
+        }
+
         /// <summary>The market index of each year on the chart, the last this year's.</summary>
         public List<float> GetStockMarketTotalData()
         {
@@ -609,6 +767,9 @@ namespace SecondLife.Data
             m_Behaviors.Clear();
             IncomeDictionary.Clear();
             ExpenditureDictionary.Clear();
+            FamilyExpenditureDictionary.Clear();
+            GymNextYear(random);
+            LifePlayer.SelfPlayer.SickNextYear(random);
             PlayerBank.Money += (long)Math.Round(PlayerBank.Money * DepositRate);
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);

@@ -49,15 +49,40 @@ namespace SecondLife.Data
         public bool Loan(string description, long money, int years)
         {
             var player = LifePlayer.SelfPlayer;
+            if (!Grant(description, null, money, years, LoanRate(years)))
+            {
+                return false;
+            }
+            player.Money.Value += money;
+            SaveLoanEvent(player, description, money);
+            return true;
+        }
+
+        /// <summary>
+        /// Lends money for years to pay for the asset of the GUID (nothing is paid out; without interest when
+        /// interestFree); counts as this year's application. Refused (false) as Loan is.
+        /// </summary>
+        public bool AssetLoan(string description, string assetGuid, long money, int years, bool interestFree)
+        {
+            if (!Grant(description, assetGuid, money, years, interestFree ? 0 : LoanRate(years)))
+            {
+                return false;
+            }
+            SaveLoanEvent(LifePlayer.SelfPlayer, description, 0);
+            return true;
+        }
+
+        /// <summary>Counts this year's application and adds the loan unless two run or it is beyond the player's credit.</summary>
+        private bool Grant(string description, string assetGuid, long money, int years, float rate)
+        {
+            var player = LifePlayer.SelfPlayer;
             Life.CurrentLife.TriggerBehavior(ApplyLoanBehavior);
             long credit = Math.Max(MinCredit, (player.Money.Value + Money) * CreditTimes);
             if (Loans.Count >= MaxLoans || money <= 0 || years <= 0 || money > credit)
             {
                 return false;
             }
-            Loans.Add(new Loan(description, null, money, years, LoanRate(years)));
-            player.Money.Value += money;
-            SaveLoanEvent(player, description, money);
+            Loans.Add(new Loan(description, assetGuid, money, years, rate));
             return true;
         }
 

@@ -16,9 +16,11 @@ using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Game.LifeSick;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using Wingjoy.Framework.Runtime;
@@ -128,7 +130,31 @@ namespace SecondLife.Data
 
         /// <summary>The homes the player owns.</summary>
         [JsonProperty]
-        public List<RealEstate> RealEstates { get; private set; } = new List<RealEstate>();
+        public List<RealEstateData> RealEstates { get; private set; } = new List<RealEstateData>();
+
+        /// <summary>What the player has given to the public good (公益值).</summary>
+        [JsonProperty]
+        public long CommonwealValue { get; internal set; }
+
+        /// <summary>The cars the player owns.</summary>
+        [JsonProperty]
+        public List<CarData> HoldCars { get; private set; } = new List<CarData>();
+
+        /// <summary>The illnesses the player has had, the cured ones too.</summary>
+        [JsonProperty]
+        public List<SickData> Sicks { get; private set; } = new List<SickData>();
+
+        /// <summary>The plastic surgeries the player has had, by name.</summary>
+        [JsonProperty]
+        public List<string> Plastics { get; private set; } = new List<string>();
+
+        /// <summary>The certificates the player holds.</summary>
+        [JsonProperty]
+        public List<EnumCertificate> Certificates { get; private set; } = new List<EnumCertificate>();
+
+        /// <summary>Where the player stands with the one they love (Lover when they are together).</summary>
+        [JsonProperty]
+        public EnumEmotionalState EmotionalState { get; internal set; }
 
         public string CurrentCityName => CurrentArea.CityName;
 
@@ -278,6 +304,198 @@ namespace SecondLife.Data
             var ev = WingjoyEventsFactory.CreateEvent<EventModifyMoney>(ID);
             ev.FillData(money);
             Money.Value += ev.Money;
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The chance in percent of a yearly illness is doubled at a health below this.</summary>
+        private const int PoorHealth = 30;
+
+        public bool CheckHadCertificate(EnumCertificate certificate)
+        {
+            return Certificates.Contains(certificate);
+        }
+
+        /// <summary>
+        /// Pays a doctor's fee: a parent who can pay it pays for a player under 18, else the player; returns who
+        /// paid ("[HospitalPanel.me]" for the player).
+        /// </summary>
+        public string DoctorCureSick(long fee)
+        {
+            var payer = Age.Value < 18 ? new[] { Father, Mother }.FirstOrDefault(o => o != null && !o.IsDead && o.Money.Value >= fee) : null;
+            if (payer == null)
+            {
+                MoneyModifyEvent(-fee);
+                Life.CurrentLife.RecordBill(EnumBillEntry.Hospital, -fee);
+                return CoreMain.Loc.GS("[HospitalPanel.me]");
+            }
+            payer.MoneyModifyEvent(-fee);
+            return payer.GetAppellationName();
+        }
+
+        /// <summary>The player falls ill with the illness of this GUID or name (once until it is cured), recorded as an event and saved.</summary>
+        public void GetSick(string sickGuid)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickGuid);
+            if (sick == null || Sicks.Exists(o => o.Name == sick.Name && !o.IsCured))
+            {
+                return;
+            }
+            Sicks.Add(new SickData { Name = sick.Name });
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSick>(ID);
+            ev.FillData(sick.Name, true);
+            events.Add(ev);
+            HandleSick(sick.Name, true);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player is cured of the illness.</summary>
+        public void SickCured(Sick sick)
+        {
+            foreach (var data in Sicks.FindAll(o => o.Name == sick.Name))
+            {
+                data.IsCured = true;
+            }
+        }
+
+        /// <summary>
+        /// What an illness does: getting it (isGetSick) applies its results and, for the self player, tells of it;
+        /// a treatment (isTreat) adds the cure to the history and tells of it.
+        /// </summary>
+        public void HandleSick(string sickName, bool isGetSick = false, bool isTreat = false)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickName);
+            if (isGetSick)
+            {
+                App.Make<LifeCondition>().InitCurrentPlayer(this);
+                App.Make<Influence>().GetResult(sick.Results);
+                App.Make<LifeCondition>().InitCurrentPlayer(null);
+                if (IsPlayerSelf)
+                {
+                    string text = string.Format(CoreMain.Loc.GS("[LifePlayer.GetSickFormat]"), sick.Name);
+                    Life.CurrentLife.HistoryRecordAdd(text);
+                    Constant.UIMsg.SelfGetSick.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+                }
+            }
+            if (isTreat && IsPlayerSelf)
+            {
+                string text = string.Format(CoreMain.Loc.GS("[LifePlayer.CureSickFormat]"), sick.Name);
+                Life.CurrentLife.HistoryRecordAdd(text);
+                Constant.UIMsg.SelfCure.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+            }
+        }
+
+        /// <summary>The turn of the year: the player may fall ill with each illness not had now, twice as likely in poor health.</summary>
+        internal void SickNextYear(IFixedRandom random)
+        {
+            foreach (var sick in DatabaseSet.GetDatabase<SickDatabase>().Sicks)
+            {
+                int chance = Health.Value < PoorHealth ? sick.YearProbability * 2 : sick.YearProbability;
+                if (random.Range(0, 100) < chance)
+                {
+                    GetSick(sick.GUID);
+                }
+            }
+        }
+
+        public bool IsPlasticsedBefore(string plasticName)
+        {
+            return Plastics.Contains(plasticName);
+        }
+
+        /// <summary>A car number of the city the player lives in: the city's first character, a letter and five digits.</summary>
+        public string GetRandomCarNum()
+        {
+            var random = App.Make<IFixedRandom>();
+            const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ";
+            string number = letters[random.Range(0, letters.Length)].ToString();
+            for (int i = 0; i < 5; i++)
+            {
+                number += random.Range(0, 10);
+            }
+            return CurrentCityName.Substring(0, 1) + number;
+        }
+
+        /// <summary>
+        /// The player buys the asset for price, paid as payWay says (the cash, the bank balance, a loan already
+        /// granted, or with the lover, who pays what the player's share in percent, the third custom parameter, leaves);
+        /// maxPrice is the most it will be worth. The custom parameters are the city and the developer of a home, the
+        /// producer's name and GUID and the plate (last) of a car. Returns the words that tell of it.
+        /// </summary>
+        public string BuyAsset(LifeAsset asset, EnumPayWay payWay, long price, long maxPrice, string[] customParas)
+        {
+            bool isFamily = payWay == EnumPayWay.JointPurchase;
+            int rate = isFamily ? (int)float.Parse(customParas[2]) : 100;
+            long ownPart = isFamily ? (long)(price * rate / 100f) : price;
+            switch (payWay)
+            {
+                case EnumPayWay.BankCard:
+                    Life.CurrentLife.PlayerBank.Money -= price;
+                    break;
+                case EnumPayWay.Loan:
+                    break;
+                default:
+                    Money.Value -= ownPart;
+                    break;
+            }
+            if (isFamily)
+            {
+                Lover.Money.Value -= price - ownPart;
+                Life.CurrentLife.RecordFamilyBill(EnumBillEntry.BuyAsset, Lover.GetAppellationName(), price - ownPart);
+            }
+            if (payWay != EnumPayWay.Loan)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.BuyAsset, -ownPart, isFamily);
+            }
+            string kind;
+            if (asset is RealEstate)
+            {
+                kind = CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]");
+                RealEstates.Add(new RealEstateData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CityName = customParas[0],
+                    DeveloperName = customParas[1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                });
+            }
+            else
+            {
+                var car = (Car)asset;
+                kind = CoreMain.Loc.GS("[OwnCarPanel.CarTitle]");
+                HoldCars.Add(new CarData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CarProducerName = customParas[0],
+                    CarNum = customParas[customParas.Length - 1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                    YearMaintainPrice = car.YearMaintainPrice.GetMedicinePrice(),
+                });
+            }
+            string text = string.Format(CoreMain.Loc.GS("[LifePlayer.BuyAssetFormat]"), price.MoneyFormat(), kind, asset.Name);
+            Life.CurrentLife.HistoryRecordAdd(text);
+            return text;
+        }
+
+        /// <summary>
+        /// The player sells the home or car at this index of RealEstates or HoldCars for its price (a family asset for
+        /// the player's share of it), recorded as an event and saved.
+        /// </summary>
+        public static void SellAsset(LifePlayer player, EnumAssetType assetType, int index)
+        {
+            LifeAssetData data = assetType == EnumAssetType.Car ? player.HoldCars[index] : player.RealEstates[index];
+            long money = data.Price * data.InvestmentRate / 100;
+            if (assetType == EnumAssetType.Car)
+            {
+                player.HoldCars.RemoveAt(index);
+            }
+            else
+            {
+                player.RealEstates.RemoveAt(index);
+            }
+            player.Money.Value += money;
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, money);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.SellAssetFormat]"), money.MoneyFormat(), data.Name));
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSellAsset>(player.ID);
+            ev.FillData(assetType, data.GUID, money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }

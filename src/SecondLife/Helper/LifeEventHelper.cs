@@ -447,16 +447,35 @@ namespace SecondLife.Helper
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>The player had the plastic surgery of this name, with success or not; recorded as an event and saved.</summary>
+        public static void PlasticEvent(LifePlayer player, string plasticName, bool isSucc)
+        {
+            player.Plastics.Add(plasticName);
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlastic>(player.ID);
+            ev.FillData(plasticName, isSucc);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>
         /// The player's tombstone style of index idx is unlocked, or put in use (kept by the current life, which
-        /// hands it on to the next), recorded as an event and saved.
+        /// hands it on to the next); with EnumTombstoneEvent.None the player's commonweal value grows by idx instead.
+        /// Recorded as an event and saved.
         /// </summary>
-        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent)
+        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent = EnumTombstoneEvent.None)
         {
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventTombstone>(player.ID);
             ev.FillData(idx, tombstoneEvent);
-            Life.CurrentLife.ApplyTombstone(ev);
+            if (tombstoneEvent == EnumTombstoneEvent.None)
+            {
+                player.CommonwealValue += idx;
+            }
+            else
+            {
+                Life.CurrentLife.ApplyTombstone(ev);
+            }
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }

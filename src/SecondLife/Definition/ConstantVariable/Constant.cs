@@ -241,6 +241,14 @@ namespace SecondLife.Definition.ConstantVariable
             public const string AdLotteryBuy = nameof(AdLotteryBuy);
         }
 
+        /// <summary>Whole-number settings: what seeing a doctor of each kind costs.</summary>
+        public static class Int
+        {
+            public const int NormalDoctorPrice = 50;
+            public const int ExpertDoctorPrice = 300;
+            public const int FamousDoctorPrice = 1000;
+        }
+
         /// <summary>Keys of the saved task lists.</summary>
         public static class DBKey
         {

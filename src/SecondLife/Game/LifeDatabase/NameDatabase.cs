@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using CatLib;
 using Newtonsoft.Json;
+using SecondLife.Game.LifeSick;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -19,6 +21,39 @@ namespace SecondLife.Game.LifeDatabase
 
         [JsonProperty("FemaleNames")]
         private List<string> m_FemaleNames = new List<string>();
+
+        [JsonProperty("ExpertDoctors")]
+        private Dictionary<EnumHospitalDepartment, List<string>> m_ExpertDoctors = new Dictionary<EnumHospitalDepartment, List<string>>();
+
+        [JsonProperty("FamousDoctors")]
+        private Dictionary<EnumHospitalDepartment, List<string>> m_FamousDoctors = new Dictionary<EnumHospitalDepartment, List<string>>();
+
+        /// <summary>Three different doctors of the hospital: "Dr." and a family name.</summary>
+        public List<string> GetThreeRandomDoctorName()
+        {
+            var lastNames = new List<string>(m_LastNames);
+            var doctors = new List<string>();
+            var random = App.Make<IFixedRandom>();
+            while (doctors.Count < 3 && lastNames.Count > 0)
+            {
+                int index = random.Range(0, lastNames.Count);
+                doctors.Add(string.Format(CoreMain.Loc.GS("[NameDatabase.DoctorFormat]"), lastNames[index]));
+                lastNames.RemoveAt(index);
+            }
+            return doctors;
+        }
+
+        /// <summary>An expert of the department.</summary>
+        public string GetRandomExpertDoctor(EnumHospitalDepartment department)
+        {
+            return Draw(m_ExpertDoctors[department]);
+        }
+
+        /// <summary>A famous doctor of the department.</summary>
+        public string GetRandomFamousDoctor(EnumHospitalDepartment department)
+        {
+            return Draw(m_FamousDoctors[department]);
+        }
 
         public string GetRandomLastName()
         {

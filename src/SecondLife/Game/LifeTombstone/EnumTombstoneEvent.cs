@@ -8,5 +8,8 @@ namespace SecondLife.Game.LifeTombstone
     {
         UnlockTombStone,
         ChangeTombStone,
+
+        /// <summary>No tombstone style: the player's commonweal value grows instead.</summary>
+        None,
     }
 }

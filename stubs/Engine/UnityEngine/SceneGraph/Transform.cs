@@ -167,7 +167,8 @@ namespace UnityEngine
         }
 
         /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
-        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "Choosed", "ChooseMark" };
+        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "Choosed", "ChooseMark",
+            "ChooseMembershipCard", "ConfirmCardInfo", "RealestatePay" };
 
         internal Transform CreatePlaceholderChild(string childName)
         {

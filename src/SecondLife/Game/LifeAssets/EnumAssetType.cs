@@ -1,0 +1,11 @@
+namespace SecondLife.Game.LifeAssets
+{
+    /// <summary>
+    /// 资产类型
+    /// </summary>
+    public enum EnumAssetType
+    {
+        RealEstate,
+        Car,
+    }
+}
