@@ -11,6 +11,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
+using UI = Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -18,7 +19,7 @@ using UnityEngine.AddressableAssets;
 using UnityEngine.Rendering;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.CoreMain;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
 using Object = UnityEngine.Object;
@@ -82,7 +83,7 @@ namespace HotFixUIForm
                 LoadTalentMarketJob(position, job =>
                 {
                     ChooseJob(job);
-                });
+                }, false);
             }
         }
         private void ChooseJob(FindJobInfo jobInfo)

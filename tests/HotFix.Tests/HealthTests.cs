@@ -34,11 +34,15 @@ namespace HotFix.Tests
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
-        /// <summary>A new life of twenty with the cash given and no illness.</summary>
+        /// <summary>A new life of twenty in a city (a village has no plastic surgery) with the cash given and no illness.</summary>
         private void StartAdult(long cash)
         {
             m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Self.CurrentCityLevel == EnumCityLevel.Village);
             Self.Age.Value = 20;
             Self.Sicks.Clear();
             Self.MoneyModifyEvent(cash - Self.Money.Value);

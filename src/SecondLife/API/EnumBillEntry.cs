@@ -16,7 +16,17 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+
+        /// <summary>The year's salary.</summary>
+        Salary,
+
         GameCard,
+
+        Wedding,
+
+        GiveMoney,
+
+        FamilyTrain,
         Hospital,
         Gym,
         Donation,

@@ -11,7 +11,7 @@ namespace SecondLife.Commands
     /// <summary>
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
-    /// living player is a year older and so are their pets.
+    /// living player is a year older and is paid for the year's work, and so are their pets older.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -24,9 +24,13 @@ namespace SecondLife.Commands
                 if (!player.IsDead)
                 {
                     player.Age.Value++;
+                    player.CareerNextYear(life.GameTime);
+                    player.StarNextYear();
+                    player.FamilyTrainNextYear();
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());
             }
+            LifePlayer.BirthNextYear();
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
             return new List<IEvent> { ev };

@@ -8,8 +8,10 @@ using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
 using SecondLife.Game.LifeCardGame;
+using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeEvent;
@@ -114,6 +116,42 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
+        /// <summary>The ID of the player who inherits the money when the self player dies; 0 for none chosen.</summary>
+        [JsonProperty]
+        public int TestamentID { get; set; }
+
+        /// <summary>True when the heir was found by the default rule (spouse, eldest child, father, mother), not chosen.</summary>
+        [JsonProperty]
+        public bool IsTestamentDefaultRule { get; private set; }
+
+        /// <summary>
+        /// Those who can be named heir of the player's money: first null (the default rule), then the player's living
+        /// relatives and partner, the nearest first.
+        /// </summary>
+        public static List<LifePlayer> GetTestamentList(LifePlayer player)
+        {
+            var relatives = new List<LifePlayer> { player.Lover };
+            relatives.AddRange(player.Children.OrderByDescending(p => p.Age.Value));
+            relatives.Add(player.Father);
+            relatives.Add(player.Mother);
+            var list = new List<LifePlayer> { null };
+            list.AddRange(relatives.Where(p => p != null && !p.IsDead).Distinct());
+            return list;
+        }
+
+        /// <summary>Names the heir (0 for none), found by the default rule or chosen; saved as an event.</summary>
+        public static void ChangeTestamentPlayer(Life life, bool isDefaultRule, int testamentId)
+        {
+            life.IsTestamentDefaultRule = isDefaultRule;
+            life.TestamentID = testamentId;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventTestament>(life.ID);
+            ev.IsDefaultRule = isDefaultRule;
+            ev.TestamentID = testamentId;
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
         public LifeBank PlayerBank { get; private set; } = new LifeBank();
@@ -141,6 +179,10 @@ namespace SecondLife.Data
         /// <summary>The gyms closed, by name, with the years they stay closed.</summary>
         [JsonProperty]
         public Dictionary<string, int> ClosedGym { get; private set; } = new Dictionary<string, int>();
+
+        /// <summary>What the life's special talents change in the activities.</summary>
+        [JsonProperty]
+        public TalentValue TalentValue { get; private set; } = new TalentValue();
 
         /// <summary>The items the life holds, one entry for each item and name.</summary>
         public List<ItemData> HoldItems => m_HoldItems;
@@ -426,6 +468,68 @@ namespace SecondLife.Data
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             return true;
+        }
+
+        /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>
+        private const string ClothShopYearData = "ClothShopPanelYearData";
+
+        /// <summary>The names the shops of the market hall go by.</summary>
+        public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
+
+        public string Store3CName => Constant.LocStr.Store3C;
+
+        public string StoreSnackName => Constant.LocStr.SnackStore;
+
+        public string StoreClothName => CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
+
+        public string BagClothName => CoreMain.Loc.GS("[Constant.LocStr.BagStore]");
+
+        /// <summary>
+        /// The clothes shop's outfits this year, per gender and life stage, drawn on first need and kept for the year:
+        /// the everyday outfits and a random three or more of the others, at the price where the self player lives
+        /// (the discounted ones, Other, at four fifths).
+        /// </summary>
+        public Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> ClothShopDatas
+        {
+            get
+            {
+                if (GetTriggerBehaviorUserData(ClothShopYearData) is Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> datas)
+                {
+                    return datas;
+                }
+                var random = App.Make<IFixedRandom>();
+                var table = DatabaseSet.GetDatabase<ClothDatabase>();
+                datas = new Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>>();
+                foreach (var gender in new[] { EnumGender.Male, EnumGender.Female })
+                {
+                    datas[gender] = new Dictionary<EnumLifeStage, List<ClothYearData>>();
+                    foreach (var stage in table.MaleJacketResources.Keys)
+                    {
+                        var suits = table.Suits.FindAll(o => o.Gender == gender && o.Stages.Contains(stage));
+                        var others = suits.FindAll(o => o.TimeType != EnumClothTimeType.None);
+                        var onSale = suits.FindAll(o => o.TimeType == EnumClothTimeType.None);
+                        onSale.AddRange(others.GetRandomSpecificNumElement(random.Range(Math.Min(3, others.Count), others.Count, true), random));
+                        datas[gender][stage] = onSale.ConvertAll(o => new ClothYearData
+                        {
+                            ClothName = o.Name,
+                            Gender = gender,
+                            LifeStage = stage,
+                            ModelIndex = o.ModelIndex,
+                            Version = o.Version,
+                            Price = (int)(o.Price.GetRegionPrice() * (o.TimeType == EnumClothTimeType.Other ? 0.8 : 1)),
+                            TimeType = o.TimeType,
+                        });
+                    }
+                }
+                TriggerBehavior(ClothShopYearData, datas);
+                return datas;
+            }
+        }
+
+        /// <summary>The icon of the outfit the clothes are of.</summary>
+        public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
+        {
+            return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>

@@ -4,25 +4,36 @@ using System.Linq;
 using System.Runtime.Serialization;
 using CatLib;
 using CatLib.EventDispatcher;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeCloth;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeTalent;
-using SecondLife.Game.LifeCareer;
-using SecondLife.Game.LifeAssets;
-using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeHobbyKey;
+using SecondLife.Game.LifeInPrison;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifePet;
+using SecondLife.Game.LifeRealtionship;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeSick;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.Systems;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
@@ -95,6 +106,25 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>What the player likes, by kind of thing.</summary>
+        [JsonProperty]
+        public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
+
+        /// <summary>For each liking of Preferences, kind by kind in order: whether the self player has found it out.</summary>
+        [JsonProperty]
+        public List<bool> PreferencesIsUnlock { get; private set; } = new List<bool>();
+
+        /// <summary>The player's hobby, "age stage/hobby" of the hobby table; empty until one is drawn.</summary>
+        [JsonProperty]
+        public string AgestageHobbyKey { get; internal set; }
+
+        /// <summary>Draws what the new player likes, none of it found out yet.</summary>
+        private void RollPreferences()
+        {
+            Preferences = DatabaseSet.GetDatabase<HobbyKeyDataBase>().RollPreferences();
+            PreferencesIsUnlock = Enumerable.Repeat(false, Preferences.Values.Sum(o => o.Count)).ToList();
+        }
+
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
@@ -111,7 +141,7 @@ namespace SecondLife.Data
 
         /// <summary>The ID of the partner (lover or spouse); 0 for none.</summary>
         [JsonProperty]
-        public int LoverID { get; private set; }
+        public int LoverID { get; internal set; }
 
         /// <summary>True once the player has dreamt the strange dream (once a life).</summary>
         [JsonProperty]
@@ -152,10 +182,6 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<EnumCertificate> Certificates { get; private set; } = new List<EnumCertificate>();
 
-        /// <summary>Where the player stands with the one they love (Lover when they are together).</summary>
-        [JsonProperty]
-        public EnumEmotionalState EmotionalState { get; internal set; }
-
         public string CurrentCityName => CurrentArea.CityName;
 
         public EnumRegion CurrentRegion => CurrentArea.Region;
@@ -167,6 +193,18 @@ namespace SecondLife.Data
 
         /// <summary>他 or 她, as the player's gender.</summary>
         public string GenderProxy => Gender.GetThirdStr();
+
+        /// <summary>True while the activity is switched on (CityDatabase.DisabledActivities does not list it).</summary>
+        public bool IsActivityEnabled(EnumActivitiesType activity)
+        {
+            return !DatabaseSet.GetDatabase<CityDatabase>().DisabledActivities.Contains(activity);
+        }
+
+        /// <summary>他 or 她, how the story speaks of the player.</summary>
+        public string GetThirdName()
+        {
+            return GenderProxy;
+        }
 
         public EnumLifeStage LifeStage
         {
@@ -238,6 +276,132 @@ namespace SecondLife.Data
         public List<LifePlayer> GetPlayers(List<EnumAppellation> appellations)
         {
             return AllPlayers().Where(p => p != this && appellations.Contains(p.Appellation)).ToList();
+        }
+
+        [JsonProperty]
+        private LifeAvatar m_Avatar;
+
+        [JsonProperty]
+        private ClothData m_CurrentCloth;
+
+        /// <summary>The player's looks: drawn after their gender, stage and looks when first needed, grown into each new life stage.</summary>
+        public LifeAvatar Avatar
+        {
+            get
+            {
+                var avatars = DatabaseSet.GetDatabase<AvatarDatabase>();
+                if (m_Avatar == null)
+                {
+                    m_Avatar = avatars.GetRandomAvatar(Gender, LifeStage, Looks.Value);
+                }
+                else if (m_Avatar.LifeStage != LifeStage)
+                {
+                    avatars.GrowAvatar(m_Avatar, LifeStage);
+                }
+                return m_Avatar;
+            }
+        }
+
+        /// <summary>The clothes the player wears: everyday clothes of their gender and stage until they put on others, and again once they outgrow them.</summary>
+        public ClothData CurrentCloth
+        {
+            get
+            {
+                if (m_CurrentCloth == null || m_CurrentCloth.LifeStage != LifeStage)
+                {
+                    m_CurrentCloth = DatabaseSet.GetDatabase<ClothDatabase>().GetRandomDefaultCloth(LifeStage, Gender);
+                }
+                return m_CurrentCloth;
+            }
+        }
+
+        /// <summary>
+        /// Shows the player's model with the hairstyle (its place among the stage's) in the colour (a texture of it): a
+        /// look tried on. The player keeps it only through LifeEventHelper.HairModifeEvent.
+        /// </summary>
+        public void ModifyHair(int hairId, int hairTexId)
+        {
+            ModelFactory.GetPlayerModel(this).ChangeHair(hairId, hairTexId);
+        }
+
+        /// <summary>
+        /// 服装数据
+        /// A set of clothes: the outfit's gender and stage, its cut (ModelIndex; a one-piece is negative, -1 - its
+        /// variant) and version, the variant worn of each component of the jacket, trousers and shoes, and whether it is
+        /// a job's work clothes.
+        /// </summary>
+        public class ClothData
+        {
+            /// <summary>The name of the node under a model's root that holds the clothes it wears.</summary>
+            public const string NodeName = "Cloth";
+
+            public EnumGender Gender;
+
+            public EnumLifeStage LifeStage;
+
+            public int ModelIndex;
+
+            public int Version;
+
+            public List<int> JacketIndexs = new List<int>();
+
+            public List<int> PantIndexs = new List<int>();
+
+            public List<int> ShoeIndexs = new List<int>();
+
+            public bool IsCareerCloth;
+
+            public ClothData Clone()
+            {
+                var clone = (ClothData)MemberwiseClone();
+                clone.JacketIndexs = new List<int>(JacketIndexs);
+                clone.PantIndexs = new List<int>(PantIndexs);
+                clone.ShoeIndexs = new List<int>(ShoeIndexs);
+                return clone;
+            }
+
+            /// <summary>
+            /// Dresses the model under root in these clothes: a node Cloth under it holds one node for each component
+            /// worn, named {component}_{variant} (Skin_{variant} for a one-piece); then onEquipped runs.
+            /// </summary>
+            public UniTask EquipCloth(UnityEngine.Transform root, Action onEquipped = null, bool isUI = false)
+            {
+                UnEquipCloth(root);
+                var cloth = new UnityEngine.GameObject(NodeName).transform;
+                cloth.SetParent(root, false);
+                if (ModelIndex < 0)
+                {
+                    new UnityEngine.GameObject($"{ClothSuit.BodySkinKey}_{-1 - ModelIndex}").transform.SetParent(cloth, false);
+                }
+                else
+                {
+                    var model = DatabaseSet.GetDatabase<ClothDatabase>().Models[ModelIndex];
+                    Wear(cloth, model.JacketComponents, JacketIndexs);
+                    Wear(cloth, model.PantComponents, PantIndexs);
+                    Wear(cloth, model.ShoeComponents, ShoeIndexs);
+                }
+                onEquipped?.Invoke();
+                return UniTask.CompletedTask;
+            }
+
+            /// <summary>Takes the clothes off the model under root.</summary>
+            public void UnEquipCloth(UnityEngine.Transform root)
+            {
+                var cloth = root.Find(NodeName);
+                if (cloth != null)
+                {
+                    cloth.SetParent(null);
+                    UnityEngine.Object.Destroy(cloth.gameObject);
+                }
+            }
+
+            private static void Wear(UnityEngine.Transform cloth, List<string> components, List<int> variants)
+            {
+                for (int i = 0; i < components.Count; i++)
+                {
+                    new UnityEngine.GameObject($"{components[i]}_{variants[i]}").transform.SetParent(cloth, false);
+                }
+            }
         }
 
         /// <summary>The player's farm (not built until IsUnlockFarm), the seeds held and the harvested lots in the warehouse.</summary>
@@ -500,6 +664,12 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>What the other player likes, all kinds together in the order of PreferencesIsUnlock.</summary>
+        public List<string> GetPreferencesList(LifePlayer other)
+        {
+            return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.
@@ -571,6 +741,127 @@ namespace SecondLife.Data
             MotherID = ev.MotherID;
             LoverID = ev.LoverID;
             CurrentArea = HukouArea = BirthArea = new AreaData(ev.Region, ev.CityName);
+            RollPreferences();
+            EmotionalState = ev.LoverID != 0 ? EnumEmotionalState.Lover : ev.Age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single;
+        }
+
+        /// <summary>Where the player stands in love; a child is single from 18.</summary>
+        public EnumEmotionalState EmotionalState
+        {
+            get => m_EmotionalState == EnumEmotionalState.Child && Age.Value >= 18 ? EnumEmotionalState.Single : m_EmotionalState;
+            internal set
+            {
+                m_EmotionalState = value;
+                OnEmotionalStateChange?.Invoke(value);
+            }
+        }
+
+        [JsonProperty]
+        private EnumEmotionalState m_EmotionalState;
+
+        /// <summary>True while the player carries a baby.</summary>
+        [JsonProperty]
+        public bool IsPregnant { get; internal set; }
+
+        /// <summary>The stranger's data this player joined the life from; null for the family the life began with.</summary>
+        [JsonProperty]
+        public StrangerData StrangerInitData { get; private set; }
+
+        /// <summary>
+        /// Sets up a person who joins the life from a stranger's data: name, gender, age, looks and health drawn from
+        /// its ranges, the other attributes rolled, living in a city of the region and level (the self player's city
+        /// when it is one), with these parents and partner. isNpcInit rolls the cash too.
+        /// </summary>
+        public void InitPlayer(EnumAppellation appellation, EnumGender gender, EnumRegion region, EnumCityLevel cityLevel, int fatherId,
+            int motherId, bool isSelf, StrangerData stranger, int loverId, bool isNpcInit, bool fromStranger)
+        {
+            var random = App.Make<IFixedRandom>();
+            StrangerInitData = stranger;
+            PersonalityName = stranger.PersonalityName;
+            m_Avatar = stranger.Avatar?.Clone();
+            m_CurrentCloth = stranger.ClothData?.Clone();
+            FirstName = stranger.FirstName;
+            LastName = stranger.LastName;
+            Gender = gender;
+            Appellation = isSelf ? EnumAppellation.Self : appellation;
+            Age.Value = random.Range(stranger.AgeRange.x, stranger.AgeRange.y, true);
+            Looks.Value = random.Range(stranger.Looks.x, stranger.Looks.y, true);
+            Health.Value = random.Range(stranger.Health.x, stranger.Health.y, true);
+            Mood.Value = random.Range(60, 100, true);
+            IQ.Value = random.Range(20, 100, true);
+            EQ.Value = random.Range(20, 100, true);
+            Virtue.Value = random.Range(40, 80, true);
+            Money.Value = isNpcInit ? random.Range(10, 200, true) * 1000L : 0;
+            EmotionalState = stranger.EmotionalState;
+            FatherID = fatherId;
+            MotherID = motherId;
+            LoverID = loverId;
+            var self = SelfPlayer?.CurrentCityDefinition;
+            var city = self != null && self.Region == region && self.Level == cityLevel
+                ? self
+                : DatabaseSet.GetDatabase<CityDatabase>().FindCity(region, cityLevel);
+            CurrentArea = HukouArea = BirthArea = new AreaData(city.Region, city.Name);
+            RollPreferences();
+        }
+
+        /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>
+        public void ChangeAppellationLogic(EnumAppellation appellation, int value, bool isShowDialog, bool isHistory)
+        {
+            Appellation = appellation;
+            Favorability.Value = value;
+            if (isHistory)
+            {
+                Life.CurrentLife.HistoryRecordAdd(GetNameAndAppellation());
+            }
+            if (isShowDialog)
+            {
+                DialogFactory.Dialog().SetTitle(FullName).AddText(GetNameAndAppellation()).AddOption(Constant.LocStr.OK).Show();
+            }
+        }
+
+        /// <summary>
+        /// The child starts dating (married: marries) the person partnerId, or breaks up with the partner, as an event
+        /// for the caller to save.
+        /// </summary>
+        public static IEvent CreateChildMarriageEvent(LifePlayer child, bool isMarried, bool isDating, bool isBreakUp, int partnerId)
+        {
+            var partner = Find(partnerId);
+            var ev = WingjoyEventsFactory.CreateEvent<EventChildMarriage>(child.ID);
+            ev.PartnerID = partnerId;
+            ev.IsMarried = isMarried;
+            ev.IsDating = isDating;
+            ev.IsBreakUp = isBreakUp;
+            var state = isBreakUp ? EnumEmotionalState.Single : isMarried ? EnumEmotionalState.Lover : EnumEmotionalState.Dating;
+            child.LoverID = isBreakUp ? 0 : partnerId;
+            child.EmotionalState = state;
+            if (partner != null)
+            {
+                partner.LoverID = isBreakUp ? 0 : child.ID;
+                partner.EmotionalState = state;
+            }
+            return ev;
+        }
+
+        /// <summary>True when the player owns a home for a baby to grow up in.</summary>
+        public bool CheckSelfHaveRoomForBaby()
+        {
+            return RealEstates.Count > 0;
+        }
+
+        /// <summary>The key of the place the player lives in (region and city).</summary>
+        public string GetCurPlace()
+        {
+            return CurrentArea.Region + "_" + CurrentArea.CityName;
+        }
+
+        /// <summary>
+        /// How well off the player is, 0 to 3: the cash (with the bank savings for the self player) under 10000,
+        /// under 100000, under 1000000, or more.
+        /// </summary>
+        public int GetEconomicAbility()
+        {
+            long wealth = Money.Value + (IsPlayerSelf ? Life.CurrentLife.PlayerBank.Money : 0);
+            return wealth < 10000 ? 0 : wealth < 100000 ? 1 : wealth < 1000000 ? 2 : 3;
         }
 
         /// <summary>The attribute of this name (Health, Mood, IQ, EQ, Looks, Virtue, Favorability …); null for none.</summary>
@@ -697,6 +988,12 @@ namespace SecondLife.Data
                 Company = company;
                 Salary = salary;
                 IsBigCompany = isBigCompany;
+            }
+
+            /// <summary>The logo of a big company; the job's icon at a career's own company.</summary>
+            public AssetReferenceSprite GetCompanySprite()
+            {
+                return IsBigCompany ? DatabaseSet.GetDatabase<CityCompanyDatabase>().FindCompany(Company)?.Icon : Job.Icon;
             }
         }
 
@@ -1286,6 +1583,1210 @@ namespace SecondLife.Data
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventPet>(playerId);
             ev.FillData(action, petId, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The chance of a raise before comprehension and EQ count, in percent.</summary>
+        private const int RaiseBaseChance = 20;
+
+        /// <summary>The comprehension a year of work adds, before the IQ's share.</summary>
+        private const int YearComprehension = 5;
+
+        [JsonProperty]
+        public CareerPath CareerPathData { get; private set; } = new CareerPath();
+
+        /// <summary>The major of the player's university; empty for none.</summary>
+        [JsonProperty]
+        public string MajorName { get; internal set; }
+
+        /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
+        public int GetComprehensionValue(string careerId)
+        {
+            return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The honours the career gave at the turn of this year.</summary>
+        public List<LifeReward> GetCareerRewardsThisYear()
+        {
+            return CareerPathData.RewardsYear == Life.CurrentLife.GameTime ? new List<LifeReward>(CareerPathData.Rewards) : new List<LifeReward>();
+        }
+
+        /// <summary>A yearly salary in the range, both ends included.</summary>
+        public static long GetRandomJobSalary(Vector2Int salaryRange)
+        {
+            return App.Make<IFixedRandom>().Range(salaryRange.x, salaryRange.y, true);
+        }
+
+        /// <summary>
+        /// The jobs the talent market offers the player this time: up to bigCount at the big companies of the player's
+        /// city, the rest at a career's own companies, count in all, each of one company once.
+        /// </summary>
+        public List<FindJobInfo> FindAvailableJobs(int count = 6, int bigCount = 2)
+        {
+            var random = App.Make<IFixedRandom>();
+            var careers = DatabaseSet.GetDatabase<CareerDatabase>().Tables;
+            var bigCompanies = DatabaseSet.GetDatabase<CityCompanyDatabase>().Tables.FindAll(company => company.CityName == CurrentCityName);
+            var jobs = new List<FindJobInfo>();
+            for (int tries = 0; jobs.Count < count && tries < count * 10; tries++)
+            {
+                bool big = jobs.Count(job => job.IsBigCompany) < bigCount && bigCompanies.Count > 0;
+                var bigCompany = big ? bigCompanies.GetRandomElement(random) : null;
+                var career = big ? bigCompany.Careers.GetRandomElement(random) : careers.GetRandomElement(random);
+                string company = big ? bigCompany.Name : career.CompanyNames.GetRandomElement(random);
+                var job = career.Jobs.GetRandomElement(random);
+                if (jobs.All(other => other.Company != company))
+                {
+                    jobs.Add(new FindJobInfo(career, job, company, GetRandomJobSalary(job.SalaryRange), big));
+                }
+            }
+            return jobs;
+        }
+
+        /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
+        public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
+        {
+            var career = DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(careerGuid);
+            var job = career.Jobs[jobId];
+            var jobData = new JobData
+            {
+                CareerId = careerGuid,
+                JobId = jobId,
+                Name = job.Name,
+                CompanyName = company,
+                Salary = salary,
+                CareerType = career.CareerType,
+                JobPlace = new List<string> { player.CurrentCityName },
+            };
+            player.CareerPathData.JobData.Add(jobData);
+            player.CareerPathData.CurrentJobData = jobData;
+            player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            player.StartCareerProject(jobData);
+            player.SaveCareerEvent("Hire");
+        }
+
+        public void PlayerGetJobEvent(string careerGuid, int jobId, string company, long salary)
+        {
+            PlayerGetJobEvent(this, careerGuid, jobId, company, salary);
+        }
+
+        /// <summary>
+        /// The player asks for a raise: granted by a chance that grows with the comprehension of the job and the EQ,
+        /// the salary then rises by 5% to 15%. True when granted; with record, the history tells of it.
+        /// </summary>
+        public static bool AskRaiseMoney(LifePlayer player, bool record)
+        {
+            var jobData = player.CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return false;
+            }
+            var random = App.Make<IFixedRandom>();
+            double chance = RaiseBaseChance + Math.Min(1, player.CareerPathData.GetCurComprehensionPercent()) * 50 + player.EQ.Value / 5.0;
+            bool granted = random.Range(0, 100) < chance;
+            if (granted)
+            {
+                jobData.Salary += (long)Math.Round(jobData.Salary * random.Range(0.05, 0.15, true));
+                player.SaveCareerEvent("Raise");
+            }
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(granted ? "[Career.RaiseHistory]" : "[Career.RaiseFailHistory]"), jobData.CompanyName, jobData.Salary.MoneyFormat()));
+            }
+            return granted;
+        }
+
+        /// <summary>
+        /// The player asks for the next job of the career: refused at the top, before the years the job asks, without
+        /// full comprehension of the job, or without the IQ and EQ the next job asks; else promoted, at the next
+        /// job's salary when it is more, and a project-based job starts a new project (NewProject). With record, the
+        /// history tells of a promotion.
+        /// </summary>
+        public static EnumPromotionResult AskForPromotion(LifePlayer player, bool record)
+        {
+            var path = player.CareerPathData;
+            var jobData = path.CurrentJobData;
+            if (jobData == null)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            var career = path.GetCareer();
+            var job = path.GetJob();
+            if (job.Id + 1 >= career.Jobs.Count)
+            {
+                return EnumPromotionResult.TopLevel;
+            }
+            if (jobData.WorkYears < job.NeedWorkYears)
+            {
+                return EnumPromotionResult.NoWorkTime;
+            }
+            if (path.GetComprehension(jobData.CareerId) < job.Comprehension)
+            {
+                return EnumPromotionResult.NoEnoughExp;
+            }
+            var next = career.Jobs[job.Id + 1];
+            if (player.IQ.Value < next.NeedIQ || player.EQ.Value < next.NeedEQ)
+            {
+                return EnumPromotionResult.NoThisJob;
+            }
+            jobData.JobId = next.Id;
+            jobData.Name = next.Name;
+            jobData.WorkYears = 0;
+            jobData.Salary = Math.Max(jobData.Salary, GetRandomJobSalary(next.SalaryRange));
+            bool newProject = jobData.CareerProject != null;
+            if (newProject)
+            {
+                player.StartCareerProject(jobData);
+            }
+            player.SaveCareerEvent("Promotion");
+            if (record)
+            {
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.PromotionHistory]"), jobData.CompanyName, next.Name));
+            }
+            return newProject ? EnumPromotionResult.NewProject : EnumPromotionResult.Success;
+        }
+
+        /// <summary>The player leaves the job; refused in the year the player was hired. True when the player left.</summary>
+        public bool Resignation()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null || jobData.HiredYear == Life.CurrentLife.GameTime)
+            {
+                return false;
+            }
+            CareerPathData.CurrentJobData = null;
+            SaveCareerEvent("Resign");
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Career.ResignHistory]"), jobData.CompanyName, jobData.Name));
+            return true;
+        }
+
+        /// <summary>
+        /// A work thing of the current career ended: the comprehension changes by value and a thing done well counts
+        /// for the year's honours. Returns its event, not saved yet.
+        /// </summary>
+        internal EventCareer CareerThingDone(int value, bool doneWell)
+        {
+            CareerPathData.AddComprehension(CareerPathData.CurrentJobData.CareerId, value);
+            CareerPathData.DoneWellThisYear |= doneWell;
+            return CreateCareerEvent("Thing");
+        }
+
+        /// <summary>
+        /// The turn of the year for a working player: the salary is paid into the cash, the year counts in the job,
+        /// the comprehension grows with the IQ, and the career's honours go to a player who did the year's work thing
+        /// well.
+        /// </summary>
+        internal void CareerNextYear(int gameTime)
+        {
+            var path = CareerPathData;
+            var jobData = path.CurrentJobData;
+            path.Rewards.Clear();
+            path.RewardsYear = gameTime;
+            if (jobData == null)
+            {
+                return;
+            }
+            Money.Value += jobData.Salary;
+            if (IsPlayerSelf)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.Salary, jobData.Salary);
+            }
+            jobData.WorkYears++;
+            CareerProjectNextYear(jobData);
+            path.AddComprehension(jobData.CareerId, YearComprehension + IQ.Value / 20);
+            if (path.DoneWellThisYear)
+            {
+                int comprehension = path.GetComprehension(jobData.CareerId);
+                path.Rewards.AddRange(path.GetCareer().Honors.Where(honor => comprehension >= honor.MinComprehension)
+                    .Select(honor => new LifeReward { Name = honor.Name, BackGround = honor.BackGround }));
+            }
+            path.DoneWellThisYear = false;
+            SaveCareerEvent("Year");
+        }
+
+        private void SaveCareerEvent(string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+            if (action != "Year")
+            {
+                string.Format(Constant.UIMsg.PlayerCurrentJobChangeFormat, ID).LifeEventDispatcherRaiseEvent();
+            }
+        }
+
+        private EventCareer CreateCareerEvent(string action)
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            var ev = WingjoyEventsFactory.CreateEvent<EventCareer>(ID);
+            ev.FillData(action, jobData?.CareerId, jobData?.JobId ?? -1, jobData?.Salary ?? 0,
+                jobData == null ? 0 : CareerPathData.GetComprehension(jobData.CareerId));
+            return ev;
+        }
+
+        /// <summary>The answer to a request for promotion; the hidden-profession screen names some of them otherwise.</summary>
+        public enum EnumPromotionResult
+        {
+            Success,
+            NoThisJob,
+            NoEnoughExp,
+            NoWorkTime,
+            TopLevel,
+            NewProject,
+            Illegal = NoThisJob,
+            LackOfExp = NoEnoughExp,
+            LackOfCareerYear = NoWorkTime,
+        }
+
+        /// <summary>
+        /// 职业生涯
+        /// The jobs a player has held, the current one (null while not employed), the comprehension and core value of
+        /// each career worked in, the business card, the honours given at the turn of the year, and what the last
+        /// project and company benefit came to.
+        /// </summary>
+        public class CareerPath
+        {
+            public List<JobData> JobData = new List<JobData>();
+
+            public JobData CurrentJobData;
+
+            public Dictionary<string, int> Comprehensions = new Dictionary<string, int>();
+
+            /// <summary>The core value (学术声望 …) of each project-based career worked in.</summary>
+            public Dictionary<string, int> CoreValues = new Dictionary<string, int>();
+
+            public BusinessCard BusinessCard;
+
+            /// <summary>What finishing the last project came to.</summary>
+            public string ProjectResultDesc;
+
+            /// <summary>The company benefit about to be taken, and what the last one taken came to.</summary>
+            public string BenefitGuid;
+
+            public string BenefitResultDesc;
+
+            /// <summary>Whether a work thing of this year went well.</summary>
+            public bool DoneWellThisYear;
+
+            public List<LifeReward> Rewards = new List<LifeReward>();
+
+            /// <summary>The year (Life.GameTime) the rewards were given.</summary>
+            public int RewardsYear = -1;
+
+            public Career GetCareer()
+            {
+                return CurrentJobData == null ? null : DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(CurrentJobData.CareerId);
+            }
+
+            public Job GetJob()
+            {
+                return GetCareer()?.Jobs[CurrentJobData.JobId];
+            }
+
+            /// <summary>The full years in the current job.</summary>
+            public int CurrentJobWorkTime()
+            {
+                return CurrentJobData?.WorkYears ?? 0;
+            }
+
+            /// <summary>The comprehension of the current career as a share of what the current job asks.</summary>
+            public double GetCurComprehensionPercent()
+            {
+                var job = GetJob();
+                return job == null || job.Comprehension <= 0 ? 1 : (double)GetComprehension(CurrentJobData.CareerId) / job.Comprehension;
+            }
+
+            public int GetComprehension(string careerId)
+            {
+                return careerId != null && Comprehensions.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddComprehension(string careerId, int value)
+            {
+                Comprehensions[careerId] = Math.Max(0, GetComprehension(careerId) + value);
+            }
+
+            public int GetCoreValue(string careerId)
+            {
+                return CoreValues.TryGetValue(careerId, out int value) ? value : 0;
+            }
+
+            internal void AddCoreValue(string careerId, int value)
+            {
+                CoreValues[careerId] = GetCoreValue(careerId) + value;
+            }
+        }
+
+        /// <summary>
+        /// 工作
+        /// A job held: the career and job, its name, the company, the yearly salary, the career's kind, the cities it
+        /// is done in, the full years worked in it and the year (Life.GameTime) of hiring.
+        /// </summary>
+        public class JobData
+        {
+            public string CareerId;
+
+            public int JobId;
+
+            public string Name;
+
+            public string CompanyName;
+
+            public long Salary;
+
+            public EnumCareerType CareerType;
+
+            public List<string> JobPlace = new List<string>();
+
+            public int WorkYears;
+
+            public int HiredYear = Life.CurrentLife?.GameTime ?? 0;
+
+            /// <summary>The play and project template of a project-based job, and its project (null for other jobs).</summary>
+            public string CareerPlayId;
+
+            public string CareerProjectId;
+
+            public CareerProject CareerProject;
+
+            public int FinishedProjects;
+        }
+
+        /// <summary>The player's prison term and points; its records hold the sentences served.</summary>
+        [JsonProperty]
+        public InPrisonData InPrisonData { get; private set; } = new InPrisonData();
+
+        /// <summary>True while the player serves a term.</summary>
+        public bool IsPrisoner()
+        {
+            return InPrisonData.CurPrisonterm > 0;
+        }
+
+        /// <summary>The prison points change by score (a cost is negative, never below 0), saved.</summary>
+        public void EventPrisonScore(int score)
+        {
+            InPrisonData.Score = Math.Max(0, InPrisonData.Score + score);
+            SavePrisonEvent(score, 0);
+        }
+
+        /// <summary>The years left of the term change by years (a commutation is negative, never below 0), saved.</summary>
+        public void EventPrisonTime(int years)
+        {
+            InPrisonData.CurPrisonterm = Math.Max(0, InPrisonData.CurPrisonterm + years);
+            SavePrisonEvent(0, years);
+        }
+
+        private void SavePrisonEvent(int score, int years)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPrison>(ID);
+            ev.FillData(score, years, InPrisonData.Score, InPrisonData.CurPrisonterm);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The core value (学术声望 …) of the current career.</summary>
+        public int CareerCoreValue => CareerPathData.CurrentJobData == null ? 0 : CareerPathData.GetCoreValue(CareerPathData.CurrentJobData.CareerId);
+
+        /// <summary>How the career is played; null for a career without projects.</summary>
+        public static CareerPlayTemplate GetCareerPlay(string careerId)
+        {
+            return DatabaseSet.GetDatabase<CareerPlayDatabase>().FindPlayByCareer(careerId);
+        }
+
+        /// <summary>The card is played on the step of the job's project: its resources and values are added.</summary>
+        public static void UseCareerCard(LifePlayer player, JobData jobData, CareerCard careerCard, int stepIndex)
+        {
+            var project = jobData.CareerProject;
+            project.ResourceNum += careerCard.ResourceCost;
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+            var play = GetCareerPlay(jobData.CareerId);
+            player.WorkOnProject(careerCard.Title, careerCard.Value1Result, careerCard.Value2Result,
+                string.Format("{0}带领团队{1}，{2}+{3}，{4}+{5}。\n", project.ManagerName, careerCard.Title, play.ProjectValueName1,
+                    careerCard.Value1Result, play.ProjectValueName2, careerCard.Value2Result));
+        }
+
+        /// <summary>The player works the step alone: all the team's resources go, the values rise by value1 and value2.</summary>
+        public static void UseSelfWorkingCard(LifePlayer player, int value1, int value2, int stepIndex)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum = 0;
+            var play = GetCareerPlay(player.CareerPathData.CurrentJobData.CareerId);
+            player.WorkOnProject("亲自上阵", value1, value2,
+                string.Format("你亲自上阵，{0}+{1}，{2}+{3}。\n", play.ProjectValueName1, value1, play.ProjectValueName2, value2));
+        }
+
+        /// <summary>The team's resources change by value (a cost is negative), saved.</summary>
+        public static void ModifyCareerProjectResourceNum(LifePlayer player, int value)
+        {
+            var project = player.CareerPathData.CurrentJobData.CareerProject;
+            project.ResourceNum += value;
+            SaveCareerProject(player, "Resource");
+            string.Format("Player{0}RefreshCareerProjectResource", player.ID).LifeEventDispatcherRaiseEvent(project.ResourceNum);
+        }
+
+        /// <summary>One more project finished in the job.</summary>
+        public static void CareerProjectFinish(JobData jobData)
+        {
+            jobData.FinishedProjects++;
+        }
+
+        /// <summary>The project of the template is finished: the career's core value grows by what it brings; the history tells of it.</summary>
+        public static void FinishProject(LifePlayer player, CareerProjectTemplate template, int stepIndex)
+        {
+            var path = player.CareerPathData;
+            var play = GetCareerPlay(path.CurrentJobData.CareerId);
+            path.AddCoreValue(path.CurrentJobData.CareerId, template.CoreValueReward);
+            path.ProjectResultDesc = string.Format("项目「{0}」顺利完成，{1}+{2}", template.Name, play.CoreValueName, template.CoreValueReward);
+            Life.CurrentLife.HistoryRecordAdd(path.ProjectResultDesc);
+            CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfCoreValue);
+        }
+
+        /// <summary>The self player is done with the finished project: a new one comes with the next year.</summary>
+        public static void ClearFinshedCareerProject()
+        {
+            var player = SelfPlayer;
+            player.CareerPathData.CurrentJobData.CareerProject.Finished = true;
+            SaveCareerProject(player, "Finish");
+        }
+
+        /// <summary>The comprehension of the current career grows by exp, saved.</summary>
+        public static void CareerExp(LifePlayer player, int exp)
+        {
+            var path = player.CareerPathData;
+            path.AddComprehension(path.CurrentJobData.CareerId, exp);
+            SaveCareerProject(player, "Exp");
+            string.Format(Constant.UIMsg.RefreshComprehensionFormat, player.ID, path.CurrentJobData.CareerId)
+                .LifeEventDispatcherRaiseEvent(path.GetComprehension(path.CurrentJobData.CareerId));
+        }
+
+        /// <summary>What finishing the last project came to.</summary>
+        public string GetCareerProjectFinishiResultDesc()
+        {
+            return CareerPathData.ProjectResultDesc;
+        }
+
+        /// <summary>The benefit about to be taken, so that its result can be told.</summary>
+        public void PreRecordBenefitResult(string benefitGuid)
+        {
+            CareerPathData.BenefitGuid = benefitGuid;
+        }
+
+        /// <summary>The player takes the company's benefit: its results change the player's attributes, saved.</summary>
+        public static void UseCompanyBenefit(LifePlayer player, CompanyBenefit benefit)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var changes = new List<string>();
+            foreach (var result in benefit.Results)
+            {
+                var ev = LifeEventHelper.ModifyIntProperty(player, result.Property, result.Min, result.Max, -1, -1);
+                events.Add(ev);
+                changes.Add(string.Format("{0}{1:+#;-#;0}", CoreMain.Loc.GS("[LifePlayer." + result.Property + "]"), ev.Value));
+            }
+            App.Make<IEventStore>().Save(events);
+            player.CareerPathData.BenefitResultDesc = string.Join("\n", changes);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你享受了公司福利「{0}」。", benefit.Title));
+        }
+
+        /// <summary>What the last benefit taken came to, a line an attribute.</summary>
+        public string GetChooseBenefitResultDesc()
+        {
+            return CareerPathData.BenefitResultDesc;
+        }
+
+        /// <summary>A new project for the job, of its career's play (none for a career without projects).</summary>
+        internal void StartCareerProject(JobData jobData)
+        {
+            var play = GetCareerPlay(jobData.CareerId);
+            if (play == null)
+            {
+                return;
+            }
+            var template = play.Projects.GetRandomElement(App.Make<IFixedRandom>());
+            jobData.CareerPlayId = play.GUID;
+            jobData.CareerProjectId = template.GUID;
+            jobData.CareerProject = CareerProject.Create(play, template);
+        }
+
+        /// <summary>
+        /// The turn of the year for the project: a year less to go; a finished or expired project gives way to a new
+        /// one, and the screen is told whether it expired.
+        /// </summary>
+        private void CareerProjectNextYear(JobData jobData)
+        {
+            var project = jobData.CareerProject;
+            if (project == null)
+            {
+                return;
+            }
+            project.YearLimit--;
+            if (project.Finished || project.YearLimit <= 0)
+            {
+                bool expired = !project.Finished;
+                StartCareerProject(jobData);
+                string.Format("Player{0}RefreshCareerProject", ID).LifeEventDispatcherRaiseEvent(expired);
+            }
+        }
+
+        private void WorkOnProject(string cardTitle, int value1, int value2, string procedure)
+        {
+            var project = CareerPathData.CurrentJobData.CareerProject;
+            int pre1 = project.CurProjectValue1;
+            int pre2 = project.CurProjectValue2;
+            project.CurProjectValue1 += value1;
+            project.CurProjectValue2 += value2;
+            project.ProcedureDesc.Add(procedure);
+            project.CardChoosed.Add(new CareerProject.CardChooseProgress { CardTitle = cardTitle, Progress = project.GetTotalProgress() });
+            Life.CurrentLife.TriggerBehavior("CareerChooseOneCard");
+            SaveCareerProject(this, "Card");
+            string.Format("Player{0}RefreshCareerProjectValue1", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre1, project.CurProjectValue1));
+            string.Format("Player{0}RefreshCareerProjectValue2", ID).LifeEventDispatcherRaiseEvent(new KeyValuePair<int, int>(pre2, project.CurProjectValue2));
+            string.Format("Player{0}ProcedureDescRefresh", ID).LifeEventDispatcherRaiseEvent(new List<string> { procedure });
+            string.Format("Player{0}CareerCardChoose", ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        internal static void SaveCareerProject(LifePlayer player, string action)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(player.CreateCareerEvent(action));
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The variety-show ability (综艺), trained in the star career.</summary>
+        [JsonProperty]
+        public IntField VarietyAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        [JsonProperty]
+        public StarCoreValue StarCore { get; private set; } = new StarCoreValue();
+
+        /// <summary>True for a star on their own or under contract.</summary>
+        public bool IsStar()
+        {
+            return StarCore.StarState == EnumStarState.Freelancer || StarCore.StarState == EnumStarState.Employee;
+        }
+
+        /// <summary>
+        /// The contract levels an entertainment company may offer the player: a trainee's to anyone under 30, a new
+        /// artist's from 50 heat or a trained ability over 40, an artist's from 200 heat, a first-line artist's from
+        /// 800 heat.
+        /// </summary>
+        public List<EnumContractLv> SupplyContract()
+        {
+            var levels = new List<EnumContractLv>();
+            int heat = StarCore.Heat.Value;
+            if (Age.Value < 30)
+            {
+                levels.Add(EnumContractLv.Trainee);
+            }
+            if (heat >= 50 || StarCore.GetBestAbility(this) > 40)
+            {
+                levels.Add(EnumContractLv.First);
+            }
+            if (heat >= 200)
+            {
+                levels.Add(EnumContractLv.Normal);
+            }
+            if (heat >= 800)
+            {
+                levels.Add(EnumContractLv.Key);
+            }
+            return levels;
+        }
+
+        /// <summary>The contract level's name (练习生合约 …).</summary>
+        public string GetContractLvDesc(EnumContractLv contractLv)
+        {
+            return CoreMain.Loc.GS("[EnumContractLv." + contractLv + "]");
+        }
+
+        /// <summary>The player signs the contract of the level with the company: a star under contract, with its salary and a first requirement.</summary>
+        public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
+        {
+            player.StarCore.StarState = EnumStarState.Employee;
+            player.StarCore.Contract = new StarContract
+            {
+                CompanyName = company.Name,
+                ContractLv = contractLv,
+                Salary = company.GetSalary(contractLv),
+                CompanyReq = DatabaseSet.GetDatabase<StarCareerDatabase>().DrawCompanyReq(),
+            };
+            player.StarCore.BusinessCard = BusinessCard.Create(player, company.Name);
+            player.StarCore.Save(player, "SignContract");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}签订了{1}。", company.Name, player.GetContractLvDesc(contractLv)));
+        }
+
+        /// <summary>
+        /// A star under contract asks the company for a raise: granted with a chance of 20% and 10% more a heat level,
+        /// by 5% to 20% of the salary (raisePercent 0 when refused).
+        /// </summary>
+        public static (bool satisfyRaise, int raisePercent) TryRaiseStarSalary(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            if (contract == null || !CustomHelper.SatisfyProbility(20 + 10 * (int)player.StarCore.StarHeatLv))
+            {
+                return (false, 0);
+            }
+            int percent = App.Make<IFixedRandom>().Range(5, 20, true);
+            contract.Salary += contract.Salary * percent / 100;
+            player.StarCore.Save(player, "TryRaiseStarSalary");
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+            return (true, percent);
+        }
+
+        /// <summary>The company's guidance raises an ability by 2 to 5; what came of it.</summary>
+        public static string CompanyGetGuide(LifePlayer player)
+        {
+            player.StarCore.RaiseAbility(player, 2, 5, out string name, out int value);
+            return string.Format("公司为你安排了{0}方面的指导，你的{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>Professional guidance raises an ability by 3 to 6 (strengthDes: which); what came of it.</summary>
+        public static string StarProGuide(LifePlayer player, out string strengthDes)
+        {
+            player.StarCore.RaiseAbility(player, 3, 6, out strengthDes, out int value);
+            return string.Format("专业指导让你的{0}提升了{1}点", strengthDes, value);
+        }
+
+        /// <summary>The company's night party: the mood rises and the star is seen, 5 to 15 heat; what came of it.</summary>
+        public static string GoCompanyNightParty(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), 2, 5);
+            int heat = App.Make<IFixedRandom>().Range(5, 15, true);
+            player.StarCore.AddHeat(player, heat, "GoCompanyNightParty");
+            return string.Format("你参加了公司的晚会，结识了不少圈内人，热度提升了{0}", heat);
+        }
+
+        /// <summary>The practice room raises an ability by 1 to 3 at a little health; what came of it.</summary>
+        public static string StarPractice(LifePlayer player)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Health), -2, 0);
+            player.StarCore.RaiseAbility(player, 1, 3, out string name, out int value);
+            return string.Format("你在练习室苦练{0}，{0}提升了{1}点", name, value);
+        }
+
+        /// <summary>The company's requirement is met: the heat it brings is added and the requirement is done.</summary>
+        public static void StarFinishCompanyReq(LifePlayer player)
+        {
+            var contract = player.StarCore.Contract;
+            var req = contract.CompanyReq;
+            contract.CompanyReq = null;
+            player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
+        public static void ChooseFaceEffect(LifePlayer player, EnumFaceEffect faceEffect)
+        {
+            var core = player.StarCore;
+            int cost = StarCoreValue.FaceEffectCost(faceEffect);
+            core.StarWeight.Value -= cost;
+            core.WeightFace = new StarWeightFace { FaceEffect = faceEffect, Cost = cost };
+            core.Save(player, "ChooseFaceEffect");
+        }
+
+        /// <summary>The star's piece moves to the cell of the schedule board; saved.</summary>
+        public static void StarPieceUpdate(LifePlayer player, int pieceIndex)
+        {
+            player.StarCore.PieceIndex = pieceIndex;
+            player.StarCore.Save(player, "StarPieceUpdate");
+        }
+
+        /// <summary>The company's requirement has been shown by itself.</summary>
+        public static void ShowComReq(LifePlayer player)
+        {
+            player.StarCore.Contract.CompanyReq.HadAutoShow = true;
+        }
+
+        /// <summary>The star leaves the company, paying the termination fund, and goes on alone; saved.</summary>
+        public static void StarTermination(LifePlayer player)
+        {
+            var core = player.StarCore;
+            long fund = core.CalTerminationFund();
+            string company = core.Contract.CompanyName;
+            core.Contract = null;
+            core.StarState = EnumStarState.Freelancer;
+            if (fund > 0)
+            {
+                player.MoneyModifyEvent(-fund);
+            }
+            core.Save(player, "StarTermination");
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}解约，支付违约金{1}元，成为了自由艺人。", company, fund.MoneyFormat()));
+            string.Format(Constant.UIMsg.StarSalaryChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+        }
+
+        /// <summary>The turn of the year for a star (StarCoreValue.NextYear), and a contract pays its salary.</summary>
+        internal void StarNextYear()
+        {
+            StarCore.NextYear(this);
+            if (StarCore.Contract != null)
+            {
+                Money.Value += StarCore.Contract.Salary;
+                StarCore.Save(this, "Salary");
+            }
+        }
+
+        /// <summary>
+        /// 家庭培养项目
+        /// A course of family training a relative is sent to: its name, icon and words, its fee, the years it takes
+        /// and the years left of it.
+        /// </summary>
+        public class DoingFamilyTrainingThing
+        {
+            public string GUID;
+
+            public string Name;
+
+            public AssetReferenceSprite Icon;
+
+            public string Description;
+
+            public long Cost;
+
+            public int NeedYear;
+
+            public int RemainingYears;
+
+            public AssetReferenceSprite GetIcon()
+            {
+                return Icon;
+            }
+
+            public string GetDescription()
+            {
+                return Description;
+            }
+        }
+
+        /// <summary>The courses of family training the player attends.</summary>
+        [JsonProperty]
+        public List<DoingFamilyTrainingThing> DoingFamilyTrainingThings { get; private set; } = new List<DoingFamilyTrainingThing>();
+
+        /// <summary>Raised when the player's love state changes.</summary>
+        public Action<EnumEmotionalState> OnEmotionalStateChange;
+
+        /// <summary>The youngest one may confess love at.</summary>
+        private const int LoveAge = 20;
+
+        /// <summary>The words of a confession.</summary>
+        public enum ConfessionResult
+        {
+            success,
+            fail,
+            unWilling,
+            hadMarried,
+            hadLover,
+            othHadLover,
+            othNot20,
+            self20,
+        }
+
+        /// <summary>How trying for a baby went.</summary>
+        public enum GiveBirthResult
+        {
+            AuthorityPregnant,
+            BelongPregnant,
+            NotEnoughHome,
+            SuccessStartPregnant,
+            FailStartPregnant,
+        }
+
+        /// <summary>How urging a married child to have a baby went.</summary>
+        public enum EnumChildBirthResult
+        {
+            statusNotComplete,
+            success,
+            fail,
+        }
+
+        /// <summary>The name of the player's personality (性格).</summary>
+        [JsonProperty]
+        public string PersonalityName { get; private set; }
+
+        /// <summary>The player's personality; null when none was given.</summary>
+        public PersonalityDatabase.Personality CurrentPersonality =>
+            DatabaseSet.GetDatabase<PersonalityDatabase>().Personalities.Find(p => p.Name == PersonalityName);
+
+        /// <summary>True when the player's appellation is of the group of this name (家人, 亲戚, 朋友).</summary>
+        public bool IsRelatives(string groupName)
+        {
+            return DatabaseSet.GetDatabase<FamilyDatabase>().GetAppellationGroupByName(groupName).Contains(Appellation);
+        }
+
+        /// <summary>True when the player has no job.</summary>
+        public bool CareerIsEmpty()
+        {
+            return CareerPathData.CurrentJobData == null;
+        }
+
+        /// <summary>The player's partner, for a wedding: the lover.</summary>
+        public LifePlayer GetPlayerForMarriage()
+        {
+            return Lover;
+        }
+
+        /// <summary>
+        /// The self player confesses love to other: refused outright when either is under 20, when the self player is
+        /// married or has a lover, or other has one; other is unwilling below 60 favorability; else other says yes with
+        /// the favorability's chance and a tenth of the self player's looks; a no costs 5 favorability.
+        /// </summary>
+        public static ConfessionResult Confession(LifePlayer other)
+        {
+            var self = SelfPlayer;
+            var result = self.Age.Value < LoveAge ? ConfessionResult.self20
+                : other.Age.Value < LoveAge ? ConfessionResult.othNot20
+                : self.Lover != null && (self.Lover.Appellation == EnumAppellation.Husband || self.Lover.Appellation == EnumAppellation.Wife) ? ConfessionResult.hadMarried
+                : self.Lover != null ? ConfessionResult.hadLover
+                : other.LoverID != 0 ? ConfessionResult.othHadLover
+                : other.Favorability.Value < 60 ? ConfessionResult.unWilling
+                : CustomHelper.SatisfyProbility(other.Favorability.Value - 20 + self.Looks.Value / 10) ? ConfessionResult.success
+                : ConfessionResult.fail;
+            if (result == ConfessionResult.success)
+            {
+                Couple(self, other, other.Gender == EnumGender.Male ? EnumAppellation.Boyfriend : EnumAppellation.Girlfriend, EnumEmotionalState.Dating);
+            }
+            else if (result == ConfessionResult.fail)
+            {
+                other.Favorability.Value -= 5;
+            }
+            SaveRelation(self, "Confession_" + result, other, 0);
+            return result;
+        }
+
+        /// <summary>The self player proposes to the lover: yes with the favorability's chance (engaged, 5 more favorability); a no costs 10.</summary>
+        public static bool Propose(LifePlayer lover)
+        {
+            bool yes = CustomHelper.SatisfyProbility(lover.Favorability.Value);
+            if (yes)
+            {
+                lover.Appellation = lover.Gender == EnumGender.Male ? EnumAppellation.Fiance : EnumAppellation.Fiancee;
+                lover.Favorability.Value += 5;
+            }
+            else
+            {
+                lover.Favorability.Value -= 10;
+            }
+            SaveRelation(SelfPlayer, yes ? "Propose" : "ProposeRefused", lover, 0);
+            return yes;
+        }
+
+        /// <summary>The self player breaks off the engagement; a fiancé(e) who likes the player 90 or more talks them out of it half the time.</summary>
+        public static bool CancelEngagement(LifePlayer fiance)
+        {
+            return Part(fiance, "CancelEngagement", 90);
+        }
+
+        /// <summary>The self player breaks up with the lover; a lover who likes the player 90 or more talks them out of it half the time.</summary>
+        public static bool BreakUp(LifePlayer lover)
+        {
+            return Part(lover, "BreakUp", 90);
+        }
+
+        /// <summary>
+        /// The self player divorces the spouse; a spouse who likes the player 80 or more refuses half the time. The
+        /// spouse takes half the self player's cash.
+        /// </summary>
+        public static UniTask<bool> Divorce(LifePlayer spouse)
+        {
+            long share = Math.Max(0, SelfPlayer.Money.Value / 2);
+            bool done = Part(spouse, "Divorce", 80, share);
+            if (done && share > 0)
+            {
+                SelfPlayer.MoneyModifyEvent(-share);
+                spouse.MoneyModifyEvent(share);
+            }
+            return UniTask.FromResult(done);
+        }
+
+        /// <summary>The self player breaks with the friend: they become strangers to each other.</summary>
+        public static bool NotFriend(LifePlayer friend)
+        {
+            friend.Appellation = EnumAppellation.OtherPlayer;
+            friend.Favorability.Value = 0;
+            SaveRelation(SelfPlayer, "NotFriend", friend, 0);
+            return true;
+        }
+
+        /// <summary>The self player marries the fiancé(e).</summary>
+        public static void Marriage(LifePlayer partner)
+        {
+            Couple(SelfPlayer, partner, partner.Gender == EnumGender.Male ? EnumAppellation.Husband : EnumAppellation.Wife, EnumEmotionalState.Lover);
+            SaveRelation(SelfPlayer, "Marriage", partner, 0);
+        }
+
+        /// <summary>The player says no at the altar: the engagement is over, and the fiancé(e) likes them 30 less.</summary>
+        public static void RefuseMarrige(LifePlayer player)
+        {
+            var fiance = player.Lover;
+            if (fiance != null)
+            {
+                Uncouple(player, fiance);
+                fiance.Favorability.Value -= 30;
+                SaveRelation(player, "RefuseMarrige", fiance, 0);
+            }
+        }
+
+        /// <summary>The player pays the wedding of this cost for this many guests.</summary>
+        public static void WeddingConfirm(LifePlayer player, long cost, int people)
+        {
+            player.Money.Value -= cost;
+            Life.CurrentLife.RecordBill(EnumBillEntry.Wedding, -cost);
+            SaveRelation(player, "Wedding_" + people, player.Lover, -cost);
+        }
+
+        /// <summary>
+        /// The couple try for a baby: not while either is pregnant or without a home; else the woman conceives with a
+        /// chance after her age (70 to 35, 40 to 45, 10 after). The baby is born the next year.
+        /// </summary>
+        public static GiveBirthResult GiveBirth(LifePlayer spouse)
+        {
+            var self = SelfPlayer;
+            var woman = self.Gender == EnumGender.Female ? self : spouse;
+            var result = spouse.IsPregnant ? GiveBirthResult.AuthorityPregnant
+                : self.IsPregnant ? GiveBirthResult.BelongPregnant
+                : !self.CheckSelfHaveRoomForBaby() ? GiveBirthResult.NotEnoughHome
+                : CustomHelper.SatisfyProbility(woman.Age.Value <= 35 ? 70 : woman.Age.Value <= 45 ? 40 : 10) ? GiveBirthResult.SuccessStartPregnant
+                : GiveBirthResult.FailStartPregnant;
+            if (result == GiveBirthResult.SuccessStartPregnant)
+            {
+                woman.IsPregnant = true;
+                SaveRelation(self, "Pregnant", spouse, 0);
+            }
+            return result;
+        }
+
+        /// <summary>Each pregnant woman of the life gives birth: the baby joins the life as her and her husband's child.</summary>
+        public static void BirthNextYear()
+        {
+            foreach (var mother in CustomHelper.FindPlayers(p => p.IsPregnant && !p.IsDead))
+            {
+                mother.IsPregnant = false;
+                var father = mother.Lover;
+                var child = NewChild(father, mother);
+                SaveRelation(mother, "GiveBirth", child, 0);
+            }
+        }
+
+        /// <summary>
+        /// The self player urges a married child to have a baby: not when the child is not married or is past 45; else
+        /// 40 in 100 a grandchild joins the life.
+        /// </summary>
+        public static EnumChildBirthResult ChildBirth(LifePlayer child)
+        {
+            var partner = child.Lover;
+            if (child.EmotionalState != EnumEmotionalState.Lover || partner == null || child.Age.Value > 45)
+            {
+                return EnumChildBirthResult.statusNotComplete;
+            }
+            if (!CustomHelper.SatisfyProbility(40))
+            {
+                return EnumChildBirthResult.fail;
+            }
+            var baby = child.Gender == EnumGender.Male ? NewChild(child, partner) : NewChild(partner, child);
+            SaveRelation(SelfPlayer, "ChildBirth", baby, 0);
+            return EnumChildBirthResult.success;
+        }
+
+        /// <summary>The self player urges a dating child to marry: half the time the child marries the partner.</summary>
+        public static void ChildMarriage(LifePlayer child)
+        {
+            if (child.Lover != null && CustomHelper.SatisfyProbility(50))
+            {
+                SaveChildMarriage(child, true, false, false);
+            }
+        }
+
+        /// <summary>The self player talks a dating child into breaking up: 40 in 100.</summary>
+        public static bool ChildBreakUp(LifePlayer child)
+        {
+            return child.Lover != null && CustomHelper.SatisfyProbility(40) && SaveChildMarriage(child, false, false, true);
+        }
+
+        /// <summary>The self player talks a married child into a divorce: 30 in 100.</summary>
+        public static bool ChildDivorce(LifePlayer child)
+        {
+            return child.Lover != null && CustomHelper.SatisfyProbility(30) && SaveChildMarriage(child, false, false, true);
+        }
+
+        /// <summary>The self player gives the other money (and the transfer's fee), recorded in the bills.</summary>
+        public static void GiveMoney(LifePlayer other, long money, long fee)
+        {
+            SelfPlayer.Money.Value -= money + fee;
+            other.Money.Value += money;
+            Life.CurrentLife.RecordBill(EnumBillEntry.GiveMoney, -(money + fee));
+            SaveRelation(SelfPlayer, "GiveMoney", other, -(money + fee));
+        }
+
+        /// <summary>The self player gives this player pocket money.</summary>
+        public void GiveMoney(long money)
+        {
+            GiveMoney(this, money, 0);
+        }
+
+        /// <summary>
+        /// The self player asks the parent for money: the parent gives a share of their cash after their favorability
+        /// (a tenth of it at full favorability), with the favorability's chance; 0 for a refusal.
+        /// </summary>
+        public static int RequestPocketMoney(LifePlayer parent)
+        {
+            int money = (int)Math.Min(int.MaxValue, parent.Money.Value * parent.Favorability.Value / 1000);
+            if (money <= 0 || !CustomHelper.SatisfyProbility(parent.Favorability.Value))
+            {
+                SaveRelation(SelfPlayer, "RequestPocketMoneyRefused", parent, 0);
+                return 0;
+            }
+            parent.Money.Value -= money;
+            SelfPlayer.Money.Value += money;
+            SaveRelation(SelfPlayer, "RequestPocketMoney", parent, money);
+            return money;
+        }
+
+        /// <summary>
+        /// The player invited by host comes to stay in host's city for num years, paying the fare; a refusal costs
+        /// 5 favorability instead.
+        /// </summary>
+        public static void BeInvitedToTravel(LifePlayer player, LifePlayer host, int fare, bool isRefuse, int num)
+        {
+            if (isRefuse)
+            {
+                player.Favorability.Value -= 5;
+                SaveRelation(host, "InviteRefused", player, 0);
+                return;
+            }
+            player.Money.Value -= fare;
+            player.CurrentArea = new AreaData(host.CurrentRegion, host.CurrentCityName);
+            SaveRelation(host, "Invite_" + num, player, fare);
+            string.Format(Definition.ConstantVariable.Constant.UIMsg.CurrentCityChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
+        }
+
+        /// <summary>An everyday interaction with the other: each of its results changes the other's (or, IsSelf, the self player's) attribute.</summary>
+        public static void CommonInteraction(LifePlayer other, List<RelationshipActionResult> results)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            foreach (var r in results)
+            {
+                events.Add(LifeEventHelper.ModifyIntProperty(r.IsSelf ? SelfPlayer : other, r.Property, r.Min, r.Max, -1, -1));
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The courses of family training the player may be sent to: those of the table for the player's age.</summary>
+        public List<DoingFamilyTrainingThing> GetAvailableTrainings()
+        {
+            return DatabaseSet.GetDatabase<FamilyDatabase>().FamilyTrainings
+                .FindAll(t => t.AgeRange.x <= Age.Value && Age.Value <= t.AgeRange.y)
+                .Select(t => new DoingFamilyTrainingThing
+                {
+                    GUID = t.GUID, Name = t.Name, Icon = t.Icon, Description = t.Description, Cost = t.Cost, NeedYear = t.NeedYear,
+                    RemainingYears = t.NeedYear,
+                }).ToList();
+        }
+
+        /// <summary>
+        /// The self player sends the player to these courses, paying their fees (with the talent's discount) unless
+        /// free (behind an ad); each course then runs its years.
+        /// </summary>
+        public static void Cultivate(LifePlayer player, List<DoingFamilyTrainingThing> things, bool free = false)
+        {
+            int percent = Life.CurrentLife.TalentValue.SpecialJingDaXiSuan.FamilyTrainPercent;
+            long cost = free ? 0 : things.Sum(t => CustomHelper.Round(t.Cost * (100 + percent) / 100f));
+            SelfPlayer.Money.Value -= cost;
+            if (cost > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.FamilyTrain, -cost);
+            }
+            foreach (var t in things)
+            {
+                player.DoingFamilyTrainingThings.Add(new DoingFamilyTrainingThing
+                {
+                    GUID = t.GUID, Name = t.Name, Icon = t.Icon, Description = t.Description, Cost = t.Cost, NeedYear = t.NeedYear,
+                    RemainingYears = t.NeedYear,
+                });
+            }
+            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
+        }
+
+        /// <summary>A year of the courses: each adds its attributes; a course with no years left ends.</summary>
+        internal void FamilyTrainNextYear()
+        {
+            var table = DatabaseSet.GetDatabase<FamilyDatabase>();
+            foreach (var thing in DoingFamilyTrainingThings.ToList())
+            {
+                var course = table.FamilyTrainings.Find(t => t.GUID == thing.GUID);
+                foreach (var r in course?.Results ?? new List<RelationshipActionResult>())
+                {
+                    GetIntField(r.Property).Value += App.Make<IFixedRandom>().Range(r.Min, r.Max, true);
+                }
+                if (--thing.RemainingYears <= 0)
+                {
+                    DoingFamilyTrainingThings.Remove(thing);
+                }
+            }
+        }
+
+        /// <summary>The two become a couple, other being appellation to the self player.</summary>
+        private static void Couple(LifePlayer self, LifePlayer other, EnumAppellation appellation, EnumEmotionalState state)
+        {
+            other.Appellation = appellation;
+            self.LoverID = other.ID;
+            other.LoverID = self.ID;
+            self.EmotionalState = other.EmotionalState = state;
+        }
+
+        private static void Uncouple(LifePlayer self, LifePlayer other)
+        {
+            other.Appellation = EnumAppellation.Friend;
+            self.LoverID = other.LoverID = 0;
+            self.EmotionalState = other.EmotionalState = EnumEmotionalState.Single;
+        }
+
+        /// <summary>The self player leaves the partner, who holds on half the time when liking the player at least holdOn.</summary>
+        private static bool Part(LifePlayer partner, string action, int holdOn, long money = 0)
+        {
+            bool done = partner.Favorability.Value < holdOn || CustomHelper.SatisfyProbility(50);
+            if (done)
+            {
+                Uncouple(SelfPlayer, partner);
+                partner.Favorability.Value -= 30;
+            }
+            SaveRelation(SelfPlayer, done ? action : action + "Refused", partner, done ? money : 0);
+            return done;
+        }
+
+        private static bool SaveChildMarriage(LifePlayer child, bool isMarried, bool isDating, bool isBreakUp)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(CreateChildMarriageEvent(child, isMarried, isDating, isBreakUp, child.LoverID));
+            App.Make<IEventStore>().Save(events);
+            return true;
+        }
+
+        /// <summary>A baby of the father and mother joins the life, as son or daughter (grandchild when the parents are the self player's children).</summary>
+        private static LifePlayer NewChild(LifePlayer father, LifePlayer mother)
+        {
+            var random = App.Make<IFixedRandom>();
+            var gender = random.Range(0, 2) == 0 ? EnumGender.Male : EnumGender.Female;
+            var parent = father ?? mother;
+            var stranger = CustomHelper.GetSpecificStrangerData(0, gender, 0, string.Empty, (father?.Looks.Value ?? 50 + mother.Looks.Value) / 2,
+                lastName: parent.LastName, insertToDatabase: false, checkNPCExists: false).data;
+            bool grand = !(father?.IsPlayerSelf ?? false) && !mother.IsPlayerSelf;
+            var appellation = grand ? (gender == EnumGender.Male ? EnumAppellation.Grandson : EnumAppellation.Granddaughter)
+                : gender == EnumGender.Male ? EnumAppellation.Son : EnumAppellation.Daughter;
+            var events = WingjoyEventCache.GetEventList();
+            var child = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            var created = WingjoyEventsFactory.CreateEvent<EventPlayerCreated>(child.ID);
+            created.FillData(child.ID, appellation, gender, mother.CurrentRegion, mother.CurrentCityLevel, father?.ID ?? 0, mother.ID, false, stranger);
+            child.InitPlayer(appellation, gender, mother.CurrentRegion, mother.CurrentCityLevel, created.FatherID, created.MotherID, false, stranger, 0, false, true);
+            child.Favorability.Value = random.Range(70, 90, true);
+            events.Add(created);
+            App.Make<IEventStore>().Save(events);
+            return child;
+        }
+
+        private static void SaveRelation(LifePlayer player, string action, LifePlayer other, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventRelationship>(player.ID);
+            ev.FillData(action, other?.ID ?? 0, money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }

@@ -5,6 +5,7 @@ using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
+using SecondLife.Data.LifeCity;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Helper;
@@ -32,6 +33,9 @@ namespace SecondLife.Game.LifeDatabase
 
         [JsonProperty("Metropolis")]
         private List<LifeCityDefinition> m_Metropolis = new List<LifeCityDefinition>();
+
+        /// <summary>The activities switched off for now in every city, whatever the cities offer.</summary>
+        public List<EnumActivitiesType> DisabledActivities = new List<EnumActivitiesType>();
 
         /// <summary>The kinds of plot of the regions, and the names a town's plots go by.</summary>
         public List<FarmlandTemplate> FarmLands = new List<FarmlandTemplate>();
@@ -111,6 +115,18 @@ namespace SecondLife.Game.LifeDatabase
         {
             var cities = AllCities().ToList();
             return cities[App.Make<IFixedRandom>().Range(0, cities.Count)];
+        }
+
+        /// <summary>A city of the region and level drawn at random; of the level anywhere when the region has none, else any city.</summary>
+        public LifeCityDefinition FindCity(EnumRegion region, EnumCityLevel level)
+        {
+            var random = App.Make<IFixedRandom>();
+            var cities = AllCities().Where(c => c.Region == region && c.Level == level).ToList();
+            if (cities.Count == 0)
+            {
+                cities = AllCities().Where(c => c.Level == level).ToList();
+            }
+            return cities.Count > 0 ? cities[random.Range(0, cities.Count)] : GetRandomCity();
         }
 
         private IEnumerable<LifeCityDefinition> AllCities()

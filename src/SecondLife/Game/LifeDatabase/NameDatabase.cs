@@ -3,6 +3,8 @@ using CatLib;
 using Newtonsoft.Json;
 using SecondLife.Game.LifeSick;
 using Wingjoy.Framework.Runtime;
+using SecondLife.API;
+using SecondLife.Helper;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -68,6 +70,12 @@ namespace SecondLife.Game.LifeDatabase
         public string GetRandomFemaleName()
         {
             return Draw(m_FemaleNames);
+        }
+
+        /// <summary>count different given names of children of the gender.</summary>
+        public List<string> GetRandomChildNames(EnumGender gender, int count)
+        {
+            return (gender == EnumGender.Male ? m_MaleNames : m_FemaleNames).GetRandomSpecificNumElement(count);
         }
 
         private static string Draw(List<string> names)

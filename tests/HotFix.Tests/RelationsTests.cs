@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.API;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Helper;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// Strangers and family, played from their panels: the matchmaking corner, the orphanage and the testament; and
+    /// the rules under them.
+    /// </summary>
+    public class RelationsTests
+    {
+        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        private void StartAged(int age, long cash)
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            for (int i = 0; i < age; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Self.MoneyModifyEvent(cash);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+
+        private static int People => CustomHelper.FindPlayers(p => true).Count;
+
+        private static Transform Card(string path) => GameObject.Find("UIRoot").transform.Find("PropertyWindow/" + path);
+
+        private void OpenCard(LifePlayer player, Button opener)
+        {
+            CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(player, opener));
+            Run("wait 1");
+            if (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+        }
+
+        /// <summary>The mother's card: her name, the likings her favorability has found out first and the rest as "?", her gift wishes; a tap closes it.</summary>
+        [Fact]
+        public void APersonsCardShowsWhatTheFavorabilityFoundOut()
+        {
+            StartAged(10, 0);
+            var mother = Self.Mother;
+            mother.Favorability.Value = 80;
+            var opener = new GameObject("JobButton").AddComponent<Button>();
+            opener.enabled = false;
+            OpenCard(mother, opener);
+            Assert.Equal(mother.FullName, Card("PropertyRoot/NameBg/NameProperty").GetComponent<TextMeshProUGUI>().text);
+            var likings = Self.GetPreferencesList(mother);
+            var tags = Card("PropertyRoot/favorTagBg");
+            Assert.Equal(likings.Count, tags.childCount);
+            var shown = Enumerable.Range(0, tags.childCount).Select(i => tags.GetChild(i).Find("tp").GetComponent<TextMeshProUGUI>().text).ToList();
+            Assert.Equal(likings.Where((l, i) => mother.PreferencesIsUnlock[i]), shown.Take(3));
+            Assert.All(shown.Skip(3), t => Assert.Equal("?", t));
+            Assert.Contains("/", mother.AgestageHobbyKey);
+            Assert.InRange(Card("DownBg/ScrollView/Viewport/Content").childCount, 1, 2);
+
+            Run("click PropertyWindow");
+            Assert.True(opener.enabled);
+            Assert.False(Card("").gameObject.activeSelf);
+        }
+
+        /// <summary>Likings found out by band (25: one, 50: two, 75: three, 100: five), never more on a second look; none on one's own card.</summary>
+        [Fact]
+        public void TheFavorabilityBandsFindOutLikings()
+        {
+            StartAged(10, 0);
+            var father = Self.Father;
+            var opener = new GameObject("JobButton").AddComponent<Button>();
+            foreach (var (favor, found) in new[] { (10, 0), (30, 1), (30, 1), (60, 2), (100, 5) })
+            {
+                father.Favorability.Value = favor;
+                OpenCard(father, opener);
+                Run("click PropertyWindow");
+                Assert.Equal((favor, Math.Min(found, father.PreferencesIsUnlock.Count)), (favor, father.PreferencesIsUnlock.Count(u => u)));
+            }
+            OpenCard(Self, opener);
+            Assert.DoesNotContain(true, Self.PreferencesIsUnlock);
+            Assert.False(Card("DownBg").gameObject.activeSelf);
+            Assert.False(Card("PropertyRoot/favorTagBg").gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// Love from friend to spouse and apart: confessing is refused under 20 and while liked below 60; a yes makes a
+        /// lover, a proposal a fiancé(e), the wedding a spouse; a divorce hands the spouse half the cash; a baby is born
+        /// the year after the pregnancy.
+        /// </summary>
+        [Fact]
+        public void LoveGoesFromConfessionToMarriageAndApart()
+        {
+            StartAged(19, 0);
+            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Mother);
+            Assert.Equal(LifePlayer.ConfessionResult.self20, LifePlayer.Confession(friend));
+
+            StartAged(25, 10000);
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
+            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
+            var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            other.Favorability.Value = 50;
+            Assert.Equal(LifePlayer.ConfessionResult.unWilling, LifePlayer.Confession(other));
+            other.Favorability.Value = 100;
+            while (LifePlayer.Confession(other) != LifePlayer.ConfessionResult.success)
+            {
+                other.Favorability.Value = 100;
+            }
+            Assert.Equal(other, Self.Lover);
+            Assert.Equal(EnumEmotionalState.Dating, other.EmotionalState);
+            other.Favorability.Value = 100;
+            Assert.True(LifePlayer.Propose(other));
+            Assert.Contains(other.Appellation, new[] { EnumAppellation.Fiance, EnumAppellation.Fiancee });
+            LifePlayer.Marriage(other);
+            Assert.Contains(other.Appellation, new[] { EnumAppellation.Husband, EnumAppellation.Wife });
+            Assert.Equal(EnumEmotionalState.Lover, Self.EmotionalState);
+
+            while (LifePlayer.GiveBirth(other) != LifePlayer.GiveBirthResult.SuccessStartPregnant)
+            {
+            }
+            Assert.Equal(other.IsPregnant ? LifePlayer.GiveBirthResult.AuthorityPregnant : LifePlayer.GiveBirthResult.BelongPregnant, LifePlayer.GiveBirth(other));
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            var baby = Assert.Single(Self.Children);
+            Assert.Contains(baby.Appellation, new[] { EnumAppellation.Son, EnumAppellation.Daughter });
+
+            other.Favorability.Value = 10;
+            long cash = Self.Money.Value;
+            long theirs = other.Money.Value;
+            Assert.True(LifePlayer.Divorce(other).GetAwaiter().GetResult());
+            Assert.Equal(cash - cash / 2, Self.Money.Value);
+            Assert.Equal(theirs + cash / 2, other.Money.Value);
+            Assert.Null(Self.Lover);
+            Assert.Equal(EnumAppellation.Friend, other.Appellation);
+        }
+
+        /// <summary>Hello to a stranger of the corner: befriended at once or refused; a refused one is befriended behind the ad.</summary>
+        [Fact]
+        public void TheMatchmakingCornerMakesAFriendOfAStranger()
+        {
+            StartAged(25, 0);
+            CoreHotFix.UI.Open<MatchmakingCornerPanel>(OpenMode.TopSwitch, true);
+            int strangers = m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)"));
+            Assert.InRange(strangers, 3, 4);
+            Run("click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+            if (Shows("拒绝了你"))
+            {
+                Run("click Dialog/Close", "click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+            }
+            Assert.Equal(4, People);
+            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Parents);
+            Assert.InRange(friend.Favorability.Value, 40, 70);
+            Assert.NotEqual(Self.Gender, friend.Gender);
+            Assert.Equal(strangers - 1, m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)")));
+
+            Run("click " + Content + "SubmissionDataButton(Clone)");
+            if (Shows("接受"))
+            {
+                Run("click Dialog/Options/Option0");
+                Assert.Equal(5, People);
+            }
+            else
+            {
+                Run("click Dialog/Close");
+            }
+            Run("click " + Content + "SubmissionDataButton(Clone)");
+            Assert.True(Shows("今年已经提交过资料"));
+        }
+
+        /// <summary>An adoption refused for age; a grown player with a home adopts a child (behind the ad when the child says no) and names it.</summary>
+        [Fact]
+        public void TheOrphanageGivesAChildToAGrownPlayerWithAHome()
+        {
+            StartAged(12, 0);
+            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            Assert.True(Shows("太年轻"));
+            Run("click Dialog/Close");
+            CoreHotFix.UI.CloseAll();
+
+            StartAged(30, 100000);
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
+            Self.Virtue.Value = 60;
+            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            if (!Shows("我们回家吧"))
+            {
+                Run("click Dialog/Close", "click " + Content + "AdoptChildButton(Clone)");
+                Assert.True(Shows("看广告"));
+                Run("click Dialog/Options/Option1");
+            }
+            Run("type Dialog/Input0 " + Self.LastName + "小宝", "click Dialog/Options/Option0");
+            var child = Assert.Single(Self.Children);
+            Assert.Equal(Self.LastName + "小宝", child.FullName);
+            Assert.Contains(child.Appellation, new[] { EnumAppellation.BabyBoy, EnumAppellation.BabyGirl });
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("AdoptChildThisYear"));
+        }
+
+        /// <summary>The default rule names the father heir; a chosen heir is kept as chosen.</summary>
+        [Fact]
+        public void TheTestamentNamesAnHeir()
+        {
+            StartAged(20, 0);
+            CoreHotFix.UI.Open<TestamentPanel>(OpenMode.TopSwitch);
+            Assert.True(Shows("还未决定受益人"));
+            Run("click TestamentPanel/Root/TestamentBg/TestamentBtnArea", "click Dialog/Options/Option0");
+            Assert.Equal(Self.Father.ID, Life.CurrentLife.TestamentID);
+            Assert.True(Life.CurrentLife.IsTestamentDefaultRule);
+
+            Life.ChangeTestamentPlayer(Life.CurrentLife, false, Self.Mother.ID);
+            Assert.Equal(new[] { null, Self.Father, Self.Mother }, Life.GetTestamentList(Self));
+            Assert.False(Life.CurrentLife.IsTestamentDefaultRule);
+        }
+    }
+}
