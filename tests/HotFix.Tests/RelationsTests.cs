@@ -125,7 +125,7 @@ namespace HotFix.Tests
             Assert.Equal(LifePlayer.ConfessionResult.self20, LifePlayer.Confession(friend));
 
             StartAged(25, 10000);
-            Self.RealEstates.Add(new RealEstate { GUID = "home" });
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
             var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
             other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
@@ -208,7 +208,7 @@ namespace HotFix.Tests
             CoreHotFix.UI.CloseAll();
 
             StartAged(30, 100000);
-            Self.RealEstates.Add(new RealEstate { GUID = "home" });
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             Self.Virtue.Value = 60;
             CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
             Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");

@@ -27,5 +27,11 @@ namespace SecondLife.API
         GiveMoney,
 
         FamilyTrain,
+        Hospital,
+        Gym,
+        Donation,
+        BuyAsset,
+        SellAsset,
+        SellItem,
     }
 }
