@@ -134,7 +134,7 @@ namespace HotFixUIForm
                                 }
                             }
 
-                            SelfPlayer.SellAsset(SelfPlayer, EnumAssetType.Car, carIndex);
+                            SellAsset(SelfPlayer, EnumAssetType.Car, carIndex);
 
                             // The list is rebuilt from HoldCars after the sale so the sold car's
                             // button disappears and the section headers are recomputed.

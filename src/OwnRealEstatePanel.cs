@@ -158,7 +158,7 @@ namespace HotFixUIForm
                                         break;
                                     }
                                 }
-                                LifePlayer.SellAsset(SelfPlayer, EnumAssetType.RealEstates, index);
+                                LifePlayer.SellAsset(SelfPlayer, EnumAssetType.RealEstate, index);
                                 // The list has changed, so the scroll content is rebuilt from
                                 // scratch rather than patched; otherwise a sold entry's button
                                 // would stay and point at a removed object.

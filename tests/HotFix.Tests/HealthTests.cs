@@ -10,6 +10,7 @@ using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeGym;
+using Wingjoy.Framework.Runtime.HotFix.UI;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
@@ -52,7 +53,7 @@ namespace HotFix.Tests
         {
             foreach (var line in lines)
             {
-                Assert.Equal("ok", m_Player.Execute(line));
+                var r = m_Player.Execute(line); if (r != "ok") throw new Exception(r + "\n" + string.Join("\n", m_Player.Screen()));
             }
         }
 
@@ -190,6 +191,63 @@ namespace HotFix.Tests
             Run("click Dialog/Close", "wait 1", "click " + Content + "CommunityActivityItem(Clone)");
             var shown = Shown("Dialog/Text0");
             Assert.Contains(DatabaseSet.GetDatabase<SecondLife.Game.LifeServiceCenter.CommunityBenefitDatabase>().BenefitDatas, o => o.FailConditionDesc == shown);
+        }
+        private const string Own = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
+
+        private const string Company = "RealEstateCompanyPanel/Root/Scroll/Viewport/Content/";
+
+        private const string Pay = "RealEstateCompanyPanel/RealestatePay/Root/";
+
+        [Fact]
+        public void AHomeIsBoughtWithCashOnceThereIsEnoughAndSoldFromTheOwnList()
+        {
+            StartAdult(1000);
+            var home = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0].RealEstates[0];
+            long price = home.Price.GetRegionPrice();
+            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
+                "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton");
+            Assert.Equal(CoreMain.Loc.GS("[RealEstateDevelopersPanel.moneyNotEnoughToPay]"), Shown("Dialog/Text0"));
+            Assert.Empty(Self.RealEstates);
+
+            Self.MoneyModifyEvent(price);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton",
+                "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            Assert.Equal(1000, Self.Money.Value);
+            Assert.Equal(home.Name, Self.RealEstates.Single().Name);
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnRealEstatePanel>());
+            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了我的房产{home.Name}", Shown("Dialog/Text0"));
+            Assert.Equal(1000 + price, Self.Money.Value);
+            Assert.Empty(Self.RealEstates);
+        }
+
+        [Fact]
+        public void ACarNeedsTheLicenceAndIsBoughtOnALoanAndSold()
+        {
+            StartAdult(20000);
+            var car = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[0];
+            long price = car.Price.GetRegionPrice();
+            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
+                "click " + Company + "AssetButton(Clone)");
+            Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), Shown("Dialog/Text0"));
+
+            Self.Certificates.Add(EnumCertificate.DriveLicense);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan",
+                "click " + Pay + "BuyButton", "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            Assert.Equal(car.Name, Self.HoldCars.Single().Name);
+            Assert.Equal(car.GUID, Life.CurrentLife.PlayerBank.Loans.Single().AssetGUID);
+            Assert.Equal(20000, Self.Money.Value);
+
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnCarPanel>());
+            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal(20000 + price, Self.Money.Value);
+            Assert.Empty(Self.HoldCars);
         }
     }
 }

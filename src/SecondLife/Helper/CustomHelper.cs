@@ -10,6 +10,7 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
+using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -446,6 +447,35 @@ namespace SecondLife.Helper
                 card.gameObject.AddComponent<Button>().AddListenerWithAudio(onClick);
             }
             return card;
+        }
+
+        /// <summary>
+        /// Puts a car's button (asset "AssetButton": its picture, name, kind and price) under parent; tapping it runs
+        /// callback. The owner (the panel) keeps the picture's load until ClearAssetsInPlace(owner).
+        /// </summary>
+        public static Transform LoadCarButton(Car car, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(car, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = DatabaseSet.GetDatabase<CarDatabase>().GetCarTypeName(car.Type);
+            return button;
+        }
+
+        /// <summary>A home's button (asset "AssetButton": its picture, name, kind and price), as LoadCarButton.</summary>
+        public static Transform LoadRealEstateButton(RealEstate realEstate, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(realEstate, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = realEstate.RealEstateType;
+            return button;
+        }
+
+        private static Transform LoadAssetButton(LifeAsset asset, Transform parent, Action callback, long price, object owner)
+        {
+            var button = Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetButton"), parent).transform;
+            asset.Icon.LoadSprite(button.Find("Icon").GetComponent<Image>(), null, null, default, owner).Forget();
+            button.Find("Label").GetComponent<TextMeshProUGUI>().text = asset.Name;
+            button.Find("Price").GetComponent<TextMeshProUGUI>().text = price.MoneyFormat() + Definition.ConstantVariable.Constant.LocStr.Yuan;
+            button.GetComponent<Button>().AddListenerWithAudio(callback);
+            return button;
         }
 
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>

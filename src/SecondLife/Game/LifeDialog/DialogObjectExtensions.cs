@@ -150,6 +150,40 @@ namespace SecondLife.Game.LifeDialog
         }
 
         /// <summary>
+        /// Adds a car's info block (CarInfoItemN, asset "CarInfoItem": picture, plate, maker, kind, speed, durability,
+        /// upkeep and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddCarInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("CarInfoItem"), dialog.AddNode("CarInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a home's info block (AssetInfoItemN, asset "AssetInfoItem": picture, kind, city, floor space, rooms,
+        /// pet rooms, scenic spot and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddAssetInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetInfoItem"), dialog.AddNode("AssetInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the slider of a joint purchase (BuyAssetSliderN, asset "BuyAssetSlider": Slider from 0 to 100 in
+        /// whole numbers, the own share in percent, and the lover's mood Slider/Mood) for the caller to set up.
+        /// </summary>
+        public static DialogObject AddBuyAssetSlider(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("BuyAssetSlider"), dialog.AddNode("BuyAssetSlider").transform);
+            var slider = item.transform.Find("Slider").GetComponent<Slider>();
+            slider.minValue = 0;
+            slider.maxValue = 100;
+            slider.wholeNumbers = true;
+            return dialog;
+        }
+
+        /// <summary>
         /// Adds an option (OptionN): choosing it runs action, then closes the dialog unless isClose is false.
         /// An Auto option is also chosen when the dialog's time runs out; a TimeOut option is only chosen then
         /// and is not shown.
