@@ -451,7 +451,7 @@ namespace HotFixUIForm
             var birthDescriptionDatabase = DatabaseSet.GetDatabase<BirthDescriptionDatabase>();
             // The history entry is a random marriage template formatted with the partner's name as
             // {0}.
-            Life.CurrentLife.HistoryRecordAdd(string.Format(CustomHelper.GetRandomElement(birthDescriptionDatabase.MarriageDescription, null, false), marrigePlayer.FullName), EnumDecsribeStyle.Normal, EnumStickersUse.Marriage, false);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CustomHelper.GetRandomElement(birthDescriptionDatabase.MarriageDescription, null, false), marrigePlayer.FullName), EnumDecsribeStyle.Normal, EnumStickersUse.Marriage);
 
             // The current dialog item is hidden, then every UI is closed and the main canvas
             // reopened. The result dialog shown above is queued at Normal priority.
@@ -491,7 +491,7 @@ namespace HotFixUIForm
             failDescription = failDescription.Replace("{1}", marrigePlayer.GenderProxy);
 
             //添加历史记录
-            Life.CurrentLife.HistoryRecordAdd(failDescription, EnumDecsribeStyle.Normal, false);
+            Life.CurrentLife.HistoryRecordAdd(failDescription, EnumDecsribeStyle.Normal);
 
             // The refusal is recorded after the history entry has been written.
             LifePlayer.RefuseMarrige(LifePlayer.SelfPlayer);

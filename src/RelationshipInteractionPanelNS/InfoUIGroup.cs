@@ -1367,8 +1367,7 @@ namespace HotFixUIForm.RelationshipInteractionPanelNS
                     .SetTitle(Loc.GS("[InfoUIGroupLogic.giveMoney]"))
                     .AddText(string.Format(Loc.GS("[InfoUIGroupLogic.giveMoneyFormat]"),
                         m_Parent.CurrentPlayer.GetAppellationDescribe()))
-                    .AddCountControl(money, 100, LifePlayer.SelfPlayer.Money.Value, a => { }, out var controlAnimationData,
-                        useData: true);
+                    .AddCountControl(money, 100, LifePlayer.SelfPlayer.Money.Value, a => { }, out var controlAnimationData);
                 // The amount is read again inside OK, because the count control can change it
                 // after this first read.
                 money = long.Parse(controlAnimationData.Value.text);

@@ -9,6 +9,7 @@ using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeModel;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
@@ -65,6 +66,22 @@ namespace HotFix.Tests
             {
                 Run("click Dialog/Close");
             }
+        }
+
+        /// <summary>A friend of the other gender who, after a refusal while liked 50, says yes to the self player's confession.</summary>
+        private LifePlayer Lover()
+        {
+            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
+            var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            other.Favorability.Value = 50;
+            Assert.Equal(LifePlayer.ConfessionResult.unWilling, LifePlayer.Confession(other));
+            do
+            {
+                other.Favorability.Value = 100;
+            }
+            while (LifePlayer.Confession(other) != LifePlayer.ConfessionResult.success);
+            return other;
         }
 
         /// <summary>The mother's card: her name, the likings her favorability has found out first and the rest as "?", her gift wishes; a tap closes it.</summary>
@@ -126,16 +143,7 @@ namespace HotFix.Tests
 
             StartAged(25, 10000);
             Self.RealEstates.Add(new RealEstate { GUID = "home" });
-            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
-            var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
-            other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
-            other.Favorability.Value = 50;
-            Assert.Equal(LifePlayer.ConfessionResult.unWilling, LifePlayer.Confession(other));
-            other.Favorability.Value = 100;
-            while (LifePlayer.Confession(other) != LifePlayer.ConfessionResult.success)
-            {
-                other.Favorability.Value = 100;
-            }
+            var other = Lover();
             Assert.Equal(other, Self.Lover);
             Assert.Equal(EnumEmotionalState.Dating, other.EmotionalState);
             other.Favorability.Value = 100;
@@ -161,6 +169,61 @@ namespace HotFix.Tests
             Assert.Equal(theirs + cash / 2, other.Money.Value);
             Assert.Null(Self.Lover);
             Assert.Equal(EnumAppellation.Friend, other.Appellation);
+        }
+
+        /// <summary>
+        /// The wedding as its panels play it: a proposal refused while liked too little; the wedding paid from the cash;
+        /// both dressed for it and in their own clothes again after; a no at the altar ends the engagement.
+        /// </summary>
+        [Fact]
+        public void AWeddingIsPaidDressedForAndCanBeRefused()
+        {
+            StartAged(25, 50000);
+            var lover = Lover();
+            lover.Favorability.Value = 0;
+            Assert.False(LifePlayer.Propose(lover));
+            do
+            {
+                lover.Favorability.Value = 100;
+            }
+            while (!LifePlayer.Propose(lover));
+            LifePlayer.WeddingConfirm(Self, 20000, 50);
+            Assert.Equal(30000, Self.Money.Value);
+
+            foreach (var person in new[] { Self, lover })
+            {
+                var model = ModelFactory.GetUIModel(person).GetAwaiter().GetResult();
+                model.SetSpecialCloth(EnumAvatarUsage.marry);
+                Assert.False(model.Root.Find("Cloth").gameObject.activeSelf);
+                Assert.NotNull(model.Root.Find($"marry_{person.Gender}_{person.LifeStage}"));
+                model.HideSpecialCloth(EnumAvatarUsage.marry);
+                Assert.True(model.Root.Find("Cloth").gameObject.activeSelf);
+                Assert.Null(model.Root.Find($"marry_{person.Gender}_{person.LifeStage}"));
+            }
+
+            LifePlayer.RefuseMarrige(Self);
+            Assert.Null(Self.Lover);
+            Assert.Equal(70, lover.Favorability.Value);
+        }
+
+        /// <summary>The talents: 有效交道 raises the chance that kin go along (at most 100); 多愁善感 moves the mood after a chat.</summary>
+        [Fact]
+        public void TalentsSwayKinAndMood()
+        {
+            StartAged(20, 0);
+            var talents = Life.CurrentLife.TalentValue;
+            Assert.Equal(45, CustomHelper.YouXiaoJiaoDaoPossibility(45));
+            talents.SpecialYouXiaoJiaoDao.AddPercent = 50;
+            Assert.Equal(67.5, CustomHelper.YouXiaoJiaoDaoPossibility(45));
+            Assert.Equal(100, CustomHelper.YouXiaoJiaoDaoPossibility(80));
+
+            Self.Mood.Value = 50;
+            CustomHelper.DouChouShanGanEvent();
+            Assert.Equal(50, Self.Mood.Value);
+            talents.SpecialDouChouShanGan.Probability = 100;
+            talents.SpecialDouChouShanGan.MoodValue = -5;
+            CustomHelper.DouChouShanGanEvent();
+            Assert.Equal(45, Self.Mood.Value);
         }
 
         /// <summary>Hello to a stranger of the corner: befriended at once or refused; a refused one is befriended behind the ad.</summary>

@@ -59,6 +59,9 @@ namespace SecondLife.Data
         /// <summary>The behaviour of the year that the player went into an activity.</summary>
         public const string EnteredActivity = "Life.EnteredActivity";
 
+        /// <summary>The behaviour of the year that the player did something with one of their relatives or friends.</summary>
+        public const string NPCInteractiveed = "Life.NPCInteractiveed";
+
         /// <summary>Event names raised on the event dispatcher when the player's stocks or funds change; the sender is the stock's or fund's name.</summary>
         public const string StockModifyEvent = "Life.StockModifyEvent";
 

@@ -1065,6 +1065,20 @@ namespace SecondLife.Data
             return HoldPets.Exists(o => !o.isDead);
         }
 
+        /// <summary>The pets of the family's home: the player's own, then the father's and the mother's, the dead ones too.</summary>
+        public List<PetData> GetAllPlayerPets()
+        {
+            var pets = new List<PetData>(HoldPets);
+            foreach (var parent in new[] { Father, Mother })
+            {
+                if (parent != null)
+                {
+                    pets.AddRange(parent.HoldPets);
+                }
+            }
+            return pets;
+        }
+
         /// <summary>The living dogs of the player: the pets that can be walked.</summary>
         public List<PetData> GetCanWalkPets()
         {

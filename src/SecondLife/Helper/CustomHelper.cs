@@ -206,6 +206,45 @@ namespace SecondLife.Helper
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
         }
 
+        /// <summary>How one is spoken to with respect after the gender: 先生 or 女士 (the wedding's officiant).</summary>
+        public static string GetGenderResoectDesc(this EnumGender gender)
+        {
+            return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Mr]" : "[CustomHelper.Ms]");
+        }
+
+        /// <summary>The word of the appellation (儿子, 女儿, 朋友 …).</summary>
+        public static string GetDescribe(EnumAppellation appellation)
+        {
+            return CoreMain.Loc.GS("[Appellation." + appellation + "]");
+        }
+
+        /// <summary>Orders the players in place by their appellation, in the order EnumAppellation lists them; equals keep their order.</summary>
+        public static void OrderByAppellation(List<LifePlayer> players)
+        {
+            var ordered = players.OrderBy(p => p.Appellation).ToList();
+            players.Clear();
+            players.AddRange(ordered);
+        }
+
+        /// <summary>
+        /// 多愁善感: a heart-to-heart moves a sentimental player; with the talent's chance the self player's mood
+        /// changes by the talent's mood change (nothing without the talent).
+        /// </summary>
+        public static void DouChouShanGanEvent()
+        {
+            var talent = Life.CurrentLife.TalentValue.SpecialDouChouShanGan;
+            if (talent.Probability > 0 && SatisfyProbility(talent.Probability))
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.Mood), talent.MoodValue, talent.MoodValue);
+            }
+        }
+
+        /// <summary>有效交道: the chance (in percent) that one's kin go along with one, raised by the talent's percent, at most 100.</summary>
+        public static double YouXiaoJiaoDaoPossibility(double possibility)
+        {
+            return Math.Min(100, possibility * (1 + Life.CurrentLife.TalentValue.SpecialYouXiaoJiaoDao.AddPercent / 100d));
+        }
+
         /// <summary>The first player of the life that matches, the dead ones too; null when none does.</summary>
         public static LifePlayer FindPlayer(Func<LifePlayer, bool> match)
         {
@@ -448,6 +487,12 @@ namespace SecondLife.Helper
             var handle = Addressables.LoadAssetAsync<Texture2D>(texture);
             Own(owner, handle);
             return await handle;
+        }
+
+        /// <summary>Loads the texture and shows it in raw.</summary>
+        public static async UniTask LoadTexture2DRawImage(AssetReferenceTexture2D texture, RawImage raw)
+        {
+            raw.texture = await Addressables.LoadAssetAsync<Texture2D>(texture);
         }
 
         /// <summary>Loads a prefab (to be instantiated by the caller).</summary>
@@ -958,6 +1003,18 @@ namespace SecondLife.Helper
             var model = await ModelFactory.GetStrangerUIModel(stranger);
             SetCameraRT(model, camera, raw);
             recycleModels[stranger] = model;
+        }
+
+        /// <summary>Loads the player's model and films it into raw; the model goes into recycleModels so the panel can let its camera go.</summary>
+        public static async UniTask AsyncLoadPlayer(LifePlayer player, RawImage raw, List<ModelData> recycleModels,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.Default)
+        {
+            var model = await ModelFactory.GetUIModel(player);
+            SetCameraRT(model, camera, raw);
+            if (!recycleModels.Contains(model))
+            {
+                recycleModels.Add(model);
+            }
         }
 
         /// <summary>Loads the model of the child of the orphanage and films it into raw; the model goes into recycleModels.</summary>

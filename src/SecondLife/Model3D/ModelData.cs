@@ -65,6 +65,33 @@ namespace SecondLife.Model3D
             ShowHair();
         }
 
+        /// <summary>
+        /// Puts on the outfit of the usage over the model's own clothes, which are hidden meanwhile: a node
+        /// {usage}_{gender}_{stage} under the root (marry: the groom's suit or the bride's gown).
+        /// </summary>
+        public Cysharp.Threading.Tasks.UniTask SetSpecialCloth(EnumAvatarUsage usage)
+        {
+            HideSpecialCloth(usage);
+            new GameObject($"{usage}_{Gender}_{LifeStage}").transform.SetParent(Root, false);
+            Root.Find(LifePlayer.ClothData.NodeName)?.gameObject.SetActive(false);
+            return Cysharp.Threading.Tasks.UniTask.CompletedTask;
+        }
+
+        /// <summary>Takes the outfit of the usage off and shows the model's own clothes again.</summary>
+        public void HideSpecialCloth(EnumAvatarUsage usage)
+        {
+            for (int i = Root.childCount - 1; i >= 0; i--)
+            {
+                var child = Root.GetChild(i);
+                if (child.name.StartsWith(usage + "_"))
+                {
+                    child.SetParent(null);
+                    Object.Destroy(child.gameObject);
+                }
+            }
+            Root.Find(LifePlayer.ClothData.NodeName)?.gameObject.SetActive(true);
+        }
+
         /// <summary>The camera of this kind filming the model, made on first use with its own render texture.</summary>
         public Camera GetCamera(EnumPlayerModelCamera cameraType)
         {

@@ -331,6 +331,20 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the list of wished-for things (DemandScroVN: a ScrollRect whose Viewport/Content the caller fills).</summary>
+        public static DialogObject AddDemandScroVItem(this DialogObject dialog, out ScrollRect scrollRect)
+        {
+            var node = dialog.AddNode("DemandScroV");
+            scrollRect = node.AddComponent<ScrollRect>();
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(node.transform, false);
+            var content = new GameObject("Content", typeof(RectTransform));
+            content.transform.SetParent(viewport.transform, false);
+            scrollRect.viewport = (RectTransform)viewport.transform;
+            scrollRect.content = (RectTransform)content.transform;
+            return dialog;
+        }
+
         private static async UniTaskVoid Film(UniTask<Model3D.ModelData> loading, EnumPlayerModelCamera camera, RawImage raw)
         {
             CustomHelper.SetCameraRT(await loading, camera, raw);

@@ -16,6 +16,12 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
 
+        /// <summary>多愁善感: a chat may move the player's mood.</summary>
+        public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
+
+        /// <summary>有效交道: one's kin go along with one more readily.</summary>
+        public YouXiaoJiaoDao SpecialYouXiaoJiaoDao = new YouXiaoJiaoDao();
+
         public class JingDaXiSuan
         {
             /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
@@ -26,6 +32,21 @@ namespace SecondLife.Game.LifeTalent
         {
             /// <summary>The percent added to the favorability a call wins.</summary>
             public int AddFavorPercent;
+        }
+
+        public class DouChouShanGan
+        {
+            /// <summary>The chance, in percent, that a chat moves the player.</summary>
+            public int Probability;
+
+            /// <summary>How much the player's mood changes then.</summary>
+            public int MoodValue;
+        }
+
+        public class YouXiaoJiaoDao
+        {
+            /// <summary>The percent added to the chance that one's kin go along with one.</summary>
+            public int AddPercent;
         }
     }
 }
