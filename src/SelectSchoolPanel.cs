@@ -1,6 +1,5 @@
 using CatLib;
 using Cysharp.Threading.Tasks;
-using HotFixUtils;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;

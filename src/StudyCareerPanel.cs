@@ -768,9 +768,9 @@ namespace HotFixUIForm
         }
 
 
-        public void OpenClassActivityWindow(object userdata) => m_ClassActivityWindowUIGroup.Open(userdata);
+        public void OpenClassActivityWindow(object userdata = null) => m_ClassActivityWindowUIGroup.Open(userdata);
 
-        public void OpenUniversityActivityWindow(object userdata) => m_UniversityActivityWindowUIGroup.Open(userdata);
+        public void OpenUniversityActivityWindow(object userdata = null) => m_UniversityActivityWindowUIGroup.Open(userdata);
 
         /// <summary>
         /// After an ad refresh has been used, the button stays hidden. Otherwise the show flag is

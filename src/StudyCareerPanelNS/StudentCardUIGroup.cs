@@ -1,8 +1,6 @@
 using CatLib;
 using Cysharp.Threading.Tasks;
-using SecondLife.Config;
 using SecondLife.Data;
-using SecondLife.GameLogicMono;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine.UI;

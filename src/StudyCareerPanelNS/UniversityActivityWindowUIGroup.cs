@@ -13,7 +13,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.DataTable;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
 using EnumSchoolActivity = SecondLife.API.EnumSchoolActivity;

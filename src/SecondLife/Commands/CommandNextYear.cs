@@ -11,7 +11,7 @@ namespace SecondLife.Commands
     /// <summary>
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
-    /// living player is a year older.
+    /// living player is a year older, and the self player's school year moves on.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -26,6 +26,7 @@ namespace SecondLife.Commands
                     player.Age.Value++;
                 }
             }
+            LifePlayer.SelfPlayer.SchoolNextYear(App.Make<IFixedRandom>());
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
             return new List<IEvent> { ev };

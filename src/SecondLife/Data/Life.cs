@@ -7,7 +7,9 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeQuestion;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Helper;
 using UnityEngine;
@@ -274,6 +276,36 @@ namespace SecondLife.Data
             ev.FillData(money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The art training classes to be joined: the singing and dance classes of the family table, or those of the
+        /// art already trained in.
+        /// </summary>
+        public List<LifePlayer.DoingFamilyTrainingThing> GetArtAvailableTrainings(ArtType joined)
+        {
+            var family = DatabaseSet.GetDatabase<FamilyDatabase>();
+            var items = joined == ArtType.Sing ? family.SingTrainingItems
+                : joined == ArtType.Dance ? family.DanceTrainingItems
+                : family.SingTrainingItems.Concat(family.DanceTrainingItems).ToList();
+            return items.Select(item => new LifePlayer.DoingFamilyTrainingThing
+            {
+                GUID = item.TrainGuid, Name = item.Name, Cost = item.Cost, NeedYear = item.NeedYear, RemainingYears = item.NeedYear,
+            }).ToList();
+        }
+
+        /// <summary>The art class is paid: by the living mother, else the living father, else the self player.</summary>
+        public void PayForArtClass(int cost)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var payer = new[] { self.Mother, self.Father }.FirstOrDefault(p => p != null && !p.IsDead) ?? self;
+            payer.MoneyModifyEvent(-cost);
+        }
+
+        /// <summary>The art card of this ID that the art class offers this year.</summary>
+        public StudyThing GetYearsArtClasssItem(ArtType artType, int id)
+        {
+            return DatabaseSet.GetDatabase<UniversityDatabase>().GetArtStudyThing(artType, id);
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>

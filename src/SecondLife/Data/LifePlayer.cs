@@ -24,7 +24,7 @@ namespace SecondLife.Data
     /// they live, were born and are registered). Kept by the repository and saved with the world.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class LifePlayer : AggregateRoot
+    public partial class LifePlayer : AggregateRoot
     {
         /// <summary>Raised on the event dispatcher when someone of the self player's circle dies; the sender is a DeadInfo.</summary>
         public const string OtherDeathEvent = "LifePlayer.OtherDeathEvent";

@@ -9,6 +9,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.UI;
@@ -154,6 +155,30 @@ namespace SecondLife.Helper
         public static string GetEnlishStrByIndex(int index)
         {
             return ((char)('A' + index)).ToString();
+        }
+
+        /// <summary>The subject's name: science is the combined subject (综合) after primary school.</summary>
+        public static string GetSubjectChineseStr(EnumSubject subject)
+        {
+            switch (subject)
+            {
+                case EnumSubject.Chinese:
+                    return Constant.LocStr.Chinese;
+                case EnumSubject.Math:
+                    return Constant.LocStr.Math;
+                case EnumSubject.English:
+                    return Constant.LocStr.English;
+                case EnumSubject.Science:
+                    return LifePlayer.SelfPlayer.SchoolHistory.Count > 1 ? Constant.LocStr.Comprehensive : Constant.LocStr.Science;
+                default:
+                    return CoreMain.Loc.GS("[UniversityActivity.UniversityTitle" + (subject == EnumSubject.Major ? "Main" : subject == EnumSubject.Elective ? "Choose" : "Normal") + "]");
+            }
+        }
+
+        /// <summary>How the self player is dressed on the student card: the school uniform, own clothes at university.</summary>
+        public static EnumIDPhotoType GetStudentPhotoType()
+        {
+            return LifePlayer.SelfPlayer.CurrentGrade >= EnumGrade.University1 ? EnumIDPhotoType.Idle : EnumIDPhotoType.SchoolUniform;
         }
 
         /// <summary>

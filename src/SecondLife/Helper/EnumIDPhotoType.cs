@@ -2,7 +2,7 @@ namespace SecondLife.Helper
 {
     /// <summary>
     /// 证件照类型
-    /// The pose and dress the self player is photographed in for an ID photo.
+    /// The pose and dress the self player is photographed in for an ID photo (SchoolUniform: a student's card).
     /// </summary>
     public enum EnumIDPhotoType
     {
@@ -13,5 +13,6 @@ namespace SecondLife.Helper
         PrisonPhoto,
         Tomb,
         InLifeWeekOrder,
+        SchoolUniform,
     }
 }

@@ -2,6 +2,7 @@ using System;
 using CatLib;
 using SecondLife.Data;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeCareer;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
@@ -28,6 +29,18 @@ namespace SecondLife.Helper
             var events = WingjoyEventCache.GetEventList();
             events.Add(ModifyIntProperty(player, propertyName, modifyMin, modifyMax, resultMin, resultMax));
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player joined an art training class of this art.</summary>
+        public static void IsJoinArtTrainingEvent(LifePlayer player, ArtType artType)
+        {
+            player.JoinArtTraining(artType);
+        }
+
+        /// <summary>The art student chose the university of this GUID to sit the art exam for.</summary>
+        public static void SeletedArtSchoolEvent(LifePlayer player, string schoolGuid)
+        {
+            player.SelectArtSchool(schoolGuid);
         }
 
         /// <summary>Rolls and applies the change of ModifyPropertyValueEvent; returns its event, not saved yet.</summary>

@@ -10,5 +10,8 @@ namespace SecondLife.Game.LifeDatabase
     {
         /// <summary>The lines of which one is shown while a new life begins.</summary>
         public List<string> StartNewLifeDescList = new List<string>();
+
+        /// <summary>The texts of the school and working life.</summary>
+        public CareerDescription CareerDescConfig = new CareerDescription();
     }
 }

@@ -59,6 +59,13 @@ namespace SecondLife.Game.LifeDialog
         /// <summary>The option buttons, in the order they were added.</summary>
         public List<Button> Options { get; } = new List<Button>();
 
+        /// <summary>The answer options of a question dialog, and its confirm option with what confirming does.</summary>
+        internal List<Button> AnswerOptions { get; } = new List<Button>();
+
+        internal Button QuestionConfirmButton { get; set; }
+
+        internal Action QuestionConfirmAction { get; set; }
+
         internal TextMeshProUGUI Title { get; }
 
         internal EnumDialogPriorityType Priority { get; private set; }

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
+using Wingjoy.Framework.Runtime;
 
 namespace SecondLife.Game.LifeDialog
 {
@@ -124,6 +125,51 @@ namespace SecondLife.Game.LifeDialog
             bool isClose = true, bool addLifEvent = false)
         {
             button = dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds an answer of a question (OptionN: IndexIcon/IndexLabel shows index, Label the answer, Result the right or
+        /// wrong mark). Choosing it runs action and leaves the dialog up, and no answer can be chosen after it.
+        /// </summary>
+        public static DialogObject AddAnswerOption(this DialogObject dialog, string index, string label, EnumEventType eventType, Action action)
+        {
+            Button button = null;
+            button = dialog.AddOptionButton(label, () =>
+            {
+                dialog.AnswerOptions.ForEach(answer => answer.interactable = false);
+                action?.Invoke();
+            }, eventType, false);
+            button.transform.Find("Text").gameObject.name = "Label";
+            var indexIcon = new GameObject("IndexIcon", typeof(RectTransform));
+            indexIcon.transform.SetParent(button.transform, false);
+            var indexLabel = new GameObject("IndexLabel", typeof(RectTransform));
+            indexLabel.transform.SetParent(indexIcon.transform, false);
+            indexLabel.AddComponent<TextMeshProUGUI>().text = index;
+            var result = new GameObject("Result", typeof(RectTransform));
+            result.transform.SetParent(button.transform, false);
+            result.AddComponent<Image>().color = new Color(1, 1, 1, 0);
+            button.gameObject.AddComponent<Image>();
+            dialog.AnswerOptions.Add(button);
+            return dialog;
+        }
+
+        /// <summary>Adds the confirm option of a question dialog: it closes the dialog, running what SetQuestionResultConfirmButtonStatus set.</summary>
+        public static DialogObject AddQuestionResultConfirmOption(this DialogObject dialog)
+        {
+            dialog.QuestionConfirmButton = dialog.AddOptionButton(CoreMain.Loc.GS("[Constant.LocStr.OK]"), () => dialog.QuestionConfirmAction?.Invoke(),
+                EnumEventType.None, true);
+            return dialog;
+        }
+
+        /// <summary>Lets the confirm option of a question dialog be chosen or not, and sets what confirming does (when given).</summary>
+        public static DialogObject SetQuestionResultConfirmButtonStatus(this DialogObject dialog, bool interactable, Action action = null)
+        {
+            dialog.QuestionConfirmButton.interactable = interactable;
+            if (action != null)
+            {
+                dialog.QuestionConfirmAction = action;
+            }
             return dialog;
         }
 

@@ -34,8 +34,11 @@ namespace UnityEngine
 
         public int childCount => m_Children.Count;
 
+        /// <summary>The child at index. Inside a placeholder, missing children up to index are created (Child1 …), as the prefab had them.</summary>
         public Transform GetChild(int index)
         {
+            while (m_GameObject.m_Placeholder && index >= m_Children.Count)
+                CreatePlaceholderChild("Child" + m_Children.Count);
             if (index < 0 || index >= m_Children.Count)
                 throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return m_Children[index];

@@ -129,6 +129,14 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
             GameObject.SetActive(false);
         }
 
+        /// <summary>Closes the group as Close does, then runs closeComplete.</summary>
+        public void Close(object userData, System.Action closeComplete)
+        {
+            OnClose(userData);
+            GameObject.SetActive(false);
+            closeComplete?.Invoke();
+        }
+
         /// <summary>Disposes the sub-groups and drops the group's message receivers.</summary>
         public void Release()
         {

@@ -1,0 +1,18 @@
+using System;
+
+namespace SecondLife.Game.LifeCustomTip
+{
+    /// <summary>
+    /// 自定义提示工厂
+    /// Puts up a tip of type T with its data; onClose runs when it is closed.
+    /// </summary>
+    public static class CustomTipFactory
+    {
+        public static T Show<T>(object userData = null, Action onClose = null) where T : CustomTipBase, new()
+        {
+            var tip = new T();
+            tip.Show(userData, onClose);
+            return tip;
+        }
+    }
+}
