@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using Cysharp.Threading.Tasks;
-using WingjoyUtilities.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
 using SecondLife.UI;
@@ -15,7 +14,6 @@ using HotFixUIForm;
 using Wingjoy.Framework.Runtime.UI;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.Attribute;
 using Object = System.Object;
 using SecondLife.Game.LifeDatabase;
 using UnityEngine.Rendering;
@@ -101,6 +99,7 @@ namespace HotFixUIForm
         public void RefreshPanel()
         {
             var unLockidx = UnLockTombstoneIdx();
+            m_LockBtnButton.onClick.RemoveAllListeners();
             // Both the lock label and the ad icon are reset on every refresh, because the previous
             // design may have been an ad unlock that hid the label and showed the icon.
             m_LockLabelTextMeshProUGUI.gameObject.SetActive(true);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using SecondLife.API;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
@@ -16,7 +17,6 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
-using Wingjoy.Framework.Runtime.UI.HotFix;
 using static SecondLife.Data.LifePlayer;
 using static SecondLife.Data.Life;
 

@@ -244,8 +244,9 @@ namespace HotFix.Tests
             Click(content + "OrdinarySchoolScroll/OrdinaryUniversity(Clone)");
             Click(Option(Constant.OK));
             Assert.Equal("uni-central-normal", self.ArtSchoolGuid);
-            Assert.Contains("声乐考试即将开始", Screen());
-            Click(Option("准备好了"));
+            Assert.Contains("LifeMiddleExamTip/Content [Text] 声乐考试即将开始", Screen());
+            Assert.False(CoreHotFix.UI.Has<SingTestPanel>());
+            Click("LifeMiddleExamTip/Ready");
             m_Player.Wait(1);
             Assert.True(CoreHotFix.UI.Has<SingTestPanel>());
         }

@@ -8,6 +8,7 @@ namespace SecondLife.API
     {
         Restaurant,
         Recharge,
+        Shopping,
         CoffeeShopConsumption,
         BuyExhibitionTicket,
         SuperBrain,
@@ -15,5 +16,10 @@ namespace SecondLife.API
         CareerProjectBonus,
         Phone,
         TravelMoneyBill,
+
+        /// <summary>The year's salary.</summary>
+        Salary,
+
+        GameCard,
     }
 }

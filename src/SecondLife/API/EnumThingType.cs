@@ -10,5 +10,8 @@ namespace SecondLife.API
         QUESTION,
         MINIGAME,
         FORM2,
+
+        Question = QUESTION,
+        MiniGame = MINIGAME,
     }
 }

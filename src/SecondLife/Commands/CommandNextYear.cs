@@ -10,8 +10,9 @@ namespace SecondLife.Commands
 {
     /// <summary>
     /// 下一年命令
-    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest and every
-    /// living player is a year older, and the self player's school year moves on.
+    /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
+    /// living player is a year older and is paid for the year's work, and so are their pets older; the self player's
+    /// school year moves on.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -24,7 +25,10 @@ namespace SecondLife.Commands
                 if (!player.IsDead)
                 {
                     player.Age.Value++;
+                    player.CareerNextYear(life.GameTime);
+                    player.StarNextYear();
                 }
+                player.PetsNextYear(App.Make<IFixedRandom>());
             }
             LifePlayer.SelfPlayer.SchoolNextYear(App.Make<IFixedRandom>());
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);

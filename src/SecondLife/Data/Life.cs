@@ -7,12 +7,21 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
-using SecondLife.Game.LifeCareer;
-using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeQuestion;
+using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeCardGame;
+using SecondLife.Game.LifeCloth;
+using SecondLife.Game.LifeCropsOrder;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
+using SecondLife.Definition.ConstantVariable;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
@@ -73,6 +82,15 @@ namespace SecondLife.Data
         [JsonProperty]
         private StockMarket m_StockMarket;
 
+        [JsonProperty]
+        private FarmMarket m_FarmMarket;
+
+        [JsonProperty]
+        private GameCardCollection m_GameCards = new GameCardCollection();
+
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
+        private List<ItemData> m_HoldItems = new List<ItemData>();
+
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
 
@@ -87,6 +105,14 @@ namespace SecondLife.Data
         /// <summary>Which life of the save this is (周目): 1 for the first, one more for each new life.</summary>
         [JsonProperty]
         public int CurrentWeekOrder { get; internal set; }
+
+        /// <summary>The index of the tombstone style in use (TombstoneTypeDataBase), handed on from life to life.</summary>
+        [JsonProperty]
+        public int TombstonePanelIdx { get; internal set; }
+
+        /// <summary>The indexes of the tombstone styles unlocked, handed on from life to life.</summary>
+        [JsonProperty]
+        public List<int> UnlockTombstonePanelIdx { get; internal set; } = new List<int>();
 
         /// <summary>The self player's bank account.</summary>
         [JsonProperty]
@@ -104,6 +130,9 @@ namespace SecondLife.Data
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
 
+        /// <summary>The items the life holds, one entry for each item and name.</summary>
+        public List<ItemData> HoldItems => m_HoldItems;
+
         /// <summary>The market, opened the first time it is asked for.</summary>
         private StockMarket Market => m_StockMarket ??= StockMarket.Create(DatabaseSet.GetDatabase<StockDatabase>(), App.Make<IFixedRandom>());
 
@@ -117,6 +146,24 @@ namespace SecondLife.Data
 
         /// <summary>What the player's funds earned in all.</summary>
         public long TotalEarn => Market.TotalEarn;
+
+        /// <summary>The farming year, opened the first time it is asked for.</summary>
+        public FarmMarket FarmMarket => m_FarmMarket ??= FarmMarket.Create(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+
+        /// <summary>Each crop's prices: last year, this year, next year's forecast, the base price, the cost of sowing an acre.</summary>
+        public Dictionary<string, List<float>> CropsPriceTrend => FarmMarket.CropsPriceTrend;
+
+        public List<string> InfluenceCropsName => FarmMarket.InfluenceCropsName;
+
+        public List<EnumCropsType> InfluenceCropsTypeName => FarmMarket.InfluenceCropsTypeName;
+
+        public List<VillageStallsData> ThisVillageStalls => FarmMarket.ThisVillageStalls;
+
+        public List<VillageStallsData> NextYearVillageStalls => FarmMarket.NextYearVillageStalls;
+
+        public List<CropsOrderData> YearsCropsOrderData => FarmMarket.YearsCropsOrderData;
+
+        public Dictionary<EnumFarmUpLevelConditionMehod, Dictionary<string, int>> CropsStatistics => FarmMarket.CropsStatistics;
 
         /// <summary>
         /// Takes up the life the store's current world holds: Life.CurrentLife and LifePlayer.SelfPlayer come from
@@ -217,6 +264,19 @@ namespace SecondLife.Data
             m_NewHistoryRecords.Clear();
         }
 
+        /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
+        internal void ApplyTombstone(EventTombstone ev)
+        {
+            if (ev.TombstoneEvent == EnumTombstoneEvent.ChangeTombStone)
+            {
+                TombstonePanelIdx = ev.Idx;
+            }
+            else if (!UnlockTombstonePanelIdx.Contains(ev.Idx))
+            {
+                UnlockTombstonePanelIdx.Add(ev.Idx);
+            }
+        }
+
         /// <summary>Adds money to the year's bill under the entry: income when it is positive, spending when negative.</summary>
         public void RecordBill(EnumBillEntry entry, long money, bool isFamily = false)
         {
@@ -276,6 +336,123 @@ namespace SecondLife.Data
             ev.FillData(money);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The self player buys num of the item under the name for price each: the cash goes down (with showTips a
+        /// tip says when it is short, and nothing is bought), the items go into the bag and, with recordBill, onto the
+        /// year's bill; des is kept with them. Items got in prison (isPrison) are paid for by the caller in prison points and kept apart.
+        /// </summary>
+        public bool BuyItem(string name, Item item, int price, int num = 1, string des = "", bool showTips = true,
+            bool recordBill = true, bool isPrison = false)
+        {
+            var player = LifePlayer.SelfPlayer;
+            long total = (long)price * num;
+            if (num <= 0)
+            {
+                return false;
+            }
+            if (!isPrison && total > player.Money.Value)
+            {
+                if (showTips)
+                {
+                    DialogFactory.Dialog().SetTitle(name)
+                        .AddText(string.Format(CoreMain.Loc.GS("[SnackStore.CantPay]"), name))
+                        .Show();
+                }
+                return false;
+            }
+            if (!isPrison)
+            {
+                player.Money.Value -= total;
+                if (recordBill)
+                {
+                    RecordBill(EnumBillEntry.Shopping, -total);
+                }
+            }
+            var held = m_HoldItems.Find(o => o.GUID == item.GUID && o.Name == name && o.IsPrison == isPrison);
+            if (held == null)
+            {
+                held = new ItemData
+                {
+                    GUID = item.GUID,
+                    ItemType = item.ItemType,
+                    Name = name,
+                    backpackItemType = ItemData.GetBackpackItemType(item.ItemType),
+                    IsPrison = isPrison,
+                    Des = des,
+                };
+                m_HoldItems.Add(held);
+            }
+            held.HoldCount += num;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventBuyItem>(player.ID);
+            ev.FillData(name, item, price, num, isPrison);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            return true;
+        }
+
+        /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>
+        private const string ClothShopYearData = "ClothShopPanelYearData";
+
+        /// <summary>The names the shops of the market hall go by.</summary>
+        public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
+
+        public string Store3CName => Constant.LocStr.Store3C;
+
+        public string StoreSnackName => Constant.LocStr.SnackStore;
+
+        public string StoreClothName => CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
+
+        public string BagClothName => CoreMain.Loc.GS("[Constant.LocStr.BagStore]");
+
+        /// <summary>
+        /// The clothes shop's outfits this year, per gender and life stage, drawn on first need and kept for the year:
+        /// the everyday outfits and a random three or more of the others, at the price where the self player lives
+        /// (the discounted ones, Other, at four fifths).
+        /// </summary>
+        public Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> ClothShopDatas
+        {
+            get
+            {
+                if (GetTriggerBehaviorUserData(ClothShopYearData) is Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>> datas)
+                {
+                    return datas;
+                }
+                var random = App.Make<IFixedRandom>();
+                var table = DatabaseSet.GetDatabase<ClothDatabase>();
+                datas = new Dictionary<EnumGender, Dictionary<EnumLifeStage, List<ClothYearData>>>();
+                foreach (var gender in new[] { EnumGender.Male, EnumGender.Female })
+                {
+                    datas[gender] = new Dictionary<EnumLifeStage, List<ClothYearData>>();
+                    foreach (var stage in table.MaleJacketResources.Keys)
+                    {
+                        var suits = table.Suits.FindAll(o => o.Gender == gender && o.Stages.Contains(stage));
+                        var others = suits.FindAll(o => o.TimeType != EnumClothTimeType.None);
+                        var onSale = suits.FindAll(o => o.TimeType == EnumClothTimeType.None);
+                        onSale.AddRange(others.GetRandomSpecificNumElement(random.Range(Math.Min(3, others.Count), others.Count, true), random));
+                        datas[gender][stage] = onSale.ConvertAll(o => new ClothYearData
+                        {
+                            ClothName = o.Name,
+                            Gender = gender,
+                            LifeStage = stage,
+                            ModelIndex = o.ModelIndex,
+                            Version = o.Version,
+                            Price = (int)(o.Price.GetRegionPrice() * (o.TimeType == EnumClothTimeType.Other ? 0.8 : 1)),
+                            TimeType = o.TimeType,
+                        });
+                    }
+                }
+                TriggerBehavior(ClothShopYearData, datas);
+                return datas;
+            }
+        }
+
+        /// <summary>The icon of the outfit the clothes are of.</summary>
+        public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
+        {
+            return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
         }
 
         /// <summary>
@@ -350,6 +527,111 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>The card store's name, as the activity buttons show it.</summary>
+        public string GameCardStoreName => CoreMain.Loc.GS("[BuyGameCardPanel.CardShopT]");
+
+        /// <summary>The game cards the self player holds, newest last.</summary>
+        public List<GameCardItemData> HoldGameCardItems => m_GameCards.Cards;
+
+        /// <summary>The card packs the self player holds and has not opened.</summary>
+        public int HoldCardPackNum => m_GameCards.PackNum;
+
+        /// <summary>
+        /// The self player buys count card packs for money from the store's stock of the year (behaviour
+        /// "CardPackKuCun"); false when the stock has fewer or the cash is short (the player is told).
+        /// </summary>
+        public bool BuyCardPack(int count, long money)
+        {
+            int stock = GetTriggerBehaviorUserData("CardPackKuCun") is int left ? left : 0;
+            if (count <= 0 || count > stock || !PayGameCard(money, CoreMain.Loc.GS("[CardStorePanel.HeroCardT]")))
+            {
+                return false;
+            }
+            ChangeTriggerBehaviorData("CardPackKuCun", stock - count);
+            m_GameCards.AddPacks(count);
+            SaveGameCard(count, -money, new List<GameCardItemData>());
+            return true;
+        }
+
+        /// <summary>Opens num of the card packs held: the cards drawn, now held (none when fewer packs are held).</summary>
+        public List<GameCardItemData> OpenCardPack(int num)
+        {
+            var cards = m_GameCards.OpenPacks(num, DatabaseSet.GetDatabase<CardGameDatabase>());
+            if (cards.Count > 0)
+            {
+                SaveGameCard(-num, 0, cards);
+            }
+            return cards;
+        }
+
+        /// <summary>The self player buys a copy of the store's card for its price; false when the cash is short (the player is told).</summary>
+        public bool StoreBuyGameCard(GameCardItemData data)
+        {
+            if (!PayGameCard(data.BuyPrice, data.CardName))
+            {
+                return false;
+            }
+            var card = data.Copy();
+            m_GameCards.Cards.Add(card);
+            SaveGameCard(0, -data.BuyPrice, new List<GameCardItemData> { card });
+            return true;
+        }
+
+        public void SellGameCard(GameCardItemData card)
+        {
+            SellGameCard(new List<GameCardItemData> { card });
+        }
+
+        /// <summary>Sells the held copies among these cards, each for its sell price.</summary>
+        public void SellGameCard(List<GameCardItemData> cards)
+        {
+            var sold = m_GameCards.Remove(cards);
+            if (sold.Count == 0)
+            {
+                return;
+            }
+            long money = sold.Sum(o => o.SellPrice);
+            LifePlayer.SelfPlayer.Money.Value += money;
+            RecordBill(EnumBillEntry.GameCard, money);
+            SaveGameCard(0, money, sold, true);
+        }
+
+        /// <summary>Sells every held card of these rarities.</summary>
+        public void SellGameCardByRarity(List<EnumCardRarity> rarities)
+        {
+            SellGameCard(HoldGameCardItems.FindAll(o => rarities.Contains(o.CardRarity)));
+        }
+
+        /// <summary>The collection's progress among the cards of the type given (all cards with none): its text, the different cards held, the cards there are.</summary>
+        public (string, int, int) GetCurCollectDesc(params object[] paras)
+        {
+            return m_GameCards.GetCollectDesc(DatabaseSet.GetDatabase<CardGameDatabase>(), paras.Length == 0 ? null : (EnumCardType?)paras[0]);
+        }
+
+        private bool PayGameCard(long money, string what)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (money > player.Money.Value)
+            {
+                DialogFactory.Dialog().SetTitle(GameCardStoreName).AddText(string.Format(CoreMain.Loc.GS("[BuyItem.MoneyNotEnough]"), what))
+                    .AddOption(Constant.LocStr.OK).Show();
+                return false;
+            }
+            player.Money.Value -= money;
+            RecordBill(EnumBillEntry.GameCard, -money);
+            return true;
+        }
+
+        private static void SaveGameCard(int packs, long money, List<GameCardItemData> cards, bool sold = false)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventGameCard>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(packs, money, cards.Select(o => o.CardID), sold);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            Constant.UIMsg.HoldGameCardsChanged.LifeEventDispatcherRaiseEvent();
+        }
+
         /// <summary>The market index of each year on the chart, the last this year's.</summary>
         public List<float> GetStockMarketTotalData()
         {
@@ -377,6 +659,36 @@ namespace SecondLife.Data
             return Market.IndexDatas.Min();
         }
 
+        /// <summary>This year's weather on the farm.</summary>
+        public Weather GetCurrentWeatherInfo()
+        {
+            return FarmMarket.GetWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>());
+        }
+
+        /// <summary>The farm's statistic of the level-up condition, all crops together.</summary>
+        public int GetCropsStatistics(EnumFarmUpLevelConditionMehod condition)
+        {
+            return FarmMarket.GetStatistics(condition);
+        }
+
+        /// <summary>Saves the farming year after a change that follows a farm event already saved (an offer taken).</summary>
+        internal void SaveFarm()
+        {
+            App.Make<IEventStore>().Save(WingjoyEventCache.GetEventList());
+        }
+
+        /// <summary>A new farming year: prices, weather, stalls, seeds and plots.</summary>
+        public void RefreshFarmSeasonAndWeather()
+        {
+            FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>New offers in the negotiation hall.</summary>
+        public void RefreshYearsCropsOrderData()
+        {
+            FarmMarket.RefreshOrders(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>Rolls this year's deposit rate.</summary>
         internal void RollDepositRate(IFixedRandom random)
         {
@@ -397,6 +709,11 @@ namespace SecondLife.Data
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
+            {
+                LifePlayer.SelfPlayer.FarmDataUpdate();
+                FarmMarket.NextYear(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), random);
+            }
         }
 
         /// <summary>A behaviour's count and data.</summary>

@@ -11,8 +11,16 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeStarCareer;
+using SecondLife.Game.LifeEvent;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeModel;
+using SecondLife.Game.LifePet;
+using SecondLife.Model3D;
 using SecondLife.UI;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -67,6 +75,12 @@ namespace SecondLife.Helper
         private static IEventDispatcher Dispatcher => App.Make<IEventDispatcher>();
 
         #region Money
+
+        /// <summary>The text without its rich-text colour tags.</summary>
+        public static string RemoveTextColor(this string text)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(text, "</?color[^>]*>", string.Empty);
+        }
 
         /// <summary>
         /// 金钱格式
@@ -242,6 +256,19 @@ namespace SecondLife.Helper
             });
         }
 
+        /// <summary>Switching the toggle on plays the common click sound, then runs the action.</summary>
+        public static void AddTogListenerWithAudio(this Toggle toggle, Action action)
+        {
+            toggle.onValueChanged.AddListener(isOn =>
+            {
+                if (isOn)
+                {
+                    Audio.Play(EnumSfxAudio.SFX_Common_Click);
+                    action?.Invoke();
+                }
+            });
+        }
+
         /// <summary>A click plays the given sound, then runs the action.</summary>
         public static void AddBtnListenerWithAudio(this Button button, Action action,
             EnumSfxAudio sfx = EnumSfxAudio.AudioDefaultButtonClick)
@@ -383,6 +410,62 @@ namespace SecondLife.Helper
             return size;
         }
 
+        /// <summary>
+        /// Loads the sprite into the sprite renderer without waiting (the owner keeps the load until
+        /// ClearAssetsInPlace(owner)); with show, the renderer's object is shown once it is in.
+        /// </summary>
+        public static void Load2SpriteRender(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            LoadSpriteRenderAsync(sprite, renderer, owner, show).Forget();
+        }
+
+        private static async UniTaskVoid LoadSpriteRenderAsync(AssetReferenceSprite sprite, SpriteRenderer renderer, object owner, bool show)
+        {
+            var handle = Addressables.LoadAssetAsync<Sprite>(sprite);
+            Own(owner, handle);
+            renderer.sprite = await handle.ToUniTask();
+            if (show)
+            {
+                renderer.gameObject.SetActive(true);
+            }
+        }
+
+        /// <summary>Loads the sprite and hands its texture to callback (for a material's map).</summary>
+        public static async UniTask ConvertTex(this AssetReferenceSprite sprite, Action<Texture2D> callback)
+        {
+            var loaded = await Addressables.LoadAssetAsync<Sprite>(sprite);
+            callback?.Invoke(loaded != null ? loaded.texture : null);
+        }
+
+        /// <summary>
+        /// Puts a game card (asset "GameCardUI": its art, name, rarity and sell price) under parent at scale, at
+        /// position when given; onClick makes it a button. The rarity and sell price lines show as asked, and its
+        /// sprite renderers react to sprite masks as maskInteraction says.
+        /// </summary>
+        public static Transform LoadGameCardUI(GameCardItemData data, Transform parent, Vector3 scale, Vector2? position = null,
+            Action onClick = null, bool showRarity = true, bool showSellPrice = true,
+            SpriteMaskInteraction maskInteraction = SpriteMaskInteraction.VisibleInsideMask)
+        {
+            var card = Object.Instantiate(DatabaseSet.GetAsset<GameObject>("GameCardUI"), parent).transform;
+            card.localScale = scale;
+            if (position.HasValue)
+            {
+                card.GetComponent<RectTransform>().anchoredPosition = position.Value;
+            }
+            data.CardConfig.Icon.LoadSprite(card.Find("Icon").GetComponent<Image>()).Forget();
+            card.Find("Name").GetComponent<TextMeshProUGUI>().text = data.CardName;
+            card.Find("Rarity").gameObject.SetActive(showRarity);
+            card.Find("Rarity").GetComponent<TextMeshProUGUI>().text = data.CardRarity.GetEnumTextName();
+            card.Find("SellPrice").gameObject.SetActive(showSellPrice);
+            card.Find("SellPrice").GetComponent<TextMeshProUGUI>().text = data.SellPrice.MoneyFormat() + Definition.ConstantVariable.Constant.LocStr.Yuan;
+            card.Find("Bling").GetComponent<SpriteRenderer>().maskInteraction = maskInteraction;
+            if (onClick != null)
+            {
+                card.gameObject.AddComponent<Button>().AddListenerWithAudio(onClick);
+            }
+            return card;
+        }
+
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
         public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
         {
@@ -420,6 +503,81 @@ namespace SecondLife.Helper
         }
 
         #endregion
+
+        /// <summary>Where the player lives, as the region and the city (东部沿海上海).</summary>
+        public static string GetSpecificLocationDesc(LifePlayer player)
+        {
+            return player.CurrentArea.FullAreaName;
+        }
+
+        /// <summary>The name of the schedule board's place (公司, 练习室 …).</summary>
+        public static string GetSchedulePlaceDesc(this EnumSchedulePlace place)
+        {
+            return CoreMain.Loc.GS("[EnumSchedulePlace." + place + "]");
+        }
+
+        /// <summary>The label of the schedule board's place, its name.</summary>
+        public static string GetLabelTextName(this EnumSchedulePlace place)
+        {
+            return place.GetSchedulePlaceDesc();
+        }
+
+        /// <summary>The name of the kind of work order (交流通告 …).</summary>
+        public static string GetJobOrderDesc(EnumJobOrder jobOrder)
+        {
+            return CoreMain.Loc.GS("[EnumJobOrder." + jobOrder + "]");
+        }
+
+        #region Behaviours
+
+        /// <summary>
+        /// The number the year's behaviour keeps: drawn from min to max (both in) and kept the first time it is asked
+        /// for in a year, the same number afterwards.
+        /// </summary>
+        public static int AutoRecordBehavior(string key, int min, int max)
+        {
+            var life = Life.CurrentLife;
+            if (life.GetTriggerBehaviorUserData(key) is int recorded)
+            {
+                return recorded;
+            }
+            int value = App.Make<IFixedRandom>().Range(min, max, true);
+            life.TriggerBehavior(key, value);
+            return value;
+        }
+
+        /// <summary>Sets the number the year's behaviour keeps.</summary>
+        public static void AutoModifyBehavior(string key, int value)
+        {
+            Life.CurrentLife.TriggerBehavior(key, value, false);
+        }
+
+        #endregion
+
+        /// <summary>The enum value's text: "[EnumType.Value]" in the localization table.</summary>
+        public static string GetEnumTextName(this Enum value)
+        {
+            return CoreMain.Loc.GS("[" + value.GetType().Name + "." + value + "]");
+        }
+
+        /// <summary>True when value lies within region.x to region.y, both ends in.</summary>
+        public static bool SatisfyRegion(float value, Vector2 region)
+        {
+            return value >= region.x && value <= region.y;
+        }
+
+        /// <summary>count flags in a random order, trueCount of them true (all when trueCount is more), drawn from the world's fixed random.</summary>
+        public static List<bool> GetRandomBox(int count, int trueCount)
+        {
+            var box = Enumerable.Range(0, count).Select(i => i < trueCount).ToList();
+            var random = App.Make<IFixedRandom>();
+            for (int i = box.Count - 1; i > 0; i--)
+            {
+                int j = random.Range(0, i + 1);
+                (box[i], box[j]) = (box[j], box[i]);
+            }
+            return box;
+        }
 
         #region Random
 
@@ -472,6 +630,14 @@ namespace SecondLife.Helper
                 left.RemoveAt(index);
             }
             return drawn;
+        }
+
+        /// <summary>Puts the rarest goods first: the dearest at the base price, goods of one price keeping their order.</summary>
+        public static void SortExotic<T>(List<T> items) where T : Item
+        {
+            var sorted = items.OrderByDescending(item => item.Price.Base).ToList();
+            items.Clear();
+            items.AddRange(sorted);
         }
 
         /// <summary>Shuffles the list in place with the engine's own random.</summary>
@@ -528,6 +694,42 @@ namespace SecondLife.Helper
 
         #endregion
 
+        #region Collections
+
+        /// <summary>The entry at this place of the dictionary's order.</summary>
+        public static KeyValuePair<TKey, TValue> GetKeyValueByIndex<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, int index)
+        {
+            return dictionary.ElementAt(index);
+        }
+
+        #endregion
+
+        #region Contact
+
+        /// <summary>The address the players' save files are mailed to.</summary>
+        private const string FeedbackMail = "feedback@studio.example";
+
+        /// <summary>The game's ID in the TapTap store.</summary>
+        private const string TapTapAppID = "100000";
+
+        /// <summary>
+        /// Hands the save file at dbPath, with the world's ID and the player's words, to the phone's mail composer,
+        /// addressed to the studio.
+        /// </summary>
+        public static UniTask SendEmail(string dbPath, int worldID, string content)
+        {
+            NativePlugins.NativeMail.Send(FeedbackMail, "SaveDB World " + worldID, content, dbPath);
+            return UniTask.CompletedTask;
+        }
+
+        /// <summary>Opens the game's page in the TapTap store, where the player can rate it.</summary>
+        public static void Jump2TapTap()
+        {
+            NativePlugins.NativeStore.OpenStorePage("TapTap", TapTapAppID);
+        }
+
+        #endregion
+
         #region Ads
 
         /// <summary>
@@ -567,5 +769,90 @@ namespace SecondLife.Helper
         }
 
         #endregion
+
+        /// <summary>
+        /// Loads the pet's model and films it with the camera of this kind into raw (the whole model when expand, its
+        /// upper half else); the model goes into recyclePets so the panel can let its camera go, and act gets it.
+        /// </summary>
+        public static async UniTask AsyncLoadPet(LifePlayer.PetData pet, RawImage raw, List<PetModelData> recyclePets,
+            EnumPetModelCamera camera = EnumPetModelCamera.Default, bool expand = false, Action<PetModelData> act = null)
+        {
+            var model = await PetModelFactory.GetUIModel(pet);
+            ShowPetModel(model, camera, raw, recyclePets, expand, act);
+        }
+
+        /// <summary>Loads the model of a pet on sale and films it into raw, as AsyncLoadPet does.</summary>
+        public static async UniTask AsyncLoadMarketPet(MarketPetInfo info, RawImage raw, List<PetModelData> recyclePets,
+            Action<PetModelData> act = null)
+        {
+            var model = await PetModelFactory.GetMarketModel(info);
+            ShowPetModel(model, EnumPetModelCamera.Default, raw, recyclePets, false, act);
+        }
+
+        /// <summary>Shows what the model's camera of this kind films in raw.</summary>
+        public static void SetCameraRT(PetModelData model, EnumPetModelCamera camera, RawImage raw)
+        {
+            raw.texture = model.GetCamera(camera).targetTexture;
+        }
+
+        /// <summary>Shows what the person's model camera of this kind films in raw.</summary>
+        public static void SetCameraRT(ModelData model, EnumPlayerModelCamera camera, RawImage raw)
+        {
+            model.SetCameraRT(camera, raw);
+        }
+
+        /// <summary>
+        /// True when the two pets may have young together: neither is the other's parent and they have no parent in
+        /// common.
+        /// </summary>
+        public static bool PetHaveBabaEthicalCheck(LifePlayer.PetData mother, LifePlayer.PetData father)
+        {
+            bool IsParent(LifePlayer.PetData child, LifePlayer.PetData parent)
+            {
+                return (child.FatherOwnerId == parent.OwnerId && child.FatherPetId == parent.Id)
+                       || (child.MotherOwnerId == parent.OwnerId && child.MotherPetId == parent.Id);
+            }
+
+            bool sameFather = mother.FatherPetId != 0 && mother.FatherOwnerId == father.FatherOwnerId && mother.FatherPetId == father.FatherPetId;
+            bool sameMother = mother.MotherPetId != 0 && mother.MotherOwnerId == father.MotherOwnerId && mother.MotherPetId == father.MotherPetId;
+            return !IsParent(mother, father) && !IsParent(father, mother) && !sameFather && !sameMother;
+        }
+
+        /// <summary>The players of the life that match, the dead ones too.</summary>
+        public static List<LifePlayer> FindPlayers(Func<LifePlayer, bool> match)
+        {
+            return ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(match).ToList();
+        }
+
+        /// <summary>The value, or min when it is lower.</summary>
+        public static int SetMinLimit(int value, int min)
+        {
+            return Math.Max(value, min);
+        }
+
+        /// <summary>The conditions as the player reads them, one a line.</summary>
+        public static string GetConditionDesc(List<LifeConditionData> conditions)
+        {
+            return string.Join("\n", conditions.Select(o => string.Format(CoreMain.Loc.GS("[LifeCondition." + o.Property + "Format]"), o.Min)));
+        }
+
+        /// <summary>Takes every handler off the life event.</summary>
+        public static void LifeEventRemoveAllListeners(string eventName)
+        {
+            Dispatcher.RemoveListener(eventName);
+        }
+
+        private static void ShowPetModel(PetModelData model, EnumPetModelCamera camera, RawImage raw, List<PetModelData> recyclePets,
+            bool expand, Action<PetModelData> act)
+        {
+            var cam = model.GetCamera(camera);
+            cam.rect = expand ? new Rect(0f, 0f, 1f, 1f) : new Rect(0f, 0.5f, 1f, 0.5f);
+            raw.texture = cam.targetTexture;
+            if (!recyclePets.Contains(model))
+            {
+                recyclePets.Add(model);
+            }
+            act?.Invoke(model);
+        }
     }
 }

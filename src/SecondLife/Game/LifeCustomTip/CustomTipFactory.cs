@@ -4,7 +4,7 @@ namespace SecondLife.Game.LifeCustomTip
 {
     /// <summary>
     /// 自定义提示工厂
-    /// Puts up a tip of type T with its data; onClose runs when it is closed.
+    /// Shows a tip of type T built from userData; onClose runs when it is closed.
     /// </summary>
     public static class CustomTipFactory
     {

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeCareer;
-using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
 
@@ -14,17 +12,15 @@ namespace SecondLife.Game.LifeCustomTip
     /// </summary>
     public class LifeShowGiveReward : CustomTipBase
     {
-        public override void Show(object userData, Action onClose)
+        protected override void OnShow(object userData)
         {
             var rewards = (List<LifeReward>)userData;
-            var dialog = DialogFactory.Dialog()
-                .SetTitle(Constant.LocStr.HornorThisYear)
-                .AddText(string.Format(CoreMain.Loc.GS("[ShowYearRewardUIGroupLogic.totalHonorThisYearFormat]"), rewards.Count.ArabToChinese()));
-            foreach (var reward in rewards)
+            AddText("Title", Constant.LocStr.HornorThisYear);
+            AddText("Count", string.Format(CoreMain.Loc.GS("[ShowYearRewardUIGroupLogic.totalHonorThisYearFormat]"), rewards.Count.ArabToChinese()));
+            for (int i = 0; i < rewards.Count; i++)
             {
-                dialog.AddText(reward.Name);
+                AddText("Reward" + i, rewards[i].Name);
             }
-            dialog.AddOption(Constant.LocStr.OK).Show(callback: onClose);
         }
     }
 }

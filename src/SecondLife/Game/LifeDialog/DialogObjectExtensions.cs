@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
 using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeStarCareer;
+using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
 using UnityEngine;
@@ -20,9 +27,10 @@ namespace SecondLife.Game.LifeDialog
         /// <summary>The event (IEventDispatcher) that closes the dialog up, without choosing an option.</summary>
         public const string HideCurrentItemEvent = "DialogObjectExtensions.HideCurrentItemEvent";
 
-        public static DialogObject SetTitle(this DialogObject dialog, string title)
+        /// <summary>Sets the title; a subtitle stands on its own line under it.</summary>
+        public static DialogObject SetTitle(this DialogObject dialog, string title, string subTitle = null)
         {
-            dialog.Title.text = title;
+            dialog.Title.text = subTitle == null ? title : title + "\n" + subTitle;
             return dialog;
         }
 
@@ -94,6 +102,13 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
+        public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
+        {
+            CustomHelper.LoadGameCardUI(data, dialog.AddNode("GameCard").transform, scale, null, null, true, false);
+            return dialog;
+        }
+
         /// <summary>Adds an image (ImageN) of the referenced sprite, in a frame of the style's look, height high when above 0.</summary>
         public static DialogObject AddImageReferenceWithStyle(this DialogObject dialog, AssetReferenceSprite reference, EnumDialogStyle style = EnumDialogStyle.Default, float height = 0)
         {
@@ -103,6 +118,17 @@ namespace SecondLife.Game.LifeDialog
             {
                 image.rectTransform.sizeDelta = new Vector2(image.rectTransform.sizeDelta.x, height);
             }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the farm block (DiaFarmItemN, the prefab of the farm item's type: titles, state lines, a description,
+        /// a warning sign, the fame bar and a list) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddDiaFarmItem(this DialogObject dialog, out GameObject item, EnumFarmItemType farmItemType = EnumFarmItemType.Normal)
+        {
+            var node = dialog.AddNode("DiaFarmItem");
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
             return dialog;
         }
 
@@ -125,6 +151,22 @@ namespace SecondLife.Game.LifeDialog
             bool isClose = true, bool addLifEvent = false)
         {
             button = dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>Adds the rules of a career as a text, its colour tag (colorPrefix, as "<color=#32323E>") before it.</summary>
+        public static DialogObject AddStarInfo(this DialogObject dialog, string text, string colorPrefix)
+        {
+            return dialog.AddText(colorPrefix + text + "</color>");
+        }
+
+        /// <summary>Adds a text a contract level the company offers the player: its name and yearly salary.</summary>
+        public static DialogObject AddContracts(this DialogObject dialog, LifePlayer player, StarFindCompanyInfo company, List<EnumContractLv> contractLvs)
+        {
+            foreach (var contractLv in contractLvs)
+            {
+                dialog.AddText(string.Format("{0}：年薪{1}元", player.GetContractLvDesc(contractLv), company.GetSalary(contractLv).MoneyFormat()));
+            }
             return dialog;
         }
 

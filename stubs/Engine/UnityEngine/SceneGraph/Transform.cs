@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public int childCount => m_Children.Count;
 
-        /// <summary>The child at index. Inside a placeholder, missing children up to index are created (Child1 …), as the prefab had them.</summary>
+        /// <summary>The child at index; inside a placeholder, missing children up to index are created (named Child0, Child1 …).</summary>
         public Transform GetChild(int index)
         {
             while (m_GameObject.m_Placeholder && index >= m_Children.Count)
@@ -117,7 +117,8 @@ namespace UnityEngine
         /// <summary>
         /// Finds a descendant by a path of child names ("a/b/c"), inactive ones included. Inside a placeholder,
         /// missing nodes are created (with a RectTransform) as the prefab would have had them: a pop-up window
-        /// (a node named "…Window") hidden until its panel shows it.
+        /// (a node named "…Window" or "…Screen", or one of the pop-ups named otherwise) and a
+        /// selection mark ("Choosed", "ChooseMark") hidden until its panel shows it.
         /// </summary>
         public Transform Find(string n)
         {
@@ -165,11 +166,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
+        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign" };
+
         internal Transform CreatePlaceholderChild(string childName)
         {
             var go = new GameObject(childName, true, true);
             go.m_Placeholder = true;
-            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal);
+            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal) && !childName.EndsWith("Screen", StringComparison.Ordinal)
+                && Array.IndexOf(s_PopUps, childName) < 0;
             var t = go.m_Transform;
             t.m_Parent = this;
             m_Children.Add(t);

@@ -129,7 +129,7 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
             GameObject.SetActive(false);
         }
 
-        /// <summary>Closes the group as Close does, then runs closeComplete.</summary>
+        /// <summary>Closes the group with userData for OnClose; closeComplete runs once it is closed.</summary>
         public void Close(object userData, System.Action closeComplete)
         {
             OnClose(userData);
