@@ -7,7 +7,6 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Game.I18n;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;

@@ -197,7 +197,7 @@ namespace HotFixUIForm
 
         // get UniversityInfo
         // Lazyy Initialize
-        public int GetUniversityScore(University university, int yearIndex)
+        public int GetUniversityScore(University university, int yearIndex = 0)
         {
             // The dictionary is created here, so RecordSchoolScore must not run before this
             // method.

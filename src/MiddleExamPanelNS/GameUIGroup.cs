@@ -13,7 +13,6 @@ namespace HotFixUIForm.MiddleExamPanelNS
     using SecondLife.Game;
     using SecondLife.Data;
     using SecondLife.Definition.ConstantVariable;
-    using SecondLife.Definition.TableViewModel;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeDatabase;
     using SecondLife.Game.LifeDialog;
@@ -21,8 +20,6 @@ namespace HotFixUIForm.MiddleExamPanelNS
     using SecondLife.Game.LifeExam;
     using SecondLife.Game.LifeQuestion;
     using SecondLife.Game.LifeStickers;
-    using SecondLife.Game.LifeStudy;
-    using SecondLife.Game.LifeTowerDefense;
     using SecondLife.Helper;
     using SecondLife.Systems;
     using SecondLife.UI;
@@ -34,7 +31,6 @@ namespace HotFixUIForm.MiddleExamPanelNS
     using Wingjoy.Framework.Runtime.HotFix;
     using Wingjoy.Framework.Runtime.HotFix.UI;
     using WingjoyEventSource.Runtime.API;
-    using Event = SecondLife.Game.LifeEvent.Event;
     using Object = UnityEngine.Object;
     using SecondLife.Game.LifeEvent;
     using UnityExtension;

@@ -117,7 +117,7 @@ namespace HotFixUIForm.StudentVoluntaryPanelNS
             // filled.
             SecondLife.Helper.CustomHelper.LoadSprite(
                 m_Parent.CurChooseUniversity.Icon, m_SchoolEmblemImage,
-                new UnityEngine.Vector2(300, 300), owner: m_Parent).Forget();
+                new UnityEngine.Vector2(300, 300), ScopeObject: m_Parent).Forget();
             m_SchoolNameTextMeshProUGUI.text = m_Parent.CurChooseUniversity.Name;
             // A level that is neither Normal nor Key shows neither tag.
             m_NormalChooolTagImage.gameObject.SetActive(m_Parent.CurChooseUniversity.Level == SecondLife.API.EnumUniversityLevel.Normal);

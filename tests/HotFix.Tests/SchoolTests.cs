@@ -12,6 +12,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeQuestion;
+using SecondLife.Helper;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
@@ -302,6 +303,44 @@ namespace HotFix.Tests
             Assert.True(self.CheckHadCertificate(EnumCertificate.Car));
             Assert.False(self.CheckDriveTest());
             Assert.Equal(5, DatabaseSet.GetDatabase<QuestionDatabase>().GetDriveTheoryQuestions().Distinct().Count());
+        }
+
+        [Fact]
+        public void TheExamsDrawTheirPapersScoreThemAndTheUniversityIsPaidAsChosen()
+        {
+            var self = StartLife(18);
+            foreach (var subject in new[] { EnumSubject.Chinese, EnumSubject.Math, EnumSubject.English, EnumSubject.Science })
+            {
+                Assert.Equal(2, DatabaseSet.GetHighExamQuestion(subject).Select(q => q.Content).Distinct().Count());
+                Assert.Equal(2, DatabaseSet.GetMiddleExamQuestion(subject, 2).Count);
+            }
+            Assert.Equal(150, AlgorithmHelper.CalHighExamScore(100, 100));
+            Assert.Equal(80, AlgorithmHelper.CalMiddleExamScore(100, 1, 100));
+            Assert.Equal(100, AlgorithmHelper.CalMiddleExamScore(100, 5, 100));
+
+            self.CalHighSchoolScores(140, 140, 140, 140);
+            Assert.Equal(560, self.HighScoreSum);
+            LifePlayer.ShowMidHighExamNumOne(self, false);
+            Assert.DoesNotContain("状元", Screen());
+            self.CalHighSchoolScores(145, 145, 145, 145);
+            LifePlayer.ShowMidHighExamNumOne(self, false);
+            m_Player.Wait(0.1f);
+            Assert.Contains("高考状元", Screen());
+
+            var university = DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection[1];
+            var major = university.SchoolMajors[0];
+            var parent = new[] { self.Father, self.Mother }.OrderByDescending(p => p.Favorability.Value).First();
+            long money = parent.Money.Value;
+            long fee = major.AnnualTuitionCost.GetMedicinePrice() * major.Years;
+            self.EnterUniversity(university, major, EnumUniversityFeePayway.FULLPAYMetByFamily, fee, true, false);
+            Assert.Equal(money - fee, parent.Money.Value);
+            Assert.Equal(EnumGrade.University1, self.CurrentGrade);
+            Assert.False(self.IsArtMajor);
+            for (int i = 0; i < major.Years; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.Equal(EnumGrade.NoGrade, self.CurrentGrade);
         }
     }
 }

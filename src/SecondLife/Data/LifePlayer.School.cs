@@ -4,9 +4,11 @@ using System.Linq;
 using CatLib;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
@@ -35,6 +37,13 @@ namespace SecondLife.Data
 
         /// <summary>The right answers of the five theory questions that pass the driving theory test.</summary>
         public const int DriveTheoryPassCount = 4;
+
+        /// <summary>The most a middle exam (five subjects of 100) and a high exam (four papers of 150) can score, and the share of it that makes the first.</summary>
+        private const int MiddleExamMaxScore = 500;
+
+        private const int HighExamMaxScore = 600;
+
+        private const double NumOneShare = 0.95;
 
         /// <summary>How much a school of each tier weighs its important study cards (ImportantRate).</summary>
         private const int OrdinaryImportantRate = 30;
@@ -406,10 +415,54 @@ namespace SecondLife.Data
                 MajorID = major.ID,
                 MajorName = major.Name,
             });
+            PayUniversityFee(major, payWay, moneyFee);
             CurrentGrade = EnumGrade.University1;
             IsArtMajor = major.IsArtMajor;
             ImportantRate.Value = university.Level == EnumUniversityLevel.Key ? KeyImportantRate : OrdinaryImportantRate;
             ProfessionalCourses.Value = ElectiveCourses.Value = GeneralCourses.Value = IQ.Value / 2;
+        }
+
+        /// <summary>
+        /// The tuition is paid as chosen: by the student, by the fonder living parent, by a student loan the student
+        /// takes for the major's years, or not at all with the scholarship.
+        /// </summary>
+        private void PayUniversityFee(Major major, EnumUniversityFeePayway payWay, long moneyFee)
+        {
+            switch (payWay)
+            {
+                case EnumUniversityFeePayway.FULLPAYMetByScholarship:
+                case EnumUniversityFeePayway.None:
+                    return;
+                case EnumUniversityFeePayway.FULLPAYMetByFamily:
+                    var parent = new[] { Father, Mother }.Where(p => p != null && !p.IsDead).OrderByDescending(p => p.Favorability.Value).FirstOrDefault() ?? this;
+                    parent.MoneyModifyEvent(-moneyFee);
+                    return;
+                case EnumUniversityFeePayway.FULLPAYMetByLoan:
+                    Life.CurrentLife.PlayerBank.Loan(CoreMain.Loc.GS("[SelectPaywayUIGroupLogic.applyForLoan]"), moneyFee, major.Years);
+                    MoneyModifyEvent(-moneyFee);
+                    return;
+                default:
+                    MoneyModifyEvent(-moneyFee);
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// A top score of the middle exam (isMiddle) or the high exam, 95 in a hundred of the most there is, makes the
+        /// player the city's first (状元): a dialog and a line of the history say so.
+        /// </summary>
+        public static void ShowMidHighExamNumOne(LifePlayer player, bool isMiddle)
+        {
+            var scores = player.SchoolHistory.Count > 0 ? player.SchoolHistory[player.SchoolHistory.Count - 1].Scores : new List<int>();
+            int total = isMiddle ? scores.Sum() : player.HighScoreSum;
+            int max = isMiddle ? MiddleExamMaxScore : HighExamMaxScore;
+            if (total < max * NumOneShare)
+            {
+                return;
+            }
+            string text = string.Format(CoreMain.Loc.GS(isMiddle ? "[LifePlayer.MiddleExamNumOneFormat]" : "[LifePlayer.HighExamNumOneFormat]"), player.CurrentCityName, total);
+            DialogFactory.Dialog().SetTitle(Constant.LocStr.ExamTip).AddText(text).Show();
+            Life.CurrentLife.HistoryRecordAdd(text);
         }
 
         /// <summary>The middle exam's scores, kept with the middle school.</summary>

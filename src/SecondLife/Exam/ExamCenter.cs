@@ -13,8 +13,6 @@ using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeHouse;
-using SecondLife.Game.LifeModels;
 using SecondLife.Game.LifeQuestion;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Data.AchievementTask;
@@ -26,9 +24,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Helper;
-using Wingjoy.Framework.Runtime.CoreMain;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Wingjoy.Framework.Runtime.HotFix;
-using Wingjoy.Framework.Runtime.Utility;
 using HotFixUIForm;
 using TMPro;
 using WingjoyEventSource.Runtime.Facotries;
@@ -77,7 +74,7 @@ namespace SecondLife.Exam
                 default:
                     // The message is not an interpolated string, so it shows the literal text
                     // "{exam}" rather than the value.
-                    throw new Exception("请处理{exam}考试");
+                    throw new Exception($"请处理{exam}考试");
             }
         }
 

@@ -1,5 +1,8 @@
+using System;
+using CatLib;
 using SecondLife.API;
 using SecondLife.Data;
+using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Helper
 {
@@ -19,6 +22,43 @@ namespace SecondLife.Helper
             int age = player.Age.Value;
             float usual = age >= 18 ? adult : 3.3f + (adult - 3.3f) * age / 18f;
             return usual * (0.85f + 0.3f * player.Health.Value / 100f);
+        }
+
+        /// <summary>The questions of a subject in the middle exam.</summary>
+        private const int MiddleExamQuestions = 2;
+
+        /// <summary>What a high exam paper is out of.</summary>
+        private const int HighExamMaxScore = 150;
+
+        /// <summary>
+        /// A middle exam score out of maxScore: six tenths from the subject's school score (0 to 100), four tenths
+        /// from the exam's questions answered right.
+        /// </summary>
+        public static int CalMiddleExamScore(int subjectValue, int rightCount, int maxScore)
+        {
+            double share = 0.6 * subjectValue / 100 + 0.4 * Math.Min(rightCount, MiddleExamQuestions) / MiddleExamQuestions;
+            return (int)Math.Round(maxScore * share);
+        }
+
+        /// <summary>
+        /// A high exam paper's score out of 150: six tenths from the subject's school score, four tenths from the
+        /// paper's grade (0 to 100).
+        /// </summary>
+        public static int CalHighExamScore(int subjectValue, int paperGrade)
+        {
+            return (int)Math.Round(HighExamMaxScore * (0.6 * subjectValue / 100 + 0.4 * Math.Min(paperGrade, 100) / 100));
+        }
+
+        /// <summary>Whether the university gives the admission scholarship: the likelier the more the score is above its cut-off (sure at 100 above).</summary>
+        public static bool RequestForBonus(int score, int universityScore)
+        {
+            return App.Make<IFixedRandom>().Value < (score - universityScore) / 100.0;
+        }
+
+        /// <summary>Whether the parents pay the tuition: as likely as the fonder parent's favorability (0 to 100) says.</summary>
+        public static bool RequestForParent(int fatherFavorability, int motherFavorability)
+        {
+            return App.Make<IFixedRandom>().Value < Math.Max(fatherFavorability, motherFavorability) / 100.0;
         }
     }
 }

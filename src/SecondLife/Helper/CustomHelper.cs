@@ -9,6 +9,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
+using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -169,6 +170,33 @@ namespace SecondLife.Helper
         public static string GetEnlishStrByIndex(int index)
         {
             return ((char)('A' + index)).ToString();
+        }
+
+        /// <summary>The region's name (东部沿海 …).</summary>
+        public static string GetRegionDesc(this EnumRegion region)
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + region + "]");
+        }
+
+        /// <summary>The value kept within min and max.</summary>
+        public static int ValueLimit(int value, int min, int max)
+        {
+            return Math.Min(Math.Max(value, min), max);
+        }
+
+        /// <summary>A value of the enum drawn from the world's random.</summary>
+        public static T RandomEnum<T>() where T : Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            return values.GetRandomElement();
+        }
+
+        /// <summary>count of the question's answers in a random order: the right one (the first) and wrong ones drawn from the rest.</summary>
+        public static List<string> GetRandomAnswers(List<string> answers, int count)
+        {
+            var drawn = answers.Skip(1).ToList().GetRandomSpecificNumElement(count - 1);
+            drawn.Insert(App.Make<IFixedRandom>().Range(0, drawn.Count, true), answers[0]);
+            return drawn;
         }
 
         /// <summary>The subject's name: science is the combined subject (综合) after primary school.</summary>

@@ -15,6 +15,12 @@ namespace SecondLife.UI
         /// <summary>The root of the UI effects drawn over the panels (the new-life description, transitions).</summary>
         public Transform UIEffectRoot { get; private set; }
 
+        /// <summary>Where panels of code outside the UI framework go.</summary>
+        public UIConfig UIConfig { get; } = new UIConfig();
+
+        /// <summary>The switch of the tap effect.</summary>
+        public TouchEffectContrl TouchEffectContrl { get; } = new TouchEffectContrl();
+
         private void Awake()
         {
             Root3D = CreateRoot("Root3D");

@@ -44,6 +44,9 @@ namespace SecondLife.Data.AchievementTask
 
         private static TaskDatabase Tasks => DatabaseSet.GetDatabase<TaskDatabase>();
 
+        /// <summary>The road tests passed.</summary>
+        public AchievementRecord DriveTestTime { get; } = new AchievementRecord(nameof(DriveTestTime));
+
         /// <summary>The diamonds the player holds.</summary>
         public long DiamondNum { get; private set; }
 

@@ -83,6 +83,20 @@ namespace SecondLife.Game.LifeAudio
             m_MusicSource.Stop();
         }
 
+        /// <summary>A player with a source of its own, for a sound that is started, waited on and stopped by itself.</summary>
+        public AudioPlayer GetAudioPlayer()
+        {
+            var source = m_Root.AddComponent<AudioSource>();
+            source.playOnAwake = false;
+            return new AudioPlayer(source, this);
+        }
+
+        /// <summary>The clip of the sound.</summary>
+        internal AudioClip GetClip(Enum audio)
+        {
+            return ClipOf(audio);
+        }
+
         /// <summary>The sources playing now, the music among them.</summary>
         public List<AudioPlayer> GetAllRuningPlayer()
         {

@@ -10,5 +10,6 @@ namespace SecondLife.Game.LifeAudio
         Driver_Exam_EngineLoop,
         Driver_Exam_EngineStart,
         Driver_Exam_TurnSignal,
+        Driver_Exam_BackUp,
     }
 }

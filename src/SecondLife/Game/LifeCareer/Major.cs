@@ -1,9 +1,11 @@
+using SecondLife.Game.LifeItem;
+
 namespace SecondLife.Game.LifeCareer
 {
     /// <summary>
     /// 专业
-    /// A major a university teaches: its ID and name, how many years it takes and whether it is an art major (open
-    /// only to students who sat an art exam).
+    /// A major a university teaches: its ID and name, how many years it takes, whether it is an art major (open
+    /// only to students who sat an art exam), and its yearly tuition.
     /// </summary>
     public class Major
     {
@@ -14,5 +16,8 @@ namespace SecondLife.Game.LifeCareer
         public int Years;
 
         public bool IsArtMajor;
+
+        /// <summary>What a year of the major costs.</summary>
+        public ItemPrice AnnualTuitionCost;
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CatLib;
+using System.Linq;
+using SecondLife.Game.LifeQuestion;
+using SecondLife.Helper;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
@@ -18,6 +21,9 @@ namespace SecondLife.Game.LifeDatabase
     /// </summary>
     public static class DatabaseSet
     {
+        /// <summary>The questions of a high exam paper.</summary>
+        private const int HighExamPaperQuestions = 2;
+
         private static readonly Dictionary<Type, object> s_Databases = new Dictionary<Type, object>();
 
         /// <summary>The table of type T, read from Data/{T's name}.json on first use.</summary>
@@ -30,6 +36,25 @@ namespace SecondLife.Game.LifeDatabase
                 s_Databases[typeof(T)] = database;
             }
             return (T)database;
+        }
+
+        /// <summary>count different middle exam questions of the subject, drawn from the world's random.</summary>
+        public static List<Question> GetMiddleExamQuestion(EnumSubject subject, int count)
+        {
+            return GetDatabase<QuestionDatabase>().MiddleExamQuestions.FindAll(q => q.Subject == subject).GetRandomSpecificNumElement(count);
+        }
+
+        /// <summary>The two questions of a high exam paper of the subject, drawn from the world's random.</summary>
+        public static List<Question> GetHighExamQuestion(EnumSubject subject)
+        {
+            return GetDatabase<QuestionDatabase>().HighExamQuestions.FindAll(q => q.Subject == subject).GetRandomSpecificNumElement(HighExamPaperQuestions);
+        }
+
+        /// <summary>Each university and the majors the player may apply for: all of them, the art majors only for an art student.</summary>
+        public static Dictionary<University, List<Major>> GetAvailableUniversityAndMajors(LifePlayer player)
+        {
+            return GetDatabase<UniversityDatabase>().UniversitiesCollection.ToDictionary(u => u,
+                u => u.SchoolMajors.FindAll(m => !m.IsArtMajor || player.ArtType != ArtType.None));
         }
 
         /// <summary>The asset (prefab, atlas, material, texture) of this name.</summary>

@@ -1,3 +1,4 @@
+using SecondLife.Game.LifeExam;
 using UnityEngine;
 
 namespace SecondLife.Game.LifeDatabase
@@ -13,5 +14,8 @@ namespace SecondLife.Game.LifeDatabase
 
         /// <summary>The seconds, from x to y, between two of the project team's passing words.</summary>
         public Vector2 ScrollDescIntervalRange;
+
+        /// <summary>The numbers of the middle exam's game.</summary>
+        public MiddleExamConfig MiddleExamConfig = new MiddleExamConfig();
     }
 }

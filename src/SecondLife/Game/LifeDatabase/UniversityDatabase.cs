@@ -18,9 +18,9 @@ namespace SecondLife.Game.LifeDatabase
         /// <summary>The study cards offered in a year.</summary>
         private const int CardsAYear = 2;
 
-        public DataCollection<University> UniversitiesCollection = new DataCollection<University>();
+        public List<University> UniversitiesCollection = new List<University>();
 
-        public DataCollection<UniversityActivity> UniversitiesActivityCollection = new DataCollection<UniversityActivity>();
+        public List<UniversityActivity> UniversitiesActivityCollection = new List<UniversityActivity>();
 
         public List<StudyThing> StudyThings = new List<StudyThing>();
 

@@ -215,6 +215,29 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the marks of a test of count questions (RightNum): ✓ right, ✗ wrong in the results so far, ○ to come.</summary>
+        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int count, List<bool> results)
+        {
+            var marks = new System.Text.StringBuilder();
+            for (int i = 0; i < count; i++)
+            {
+                marks.Append(i < results.Count ? (results[i] ? "✓" : "✗") : "○");
+            }
+            dialog.AddNode("RightNum", false).AddComponent<TextMeshProUGUI>().text = marks.ToString();
+            return dialog;
+        }
+
+        /// <summary>Adds an exam's grades (ExamGrades) and, when showTotal, their total (ExamTotal).</summary>
+        public static DialogObject AddExamGradeItemText(this DialogObject dialog, string grades, string total, bool showTotal)
+        {
+            dialog.AddNode("ExamGrades", false).AddComponent<TextMeshProUGUI>().text = grades;
+            if (showTotal)
+            {
+                dialog.AddNode("ExamTotal", false).AddComponent<TextMeshProUGUI>().text = total;
+            }
+            return dialog;
+        }
+
         /// <summary>Adds an option that only closes the dialog.</summary>
         public static DialogObject AddCloseOption(this DialogObject dialog, string label)
         {
