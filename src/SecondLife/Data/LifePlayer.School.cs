@@ -121,10 +121,6 @@ namespace SecondLife.Data
         [JsonProperty]
         public int ArtExamSroce { get; private set; }
 
-        /// <summary>The trainings the player goes to, with the years left.</summary>
-        [JsonProperty]
-        public List<DoingFamilyTrainingThing> DoingFamilyTrainingThings { get; private set; } = new List<DoingFamilyTrainingThing>();
-
         /// <summary>The scores of the high exam; null before it.</summary>
         [JsonProperty]
         public IntField HighChinese { get; private set; }
@@ -486,24 +482,6 @@ namespace SecondLife.Data
             var events = WingjoyEventCache.GetEventList();
             events.AddRange(newEvents);
             App.Make<IEventStore>().Save(events);
-        }
-
-        /// <summary>
-        /// 家庭培养项目
-        /// A training the player goes to: its GUID and name, what it costs a year, the years it takes and the years
-        /// left.
-        /// </summary>
-        public class DoingFamilyTrainingThing
-        {
-            public string GUID;
-
-            public string Name;
-
-            public long Cost;
-
-            public int NeedYear;
-
-            public int RemainingYears;
         }
     }
 }

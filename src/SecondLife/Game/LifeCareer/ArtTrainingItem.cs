@@ -4,9 +4,9 @@ using UnityEngine.AddressableAssets;
 namespace SecondLife.Game.LifeCareer
 {
     /// <summary>
-    /// 艺术培训项目
-    /// A singing or dance class of the family table: the GUID of its training, its name, icon and description, what it
-    /// costs a year and for how many years, and how much it raises the art ability (a number drawn from Value, x to y).
+    /// 艺术培训班
+    /// An art class (singing or dancing) a pupil signs up for: its name, icon and words, its fee, its years, and the
+    /// range the art's ability grows by.
     /// </summary>
     public class ArtTrainingItem
     {

@@ -2,7 +2,8 @@ namespace SecondLife.Game.LifeCareer
 {
     /// <summary>
     /// 艺术类型
-    /// The art a player trains in: none (also named Undefined), singing (also named Muscial) or dance.
+    /// The art a pupil trains in beside school (None, also named Undefined, for none): singing (also named Muscial)
+    /// or dancing.
     /// </summary>
     public enum ArtType
     {
