@@ -13,6 +13,9 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>天言蜜语: the favorability a call wins.</summary>
         public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
 
+        /// <summary>子弹时间: more time for an exam's paper.</summary>
+        public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
+
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
 
@@ -20,6 +23,12 @@ namespace SecondLife.Game.LifeTalent
         {
             /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
             public int FamilyTrainPercent;
+        }
+
+        public class ZiDanShijian
+        {
+            /// <summary>The seconds added to each paper of an exam.</summary>
+            public float AddTime;
         }
 
         public class TianYanMiYu
