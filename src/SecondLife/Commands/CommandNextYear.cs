@@ -27,6 +27,7 @@ namespace SecondLife.Commands
                     player.Age.Value++;
                     player.CareerNextYear(life.GameTime);
                     player.StarNextYear();
+                    player.CarRaceNextYear();
                     player.FamilyTrainNextYear();
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());

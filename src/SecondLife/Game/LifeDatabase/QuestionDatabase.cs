@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CatLib;
 using SecondLife.API;
 using SecondLife.Game.LifeQuestion;
 using SecondLife.Helper;
@@ -8,8 +9,8 @@ namespace SecondLife.Game.LifeDatabase
 {
     /// <summary>
     /// 题库
-    /// The questions of the game (Data/QuestionDatabase.json), the right answer first: the study cards' questions, the
-    /// driving theory test's, and the middle and high exams'.
+    /// The question table (Data/QuestionDatabase.json): each exam's questions, the right answer of each first: the
+    /// racing team's, the study cards', the driving theory test's, and the middle and high exams'.
     /// </summary>
     public class QuestionDatabase
     {
@@ -23,6 +24,27 @@ namespace SecondLife.Game.LifeDatabase
         public List<Question> MiddleExamQuestions = new List<Question>();
 
         public List<Question> HighExamQuestions = new List<Question>();
+
+        /// <summary>The racing team's exam (车队入队考试).</summary>
+        public List<Question> FleetOfficeQuestions = new List<Question>();
+
+        /// <summary>The questions the team's exam asks.</summary>
+        private const int FleetOfficeExamCount = 3;
+
+        /// <summary>The team's exam: three of its questions at random, all of which must be answered right.</summary>
+        public List<Question> GetFleetOfficeQuestions()
+        {
+            var random = App.Make<IFixedRandom>();
+            var pool = new List<Question>(FleetOfficeQuestions);
+            var questions = new List<Question>();
+            while (questions.Count < FleetOfficeExamCount && pool.Count > 0)
+            {
+                var question = pool.GetRandomElement(random);
+                pool.Remove(question);
+                questions.Add(question);
+            }
+            return questions;
+        }
 
         /// <summary>A study question of the subject (of any subject when it has none).</summary>
         public Question GetStudyQuestion(EnumSubject subject, IFixedRandom random)

@@ -70,6 +70,21 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>
+        /// Adds a line of an exam's progress: for each of the total questions, 对 or 错 for those answered so far
+        /// (results, in order), ○ for the rest.
+        /// </summary>
+        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int total, List<bool> results)
+        {
+            var marks = new System.Text.StringBuilder();
+            for (int i = 0; i < total; i++)
+            {
+                marks.Append(i < results.Count ? (results[i] ? "对" : "错") : "○");
+            }
+            AddTextNode(dialog, string.Format("答题进度：{0}（答对{1}/{2}）", marks, results.FindAll(right => right).Count, total));
+            return dialog;
+        }
+
         /// <summary>Adds a text that the caller changes later through textMesh.</summary>
         public static DialogObject AddTextOut(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false)
         {
@@ -214,18 +229,6 @@ namespace SecondLife.Game.LifeDialog
             {
                 dialog.QuestionConfirmAction = action;
             }
-            return dialog;
-        }
-
-        /// <summary>Adds the marks of a test of count questions (RightNum): ✓ right, ✗ wrong in the results so far, ○ to come.</summary>
-        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int count, List<bool> results)
-        {
-            var marks = new System.Text.StringBuilder();
-            for (int i = 0; i < count; i++)
-            {
-                marks.Append(i < results.Count ? (results[i] ? "✓" : "✗") : "○");
-            }
-            dialog.AddNode("RightNum", false).AddComponent<TextMeshProUGUI>().text = marks.ToString();
             return dialog;
         }
 
