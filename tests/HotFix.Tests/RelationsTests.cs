@@ -142,7 +142,7 @@ namespace HotFix.Tests
             Assert.Equal(LifePlayer.ConfessionResult.self20, LifePlayer.Confession(friend));
 
             StartAged(25, 10000);
-            Self.RealEstates.Add(new RealEstate { GUID = "home" });
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             var other = Lover();
             Assert.Equal(other, Self.Lover);
             Assert.Equal(EnumEmotionalState.Dating, other.EmotionalState);
@@ -271,7 +271,7 @@ namespace HotFix.Tests
             CoreHotFix.UI.CloseAll();
 
             StartAged(30, 100000);
-            Self.RealEstates.Add(new RealEstate { GUID = "home" });
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             Self.Virtue.Value = 60;
             CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
             Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");

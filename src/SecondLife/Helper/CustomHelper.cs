@@ -10,6 +10,7 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -102,6 +103,12 @@ namespace SecondLife.Helper
             return TwoDecimals(value);
         }
 
+        /// <summary>A time in milliseconds as minutes, seconds and milliseconds: 83456 is 01:23.456.</summary>
+        public static string GetTimeDisplay(int milliseconds)
+        {
+            return string.Format("{0:00}:{1:00}.{2:000}", milliseconds / 60000, milliseconds / 1000 % 60, milliseconds % 1000);
+        }
+
         private static string TwoDecimals(decimal value)
         {
             return (Math.Truncate(value * 100) / 100).ToString("0.##", CultureInfo.InvariantCulture);
@@ -169,6 +176,57 @@ namespace SecondLife.Helper
         public static string GetEnlishStrByIndex(int index)
         {
             return ((char)('A' + index)).ToString();
+        }
+
+        /// <summary>The region's name (东部沿海 …).</summary>
+        public static string GetRegionDesc(this EnumRegion region)
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + region + "]");
+        }
+
+        /// <summary>The value kept within min and max.</summary>
+        public static int ValueLimit(int value, int min, int max)
+        {
+            return Math.Min(Math.Max(value, min), max);
+        }
+
+        /// <summary>A value of the enum drawn from the world's random.</summary>
+        public static T RandomEnum<T>() where T : Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            return values.GetRandomElement();
+        }
+
+        /// <summary>count of the question's answers in a random order: the right one (the first) and wrong ones drawn from the rest.</summary>
+        public static List<string> GetRandomAnswers(List<string> answers, int count)
+        {
+            var drawn = answers.Skip(1).ToList().GetRandomSpecificNumElement(count - 1);
+            drawn.Insert(App.Make<IFixedRandom>().Range(0, drawn.Count, true), answers[0]);
+            return drawn;
+        }
+
+        /// <summary>The subject's name: science is the combined subject (综合) after primary school.</summary>
+        public static string GetSubjectChineseStr(EnumSubject subject)
+        {
+            switch (subject)
+            {
+                case EnumSubject.Chinese:
+                    return Constant.LocStr.Chinese;
+                case EnumSubject.Math:
+                    return Constant.LocStr.Math;
+                case EnumSubject.English:
+                    return Constant.LocStr.English;
+                case EnumSubject.Science:
+                    return LifePlayer.SelfPlayer.SchoolHistory.Count > 1 ? Constant.LocStr.Comprehensive : Constant.LocStr.Science;
+                default:
+                    return CoreMain.Loc.GS("[UniversityActivity.UniversityTitle" + (subject == EnumSubject.Major ? "Main" : subject == EnumSubject.Elective ? "Choose" : "Normal") + "]");
+            }
+        }
+
+        /// <summary>How the self player is dressed on the student card: the school uniform, own clothes at university.</summary>
+        public static EnumIDPhotoType GetStudentPhotoType()
+        {
+            return LifePlayer.SelfPlayer.CurrentGrade >= EnumGrade.University1 ? EnumIDPhotoType.Idle : EnumIDPhotoType.SchoolUniform;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeTombstone;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
@@ -41,6 +42,18 @@ namespace SecondLife.Helper
             var events = WingjoyEventCache.GetEventList();
             events.Add(ModifyIntProperty(player, propertyName, modifyMin, modifyMax, resultMin, resultMax));
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player joined an art training class of this art.</summary>
+        public static void IsJoinArtTrainingEvent(LifePlayer player, ArtType artType)
+        {
+            player.JoinArtTraining(artType);
+        }
+
+        /// <summary>The art student chose the university of this GUID to sit the art exam for.</summary>
+        public static void SeletedArtSchoolEvent(LifePlayer player, string schoolGuid)
+        {
+            player.SelectArtSchool(schoolGuid);
         }
 
         /// <summary>Rolls and applies the change of ModifyPropertyValueEvent; returns its event, not saved yet.</summary>
@@ -487,16 +500,35 @@ namespace SecondLife.Helper
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>The player had the plastic surgery of this name, with success or not; recorded as an event and saved.</summary>
+        public static void PlasticEvent(LifePlayer player, string plasticName, bool isSucc)
+        {
+            player.Plastics.Add(plasticName);
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlastic>(player.ID);
+            ev.FillData(plasticName, isSucc);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>
         /// The player's tombstone style of index idx is unlocked, or put in use (kept by the current life, which
-        /// hands it on to the next), recorded as an event and saved.
+        /// hands it on to the next); with EnumTombstoneEvent.None the player's commonweal value grows by idx instead.
+        /// Recorded as an event and saved.
         /// </summary>
-        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent)
+        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent = EnumTombstoneEvent.None)
         {
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventTombstone>(player.ID);
             ev.FillData(idx, tombstoneEvent);
-            Life.CurrentLife.ApplyTombstone(ev);
+            if (tombstoneEvent == EnumTombstoneEvent.None)
+            {
+                player.CommonwealValue += idx;
+            }
+            else
+            {
+                Life.CurrentLife.ApplyTombstone(ev);
+            }
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }
