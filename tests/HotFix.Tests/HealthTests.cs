@@ -235,7 +235,7 @@ namespace HotFix.Tests
                 "click " + Company + "AssetButton(Clone)");
             Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), Shown("Dialog/Text0"));
 
-            Self.Certificates.Add(EnumCertificate.DriveLicense);
+            LifePlayer.DriveTestFinish(Self, true);
             Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan",
                 "click " + Pay + "BuyButton", "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
             Assert.Equal(car.Name, Self.HoldCars.Single().Name);

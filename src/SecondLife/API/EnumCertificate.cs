@@ -2,10 +2,15 @@ namespace SecondLife.API
 {
     /// <summary>
     /// 证书
-    /// A certificate a player may hold.
+    /// A licence a player can sit tests for. The driving licence stands under several names (Drive, Car,
+    /// DriverLicense, DriveLicense).
     /// </summary>
     public enum EnumCertificate
     {
-        DriveLicense,
+        Drive,
+
+        Car = Drive,
+        DriverLicense = Drive,
+        DriveLicense = Drive,
     }
 }

@@ -13,8 +13,17 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>天言蜜语: the favorability a call wins.</summary>
         public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
 
+        /// <summary>子弹时间: more time for an exam's paper.</summary>
+        public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
+
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
+
+        /// <summary>多愁善感: a chat may move the player's mood.</summary>
+        public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
+
+        /// <summary>有效交道: one's kin go along with one more readily.</summary>
+        public YouXiaoJiaoDao SpecialYouXiaoJiaoDao = new YouXiaoJiaoDao();
 
         public class JingDaXiSuan
         {
@@ -22,10 +31,31 @@ namespace SecondLife.Game.LifeTalent
             public int FamilyTrainPercent;
         }
 
+        public class ZiDanShijian
+        {
+            /// <summary>The seconds added to each paper of an exam.</summary>
+            public float AddTime;
+        }
+
         public class TianYanMiYu
         {
             /// <summary>The percent added to the favorability a call wins.</summary>
             public int AddFavorPercent;
+        }
+
+        public class DouChouShanGan
+        {
+            /// <summary>The chance, in percent, that a chat moves the player.</summary>
+            public int Probability;
+
+            /// <summary>How much the player's mood changes then.</summary>
+            public int MoodValue;
+        }
+
+        public class YouXiaoJiaoDao
+        {
+            /// <summary>The percent added to the chance that one's kin go along with one.</summary>
+            public int AddPercent;
         }
     }
 }
