@@ -8,27 +8,17 @@ using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime;
 using SecondLife.API;
-using SecondLife.Config;
 using SecondLife.Data;
-using SecondLife.Definition.ContentManagement;
-using SecondLife.Definition.Events;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.DRStruct;
 using SecondLife.Game;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeItem;
-using SecondLife.Game.LifeEffect;
-using SecondLife.Game.LifeItem.Books;
-using SecondLife.Game.LifeMessageBus;
-using SecondLife.Game.LifeShortcutKey;
-using SecondLife.Game.LifeSupermarket;
 using SecondLife.Helper;
 using SecondLife.UI;
 using WingjoyUtility.Runtime;
-using WingjoyUtility.Runtime.Tools;
 using WingjoyEventSource.Runtime.API;
 using UnityEngine.U2D;
 using SecondLife.Definition;
@@ -1226,7 +1216,7 @@ namespace HotFixUIForm
                 {
                     // From Youth on, wearing work clothes asks for confirmation first. Younger
                     // players equip them straight away.
-                    if (LifePlayer.SelfPlayer.LifeStage >= ELifeStage.Youth)
+                    if (LifePlayer.SelfPlayer.LifeStage >= EnumLifeStage.Young)
                     {
                         DialogFactory.Dialog(EnumDialogType.Normal, EnumDialogStyle.Options).SetTitle(CoreMain.Loc.GS("[BagPanelnPanel.ChangeClothT]")).AddText(CoreMain.Loc.GS("[BagPanelnPanel.ChangeJobClothTip]")).AddOption(Constant.LocStr.OK, () =>
                         {

@@ -17,6 +17,7 @@ namespace HotFixUIForm
     using SecondLife.Game.LifeDatabase;
     using SecondLife.Game.LifeDialog;
     using SecondLife.Game.LifeItem;
+    using SecondLife.Game.LifeTombstone;
     using System;
     using Wingjoy.Framework.Runtime.HotFix.UI;
     using Wingjoy.Framework.Runtime;
@@ -158,9 +159,10 @@ namespace HotFixUIForm
 
                 obj.SetActive(true);
                 bagItems.Add(obj);
-                // tag1 holds the chosen count. It starts hidden because a freshly built entry
+                // tag1 holds the chosen count. It starts hidden, at 0, because a freshly built entry
                 // shows no selection.
                 obj.transform.Find("tag1").gameObject.SetActive(false);
+                obj.transform.Find("tag1").GetComponentInChildren<TextMeshProUGUI>(true).text = "0";
 
                 Image iconImage = obj.transform.Find("Image").GetComponent<Image>();
                 CustomHelper.LoadSprite(item.Icon, iconImage, new Vector2(154.5f, 154.5f), null, default, this).Forget();

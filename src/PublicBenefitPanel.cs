@@ -5,6 +5,7 @@ using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Helper;
+using SecondLife.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,13 +4,11 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
-using SecondLife.Define;
 using SecondLife.Definition;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
-using SecondLife.Game.LifeMap;
 using SecondLife.Helper;
 using SecondLife.UI;
 using System;
@@ -22,7 +20,7 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
 using WingjoyUtility.Runtime;
-using Behavior = SecondLife.Define.Behavior;
+using Behavior = SecondLife.Definition.ConstantVariable.Constant.YearBehavior;
 
 namespace HotFixUIForm;
 

@@ -249,5 +249,65 @@ namespace HotFix.Tests
             Assert.Equal(20000 + price, Self.Money.Value);
             Assert.Empty(Self.HoldCars);
         }
+        private const string Center = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        [Fact]
+        public void TheHukouMovesHereAndTheNamesChangeOnceAYearWithinTheRules()
+        {
+            StartAdult(1000);
+            CoreHotFix.UI.Open<ServiceCenterPanel>();
+            Run("wait 1", "click " + Center + "GenericButton(Clone)");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"), Shown("Dialog/Text0"));
+            string home = Self.HukouArea.CityName;
+            string elsewhere = home == "洛阳" ? "温州" : "洛阳";
+            LifePlayer.ChangeRegion(Self, DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(elsewhere).Region, elsewhere, 300, false, true);
+            Assert.Equal(700, Self.Money.Value);
+            Assert.Equal(home, Self.HukouArea.CityName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(elsewhere, Self.HukouArea.CityName);
+
+            string given = Self.FirstName;
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3", "click Dialog/Options/Option1");
+            Assert.Equal(Self.Mother.LastName + given, Self.FullName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"), Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"), Shown("Dialog/Text0"));
+            Run("click Dialog/Options/Option0", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
+            Assert.Equal(Self.Mother.LastName + "小明", Self.FullName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"), Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void CashIsDonatedOnceAYearAndGoodsOnceAPeriod()
+        {
+            StartAdult(10000);
+            CoreHotFix.UI.Open<PublicBenefitPanel>(OpenMode.TopSwitch);
+            int virtue = Self.Virtue.Value;
+            Run("wait 1", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option1");
+            Assert.Equal(5000, Self.Money.Value);
+            Assert.InRange(Self.Virtue.Value - virtue, 5, 7);
+            Assert.Equal(5000, Self.CommonwealValue);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)");
+            Assert.Equal("今年已经参加过捐款了，明年再来吧！", Shown("Dialog/Text0"));
+
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 2500, 2);
+            const string Item = "DonationPanel/mainBg/ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)";
+            virtue = Self.Virtue.Value;
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#2", "wait 1");
+            Assert.Equal("ok", m_Player.Click(Item));
+            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[DonationPanel.DonationThingsCount]"), 1), Shown("Dialog/Text0"));
+            Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
+            Assert.Equal(5000 + 2500, Self.CommonwealValue);
+            Assert.Equal(3, Self.Virtue.Value - virtue);
+            Run("click Dialog/Close");
+            Assert.Equal("ok", m_Player.Click(Item));
+            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[DonationPanel.DonationThingsOutYears]"), Shown("Dialog/Text0"));
+            Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
+        }
     }
 }

@@ -95,8 +95,11 @@ namespace SecondLife.Data
         [JsonProperty]
         private GameCardCollection m_GameCards = new GameCardCollection();
 
-        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto, ItemIsReference = true)]
         private List<ItemData> m_HoldItems = new List<ItemData>();
+
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto, ItemIsReference = true)]
+        private List<ItemData> m_HoldBoxItem = new List<ItemData>();
 
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
@@ -455,24 +458,274 @@ namespace SecondLife.Data
             var held = m_HoldItems.Find(o => o.GUID == item.GUID && o.Name == name && o.IsPrison == isPrison);
             if (held == null)
             {
-                held = new ItemData
-                {
-                    GUID = item.GUID,
-                    ItemType = item.ItemType,
-                    Name = name,
-                    backpackItemType = ItemData.GetBackpackItemType(item.ItemType),
-                    IsPrison = isPrison,
-                    Des = des,
-                };
+                held = ItemData.Create(item.ItemType);
+                held.GUID = item.GUID;
+                held.ItemType = item.ItemType;
+                held.Name = name;
+                held.backpackItemType = ItemData.GetBackpackItemType(item.ItemType);
+                held.IsPrison = isPrison;
+                held.Des = des;
                 m_HoldItems.Add(held);
             }
             held.HoldCount += num;
+            held.Price = price;
+            held.GetTime = GameTime;
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventBuyItem>(player.ID);
             ev.FillData(name, item, price, num, isPrison);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             return true;
+        }
+
+        /// <summary>The items kept in the strongbox, each with its BoxHoldCount.</summary>
+        public List<ItemData> HoldBoxItem => m_HoldBoxItem;
+
+        /// <summary>The bag in use; null for none.</summary>
+        public BagData EquipBag => m_HoldItems.OfType<BagData>().FirstOrDefault(o => o.IsEquip);
+
+        /// <summary>The strongbox in use; null for none.</summary>
+        public StrongBoxData EquipBox => m_HoldItems.OfType<StrongBoxData>().FirstOrDefault(o => o.IsEquip);
+
+        /// <summary>How many of the bag's places each section's own room holds now (RefreshBagDeposits counts them).</summary>
+        public Dictionary<EnumBackpack, int> bagDeposits = new Dictionary<EnumBackpack, int>();
+
+        /// <summary>
+        /// The room of the bag: everyone's (CommonNum), the bag in use's (Bag), the section the bag is specialised
+        /// for and the strongbox in use's (StrongBox); 0 for the rest.
+        /// </summary>
+        public Dictionary<EnumBackpack, int> PlayerCapacity
+        {
+            get
+            {
+                var capacity = Enum.GetValues(typeof(EnumBackpack)).Cast<EnumBackpack>().ToDictionary(o => o, o => 0);
+                capacity[EnumBackpack.CommonNum] = BagItem.ComnomCapacity;
+                var items = DatabaseSet.GetDatabase<ItemDatabase>();
+                if (EquipBag != null && items.GetItemWithTypeAndID(EquipBag.ItemType, EquipBag.GUID) is BagItem bag)
+                {
+                    capacity[EnumBackpack.Bag] = bag.Capacity;
+                    if (bag.IsSpecialization)
+                    {
+                        capacity[new ItemData { backpackItemType = bag.backpackItemType }.Backpack] = bag.SpecializationCapacity;
+                    }
+                }
+                if (EquipBox != null && items.GetItemWithTypeAndID(EquipBox.ItemType, EquipBox.GUID) is StrongBoxItem box)
+                {
+                    capacity[EnumBackpack.StrongBox] = box.Capacity;
+                }
+                return capacity;
+            }
+        }
+
+        /// <summary>Counts into bagDeposits the places each section's own room holds (at most its room) and what the strongbox keeps.</summary>
+        public void RefreshBagDeposits()
+        {
+            var capacity = PlayerCapacity;
+            bagDeposits.Clear();
+            foreach (EnumBackpack section in Enum.GetValues(typeof(EnumBackpack)))
+            {
+                if (section != EnumBackpack.CommonNum && section != EnumBackpack.Bag)
+                {
+                    bagDeposits[section] = Math.Min(m_HoldItems.Count(o => o.Backpack == section), capacity[section]);
+                }
+            }
+            bagDeposits[EnumBackpack.StrongBox] = m_HoldBoxItem.Count;
+        }
+
+        /// <summary>How many places of the bag the items of the section take.</summary>
+        public int GetEnumBackpackItemTypeCount(EnumBackpackItemType backpackItemType)
+        {
+            return m_HoldItems.Count(o => o.backpackItemType == backpackItemType);
+        }
+
+        /// <summary>True while a digital product of the kind is in use.</summary>
+        public bool IsEquipDigitalItem(EnumDigitalItem kind)
+        {
+            var items = DatabaseSet.GetDatabase<ItemDatabase>();
+            return m_HoldItems.OfType<DigitalProductItemData>().Any(o => o.IsEquip && (items.GetItemWithTypeAndID(o.ItemType, o.GUID) as DigitalItem)?.DigitalItemType == kind);
+        }
+
+        /// <summary>The line of an item's info that tells when it goes off ("\r\n" ended); null for what keeps.</summary>
+        public string GetItemInfoOutTime(ItemData data, Item info)
+        {
+            if (data.ShelfLife == 0)
+            {
+                return null;
+            }
+            return (data.IsExpired() ? CoreMain.Loc.GS("[ItemInfo.ExpTimeOut]") : string.Format(CoreMain.Loc.GS("[ItemInfo.OutTime]"), data.YearsLeft)) + "\r\n";
+        }
+
+        /// <summary>The line of an item's info that tells its section ("\r\n" ended).</summary>
+        public string GetItemInfoType(ItemData data, Item info)
+        {
+            return CoreMain.Loc.GS("[ItemInfo.ItemType]") + "：" + CoreMain.Loc.GS("[ItemInfo." + data.backpackItemType + "]") + "\r\n";
+        }
+
+        /// <summary>The line of an item's info that tells the favorability one brings as a gift (its price / 100); null for what is no gift.</summary>
+        public string GetItemInfoFavor(ItemData data, Item info)
+        {
+            return info.IsPresent ? string.Format(CoreMain.Loc.GS("[ItemInfo.Favor]"), data.Price / 100) : null;
+        }
+
+        /// <summary>What one sells for: half what it cost (its price here when the cost is not known); nothing once gone off.</summary>
+        public int GetItemInfoSellPrice(ItemData data, Item info)
+        {
+            if (data.IsExpired())
+            {
+                return 0;
+            }
+            return (int)((data.Price > 0 ? data.Price : info.Price?.GetRegionPrice() ?? 0) / 2);
+        }
+
+        /// <summary>An item's description, with the note kept with the items.</summary>
+        public string GetItemInfoDes(ItemData data, Item info)
+        {
+            return string.IsNullOrEmpty(data.Des) ? info.Desc : info.Desc + "\n" + data.Des;
+        }
+
+        /// <summary>
+        /// count of the held items (data) leave the bag for price each (nothing: thrown away, or given to the player
+        /// of receiverId); the cash and the year's bill take the money, the history and the event store the rest.
+        /// With showTips a dialog tells of it. False when there are not so many.
+        /// </summary>
+        public bool SellItem(Item item, int price, int count, ItemData data, string receiverId = null, bool showTips = true)
+        {
+            if (count <= 0 || count > data.HoldCount)
+            {
+                return false;
+            }
+            RemoveHeld(data, count);
+            long money = (long)price * count;
+            string text;
+            if (money > 0)
+            {
+                LifePlayer.SelfPlayer.Money.Value += money;
+                RecordBill(EnumBillEntry.SellItem, money);
+                text = string.Format(CoreMain.Loc.GS("[SellItem.SellFormat]"), money.MoneyFormat(), count, data.Name);
+            }
+            else
+            {
+                text = string.Format(CoreMain.Loc.GS(receiverId == null ? "[SellItem.DiscardFormat]" : "[SellItem.GiveFormat]"), count, data.Name);
+            }
+            HistoryRecordAdd(text);
+            SaveItemEvent(data, -count, price, receiverId);
+            if (showTips)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[SellItem.SellTitle]")).AddText(text).Show();
+            }
+            return true;
+        }
+
+        /// <summary>The player uses count of the held items (data): each does what the item's Results say, and they are used up.</summary>
+        public void UseItem(Item info, int count, ItemData data)
+        {
+            count = Math.Min(count, data.HoldCount);
+            if (count <= 0)
+            {
+                return;
+            }
+            RemoveHeld(data, count);
+            for (int i = 0; i < count; i++)
+            {
+                App.Make<Influence>().GetResult(info.Results);
+            }
+            HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[ItemInfo.UseFormat]"), count, data.Name));
+            SaveItemEvent(data, -count, 0, null);
+        }
+
+        /// <summary>
+        /// Puts the held bag, strongbox, digital product or clothes (data) in use (equip) or out of it; one bag, one
+        /// strongbox, one outfit and one product of each kind are in use at a time. A strongbox put away gives back
+        /// what it kept; clothes put on are what the player wears.
+        /// </summary>
+        public void EquipItem(ItemData data, bool equip = true)
+        {
+            var items = DatabaseSet.GetDatabase<ItemDatabase>();
+            switch (data)
+            {
+                case BagData bag:
+                    m_HoldItems.OfType<BagData>().ToList().ForEach(o => o.IsEquip = false);
+                    bag.IsEquip = equip;
+                    break;
+                case StrongBoxData box:
+                    m_HoldItems.OfType<StrongBoxData>().ToList().ForEach(o => o.IsEquip = false);
+                    box.IsEquip = equip;
+                    if (!equip)
+                    {
+                        foreach (var kept in m_HoldBoxItem.ToList())
+                        {
+                            PutBox(kept, kept.BoxHoldCount, false);
+                        }
+                    }
+                    break;
+                case DigitalProductItemData digital:
+                    var kind = (items.GetItemWithTypeAndID(digital.ItemType, digital.GUID) as DigitalItem)?.DigitalItemType;
+                    m_HoldItems.OfType<DigitalProductItemData>()
+                        .Where(o => (items.GetItemWithTypeAndID(o.ItemType, o.GUID) as DigitalItem)?.DigitalItemType == kind).ToList()
+                        .ForEach(o => o.IsEquip = false);
+                    digital.IsEquip = equip;
+                    break;
+                case ClothBagData cloth:
+                    m_HoldItems.OfType<ClothBagData>().ToList().ForEach(o => o.IsEquip = false);
+                    cloth.IsEquip = equip;
+                    LifePlayer.SelfPlayer.WearCloth(equip ? cloth.Cloth : null);
+                    break;
+            }
+            SaveItemEvent(data, 0, equip ? 1 : 0, null);
+        }
+
+        /// <summary>count of the held items (data) go into the strongbox in use (put), or come out of it into the bag.</summary>
+        public void ItemPutBox(Item info, int count, ItemData data, bool put = true)
+        {
+            if (count <= 0 || count > (put ? data.HoldCount : data.BoxHoldCount))
+            {
+                return;
+            }
+            PutBox(data, count, put);
+            SaveItemEvent(data, put ? -count : count, 0, EnumBackpack.StrongBox.ToString());
+        }
+
+        private void PutBox(ItemData data, int count, bool put)
+        {
+            if (put)
+            {
+                RemoveHeld(data, count);
+                data.BoxHoldCount += count;
+                if (!m_HoldBoxItem.Contains(data))
+                {
+                    m_HoldBoxItem.Add(data);
+                }
+                return;
+            }
+            data.BoxHoldCount -= count;
+            data.HoldCount += count;
+            if (data.BoxHoldCount == 0)
+            {
+                m_HoldBoxItem.Remove(data);
+            }
+            if (!m_HoldItems.Contains(data))
+            {
+                m_HoldItems.Add(data);
+            }
+        }
+
+        /// <summary>count of the held items leave the bag; the entry goes when none is left.</summary>
+        private void RemoveHeld(ItemData data, int count)
+        {
+            data.HoldCount -= count;
+            if (data.HoldCount <= 0)
+            {
+                m_HoldItems.Remove(data);
+            }
+        }
+
+        private static void SaveItemEvent(ItemData data, int count, int price, string target)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventItemChange>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(data, count, price, target);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
 
         /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>

@@ -235,6 +235,75 @@ namespace SecondLife.Data
             return lover == null || lover.IsDead;
         }
 
+        /// <summary>True when the household registration stands in the city the player lives in.</summary>
+        public bool IsHuKouInSameArea()
+        {
+            return HukouArea.Region == CurrentArea.Region && HukouArea.CityName == CurrentArea.CityName;
+        }
+
+        /// <summary>Whether the player may leave for another city (not while serving a term, not under 18); says why not.</summary>
+        public bool CheckCanGoOut()
+        {
+            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutPrison]" : Age.Value < 18 ? "[LifePlayer.CantGoOutYoung]" : null;
+            if (reason != null)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[LifePlayer.CantGoOut]")).AddText(CoreMain.Loc.GS(reason)).Show();
+            }
+            return reason == null;
+        }
+
+        /// <summary>
+        /// The player goes to the city of the region, paying fee (by train when isRailWay, else by coach); an
+        /// emigration (isEmigrate) moves the household registration there too unless it is there already
+        /// (isHuKouInSameArea). Saved as an event; returns the words that tell of it.
+        /// </summary>
+        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
+            bool isRailWay = false, bool isHuKouInSameArea = false)
+        {
+            player.Money.Value -= fee;
+            if (fee > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
+            }
+            player.CurrentArea = new AreaData(region, cityName);
+            string text;
+            if (isEmigrate)
+            {
+                if (!isHuKouInSameArea)
+                {
+                    player.HukouArea = new AreaData(region, cityName);
+                }
+                text = string.Format(CoreMain.Loc.GS("[LifePlayer.MoveHukouFormat]"), cityName);
+            }
+            else
+            {
+                text = string.Format(CoreMain.Loc.GS("[LifePlayer.TravelFormat]"), CoreMain.Loc.GS(isRailWay ? "[LifePlayer.Train]" : "[LifePlayer.Coach]"), cityName);
+            }
+            Life.CurrentLife.HistoryRecordAdd(text);
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerChangeArea>(player.ID);
+            ev.FillData(region, cityName, fee, isEmigrate);
+            player.SaveEvents(new List<IEvent> { ev });
+            string.Format(Definition.ConstantVariable.Constant.UIMsg.CurrentCityChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
+            return text;
+        }
+
+        /// <summary>The player takes newName as the surname (isLastName) or the given name, saved as an event.</summary>
+        public static void ChangeName(LifePlayer player, string newName, bool isLastName)
+        {
+            if (isLastName)
+            {
+                player.LastName = newName;
+            }
+            else
+            {
+                player.FirstName = newName;
+            }
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.ChangeNameFormat]"), player.FullName));
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerChangeName>(player.ID);
+            ev.FillData(newName, isLastName);
+            player.SaveEvents(new List<IEvent> { ev });
+        }
+
         /// <summary>True when the other player lives in the same city of the same region.</summary>
         public bool IsPlayerSameCurrentArea(LifePlayer other)
         {
@@ -310,6 +379,12 @@ namespace SecondLife.Data
                 }
                 return m_CurrentCloth;
             }
+        }
+
+        /// <summary>The player puts on the clothes (a copy of them), or takes them off for everyday clothes (null).</summary>
+        public void WearCloth(ClothData cloth)
+        {
+            m_CurrentCloth = cloth?.Clone();
         }
 
         /// <summary>

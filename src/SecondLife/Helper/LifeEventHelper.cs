@@ -516,11 +516,11 @@ namespace SecondLife.Helper
         /// hands it on to the next); with EnumTombstoneEvent.None the player's commonweal value grows by idx instead.
         /// Recorded as an event and saved.
         /// </summary>
-        public static void CommonwealValueModifyEvent(LifePlayer player, int idx, EnumTombstoneEvent tombstoneEvent = EnumTombstoneEvent.None)
+        public static void CommonwealValueModifyEvent(LifePlayer player, long idx, EnumTombstoneEvent tombstoneEvent = EnumTombstoneEvent.None)
         {
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventTombstone>(player.ID);
-            ev.FillData(idx, tombstoneEvent);
+            ev.FillData((int)Math.Min(idx, int.MaxValue), tombstoneEvent);
             if (tombstoneEvent == EnumTombstoneEvent.None)
             {
                 player.CommonwealValue += idx;

@@ -190,6 +190,12 @@ namespace SecondLife.Definition.ConstantVariable
         /// <summary>Behaviour trigger keys that hold for the current year; a "…Format" key is filled with its callers' ids.</summary>
         public static class YearBehavior
         {
+            /// <summary>The player took a parent's surname this year (改姓).</summary>
+            public const string ChangeLastName = nameof(ChangeLastName);
+
+            /// <summary>The player changed the given name this year (改名).</summary>
+            public const string ChangeFirstName = nameof(ChangeFirstName);
+
             public const string AdAdoptFormat = "AdAdopt";
             public const string AdBeFriendFormat = "AdBeFriend";
             public const string AdCompanyBenefits = "AdCompanyBenefits";

@@ -68,6 +68,22 @@ namespace SecondLife.Game.LifeDialog
 
         internal TextMeshProUGUI Title { get; }
 
+        /// <summary>The line above the title (Header), made when it is first asked for.</summary>
+        public TextMeshProUGUI HeaderLabel
+        {
+            get
+            {
+                if (m_Header == null)
+                {
+                    m_Header = AddNode("Header", false).AddComponent<TextMeshProUGUI>();
+                    m_Header.transform.SetSiblingIndex(Title.transform.GetSiblingIndex());
+                }
+                return m_Header;
+            }
+        }
+
+        private TextMeshProUGUI m_Header;
+
         internal EnumDialogPriorityType Priority { get; private set; }
 
         internal int ShowOrder { get; set; }

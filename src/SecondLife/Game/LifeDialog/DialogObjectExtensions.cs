@@ -119,6 +119,35 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Sets the line above the title (Header).</summary>
+        public static DialogObject SetHeader(this DialogObject dialog, string header)
+        {
+            dialog.HeaderLabel.text = header;
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds, as AddImageReferenceAfterTitle does, the image of an outfit's clothes bag (icon) with the outfit
+        /// (cloth) over it (ImageN/ClothImage).
+        /// </summary>
+        public static DialogObject AddClothImageReferenceAfterTitle(this DialogObject dialog, AssetReferenceSprite icon, AssetReferenceSprite cloth,
+            float maxHeight = 0, bool fullWidth = false)
+        {
+            dialog.AddImageReferenceAfterTitle(icon, maxHeight, fullWidth);
+            var image = dialog.Content.GetChild(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle);
+            var clothImage = new GameObject("ClothImage", typeof(RectTransform));
+            clothImage.transform.SetParent(image, false);
+            clothImage.AddComponent<Image>().sprite = Load(cloth);
+            return dialog;
+        }
+
+        /// <summary>Adds the box of an item's particulars (ItemInfoBoxN: its section, value, sell price, shelf life) for the caller to fill in through text.</summary>
+        public static DialogObject AddItemInfoBox(this DialogObject dialog, out TextMeshProUGUI text)
+        {
+            text = dialog.AddNode("ItemInfoBox").AddComponent<TextMeshProUGUI>();
+            return dialog;
+        }
+
         /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
         public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
         {
@@ -194,6 +223,13 @@ namespace SecondLife.Game.LifeDialog
         {
             dialog.AddOptionButton(label, action, eventType, isClose);
             return dialog;
+        }
+
+        /// <summary>Adds an option labelled label after a text (TextN) that tells what choosing it does (desc), as AddOption does.</summary>
+        public static DialogObject AddOption(this DialogObject dialog, string desc, string label, Action action, EnumEventType eventType = EnumEventType.None,
+            bool isClose = true, bool addLifEvent = false, string eventDesc = "")
+        {
+            return dialog.AddText(desc).AddOption(label, action, eventType, isClose);
         }
 
         /// <summary>Adds an option as the other AddOption does; button is its Button, to enable or disable later.</summary>

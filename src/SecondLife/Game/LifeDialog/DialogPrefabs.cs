@@ -16,7 +16,7 @@ namespace SecondLife.Game.LifeDialog
 
         public Toggle PersonChoice => Load("PersonChoice", go => go.GetComponent<Toggle>()).GetComponent<Toggle>();
 
-        public GameObject DialogInputField => Load("DialogInputField", go => go.GetComponent<TMPro.TMP_InputField>());
+        public TMPro.TMP_InputField DialogInputField => Load("DialogInputField", go => go.GetComponent<TMPro.TMP_InputField>()).GetComponent<TMPro.TMP_InputField>();
 
         private static GameObject Load(string name, System.Action<GameObject> prepare)
         {

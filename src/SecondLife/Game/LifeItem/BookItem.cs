@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace SecondLife.Game.LifeItem
 {
@@ -10,5 +11,7 @@ namespace SecondLife.Game.LifeItem
     {
         /// <summary>The words on the item's shop tile (two or three show).</summary>
         public List<string> TagContent = new List<string>();
+        /// <summary>The ages (from, to) at which it can be read.</summary>
+        public Vector2Int UsageRange = new Vector2Int(0, 200);
     }
 }

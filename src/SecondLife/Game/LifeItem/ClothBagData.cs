@@ -11,5 +11,7 @@ namespace SecondLife.Game.LifeItem
         public LifePlayer.ClothData Cloth;
 
         public bool IsEquip;
+        /// <summary>A job's work clothes are not given away.</summary>
+        public override bool IsCanGive => base.IsCanGive && !Cloth.IsCareerCloth;
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System;
+using SecondLife.Game.LifeEvent;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -28,6 +30,10 @@ namespace SecondLife.Game.LifeItem
         /// <summary>The least and most a shop has of it in a year.</summary>
         public Vector2Int CanBuyNumEachYear;
 
+        /// <summary>Whether it makes a gift (to a person or to charity).</summary>
+        public bool IsPresent = true;
+        /// <summary>What using one does to the player (none: it is not used up).</summary>
+        public List<LifeResult> Results = new List<LifeResult>();
         public bool IsSpecialUnit => !string.IsNullOrEmpty(SpecialUnit);
 
         public int CompareTo(Item other)

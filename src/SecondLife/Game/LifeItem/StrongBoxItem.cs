@@ -6,5 +6,7 @@ namespace SecondLife.Game.LifeItem
     /// </summary>
     public class StrongBoxItem : Item
     {
+        /// <summary>How many kinds of things it keeps.</summary>
+        public int Capacity;
     }
 }
