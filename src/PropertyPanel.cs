@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.Pool;
 using Wingjoy.Framework.Runtime.UI;
 using CatLib;
 using SecondLife.API;
@@ -18,14 +17,13 @@ using SecondLife.Data;
 using static SecondLife.Data.Life;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Game.LifeCareer;
-using SecondLife.UI.SettingsGroup;
 using TMPro;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using Wingjoy.Framework.Runtime.MessageBox;
 using WingjoyEventSource.Runtime.API;
 using DialogObject = SecondLife.Game.LifeDialog.DialogObject;
 using Loc = Wingjoy.Framework.Runtime.CoreMain.Loc;
+using Farm = SecondLife.Game.LifeDatabase.FarmingSeriesDatabase.Farm;
 
 namespace HotFixUIForm
 {

@@ -121,7 +121,7 @@ namespace SecondLife.Game.LifeDatabase
         private IEnumerable<Item> AllItems()
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
-                .Concat(Medicines).Concat(DigitalProducts);
+                .Concat(Medicines).Concat(DigitalProducts).Concat(ClothBags.Values);
         }
     }
 }
