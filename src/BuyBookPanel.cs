@@ -16,6 +16,8 @@ using SecondLife.UI;
 using SecondLife.Data;
 using SecondLife.Game.LifeStore;
 using Cysharp.Threading.Tasks;
+using static Wingjoy.Framework.Runtime.CoreMain;
+using static SecondLife.Data.Life;
 
 namespace HotFixUIForm
 {

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime.Abstract;
-using Wingjoy.Framework.Runtime.CoreMain;
 using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;

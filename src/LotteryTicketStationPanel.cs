@@ -14,10 +14,12 @@ using Wingjoy.Framework.Runtime.UI;
 using SecondLife.UI;
 using SecondLife.API;
 using SecondLife.Data;
-using SecondLife.Baked;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeStore;
 using SecondLife.Game.LifeCustomTip;
+using static Wingjoy.Framework.Runtime.CoreMain;
+using static SecondLife.Data.Life;
+using static SecondLife.Data.LifePlayer;
 
 namespace HotFixUIForm
 {

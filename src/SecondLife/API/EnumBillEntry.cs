@@ -17,5 +17,6 @@ namespace SecondLife.API
         Phone,
         TravelMoneyBill,
         GameCard,
+        Lottery,
     }
 }

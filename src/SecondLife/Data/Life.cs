@@ -14,6 +14,7 @@ using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
@@ -125,6 +126,10 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>What the life's special talents change in the activities.</summary>
+        [JsonProperty]
+        public TalentValue TalentValue { get; private set; } = new TalentValue();
 
         /// <summary>The items the life holds, one entry for each item and name.</summary>
         public List<ItemData> HoldItems => m_HoldItems;
@@ -387,6 +392,58 @@ namespace SecondLife.Data
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             return true;
+        }
+
+        /// <summary>
+        /// The self player buys the lottery ticket of the number for price: false when the cash is short. The ticket
+        /// goes into the bag (IsLuckyNum for one marked as a lucky number) and the price onto the year's bill.
+        /// </summary>
+        public bool BuyLottery(string number, bool isLucky, int price)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (price > player.Money.Value)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            RecordBill(EnumBillEntry.Lottery, -price);
+            m_HoldItems.Add(new LotteryData
+            {
+                GUID = LotteryItem.LotteryGUID,
+                ItemType = EnumItemType.Lottery,
+                Name = CoreMain.Loc.GS("[ItemInfo.LotteryName]"),
+                HoldCount = 1,
+                backpackItemType = ItemData.GetBackpackItemType(EnumItemType.Lottery),
+                IspNumber = number,
+                IsLuckyNum = isLucky,
+            });
+            SaveLottery(player, number, EnumLotteryPrize.None, -price);
+            return true;
+        }
+
+        /// <summary>Scratches the ticket: it gets its prize (LotteryDatabase), and what the prize pays goes to the cash and the year's bill.</summary>
+        public EnumLotteryPrize CrashLottery(LotteryData ticket)
+        {
+            var table = DatabaseSet.GetDatabase<LotteryDatabase>();
+            var player = LifePlayer.SelfPlayer;
+            ticket.LotteryPrize = table.Draw(ticket.IsLuckyNum, App.Make<IFixedRandom>());
+            long money = table.GetMoney(ticket.LotteryPrize);
+            player.Money.Value += money;
+            if (money > 0)
+            {
+                RecordBill(EnumBillEntry.Lottery, money);
+            }
+            SaveLottery(player, ticket.IspNumber, ticket.LotteryPrize, money);
+            return ticket.LotteryPrize;
+        }
+
+        private static void SaveLottery(LifePlayer player, string number, EnumLotteryPrize prize, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventLottery>(player.ID);
+            ev.FillData(number, prize, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>

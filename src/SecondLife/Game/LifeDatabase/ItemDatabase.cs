@@ -30,6 +30,8 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<DigitalItem> DigitalProducts = new List<DigitalItem>();
 
+        public List<BookItem> Books = new List<BookItem>();
+
         /// <summary>The icon of the pharmacy's scales.</summary>
         public AssetReferenceSprite Weight;
 
@@ -86,6 +88,23 @@ namespace SecondLife.Game.LifeDatabase
             return products;
         }
 
+        /// <summary>
+        /// The book store's books of a period: saleCount books for sale and, apart from them, shelfCount books on the
+        /// reading shelf (fewer when the table has not got so many).
+        /// </summary>
+        public (List<BookItem> forSale, List<BookItem> shelf) GetBooksItem(int shelfCount, int saleCount)
+        {
+            var books = Books.GetRandomSpecificNumElement(shelfCount + saleCount, Random);
+            int sale = System.Math.Min(saleCount, books.Count);
+            return (books.GetRange(0, sale), books.GetRange(sale, books.Count - sale));
+        }
+
+        /// <summary>The book of the GUID; null for none.</summary>
+        public BookItem GetBookByGUID(string guid)
+        {
+            return Books.Find(o => o.GUID == guid);
+        }
+
         /// <summary>The item of this type and GUID; null for none.</summary>
         public Item GetItemWithTypeAndID(EnumItemType itemType, string guid)
         {
@@ -95,7 +114,7 @@ namespace SecondLife.Game.LifeDatabase
         private IEnumerable<Item> AllItems()
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
-                .Concat(Medicines).Concat(DigitalProducts);
+                .Concat(Medicines).Concat(DigitalProducts).Concat(Books);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using SecondLife.API;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialogDefine;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Helper;
@@ -128,6 +129,22 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the ticket of a lottery buy dialog (LotteryBuyItemN, see LotteryBuyItem).</summary>
+        public static DialogObject AddLotteryBuyItem(this DialogObject dialog, out LotteryBuyItem item)
+        {
+            item = new LotteryBuyItem();
+            item.Build(dialog.AddNode("LotteryBuyItem").transform);
+            return dialog;
+        }
+
+        /// <summary>Adds the scratching of the held lottery tickets (LotteryCrashItemN, see LotteryCrashItem).</summary>
+        public static DialogObject AddLotteryCrashItem(this DialogObject dialog, out LotteryCrashItem item)
+        {
+            item = new LotteryCrashItem();
+            item.Build(dialog.AddNode("LotteryCrashItem").transform);
+            return dialog;
+        }
+
         /// <summary>
         /// Adds an option (OptionN): choosing it runs action, then closes the dialog unless isClose is false.
         /// An Auto option is also chosen when the dialog's time runs out; a TimeOut option is only chosen then
@@ -161,8 +178,9 @@ namespace SecondLife.Game.LifeDialog
         /// and the dialog closes unless isClose is false. customCancelCallBack runs if the ad is not watched to the
         /// end (the ad of this build always is).
         /// </summary>
+        /// <param name="requirePlatform">The ad needs an ad platform of the store; the ads of this build always have one.</param>
         public static DialogObject AddAdOption(this DialogObject dialog, string label, string adName, Action onWatched, EnumEventType eventType = EnumEventType.None,
-            bool isClose = true, Action customCancelCallBack = null)
+            bool isClose = true, Action customCancelCallBack = null, bool requirePlatform = false)
         {
             dialog.AddOptionButton(label, () => RewardAd.Play(adName, () =>
             {

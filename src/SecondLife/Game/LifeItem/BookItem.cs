@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SecondLife.Game.LifeEvent;
 
 namespace SecondLife.Game.LifeItem
 {
@@ -10,5 +11,11 @@ namespace SecondLife.Game.LifeItem
     {
         /// <summary>The words on the item's shop tile (two or three show).</summary>
         public List<string> TagContent = new List<string>();
+
+        /// <summary>What the reader is told of the book when reading it on the store's shelf.</summary>
+        public string DialogContent;
+
+        /// <summary>What reading the book does to the reader.</summary>
+        public List<LifeResult> BonusResult = new List<LifeResult>();
     }
 }

@@ -17,5 +17,6 @@ namespace SecondLife.Game.LifeItem
         Digital,
         Clothing,
         Card,
+        Lottery,
     }
 }
