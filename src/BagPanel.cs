@@ -1144,7 +1144,7 @@ namespace HotFixUIForm
                 {
                     itemFavor = CoreMain.Loc.GS("[ItemInfo.ExpTimeOut]");
                 }
-                else if (lottery.LotteryPrize == EnumLotteryPrize.NonePrize)
+                else if (lottery.LotteryPrize == EnumLotteryPrize.None)
                 {
                     itemFavor = CoreMain.Loc.GS("[ItemInfo.LotteryWaitCrash]");
                 }

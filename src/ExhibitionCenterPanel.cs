@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
+using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
@@ -9,7 +10,6 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeExhibitionCenter;
-using SecondLife.Getter;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;

@@ -93,6 +93,14 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>The feel for the arts, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField ArtAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The power of reasoning, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField RationalAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
@@ -278,6 +286,26 @@ namespace SecondLife.Data
             var ev = WingjoyEventsFactory.CreateEvent<EventModifyMoney>(ID);
             ev.FillData(money);
             Money.Value += ev.Money;
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's way through work: the job held now.</summary>
+        [JsonProperty]
+        public CareerPathData CareerPathData { get; private set; } = new CareerPathData();
+
+        /// <summary>The comprehension of the player's job grows by exp, recorded as an event and saved; nothing without a job.</summary>
+        public static void CareerExp(LifePlayer player, int exp)
+        {
+            var job = player.CareerPathData.CurrentJobData;
+            if (job == null)
+            {
+                return;
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventCareerExp>(player.ID);
+            ev.FillData(exp);
+            job.Comprehension += exp;
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
         }

@@ -52,18 +52,18 @@ namespace SecondLife.Game.LifeDialogDefine
 
         /// <summary>
         /// Buys the ticket of the number shown, marked as a lucky number when isLucky: the dialog closes and the
-        /// purchase is told; with the cash short it is refused and the dialog stays.
+        /// purchase is told, or, with the cash short, that it is refused.
         /// </summary>
         public void BuyLottery(DialogObject dia, bool isLucky)
         {
             int price = Price;
             string title = CoreMain.Loc.GS("[LotteryTicketStation.Buy]");
+            dia.Close();
             if (!Life.CurrentLife.BuyLottery(Number, isLucky, price))
             {
                 DialogFactory.Dialog().SetTitle(title).AddText(CoreMain.Loc.GS("[Lottery.MoneyNotEnough]")).Show();
                 return;
             }
-            dia.Close();
             string text = string.Format(CoreMain.Loc.GS("[Lottery.BuySuccess]"), Number, price.MoneyFormat());
             Life.CurrentLife.HistoryRecordAdd(text);
             DialogFactory.Dialog().SetTitle(title).AddText(text).Show();

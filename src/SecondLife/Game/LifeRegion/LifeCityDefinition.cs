@@ -15,6 +15,9 @@ namespace SecondLife.Game.LifeRegion
 
         public EnumRegion Region;
 
+        /// <summary>The name without the word for a city.</summary>
+        public string ShortName => Name.TrimEnd('市');
+
         /// <summary>The level of the list the city stands in (CityDatabase).</summary>
         [JsonIgnore]
         public EnumCityLevel Level;

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeExhibitionCenter;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeStore;
+using UnityEngine;
+using UnityEngine.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// Leisure in town, played from its panels: the lottery station (buy, the lucky number, scratch, the rules), the
+    /// book store's shelf and its books for sale, and the exhibition center; the rules under them and the save.
+    /// </summary>
+    public class LeisureTests
+    {
+        private const string Lottery = "LotteryTicketStationPanel/Root/";
+
+        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        private void StartWithCash(long cash)
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Self.MoneyModifyEvent(cash);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+
+        private static List<LotteryData> Tickets => Life.CurrentLife.HoldItems.OfType<LotteryData>().ToList();
+
+        /// <summary>
+        /// Two tickets bought (one marked lucky behind the ad, offered once a life), both scratched: the cash pays
+        /// the tickets and gets the prizes, all on the year's bill and in the save; the rules list the prizes.
+        /// </summary>
+        [Fact]
+        public void LotteryTicketsAreBoughtScratchedAndKept()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            Run("click " + Lottery + "btnBuy", "click Dialog/Options/Option0");
+            string number = m_Player.Screen().First(l => l.Contains("Dialog/LotteryBuyItem0/Number")).Split(' ').Last();
+            Run("click Dialog/Options/Option1", "click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option2", "click Dialog/Close");
+            Assert.Equal(new[] { number }, Tickets.Where(t => !t.IsLuckyNum).Select(t => t.IspNumber));
+            Assert.Single(Tickets, t => t.IsLuckyNum);
+            Assert.Equal(600, Self.Money.Value);
+            Run("click " + Lottery + "btnBuy");
+            Assert.False(Shows("标记为幸运号码"));
+
+            Run("click Dialog/Options/Option2", "click " + Lottery + "btnCrash", "click Dialog/LotteryCrashItem0/Crash", "click Dialog/LotteryCrashItem0/Crash");
+            Assert.Equal("not interactable: Dialog/LotteryCrashItem0/Crash", m_Player.Execute("click Dialog/LotteryCrashItem0/Crash"));
+            var table = DatabaseSet.GetDatabase<LotteryDatabase>();
+            long won = Tickets.Sum(t => table.GetMoney(t.LotteryPrize));
+            Assert.DoesNotContain(Tickets, t => t.LotteryPrize == EnumLotteryPrize.None);
+            Assert.Equal(600 + won, Self.Money.Value);
+            Assert.Equal(400, Life.CurrentLife.ExpenditureDictionary["彩票"].Key);
+
+            Run("click Dialog/Close");
+            GameObject.Find("UIRoot").transform.Find(Lottery + "rulesTitle/Text (TMP)/rulesBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
+
+            var player = GamePlayer.Start(m_SaveDir);
+            App.Make<Main>().InitSystems();
+            player.Wait(0.1f);
+            Assert.Equal(2, Tickets.Count);
+            Assert.Equal(600 + won, Self.Money.Value);
+        }
+
+        /// <summary>The station refuses a ticket the cash can't pay (and offers no ad for it) and a scratch with no ticket of this year.</summary>
+        [Fact]
+        public void LotteryRefusesWhatCantBeDone()
+        {
+            StartWithCash(100);
+            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            Run("click " + Lottery + "btnCrash");
+            Assert.True(Shows("这张彩票还不能兑奖。"));
+            Run("click Dialog/Close", "click " + Lottery + "btnBuy");
+            Assert.False(Shows("标记为幸运号码"));
+            Run("click Dialog/Options/Option1");
+            Assert.True(Shows("你的钱不够买彩票。"));
+            Assert.Empty(Tickets);
+            Assert.Equal(100, Self.Money.Value);
+        }
+
+        /// <summary>
+        /// The books for sale: two of one book bought, the cash and the bag changed and the line in the history; a
+        /// book out of stock takes no tap. A book of the shelf read: the year's read is used and the book does its good.
+        /// </summary>
+        [Fact]
+        public void BooksAreBoughtAndRead()
+        {
+            StartWithCash(1000);
+            var books = DatabaseSet.GetDatabase<ItemDatabase>().Books;
+            var store = new BookStore(EnumItemType.Book);
+            foreach (var book in books.Take(2))
+            {
+                store.SellingItemGUID.Add(book.GUID);
+                store.PriceDic[book.GUID] = 50;
+                store.ProductStoreDic[book.GUID] = book == books[0] ? 2 : 0;
+            }
+            CoreHotFix.UI.Open<BuyBookPanel>(OpenMode.TopSwitch, store);
+            Run("click " + Content + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.True(Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
+            Assert.Equal(900, Self.Money.Value);
+            Assert.Equal(2, Assert.Single(Life.CurrentLife.HoldItems).HoldCount);
+            Run("click Dialog/Close", "click " + Content + "ItemButton(Clone)#2");
+            Assert.False(Shows("Dialog/"));
+
+            int iq = Self.IQ.Value;
+            SecondLife.Game.LifeCustomTip.CustomTipFactory.Show<SecondLife.Game.LifeCustomTip.LifeBooksShelf>(new List<BookItem> { books[0] });
+            Run("click LifeBooksShelf/Book0");
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("BookStoreReadBook"));
+            Assert.True(Shows(books[0].DialogContent));
+            Assert.InRange(Self.IQ.Value - iq, books[0].BonusResult[0].Min, books[0].BonusResult[0].Max);
+        }
+
+        /// <summary>
+        /// The exhibitions of the year: one visited for its ticket (cash, bill, abilities), a second visited free
+        /// behind the ad, then no more; a ticket the cash can't pay is refused.
+        /// </summary>
+        [Fact]
+        public void ExhibitionsAreVisitedTwiceAYearAtMost()
+        {
+            StartWithCash(100);
+            var table = DatabaseSet.GetDatabase<ExhibitionCenterDatabase>().ExhibitionCenterTemplates;
+            var exhibitions = table.Take(3).Select((t, i) => new Exhibition
+            {
+                TemplateGUID = t.GUID, Title = t.Title, EnumExhibition = t.EnumExhibition, TicketPrice = new[] { 80, 500, 60 }[i],
+            }).ToList();
+            Life.CurrentLife.TriggerBehavior(Constant.YearBehavior.GetExhibitionData, exhibitions);
+            CoreHotFix.UI.Open<ExhibitionCenterPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            Assert.True(Shows("你的钱不够买门票"));
+            Run("click Dialog/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(20, Self.Money.Value);
+            Assert.True(exhibitions[0].HadIn);
+            Assert.InRange(Self.ArtAbility.Value, 2, 5);
+            Assert.Equal(80, Life.CurrentLife.ExpenditureDictionary["展览门票"].Key);
+            Assert.True(Shows("LifeVisitExhibition/Feedback"));
+
+            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            Assert.True(exhibitions[1].HadIn);
+            Assert.Equal(20, Self.Money.Value);
+            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Science_0(Clone)");
+            Assert.True(Shows("你今年已经参观过展览了"));
+        }
+    }
+}
