@@ -108,6 +108,14 @@ namespace HotFix.Tests
             Assert.True(Shows("你的钱不够买彩票。"));
             Assert.Empty(Tickets);
             Assert.Equal(100, Self.Money.Value);
+
+            // A ticket of last year is kept but can't be scratched.
+            Self.MoneyModifyEvent(100);
+            Run("click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option1", "click Dialog/Close");
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Run("click " + Lottery + "btnCrash");
+            Assert.True(Shows("这张彩票还不能兑奖。"));
+            Assert.Equal(EnumLotteryPrize.None, Assert.Single(Tickets).LotteryPrize);
         }
 
         /// <summary>

@@ -658,7 +658,8 @@ namespace SecondLife.Data
 
         /// <summary>
         /// The turn of the year: the behaviours and the bill of the year are forgotten, the bank balance earns this
-        /// year's interest, the loans take their part of the year, the next year's rate is rolled and the market moves.
+        /// year's interest, the loans take their part of the year, the next year's rate is rolled, the market moves and the lottery
+        /// tickets age (they can be scratched only in the year they were bought).
         /// </summary>
         internal void NextYear(IFixedRandom random)
         {
@@ -670,6 +671,10 @@ namespace SecondLife.Data
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            foreach (var ticket in m_HoldItems.OfType<LotteryData>())
+            {
+                ticket.ProductTime--;
+            }
             if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
             {
                 LifePlayer.SelfPlayer.FarmDataUpdate();
