@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialogDefine;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
@@ -164,6 +167,22 @@ namespace SecondLife.Game.LifeDialog
             bool isClose = true, bool addLifEvent = false)
         {
             button = dialog.AddOptionButton(label, action, eventType, isClose);
+            return dialog;
+        }
+
+        /// <summary>Adds the rules of a career as a text, its colour tag (colorPrefix, as "<color=#32323E>") before it.</summary>
+        public static DialogObject AddStarInfo(this DialogObject dialog, string text, string colorPrefix)
+        {
+            return dialog.AddText(colorPrefix + text + "</color>");
+        }
+
+        /// <summary>Adds a text a contract level the company offers the player: its name and yearly salary.</summary>
+        public static DialogObject AddContracts(this DialogObject dialog, LifePlayer player, StarFindCompanyInfo company, List<EnumContractLv> contractLvs)
+        {
+            foreach (var contractLv in contractLvs)
+            {
+                dialog.AddText(string.Format("{0}：年薪{1}元", player.GetContractLvDesc(contractLv), company.GetSalary(contractLv).MoneyFormat()));
+            }
             return dialog;
         }
 
