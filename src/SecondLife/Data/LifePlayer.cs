@@ -16,6 +16,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeInPrison;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
@@ -104,6 +105,18 @@ namespace SecondLife.Data
         /// <summary>The power of reasoning, raised by exhibitions …</summary>
         [JsonProperty]
         public IntField RationalAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How drunk the player is (0 sober).</summary>
+        [JsonProperty]
+        public IntField DrinkValue { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>What the player likes, by kind of thing.</summary>
+        [JsonProperty]
+        public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
+
+        /// <summary>For each liking of Preferences, kind by kind in order: whether the self player has found it out.</summary>
+        [JsonProperty]
+        public List<bool> PreferencesIsUnlock { get; private set; } = new List<bool>();
 
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
@@ -292,6 +305,18 @@ namespace SecondLife.Data
             Money.Value += ev.Money;
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>What the other player likes, all kinds together in the order of PreferencesIsUnlock.</summary>
+        public List<string> GetPreferencesList(LifePlayer other)
+        {
+            return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
+        /// <summary>The player drank: drunk is added to how drunk the player is (a snack's negative sobers), saved.</summary>
+        public void DrinkValueEvent(int drunk)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(DrinkValue), drunk, drunk);
         }
 
         /// <summary>

@@ -199,6 +199,28 @@ namespace SecondLife.Helper
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
         }
 
+        /// <summary>
+        /// The guests of a treat that cost cost in all: each likes the self player the more the more was spent on each
+        /// head (1 more for each InviteCostPerFavor, InviteFavorMax at most, at least 1), saved.
+        /// </summary>
+        public static void InviteResult(this List<LifePlayer> guests, long cost)
+        {
+            if (guests.Count == 0)
+            {
+                return;
+            }
+            int favor = (int)Math.Clamp(cost / (guests.Count + 1) / InviteCostPerFavor, 1, InviteFavorMax);
+            foreach (var guest in guests)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(guest, "Favorability", 1, favor);
+            }
+        }
+
+        /// <summary>The money a treat costs a head for each point a guest's favorability rises, and the most it rises.</summary>
+        public const int InviteCostPerFavor = 20;
+
+        public const int InviteFavorMax = 10;
+
         /// <summary>The first player of the life that matches, the dead ones too; null when none does.</summary>
         public static LifePlayer FindPlayer(Func<LifePlayer, bool> match)
         {

@@ -68,6 +68,34 @@ namespace SecondLife.Helper
         }
 
         /// <summary>
+        /// The self player finds out that the player likes preference (nothing when the player has no such liking or it
+        /// is known already), saved; with showTip the player is told.
+        /// </summary>
+        public static void PreferenceUnlockModifyEvent(LifePlayer player, string preference, bool showTip = false)
+        {
+            int index = LifePlayer.SelfPlayer.GetPreferencesList(player).IndexOf(preference);
+            if (index < 0 || index < player.PreferencesIsUnlock.Count && player.PreferencesIsUnlock[index])
+            {
+                return;
+            }
+            while (player.PreferencesIsUnlock.Count <= index)
+            {
+                player.PreferencesIsUnlock.Add(false);
+            }
+            player.PreferencesIsUnlock[index] = true;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPreferenceUnlock>(player.ID);
+            ev.FillData(preference);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+            if (showTip)
+            {
+                DialogFactory.Dialog().SetTitle(player.FullName)
+                    .AddText(string.Format(CoreMain.Loc.GS("[Preference.UnlockFormat]"), player.FullName, preference)).Show();
+            }
+        }
+
+        /// <summary>
         /// The player sells count units of the harvested lot (the crop's GUID and name, and the years it keeps) at
         /// price a unit; at price 0 the units leave without pay (handed in for an order, shipped away, or destroyed).
         /// False when the player holds no such lot or fewer units.
