@@ -641,7 +641,7 @@ namespace HotFixUIForm
             Life.CurrentLife.RecordBill(EnumBillEntry.Restaurant, -CurCost);
             for (int i = 0; i < ChoosedPlayers.Count; i++)
             {
-                Life.CurrentLife.TriggerBehavior($"{EnumActivitiesType.BookStoreCoffeeBar}{ChoosedPlayers[i].FullName}");
+                Life.CurrentLife.TriggerBehavior($"{EnumActivitiesType.OutBar}{ChoosedPlayers[i].FullName}");
             }
             Life.CurrentLife.TriggerBehavior($"{EnumActivitiesType.BookStoreCoffeeBar}_Pay");
             // The panel closes before the summary dialog is built. Closing runs OnClose and

@@ -14,10 +14,8 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
-using WingjoyAntiAddiction.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
 using WingjoyEventSource.Runtime.API;
-using WingjoyEventSource.Runtime.EventArgsType;
 using SecondLife;
 using SecondLife.API;
 using SecondLife.Commands;
@@ -26,31 +24,18 @@ using static SecondLife.Data.Life;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeBar;
-using SecondLife.Game.LifeBusiness;
-using SecondLife.Game.LifeCharacter.Personality;
 using SecondLife.Game.LifeCustomTip;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeItem.Books;
-using SecondLife.Game.LifeItem.Books.Config;
-using SecondLife.Game.LifeItem.Gift;
 using SecondLife.Game.LifeModel;
-using SecondLife.Game.LifeClothes;
 using SecondLife.Game.LifeDatabase;
-using SecondLife.Game.LifeExit;
-using SecondLife.Game.LifeItem.Utility;
 using SecondLife.Helper;
 using SecondLife.Model3D;
 using SecondLife.UI;
 using SecondLife.Game.LifeTask;
-using WingjoyMarkets;
-using static WingjoyMarkets.SchemaTableName;
 using static Wingjoy.Framework.Runtime.CoreMain;
-using SecondLife.Simulation;
-using SecondLife.Game.Achievement;
-using SecondLife.Game.GraduallyChangingEnvironment;
-using SecondLife.GameConfig;
 
 namespace HotFixUIForm
 {
@@ -134,9 +119,9 @@ namespace HotFixUIForm
         public override async void OnOpen(object userData)
         {
             base.OnOpen(userData);
-            // userData must be an EnumActivitiesType; every key and branch in this panel depends
-            // on it.
-            CurrentActivity = (EnumActivitiesType)userData;
+            // userData must be an EnumActivitiesType: Bar opens the bar, the openers' others the
+            // coffee bar; every key and branch in this panel depends on it.
+            CurrentActivity = (EnumActivitiesType)userData == EnumActivitiesType.Bar ? EnumActivitiesType.go_bar : EnumActivitiesType.go_coffeebar;
             m_TitleLabelTextMeshProUGUI.text = PanelDialogTitle;
             GetRecommendationItem();
             UpdateUpItemUI();

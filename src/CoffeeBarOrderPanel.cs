@@ -531,7 +531,7 @@ namespace HotFixUIForm
             CustomHelper.InviteResult(ChoosedPlayers, CurCost);
             LifePlayer.SelfPlayer.MoneyModifyEvent(-curCost);
             Life.CurrentLife.RecordBill(EnumBillEntry.CoffeeShopConsumption, -curCost);
-            Life.CurrentLife.TriggerBehavior($"{EnumActivitiesType.CoffeeBar}_Pay");
+            Life.CurrentLife.TriggerBehavior($"{EnumActivitiesType.go_coffeebar}_Pay");
 
             // The panel is closed before the result dialog is built. CurCost is not reset by
             // closing, so the dialog still shows the amount that was paid.

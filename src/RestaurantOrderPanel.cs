@@ -22,6 +22,7 @@ using SecondLife.Game.LifeStickers;
 using SecondLife.UI;
 using SecondLife.Game.LifeModel;
 using System.Linq;
+using API = SecondLife.API;
 
 namespace HotFixUIForm
 {

@@ -10,11 +10,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using WingjoyUtilities.HelperBuiltin;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using static SecondLife.Data.Life;
 using SecondLife.API;
+using SecondLife.Data;
 using TMPro;
 
 namespace HotFixUIForm.BarOrderPanelNS
@@ -51,7 +51,7 @@ namespace HotFixUIForm.BarOrderPanelNS
         {
             get 
             {
-                return Client.Loc.GS("[BookStoreCoffeeBar]");
+                return CoreMain.Loc.GS("[BookStoreCoffeeBar]");
             }
         }
         #endregion
@@ -158,22 +158,22 @@ namespace HotFixUIForm.BarOrderPanelNS
         private void LoadCanChoose() 
         {
             #region 初始化
-            foreach (SelfTravelData playerData in m_Parent.CanChooseRelatives)
+            foreach (LifePlayer playerData in m_Parent.CanChooseRelatives)
             {
                 GenerateInviteItem(playerData, m_RelativesRootGridLayoutGroup.transform);
             }
-            foreach (SelfTravelData playerData in m_Parent.CanChooseFamilyMembers)
+            foreach (LifePlayer playerData in m_Parent.CanChooseFamilyMembers)
             {
                 GenerateInviteItem(playerData, m_FamilyMembersRootGridLayoutGroup.transform);
             }
-            foreach (SelfTravelData playerData in m_Parent.CanChooseFriends)
+            foreach (LifePlayer playerData in m_Parent.CanChooseFriends)
             {
                 GenerateInviteItem(playerData, m_FriendsRootGridLayoutGroup.transform);
             }
             #endregion
         }
 
-        private void AddPlayer(SelfTravelData player, Transform target) 
+        private void AddPlayer(LifePlayer player, Transform target) 
         {
             Debug.Log($"添加玩家{player.FullName}");
             // At most one guest may be invited; any further pick shows a dialog and nothing moves.
@@ -181,7 +181,7 @@ namespace HotFixUIForm.BarOrderPanelNS
             {
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
-                    .AddText(Client.Loc.GS("[Bar.MaxInvite]"))
+                    .AddText(CoreMain.Loc.GS("[Bar.MaxInvite]"))
                     .AddOption(Constant.LocStr.OK, null)
                     .Show();
                 return;
@@ -193,7 +193,7 @@ namespace HotFixUIForm.BarOrderPanelNS
             m_Parent.ChoosedPlayers.Add(player);
         }
 
-        private void RemovePlayer(SelfTravelData player, Transform target) 
+        private void RemovePlayer(LifePlayer player, Transform target) 
         {
             Debug.Log($"移除玩家{player.FullName}");
             // The item goes back to the group its appellation maps to, not to the grid it was
@@ -207,7 +207,7 @@ namespace HotFixUIForm.BarOrderPanelNS
         /// Relatives are checked first, then family, then friends, so an appellation found in more
         /// than one group lands in the first. One found in none throws.
         /// </summary>
-        private Transform GetRoot(SelfTravelData player) 
+        private Transform GetRoot(LifePlayer player) 
         {
             if (relativesAppelation.Contains(player.Appellation))
             {
@@ -232,7 +232,7 @@ namespace HotFixUIForm.BarOrderPanelNS
         /// camera release is added to the callback only after its model loads. If the panel closes
         /// first, the release runs late or never.
         /// </summary>
-        private async void GenerateInviteItem(SelfTravelData player, Transform root) 
+        private async void GenerateInviteItem(LifePlayer player, Transform root) 
         {
             var inviteItemIns = UnityEngine.Object.Instantiate(m_Parent.invitePeopleItem, root).transform;
 
@@ -286,7 +286,7 @@ namespace HotFixUIForm.BarOrderPanelNS
                     {
                         DialogFactory.Dialog(EnumDialogType.Error)
                             .SetTitle(Constant.LocStr.Bar)
-                            .AddText(string.Format(Client.Loc.GS("[Bar.InviteOut]"), player.FullName, player.Gender.GetThirdStr()))
+                            .AddText(string.Format(CoreMain.Loc.GS("[Bar.InviteOut]"), player.FullName, player.Gender.GetThirdStr()))
                             .Show();
                         return;
                     }

@@ -20,8 +20,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using static SecondLife.API.BookStoreEnum;
-using static SecondLife.Game.LifeStep.Steps.BoxGameSubgame;
 using static UnityExtension.UnityExtensions;
 
 namespace HotFixUIForm.CoffeeBarOrderPanelNS

@@ -601,6 +601,18 @@ namespace SecondLife.Helper
             return list[index];
         }
 
+        /// <summary>The count elements from start on (fewer when the list ends first).</summary>
+        public static List<T> GetElementFromIndex<T>(this List<T> list, int start, int count)
+        {
+            return list.Skip(start).Take(count).ToList();
+        }
+
+        /// <summary>Swaps the elements at the two indexes.</summary>
+        public static void ChangeElementIndex<T>(this IList<T> list, int from, int to)
+        {
+            (list[from], list[to]) = (list[to], list[from]);
+        }
+
         /// <summary>
         /// count different elements of the list, in the order drawn (all of them when it has fewer), drawn from
         /// random (the world's fixed random when null); isBaseH draws them from the engine's own random instead.
