@@ -103,7 +103,7 @@ namespace HotFixUIForm
                 {
                     (go.transform as RectTransform).Find("Tag/TagLabel").GetComponent<TextMeshProUGUI>().text = tag;
                 }
-                (go.transform as RectTransform).Find("Lable").GetComponent<TextMeshProUGUI>().text = city.name;
+                (go.transform as RectTransform).Find("Lable").GetComponent<TextMeshProUGUI>().text = city.Name;
                 // Clears any listeners the prefab may carry before adding the destination handler.
                 btn.onClick.RemoveAllListeners();
                 (go.transform as RectTransform).Find("PriceBg/PriceLable").GetComponent<TextMeshProUGUI>().text = string.Format(CoreMain.Loc.GS("[SelectPaywayUIGroupLogic.feeFormat]"),CustomHelper.MoneyFormat(dis));

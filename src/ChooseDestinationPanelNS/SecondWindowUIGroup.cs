@@ -281,9 +281,7 @@ namespace HotFixUIForm.ChooseDestinationPanelNS
         {
             m_TraveLingRootImage.gameObject.SetActive(false);
             m_ArriveRootImage.gameObject.SetActive(true);
-            // The arrival text reads ticketData.city.name, lower case, while the other labels use
-            // the Name property.
-            m_ArriveDescTextMeshProUGUI.text = string.Format(CoreMain.Loc.GS("[ChooseStationPanel.PlaceFormat]"), ticketData.city.name);
+            m_ArriveDescTextMeshProUGUI.text = string.Format(CoreMain.Loc.GS("[ChooseStationPanel.PlaceFormat]"), ticketData.city.Name);
             m_ConfirmButton.onClick.RemoveAllListeners();
             m_ConfirmButton.AddListenerWithAudio(() =>
             {

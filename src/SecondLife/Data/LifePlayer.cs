@@ -319,6 +319,64 @@ namespace SecondLife.Data
             LifeEventHelper.ModifyPropertyValueEvent(this, nameof(DrinkValue), drunk, drunk);
         }
 
+        /// <summary>The youngest age that goes out on its own to another city.</summary>
+        public const int GoOutMinAge = 18;
+
+        /// <summary>
+        /// Whether the player may go to another city: not in prison and GoOutMinAge or older; when not, the player is
+        /// told why.
+        /// </summary>
+        public bool CheckCanGoOut()
+        {
+            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutInPrison]" : Age.Value < GoOutMinAge ? "[LifePlayer.CantGoOutTooYoung]" : null;
+            if (reason != null)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Station]")).AddText(CoreMain.Loc.GS(reason)).Show();
+            }
+            return reason == null;
+        }
+
+        /// <summary>
+        /// The player goes to live in the city of the region, paying fee for the journey by train (isRailWay) or
+        /// coach; with isEmigrate the registration (户籍) moves there instead, unless isHuKouInSameArea says it is
+        /// there already. Saved as an event; the words that tell of it are returned.
+        /// </summary>
+        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
+            bool isRailWay = false, bool isHuKouInSameArea = false)
+        {
+            if (isEmigrate && isHuKouInSameArea)
+            {
+                return CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]");
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventChangeRegion>(player.ID);
+            ev.FillData(region, cityName, fee, isEmigrate);
+            events.Add(ev);
+            var area = new AreaData(region, cityName);
+            string desc;
+            if (isEmigrate)
+            {
+                player.HukouArea = area;
+                desc = string.Format(CoreMain.Loc.GS("[LifePlayer.EmigrateFormat]"), area.FullAreaName);
+            }
+            else
+            {
+                player.CurrentArea = area;
+                player.Money.Value -= fee;
+                if (fee > 0 && Life.CurrentLife != null)
+                {
+                    Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
+                }
+                desc = string.Format(CoreMain.Loc.GS(isRailWay ? "[LifePlayer.GoByTrainFormat]" : "[LifePlayer.GoByCoachFormat]"), area.FullAreaName);
+            }
+            App.Make<IEventStore>().Save(events);
+            if (player.IsPlayerSelf && Life.CurrentLife != null)
+            {
+                Life.CurrentLife.HistoryRecordAdd(desc);
+            }
+            return desc;
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.

@@ -33,6 +33,31 @@ namespace SecondLife.Game.LifeDatabase
         [JsonProperty("Metropolis")]
         private List<LifeCityDefinition> m_Metropolis = new List<LifeCityDefinition>();
 
+        public List<LifeCityDefinition> Villages => m_Villages;
+
+        public List<LifeCityDefinition> Cities => m_Cities;
+
+        public List<LifeCityDefinition> BigCities => m_BigCities;
+
+        public List<LifeCityDefinition> Metropolis => m_Metropolis;
+
+        /// <summary>The sights to travel to, and the lodgings and ways of getting there a trip chooses among.</summary>
+        public List<ScenicArea> ScenicAreass = new List<ScenicArea>();
+
+        public List<TraveAccommodationCost> TraveAccommodationCosts = new List<TraveAccommodationCost>();
+
+        public List<TraveTrafficlCost> TraveTrafficlCosts = new List<TraveTrafficlCost>();
+
+        /// <summary>
+        /// The places a station of the city goes to: by train every town but the villages, by coach every place of
+        /// the city's region; never the city itself.
+        /// </summary>
+        public List<LifeCityDefinition> GetAvailableCitiesToGo(LifeCityDefinition from, bool isRailWay)
+        {
+            var all = m_Villages.Concat(m_Cities).Concat(m_BigCities).Concat(m_Metropolis).Where(o => o.Name != from.Name);
+            return (isRailWay ? all.Where(o => o.Level != EnumCityLevel.Village) : all.Where(o => o.Region == from.Region)).ToList();
+        }
+
         /// <summary>The kinds of plot of the regions, and the names a town's plots go by.</summary>
         public List<FarmlandTemplate> FarmLands = new List<FarmlandTemplate>();
 

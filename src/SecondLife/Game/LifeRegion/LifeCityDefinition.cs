@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data.LifeCity;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Wingjoy.Framework.Runtime;
 
 namespace SecondLife.Game.LifeRegion
 {
@@ -23,5 +26,16 @@ namespace SecondLife.Game.LifeRegion
         public EnumCityLevel Level;
 
         public List<EnumActivitiesType> AviliableActivities = new List<EnumActivitiesType>();
+
+        public AssetReferenceSprite Icon;
+
+        /// <summary>Where the city lies: its latitude (x) and longitude (y), in degrees.</summary>
+        public Vector2 LatitudeLongitudea;
+
+        /// <summary>The name of the region the city lies in.</summary>
+        public string GetCityRegionName()
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + Region + "]");
+        }
     }
 }
