@@ -58,6 +58,9 @@ namespace SecondLife.Game.LifeDatabase
             return (isRailWay ? all.Where(o => o.Level != EnumCityLevel.Village) : all.Where(o => o.Region == from.Region)).ToList();
         }
 
+        /// <summary>The activities switched off for now in every city, whatever the cities offer.</summary>
+        public List<EnumActivitiesType> DisabledActivities = new List<EnumActivitiesType>();
+
         /// <summary>The kinds of plot of the regions, and the names a town's plots go by.</summary>
         public List<FarmlandTemplate> FarmLands = new List<FarmlandTemplate>();
 

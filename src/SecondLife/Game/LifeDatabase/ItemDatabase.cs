@@ -32,6 +32,9 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<BookItem> Books = new List<BookItem>();
 
+        /// <summary>The bags the clothes shop packs an outfit in.</summary>
+        public DatabaseCollection<Item> ClothBags = new DatabaseCollection<Item>();
+
         /// <summary>The icon of the pharmacy's scales.</summary>
         public AssetReferenceSprite Weight;
 
@@ -78,6 +81,23 @@ namespace SecondLife.Game.LifeDatabase
         public Item GetSupermarketItemByGUID(string guid)
         {
             return (Item)SupermarketItems.Find(o => o.GUID == guid) ?? (Item)Snacks.Find(o => o.GUID == guid) ?? Bags.Find(o => o.GUID == guid);
+        }
+
+        /// <summary>count different goods of the village co-op (供销社) for a year: its everyday goods, snacks and medicines.</summary>
+        public List<Item> GetRandomStallItems(int count)
+        {
+            return StallItems().ToList().GetRandomSpecificNumElement(count, Random);
+        }
+
+        /// <summary>A good the co-op may sell; null for none.</summary>
+        public Item GetStallItemByGUID(string guid)
+        {
+            return StallItems().FirstOrDefault(o => o.GUID == guid);
+        }
+
+        private IEnumerable<Item> StallItems()
+        {
+            return SupermarketItems.Cast<Item>().Concat(Snacks).Concat(Medicines);
         }
 
         /// <summary>The digital store's products this year: the whole regular range and one limited edition.</summary>
