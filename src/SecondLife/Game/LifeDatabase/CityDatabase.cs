@@ -33,12 +33,16 @@ namespace SecondLife.Game.LifeDatabase
         [JsonProperty("Metropolis")]
         private List<LifeCityDefinition> m_Metropolis = new List<LifeCityDefinition>();
 
+        [JsonIgnore]
         public List<LifeCityDefinition> Villages => m_Villages;
 
+        [JsonIgnore]
         public List<LifeCityDefinition> Cities => m_Cities;
 
+        [JsonIgnore]
         public List<LifeCityDefinition> BigCities => m_BigCities;
 
+        [JsonIgnore]
         public List<LifeCityDefinition> Metropolis => m_Metropolis;
 
         /// <summary>The sights to travel to, and the lodgings and ways of getting there a trip chooses among.</summary>
