@@ -510,6 +510,18 @@ namespace SecondLife.Data
             return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
         }
 
+        /// <summary>
+        /// The people of the family database's group (家人, 亲戚, 朋友) who may be asked out: alive, not met at a
+        /// restaurant, and, with sameArea, living where the self player lives.
+        /// </summary>
+        public static List<LifePlayer> GetAvaliablePlayers(string groupName, bool sameArea)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var appellations = DatabaseSet.GetDatabase<FamilyDatabase>().GetAppellationGroupByName(groupName);
+            return self.GetPlayers(appellations).FindAll(o => !o.IsDead && o.Appellation != EnumAppellation.FemaleRestaurant
+                && o.Appellation != EnumAppellation.MaleRestaurant && (!sameArea || self.IsPlayerSameCurrentArea(o)));
+        }
+
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>
         public int CheckStockState(string stockName)
         {

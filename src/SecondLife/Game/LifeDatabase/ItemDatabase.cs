@@ -32,6 +32,8 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<BookItem> Books = new List<BookItem>();
 
+        public List<DessertItem> Desserts = new List<DessertItem>();
+
         /// <summary>The bags the clothes shop packs an outfit in.</summary>
         public DatabaseCollection<Item> ClothBags = new DatabaseCollection<Item>();
 
@@ -119,6 +121,15 @@ namespace SecondLife.Game.LifeDatabase
             return (books.GetRange(0, sale), books.GetRange(sale, books.Count - sale));
         }
 
+        /// <summary>The day's picks of a place: of the coffee bar, its desserts, books and snacks.</summary>
+        public List<Item> GetRandomReconmentItems(int count, EnumActivitiesType activity)
+        {
+            var pool = new List<Item>(Desserts);
+            pool.AddRange(Books);
+            pool.AddRange(Snacks);
+            return pool.GetRandomSpecificNumElement(count, Random);
+        }
+
         /// <summary>The book of the GUID; null for none.</summary>
         public BookItem GetBookByGUID(string guid)
         {
@@ -134,7 +145,7 @@ namespace SecondLife.Game.LifeDatabase
         private IEnumerable<Item> AllItems()
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
-                .Concat(Medicines).Concat(DigitalProducts).Concat(Books);
+                .Concat(Medicines).Concat(DigitalProducts).Concat(Books).Concat(Desserts);
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SecondLife.API;
+using Cysharp.Threading.Tasks;
+using SecondLife.Game.LifeModel;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -130,6 +132,23 @@ namespace SecondLife.Game.LifeDialog
             var node = dialog.AddNode("DiaFarmItem");
             item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
             return dialog;
+        }
+
+        /// <summary>Adds the head of the stranger (a RawImage, ImageN) right after the title and the images already there.</summary>
+        public static DialogObject AddStrangerHeadRawImageAfterTitle(this DialogObject dialog, SpecificStrangerData stranger)
+        {
+            var node = dialog.AddNode("Image");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            var raw = node.AddComponent<RawImage>();
+            FilmStranger(stranger, raw).Forget();
+            return dialog;
+        }
+
+        private static async UniTaskVoid FilmStranger(SpecificStrangerData stranger, RawImage raw)
+        {
+            var model = await ModelFactory.GetStrangerUIModel(stranger);
+            model.SetCameraRT(EnumPlayerModelCamera.StrangerHeadPortraitCamera, raw);
         }
 
         /// <summary>Adds the ticket of a lottery buy dialog (LotteryBuyItemN, see LotteryBuyItem).</summary>
