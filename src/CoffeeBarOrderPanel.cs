@@ -1,3 +1,4 @@
+using CatLib;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
