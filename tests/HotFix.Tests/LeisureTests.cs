@@ -180,5 +180,73 @@ namespace HotFix.Tests
             Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Science_0(Clone)");
             Assert.True(Shows("你今年已经参观过展览了"));
         }
+
+        private const string Coffee = "CoffeeBarOrderPanel/Root/Scroll/";
+
+        private const string Bar = "BarOrderPanel/Root/Scroll/";
+
+        private const string People = "ChoosePeople/ChoosePeopleRoot/PeopleScroll/Viewport/PeoPleContent/FamilyMembersRoot/InvitePeopleItem(Clone)";
+
+        /// <summary>
+        /// The coffee bar: two dishes ordered with the father invited; paid for both, the bill, the father likes the
+        /// self player more and the visit is kept; with nothing chosen Pay can't be tapped, and an order beyond the
+        /// cash is refused.
+        /// </summary>
+        [Fact]
+        public void TheCoffeeBarServesAnOrderWithAGuest()
+        {
+            StartWithCash(50);
+            CoreHotFix.UI.Open<CoffeeBarOrderPanel>(OpenMode.TopSwitch);
+            var dishes = (List<SecondLife.Game.LifeRestaurant.CoffeeBarDishesData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetCoffeeBarDisherData");
+            Assert.Equal("not interactable: " + Coffee + "CostRoot/Line/ConfirmPay", m_Player.Execute("click " + Coffee + "CostRoot/Line/ConfirmPay"));
+            Run("click " + Coffee + "Viewport/Content/DrinkContent/CoffeeBarInvitationItem(Clone)", "click " + Coffee + "Viewport/Content/DesertContent/CoffeeBarInvitationItem(Clone)");
+            long cost = dishes[0].Price + dishes[3].Price;
+            Assert.True(Shows(Coffee + "CostRoot/Line/CostLabel [Text] " + cost));
+            Run("click " + Coffee + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows("你的钱不够。"));
+            Assert.Equal(50, Self.Money.Value);
+
+            Self.MoneyModifyEvent(1000);
+            Self.Father.Favorability.Value = 0;
+            Run("click Dialog/Close", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem",
+                "click CoffeeBarOrderPanel/" + People, "click CoffeeBarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Coffee + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows($"你和{Self.Father.FullName}一起点了{dishes[0].Name}、{dishes[3].Name}"));
+            Assert.Equal(1050 - cost, Self.Money.Value);
+            Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary["咖啡店消费"].Key);
+            Assert.InRange(Self.Father.Favorability.Value, 1, 10);
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("go_coffeebar_Pay"));
+        }
+
+        /// <summary>
+        /// The bar (for a grown-up): a snack alone is refused, a second guest too; a drink and a snack with the father
+        /// are paid, and the father, out at the bar once this year, can't be invited again.
+        /// </summary>
+        [Fact]
+        public void TheBarWantsADrinkAndOneGuestOnce()
+        {
+            StartWithCash(1000);
+            for (int i = 0; i < 18; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
+            var menu = (List<SecondLife.Game.LifeBar.BarItemData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetBarItemsData");
+            Run("click " + Bar + "Viewport/Content/RefreshmentsContent/BarInvitationItem(Clone)", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows("请至少点一杯酒。"));
+            Run("click Dialog/Close", "click " + Bar + "Viewport/Content/DrinkContent/BarInvitationItem(Clone)",
+                "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People, "click BarOrderPanel/" + People);
+            Assert.True(Shows("邀请人数已达上限。"));
+            Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            long cost = menu.First(o => o.IsDrink).Price + menu.First(o => !o.IsDrink).Price;
+            Assert.Equal(1000 - cost, Self.Money.Value);
+            string guest = Life.CurrentLife.IsBehaviorTriggered("OutBar" + Self.Father.FullName) ? Self.Father.FullName : Self.Mother.FullName;
+            Assert.True(Shows($"你和{guest}一起点了"));
+
+            Run("click Dialog/Close");
+            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
+            Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People);
+            Assert.True(Shows("Dialog/Text0 [Text] " + guest));
+            Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
+        }
     }
 }
