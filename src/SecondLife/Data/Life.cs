@@ -456,6 +456,13 @@ namespace SecondLife.Data
 
         public string Store3CName => Constant.LocStr.Store3C;
 
+        /// <summary>The names the places of the recreation hub go by.</summary>
+        public string TravelName => CoreMain.Loc.GS("[Constant.LocStr.Travel]");
+
+        public string GameCardStoreName => CoreMain.Loc.GS("[Constant.LocStr.GameCardStore]");
+
+        public string BarName => CoreMain.Loc.GS("[Constant.LocStr.Bar]");
+
         public string StoreSnackName => Constant.LocStr.SnackStore;
 
         public string StoreClothName => CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");
