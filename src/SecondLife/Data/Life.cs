@@ -459,8 +459,6 @@ namespace SecondLife.Data
         /// <summary>The names the places of the recreation hub go by.</summary>
         public string TravelName => CoreMain.Loc.GS("[Constant.LocStr.Travel]");
 
-        public string GameCardStoreName => CoreMain.Loc.GS("[Constant.LocStr.GameCardStore]");
-
         public string BarName => CoreMain.Loc.GS("[Constant.LocStr.Bar]");
 
         public string StoreSnackName => Constant.LocStr.SnackStore;
