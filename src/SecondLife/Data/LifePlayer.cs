@@ -519,6 +519,21 @@ namespace SecondLife.Data
             return desc;
         }
 
+        /// <summary>The player leaves the super brain show after question questionIndex with bonus: it goes to the cash and the year's bill, saved.</summary>
+        public static void GetSuperBrainBonus(LifePlayer player, int bonus, int questionIndex)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventSuperBrain>(player.ID);
+            ev.FillData(bonus, questionIndex);
+            events.Add(ev);
+            player.Money.Value += bonus;
+            if (bonus > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.SuperBrain, bonus);
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 
@@ -26,6 +27,32 @@ namespace SecondLife.UI
             var root = new GameObject(rootName).transform;
             root.SetParent(transform, false);
             return root;
+        }
+
+        /// <summary>Hears, when the player comes back to the app, the whole seconds spent outside it.</summary>
+        private event Action<int> m_ApplicationSwitch;
+
+        private float m_PausedAt;
+
+        public void ListenApplicationSwitch(Action<int> listener)
+        {
+            m_ApplicationSwitch += listener;
+        }
+
+        public void ReleaseApplicationSwitch(Action<int> listener)
+        {
+            m_ApplicationSwitch -= listener;
+        }
+
+        /// <summary>The host pauses the app when the player leaves it and resumes it on the way back.</summary>
+        private void OnApplicationPause(bool paused)
+        {
+            if (paused)
+            {
+                m_PausedAt = Time.unscaledTime;
+                return;
+            }
+            m_ApplicationSwitch?.Invoke((int)(Time.unscaledTime - m_PausedAt));
         }
 
         /// <summary>Starts the coroutine on this object; stop it with StopCoroutine.</summary>

@@ -44,6 +44,13 @@ namespace SecondLife.Data.AchievementTask
 
         private static TaskDatabase Tasks => DatabaseSet.GetDatabase<TaskDatabase>();
 
+        /// <summary>The times the player took the driving test, went on the super brain and won it.</summary>
+        public AchievementRecord DriveTestTime { get; } = new AchievementRecord(nameof(DriveTestTime));
+
+        public AchievementRecord JoinSuperbrainTime { get; } = new AchievementRecord(nameof(JoinSuperbrainTime));
+
+        public AchievementRecord GetSuperbrainChampTime { get; } = new AchievementRecord(nameof(GetSuperbrainChampTime));
+
         /// <summary>The diamonds the player holds.</summary>
         public long DiamondNum { get; private set; }
 

@@ -13,5 +13,8 @@ namespace SecondLife.Game.LifeDatabase
 
         /// <summary>The seconds, from x to y, between two of the project team's passing words.</summary>
         public Vector2 ScrollDescIntervalRange;
+
+        /// <summary>The rules of the super brain show.</summary>
+        public SuperBrainRule SuperBrainRule = new SuperBrainRule();
     }
 }
