@@ -47,6 +47,41 @@ namespace SecondLife.Model3D
         /// <summary>Where the model stands in the model scene when not shown in a panel's scene.</summary>
         public Vector3 LocalPosition { get; set; }
 
+        /// <summary>The motion the model plays and how.</summary>
+        public EnumModelMotion Motion { get; private set; }
+
+        public AnimPlayMode MotionMode { get; private set; }
+
+        /// <summary>The face the model keeps, and the one it made last on the way there.</summary>
+        public EnumModelEmotionType Emotion { get; private set; }
+
+        public EnumModelEmotionType PassingEmotion { get; private set; }
+
+        /// <summary>Whether the face is played over and over.</summary>
+        public bool EmotionLoops { get; private set; }
+
+        public void PlayAnim(EnumModelMotion motion, AnimPlayMode mode)
+        {
+            Motion = motion;
+            MotionMode = mode;
+        }
+
+        /// <summary>Makes the face passing, then keeps the face then.</summary>
+        public void PlayModelEmotion(EnumModelEmotionType passing, EnumModelEmotionType then)
+        {
+            PassingEmotion = passing;
+            Emotion = then;
+            EmotionLoops = false;
+        }
+
+        /// <summary>Makes the face and keeps it (loop: it is played over and over).</summary>
+        public void DoEmotion(EnumModelEmotionType emotion, bool loop = false)
+        {
+            PassingEmotion = emotion;
+            Emotion = emotion;
+            EmotionLoops = loop;
+        }
+
         /// <summary>Shows these looks and clothes.</summary>
         public void Dress(LifeAvatar avatar, LifePlayer.ClothData cloth)
         {
