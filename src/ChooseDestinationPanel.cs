@@ -140,10 +140,8 @@ namespace HotFixUIForm
                 return CoreMain.Loc.GS("[ChooseDestinationPanel.HuKoPlaceT]");
             }
             var job = player.CareerPathData.CurrentJobData;
-            // The workplace match compares the job's stored place string against the city's level,
-            // region, name and coordinates joined with no separator. That string must be built the
-            // same way wherever JobPlace is written.
-            if (job != null && job.JobPlace == $"{city.Level}{city.Region}{city.Name}{city.LatitudeLongitudea}")
+            // The workplace match looks for the city's name among the job's places.
+            if (job != null && job.JobPlace.Contains(city.Name))
             {
                 return CoreMain.Loc.GS("[ChooseDestinationPanel.CompanyPlaceT]");
             }

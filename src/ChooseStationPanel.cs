@@ -4,6 +4,7 @@ using SecondLife.Game.LifeAudio;
 using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.UI;
 
 namespace HotFixUIForm
 {

@@ -7,6 +7,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Model3D;
 using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
@@ -532,6 +533,12 @@ namespace SecondLife.Data
                 Life.CurrentLife.RecordBill(EnumBillEntry.SuperBrain, bonus);
             }
             App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's model for the panels (ModelFactory).</summary>
+        public UniTask<ModelData> GetUIModel()
+        {
+            return ModelFactory.GetUIModel(this);
         }
 
         /// <summary>
