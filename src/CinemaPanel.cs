@@ -7,7 +7,6 @@ using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
-using SecondLife.Definition.DefaultData;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
