@@ -195,7 +195,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheCoffeeBarServesAnOrderWithAGuest()
         {
-            StartWithCash(50);
+            StartWithCash(0);
             CoreHotFix.UI.Open<CoffeeBarOrderPanel>(OpenMode.TopSwitch);
             var dishes = (List<SecondLife.Game.LifeRestaurant.CoffeeBarDishesData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetCoffeeBarDisherData");
             Assert.Equal("not interactable: " + Coffee + "CostRoot/Line/ConfirmPay", m_Player.Execute("click " + Coffee + "CostRoot/Line/ConfirmPay"));
@@ -204,14 +204,14 @@ namespace HotFix.Tests
             Assert.True(Shows(Coffee + "CostRoot/Line/CostLabel [Text] " + cost));
             Run("click " + Coffee + "CostRoot/Line/ConfirmPay");
             Assert.True(Shows("你的钱不够。"));
-            Assert.Equal(50, Self.Money.Value);
+            Assert.Equal(0, Self.Money.Value);
 
             Self.MoneyModifyEvent(1000);
             Self.Father.Favorability.Value = 0;
             Run("click Dialog/Close", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem",
                 "click CoffeeBarOrderPanel/" + People, "click CoffeeBarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Coffee + "CostRoot/Line/ConfirmPay");
             Assert.True(Shows($"你和{Self.Father.FullName}一起点了{dishes[0].Name}、{dishes[3].Name}"));
-            Assert.Equal(1050 - cost, Self.Money.Value);
+            Assert.Equal(1000 - cost, Self.Money.Value);
             Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary["咖啡店消费"].Key);
             Assert.InRange(Self.Father.Favorability.Value, 1, 10);
             Assert.True(Life.CurrentLife.IsBehaviorTriggered("go_coffeebar_Pay"));
@@ -239,12 +239,16 @@ namespace HotFix.Tests
             Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
             long cost = menu.First(o => o.IsDrink).Price + menu.First(o => !o.IsDrink).Price;
             Assert.Equal(1000 - cost, Self.Money.Value);
-            string guest = Life.CurrentLife.IsBehaviorTriggered("OutBar" + Self.Father.FullName) ? Self.Father.FullName : Self.Mother.FullName;
+            string guest = Life.GetAvaliablePlayers(Constant.LocStr.FamilyMember, true).Single(o => Life.CurrentLife.IsBehaviorTriggered("OutBar" + o.FullName)).FullName;
             Assert.True(Shows($"你和{guest}一起点了"));
 
-            Run("click Dialog/Close");
+            while (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
             CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
-            Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People);
+            Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
+            Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
             Assert.True(Shows("Dialog/Text0 [Text] " + guest));
             Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
         }

@@ -22,5 +22,11 @@ namespace SecondLife.API
 
         GameCard,
         Lottery,
+
+        Wedding,
+
+        GiveMoney,
+
+        FamilyTrain,
     }
 }

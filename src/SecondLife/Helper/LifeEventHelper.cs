@@ -96,6 +96,17 @@ namespace SecondLife.Helper
             }
         }
 
+        /// <summary>The player's hobby becomes key ("age stage/hobby"), saved.</summary>
+        public static void AgestageHobbyKeyModifyEvent(LifePlayer player, string key)
+        {
+            player.AgestageHobbyKey = key;
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventAgestageHobbyKey>(player.ID);
+            ev.FillData(key);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>
         /// The player sells count units of the harvested lot (the crop's GUID and name, and the years it keeps) at
         /// price a unit; at price 0 the units leave without pay (handed in for an order, shipped away, or destroyed).

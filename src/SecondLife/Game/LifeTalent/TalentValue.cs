@@ -7,11 +7,32 @@ namespace SecondLife.Game.LifeTalent
     /// </summary>
     public class TalentValue
     {
+        /// <summary>精打细算: the price of family training.</summary>
+        public JingDaXiSuan SpecialJingDaXiSuan = new JingDaXiSuan();
+
+        /// <summary>天言蜜语: the favorability a call wins.</summary>
+        public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
+
+        /// <summary>针锋相对: a chat may turn into an argument.</summary>
+        public bool SpecialZhenFengXiangXiang;
+
         /// <summary>彩票狂人: the lottery ticket's price.</summary>
         public CaiPiaoKuangRen SpecialCaiPiaoKuangRen = new CaiPiaoKuangRen();
 
         /// <summary>子弹时间: the time to answer a question of the super brain.</summary>
         public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
+
+        public class JingDaXiSuan
+        {
+            /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
+            public int FamilyTrainPercent;
+        }
+
+        public class TianYanMiYu
+        {
+            /// <summary>The percent added to the favorability a call wins.</summary>
+            public int AddFavorPercent;
+        }
 
         public class CaiPiaoKuangRen
         {
