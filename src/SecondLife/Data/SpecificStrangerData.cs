@@ -1,3 +1,9 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeItem.Books;
+using SecondLife.Game.LifeMarket;
+
 namespace SecondLife.Data
 {
     /// <summary>
@@ -19,6 +25,19 @@ namespace SecondLife.Data
         public LifePlayer.PetData CarryPet;
 
         public StrangerData data;
+
+        /// <summary>The drink the stranger has in the bar (its GUID).</summary>
+        public string DrinkGuid;
+
+        /// <summary>The films the stranger likes, met in the cinema.</summary>
+        public PersonalityMovieData FavorMovieData;
+
+        [JsonProperty]
+        private CoffeeBarBook m_ReaddingBook;
+
+        /// <summary>The book the stranger reads in the coffee bar, one that the stranger's personality likes; drawn when first asked for.</summary>
+        [JsonIgnore]
+        public CoffeeBarBook ReaddingBook => m_ReaddingBook ??= DatabaseSet.GetDatabase<CoffeeBarFriendQuestionDatabase>().GetRandomBook(data.PersonalityName, new List<string>());
 
         public string GetFullName()
         {

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using CatLib;
+using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFacial;
+using SecondLife.Game.LifeHobbyKey;
+using SecondLife.Game.LifeItem;
 using UnityEngine;
 
 namespace SecondLife.Data
@@ -38,6 +41,13 @@ namespace SecondLife.Data
         public LifeAvatar Avatar;
 
         public LifePlayer.ClothData ClothData;
+
+        [JsonProperty]
+        private Dictionary<EnumGoodsTag, List<string>> m_TagList;
+
+        /// <summary>What the stranger likes, by kind of goods; drawn when first asked for.</summary>
+        [JsonIgnore]
+        public Dictionary<EnumGoodsTag, List<string>> TagList => m_TagList ??= DatabaseSet.GetDatabase<HobbyKeyDataBase>().RollPreferences();
 
         /// <summary>Gives the stranger a personality when none was given (not the special ones strangers do not get).</summary>
         public void InitPersonalityStuff()
