@@ -167,7 +167,7 @@ namespace UnityEngine
         }
 
         /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
-        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign", "Selected", "ChoosePeople" };
+        private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign", "Selected", "ChoosePeople", "Root1" };
 
         internal Transform CreatePlaceholderChild(string childName)
         {
