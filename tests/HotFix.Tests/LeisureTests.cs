@@ -5,6 +5,7 @@ using System.Linq;
 using CatLib;
 using HotFixPlayer;
 using HotFixUIForm;
+using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
@@ -38,10 +39,15 @@ namespace HotFix.Tests
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
+        /// <summary>A new life in a town (not a village), with this cash.</summary>
         private void StartWithCash(long cash)
         {
             m_Player = GamePlayer.Start(m_SaveDir);
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Self.CurrentCityLevel == EnumCityLevel.Village);
             Self.MoneyModifyEvent(cash);
         }
 
@@ -54,6 +60,15 @@ namespace HotFix.Tests
         }
 
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+
+        /// <summary>Closes the dialogs up one after the other (what was found out of a guest's likings comes after a treat).</summary>
+        private void CloseDialogs()
+        {
+            while (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+        }
 
         private static List<LotteryData> Tickets => Life.CurrentLife.HoldItems.OfType<LotteryData>().ToList();
 
@@ -242,15 +257,131 @@ namespace HotFix.Tests
             string guest = Life.GetAvaliablePlayers(Constant.LocStr.FamilyMember, true).Single(o => Life.CurrentLife.IsBehaviorTriggered("OutBar" + o.FullName)).FullName;
             Assert.True(Shows($"你和{guest}一起点了"));
 
-            while (Shows("Dialog/Close"))
-            {
-                Run("click Dialog/Close");
-            }
+            CloseDialogs();
             CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
             Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
             Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
             Assert.True(Shows("Dialog/Text0 [Text] " + guest));
             Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
+        }
+
+        private const string Lobby = "BookStoreCoffeeBarPanel/Root/Scroll/";
+
+        /// <summary>
+        /// The book store: a shelf book read (the year's read used, then once more behind the ad, then refused), a
+        /// book bought in its shop (the store's stock lowered), and its coffee bar opened.
+        /// </summary>
+        [Fact]
+        public void TheBookStoreLendsSellsAndLeadsToItsCoffeeBar()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "GenericButton(Clone)", "click LifeBooksShelf/Book0", "click Dialog/Close",
+                "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0", "click LifeBooksShelf/Book1",
+                "click Dialog/Close", "click " + Content + "GenericButton(Clone)");
+            Assert.True(Shows("你今年已经看过书了。"));
+
+            var store = (BookStore)Life.CurrentLife.GetTriggerBehaviorUserData("GetBookStoreData");
+            string guid = store.SellingItemGUID[0];
+            int stock = store.ProductStoreDic[guid];
+            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)#2", "click GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/ItemButton(Clone)",
+                "click Dialog/Options/Option0");
+            Assert.Equal(stock - 1, store.ProductStoreDic[guid]);
+            Assert.Equal(1000 - store.PriceDic[guid], Self.Money.Value);
+
+            Run("click Dialog/Close", "click GeneralActivityUIForm#2/Return");
+            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
+            Run("click " + m_Player.Screen().First(l => l.EndsWith("[Button] 咖啡吧")).Split(' ')[0]);
+            Assert.True(Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
+        }
+
+        /// <summary>
+        /// The coffee bar's lobby: a pick of the day bought once, the order panel opened until the coffee bar is paid
+        /// for, a stranger's book guessed once, the phone number refused, then a friend made behind the ad.
+        /// </summary>
+        [Fact]
+        public void TheCoffeeBarLobbySellsOrdersAndMakesFriends()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
+            var picks = (List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_Item");
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0", "click Dialog/Close",
+                "click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1");
+            Assert.True(Shows("你今年已经买过推荐商品了。"));
+            Assert.Equal(1000 - picks[0].Price, Self.Money.Value);
+            Assert.Equal(picks[0].ItemGuid, Assert.Single(Life.CurrentLife.HoldItems).GUID);
+
+            var npcs = (List<SpecificStrangerData>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_NPC");
+            var npc = npcs[0];
+            npc.LikePercent = 0;
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0",
+                "click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0");
+            Assert.True(Shows($"你今年已经和{npc.GetFullName()}聊过天了。"));
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            Assert.True(Shows($"{npc.GetFullName()}婉拒了你"));
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            Assert.Contains(LifePlayer.SelfPlayer.GetPlayers(new List<EnumAppellation> { EnumAppellation.Private }), o => o.FullName == npc.GetFullName());
+            Assert.DoesNotContain(npc, npcs);
+
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(Shows("CoffeeBarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
+            Life.CurrentLife.TriggerBehavior("go_coffeebar_Pay");
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(Shows("你今年已经去过咖啡吧了。"));
+        }
+
+        /// <summary>
+        /// The cinema: a film watched with a parent (both tickets paid, the bill, the parent pleased, the film not
+        /// shown again this year), the classic behind the ad once a year.
+        /// </summary>
+        [Fact]
+        public void TheCinemaShowsAFilmToTwoAndTheClassicOnce()
+        {
+            StartWithCash(1000);
+            Self.Father.Favorability.Value = Self.Mother.Favorability.Value = 0;
+            CoreHotFix.UI.Open<CinemaPanel>(OpenMode.TopSwitch);
+            Run("click CinemaPanel/Root/Scroll/counter", "click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            var film = ((List<SecondLife.Game.LifeMarket.Movie>)Life.CurrentLife.GetTriggerBehaviorUserData("lisMovieYear"))[0];
+            Run("click CinemaPanel/" + People);
+            string guestName = m_Player.Screen().First(l => l.Contains("ChoosedRoot/")).Split(' ').Last();
+            Run("click CinemaPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople");
+            if (Shows("双喜临门"))
+            {
+                Run("click Dialog/Options/Option2");
+            }
+            while (!Shows($"《{film.Name}》") && Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+            Assert.True(Shows($"《{film.Name}》"));
+            long price = film.MoviePrice.GetRegionPrice();
+            Assert.Equal(1000 - 2 * price, Self.Money.Value);
+            Assert.Equal(2 * price, Life.CurrentLife.ExpenditureDictionary["看电影"].Key);
+            Assert.Equal(15, new[] { Self.Father, Self.Mother }.Single(o => o.FullName == guestName).Favorability.Value);
+            CloseDialogs();
+            Run("click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            Assert.True(Shows("你今年已经看过这部电影了。"));
+
+            int mood = Self.Mood.Value;
+            Run("click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic", "click Dialog/Options/Option0", "click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic");
+            Assert.True(Shows("你今年已经看过免费电影了。"));
+            Assert.Equal(System.Math.Min(100, mood + 25), Self.Mood.Value);
+        }
+
+        /// <summary>The bar's lobby (opened as the recreation hub opens it): a drink of the day had at its price, and the order panel opened.</summary>
+        [Fact]
+        public void TheBarLobbyPoursTheDrinkOfTheDay()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.Bar);
+            var pick = ((List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_bar_Item"))[0];
+            Run("click " + Lobby + "BarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0");
+            Assert.Equal(1000 - pick.Price, Self.Money.Value);
+            Assert.Equal(pick.Price, Life.CurrentLife.ExpenditureDictionary["充值"].Key);
+            Assert.True(Shows("LifeBarItemInfo/Name"));
+            Run("click LifeBarItemInfo/Close", "click " + Lobby + "BarItem(Clone)/Order");
+            Assert.True(Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
         }
     }
 }
