@@ -21,7 +21,6 @@ using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
-using WingjoyUtilities.Utility;
 using Object = UnityEngine.Object;
 
 namespace HotFixUIForm

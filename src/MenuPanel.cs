@@ -8,7 +8,7 @@ using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Wingjoy.Framework.Runtime.CoreMain;
+using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;

@@ -52,7 +52,7 @@ namespace HotFixUIForm
                 string imgKey = string.Format("Img_{0}", rankType);
                 // HSCarRace's icon key does not follow the "Img_" + enum name pattern, so it is
                 // set by hand.
-                if (rankType == EnumRankType.HSCarRace)
+                if (rankType == EnumRankType.TanalHalfTheTown)
                 {
                     imgKey = "Img_CarRaceHaiShan";
                 }
@@ -60,7 +60,7 @@ namespace HotFixUIForm
                 {
                     App.Make<AudioManager>().Play(EnumSfxAudio.Audio_Click_Normal);
                     CoreHotFix.UI.Open<RankingListPanel>(OpenMode.TopSwitch, rankType);
-                }, onlyOne: false);
+                });
             }
             LoadGenericButton(iconAtlas.GetSprite("Img_ChangeRankName"), "修改记录名称", () =>
             {
@@ -95,24 +95,24 @@ namespace HotFixUIForm
                 // The text is set after Show() because inputField is only assigned once
                 // AddInputField runs during the chain.
                 inputField.text = playerName;
-            }, disableOnLowPower: true);
+            });
         }
 
         private string GetEnumRankTypeName(EnumRankType rankType)
         {
             switch (rankType)
             {
-                case EnumRankType.LifeTime:
+                case EnumRankType.LIFE:
                     return "寿命榜";
-                case EnumRankType.Wealth:
+                case EnumRankType.MONEY:
                     return "财富榜";
-                case EnumRankType.ChildrenNum:
+                case EnumRankType.CHILDREN:
                     return "子女榜";
-                case EnumRankType.CharityActTime:
+                case EnumRankType.DONATE:
                     return "公益榜";
-                case EnumRankType.JPCarRace:
+                case EnumRankType.TanalHalf:
                     return "海山圈速榜";
-                case EnumRankType.HSCarRace:
+                case EnumRankType.TanalHalfTheTown:
                     return "江平圈速榜";
             }
             // Any value not listed falls back to the lifetime board label.

@@ -253,7 +253,7 @@ namespace HotFixUIForm
             tombInfo.RecordUploaded = true;
 
             //将JSON数据存储到数据库中
-            LifeWeekOrderHelper.UpdateValueInDB(key, JsonConvert.SerializeObject(tombInfo, ServerHelper.ServerJsonSetting));
+            LifeWeekOrderHelper.UpdateValueInDB(key, tombInfoStr = JsonConvert.SerializeObject(tombInfo, ServerHelper.ServerJsonSetting));
 
             //异步调用 ServerHelper.UploadData 方法，将 tombInfoStr 上传到服务器。
             await ServerHelper.UploadData(tombInfoStr);

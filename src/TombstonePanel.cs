@@ -21,6 +21,7 @@ namespace HotFixUIForm
     using Newtonsoft.Json;
     using SecondLife.Data;
     using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
+    using static Wingjoy.Framework.Runtime.CoreMain;
     using SecondLife.Data.AchievementTask;
     using SecondLife.Game.LifeAudio;
     using SecondLife.Game.LifeWeekOrder;
@@ -279,7 +280,7 @@ namespace HotFixUIForm
             // RecordUploaded is set and saved to the local DB before the network upload is
             // awaited. A reopen will therefore not upload the same record again.
             tombInfo.RecordUploaded = true;
-            LifeWeekOrderHelper.UpdateValueInDB(key, JsonConvert.SerializeObject(tombInfo, ServerHelper.ServerJsonSetting));
+            LifeWeekOrderHelper.UpdateValueInDB(key, tombInfoStr = JsonConvert.SerializeObject(tombInfo, ServerHelper.ServerJsonSetting));
            
             await ServerHelper.UploadData(tombInfoStr);
         }

@@ -1,7 +1,6 @@
 using CatLib;
 using SecondLife.Data.AchievementTask;
 using SecondLife.API;
-using SecondLife.Config;
 using SecondLife.Data;
 using SecondLife.Game;
 using SecondLife.Game.LifeAudio;
@@ -10,8 +9,6 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Game.LifeTask;
 using SecondLife.Helper;
-using SecondLife.UI.Focus;
-using SecondLife.UI.WindowUI.MiniGameUI;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.UI;

@@ -9,8 +9,6 @@ using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeStickers;
 using SecondLife.Game.LifeTask;
 using SecondLife.Helper;
-using SecondLife.UI.Focus;
-using SecondLife.UI.WindowUI.MiniGameUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;

@@ -31,6 +31,7 @@ namespace HotFixPlayer
             if (dataDir != null)
                 Environment.SetEnvironmentVariable("HOTFIX_DATA_DIR", dataDir);
             InstallHandlers();
+            GameServer.OnlineServer.Serve(System.IO.Path.Combine(Application.persistentDataPath, "Server"));
             var player = new GamePlayer();
             player.OnLoop(() =>
             {

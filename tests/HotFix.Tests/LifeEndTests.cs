@@ -2,19 +2,26 @@ using System;
 using System.IO;
 using System.Linq;
 using CatLib;
+using CatLib.EventDispatcher;
+using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
 using NativePlugins;
+using Newtonsoft.Json;
+using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Data.AchievementTask;
 using SecondLife.Data.DailySign;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
 using Xunit;
 
 namespace HotFix.Tests
@@ -25,12 +32,14 @@ namespace HotFix.Tests
     /// </summary>
     public class LifeEndTests
     {
-        private readonly GamePlayer m_Player;
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
 
         /// <summary>A second life (talents are unlocked from the second) with diamonds to spend.</summary>
         public LifeEndTests()
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(m_SaveDir);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Diamonds.ChangeDiamondNum(500);
@@ -217,6 +226,120 @@ namespace HotFix.Tests
             var repeat = center.DrawTalents(true);
             Assert.Equal(EnumDrawTalentFeedback.Repeat, repeat.Feedback);
             Assert.Equal(before - database.StarBodyPrice / 2, Diamonds.DiamondNum);
+        }
+
+        private static SQLLiteEventStore Store => (SQLLiteEventStore)App.Make<IEventStore>();
+
+        /// <summary>A new life kept among the saved ones, as the new-life panel starts it.</summary>
+        private static void NewSavedLife()
+        {
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            Store.SaveWorldForRestore();
+        }
+
+        /// <summary>A second start on the save folder, the saved life taken up as the entrance does.</summary>
+        private void Restart()
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            App.Make<Main>().InitSystems().Forget();
+            m_Player.Wait(0.1f);
+        }
+
+        private T Await<T>(UniTask<T> task)
+        {
+            m_Player.Wait(0.1f);
+            return task.GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void TheTimeMachineLoadsASavedLifeAsItWasLeft()
+        {
+            Store.SaveWorldForRestore();
+            var older = LifePlayer.SelfPlayer;
+            older.MoneyModifyEvent(1234);
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            NewSavedLife();
+            Assert.Equal(1, Store.RecordWorlds[2].Age);
+            Open<TimeMachinePanel>();
+            const string rows = "TimeMachinePanel/Root/Scroll/Viewport/Content/TimeMachineItem(Clone)";
+            Assert.Contains(rows + "#2 [Button] " + older.FullName, Screen);
+            Do("click " + rows + "#2");
+            Assert.Contains("Dialog/Text0 [Text] 选择该人生？\\n姓名：" + older.FullName + "\\n年龄：1岁", Screen);
+            Do("click Dialog/Options/Option0");
+            Assert.Equal(older.FullName, LifePlayer.SelfPlayer.FullName);
+            Assert.Equal(1234, LifePlayer.SelfPlayer.Money.Value);
+            Restart();
+            Assert.Equal(2, Store.CurrentWorldID);
+            Assert.Equal(older.FullName, LifePlayer.SelfPlayer.FullName);
+        }
+
+        [Fact]
+        public void TheTimeMachineDeletesASavedLifeButNotTheOneInPlay()
+        {
+            Store.SaveWorldForRestore();
+            NewSavedLife();
+            Open<TimeMachinePanel>();
+            const string rows = "TimeMachinePanel/Root/Scroll/Viewport/Content/TimeMachineItem(Clone)";
+            Do("click " + rows);
+            Assert.Contains("Dialog/Options/Option0 [Button] 确定", Screen);
+            Assert.DoesNotContain("删除此生", Screen);
+            Do("click Dialog/Options/Option0");
+            Do("click " + rows + "#2");
+            Do("click Dialog/Options/Option1");
+            Do("click Dialog/Options/Option0");
+            Assert.DoesNotContain(rows + "#2", Screen);
+            Assert.Equal(new[] { 3 }, Store.RecordWorlds.Keys);
+            Open<TimeMachinePanel>();
+            Assert.DoesNotContain(rows + "#2", Screen);
+        }
+
+        [Fact]
+        public void TheTombRecordGoesToTheBoardsUnderItsNameAndComesBackInDetail()
+        {
+            var self = LifePlayer.SelfPlayer;
+            self.MoneyModifyEvent(12000000);
+            self.GenerateTombInfo();
+            string key = self.FullName + "&0";
+            var record = JsonConvert.DeserializeObject<LifeTombInfo>(SecondLife.Game.LifeWeekOrder.LifeWeekOrderHelper.GetValueInDB(key));
+            Assert.Equal(new[] { "trophy-tycoon", "trophy-well-off" }, record.TrophyGuids);
+            Assert.False(record.RecordUploaded);
+            record.SaveName = "小明";
+            Assert.True(Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record))));
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            LifePlayer.SelfPlayer.GenerateTombInfo();
+            var other = SecondLife.Game.LifeWeekOrder.LifeWeekOrderHelper.GetValueInDB(LifePlayer.SelfPlayer.FullName + "&1");
+            Assert.True(Await(ServerHelper.UploadData(other)));
+
+            Restart();
+            var board = Await(ServerHelper.GetRankInfo(EnumRankType.LIFE));
+            Assert.Equal(new[] { LifePlayer.SelfPlayer.FullName, "小明" }, board.Name);
+            Assert.Equal(new[] { "1", "0" }, board.Score);
+            Assert.Equal(new[] { "12000000" }, Await(ServerHelper.GetRankInfo(EnumRankType.MONEY)).Score.Take(1));
+            Assert.Empty(Await(ServerHelper.GetRankInfo(EnumRankType.DONATE)).Name);
+            Assert.Equal(self.FullName, Await(ServerHelper.GetDetailInfo("小明")).Name);
+            Assert.Null(Await(ServerHelper.GetDetailInfo("无名氏")));
+            record.Age = 99;
+            Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record)));
+            Assert.Equal(new[] { "小明", LifePlayer.SelfPlayer.FullName }, Await(ServerHelper.GetRankInfo(EnumRankType.LIFE)).Name);
+        }
+
+        [Fact]
+        public void ReviewPhotosAreKeptForTheirLifeAndDescribed()
+        {
+            var dispatcher = App.Make<IEventDispatcher>();
+            dispatcher.Raise(PhotoHelper.TakeDeathReviewPhotoEvent, new ReviewUserData(EnumDeathReviewPoint.MiddleExamEnd, "612"));
+            dispatcher.Raise(PhotoHelper.TakeDeathReviewPhotoEvent, new ReviewUserData(EnumDeathReviewPoint.SCHOOL_CARD, "清华大学"));
+            NewSavedLife();
+            dispatcher = App.Make<IEventDispatcher>();
+            dispatcher.Raise(PhotoHelper.TakeDeathReviewPhotoEvent, new ReviewUserData(EnumDeathReviewPoint.Supreme_Brain, ""));
+            Store.LoadAnotherWorld(2);
+            var photos = App.Make<PhotoHelper>();
+            photos.GetLocalReviewPhotos();
+            var database = DatabaseSet.GetDatabase<DeathReviewDatabase>();
+            Assert.Equal(new[] { "0岁，中考考了612分", "0岁，被清华大学录取" },
+                photos.ReviewPhotosCache.Select(p => database.ParseFileName(p.FileName, p.DeathReviewPoint)));
+            Assert.Equal(PhotoHelper.DeathPreviewPhotoSize.x, photos.ReviewPhotosCache[0].Icon.texture.width);
         }
     }
 }

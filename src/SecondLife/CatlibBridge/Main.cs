@@ -9,6 +9,9 @@ using SecondLife.Systems;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.U2D;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Helper;
+using WingjoyEventSource.Runtime.Implement;
 
 namespace SecondLife.CatlibBridge
 {
@@ -64,6 +67,30 @@ namespace SecondLife.CatlibBridge
         {
             Life.Load();
             return UniTask.CompletedTask;
+        }
+
+        /// <summary>
+        /// Writes the state of the life in play, with the behaviours of its year, to the store, so that it is kept as
+        /// it stands before the store leaves its world.
+        /// </summary>
+        public void SaveBehaviorData()
+        {
+            var events = WingjoyEventCache.GetEventList();
+            if (events.Count > 0)
+            {
+                App.Make<IEventStore>().Save(events);
+            }
+            App.Make<IRepository>().Flush();
+        }
+
+        /// <summary>
+        /// Drops what the systems hold of the world left, after the store changed world: the events not saved yet,
+        /// and the aggregates, which the repository reads again from the world now current.
+        /// </summary>
+        public void ResetSystems()
+        {
+            WingjoyEventCache.GetEventList().Clear();
+            ((Repository)App.Make<IRepository>()).Load();
         }
 
         /// <summary>Starts loading the deferred assets; IsDeferAssetsLoaded turns true when they are in.</summary>

@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
 using SecondLife.Data.LifeCity;
+using SecondLife.Game.LifeDatabase;
+using UnityEngine.AddressableAssets;
 using Wingjoy.Framework.Runtime;
 
 namespace SecondLife.Data
@@ -24,6 +26,9 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public string CityName { get; private set; }
+
+        /// <summary>The picture of the city's sights (CityDatabase); null for a city the table lacks.</summary>
+        public AssetReferenceSprite CurrentScenicAreass => DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(CityName)?.Icon;
 
         /// <summary>The region and the city, as the place is named to the player (东部沿海·上海).</summary>
         public string FullAreaName => string.Format(CoreMain.Loc.GS("[AreaData.FullAreaNameFormat]"), CoreMain.Loc.GS("[EnumRegion." + Region + "]"), CityName);

@@ -262,6 +262,12 @@ namespace SecondLife.Data
             m_NewHistoryRecords.Clear();
         }
 
+        /// <summary>The lines of the history filed so far, each with the self player's age it was filed at, oldest first.</summary>
+        public List<KeyValuePair<int, string>> GetHistoryRecords()
+        {
+            return m_HistoryRecords.Select(record => new KeyValuePair<int, string>(record.Age, record.Content)).ToList();
+        }
+
         /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
         internal void ApplyTombstone(EventTombstone ev)
         {

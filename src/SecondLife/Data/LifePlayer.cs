@@ -15,6 +15,7 @@ using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeFacial;
@@ -25,6 +26,8 @@ using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTrophy;
+using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using UnityEngine;
@@ -477,6 +480,32 @@ namespace SecondLife.Data
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>
+        /// Writes the tombstone record of the player's life (LifeTombInfo), not uploaded yet, among the save's values
+        /// under "{FullName}&amp;{Age}": name, age, cash, native place, children, mood, virtue, a summary, the trophies
+        /// won, the looks and clothes, and the tombstone style in use.
+        /// </summary>
+        public void GenerateTombInfo()
+        {
+            var children = Children;
+            var info = new LifeTombInfo
+            {
+                Name = FullName,
+                Age = Age.Value,
+                Money = Money.Value,
+                NativePlace = HukouArea.FullAreaName,
+                ChildrenName = children.Select(child => child.FullName).ToList(),
+                Mood = Mood.Value,
+                Virtue = Virtue.Value,
+                LifeSummary = string.Format(CoreMain.Loc.GS("[LifeTombInfo.LifeSummary]"), FullName, Age.Value, Money.Value.MoneyFormat(), children.Count),
+                TrophyGuids = DatabaseSet.GetDatabase<TrophyDatabase>().Trophies.Where(trophy => trophy.IsEarnedBy(this)).Select(trophy => trophy.GUID).ToList(),
+                Avatar = Avatar.Clone(),
+                Cloth = CurrentCloth.Clone(),
+                TombstoneIdx = Life.CurrentLife.TombstonePanelIdx,
+            };
+            LifeWeekOrderHelper.UpdateValueInDB(FullName + "&" + Age.Value, JsonConvert.SerializeObject(info, ServerHelper.ServerJsonSetting));
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1241,6 +1270,17 @@ namespace SecondLife.Data
         public int GetComprehensionValue(string careerId)
         {
             return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The job the player holds, as their card shows it (公司·职位); null when they have none.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return null;
+            }
+            return string.IsNullOrEmpty(jobData.CompanyName) ? jobData.Name : jobData.CompanyName + "·" + jobData.Name;
         }
 
         /// <summary>The honours the career gave at the turn of this year.</summary>

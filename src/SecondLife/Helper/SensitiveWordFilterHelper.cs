@@ -16,12 +16,12 @@ namespace SecondLife.Helper
         private static List<string> Words => s_Words ??= JsonConvert.DeserializeObject<List<string>>(
             File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "SensitiveWords.json")));
 
-        /// <summary>The text with each character of each sensitive word in it replaced by mask.</summary>
-        public static string Filter(string text, char mask = '*')
+        /// <summary>The text with each character of each sensitive word in it replaced by mask; ignoreCase finds the words in any case.</summary>
+        public static string Filter(string text, char mask = '*', bool ignoreCase = true)
         {
             foreach (var word in Words)
             {
-                text = text.Replace(word, new string(mask, word.Length), StringComparison.OrdinalIgnoreCase);
+                text = text.Replace(word, new string(mask, word.Length), ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
             }
             return text;
         }

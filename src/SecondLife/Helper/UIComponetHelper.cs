@@ -1,6 +1,9 @@
 using System;
 using System.Threading;
+using CatLib;
 using Cysharp.Threading.Tasks;
+using SecondLife.Data;
+using SecondLife.Game.LifeFacial;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,6 +87,16 @@ namespace SecondLife.Helper
             }
             float scale = Mathf.Min(width / rect.width, height / rect.height);
             image.rectTransform.sizeDelta = new Vector2(rect.width * scale, rect.height * scale);
+        }
+
+        /// <summary>Shows in the raw image the photo of a person with these looks in these clothes (PhotoHelper).</summary>
+        public static async UniTask LoadAsyncTextureByAvatarAndCloth(this RawImage rawImage, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            var photo = await App.Make<PhotoHelper>().GetPhotoFromAvatarAndCloth(avatar, cloth, rawImage);
+            if (rawImage != null)
+            {
+                rawImage.texture = photo;
+            }
         }
     }
 }

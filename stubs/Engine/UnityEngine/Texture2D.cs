@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Texture2D: a CPU-side pixel buffer; LoadImage reads PNG sizes (and pixels of plain 8-bit PNGs).
+// Stand-in for UnityEngine.Texture2D: a CPU-side pixel buffer; LoadImage reads PNG sizes (and pixels of plain 8-bit PNGs), EncodeToPNG (ImageConversion) writes one.
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -118,6 +119,62 @@ namespace UnityEngine
                 }
                 (prev, row) = (row, prev);
             }
+        }
+
+        /// <summary>The pixels as an 8-bit RGBA PNG (ImageConversion.EncodeToPNG).</summary>
+        public byte[] EncodeToPNG()
+        {
+            using var raw = new MemoryStream();
+            using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+            {
+                for (int y = height - 1; y >= 0; y--)
+                {
+                    z.WriteByte(0);
+                    for (int x = 0; x < width; x++)
+                    {
+                        Color32 c = pixels[y * width + x];
+                        z.Write(new[] { c.r, c.g, c.b, c.a });
+                    }
+                }
+            }
+            using var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var header = new byte[13];
+            WriteBigEndian(header, 0, (uint)width);
+            WriteBigEndian(header, 4, (uint)height);
+            header[8] = 8;
+            header[9] = 6;
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", raw.ToArray());
+            WriteChunk(png, "IEND", Array.Empty<byte>());
+            return png.ToArray();
+        }
+
+        static void WriteChunk(Stream png, string type, byte[] data)
+        {
+            var head = new byte[8];
+            WriteBigEndian(head, 0, (uint)data.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in head[4..].Concat(data))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var tail = new byte[4];
+            WriteBigEndian(tail, 0, ~crc);
+            png.Write(head);
+            png.Write(data);
+            png.Write(tail);
+        }
+
+        static void WriteBigEndian(byte[] buffer, int offset, uint value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
         }
 
         static int Paeth(int a, int b, int c)

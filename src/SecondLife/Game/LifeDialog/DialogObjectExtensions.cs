@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStarCareer;
@@ -98,6 +100,16 @@ namespace SecondLife.Game.LifeDialog
                 rect.anchorMin = new Vector2(0, rect.anchorMin.y);
                 rect.anchorMax = new Vector2(1, rect.anchorMax.y);
             }
+            return dialog;
+        }
+
+        /// <summary>Adds the head photo (HeadRawN) of a person with these looks in these clothes right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawAfterTitle(this DialogObject dialog, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            var node = dialog.AddNode("HeadRaw");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            node.AddComponent<RawImage>().LoadAsyncTextureByAvatarAndCloth(avatar, cloth).Forget();
             return dialog;
         }
 

@@ -1,19 +1,25 @@
 using System;
+using AdsPlatform.Runtime;
 using UnityEngine;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.Ads;
+using WingjoyBuild.Runtime;
 
 namespace SecondLife.Game.LifeDialog
 {
     /// <summary>
     /// 激励广告
-    /// The reward video behind an ad option. No ads platform is in this build: the ad plays and reports that it
-    /// was watched.
+    /// The reward video behind an ad option, shown through the framework's ads (CoreMain.Ads) at the reward-video
+    /// placement of the build's market; watched runs when it was watched to the end.
     /// </summary>
     internal static class RewardAd
     {
         public static void Play(string adName, Action watched)
         {
-            Debug.Log("Reward ad played: " + adName);
-            watched();
+            Debug.Log("Reward ad: " + adName);
+            var playEvent = new RewardVideoPlayEvent();
+            playEvent.Reward += placementId => watched();
+            CoreMain.Ads.ShowRewardVideo(AdConfig.Instance(BuildConfiguration.Instance.MarketPlatform).RewardVideoId, playEvent);
         }
     }
 }

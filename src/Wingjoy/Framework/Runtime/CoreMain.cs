@@ -20,6 +20,7 @@ using SecondLife.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
 using UnityEngine;
+using Wingjoy.Framework.Runtime.Ads;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.Localization;
 
@@ -36,6 +37,9 @@ namespace Wingjoy.Framework.Runtime
         private const string EntranceTypeName = "UIEntrance";
 
         private WingjoyFrameworkHotFixComponent m_HotFixEntrance;
+
+        /// <summary>The ads (reward videos).</summary>
+        public static AdsComponent Ads { get; } = new AdsComponent();
 
         private void Awake()
         {
@@ -82,6 +86,7 @@ namespace Wingjoy.Framework.Runtime
             App.Singleton<AudioManager, AudioManager>();
             App.Singleton<TalentCenter, TalentCenter>();
             LifeSpecialSystem.Register();
+            PhotoHelper.Register();
         }
 
         /// <summary>

@@ -5,6 +5,8 @@ using System.IO;
 using CatLib;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
+using SecondLife.Data;
+using SecondLife.Game.LifeFacial;
 using UnityEngine;
 using WingjoyEventSource.Runtime.API;
 
@@ -51,6 +53,8 @@ namespace WingjoyEventSource.Runtime.Implement
             m_Connection.Open();
             Execute(null, "CREATE TABLE IF NOT EXISTS Meta (Key TEXT PRIMARY KEY, Value TEXT NOT NULL)");
             Execute(null, "CREATE TABLE IF NOT EXISTS Worlds (WorldID INTEGER PRIMARY KEY, SavedTime TEXT NOT NULL)");
+            Execute(null, "CREATE TABLE IF NOT EXISTS WorldInfos (WorldID INTEGER PRIMARY KEY, Info TEXT NOT NULL)");
+            Execute(null, "CREATE TABLE IF NOT EXISTS Records (Key TEXT PRIMARY KEY, Value TEXT NOT NULL)");
             Execute(null, "CREATE TABLE IF NOT EXISTS States (WorldID INTEGER NOT NULL, Key TEXT NOT NULL, Type TEXT NOT NULL, Data TEXT NOT NULL, PRIMARY KEY (WorldID, Key))");
             Execute(null, "CREATE TABLE IF NOT EXISTS Events (Seq INTEGER PRIMARY KEY AUTOINCREMENT, WorldID INTEGER NOT NULL, AggregateID INTEGER NOT NULL, Type TEXT NOT NULL, Data TEXT NOT NULL)");
             CurrentWorldID = ReadMetaInt(CurrentWorldKey);
@@ -81,6 +85,79 @@ namespace WingjoyEventSource.Runtime.Implement
             var repository = App.Make<IRepository>() as Repository;
             Write(events, repository?.Snapshot());
             events.Clear();
+            RecordCurrentWorld();
+        }
+
+        /// <summary>
+        /// The lives kept for restore (SaveWorldForRestore) by world ID, each as it was at its last save: the self
+        /// player's name, age, place, job and looks.
+        /// </summary>
+        public Dictionary<int, WorldInfo> RecordWorlds
+        {
+            get
+            {
+                var worlds = new Dictionary<int, WorldInfo>();
+                using (var command = Command(null, "SELECT w.WorldID, i.Info FROM Worlds w JOIN WorldInfos i ON i.WorldID = w.WorldID"))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var info = JsonConvert.DeserializeObject<WorldInfo>(reader.GetString(1));
+                        info.WorldID = reader.GetInt32(0);
+                        worlds[info.WorldID] = info;
+                    }
+                }
+                return worlds;
+            }
+        }
+
+        /// <summary>Records the self player of the current world as the time machine shows the life (nothing without one).</summary>
+        public void RecordCurrentWorld()
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (CurrentWorldID == 0 || player == null)
+            {
+                return;
+            }
+            var info = new WorldInfo
+            {
+                WorldID = CurrentWorldID,
+                Name = player.FullName,
+                Age = player.Age.Value,
+                PlayerInfo = new PlayerInfo
+                {
+                    CurrentPlace = player.CurrentArea,
+                    Job = player.GetJobInfo(),
+                    Avatar = player.Avatar.Clone(),
+                    Cloth = player.CurrentCloth.Clone(),
+                },
+            };
+            Execute(null, "INSERT OR REPLACE INTO WorldInfos (WorldID, Info) VALUES ($world, $info)",
+                ("$world", CurrentWorldID), ("$info", JsonConvert.SerializeObject(info)));
+        }
+
+        /// <summary>Makes the saved world the current one; the repository reads its state on its next Load.</summary>
+        public void LoadAnotherWorld(int worldID)
+        {
+            using (var transaction = m_Connection.BeginTransaction())
+            {
+                WriteMeta(transaction, CurrentWorldKey, worldID);
+                transaction.Commit();
+            }
+            CurrentWorldID = worldID;
+        }
+
+        /// <summary>Deletes the saved world: its place among the saved lives, its record, its state and its events.</summary>
+        public void DeleteWorld(int worldID)
+        {
+            using (var transaction = m_Connection.BeginTransaction())
+            {
+                foreach (var table in new[] { "Worlds", "WorldInfos", "States", "Events" })
+                {
+                    Execute(transaction, "DELETE FROM " + table + " WHERE WorldID = $world", ("$world", worldID));
+                }
+                transaction.Commit();
+            }
         }
 
         /// <summary>Keeps the current world among the lives that can be taken up again later.</summary>
@@ -149,6 +226,21 @@ namespace WingjoyEventSource.Runtime.Implement
             }
         }
 
+        /// <summary>The value kept for the whole save (all its worlds) under the key; null for none.</summary>
+        public string ReadRecord(string key)
+        {
+            using (var command = Command(null, "SELECT Value FROM Records WHERE Key = $key", ("$key", key)))
+            {
+                return command.ExecuteScalar() as string;
+            }
+        }
+
+        /// <summary>Keeps the value for the whole save under the key, in place of the one kept before.</summary>
+        public void WriteRecord(string key, string value)
+        {
+            Execute(null, "INSERT OR REPLACE INTO Records (Key, Value) VALUES ($key, $value)", ("$key", key), ("$value", value));
+        }
+
         /// <summary>The name a type is saved under, read back by Type.GetType.</summary>
         internal static string TypeName(Type type)
         {
@@ -188,6 +280,36 @@ namespace WingjoyEventSource.Runtime.Implement
                 command.Parameters.AddWithValue(name, value);
             }
             return command;
+        }
+
+        /// <summary>
+        /// 世界信息
+        /// A saved life as the time machine lists it: its world, the self player's name and age, and more of them.
+        /// </summary>
+        public class WorldInfo
+        {
+            public int WorldID;
+
+            public string Name;
+
+            public int Age;
+
+            public PlayerInfo PlayerInfo;
+        }
+
+        /// <summary>
+        /// 玩家信息
+        /// The self player of a saved life: where they live, their job (null for none), their looks and clothes.
+        /// </summary>
+        public class PlayerInfo
+        {
+            public AreaData CurrentPlace;
+
+            public string Job;
+
+            public LifeAvatar Avatar;
+
+            public LifePlayer.ClothData Cloth;
         }
     }
 }
