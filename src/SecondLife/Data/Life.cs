@@ -453,6 +453,13 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>Draws the clothes shop's outfits of the year again (ClothShopDatas).</summary>
+        public void InitAllCloth()
+        {
+            ClearTirggerBehavior(ClothShopYearData);
+            _ = ClothShopDatas;
+        }
+
         /// <summary>The icon of the outfit the clothes are of.</summary>
         public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
         {

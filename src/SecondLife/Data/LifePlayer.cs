@@ -1951,6 +1951,14 @@ namespace SecondLife.Data
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
         }
 
+        /// <summary>The star core's value of this name (Heat, StarWeight) changes by value; saved.</summary>
+        public static void ModifyStarCoreFieldEvent(LifePlayer player, string fieldName, int value)
+        {
+            var core = player.StarCore;
+            ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
+            core.Save(player, "ModifyStarCoreField");
+        }
+
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
         public static void ChooseFaceEffect(LifePlayer player, EnumFaceEffect faceEffect)
         {

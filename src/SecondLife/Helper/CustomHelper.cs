@@ -64,7 +64,13 @@ namespace SecondLife.Helper
         /// True in the game as players have it: the rules hold (age limits, once-a-year limits, chances). A debug
         /// build turns it off to skip them.
         /// </summary>
-        public static bool DebugClose { get; } = true;
+        public static bool DebugClose { get; private set; } = true;
+
+        /// <summary>Turns the debug state over: the rules skipped, or held again.</summary>
+        public static void ToggleDebugState()
+        {
+            DebugClose = !DebugClose;
+        }
 
         /// <summary>The scene's bridge object: 3D and effect roots, coroutines.</summary>
         public static MonoBridge MonoBridge => App.Make<MonoBridge>();

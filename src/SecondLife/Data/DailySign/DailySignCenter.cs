@@ -57,6 +57,13 @@ namespace SecondLife.Data.DailySign
             return UniTask.FromResult(true);
         }
 
+        /// <summary>Debug: offers the next day of the week at once, as if a day had passed since the last sign-in.</summary>
+        public void DebugSetSignDay()
+        {
+            m_State.LastSignDate = null;
+            CheckShowSign();
+        }
+
         /// <summary>
         /// Claims the rewards of the day of this week: diamonds, a talent, or a tombstone style unlocked for the
         /// current life. False when the day is not offered yet or was claimed.
