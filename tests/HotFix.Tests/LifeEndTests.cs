@@ -341,5 +341,19 @@ namespace HotFix.Tests
                 photos.ReviewPhotosCache.Select(p => database.ParseFileName(p.FileName, p.DeathReviewPoint)));
             Assert.Equal(PhotoHelper.DeathPreviewPhotoSize.x, photos.ReviewPhotosCache[0].Icon.texture.width);
         }
+
+        [Fact]
+        public void ASentencePaysTheFineAndKeepsThePlayerInForTheTerm()
+        {
+            var self = LifePlayer.SelfPlayer;
+            self.MoneyModifyEvent(50000);
+            App.Make<IMessageBus>().SendCommand(new CommandPlayerInPrison { TargetID = self.ID, Title = "盗窃罪", PrisonTerm = 4, Fine = 30000 });
+            Restart();
+            var prisoner = LifePlayer.SelfPlayer;
+            Assert.Equal(20000, prisoner.Money.Value);
+            Assert.True(prisoner.IsPrisoner());
+            Assert.Equal(4, prisoner.InPrisonData.CurPrisonterm);
+            Assert.Equal("盗窃罪", prisoner.InPrisonData.InPrisonRecords.Single().Name);
+        }
     }
 }

@@ -664,6 +664,24 @@ namespace SecondLife.Data
             FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
         }
 
+        /// <summary>The crop prices move on a year.</summary>
+        public void ChangeCropPrice()
+        {
+            FarmMarket.ChangeCropPrice(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The farming weather of the year is drawn again.</summary>
+        public void RefreshWeatherInfluence()
+        {
+            FarmMarket.RefreshWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The village stalls move on a year.</summary>
+        public void RefreshYearVillageStall()
+        {
+            FarmMarket.RefreshStalls(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>New offers in the negotiation hall.</summary>
         public void RefreshYearsCropsOrderData()
         {

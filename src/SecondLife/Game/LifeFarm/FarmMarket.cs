@@ -108,6 +108,16 @@ namespace SecondLife.Game.LifeFarm
         /// <summary>The prices, the weather, the stalls, the seeds and the plots of a new year.</summary>
         public void RefreshSeasonAndWeather(FarmingSeriesDatabase table, IFixedRandom random)
         {
+            ChangeCropPrice(table, random);
+            RefreshWeather(table, random);
+            RefreshStalls(table, random);
+            YearsCropsSeed = table.Crops.GetRandomSpecificNumElement(random.Range(3, 4, true), random).Select(CropsSeedData.Create).ToList();
+            YearsRentFarmLands.Clear();
+        }
+
+        /// <summary>The prices move on a year: the crops and the kind the guide names are drawn, and a new forecast is rolled.</summary>
+        public void ChangeCropPrice(FarmingSeriesDatabase table, IFixedRandom random)
+        {
             InfluenceCropsName = table.Crops.Select(crops => crops.Name).ToList().GetRandomSpecificNumElement(random.Range(1, 3, true), random);
             var kinds = table.Crops.Select(crops => crops.cropsType).Distinct().ToList();
             InfluenceCropsTypeName = kinds.GetRandomSpecificNumElement(1, random);
@@ -123,11 +133,19 @@ namespace SecondLife.Game.LifeFarm
                 }
                 trend[NextYearPrice] = Math.Clamp(next, crops.BasePrice * 0.5f, crops.BasePrice * 2f);
             }
+        }
+
+        /// <summary>The weather of the year is drawn.</summary>
+        public void RefreshWeather(FarmingSeriesDatabase table, IFixedRandom random)
+        {
             WeatherIndex = random.Range(0, table.Weathers.Count);
+        }
+
+        /// <summary>Next year's stalls come, and the ones after are rolled.</summary>
+        public void RefreshStalls(FarmingSeriesDatabase table, IFixedRandom random)
+        {
             ThisVillageStalls = NextYearVillageStalls;
             NextYearVillageStalls = RollStalls(table, random);
-            YearsCropsSeed = table.Crops.GetRandomSpecificNumElement(random.Range(3, 4, true), random).Select(CropsSeedData.Create).ToList();
-            YearsRentFarmLands.Clear();
         }
 
         /// <summary>The negotiation hall's offers of a new year: three orders of the table.</summary>
