@@ -21,5 +21,17 @@ namespace SecondLife.API
         Salary,
 
         GameCard,
+
+        Wedding,
+
+        GiveMoney,
+
+        FamilyTrain,
+        Hospital,
+        Gym,
+        Donation,
+        BuyAsset,
+        SellAsset,
+        SellItem,
     }
 }

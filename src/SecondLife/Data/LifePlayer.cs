@@ -11,21 +11,27 @@ using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
-using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
+using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeHobbyKey;
 using SecondLife.Game.LifeInPrison;
+using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifePet;
+using SecondLife.Game.LifeRealtionship;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
-using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeTrophy;
 using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
@@ -104,6 +110,25 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>What the player likes, by kind of thing.</summary>
+        [JsonProperty]
+        public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
+
+        /// <summary>For each liking of Preferences, kind by kind in order: whether the self player has found it out.</summary>
+        [JsonProperty]
+        public List<bool> PreferencesIsUnlock { get; private set; } = new List<bool>();
+
+        /// <summary>The player's hobby, "age stage/hobby" of the hobby table; empty until one is drawn.</summary>
+        [JsonProperty]
+        public string AgestageHobbyKey { get; internal set; }
+
+        /// <summary>Draws what the new player likes, none of it found out yet.</summary>
+        private void RollPreferences()
+        {
+            Preferences = DatabaseSet.GetDatabase<HobbyKeyDataBase>().RollPreferences();
+            PreferencesIsUnlock = Enumerable.Repeat(false, Preferences.Values.Sum(o => o.Count)).ToList();
+        }
+
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
@@ -120,7 +145,7 @@ namespace SecondLife.Data
 
         /// <summary>The ID of the partner (lover or spouse); 0 for none.</summary>
         [JsonProperty]
-        public int LoverID { get; private set; }
+        public int LoverID { get; internal set; }
 
         /// <summary>True once the player has dreamt the strange dream (once a life).</summary>
         [JsonProperty]
@@ -139,7 +164,27 @@ namespace SecondLife.Data
 
         /// <summary>The homes the player owns.</summary>
         [JsonProperty]
-        public List<RealEstate> RealEstates { get; private set; } = new List<RealEstate>();
+        public List<RealEstateData> RealEstates { get; private set; } = new List<RealEstateData>();
+
+        /// <summary>What the player has given to the public good (公益值).</summary>
+        [JsonProperty]
+        public long CommonwealValue { get; internal set; }
+
+        /// <summary>The cars the player owns.</summary>
+        [JsonProperty]
+        public List<CarData> HoldCars { get; private set; } = new List<CarData>();
+
+        /// <summary>The illnesses the player has had, the cured ones too.</summary>
+        [JsonProperty]
+        public List<SickData> Sicks { get; private set; } = new List<SickData>();
+
+        /// <summary>The plastic surgeries the player has had, by name.</summary>
+        [JsonProperty]
+        public List<string> Plastics { get; private set; } = new List<string>();
+
+        /// <summary>The certificates the player holds.</summary>
+        [JsonProperty]
+        public List<EnumCertificate> Certificates { get; private set; } = new List<EnumCertificate>();
 
         public string CurrentCityName => CurrentArea.CityName;
 
@@ -431,6 +476,204 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>The chance in percent of a yearly illness is doubled at a health below this.</summary>
+        private const int PoorHealth = 30;
+
+        public bool CheckHadCertificate(EnumCertificate certificate)
+        {
+            return Certificates.Contains(certificate);
+        }
+
+        /// <summary>
+        /// Pays a doctor's fee: a parent who can pay it pays for a player under 18, else the player; returns who
+        /// paid ("[HospitalPanel.me]" for the player).
+        /// </summary>
+        public string DoctorCureSick(long fee)
+        {
+            var payer = Age.Value < 18 ? new[] { Father, Mother }.FirstOrDefault(o => o != null && !o.IsDead && o.Money.Value >= fee) : null;
+            if (payer == null)
+            {
+                MoneyModifyEvent(-fee);
+                Life.CurrentLife.RecordBill(EnumBillEntry.Hospital, -fee);
+                return CoreMain.Loc.GS("[HospitalPanel.me]");
+            }
+            payer.MoneyModifyEvent(-fee);
+            return payer.GetAppellationName();
+        }
+
+        /// <summary>The player falls ill with the illness of this GUID or name (once until it is cured), recorded as an event and saved.</summary>
+        public void GetSick(string sickGuid)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickGuid);
+            if (sick == null || Sicks.Exists(o => o.Name == sick.Name && !o.IsCured))
+            {
+                return;
+            }
+            Sicks.Add(new SickData { Name = sick.Name });
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSick>(ID);
+            ev.FillData(sick.Name, true);
+            events.Add(ev);
+            HandleSick(sick.Name, true);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player is cured of the illness.</summary>
+        public void SickCured(Sick sick)
+        {
+            foreach (var data in Sicks.FindAll(o => o.Name == sick.Name))
+            {
+                data.IsCured = true;
+            }
+        }
+
+        /// <summary>
+        /// What an illness does: getting it (isGetSick) applies its results and, for the self player, tells of it;
+        /// a treatment (isTreat) adds the cure to the history and tells of it.
+        /// </summary>
+        public void HandleSick(string sickName, bool isGetSick = false, bool isTreat = false)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickName);
+            if (isGetSick)
+            {
+                App.Make<LifeCondition>().InitCurrentPlayer(this);
+                App.Make<Influence>().GetResult(sick.Results);
+                App.Make<LifeCondition>().InitCurrentPlayer(null);
+                if (IsPlayerSelf)
+                {
+                    string text = string.Format(CoreMain.Loc.GS("[LifePlayer.GetSickFormat]"), sick.Name);
+                    Life.CurrentLife.HistoryRecordAdd(text);
+                    Constant.UIMsg.SelfGetSick.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+                }
+            }
+            if (isTreat && IsPlayerSelf)
+            {
+                string text = string.Format(CoreMain.Loc.GS("[LifePlayer.CureSickFormat]"), sick.Name);
+                Life.CurrentLife.HistoryRecordAdd(text);
+                Constant.UIMsg.SelfCure.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+            }
+        }
+
+        /// <summary>The turn of the year: the player may fall ill with each illness not had now, twice as likely in poor health.</summary>
+        internal void SickNextYear(IFixedRandom random)
+        {
+            foreach (var sick in DatabaseSet.GetDatabase<SickDatabase>().Sicks)
+            {
+                int chance = Health.Value < PoorHealth ? sick.YearProbability * 2 : sick.YearProbability;
+                if (random.Range(0, 100) < chance)
+                {
+                    GetSick(sick.GUID);
+                }
+            }
+        }
+
+        public bool IsPlasticsedBefore(string plasticName)
+        {
+            return Plastics.Contains(plasticName);
+        }
+
+        /// <summary>A car number of the city the player lives in: the city's first character, a letter and five digits.</summary>
+        public string GetRandomCarNum()
+        {
+            var random = App.Make<IFixedRandom>();
+            const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ";
+            string number = letters[random.Range(0, letters.Length)].ToString();
+            for (int i = 0; i < 5; i++)
+            {
+                number += random.Range(0, 10);
+            }
+            return CurrentCityName.Substring(0, 1) + number;
+        }
+
+        /// <summary>
+        /// The player buys the asset for price, paid as payWay says (the cash, the bank balance, a loan already
+        /// granted, or with the lover, who pays what the player's share in percent, the third custom parameter, leaves);
+        /// maxPrice is the most it will be worth. The custom parameters are the city and the developer of a home, the
+        /// producer's name and GUID and the plate (last) of a car. Returns the words that tell of it.
+        /// </summary>
+        public string BuyAsset(LifeAsset asset, EnumPayWay payWay, long price, long maxPrice, string[] customParas)
+        {
+            bool isFamily = payWay == EnumPayWay.JointPurchase;
+            int rate = isFamily ? (int)float.Parse(customParas[2]) : 100;
+            long ownPart = isFamily ? (long)(price * rate / 100f) : price;
+            switch (payWay)
+            {
+                case EnumPayWay.BankCard:
+                    Life.CurrentLife.PlayerBank.Money -= price;
+                    break;
+                case EnumPayWay.Loan:
+                    break;
+                default:
+                    Money.Value -= ownPart;
+                    break;
+            }
+            if (isFamily)
+            {
+                Lover.Money.Value -= price - ownPart;
+                Life.CurrentLife.RecordFamilyBill(EnumBillEntry.BuyAsset, Lover.GetAppellationName(), price - ownPart);
+            }
+            if (payWay != EnumPayWay.Loan)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.BuyAsset, -ownPart, isFamily);
+            }
+            string kind;
+            if (asset is RealEstate)
+            {
+                kind = CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]");
+                RealEstates.Add(new RealEstateData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CityName = customParas[0],
+                    DeveloperName = customParas[1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                });
+            }
+            else
+            {
+                var car = (Car)asset;
+                kind = CoreMain.Loc.GS("[OwnCarPanel.CarTitle]");
+                HoldCars.Add(new CarData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CarProducerName = customParas[0],
+                    CarNum = customParas[customParas.Length - 1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                    YearMaintainPrice = car.YearMaintainPrice.GetMedicinePrice(),
+                });
+            }
+            string text = string.Format(CoreMain.Loc.GS("[LifePlayer.BuyAssetFormat]"), price.MoneyFormat(), kind, asset.Name);
+            Life.CurrentLife.HistoryRecordAdd(text);
+            return text;
+        }
+
+        /// <summary>
+        /// The player sells the home or car at this index of RealEstates or HoldCars for its price (a family asset for
+        /// the player's share of it), recorded as an event and saved.
+        /// </summary>
+        public static void SellAsset(LifePlayer player, EnumAssetType assetType, int index)
+        {
+            LifeAssetData data = assetType == EnumAssetType.Car ? player.HoldCars[index] : player.RealEstates[index];
+            long money = data.Price * data.InvestmentRate / 100;
+            if (assetType == EnumAssetType.Car)
+            {
+                player.HoldCars.RemoveAt(index);
+            }
+            else
+            {
+                player.RealEstates.RemoveAt(index);
+            }
+            player.Money.Value += money;
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, money);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.SellAssetFormat]"), money.MoneyFormat(), data.Name));
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSellAsset>(player.ID);
+            ev.FillData(assetType, data.GUID, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>What the other player likes, all kinds together in the order of PreferencesIsUnlock.</summary>
+        public List<string> GetPreferencesList(LifePlayer other)
+        {
+            return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.
@@ -528,6 +771,127 @@ namespace SecondLife.Data
             MotherID = ev.MotherID;
             LoverID = ev.LoverID;
             CurrentArea = HukouArea = BirthArea = new AreaData(ev.Region, ev.CityName);
+            RollPreferences();
+            EmotionalState = ev.LoverID != 0 ? EnumEmotionalState.Lover : ev.Age < 18 ? EnumEmotionalState.Child : EnumEmotionalState.Single;
+        }
+
+        /// <summary>Where the player stands in love; a child is single from 18.</summary>
+        public EnumEmotionalState EmotionalState
+        {
+            get => m_EmotionalState == EnumEmotionalState.Child && Age.Value >= 18 ? EnumEmotionalState.Single : m_EmotionalState;
+            internal set
+            {
+                m_EmotionalState = value;
+                OnEmotionalStateChange?.Invoke(value);
+            }
+        }
+
+        [JsonProperty]
+        private EnumEmotionalState m_EmotionalState;
+
+        /// <summary>True while the player carries a baby.</summary>
+        [JsonProperty]
+        public bool IsPregnant { get; internal set; }
+
+        /// <summary>The stranger's data this player joined the life from; null for the family the life began with.</summary>
+        [JsonProperty]
+        public StrangerData StrangerInitData { get; private set; }
+
+        /// <summary>
+        /// Sets up a person who joins the life from a stranger's data: name, gender, age, looks and health drawn from
+        /// its ranges, the other attributes rolled, living in a city of the region and level (the self player's city
+        /// when it is one), with these parents and partner. isNpcInit rolls the cash too.
+        /// </summary>
+        public void InitPlayer(EnumAppellation appellation, EnumGender gender, EnumRegion region, EnumCityLevel cityLevel, int fatherId,
+            int motherId, bool isSelf, StrangerData stranger, int loverId, bool isNpcInit, bool fromStranger)
+        {
+            var random = App.Make<IFixedRandom>();
+            StrangerInitData = stranger;
+            PersonalityName = stranger.PersonalityName;
+            m_Avatar = stranger.Avatar?.Clone();
+            m_CurrentCloth = stranger.ClothData?.Clone();
+            FirstName = stranger.FirstName;
+            LastName = stranger.LastName;
+            Gender = gender;
+            Appellation = isSelf ? EnumAppellation.Self : appellation;
+            Age.Value = random.Range(stranger.AgeRange.x, stranger.AgeRange.y, true);
+            Looks.Value = random.Range(stranger.Looks.x, stranger.Looks.y, true);
+            Health.Value = random.Range(stranger.Health.x, stranger.Health.y, true);
+            Mood.Value = random.Range(60, 100, true);
+            IQ.Value = random.Range(20, 100, true);
+            EQ.Value = random.Range(20, 100, true);
+            Virtue.Value = random.Range(40, 80, true);
+            Money.Value = isNpcInit ? random.Range(10, 200, true) * 1000L : 0;
+            EmotionalState = stranger.EmotionalState;
+            FatherID = fatherId;
+            MotherID = motherId;
+            LoverID = loverId;
+            var self = SelfPlayer?.CurrentCityDefinition;
+            var city = self != null && self.Region == region && self.Level == cityLevel
+                ? self
+                : DatabaseSet.GetDatabase<CityDatabase>().FindCity(region, cityLevel);
+            CurrentArea = HukouArea = BirthArea = new AreaData(city.Region, city.Name);
+            RollPreferences();
+        }
+
+        /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>
+        public void ChangeAppellationLogic(EnumAppellation appellation, int value, bool isShowDialog, bool isHistory)
+        {
+            Appellation = appellation;
+            Favorability.Value = value;
+            if (isHistory)
+            {
+                Life.CurrentLife.HistoryRecordAdd(GetNameAndAppellation());
+            }
+            if (isShowDialog)
+            {
+                DialogFactory.Dialog().SetTitle(FullName).AddText(GetNameAndAppellation()).AddOption(Constant.LocStr.OK).Show();
+            }
+        }
+
+        /// <summary>
+        /// The child starts dating (married: marries) the person partnerId, or breaks up with the partner, as an event
+        /// for the caller to save.
+        /// </summary>
+        public static IEvent CreateChildMarriageEvent(LifePlayer child, bool isMarried, bool isDating, bool isBreakUp, int partnerId)
+        {
+            var partner = Find(partnerId);
+            var ev = WingjoyEventsFactory.CreateEvent<EventChildMarriage>(child.ID);
+            ev.PartnerID = partnerId;
+            ev.IsMarried = isMarried;
+            ev.IsDating = isDating;
+            ev.IsBreakUp = isBreakUp;
+            var state = isBreakUp ? EnumEmotionalState.Single : isMarried ? EnumEmotionalState.Lover : EnumEmotionalState.Dating;
+            child.LoverID = isBreakUp ? 0 : partnerId;
+            child.EmotionalState = state;
+            if (partner != null)
+            {
+                partner.LoverID = isBreakUp ? 0 : child.ID;
+                partner.EmotionalState = state;
+            }
+            return ev;
+        }
+
+        /// <summary>True when the player owns a home for a baby to grow up in.</summary>
+        public bool CheckSelfHaveRoomForBaby()
+        {
+            return RealEstates.Count > 0;
+        }
+
+        /// <summary>The key of the place the player lives in (region and city).</summary>
+        public string GetCurPlace()
+        {
+            return CurrentArea.Region + "_" + CurrentArea.CityName;
+        }
+
+        /// <summary>
+        /// How well off the player is, 0 to 3: the cash (with the bank savings for the self player) under 10000,
+        /// under 100000, under 1000000, or more.
+        /// </summary>
+        public int GetEconomicAbility()
+        {
+            long wealth = Money.Value + (IsPlayerSelf ? Life.CurrentLife.PlayerBank.Money : 0);
+            return wealth < 10000 ? 0 : wealth < 100000 ? 1 : wealth < 1000000 ? 2 : 3;
         }
 
         /// <summary>The attribute of this name (Health, Mood, IQ, EQ, Looks, Virtue, Favorability …); null for none.</summary>
@@ -1880,7 +2244,7 @@ namespace SecondLife.Data
         public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
         {
             player.StarCore.StarState = EnumStarState.Employee;
-            player.StarCore.Contract = new StarContract
+            player.StarCore.Contract = new StarCareer
             {
                 CompanyName = company.Name,
                 ContractLv = contractLv,
@@ -2007,6 +2371,670 @@ namespace SecondLife.Data
             {
                 Money.Value += StarCore.Contract.Salary;
                 StarCore.Save(this, "Salary");
+            }
+        }
+
+        /// <summary>
+        /// 家庭培养项目
+        /// A course of family training a relative is sent to: its name, icon and words, its fee, the years it takes
+        /// and the years left of it.
+        /// </summary>
+        public class DoingFamilyTrainingThing
+        {
+            public string GUID;
+
+            public string Name;
+
+            public AssetReferenceSprite Icon;
+
+            public string Description;
+
+            public long Cost;
+
+            public int NeedYear;
+
+            public int RemainingYears;
+
+            public AssetReferenceSprite GetIcon()
+            {
+                return Icon;
+            }
+
+            public string GetDescription()
+            {
+                return Description;
+            }
+        }
+
+        /// <summary>The courses of family training the player attends.</summary>
+        [JsonProperty]
+        public List<DoingFamilyTrainingThing> DoingFamilyTrainingThings { get; private set; } = new List<DoingFamilyTrainingThing>();
+
+        /// <summary>Raised when the player's love state changes.</summary>
+        public Action<EnumEmotionalState> OnEmotionalStateChange;
+
+        /// <summary>The youngest one may confess love at.</summary>
+        private const int LoveAge = 20;
+
+        /// <summary>The words of a confession.</summary>
+        public enum ConfessionResult
+        {
+            success,
+            fail,
+            unWilling,
+            hadMarried,
+            hadLover,
+            othHadLover,
+            othNot20,
+            self20,
+        }
+
+        /// <summary>How trying for a baby went.</summary>
+        public enum GiveBirthResult
+        {
+            AuthorityPregnant,
+            BelongPregnant,
+            NotEnoughHome,
+            SuccessStartPregnant,
+            FailStartPregnant,
+        }
+
+        /// <summary>How urging a married child to have a baby went.</summary>
+        public enum EnumChildBirthResult
+        {
+            statusNotComplete,
+            success,
+            fail,
+        }
+
+        /// <summary>The name of the player's personality (性格).</summary>
+        [JsonProperty]
+        public string PersonalityName { get; private set; }
+
+        /// <summary>The player's personality; null when none was given.</summary>
+        public PersonalityDatabase.Personality CurrentPersonality =>
+            DatabaseSet.GetDatabase<PersonalityDatabase>().Personalities.Find(p => p.Name == PersonalityName);
+
+        /// <summary>True when the player's appellation is of the group of this name (家人, 亲戚, 朋友).</summary>
+        public bool IsRelatives(string groupName)
+        {
+            return DatabaseSet.GetDatabase<FamilyDatabase>().GetAppellationGroupByName(groupName).Contains(Appellation);
+        }
+
+        /// <summary>True when the player has no job.</summary>
+        public bool CareerIsEmpty()
+        {
+            return CareerPathData.CurrentJobData == null;
+        }
+
+        /// <summary>The player's partner, for a wedding: the lover.</summary>
+        public LifePlayer GetPlayerForMarriage()
+        {
+            return Lover;
+        }
+
+        /// <summary>
+        /// The self player confesses love to other: refused outright when either is under 20, when the self player is
+        /// married or has a lover, or other has one; other is unwilling below 60 favorability; else other says yes with
+        /// the favorability's chance and a tenth of the self player's looks; a no costs 5 favorability.
+        /// </summary>
+        public static ConfessionResult Confession(LifePlayer other)
+        {
+            var self = SelfPlayer;
+            var result = self.Age.Value < LoveAge ? ConfessionResult.self20
+                : other.Age.Value < LoveAge ? ConfessionResult.othNot20
+                : self.Lover != null && (self.Lover.Appellation == EnumAppellation.Husband || self.Lover.Appellation == EnumAppellation.Wife) ? ConfessionResult.hadMarried
+                : self.Lover != null ? ConfessionResult.hadLover
+                : other.LoverID != 0 ? ConfessionResult.othHadLover
+                : other.Favorability.Value < 60 ? ConfessionResult.unWilling
+                : CustomHelper.SatisfyProbility(other.Favorability.Value - 20 + self.Looks.Value / 10) ? ConfessionResult.success
+                : ConfessionResult.fail;
+            if (result == ConfessionResult.success)
+            {
+                Couple(self, other, other.Gender == EnumGender.Male ? EnumAppellation.Boyfriend : EnumAppellation.Girlfriend, EnumEmotionalState.Dating);
+            }
+            else if (result == ConfessionResult.fail)
+            {
+                other.Favorability.Value -= 5;
+            }
+            SaveRelation(self, "Confession_" + result, other, 0);
+            return result;
+        }
+
+        /// <summary>The self player proposes to the lover: yes with the favorability's chance (engaged, 5 more favorability); a no costs 10.</summary>
+        public static bool Propose(LifePlayer lover)
+        {
+            bool yes = CustomHelper.SatisfyProbility(lover.Favorability.Value);
+            if (yes)
+            {
+                lover.Appellation = lover.Gender == EnumGender.Male ? EnumAppellation.Fiance : EnumAppellation.Fiancee;
+                lover.Favorability.Value += 5;
+            }
+            else
+            {
+                lover.Favorability.Value -= 10;
+            }
+            SaveRelation(SelfPlayer, yes ? "Propose" : "ProposeRefused", lover, 0);
+            return yes;
+        }
+
+        /// <summary>The self player breaks off the engagement; a fiancé(e) who likes the player 90 or more talks them out of it half the time.</summary>
+        public static bool CancelEngagement(LifePlayer fiance)
+        {
+            return Part(fiance, "CancelEngagement", 90);
+        }
+
+        /// <summary>The self player breaks up with the lover; a lover who likes the player 90 or more talks them out of it half the time.</summary>
+        public static bool BreakUp(LifePlayer lover)
+        {
+            return Part(lover, "BreakUp", 90);
+        }
+
+        /// <summary>
+        /// The self player divorces the spouse; a spouse who likes the player 80 or more refuses half the time. The
+        /// spouse takes half the self player's cash.
+        /// </summary>
+        public static UniTask<bool> Divorce(LifePlayer spouse)
+        {
+            long share = Math.Max(0, SelfPlayer.Money.Value / 2);
+            bool done = Part(spouse, "Divorce", 80, share);
+            if (done && share > 0)
+            {
+                SelfPlayer.MoneyModifyEvent(-share);
+                spouse.MoneyModifyEvent(share);
+            }
+            return UniTask.FromResult(done);
+        }
+
+        /// <summary>The self player breaks with the friend: they become strangers to each other.</summary>
+        public static bool NotFriend(LifePlayer friend)
+        {
+            friend.Appellation = EnumAppellation.OtherPlayer;
+            friend.Favorability.Value = 0;
+            SaveRelation(SelfPlayer, "NotFriend", friend, 0);
+            return true;
+        }
+
+        /// <summary>The self player marries the fiancé(e).</summary>
+        public static void Marriage(LifePlayer partner)
+        {
+            Couple(SelfPlayer, partner, partner.Gender == EnumGender.Male ? EnumAppellation.Husband : EnumAppellation.Wife, EnumEmotionalState.Lover);
+            SaveRelation(SelfPlayer, "Marriage", partner, 0);
+        }
+
+        /// <summary>The player says no at the altar: the engagement is over, and the fiancé(e) likes them 30 less.</summary>
+        public static void RefuseMarrige(LifePlayer player)
+        {
+            var fiance = player.Lover;
+            if (fiance != null)
+            {
+                Uncouple(player, fiance);
+                fiance.Favorability.Value -= 30;
+                SaveRelation(player, "RefuseMarrige", fiance, 0);
+            }
+        }
+
+        /// <summary>The player pays the wedding of this cost for this many guests.</summary>
+        public static void WeddingConfirm(LifePlayer player, long cost, int people)
+        {
+            player.Money.Value -= cost;
+            Life.CurrentLife.RecordBill(EnumBillEntry.Wedding, -cost);
+            SaveRelation(player, "Wedding_" + people, player.Lover, -cost);
+        }
+
+        /// <summary>
+        /// The couple try for a baby: not while either is pregnant or without a home; else the woman conceives with a
+        /// chance after her age (70 to 35, 40 to 45, 10 after). The baby is born the next year.
+        /// </summary>
+        public static GiveBirthResult GiveBirth(LifePlayer spouse)
+        {
+            var self = SelfPlayer;
+            var woman = self.Gender == EnumGender.Female ? self : spouse;
+            var result = spouse.IsPregnant ? GiveBirthResult.AuthorityPregnant
+                : self.IsPregnant ? GiveBirthResult.BelongPregnant
+                : !self.CheckSelfHaveRoomForBaby() ? GiveBirthResult.NotEnoughHome
+                : CustomHelper.SatisfyProbility(woman.Age.Value <= 35 ? 70 : woman.Age.Value <= 45 ? 40 : 10) ? GiveBirthResult.SuccessStartPregnant
+                : GiveBirthResult.FailStartPregnant;
+            if (result == GiveBirthResult.SuccessStartPregnant)
+            {
+                woman.IsPregnant = true;
+                SaveRelation(self, "Pregnant", spouse, 0);
+            }
+            return result;
+        }
+
+        /// <summary>Each pregnant woman of the life gives birth: the baby joins the life as her and her husband's child.</summary>
+        public static void BirthNextYear()
+        {
+            foreach (var mother in CustomHelper.FindPlayers(p => p.IsPregnant && !p.IsDead))
+            {
+                mother.IsPregnant = false;
+                var father = mother.Lover;
+                var child = NewChild(father, mother);
+                SaveRelation(mother, "GiveBirth", child, 0);
+            }
+        }
+
+        /// <summary>
+        /// The self player urges a married child to have a baby: not when the child is not married or is past 45; else
+        /// 40 in 100 a grandchild joins the life.
+        /// </summary>
+        public static EnumChildBirthResult ChildBirth(LifePlayer child)
+        {
+            var partner = child.Lover;
+            if (child.EmotionalState != EnumEmotionalState.Lover || partner == null || child.Age.Value > 45)
+            {
+                return EnumChildBirthResult.statusNotComplete;
+            }
+            if (!CustomHelper.SatisfyProbility(40))
+            {
+                return EnumChildBirthResult.fail;
+            }
+            var baby = child.Gender == EnumGender.Male ? NewChild(child, partner) : NewChild(partner, child);
+            SaveRelation(SelfPlayer, "ChildBirth", baby, 0);
+            return EnumChildBirthResult.success;
+        }
+
+        /// <summary>The self player urges a dating child to marry: half the time the child marries the partner.</summary>
+        public static void ChildMarriage(LifePlayer child)
+        {
+            if (child.Lover != null && CustomHelper.SatisfyProbility(50))
+            {
+                SaveChildMarriage(child, true, false, false);
+            }
+        }
+
+        /// <summary>The self player talks a dating child into breaking up: 40 in 100.</summary>
+        public static bool ChildBreakUp(LifePlayer child)
+        {
+            return child.Lover != null && CustomHelper.SatisfyProbility(40) && SaveChildMarriage(child, false, false, true);
+        }
+
+        /// <summary>The self player talks a married child into a divorce: 30 in 100.</summary>
+        public static bool ChildDivorce(LifePlayer child)
+        {
+            return child.Lover != null && CustomHelper.SatisfyProbility(30) && SaveChildMarriage(child, false, false, true);
+        }
+
+        /// <summary>The self player gives the other money (and the transfer's fee), recorded in the bills.</summary>
+        public static void GiveMoney(LifePlayer other, long money, long fee)
+        {
+            SelfPlayer.Money.Value -= money + fee;
+            other.Money.Value += money;
+            Life.CurrentLife.RecordBill(EnumBillEntry.GiveMoney, -(money + fee));
+            SaveRelation(SelfPlayer, "GiveMoney", other, -(money + fee));
+        }
+
+        /// <summary>The self player gives this player pocket money.</summary>
+        public void GiveMoney(long money)
+        {
+            GiveMoney(this, money, 0);
+        }
+
+        /// <summary>
+        /// The self player asks the parent for money: the parent gives a share of their cash after their favorability
+        /// (a tenth of it at full favorability), with the favorability's chance; 0 for a refusal.
+        /// </summary>
+        public static int RequestPocketMoney(LifePlayer parent)
+        {
+            int money = (int)Math.Min(int.MaxValue, parent.Money.Value * parent.Favorability.Value / 1000);
+            if (money <= 0 || !CustomHelper.SatisfyProbility(parent.Favorability.Value))
+            {
+                SaveRelation(SelfPlayer, "RequestPocketMoneyRefused", parent, 0);
+                return 0;
+            }
+            parent.Money.Value -= money;
+            SelfPlayer.Money.Value += money;
+            SaveRelation(SelfPlayer, "RequestPocketMoney", parent, money);
+            return money;
+        }
+
+        /// <summary>
+        /// The player invited by host comes to stay in host's city for num years, paying the fare; a refusal costs
+        /// 5 favorability instead.
+        /// </summary>
+        public static void BeInvitedToTravel(LifePlayer player, LifePlayer host, int fare, bool isRefuse, int num)
+        {
+            if (isRefuse)
+            {
+                player.Favorability.Value -= 5;
+                SaveRelation(host, "InviteRefused", player, 0);
+                return;
+            }
+            player.Money.Value -= fare;
+            player.CurrentArea = new AreaData(host.CurrentRegion, host.CurrentCityName);
+            SaveRelation(host, "Invite_" + num, player, fare);
+            string.Format(Definition.ConstantVariable.Constant.UIMsg.CurrentCityChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
+        }
+
+        /// <summary>An everyday interaction with the other: each of its results changes the other's (or, IsSelf, the self player's) attribute.</summary>
+        public static void CommonInteraction(LifePlayer other, List<RelationshipActionResult> results)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            foreach (var r in results)
+            {
+                events.Add(LifeEventHelper.ModifyIntProperty(r.IsSelf ? SelfPlayer : other, r.Property, r.Min, r.Max, -1, -1));
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The courses of family training the player may be sent to: those of the table for the player's age.</summary>
+        public List<DoingFamilyTrainingThing> GetAvailableTrainings()
+        {
+            return DatabaseSet.GetDatabase<FamilyDatabase>().FamilyTrainings
+                .FindAll(t => t.AgeRange.x <= Age.Value && Age.Value <= t.AgeRange.y)
+                .Select(t => new DoingFamilyTrainingThing
+                {
+                    GUID = t.GUID, Name = t.Name, Icon = t.Icon, Description = t.Description, Cost = t.Cost, NeedYear = t.NeedYear,
+                    RemainingYears = t.NeedYear,
+                }).ToList();
+        }
+
+        /// <summary>
+        /// The self player sends the player to these courses, paying their fees (with the talent's discount) unless
+        /// free (behind an ad); each course then runs its years.
+        /// </summary>
+        public static void Cultivate(LifePlayer player, List<DoingFamilyTrainingThing> things, bool free = false)
+        {
+            int percent = Life.CurrentLife.TalentValue.SpecialJingDaXiSuan.FamilyTrainPercent;
+            long cost = free ? 0 : things.Sum(t => CustomHelper.Round(t.Cost * (100 + percent) / 100f));
+            SelfPlayer.Money.Value -= cost;
+            if (cost > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.FamilyTrain, -cost);
+            }
+            foreach (var t in things)
+            {
+                player.DoingFamilyTrainingThings.Add(new DoingFamilyTrainingThing
+                {
+                    GUID = t.GUID, Name = t.Name, Icon = t.Icon, Description = t.Description, Cost = t.Cost, NeedYear = t.NeedYear,
+                    RemainingYears = t.NeedYear,
+                });
+            }
+            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
+        }
+
+        /// <summary>A year of the courses: each adds its attributes; a course with no years left ends.</summary>
+        internal void FamilyTrainNextYear()
+        {
+            var table = DatabaseSet.GetDatabase<FamilyDatabase>();
+            foreach (var thing in DoingFamilyTrainingThings.ToList())
+            {
+                var course = table.FamilyTrainings.Find(t => t.GUID == thing.GUID);
+                foreach (var r in course?.Results ?? new List<RelationshipActionResult>())
+                {
+                    GetIntField(r.Property).Value += App.Make<IFixedRandom>().Range(r.Min, r.Max, true);
+                }
+                if (--thing.RemainingYears <= 0)
+                {
+                    DoingFamilyTrainingThings.Remove(thing);
+                }
+            }
+        }
+
+        /// <summary>The two become a couple, other being appellation to the self player.</summary>
+        private static void Couple(LifePlayer self, LifePlayer other, EnumAppellation appellation, EnumEmotionalState state)
+        {
+            other.Appellation = appellation;
+            self.LoverID = other.ID;
+            other.LoverID = self.ID;
+            self.EmotionalState = other.EmotionalState = state;
+        }
+
+        private static void Uncouple(LifePlayer self, LifePlayer other)
+        {
+            other.Appellation = EnumAppellation.Friend;
+            self.LoverID = other.LoverID = 0;
+            self.EmotionalState = other.EmotionalState = EnumEmotionalState.Single;
+        }
+
+        /// <summary>The self player leaves the partner, who holds on half the time when liking the player at least holdOn.</summary>
+        private static bool Part(LifePlayer partner, string action, int holdOn, long money = 0)
+        {
+            bool done = partner.Favorability.Value < holdOn || CustomHelper.SatisfyProbility(50);
+            if (done)
+            {
+                Uncouple(SelfPlayer, partner);
+                partner.Favorability.Value -= 30;
+            }
+            SaveRelation(SelfPlayer, done ? action : action + "Refused", partner, done ? money : 0);
+            return done;
+        }
+
+        private static bool SaveChildMarriage(LifePlayer child, bool isMarried, bool isDating, bool isBreakUp)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(CreateChildMarriageEvent(child, isMarried, isDating, isBreakUp, child.LoverID));
+            App.Make<IEventStore>().Save(events);
+            return true;
+        }
+
+        /// <summary>A baby of the father and mother joins the life, as son or daughter (grandchild when the parents are the self player's children).</summary>
+        private static LifePlayer NewChild(LifePlayer father, LifePlayer mother)
+        {
+            var random = App.Make<IFixedRandom>();
+            var gender = random.Range(0, 2) == 0 ? EnumGender.Male : EnumGender.Female;
+            var parent = father ?? mother;
+            var stranger = CustomHelper.GetSpecificStrangerData(0, gender, 0, string.Empty, (father?.Looks.Value ?? 50 + mother.Looks.Value) / 2,
+                lastName: parent.LastName, insertToDatabase: false, checkNPCExists: false).data;
+            bool grand = !(father?.IsPlayerSelf ?? false) && !mother.IsPlayerSelf;
+            var appellation = grand ? (gender == EnumGender.Male ? EnumAppellation.Grandson : EnumAppellation.Granddaughter)
+                : gender == EnumGender.Male ? EnumAppellation.Son : EnumAppellation.Daughter;
+            var events = WingjoyEventCache.GetEventList();
+            var child = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            var created = WingjoyEventsFactory.CreateEvent<EventPlayerCreated>(child.ID);
+            created.FillData(child.ID, appellation, gender, mother.CurrentRegion, mother.CurrentCityLevel, father?.ID ?? 0, mother.ID, false, stranger);
+            child.InitPlayer(appellation, gender, mother.CurrentRegion, mother.CurrentCityLevel, created.FatherID, created.MotherID, false, stranger, 0, false, true);
+            child.Favorability.Value = random.Range(70, 90, true);
+            events.Add(created);
+            App.Make<IEventStore>().Save(events);
+            return child;
+        }
+
+        private static void SaveRelation(LifePlayer player, string action, LifePlayer other, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventRelationship>(player.ID);
+            ev.FillData(action, other?.ID ?? 0, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's racing career.</summary>
+        [JsonProperty]
+        public CarRaceCoreValue carRaceCore { get; private set; } = new CarRaceCoreValue();
+
+        /// <summary>True while the player races for the team.</summary>
+        public bool IsCarRacer()
+        {
+            return carRaceCore.RacerState == EnumCarRacerState.CarRacer;
+        }
+
+        /// <summary>The races of the year the player signed up for that are open in the city the player is in.</summary>
+        public List<CarRaceMatch> GetCityMatchs()
+        {
+            return carRaceCore.CarRaceMatchData.YearsMatch.FindAll(match => match.CityName == CurrentCityName && match.MatchState == EnumCarRaceMatchState.Open);
+        }
+
+        public bool IsCurCityCarMatch()
+        {
+            return IsCarRacer() && GetCityMatchs().Count > 0;
+        }
+
+        public RaceCarInfo GetRaceCarInfo()
+        {
+            return carRaceCore.RaceCarInfo;
+        }
+
+        /// <summary>The durability left of the racer's car.</summary>
+        public OnIntChanged GetRaceCarHp()
+        {
+            return carRaceCore.RaceCarInfo.CurDurableLifeValue;
+        }
+
+        /// <summary>Whether the team would take the player: 18 to 40, in good health (60), free of a job, a star's career and prison.</summary>
+        public bool CheckBeCarRacerCondition()
+        {
+            return !IsCarRacer() && Age.Value >= 18 && Age.Value <= 40 && Health.Value >= 60 && CareerPathData.CurrentJobData == null
+                && !IsStar() && !IsPrisoner();
+        }
+
+        /// <summary>A karting race at the race track, in a kart of the track.</summary>
+        public CarRaceData GetCarKartingRaceData()
+        {
+            var database = DatabaseSet.GetDatabase<CarRaceDatabase>();
+            var venue = database.Venue;
+            return new CarRaceData(venue.KartingName, venue.KartingCircleCount, database.FindMap(venue.KartingMap).LapSeconds, 2, 3);
+        }
+
+        /// <summary>
+        /// The team signs the player (isFirstSign: after the exam; the new racer is told and sent back to the main
+        /// screen), or, when the contract ran out, offers the contract of the player's standing to renew or to leave.
+        /// </summary>
+        public void CarRaceSignContract(LifePlayer player, bool isFirstSign = false)
+        {
+            var core = player.carRaceCore;
+            if (isFirstSign)
+            {
+                core.SignContract(player);
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你加入了{0}，成为了一名赛车手。", core.FleetName));
+                DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}签订了{1}，年薪{2}元，合约{3}年。", core.FleetName,
+                        core.Contract.ContractName, core.Contract.Salary.Value.MoneyFormat(), core.Contract.TotalYears))
+                    .AddOption(Constant.LocStr.OK, () => App.Make<IEventDispatcher>().Raise(Life.SignRaceContractBackToMain)).Show();
+                return;
+            }
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().GetContractConfig(core.RacingScoreLevel);
+            DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}的合约到期了。车队按你的积分提出续签{1}，合约{2}年，是否续约？",
+                    core.FleetName, config.ContractName, config.Years))
+                .AddOption("续约", () =>
+                {
+                    core.SignContract(player);
+                    Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}续签了{1}。", core.FleetName, core.Contract.ContractName));
+                })
+                .AddOption("离开车队", () => ChangeCarRaceCareer(player, EnumCarRacerState.CultivateFollowFleet)).Show();
+        }
+
+        /// <summary>The racer leaves the team (or comes to the state): a contract with years left costs its breach payment; saved.</summary>
+        public static void ChangeCarRaceCareer(LifePlayer player, EnumCarRacerState state)
+        {
+            var core = player.carRaceCore;
+            if (core.RacerState == EnumCarRacerState.CarRacer && state != EnumCarRacerState.CarRacer)
+            {
+                if (core.Contract.SurplusYears > 0)
+                {
+                    player.MoneyModifyEvent(-core.Contract.RescindPayment);
+                }
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你离开了{0}。", core.FleetName));
+            }
+            core.RacerState = state;
+            core.Save(player, "Career." + state);
+        }
+
+        /// <summary>The salary rises by value, never past the contract's cap; saved.</summary>
+        public static void ChangeCarRaceSalary(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.Salary.Value += value;
+            player.carRaceCore.Save(player, "Salary");
+        }
+
+        /// <summary>The team budget changes by value (a payment is negative); saved.</summary>
+        public static void ChangeCarRaceBudget(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.RaceBudget.Value += value;
+            player.carRaceCore.Save(player, "Budget");
+        }
+
+        /// <summary>The car's durability changes by value, within 0 and its full; saved.</summary>
+        public static void ChangeCarDurability(LifePlayer player, int value)
+        {
+            player.GetRaceCarHp().Value += value;
+            player.carRaceCore.Save(player, "Durability");
+        }
+
+        /// <summary>
+        /// The racer signs up for the race of this year's calendar: refused for a race signed already and past the
+        /// year's two races. True when signed; saved.
+        /// </summary>
+        public static bool SignUpCarRace(LifePlayer player, string matchGuid)
+        {
+            var data = player.carRaceCore.CarRaceMatchData;
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().FindMatch(matchGuid);
+            if (config == null || data.YearsMatch.Count >= CarRaceCoreValue.YearMatchMax || data.YearsMatch.Exists(match => match.Guid == matchGuid))
+            {
+                return false;
+            }
+            data.YearsMatch.Add(new CarRaceMatch
+            {
+                Guid = config.GUID, Name = config.MatchName, CityName = config.MatchPlace, RacingMatchLevel = config.RacingMatchLevel,
+                MatchState = EnumCarRaceMatchState.Open,
+            });
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你报名参加了在{0}举行的{1}。", config.MatchPlace, config.MatchName));
+            player.carRaceCore.Save(player, "SignUp");
+            return true;
+        }
+
+        /// <summary>The race ends at the place (see CarRaceCoreValue.EndRace); the racer is told what came of it.</summary>
+        public static void EndCarRaceAndRecord(LifePlayer player, int rank, string matchName, RaceEndMsg msg)
+        {
+            string desc = player.carRaceCore.EndRace(player, rank, matchName, msg);
+            if (desc == null)
+            {
+                return;
+            }
+            Life.CurrentLife.HistoryRecordAdd(desc);
+            DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[LifePlayerCarRace.MatchT]")).AddText(desc).Show();
+        }
+
+        /// <summary>An upgrade of the car made at once: the ability rises by value (the limits, for UpgradeCombinedAbility); saved.</summary>
+        public static void ChangeRaceCarPerformance(LifePlayer player, int value, EnumEventCarRaceCareer change)
+        {
+            player.carRaceCore.ChangePerformance(value, change);
+            player.carRaceCore.Save(player, "Performance." + change);
+        }
+
+        /// <summary>An upgrade goes into research for years; it changes the car when they have passed; saved.</summary>
+        public static void RecordRaceCarResearchTip(LifePlayer player, int years, string name, EnumEventCarRaceCareer change, int value)
+        {
+            player.GetRaceCarInfo().Performance.RaceCarTipResearchData.Add(new RaceCarResearchTip { name = name, eventCarRaceCareer = change, years = years, value = value });
+            player.carRaceCore.Save(player, "Research");
+        }
+
+        /// <summary>The limits of speed and durability rise by value; saved.</summary>
+        public static void PromoteCarSpeedAndDurValue(LifePlayer player, int value)
+        {
+            ChangeRaceCarPerformance(player, value, EnumEventCarRaceCareer.UpgradeCombinedAbility);
+        }
+
+        /// <summary>The car reaches the class and its type's name; saved.</summary>
+        public static void PromoteCarQuality(LifePlayer player, RacingCarLevel level)
+        {
+            var car = player.GetRaceCarInfo();
+            car.carLevel = level;
+            car.CarTypeName = DatabaseSet.GetDatabase<CarRaceDatabase>().carBodyConfigure.racingCarQualities.Find(quality => quality.racingCarLevel == level)?.TypeName ?? car.CarTypeName;
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你的赛车升级为{0}。", car.CarTypeName));
+            player.carRaceCore.Save(player, "Quality");
+        }
+
+        /// <summary>A team resource's change to the racing career; saved.</summary>
+        public static void MakeCarRaceInfluce(LifePlayer player, EnumRaceResult result, int value)
+        {
+            player.carRaceCore.Influence(player, result, value);
+        }
+
+        /// <summary>The player pays the fee to watch a race, and the mood rises by mood.</summary>
+        public static void GoWatchCarRace(LifePlayer player, int fee, int mood)
+        {
+            player.MoneyModifyEvent(-fee);
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), mood, mood);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你花费{0}元在赛车场观看了一场赛车比赛。", fee.MoneyFormat()));
+        }
+
+        /// <summary>The turn of the year for a racer (CarRaceCoreValue.NextYear); a contract run out is offered for renewal.</summary>
+        internal void CarRaceNextYear()
+        {
+            if (carRaceCore.NextYear(this) && IsPlayerSelf)
+            {
+                App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.CarRaceRenewalThing);
             }
         }
     }
