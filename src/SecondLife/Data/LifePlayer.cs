@@ -133,6 +133,16 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>How full the player is (饱腹度).</summary>
+        [JsonProperty]
+        public IntField Satiety { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The satiety changes by value (kept within its bounds), saved.</summary>
+        public void SatietyModifyEvent(int value)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(Satiety), value, value);
+        }
+
         /// <summary>The cash in hand.</summary>
         [JsonProperty]
         public LongField Money { get; private set; } = new LongField(0);
