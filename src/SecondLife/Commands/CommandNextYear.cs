@@ -11,7 +11,8 @@ namespace SecondLife.Commands
     /// <summary>
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
-    /// living player is a year older and is paid for the year's work, and so are their pets older.
+    /// living player is a year older and is paid for the year's work, and so are their pets older; the self player's
+    /// school year moves on.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -31,6 +32,7 @@ namespace SecondLife.Commands
                 }
                 player.PetsNextYear(App.Make<IFixedRandom>());
             }
+            LifePlayer.SelfPlayer.SchoolNextYear(App.Make<IFixedRandom>());
             LifePlayer.BirthNextYear();
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
