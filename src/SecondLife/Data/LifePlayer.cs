@@ -16,6 +16,7 @@ using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeEvent;
@@ -31,6 +32,8 @@ using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTrophy;
+using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using UnityEngine;
@@ -129,6 +132,16 @@ namespace SecondLife.Data
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How full the player is (饱腹度).</summary>
+        [JsonProperty]
+        public IntField Satiety { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The satiety changes by value (kept within its bounds), saved.</summary>
+        public void SatietyModifyEvent(int value)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(Satiety), value, value);
+        }
 
         /// <summary>The cash in hand.</summary>
         [JsonProperty]
@@ -711,6 +724,32 @@ namespace SecondLife.Data
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>
+        /// Writes the tombstone record of the player's life (LifeTombInfo), not uploaded yet, among the save's values
+        /// under "{FullName}&amp;{Age}": name, age, cash, native place, children, mood, virtue, a summary, the trophies
+        /// won, the looks and clothes, and the tombstone style in use.
+        /// </summary>
+        public void GenerateTombInfo()
+        {
+            var children = Children;
+            var info = new LifeTombInfo
+            {
+                Name = FullName,
+                Age = Age.Value,
+                Money = Money.Value,
+                NativePlace = HukouArea.FullAreaName,
+                ChildrenName = children.Select(child => child.FullName).ToList(),
+                Mood = Mood.Value,
+                Virtue = Virtue.Value,
+                LifeSummary = string.Format(CoreMain.Loc.GS("[LifeTombInfo.LifeSummary]"), FullName, Age.Value, Money.Value.MoneyFormat(), children.Count),
+                TrophyGuids = DatabaseSet.GetDatabase<TrophyDatabase>().Trophies.Where(trophy => trophy.IsEarnedBy(this)).Select(trophy => trophy.GUID).ToList(),
+                Avatar = Avatar.Clone(),
+                Cloth = CurrentCloth.Clone(),
+                TombstoneIdx = Life.CurrentLife.TombstonePanelIdx,
+            };
+            LifeWeekOrderHelper.UpdateValueInDB(FullName + "&" + Age.Value, JsonConvert.SerializeObject(info, ServerHelper.ServerJsonSetting));
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1612,6 +1651,17 @@ namespace SecondLife.Data
             return CareerPathData.GetComprehension(careerId);
         }
 
+        /// <summary>The job the player holds, as their card shows it (公司·职位); null when they have none.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return null;
+            }
+            return string.IsNullOrEmpty(jobData.CompanyName) ? jobData.Name : jobData.CompanyName + "·" + jobData.Name;
+        }
+
         /// <summary>The honours the career gave at the turn of this year.</summary>
         public List<LifeReward> GetCareerRewardsThisYear()
         {
@@ -2278,6 +2328,14 @@ namespace SecondLife.Data
             contract.CompanyReq = null;
             player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star core's value of this name (Heat, StarWeight) changes by value; saved.</summary>
+        public static void ModifyStarCoreFieldEvent(LifePlayer player, string fieldName, int value)
+        {
+            var core = player.StarCore;
+            ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
+            core.Save(player, "ModifyStarCoreField");
         }
 
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
