@@ -298,6 +298,7 @@ namespace HotFix.Tests
         {
             var self = LifePlayer.SelfPlayer;
             self.MoneyModifyEvent(12000000);
+            LifeEventHelper.ModifyPropertyValueEvent(self, "Mood", -100, -100);
             self.GenerateTombInfo();
             string key = self.FullName + "&0";
             var record = JsonConvert.DeserializeObject<LifeTombInfo>(SecondLife.Game.LifeWeekOrder.LifeWeekOrderHelper.GetValueInDB(key));
