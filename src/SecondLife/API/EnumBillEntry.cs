@@ -28,5 +28,11 @@ namespace SecondLife.API
         GiveMoney,
 
         FamilyTrain,
+        Hospital,
+        Gym,
+        Donation,
+        BuyAsset,
+        SellAsset,
+        SellItem,
     }
 }

@@ -3,8 +3,9 @@ using UnityEngine;
 namespace SecondLife.Data.AchievementTask
 {
     /// <summary>
-    /// 成就记录
-    /// How many times, over all lives, something worth an achievement happened; kept in PlayerPrefs under its key.
+    /// 成就计数
+    /// How many times the player has done a thing the achievements count (passed the road test …), over all lives,
+    /// kept in PlayerPrefs under its key.
     /// </summary>
     public class AchievementRecord
     {
@@ -17,7 +18,7 @@ namespace SecondLife.Data.AchievementTask
 
         public int Times => PlayerPrefs.GetInt(m_Key, 0);
 
-        /// <summary>Counts one more time, saved.</summary>
+        /// <summary>Counts the thing once more.</summary>
         public void Record()
         {
             PlayerPrefs.SetInt(m_Key, Times + 1);

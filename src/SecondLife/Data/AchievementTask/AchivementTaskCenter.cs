@@ -44,9 +44,10 @@ namespace SecondLife.Data.AchievementTask
 
         private static TaskDatabase Tasks => DatabaseSet.GetDatabase<TaskDatabase>();
 
-        /// <summary>The times the player took the driving test, went on the super brain and won it.</summary>
+        /// <summary>The road tests passed.</summary>
         public AchievementRecord DriveTestTime { get; } = new AchievementRecord(nameof(DriveTestTime));
 
+        /// <summary>The times the player went on the super brain and won it.</summary>
         public AchievementRecord JoinSuperbrainTime { get; } = new AchievementRecord(nameof(JoinSuperbrainTime));
 
         public AchievementRecord GetSuperbrainChampTime { get; } = new AchievementRecord(nameof(GetSuperbrainChampTime));

@@ -1,3 +1,4 @@
+using SecondLife.Game.LifeExam;
 using UnityEngine;
 
 namespace SecondLife.Game.LifeDatabase
@@ -16,5 +17,8 @@ namespace SecondLife.Game.LifeDatabase
 
         /// <summary>The rules of the super brain show.</summary>
         public SuperBrainRule SuperBrainRule = new SuperBrainRule();
+
+        /// <summary>The numbers of the middle exam's game.</summary>
+        public MiddleExamConfig MiddleExamConfig = new MiddleExamConfig();
     }
 }

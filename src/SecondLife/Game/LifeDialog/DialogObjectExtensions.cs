@@ -8,6 +8,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialogDefine;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
@@ -73,6 +74,21 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>
+        /// Adds a line of an exam's progress: for each of the total questions, 对 or 错 for those answered so far
+        /// (results, in order), ○ for the rest.
+        /// </summary>
+        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int total, List<bool> results)
+        {
+            var marks = new System.Text.StringBuilder();
+            for (int i = 0; i < total; i++)
+            {
+                marks.Append(i < results.Count ? (results[i] ? "对" : "错") : "○");
+            }
+            AddTextNode(dialog, string.Format("答题进度：{0}（答对{1}/{2}）", marks, results.FindAll(right => right).Count, total));
+            return dialog;
+        }
+
         /// <summary>Adds a text that the caller changes later through textMesh.</summary>
         public static DialogObject AddTextOut(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false)
         {
@@ -104,6 +120,16 @@ namespace SecondLife.Game.LifeDialog
                 rect.anchorMin = new Vector2(0, rect.anchorMin.y);
                 rect.anchorMax = new Vector2(1, rect.anchorMax.y);
             }
+            return dialog;
+        }
+
+        /// <summary>Adds the head photo (HeadRawN) of a person with these looks in these clothes right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawAfterTitle(this DialogObject dialog, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            var node = dialog.AddNode("HeadRaw");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            node.AddComponent<RawImage>().LoadAsyncTextureByAvatarAndCloth(avatar, cloth).Forget();
             return dialog;
         }
 
@@ -204,6 +230,62 @@ namespace SecondLife.Game.LifeDialog
             foreach (var contractLv in contractLvs)
             {
                 dialog.AddText(string.Format("{0}：年薪{1}元", player.GetContractLvDesc(contractLv), company.GetSalary(contractLv).MoneyFormat()));
+            }
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds an answer of a question (OptionN: IndexIcon/IndexLabel shows index, Label the answer, Result the right or
+        /// wrong mark). Choosing it runs action and leaves the dialog up, and no answer can be chosen after it.
+        /// </summary>
+        public static DialogObject AddAnswerOption(this DialogObject dialog, string index, string label, EnumEventType eventType, Action action)
+        {
+            Button button = null;
+            button = dialog.AddOptionButton(label, () =>
+            {
+                dialog.AnswerOptions.ForEach(answer => answer.interactable = false);
+                action?.Invoke();
+            }, eventType, false);
+            button.transform.Find("Text").gameObject.name = "Label";
+            var indexIcon = new GameObject("IndexIcon", typeof(RectTransform));
+            indexIcon.transform.SetParent(button.transform, false);
+            var indexLabel = new GameObject("IndexLabel", typeof(RectTransform));
+            indexLabel.transform.SetParent(indexIcon.transform, false);
+            indexLabel.AddComponent<TextMeshProUGUI>().text = index;
+            var result = new GameObject("Result", typeof(RectTransform));
+            result.transform.SetParent(button.transform, false);
+            result.AddComponent<Image>().color = new Color(1, 1, 1, 0);
+            button.gameObject.AddComponent<Image>();
+            dialog.AnswerOptions.Add(button);
+            return dialog;
+        }
+
+        /// <summary>Adds the confirm option of a question dialog: it closes the dialog, running what SetQuestionResultConfirmButtonStatus set.</summary>
+        public static DialogObject AddQuestionResultConfirmOption(this DialogObject dialog)
+        {
+            dialog.QuestionConfirmButton = dialog.AddOptionButton(CoreMain.Loc.GS("[Constant.LocStr.OK]"), () => dialog.QuestionConfirmAction?.Invoke(),
+                EnumEventType.None, true);
+            return dialog;
+        }
+
+        /// <summary>Lets the confirm option of a question dialog be chosen or not, and sets what confirming does (when given).</summary>
+        public static DialogObject SetQuestionResultConfirmButtonStatus(this DialogObject dialog, bool interactable, Action action = null)
+        {
+            dialog.QuestionConfirmButton.interactable = interactable;
+            if (action != null)
+            {
+                dialog.QuestionConfirmAction = action;
+            }
+            return dialog;
+        }
+
+        /// <summary>Adds an exam's grades (ExamGrades) and, when showTotal, their total (ExamTotal).</summary>
+        public static DialogObject AddExamGradeItemText(this DialogObject dialog, string grades, string total, bool showTotal)
+        {
+            dialog.AddNode("ExamGrades", false).AddComponent<TextMeshProUGUI>().text = grades;
+            if (showTotal)
+            {
+                dialog.AddNode("ExamTotal", false).AddComponent<TextMeshProUGUI>().text = total;
             }
             return dialog;
         }
@@ -365,6 +447,20 @@ namespace SecondLife.Game.LifeDialog
             }
             MakeToggle("Father", CoreMain.Loc.GS("[AdoptPanel.FatherLastName]"), onFather).SetIsOnWithoutNotify(true);
             MakeToggle("Mother", CoreMain.Loc.GS("[AdoptPanel.MotherLastName]"), onMother);
+            return dialog;
+        }
+
+        /// <summary>Adds the list of wished-for things (DemandScroVN: a ScrollRect whose Viewport/Content the caller fills).</summary>
+        public static DialogObject AddDemandScroVItem(this DialogObject dialog, out ScrollRect scrollRect)
+        {
+            var node = dialog.AddNode("DemandScroV");
+            scrollRect = node.AddComponent<ScrollRect>();
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(node.transform, false);
+            var content = new GameObject("Content", typeof(RectTransform));
+            content.transform.SetParent(viewport.transform, false);
+            scrollRect.viewport = (RectTransform)viewport.transform;
+            scrollRect.content = (RectTransform)content.transform;
             return dialog;
         }
 

@@ -10,7 +10,7 @@ namespace SecondLife.Game.LifeRegion
 {
     /// <summary>
     /// 城市定义
-    /// A city of the city table: its name, the region it lies in, its level and the activities it offers.
+    /// A city of the city table: its name, the region it lies in, its picture, its level and the activities it offers.
     /// </summary>
     public class LifeCityDefinition
     {
@@ -21,13 +21,14 @@ namespace SecondLife.Game.LifeRegion
         /// <summary>The name without the word for a city.</summary>
         public string ShortName => Name.TrimEnd('市');
 
+        /// <summary>The picture of the city's sights.</summary>
+        public AssetReferenceSprite Icon;
+
         /// <summary>The level of the list the city stands in (CityDatabase).</summary>
         [JsonIgnore]
         public EnumCityLevel Level;
 
         public List<EnumActivitiesType> AviliableActivities = new List<EnumActivitiesType>();
-
-        public AssetReferenceSprite Icon;
 
         /// <summary>Where the city lies: its latitude (x) and longitude (y), in degrees.</summary>
         public Vector2 LatitudeLongitudea;

@@ -13,6 +13,9 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>天言蜜语: the favorability a call wins.</summary>
         public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
 
+        /// <summary>子弹时间: more time for an exam's paper.</summary>
+        public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
+
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
 
@@ -22,10 +25,22 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>子弹时间: the time to answer a question of the super brain.</summary>
         public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
 
+        /// <summary>多愁善感: a chat may move the player's mood.</summary>
+        public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
+
+        /// <summary>有效交道: one's kin go along with one more readily.</summary>
+        public YouXiaoJiaoDao SpecialYouXiaoJiaoDao = new YouXiaoJiaoDao();
+
         public class JingDaXiSuan
         {
             /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
             public int FamilyTrainPercent;
+        }
+
+        public class ZiDanShijian
+        {
+            /// <summary>The seconds added to each paper of an exam.</summary>
+            public float AddTime;
         }
 
         public class TianYanMiYu
@@ -44,6 +59,21 @@ namespace SecondLife.Game.LifeTalent
         {
             /// <summary>The seconds added to the time for a question.</summary>
             public int AddTime;
+        }
+
+        public class DouChouShanGan
+        {
+            /// <summary>The chance, in percent, that a chat moves the player.</summary>
+            public int Probability;
+
+            /// <summary>How much the player's mood changes then.</summary>
+            public int MoodValue;
+        }
+
+        public class YouXiaoJiaoDao
+        {
+            /// <summary>The percent added to the chance that one's kin go along with one.</summary>
+            public int AddPercent;
         }
     }
 }
