@@ -179,10 +179,10 @@ namespace HotFixUIForm
                 (() =>
                 {
                     // The lottery music starts before the panel opens. The button's own sound is
-                    // BuyTicket, given through the sfx argument.
+                    // BuyTicket, given through the sfxAudio argument.
                     App.Make<AudioManager>().Play(EnumSfxAudio.LotteryMusic);
                     CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
-                }), sfx: EnumSfxAudio.BuyTicket);
+                }), sfxAudio: EnumSfxAudio.BuyTicket);
         }
 
         #endregion
@@ -318,7 +318,7 @@ namespace HotFixUIForm
             CheckActivityInCity("SuperBrain", Constant.LocStr.SuperBrain, new List<EnumActivitiesType>()
             {
                 EnumActivitiesType.BookStore
-            }, CheckResult: CheckResult);
+            }, callBack: CheckResult);
         }
 
         private void CheckTravel()
@@ -326,7 +326,7 @@ namespace HotFixUIForm
             CheckActivityInCity("Travel", CurrentLife.TravelName, new List<EnumActivitiesType>()
             {
                 EnumActivitiesType.Map
-            }, CheckResult: CheckResult);
+            }, callBack: CheckResult);
         }
 
         private void CheckCardStore()
@@ -334,7 +334,7 @@ namespace HotFixUIForm
             CheckActivityInCity("CardStore", CurrentLife.GameCardStoreName, new List<EnumActivitiesType>()
             {
                 EnumActivitiesType.CardStore
-            }, CheckResult: CheckResult);
+            }, callBack: CheckResult);
         }
 
         private void CheckLotteryTicketStation()
@@ -343,7 +343,7 @@ namespace HotFixUIForm
                 new List<EnumActivitiesType>()
                 {
                     EnumActivitiesType.LotteryShop
-                }, CheckResult: CheckResult);
+                }, callBack: CheckResult);
         }
 
         private void CheckBar()
@@ -351,7 +351,7 @@ namespace HotFixUIForm
             CheckActivityInCity("Bar", CurrentLife.BarName, new List<EnumActivitiesType>()
             {
                 EnumActivitiesType.Bar
-            }, CheckResult: CheckResult);
+            }, callBack: CheckResult);
         }
 
         private void CheckRacingVenue()

@@ -673,6 +673,12 @@ namespace SecondLife.Helper
             return value >= region.x && value <= region.y;
         }
 
+        /// <summary>Whether the value lies within min and max, both included.</summary>
+        public static bool SatisfyRegion(float value, float min, float max)
+        {
+            return SatisfyRegion(value, new Vector2(min, max));
+        }
+
         /// <summary>True when value lies from range.x to range.y, both included.</summary>
         public static bool IsInRange(this Vector2Int range, int value)
         {

@@ -25,6 +25,9 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<Question> HighExamQuestions = new List<Question>();
 
+        /// <summary>The super brain show's questions.</summary>
+        public List<Question> SuperBrainQuestions = new List<Question>();
+
         /// <summary>The racing team's exam (车队入队考试).</summary>
         public List<Question> FleetOfficeQuestions = new List<Question>();
 
@@ -51,6 +54,12 @@ namespace SecondLife.Game.LifeDatabase
         {
             var questions = StudyQuestions.FindAll(q => q.Subject == subject);
             return (questions.Count > 0 ? questions : StudyQuestions).GetRandomElement(random);
+        }
+
+        /// <summary>The questions of a super brain show (NumericalDatabase.SuperBrainRule.QuestionNum), different and in a random order.</summary>
+        public List<Question> GetSuperBrainQuestions()
+        {
+            return SuperBrainQuestions.GetRandomSpecificNumElement(DatabaseSet.GetDatabase<NumericalDatabase>().SuperBrainRule.QuestionNum);
         }
 
         /// <summary>Five different theory questions, in a random order.</summary>

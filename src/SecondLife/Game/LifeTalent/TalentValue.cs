@@ -13,7 +13,7 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>天言蜜语: the favorability a call wins.</summary>
         public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
 
-        /// <summary>子弹时间: more time for an exam's paper.</summary>
+        /// <summary>子弹时间: more time for an exam's paper and a super brain question.</summary>
         public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
 
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
@@ -21,9 +21,6 @@ namespace SecondLife.Game.LifeTalent
 
         /// <summary>彩票狂人: the lottery ticket's price.</summary>
         public CaiPiaoKuangRen SpecialCaiPiaoKuangRen = new CaiPiaoKuangRen();
-
-        /// <summary>子弹时间: the time to answer a question of the super brain.</summary>
-        public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
 
         /// <summary>多愁善感: a chat may move the player's mood.</summary>
         public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
@@ -39,7 +36,7 @@ namespace SecondLife.Game.LifeTalent
 
         public class ZiDanShijian
         {
-            /// <summary>The seconds added to each paper of an exam.</summary>
+            /// <summary>The seconds added to each paper of an exam and each question of the super brain.</summary>
             public float AddTime;
         }
 
@@ -53,12 +50,6 @@ namespace SecondLife.Game.LifeTalent
         {
             /// <summary>The percent added to a lottery ticket's price (negative for cheaper).</summary>
             public int LowLotteryPricePercent;
-        }
-
-        public class ZiDanShijian
-        {
-            /// <summary>The seconds added to the time for a question.</summary>
-            public int AddTime;
         }
 
         public class DouChouShanGan
