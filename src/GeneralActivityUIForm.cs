@@ -377,7 +377,7 @@ namespace HotFixUIForm
         /// the player is really in the city, and the key.
         /// </summary>
         public void CheckActivityInCity(string activityKeyName, string btnLabel,
-            List<EnumActivitiesType> activiesInActivity, bool isOnlyContain = false,
+            List<EnumActivitiesType> activiesInActivity = null, bool isOnlyContain = false,
             Action<bool, bool, string> callBack = null)
         {
             Button newButton = CacheItems[activityKeyName];

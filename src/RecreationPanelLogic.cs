@@ -359,7 +359,7 @@ namespace HotFixUIForm
             // This is the only check that passes no activity-type list, so the racing venue's
             // availability relies on CheckActivityInCity's default for that parameter.
             CheckActivityInCity("RacingVenue", Loc.GS("[LifePlayerCarRace.CarMatchT]"),
-                CheckResult: CheckResult);
+                callBack: CheckResult);
         }
 
         #endregion

@@ -436,14 +436,14 @@ namespace SecondLife.Helper
 
         /// <summary>
         /// Lets the button of an activity take clicks when the self player's present city offers one of its
-        /// activities, or when the city check is skipped. Returns whether it can be entered and whether the city
-        /// really offers it.
+        /// activities (an activity of no list is offered everywhere), or when the city check is skipped. Returns
+        /// whether it can be entered and whether the city really offers it.
         /// </summary>
         public static (bool, bool) SetActivityButtonState(this Button button, List<EnumActivitiesType> activities,
             bool skipCityCheck = false)
         {
             var cityActivities = LifePlayer.SelfPlayer.CurrentCityDefinition.AviliableActivities;
-            bool inCity = activities.Exists(cityActivities.Contains);
+            bool inCity = activities == null || activities.Exists(cityActivities.Contains);
             bool canEnter = skipCityCheck || inCity;
             button.interactable = canEnter;
             return (canEnter, inCity);
