@@ -383,5 +383,39 @@ namespace HotFix.Tests
             Run("click LifeBarItemInfo/Close", "click " + Lobby + "BarItem(Clone)/Order");
             Assert.True(Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
         }
+
+        /// <summary>
+        /// The stations' rules: a train goes to every town but a village, a coach within the region, never to the city
+        /// itself; a child may not go out alone; a journey pays its fare, moves the player and is kept in the save.
+        /// </summary>
+        [Fact]
+        public void StationsTakeGrownUpsToOtherCities()
+        {
+            StartWithCash(1000);
+            var cities = DatabaseSet.GetDatabase<CityDatabase>();
+            var here = Self.CurrentCityDefinition;
+            var byTrain = cities.GetAvailableCitiesToGo(here, true);
+            Assert.DoesNotContain(byTrain, o => o.Level == EnumCityLevel.Village || o.Name == here.Name);
+            Assert.All(cities.GetAvailableCitiesToGo(here, false), o => Assert.Equal(here.Region, o.Region));
+
+            Assert.False(Self.CheckCanGoOut());
+            m_Player.Wait(0.1f);
+            Assert.True(Shows("你还未成年"));
+            for (int i = 0; i < 18; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.True(Self.CheckCanGoOut());
+            var to = byTrain[0];
+            LifePlayer.ChangeRegion(Self, to.Region, to.Name, 300, false, true);
+            Assert.Equal(to.Name, Self.CurrentCityName);
+            Assert.Equal(700, Self.Money.Value);
+
+            var player = GamePlayer.Start(m_SaveDir);
+            App.Make<Main>().InitSystems();
+            player.Wait(0.1f);
+            Assert.Equal(to.Name, Self.CurrentCityName);
+            Assert.Equal(700, Self.Money.Value);
+        }
     }
 }
