@@ -21,6 +21,7 @@ namespace SecondLife.API
         Salary,
 
         GameCard,
+        Lottery,
 
         Wedding,
 

@@ -21,6 +21,7 @@ using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeGym;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
@@ -324,6 +325,12 @@ namespace SecondLife.Data
                 m_HistoryRecords.Add(record);
             }
             m_NewHistoryRecords.Clear();
+        }
+
+        /// <summary>The lines of the history filed so far, each with the self player's age it was filed at, oldest first.</summary>
+        public List<KeyValuePair<int, string>> GetHistoryRecords()
+        {
+            return m_HistoryRecords.Select(record => new KeyValuePair<int, string>(record.Age, record.Content)).ToList();
         }
 
         /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
@@ -728,6 +735,58 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>
+        /// The self player buys the lottery ticket of the number for price: false when the cash is short. The ticket
+        /// goes into the bag (IsLuckyNum for one marked as a lucky number) and the price onto the year's bill.
+        /// </summary>
+        public bool BuyLottery(string number, bool isLucky, int price)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (price > player.Money.Value)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            RecordBill(EnumBillEntry.Lottery, -price);
+            m_HoldItems.Add(new LotteryData
+            {
+                GUID = LotteryItem.LotteryGUID,
+                ItemType = EnumItemType.Lottery,
+                Name = CoreMain.Loc.GS("[ItemInfo.LotteryName]"),
+                HoldCount = 1,
+                backpackItemType = ItemData.GetBackpackItemType(EnumItemType.Lottery),
+                IspNumber = number,
+                IsLuckyNum = isLucky,
+            });
+            SaveLottery(player, number, EnumLotteryPrize.None, -price);
+            return true;
+        }
+
+        /// <summary>Scratches the ticket: it gets its prize (LotteryDatabase), and what the prize pays goes to the cash and the year's bill.</summary>
+        public EnumLotteryPrize CrashLottery(LotteryData ticket)
+        {
+            var table = DatabaseSet.GetDatabase<LotteryDatabase>();
+            var player = LifePlayer.SelfPlayer;
+            ticket.LotteryPrize = table.Draw(ticket.IsLuckyNum, App.Make<IFixedRandom>());
+            long money = table.GetMoney(ticket.LotteryPrize);
+            player.Money.Value += money;
+            if (money > 0)
+            {
+                RecordBill(EnumBillEntry.Lottery, money);
+            }
+            SaveLottery(player, ticket.IspNumber, ticket.LotteryPrize, money);
+            return ticket.LotteryPrize;
+        }
+
+        private static void SaveLottery(LifePlayer player, string number, EnumLotteryPrize prize, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventLottery>(player.ID);
+            ev.FillData(number, prize, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>
         private const string ClothShopYearData = "ClothShopPanelYearData";
 
@@ -735,6 +794,11 @@ namespace SecondLife.Data
         public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
 
         public string Store3CName => Constant.LocStr.Store3C;
+
+        /// <summary>The names the places of the recreation hub go by.</summary>
+        public string TravelName => CoreMain.Loc.GS("[Constant.LocStr.Travel]");
+
+        public string BarName => CoreMain.Loc.GS("[Constant.LocStr.Bar]");
 
         public string StoreSnackName => Constant.LocStr.SnackStore;
 
@@ -784,10 +848,29 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>Draws the clothes shop's outfits of the year again (ClothShopDatas).</summary>
+        public void InitAllCloth()
+        {
+            ClearTirggerBehavior(ClothShopYearData);
+            _ = ClothShopDatas;
+        }
+
         /// <summary>The icon of the outfit the clothes are of.</summary>
         public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
         {
             return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
+        }
+
+        /// <summary>
+        /// The people of the family database's group (家人, 亲戚, 朋友) who may be asked out: alive, not met at a
+        /// restaurant, and, with sameArea, living where the self player lives.
+        /// </summary>
+        public static List<LifePlayer> GetAvaliablePlayers(string groupName, bool sameArea)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var appellations = DatabaseSet.GetDatabase<FamilyDatabase>().GetAppellationGroupByName(groupName);
+            return self.GetPlayers(appellations).FindAll(o => !o.IsDead && o.Appellation != EnumAppellation.FemaleRestaurant
+                && o.Appellation != EnumAppellation.MaleRestaurant && (!sameArea || self.IsPlayerSameCurrentArea(o)));
         }
 
         /// <summary>
@@ -1137,6 +1220,24 @@ namespace SecondLife.Data
             FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
         }
 
+        /// <summary>The crop prices move on a year.</summary>
+        public void ChangeCropPrice()
+        {
+            FarmMarket.ChangeCropPrice(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The farming weather of the year is drawn again.</summary>
+        public void RefreshWeatherInfluence()
+        {
+            FarmMarket.RefreshWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The village stalls move on a year.</summary>
+        public void RefreshYearVillageStall()
+        {
+            FarmMarket.RefreshStalls(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>New offers in the negotiation hall.</summary>
         public void RefreshYearsCropsOrderData()
         {
@@ -1151,7 +1252,8 @@ namespace SecondLife.Data
 
         /// <summary>
         /// The turn of the year: the behaviours and the bill of the year are forgotten, the bank balance earns this
-        /// year's interest, the loans take their part of the year, the next year's rate is rolled and the market moves.
+        /// year's interest, the loans take their part of the year, the next year's rate is rolled, the market moves and the lottery
+        /// tickets age (they can be scratched only in the year they were bought).
         /// </summary>
         internal void NextYear(IFixedRandom random)
         {
@@ -1166,6 +1268,10 @@ namespace SecondLife.Data
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            foreach (var ticket in m_HoldItems.OfType<LotteryData>())
+            {
+                ticket.ProductTime--;
+            }
             if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
             {
                 LifePlayer.SelfPlayer.FarmDataUpdate();

@@ -7,6 +7,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Model3D;
 using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
@@ -16,6 +17,7 @@ using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeEvent;
@@ -31,6 +33,8 @@ using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTrophy;
+using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using UnityEngine;
@@ -107,6 +111,18 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>The feel for the arts, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField ArtAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The power of reasoning, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField RationalAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How drunk the player is (0 sober).</summary>
+        [JsonProperty]
+        public IntField DrinkValue { get; private set; } = new IntField(0, 0, AttributeMax);
+
         /// <summary>What the player likes, by kind of thing.</summary>
         [JsonProperty]
         public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
@@ -129,6 +145,16 @@ namespace SecondLife.Data
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How full the player is (饱腹度).</summary>
+        [JsonProperty]
+        public IntField Satiety { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The satiety changes by value (kept within its bounds), saved.</summary>
+        public void SatietyModifyEvent(int value)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(Satiety), value, value);
+        }
 
         /// <summary>The cash in hand.</summary>
         [JsonProperty]
@@ -239,52 +265,6 @@ namespace SecondLife.Data
         public bool IsHuKouInSameArea()
         {
             return HukouArea.Region == CurrentArea.Region && HukouArea.CityName == CurrentArea.CityName;
-        }
-
-        /// <summary>Whether the player may leave for another city (not while serving a term, not under 18); says why not.</summary>
-        public bool CheckCanGoOut()
-        {
-            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutPrison]" : Age.Value < 18 ? "[LifePlayer.CantGoOutYoung]" : null;
-            if (reason != null)
-            {
-                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[LifePlayer.CantGoOut]")).AddText(CoreMain.Loc.GS(reason)).Show();
-            }
-            return reason == null;
-        }
-
-        /// <summary>
-        /// The player goes to the city of the region, paying fee (by train when isRailWay, else by coach); an
-        /// emigration (isEmigrate) moves the household registration there too unless it is there already
-        /// (isHuKouInSameArea). Saved as an event; returns the words that tell of it.
-        /// </summary>
-        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
-            bool isRailWay = false, bool isHuKouInSameArea = false)
-        {
-            player.Money.Value -= fee;
-            if (fee > 0)
-            {
-                Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
-            }
-            player.CurrentArea = new AreaData(region, cityName);
-            string text;
-            if (isEmigrate)
-            {
-                if (!isHuKouInSameArea)
-                {
-                    player.HukouArea = new AreaData(region, cityName);
-                }
-                text = string.Format(CoreMain.Loc.GS("[LifePlayer.MoveHukouFormat]"), cityName);
-            }
-            else
-            {
-                text = string.Format(CoreMain.Loc.GS("[LifePlayer.TravelFormat]"), CoreMain.Loc.GS(isRailWay ? "[LifePlayer.Train]" : "[LifePlayer.Coach]"), cityName);
-            }
-            Life.CurrentLife.HistoryRecordAdd(text);
-            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerChangeArea>(player.ID);
-            ev.FillData(region, cityName, fee, isEmigrate);
-            player.SaveEvents(new List<IEvent> { ev });
-            string.Format(Definition.ConstantVariable.Constant.UIMsg.CurrentCityChangeFormat, player.ID).LifeEventDispatcherRaiseEvent(player);
-            return text;
         }
 
         /// <summary>The player takes newName as the surname (isLastName) or the given name, saved as an event.</summary>
@@ -737,6 +717,91 @@ namespace SecondLife.Data
             return other.Preferences.Values.SelectMany(o => o).ToList();
         }
 
+        /// <summary>The player drank: drunk is added to how drunk the player is (a snack's negative sobers), saved.</summary>
+        public void DrinkValueEvent(int drunk)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(DrinkValue), drunk, drunk);
+        }
+
+        /// <summary>The youngest age that goes out on its own to another city.</summary>
+        public const int GoOutMinAge = 18;
+
+        /// <summary>
+        /// Whether the player may go to another city: not in prison and GoOutMinAge or older; when not, the player is
+        /// told why.
+        /// </summary>
+        public bool CheckCanGoOut()
+        {
+            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutInPrison]" : Age.Value < GoOutMinAge ? "[LifePlayer.CantGoOutTooYoung]" : null;
+            if (reason != null)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Station]")).AddText(CoreMain.Loc.GS(reason)).Show();
+            }
+            return reason == null;
+        }
+
+        /// <summary>
+        /// The player goes to live in the city of the region, paying fee for the journey by train (isRailWay) or
+        /// coach; with isEmigrate the registration (户籍) moves there instead, unless isHuKouInSameArea says it is
+        /// there already. Saved as an event; the words that tell of it are returned.
+        /// </summary>
+        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
+            bool isRailWay = false, bool isHuKouInSameArea = false)
+        {
+            if (isEmigrate && isHuKouInSameArea)
+            {
+                return CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]");
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventChangeRegion>(player.ID);
+            ev.FillData(region, cityName, fee, isEmigrate);
+            events.Add(ev);
+            var area = new AreaData(region, cityName);
+            string desc;
+            if (isEmigrate)
+            {
+                player.HukouArea = area;
+                desc = string.Format(CoreMain.Loc.GS("[LifePlayer.EmigrateFormat]"), area.FullAreaName);
+            }
+            else
+            {
+                player.CurrentArea = area;
+                player.Money.Value -= fee;
+                if (fee > 0 && Life.CurrentLife != null)
+                {
+                    Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
+                }
+                desc = string.Format(CoreMain.Loc.GS(isRailWay ? "[LifePlayer.GoByTrainFormat]" : "[LifePlayer.GoByCoachFormat]"), area.FullAreaName);
+            }
+            App.Make<IEventStore>().Save(events);
+            if (player.IsPlayerSelf && Life.CurrentLife != null)
+            {
+                Life.CurrentLife.HistoryRecordAdd(desc);
+            }
+            return desc;
+        }
+
+        /// <summary>The player leaves the super brain show after question questionIndex with bonus: it goes to the cash and the year's bill, saved.</summary>
+        public static void GetSuperBrainBonus(LifePlayer player, int bonus, int questionIndex)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventSuperBrain>(player.ID);
+            ev.FillData(bonus, questionIndex);
+            events.Add(ev);
+            player.Money.Value += bonus;
+            if (bonus > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.SuperBrain, bonus);
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's model for the panels (ModelFactory).</summary>
+        public UniTask<ModelData> GetUIModel()
+        {
+            return ModelFactory.GetUIModel(this);
+        }
+
         /// <summary>
         /// The player took the item of the strange dream: what it does (money as cash, the rest as attributes) is
         /// given as events, and the dream is done for this life.
@@ -786,6 +851,32 @@ namespace SecondLife.Data
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>
+        /// Writes the tombstone record of the player's life (LifeTombInfo), not uploaded yet, among the save's values
+        /// under "{FullName}&amp;{Age}": name, age, cash, native place, children, mood, virtue, a summary, the trophies
+        /// won, the looks and clothes, and the tombstone style in use.
+        /// </summary>
+        public void GenerateTombInfo()
+        {
+            var children = Children;
+            var info = new LifeTombInfo
+            {
+                Name = FullName,
+                Age = Age.Value,
+                Money = Money.Value,
+                NativePlace = HukouArea.FullAreaName,
+                ChildrenName = children.Select(child => child.FullName).ToList(),
+                Mood = Mood.Value,
+                Virtue = Virtue.Value,
+                LifeSummary = string.Format(CoreMain.Loc.GS("[LifeTombInfo.LifeSummary]"), FullName, Age.Value, Money.Value.MoneyFormat(), children.Count),
+                TrophyGuids = DatabaseSet.GetDatabase<TrophyDatabase>().Trophies.Where(trophy => trophy.IsEarnedBy(this)).Select(trophy => trophy.GUID).ToList(),
+                Avatar = Avatar.Clone(),
+                Cloth = CurrentCloth.Clone(),
+                TombstoneIdx = Life.CurrentLife.TombstonePanelIdx,
+            };
+            LifeWeekOrderHelper.UpdateValueInDB(FullName + "&" + Age.Value, JsonConvert.SerializeObject(info, ServerHelper.ServerJsonSetting));
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1687,6 +1778,17 @@ namespace SecondLife.Data
             return CareerPathData.GetComprehension(careerId);
         }
 
+        /// <summary>The job the player holds, as their card shows it (公司·职位); null when they have none.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return null;
+            }
+            return string.IsNullOrEmpty(jobData.CompanyName) ? jobData.Name : jobData.CompanyName + "·" + jobData.Name;
+        }
+
         /// <summary>The honours the career gave at the turn of this year.</summary>
         public List<LifeReward> GetCareerRewardsThisYear()
         {
@@ -2353,6 +2455,14 @@ namespace SecondLife.Data
             contract.CompanyReq = null;
             player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star core's value of this name (Heat, StarWeight) changes by value; saved.</summary>
+        public static void ModifyStarCoreFieldEvent(LifePlayer player, string fieldName, int value)
+        {
+            var core = player.StarCore;
+            ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
+            core.Save(player, "ModifyStarCoreField");
         }
 
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>

@@ -67,7 +67,13 @@ namespace SecondLife.Helper
         /// True in the game as players have it: the rules hold (age limits, once-a-year limits, chances). A debug
         /// build turns it off to skip them.
         /// </summary>
-        public static bool DebugClose { get; } = true;
+        public static bool DebugClose { get; private set; } = true;
+
+        /// <summary>Turns the debug state over: the rules skipped, or held again.</summary>
+        public static void ToggleDebugState()
+        {
+            DebugClose = !DebugClose;
+        }
 
         /// <summary>The scene's bridge object: 3D and effect roots, coroutines.</summary>
         public static MonoBridge MonoBridge => App.Make<MonoBridge>();
@@ -265,6 +271,28 @@ namespace SecondLife.Helper
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
         }
 
+        /// <summary>
+        /// The guests of a treat that cost cost in all: each likes the self player the more the more was spent on each
+        /// head (1 more for each InviteCostPerFavor, InviteFavorMax at most, at least 1), saved.
+        /// </summary>
+        public static void InviteResult(this List<LifePlayer> guests, long cost)
+        {
+            if (guests.Count == 0)
+            {
+                return;
+            }
+            int favor = (int)Math.Clamp(cost / (guests.Count + 1) / InviteCostPerFavor, 1, InviteFavorMax);
+            foreach (var guest in guests)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(guest, "Favorability", 1, favor);
+            }
+        }
+
+        /// <summary>The money a treat costs a head for each point a guest's favorability rises, and the most it rises.</summary>
+        public const int InviteCostPerFavor = 20;
+
+        public const int InviteFavorMax = 10;
+
         /// <summary>How one is spoken to with respect after the gender: 先生 or 女士 (the wedding's officiant).</summary>
         public static string GetGenderResoectDesc(this EnumGender gender)
         {
@@ -409,14 +437,14 @@ namespace SecondLife.Helper
 
         /// <summary>
         /// Lets the button of an activity take clicks when the self player's present city offers one of its
-        /// activities, or when the city check is skipped. Returns whether it can be entered and whether the city
-        /// really offers it.
+        /// activities (an activity of no list is offered everywhere), or when the city check is skipped. Returns
+        /// whether it can be entered and whether the city really offers it.
         /// </summary>
         public static (bool, bool) SetActivityButtonState(this Button button, List<EnumActivitiesType> activities,
             bool skipCityCheck = false)
         {
             var cityActivities = LifePlayer.SelfPlayer.CurrentCityDefinition.AviliableActivities;
-            bool inCity = activities.Exists(cityActivities.Contains);
+            bool inCity = activities == null || activities.Exists(cityActivities.Contains);
             bool canEnter = skipCityCheck || inCity;
             button.interactable = canEnter;
             return (canEnter, inCity);
@@ -675,6 +703,12 @@ namespace SecondLife.Helper
             return value >= region.x && value <= region.y;
         }
 
+        /// <summary>Whether the value lies within min and max, both included.</summary>
+        public static bool SatisfyRegion(float value, float min, float max)
+        {
+            return SatisfyRegion(value, new Vector2(min, max));
+        }
+
         /// <summary>True when value lies from range.x to range.y, both included.</summary>
         public static bool IsInRange(this Vector2Int range, int value)
         {
@@ -723,6 +757,18 @@ namespace SecondLife.Helper
         {
             int index = isBaseH ? Random.Range(0, list.Count) : (random ?? App.Make<IFixedRandom>()).Range(0, list.Count);
             return list[index];
+        }
+
+        /// <summary>The count elements from start on (fewer when the list ends first).</summary>
+        public static List<T> GetElementFromIndex<T>(this List<T> list, int start, int count)
+        {
+            return list.Skip(start).Take(count).ToList();
+        }
+
+        /// <summary>Swaps the elements at the two indexes.</summary>
+        public static void ChangeElementIndex<T>(this IList<T> list, int from, int to)
+        {
+            (list[from], list[to]) = (list[to], list[from]);
         }
 
         /// <summary>

@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
+using Cysharp.Threading.Tasks;
+using SecondLife.Game.LifeModel;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialogDefine;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
@@ -148,6 +152,16 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the head photo (HeadRawN) of a person with these looks in these clothes right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawAfterTitle(this DialogObject dialog, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            var node = dialog.AddNode("HeadRaw");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            node.AddComponent<RawImage>().LoadAsyncTextureByAvatarAndCloth(avatar, cloth).Forget();
+            return dialog;
+        }
+
         /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
         public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
         {
@@ -175,6 +189,39 @@ namespace SecondLife.Game.LifeDialog
         {
             var node = dialog.AddNode("DiaFarmItem");
             item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("DiaFarmItem" + farmItemType), node.transform);
+            return dialog;
+        }
+
+        /// <summary>Adds the head of the stranger (a RawImage, ImageN) right after the title and the images already there.</summary>
+        public static DialogObject AddStrangerHeadRawImageAfterTitle(this DialogObject dialog, SpecificStrangerData stranger)
+        {
+            var node = dialog.AddNode("Image");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            var raw = node.AddComponent<RawImage>();
+            FilmStranger(stranger, raw).Forget();
+            return dialog;
+        }
+
+        private static async UniTaskVoid FilmStranger(SpecificStrangerData stranger, RawImage raw)
+        {
+            var model = await ModelFactory.GetStrangerUIModel(stranger);
+            model.SetCameraRT(EnumPlayerModelCamera.StrangerHeadPortraitCamera, raw);
+        }
+
+        /// <summary>Adds the ticket of a lottery buy dialog (LotteryBuyItemN, see LotteryBuyItem).</summary>
+        public static DialogObject AddLotteryBuyItem(this DialogObject dialog, out LotteryBuyItem item)
+        {
+            item = new LotteryBuyItem();
+            item.Build(dialog.AddNode("LotteryBuyItem").transform);
+            return dialog;
+        }
+
+        /// <summary>Adds the scratching of the held lottery tickets (LotteryCrashItemN, see LotteryCrashItem).</summary>
+        public static DialogObject AddLotteryCrashItem(this DialogObject dialog, out LotteryCrashItem item)
+        {
+            item = new LotteryCrashItem();
+            item.Build(dialog.AddNode("LotteryCrashItem").transform);
             return dialog;
         }
 
@@ -324,8 +371,9 @@ namespace SecondLife.Game.LifeDialog
         /// and the dialog closes unless isClose is false. customCancelCallBack runs if the ad is not watched to the
         /// end (the ad of this build always is).
         /// </summary>
+        /// <param name="requirePlatform">The ad needs an ad platform of the store; the ads of this build always have one.</param>
         public static DialogObject AddAdOption(this DialogObject dialog, string label, string adName, Action onWatched, EnumEventType eventType = EnumEventType.None,
-            bool isClose = true, Action customCancelCallBack = null)
+            bool isClose = true, Action customCancelCallBack = null, bool requirePlatform = false)
         {
             dialog.AddOptionButton(label, () => RewardAd.Play(adName, () =>
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using SecondLife.Game.LifeEvent;
 
 namespace SecondLife.Game.LifeItem
 {
@@ -13,5 +14,11 @@ namespace SecondLife.Game.LifeItem
         public List<string> TagContent = new List<string>();
         /// <summary>The ages (from, to) at which it can be read.</summary>
         public Vector2Int UsageRange = new Vector2Int(0, 200);
+
+        /// <summary>What the reader is told of the book when reading it on the store's shelf.</summary>
+        public string DialogContent;
+
+        /// <summary>What reading the book does to the reader.</summary>
+        public List<LifeResult> BonusResult = new List<LifeResult>();
     }
 }

@@ -5,10 +5,10 @@ namespace SecondLife.Evnets
 {
     /// <summary>
     /// 迁移事件
-    /// The player went to the city of the region for the fee (Fee), moving the household registration there too
-    /// when IsEmigrate.
+    /// The player went to live in the city CityName of Region, paying Fee for the journey, or (IsEmigrate) moved
+    /// the registration (户籍) there.
     /// </summary>
-    public class EventPlayerChangeArea : IEvent
+    public class EventChangeRegion : IEvent
     {
         public int AggregateID { get; set; }
 
