@@ -623,7 +623,7 @@ namespace SecondLife.Data
             return true;
         }
 
-        /// <summary>The player uses count of the held items (data): each does what the item's Results say, and they are used up.</summary>
+        /// <summary>The player uses count of the held items (data): each does what the item's Results (a book's BonusResult) say, and they are used up.</summary>
         public void UseItem(Item info, int count, ItemData data)
         {
             count = Math.Min(count, data.HoldCount);
@@ -632,9 +632,10 @@ namespace SecondLife.Data
                 return;
             }
             RemoveHeld(data, count);
+            var results = info is BookItem book ? book.BonusResult : info.Results;
             for (int i = 0; i < count; i++)
             {
-                App.Make<Influence>().GetResult(info.Results);
+                App.Make<Influence>().GetResult(results);
             }
             HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[ItemInfo.UseFormat]"), count, data.Name));
             SaveItemEvent(data, -count, 0, null);

@@ -7,7 +7,6 @@ namespace SecondLife.Game.LifeItem
     public enum EnumLotteryPrize
     {
         None,
-        NonePrize = None,
         Miss,
         Fifth,
         Fourth,
