@@ -340,5 +340,29 @@ namespace HotFix.Tests
             Assert.Equal(100000 - 30 - 120 - 1800 + 15, Self.Money.Value);
             Assert.DoesNotContain(snack, life.HoldItems);
         }
+        [Fact]
+        public void ACarIsBoughtJointlyWhenTheOwnShareIsInCash()
+        {
+            StartAdult(1000);
+            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
+            var spouse = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            spouse.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            LifePlayer.Marriage(spouse);
+            spouse.Money.Value = 1000000;
+            spouse.Favorability.Value = 100;
+            LifePlayer.DriveTestFinish(Self, true);
+            long price = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[1].Price.GetRegionPrice();
+            CoreHotFix.UI.Open<RealEstateDevelopersPanel>(OpenMode.TopSwitch, true);
+            Run("wait 1", "click " + Content + "GenericButton(Clone)", "wait 1", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2",
+                "click Dialog/Options/Option0");
+            Assert.Equal("你持有的现金不足以摊付", Shown("Dialog/Text0"));
+            Assert.Empty(Self.HoldCars);
+
+            Self.MoneyModifyEvent(price);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
+            Assert.Equal(1000 + price - price / 2, Self.Money.Value);
+            Assert.Equal(1000000 - price / 2, spouse.Money.Value);
+            Assert.True(Self.HoldCars.Single().IsFamilyAsset);
+        }
     }
 }
