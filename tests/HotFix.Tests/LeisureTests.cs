@@ -157,6 +157,7 @@ namespace HotFix.Tests
             Run("click Dialog/Close", "click " + Content + "ItemButton(Clone)#2");
             Assert.False(Shows("Dialog/"));
 
+            SecondLife.Helper.LifeEventHelper.ModifyPropertyValueEvent(Self, "IQ", 50 - Self.IQ.Value, 50 - Self.IQ.Value);
             int iq = Self.IQ.Value;
             SecondLife.Game.LifeCustomTip.CustomTipFactory.Show<SecondLife.Game.LifeCustomTip.LifeBooksShelf>(new List<BookItem> { books[0] });
             Run("click LifeBooksShelf/Book0");
