@@ -17,7 +17,7 @@ namespace HotFixPlayer
         /// <summary>Game time the loop runs on after each command, at most, while work is pending.</summary>
         public const float IdleLimitSeconds = 10f;
 
-        public const string Usage = "commands: screen | click PATH | type PATH TEXT | drag PATH DX DY | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', no spaces, the second of a name as name#2 ...; TEXT: the rest of the line)";
+        public const string Usage = "commands: screen | click PATH | type PATH TEXT | drag PATH DX DY | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', the second of a name as name#2 ...; a click's PATH is the rest of the line, other PATHs have no spaces; TEXT: the rest of the line)";
 
         static bool s_HandlersInstalled;
 
@@ -324,8 +324,8 @@ namespace HotFixPlayer
                     return string.Join("\n", Screen());
                 case "click":
                 {
-                    string path = NextWord(ref rest);
-                    if (path.Length == 0 || rest.Trim().Length > 0)
+                    string path = rest.Trim();
+                    if (path.Length == 0)
                         break;
                     return Click(path);
                 }
