@@ -296,7 +296,7 @@ namespace HotFix.Tests
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            } while (Self.CurrentCityDefinition.AviliableActivities.Count < 10);
+            } while (!Self.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
             for (int year = 0; year < 3; year++)
             {
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
@@ -319,7 +319,7 @@ namespace HotFix.Tests
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            } while (Self.CurrentCityDefinition.AviliableActivities.Count < 10);
+            } while (!Self.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
             CoreHotFix.UI.Open<ParkPanel>();
             Run("wait 1", "click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
             Assert.Equal(CoreMain.Loc.GS("[ParkPanel.ExeOut]"), Shown("Dialog/Text0"));

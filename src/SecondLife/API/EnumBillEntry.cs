@@ -21,11 +21,18 @@ namespace SecondLife.API
         Salary,
 
         GameCard,
+        Lottery,
 
         Wedding,
 
         GiveMoney,
 
         FamilyTrain,
+        Hospital,
+        Gym,
+        Donation,
+        BuyAsset,
+        SellAsset,
+        SellItem,
     }
 }

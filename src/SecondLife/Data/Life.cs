@@ -7,15 +7,21 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeQuestion;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCardGame;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
+using SecondLife.Game.LifeGym;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeStickers;
+using SecondLife.Game.LifeTalent;
 using SecondLife.Game.LifeTombstone;
 using SecondLife.Helper;
 using SecondLife.Definition.ConstantVariable;
@@ -59,6 +65,9 @@ namespace SecondLife.Data
         /// <summary>The behaviour of the year that the player went into an activity.</summary>
         public const string EnteredActivity = "Life.EnteredActivity";
 
+        /// <summary>The behaviour of the year that the player did something with one of their relatives or friends.</summary>
+        public const string NPCInteractiveed = "Life.NPCInteractiveed";
+
         /// <summary>Event names raised on the event dispatcher when the player's stocks or funds change; the sender is the stock's or fund's name.</summary>
         public const string StockModifyEvent = "Life.StockModifyEvent";
 
@@ -87,8 +96,11 @@ namespace SecondLife.Data
         [JsonProperty]
         private GameCardCollection m_GameCards = new GameCardCollection();
 
-        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto, ItemIsReference = true)]
         private List<ItemData> m_HoldItems = new List<ItemData>();
+
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto, ItemIsReference = true)]
+        private List<ItemData> m_HoldBoxItem = new List<ItemData>();
 
         /// <summary>The life in play; null before one is created or loaded.</summary>
         public static Life CurrentLife { get; set; }
@@ -164,6 +176,18 @@ namespace SecondLife.Data
         /// <summary>The year's spending by the bill entry's text: the amount, and whether it was for the family.</summary>
         [JsonProperty]
         public Dictionary<string, KeyValuePair<long, bool>> ExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<long, bool>>();
+
+        /// <summary>The year's spending that the family paid, by the bill entry's text: who paid it and how much.</summary>
+        [JsonProperty]
+        public Dictionary<string, KeyValuePair<string, long>> FamilyExpenditureDictionary { get; private set; } = new Dictionary<string, KeyValuePair<string, long>>();
+
+        /// <summary>The gym membership card the self player holds; null for none.</summary>
+        [JsonProperty]
+        public GymMembersipInfo GymCard { get; private set; }
+
+        /// <summary>The gyms closed, by name, with the years they stay closed.</summary>
+        [JsonProperty]
+        public Dictionary<string, int> ClosedGym { get; private set; } = new Dictionary<string, int>();
 
         /// <summary>What the life's special talents change in the activities.</summary>
         [JsonProperty]
@@ -303,6 +327,12 @@ namespace SecondLife.Data
             m_NewHistoryRecords.Clear();
         }
 
+        /// <summary>The lines of the history filed so far, each with the self player's age it was filed at, oldest first.</summary>
+        public List<KeyValuePair<int, string>> GetHistoryRecords()
+        {
+            return m_HistoryRecords.Select(record => new KeyValuePair<int, string>(record.Age, record.Content)).ToList();
+        }
+
         /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
         internal void ApplyTombstone(EventTombstone ev)
         {
@@ -328,6 +358,14 @@ namespace SecondLife.Data
             }
             ExpenditureDictionary.TryGetValue(name, out var expenditure);
             ExpenditureDictionary[name] = new KeyValuePair<long, bool>(expenditure.Key - money, isFamily);
+        }
+
+        /// <summary>Adds what a family member (payer) paid to the year's family spending under the entry.</summary>
+        internal void RecordFamilyBill(EnumBillEntry entry, string payer, long money)
+        {
+            string name = CoreMain.Loc.GS("[EnumBillEntry." + entry + "]");
+            FamilyExpenditureDictionary.TryGetValue(name, out var expenditure);
+            FamilyExpenditureDictionary[name] = new KeyValuePair<string, long>(payer, expenditure.Value + money);
         }
 
         public long GetTotalIncome()
@@ -366,6 +404,21 @@ namespace SecondLife.Data
             player.Money.Value += money;
             SaveBankTransfer(player, -money);
             return true;
+        }
+
+        /// <summary>
+        /// The bank lends money for years to pay for the asset named (none for a loan paid out in cash): without
+        /// interest when interestFree. Refused (false) with two loans running or beyond the player's credit;
+        /// onLoan runs when it is granted.
+        /// </summary>
+        public bool Loan(string description, long money, int years, Action onLoan = null, LifeAsset asset = null, bool interestFree = false)
+        {
+            bool granted = asset == null ? PlayerBank.Loan(description, money, years) : PlayerBank.AssetLoan(description, asset.GUID, money, years, interestFree);
+            if (granted)
+            {
+                onLoan?.Invoke();
+            }
+            return granted;
         }
 
         private static void SaveBankTransfer(LifePlayer player, long money)
@@ -412,24 +465,327 @@ namespace SecondLife.Data
             var held = m_HoldItems.Find(o => o.GUID == item.GUID && o.Name == name && o.IsPrison == isPrison);
             if (held == null)
             {
-                held = new ItemData
-                {
-                    GUID = item.GUID,
-                    ItemType = item.ItemType,
-                    Name = name,
-                    backpackItemType = ItemData.GetBackpackItemType(item.ItemType),
-                    IsPrison = isPrison,
-                    Des = des,
-                };
+                held = ItemData.Create(item.ItemType);
+                held.GUID = item.GUID;
+                held.ItemType = item.ItemType;
+                held.Name = name;
+                held.backpackItemType = ItemData.GetBackpackItemType(item.ItemType);
+                held.IsPrison = isPrison;
+                held.Des = des;
                 m_HoldItems.Add(held);
             }
             held.HoldCount += num;
+            held.Price = price;
+            held.GetTime = GameTime;
             var events = WingjoyEventCache.GetEventList();
             var ev = WingjoyEventsFactory.CreateEvent<EventBuyItem>(player.ID);
             ev.FillData(name, item, price, num, isPrison);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             return true;
+        }
+
+        /// <summary>The items kept in the strongbox, each with its BoxHoldCount.</summary>
+        public List<ItemData> HoldBoxItem => m_HoldBoxItem;
+
+        /// <summary>The bag in use; null for none.</summary>
+        public BagData EquipBag => m_HoldItems.OfType<BagData>().FirstOrDefault(o => o.IsEquip);
+
+        /// <summary>The strongbox in use; null for none.</summary>
+        public StrongBoxData EquipBox => m_HoldItems.OfType<StrongBoxData>().FirstOrDefault(o => o.IsEquip);
+
+        /// <summary>How many of the bag's places each section's own room holds now (RefreshBagDeposits counts them).</summary>
+        public Dictionary<EnumBackpack, int> bagDeposits = new Dictionary<EnumBackpack, int>();
+
+        /// <summary>
+        /// The room of the bag: everyone's (CommonNum), the bag in use's (Bag), the section the bag is specialised
+        /// for and the strongbox in use's (StrongBox); 0 for the rest.
+        /// </summary>
+        public Dictionary<EnumBackpack, int> PlayerCapacity
+        {
+            get
+            {
+                var capacity = Enum.GetValues(typeof(EnumBackpack)).Cast<EnumBackpack>().ToDictionary(o => o, o => 0);
+                capacity[EnumBackpack.CommonNum] = BagItem.ComnomCapacity;
+                var items = DatabaseSet.GetDatabase<ItemDatabase>();
+                if (EquipBag != null && items.GetItemWithTypeAndID(EquipBag.ItemType, EquipBag.GUID) is BagItem bag)
+                {
+                    capacity[EnumBackpack.Bag] = bag.Capacity;
+                    if (bag.IsSpecialization)
+                    {
+                        capacity[new ItemData { backpackItemType = bag.backpackItemType }.Backpack] = bag.SpecializationCapacity;
+                    }
+                }
+                if (EquipBox != null && items.GetItemWithTypeAndID(EquipBox.ItemType, EquipBox.GUID) is StrongBoxItem box)
+                {
+                    capacity[EnumBackpack.StrongBox] = box.Capacity;
+                }
+                return capacity;
+            }
+        }
+
+        /// <summary>Counts into bagDeposits the places each section's own room holds (at most its room) and what the strongbox keeps.</summary>
+        public void RefreshBagDeposits()
+        {
+            var capacity = PlayerCapacity;
+            bagDeposits.Clear();
+            foreach (EnumBackpack section in Enum.GetValues(typeof(EnumBackpack)))
+            {
+                if (section != EnumBackpack.CommonNum && section != EnumBackpack.Bag)
+                {
+                    bagDeposits[section] = Math.Min(m_HoldItems.Count(o => o.Backpack == section), capacity[section]);
+                }
+            }
+            bagDeposits[EnumBackpack.StrongBox] = m_HoldBoxItem.Count;
+        }
+
+        /// <summary>How many places of the bag the items of the section take.</summary>
+        public int GetEnumBackpackItemTypeCount(EnumBackpackItemType backpackItemType)
+        {
+            return m_HoldItems.Count(o => o.backpackItemType == backpackItemType);
+        }
+
+        /// <summary>True while a digital product of the kind is in use.</summary>
+        public bool IsEquipDigitalItem(EnumDigitalItem kind)
+        {
+            var items = DatabaseSet.GetDatabase<ItemDatabase>();
+            return m_HoldItems.OfType<DigitalProductItemData>().Any(o => o.IsEquip && (items.GetItemWithTypeAndID(o.ItemType, o.GUID) as DigitalItem)?.DigitalItemType == kind);
+        }
+
+        /// <summary>The line of an item's info that tells when it goes off ("\r\n" ended); null for what keeps.</summary>
+        public string GetItemInfoOutTime(ItemData data, Item info)
+        {
+            if (data.ShelfLife == 0)
+            {
+                return null;
+            }
+            return (data.IsExpired() ? CoreMain.Loc.GS("[ItemInfo.ExpTimeOut]") : string.Format(CoreMain.Loc.GS("[ItemInfo.OutTime]"), data.YearsLeft)) + "\r\n";
+        }
+
+        /// <summary>The line of an item's info that tells its section ("\r\n" ended).</summary>
+        public string GetItemInfoType(ItemData data, Item info)
+        {
+            return CoreMain.Loc.GS("[ItemInfo.ItemType]") + "：" + CoreMain.Loc.GS("[ItemInfo." + data.backpackItemType + "]") + "\r\n";
+        }
+
+        /// <summary>The line of an item's info that tells the favorability one brings as a gift (its price / 100); null for what is no gift.</summary>
+        public string GetItemInfoFavor(ItemData data, Item info)
+        {
+            return info.IsPresent ? string.Format(CoreMain.Loc.GS("[ItemInfo.Favor]"), data.Price / 100) : null;
+        }
+
+        /// <summary>What one sells for: half what it cost (its price here when the cost is not known); nothing once gone off.</summary>
+        public int GetItemInfoSellPrice(ItemData data, Item info)
+        {
+            if (data.IsExpired())
+            {
+                return 0;
+            }
+            return (int)((data.Price > 0 ? data.Price : info.Price?.GetRegionPrice() ?? 0) / 2);
+        }
+
+        /// <summary>An item's description, with the note kept with the items.</summary>
+        public string GetItemInfoDes(ItemData data, Item info)
+        {
+            return string.IsNullOrEmpty(data.Des) ? info.Desc : info.Desc + "\n" + data.Des;
+        }
+
+        /// <summary>
+        /// count of the held items (data) leave the bag for price each (nothing: thrown away, or given to the player
+        /// of receiverId); the cash and the year's bill take the money, the history and the event store the rest.
+        /// With showTips a dialog tells of it. False when there are not so many.
+        /// </summary>
+        public bool SellItem(Item item, int price, int count, ItemData data, string receiverId = null, bool showTips = true)
+        {
+            if (count <= 0 || count > data.HoldCount)
+            {
+                return false;
+            }
+            RemoveHeld(data, count);
+            long money = (long)price * count;
+            string text;
+            if (money > 0)
+            {
+                LifePlayer.SelfPlayer.Money.Value += money;
+                RecordBill(EnumBillEntry.SellItem, money);
+                text = string.Format(CoreMain.Loc.GS("[SellItem.SellFormat]"), money.MoneyFormat(), count, data.Name);
+            }
+            else
+            {
+                text = string.Format(CoreMain.Loc.GS(receiverId == null ? "[SellItem.DiscardFormat]" : "[SellItem.GiveFormat]"), count, data.Name);
+            }
+            HistoryRecordAdd(text);
+            SaveItemEvent(data, -count, price, receiverId);
+            if (showTips)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[SellItem.SellTitle]")).AddText(text).Show();
+            }
+            return true;
+        }
+
+        /// <summary>The player uses count of the held items (data): each does what the item's Results (a book's BonusResult) say, and they are used up.</summary>
+        public void UseItem(Item info, int count, ItemData data)
+        {
+            count = Math.Min(count, data.HoldCount);
+            if (count <= 0)
+            {
+                return;
+            }
+            RemoveHeld(data, count);
+            var results = info is BookItem book ? book.BonusResult : info.Results;
+            for (int i = 0; i < count; i++)
+            {
+                App.Make<Influence>().GetResult(results);
+            }
+            HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[ItemInfo.UseFormat]"), count, data.Name));
+            SaveItemEvent(data, -count, 0, null);
+        }
+
+        /// <summary>
+        /// Puts the held bag, strongbox, digital product or clothes (data) in use (equip) or out of it; one bag, one
+        /// strongbox, one outfit and one product of each kind are in use at a time. A strongbox put away gives back
+        /// what it kept; clothes put on are what the player wears.
+        /// </summary>
+        public void EquipItem(ItemData data, bool equip = true)
+        {
+            var items = DatabaseSet.GetDatabase<ItemDatabase>();
+            switch (data)
+            {
+                case BagData bag:
+                    m_HoldItems.OfType<BagData>().ToList().ForEach(o => o.IsEquip = false);
+                    bag.IsEquip = equip;
+                    break;
+                case StrongBoxData box:
+                    m_HoldItems.OfType<StrongBoxData>().ToList().ForEach(o => o.IsEquip = false);
+                    box.IsEquip = equip;
+                    if (!equip)
+                    {
+                        foreach (var kept in m_HoldBoxItem.ToList())
+                        {
+                            PutBox(kept, kept.BoxHoldCount, false);
+                        }
+                    }
+                    break;
+                case DigitalProductItemData digital:
+                    var kind = (items.GetItemWithTypeAndID(digital.ItemType, digital.GUID) as DigitalItem)?.DigitalItemType;
+                    m_HoldItems.OfType<DigitalProductItemData>()
+                        .Where(o => (items.GetItemWithTypeAndID(o.ItemType, o.GUID) as DigitalItem)?.DigitalItemType == kind).ToList()
+                        .ForEach(o => o.IsEquip = false);
+                    digital.IsEquip = equip;
+                    break;
+                case ClothBagData cloth:
+                    m_HoldItems.OfType<ClothBagData>().ToList().ForEach(o => o.IsEquip = false);
+                    cloth.IsEquip = equip;
+                    LifePlayer.SelfPlayer.WearCloth(equip ? cloth.Cloth : null);
+                    break;
+            }
+            SaveItemEvent(data, 0, equip ? 1 : 0, null);
+        }
+
+        /// <summary>count of the held items (data) go into the strongbox in use (put), or come out of it into the bag.</summary>
+        public void ItemPutBox(Item info, int count, ItemData data, bool put = true)
+        {
+            if (count <= 0 || count > (put ? data.HoldCount : data.BoxHoldCount))
+            {
+                return;
+            }
+            PutBox(data, count, put);
+            SaveItemEvent(data, put ? -count : count, 0, EnumBackpack.StrongBox.ToString());
+        }
+
+        private void PutBox(ItemData data, int count, bool put)
+        {
+            if (put)
+            {
+                RemoveHeld(data, count);
+                data.BoxHoldCount += count;
+                if (!m_HoldBoxItem.Contains(data))
+                {
+                    m_HoldBoxItem.Add(data);
+                }
+                return;
+            }
+            data.BoxHoldCount -= count;
+            data.HoldCount += count;
+            if (data.BoxHoldCount == 0)
+            {
+                m_HoldBoxItem.Remove(data);
+            }
+            if (!m_HoldItems.Contains(data))
+            {
+                m_HoldItems.Add(data);
+            }
+        }
+
+        /// <summary>count of the held items leave the bag; the entry goes when none is left.</summary>
+        private void RemoveHeld(ItemData data, int count)
+        {
+            data.HoldCount -= count;
+            if (data.HoldCount <= 0)
+            {
+                m_HoldItems.Remove(data);
+            }
+        }
+
+        private static void SaveItemEvent(ItemData data, int count, int price, string target)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventItemChange>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(data, count, price, target);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>
+        /// The self player buys the lottery ticket of the number for price: false when the cash is short. The ticket
+        /// goes into the bag (IsLuckyNum for one marked as a lucky number) and the price onto the year's bill.
+        /// </summary>
+        public bool BuyLottery(string number, bool isLucky, int price)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (price > player.Money.Value)
+            {
+                return false;
+            }
+            player.Money.Value -= price;
+            RecordBill(EnumBillEntry.Lottery, -price);
+            m_HoldItems.Add(new LotteryData
+            {
+                GUID = LotteryItem.LotteryGUID,
+                ItemType = EnumItemType.Lottery,
+                Name = CoreMain.Loc.GS("[ItemInfo.LotteryName]"),
+                HoldCount = 1,
+                backpackItemType = ItemData.GetBackpackItemType(EnumItemType.Lottery),
+                IspNumber = number,
+                IsLuckyNum = isLucky,
+            });
+            SaveLottery(player, number, EnumLotteryPrize.None, -price);
+            return true;
+        }
+
+        /// <summary>Scratches the ticket: it gets its prize (LotteryDatabase), and what the prize pays goes to the cash and the year's bill.</summary>
+        public EnumLotteryPrize CrashLottery(LotteryData ticket)
+        {
+            var table = DatabaseSet.GetDatabase<LotteryDatabase>();
+            var player = LifePlayer.SelfPlayer;
+            ticket.LotteryPrize = table.Draw(ticket.IsLuckyNum, App.Make<IFixedRandom>());
+            long money = table.GetMoney(ticket.LotteryPrize);
+            player.Money.Value += money;
+            if (money > 0)
+            {
+                RecordBill(EnumBillEntry.Lottery, money);
+            }
+            SaveLottery(player, ticket.IspNumber, ticket.LotteryPrize, money);
+            return ticket.LotteryPrize;
+        }
+
+        private static void SaveLottery(LifePlayer player, string number, EnumLotteryPrize prize, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventLottery>(player.ID);
+            ev.FillData(number, prize, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
         }
 
         /// <summary>The key the clothes shop's outfits of the year are kept under.</summary>
@@ -439,6 +795,11 @@ namespace SecondLife.Data
         public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
 
         public string Store3CName => Constant.LocStr.Store3C;
+
+        /// <summary>The names the places of the recreation hub go by.</summary>
+        public string TravelName => CoreMain.Loc.GS("[Constant.LocStr.Travel]");
+
+        public string BarName => CoreMain.Loc.GS("[Constant.LocStr.Bar]");
 
         public string StoreSnackName => Constant.LocStr.SnackStore;
 
@@ -488,10 +849,59 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>Draws the clothes shop's outfits of the year again (ClothShopDatas).</summary>
+        public void InitAllCloth()
+        {
+            ClearTirggerBehavior(ClothShopYearData);
+            _ = ClothShopDatas;
+        }
+
         /// <summary>The icon of the outfit the clothes are of.</summary>
         public AssetReferenceSprite GetAdClothVersionIcon(LifePlayer.ClothData cloth)
         {
             return DatabaseSet.GetDatabase<ClothDatabase>().GetVersionIcon(cloth);
+        }
+
+        /// <summary>
+        /// The people of the family database's group (家人, 亲戚, 朋友) who may be asked out: alive, not met at a
+        /// restaurant, and, with sameArea, living where the self player lives.
+        /// </summary>
+        public static List<LifePlayer> GetAvaliablePlayers(string groupName, bool sameArea)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var appellations = DatabaseSet.GetDatabase<FamilyDatabase>().GetAppellationGroupByName(groupName);
+            return self.GetPlayers(appellations).FindAll(o => !o.IsDead && o.Appellation != EnumAppellation.FemaleRestaurant
+                && o.Appellation != EnumAppellation.MaleRestaurant && (!sameArea || self.IsPlayerSameCurrentArea(o)));
+        }
+
+        /// <summary>
+        /// The art training classes to be joined: the singing and dance classes of the family table, or those of the
+        /// art already trained in.
+        /// </summary>
+        public List<LifePlayer.DoingFamilyTrainingThing> GetArtAvailableTrainings(ArtType joined)
+        {
+            var family = DatabaseSet.GetDatabase<FamilyDatabase>();
+            var items = joined == ArtType.Sing ? family.SingTrainingItems
+                : joined == ArtType.Dance ? family.DanceTrainingItems
+                : family.SingTrainingItems.Concat(family.DanceTrainingItems).ToList();
+            return items.Select(item => new LifePlayer.DoingFamilyTrainingThing
+            {
+                GUID = item.TrainGuid, Name = item.Name, Cost = item.Cost, NeedYear = item.NeedYear, RemainingYears = item.NeedYear,
+            }).ToList();
+        }
+
+        /// <summary>The art class is paid: by the living mother, else the living father, else the self player.</summary>
+        public void PayForArtClass(int cost)
+        {
+            var self = LifePlayer.SelfPlayer;
+            var payer = new[] { self.Mother, self.Father }.FirstOrDefault(p => p != null && !p.IsDead) ?? self;
+            payer.MoneyModifyEvent(-cost);
+        }
+
+        /// <summary>The art card of this ID that the art class offers this year.</summary>
+        public StudyThing GetYearsArtClasssItem(ArtType artType, int id)
+        {
+            return DatabaseSet.GetDatabase<UniversityDatabase>().GetArtStudyThing(artType, id);
         }
 
         /// <summary>The years the stock can't be traded: 0 when it can.</summary>
@@ -641,6 +1051,125 @@ namespace SecondLife.Data
             Constant.UIMsg.HoldGameCardsChanged.LifeEventDispatcherRaiseEvent();
         }
 
+        /// <summary>The pharmacy's name, as the activity buttons show it.</summary>
+        public string PharmacyName => CoreMain.Loc.GS("[PharmacyPanel.pharmacy]");
+
+        /// <summary>The gym of the city the self player is in.</summary>
+        public string GymName => string.Format(CoreMain.Loc.GS("[Gym.NameFormat]"), LifePlayer.SelfPlayer.CurrentCityName);
+
+        public List<GymOrdinaryProject> OrdinaryProjects => DatabaseSet.GetDatabase<GymDataBase>().OrdinaryProjects;
+
+        public List<GymSpecialProject> SpecialProjects => DatabaseSet.GetDatabase<GymDataBase>().SpecialProjects;
+
+        /// <summary>
+        /// The self player buys the membership card of the type (EnumMembershipCardType's value); a card bought while
+        /// one is held takes its place. False when the cash is short (the player is told); refresh runs when it is bought.
+        /// </summary>
+        public bool BuyCard(int type, Action refresh)
+        {
+            var card = DatabaseSet.GetDatabase<GymDataBase>().GetMembershipCard((EnumGymMembershipCard)type);
+            if (!PayGym(card.Price, card.Name))
+            {
+                return false;
+            }
+            GymCard = new GymMembersipInfo
+            {
+                MembershipCardType = card.Type, MembershipCardName = card.Name, YearLeft = card.Years,
+                ExperienceCardNum = card.ExperienceCardNum, LeftExperienceCardNum = card.ExperienceCardNum,
+            };
+            HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Gym.BuyCardFormat]"), GymName, card.Name));
+            SaveGym(card.Name, -card.Price);
+            refresh?.Invoke();
+            return true;
+        }
+
+        /// <summary>The self player does the workout of the year: free for a member, else paid for (refused when the cash is short).</summary>
+        public void DoOrdinaryProjects(GymOrdinaryProject project, AssetReferenceSprite sprite)
+        {
+            long price = GymCard != null ? 0 : project.Price;
+            if (PayGym(price, project.Name))
+            {
+                TriggerBehavior(Constant.YearBehavior.DoGymOrdinaryProject);
+                DoGymProject(project, sprite, price);
+            }
+        }
+
+        /// <summary>The self player does the special workout of the year: free with a lifetime card or a free use left (one is used), else paid for.</summary>
+        public void DoSpecialProjects(GymSpecialProject project, AssetReferenceSprite sprite)
+        {
+            bool lifetime = GymCard != null && GymCard.MembershipCardType == EnumGymMembershipCard.Lifetime;
+            bool useFree = !lifetime && GymCard != null && GymCard.LeftExperienceCardNum > 0;
+            long price = lifetime || useFree ? 0 : project.Price;
+            if (!PayGym(price, project.Name))
+            {
+                return;
+            }
+            if (useFree)
+            {
+                GymCard.LeftExperienceCardNum--;
+                Constant.UIMsg.GymLeftExperienceNumChange.LifeEventDispatcherRaiseEvent();
+            }
+            TriggerBehavior(Constant.YearBehavior.DoGymSpecialProject);
+            DoGymProject(project, sprite, price);
+        }
+
+        private bool PayGym(long price, string what)
+        {
+            var player = LifePlayer.SelfPlayer;
+            if (price > player.Money.Value)
+            {
+                DialogFactory.Dialog().SetTitle(GymName).AddText(string.Format(CoreMain.Loc.GS("[BuyItem.MoneyNotEnough]"), what))
+                    .AddOption(Constant.LocStr.OK).Show();
+                return false;
+            }
+            player.Money.Value -= price;
+            if (price > 0)
+            {
+                RecordBill(EnumBillEntry.Gym, -price);
+            }
+            return true;
+        }
+
+        private void DoGymProject(GymOrdinaryProject project, AssetReferenceSprite sprite, long price)
+        {
+            var condition = App.Make<LifeCondition>();
+            condition.InitCurrentPlayer(LifePlayer.SelfPlayer);
+            App.Make<Influence>().GetResult(project.Results);
+            string text = string.Format(CoreMain.Loc.GS("[Gym.DoProjectFormat]"), GymName, project.Name);
+            HistoryRecordAdd(text);
+            SaveGym(project.Name, -price);
+            DialogFactory.Dialog().SetTitle(GymName).AddImageReferenceAfterTitle(sprite).AddText(text).AddOption(Constant.LocStr.OK).Show();
+        }
+
+        private static void SaveGym(string name, long money)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventGym>(LifePlayer.SelfPlayer.ID);
+            ev.FillData(name, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The turn of the gym's year: cards run a year down (a lifetime card never), closed gyms near their opening, and the city's gym may close.</summary>
+        private void GymNextYear(IFixedRandom random)
+        {
+            if (GymCard != null && GymCard.MembershipCardType != EnumGymMembershipCard.Lifetime && --GymCard.YearLeft <= 0)
+            {
+                GymCard = null;
+            }
+            foreach (var gym in ClosedGym.Keys.ToList())
+            {
+                if (--ClosedGym[gym] <= 0)
+                {
+                    ClosedGym.Remove(gym);
+                }
+            }
+            if (random.Range(0, 100) < DatabaseSet.GetDatabase<GymDataBase>().CloseProbability)
+            {
+                ClosedGym[GymName] = 1;
+            }
+        }
+
         /// <summary>The market index of each year on the chart, the last this year's.</summary>
         public List<float> GetStockMarketTotalData()
         {
@@ -692,6 +1221,24 @@ namespace SecondLife.Data
             FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
         }
 
+        /// <summary>The crop prices move on a year.</summary>
+        public void ChangeCropPrice()
+        {
+            FarmMarket.ChangeCropPrice(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The farming weather of the year is drawn again.</summary>
+        public void RefreshWeatherInfluence()
+        {
+            FarmMarket.RefreshWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The village stalls move on a year.</summary>
+        public void RefreshYearVillageStall()
+        {
+            FarmMarket.RefreshStalls(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
         /// <summary>New offers in the negotiation hall.</summary>
         public void RefreshYearsCropsOrderData()
         {
@@ -706,7 +1253,8 @@ namespace SecondLife.Data
 
         /// <summary>
         /// The turn of the year: the behaviours and the bill of the year are forgotten, the bank balance earns this
-        /// year's interest, the loans take their part of the year, the next year's rate is rolled and the market moves.
+        /// year's interest, the loans take their part of the year, the next year's rate is rolled, the market moves and the lottery
+        /// tickets age (they can be scratched only in the year they were bought).
         /// </summary>
         internal void NextYear(IFixedRandom random)
         {
@@ -714,10 +1262,17 @@ namespace SecondLife.Data
             m_Behaviors.Clear();
             IncomeDictionary.Clear();
             ExpenditureDictionary.Clear();
+            FamilyExpenditureDictionary.Clear();
+            GymNextYear(random);
+            LifePlayer.SelfPlayer.SickNextYear(random);
             PlayerBank.Money += (long)Math.Round(PlayerBank.Money * DepositRate);
             PlayerBank.NextYear(LifePlayer.SelfPlayer);
             RollDepositRate(random);
             m_StockMarket?.NextYear(DatabaseSet.GetDatabase<StockDatabase>(), random);
+            foreach (var ticket in m_HoldItems.OfType<LotteryData>())
+            {
+                ticket.ProductTime--;
+            }
             if (m_FarmMarket != null || LifePlayer.SelfPlayer.HoldFarmData.IsUnlockFarm)
             {
                 LifePlayer.SelfPlayer.FarmDataUpdate();

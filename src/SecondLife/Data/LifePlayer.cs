@@ -7,16 +7,20 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Model3D;
 using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeHobbyKey;
@@ -26,8 +30,11 @@ using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifePet;
 using SecondLife.Game.LifeRealtionship;
 using SecondLife.Game.LifeRegion;
+using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTrophy;
+using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using UnityEngine;
@@ -104,6 +111,18 @@ namespace SecondLife.Data
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
 
+        /// <summary>The feel for the arts, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField ArtAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The power of reasoning, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField RationalAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How drunk the player is (0 sober).</summary>
+        [JsonProperty]
+        public IntField DrinkValue { get; private set; } = new IntField(0, 0, AttributeMax);
+
         /// <summary>What the player likes, by kind of thing.</summary>
         [JsonProperty]
         public Dictionary<EnumGoodsTag, List<string>> Preferences { get; private set; } = new Dictionary<EnumGoodsTag, List<string>>();
@@ -126,6 +145,16 @@ namespace SecondLife.Data
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How full the player is (饱腹度).</summary>
+        [JsonProperty]
+        public IntField Satiety { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The satiety changes by value (kept within its bounds), saved.</summary>
+        public void SatietyModifyEvent(int value)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(Satiety), value, value);
+        }
 
         /// <summary>The cash in hand.</summary>
         [JsonProperty]
@@ -158,7 +187,23 @@ namespace SecondLife.Data
 
         /// <summary>The homes the player owns.</summary>
         [JsonProperty]
-        public List<RealEstate> RealEstates { get; private set; } = new List<RealEstate>();
+        public List<RealEstateData> RealEstates { get; private set; } = new List<RealEstateData>();
+
+        /// <summary>What the player has given to the public good (公益值).</summary>
+        [JsonProperty]
+        public long CommonwealValue { get; internal set; }
+
+        /// <summary>The cars the player owns.</summary>
+        [JsonProperty]
+        public List<CarData> HoldCars { get; private set; } = new List<CarData>();
+
+        /// <summary>The illnesses the player has had, the cured ones too.</summary>
+        [JsonProperty]
+        public List<SickData> Sicks { get; private set; } = new List<SickData>();
+
+        /// <summary>The plastic surgeries the player has had, by name.</summary>
+        [JsonProperty]
+        public List<string> Plastics { get; private set; } = new List<string>();
 
         public string CurrentCityName => CurrentArea.CityName;
 
@@ -214,6 +259,29 @@ namespace SecondLife.Data
         {
             var lover = Lover;
             return lover == null || lover.IsDead;
+        }
+
+        /// <summary>True when the household registration stands in the city the player lives in.</summary>
+        public bool IsHuKouInSameArea()
+        {
+            return HukouArea.Region == CurrentArea.Region && HukouArea.CityName == CurrentArea.CityName;
+        }
+
+        /// <summary>The player takes newName as the surname (isLastName) or the given name, saved as an event.</summary>
+        public static void ChangeName(LifePlayer player, string newName, bool isLastName)
+        {
+            if (isLastName)
+            {
+                player.LastName = newName;
+            }
+            else
+            {
+                player.FirstName = newName;
+            }
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.ChangeNameFormat]"), player.FullName));
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerChangeName>(player.ID);
+            ev.FillData(newName, isLastName);
+            player.SaveEvents(new List<IEvent> { ev });
         }
 
         /// <summary>True when the other player lives in the same city of the same region.</summary>
@@ -291,6 +359,12 @@ namespace SecondLife.Data
                 }
                 return m_CurrentCloth;
             }
+        }
+
+        /// <summary>The player puts on the clothes (a copy of them), or takes them off for everyday clothes (null).</summary>
+        public void WearCloth(ClothData cloth)
+        {
+            m_CurrentCloth = cloth?.Clone();
         }
 
         /// <summary>
@@ -450,10 +524,282 @@ namespace SecondLife.Data
             App.Make<IEventStore>().Save(events);
         }
 
+        /// <summary>The chance in percent of a yearly illness is doubled at a health below this.</summary>
+        private const int PoorHealth = 30;
+
+        /// <summary>
+        /// Pays a doctor's fee: a parent who can pay it pays for a player under 18, else the player; returns who
+        /// paid ("[HospitalPanel.me]" for the player).
+        /// </summary>
+        public string DoctorCureSick(long fee)
+        {
+            var payer = Age.Value < 18 ? new[] { Father, Mother }.FirstOrDefault(o => o != null && !o.IsDead && o.Money.Value >= fee) : null;
+            if (payer == null)
+            {
+                MoneyModifyEvent(-fee);
+                Life.CurrentLife.RecordBill(EnumBillEntry.Hospital, -fee);
+                return CoreMain.Loc.GS("[HospitalPanel.me]");
+            }
+            payer.MoneyModifyEvent(-fee);
+            return payer.GetAppellationName();
+        }
+
+        /// <summary>The player falls ill with the illness of this GUID or name (once until it is cured), recorded as an event and saved.</summary>
+        public void GetSick(string sickGuid)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickGuid);
+            if (sick == null || Sicks.Exists(o => o.Name == sick.Name && !o.IsCured))
+            {
+                return;
+            }
+            Sicks.Add(new SickData { Name = sick.Name });
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSick>(ID);
+            ev.FillData(sick.Name, true);
+            events.Add(ev);
+            HandleSick(sick.Name, true);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player is cured of the illness.</summary>
+        public void SickCured(Sick sick)
+        {
+            foreach (var data in Sicks.FindAll(o => o.Name == sick.Name))
+            {
+                data.IsCured = true;
+            }
+        }
+
+        /// <summary>
+        /// What an illness does: getting it (isGetSick) applies its results and, for the self player, tells of it;
+        /// a treatment (isTreat) adds the cure to the history and tells of it.
+        /// </summary>
+        public void HandleSick(string sickName, bool isGetSick = false, bool isTreat = false)
+        {
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().GetSick(sickName);
+            if (isGetSick)
+            {
+                App.Make<LifeCondition>().InitCurrentPlayer(this);
+                App.Make<Influence>().GetResult(sick.Results);
+                App.Make<LifeCondition>().InitCurrentPlayer(null);
+                if (IsPlayerSelf)
+                {
+                    string text = string.Format(CoreMain.Loc.GS("[LifePlayer.GetSickFormat]"), sick.Name);
+                    Life.CurrentLife.HistoryRecordAdd(text);
+                    Constant.UIMsg.SelfGetSick.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+                }
+            }
+            if (isTreat && IsPlayerSelf)
+            {
+                string text = string.Format(CoreMain.Loc.GS("[LifePlayer.CureSickFormat]"), sick.Name);
+                Life.CurrentLife.HistoryRecordAdd(text);
+                Constant.UIMsg.SelfCure.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, Sick>(text, sick));
+            }
+        }
+
+        /// <summary>The turn of the year: the player may fall ill with each illness not had now, twice as likely in poor health.</summary>
+        internal void SickNextYear(IFixedRandom random)
+        {
+            foreach (var sick in DatabaseSet.GetDatabase<SickDatabase>().Sicks)
+            {
+                int chance = Health.Value < PoorHealth ? sick.YearProbability * 2 : sick.YearProbability;
+                if (random.Range(0, 100) < chance)
+                {
+                    GetSick(sick.GUID);
+                }
+            }
+        }
+
+        public bool IsPlasticsedBefore(string plasticName)
+        {
+            return Plastics.Contains(plasticName);
+        }
+
+        /// <summary>A car number of the city the player lives in: the city's first character, a letter and five digits.</summary>
+        public string GetRandomCarNum()
+        {
+            var random = App.Make<IFixedRandom>();
+            const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ";
+            string number = letters[random.Range(0, letters.Length)].ToString();
+            for (int i = 0; i < 5; i++)
+            {
+                number += random.Range(0, 10);
+            }
+            return CurrentCityName.Substring(0, 1) + number;
+        }
+
+        /// <summary>
+        /// The player buys the asset for price, paid as payWay says (the cash, the bank balance, a loan already
+        /// granted, or with the lover, who pays what the player's share in percent, the third custom parameter, leaves);
+        /// maxPrice is the most it will be worth. The custom parameters are the city and the developer of a home, the
+        /// producer's name and GUID and the plate (last) of a car. Returns the words that tell of it.
+        /// </summary>
+        public string BuyAsset(LifeAsset asset, EnumPayWay payWay, long price, long maxPrice, string[] customParas)
+        {
+            bool isFamily = payWay == EnumPayWay.JointPurchase;
+            int rate = isFamily ? (int)float.Parse(customParas[2]) : 100;
+            long ownPart = isFamily ? (long)(price * rate / 100f) : price;
+            switch (payWay)
+            {
+                case EnumPayWay.BankCard:
+                    Life.CurrentLife.PlayerBank.Money -= price;
+                    break;
+                case EnumPayWay.Loan:
+                    break;
+                default:
+                    Money.Value -= ownPart;
+                    break;
+            }
+            if (isFamily)
+            {
+                Lover.Money.Value -= price - ownPart;
+                Life.CurrentLife.RecordFamilyBill(EnumBillEntry.BuyAsset, Lover.GetAppellationName(), price - ownPart);
+            }
+            if (payWay != EnumPayWay.Loan)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.BuyAsset, -ownPart, isFamily);
+            }
+            string kind;
+            if (asset is RealEstate)
+            {
+                kind = CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]");
+                RealEstates.Add(new RealEstateData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CityName = customParas[0],
+                    DeveloperName = customParas[1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                });
+            }
+            else
+            {
+                var car = (Car)asset;
+                kind = CoreMain.Loc.GS("[OwnCarPanel.CarTitle]");
+                HoldCars.Add(new CarData
+                {
+                    GUID = asset.GUID, Name = asset.Name, Price = price, MaxPrice = maxPrice, CarProducerName = customParas[0],
+                    CarNum = customParas[customParas.Length - 1], IsFamilyAsset = isFamily, InvestmentRate = rate,
+                    YearMaintainPrice = car.YearMaintainPrice.GetMedicinePrice(),
+                });
+            }
+            string text = string.Format(CoreMain.Loc.GS("[LifePlayer.BuyAssetFormat]"), price.MoneyFormat(), kind, asset.Name);
+            Life.CurrentLife.HistoryRecordAdd(text);
+            return text;
+        }
+
+        /// <summary>
+        /// The player sells the home or car at this index of RealEstates or HoldCars for its price (a family asset for
+        /// the player's share of it), recorded as an event and saved.
+        /// </summary>
+        public static void SellAsset(LifePlayer player, EnumAssetType assetType, int index)
+        {
+            LifeAssetData data = assetType == EnumAssetType.Car ? player.HoldCars[index] : player.RealEstates[index];
+            long money = data.Price * data.InvestmentRate / 100;
+            if (assetType == EnumAssetType.Car)
+            {
+                player.HoldCars.RemoveAt(index);
+            }
+            else
+            {
+                player.RealEstates.RemoveAt(index);
+            }
+            player.Money.Value += money;
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, money);
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.SellAssetFormat]"), money.MoneyFormat(), data.Name));
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerSellAsset>(player.ID);
+            ev.FillData(assetType, data.GUID, money);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>What the other player likes, all kinds together in the order of PreferencesIsUnlock.</summary>
         public List<string> GetPreferencesList(LifePlayer other)
         {
             return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
+        /// <summary>The player drank: drunk is added to how drunk the player is (a snack's negative sobers), saved.</summary>
+        public void DrinkValueEvent(int drunk)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(DrinkValue), drunk, drunk);
+        }
+
+        /// <summary>The youngest age that goes out on its own to another city.</summary>
+        public const int GoOutMinAge = 18;
+
+        /// <summary>
+        /// Whether the player may go to another city: not in prison and GoOutMinAge or older; when not, the player is
+        /// told why.
+        /// </summary>
+        public bool CheckCanGoOut()
+        {
+            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutInPrison]" : Age.Value < GoOutMinAge ? "[LifePlayer.CantGoOutTooYoung]" : null;
+            if (reason != null)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Station]")).AddText(CoreMain.Loc.GS(reason)).Show();
+            }
+            return reason == null;
+        }
+
+        /// <summary>
+        /// The player goes to live in the city of the region, paying fee for the journey by train (isRailWay) or
+        /// coach; with isEmigrate the registration (户籍) moves there instead, unless isHuKouInSameArea says it is
+        /// there already. Saved as an event; the words that tell of it are returned.
+        /// </summary>
+        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
+            bool isRailWay = false, bool isHuKouInSameArea = false)
+        {
+            if (isEmigrate && isHuKouInSameArea)
+            {
+                return CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]");
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventChangeRegion>(player.ID);
+            ev.FillData(region, cityName, fee, isEmigrate);
+            events.Add(ev);
+            var area = new AreaData(region, cityName);
+            string desc;
+            if (isEmigrate)
+            {
+                player.HukouArea = area;
+                desc = string.Format(CoreMain.Loc.GS("[LifePlayer.EmigrateFormat]"), area.FullAreaName);
+            }
+            else
+            {
+                player.CurrentArea = area;
+                player.Money.Value -= fee;
+                if (fee > 0 && Life.CurrentLife != null)
+                {
+                    Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
+                }
+                desc = string.Format(CoreMain.Loc.GS(isRailWay ? "[LifePlayer.GoByTrainFormat]" : "[LifePlayer.GoByCoachFormat]"), area.FullAreaName);
+            }
+            App.Make<IEventStore>().Save(events);
+            if (player.IsPlayerSelf && Life.CurrentLife != null)
+            {
+                Life.CurrentLife.HistoryRecordAdd(desc);
+            }
+            return desc;
+        }
+
+        /// <summary>The player leaves the super brain show after question questionIndex with bonus: it goes to the cash and the year's bill, saved.</summary>
+        public static void GetSuperBrainBonus(LifePlayer player, int bonus, int questionIndex)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventSuperBrain>(player.ID);
+            ev.FillData(bonus, questionIndex);
+            events.Add(ev);
+            player.Money.Value += bonus;
+            if (bonus > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.SuperBrain, bonus);
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's model for the panels (ModelFactory).</summary>
+        public UniTask<ModelData> GetUIModel()
+        {
+            return ModelFactory.GetUIModel(this);
         }
 
         /// <summary>
@@ -505,6 +851,32 @@ namespace SecondLife.Data
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>
+        /// Writes the tombstone record of the player's life (LifeTombInfo), not uploaded yet, among the save's values
+        /// under "{FullName}&amp;{Age}": name, age, cash, native place, children, mood, virtue, a summary, the trophies
+        /// won, the looks and clothes, and the tombstone style in use.
+        /// </summary>
+        public void GenerateTombInfo()
+        {
+            var children = Children;
+            var info = new LifeTombInfo
+            {
+                Name = FullName,
+                Age = Age.Value,
+                Money = Money.Value,
+                NativePlace = HukouArea.FullAreaName,
+                ChildrenName = children.Select(child => child.FullName).ToList(),
+                Mood = Mood.Value,
+                Virtue = Virtue.Value,
+                LifeSummary = string.Format(CoreMain.Loc.GS("[LifeTombInfo.LifeSummary]"), FullName, Age.Value, Money.Value.MoneyFormat(), children.Count),
+                TrophyGuids = DatabaseSet.GetDatabase<TrophyDatabase>().Trophies.Where(trophy => trophy.IsEarnedBy(this)).Select(trophy => trophy.GUID).ToList(),
+                Avatar = Avatar.Clone(),
+                Cloth = CurrentCloth.Clone(),
+                TombstoneIdx = Life.CurrentLife.TombstonePanelIdx,
+            };
+            LifeWeekOrderHelper.UpdateValueInDB(FullName + "&" + Age.Value, JsonConvert.SerializeObject(info, ServerHelper.ServerJsonSetting));
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1084,6 +1456,20 @@ namespace SecondLife.Data
             return HoldPets.Exists(o => !o.isDead);
         }
 
+        /// <summary>The pets of the family's home: the player's own, then the father's and the mother's, the dead ones too.</summary>
+        public List<PetData> GetAllPlayerPets()
+        {
+            var pets = new List<PetData>(HoldPets);
+            foreach (var parent in new[] { Father, Mother })
+            {
+                if (parent != null)
+                {
+                    pets.AddRange(parent.HoldPets);
+                }
+            }
+            return pets;
+        }
+
         /// <summary>The living dogs of the player: the pets that can be walked.</summary>
         public List<PetData> GetCanWalkPets()
         {
@@ -1409,6 +1795,17 @@ namespace SecondLife.Data
         public int GetComprehensionValue(string careerId)
         {
             return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The job the player holds, as their card shows it (公司·职位); null when they have none.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return null;
+            }
+            return string.IsNullOrEmpty(jobData.CompanyName) ? jobData.Name : jobData.CompanyName + "·" + jobData.Name;
         }
 
         /// <summary>The honours the career gave at the turn of this year.</summary>
@@ -2008,7 +2405,7 @@ namespace SecondLife.Data
         public static void SignContract(LifePlayer player, StarFindCompanyInfo company, EnumContractLv contractLv)
         {
             player.StarCore.StarState = EnumStarState.Employee;
-            player.StarCore.Contract = new StarContract
+            player.StarCore.Contract = new StarCareer
             {
                 CompanyName = company.Name,
                 ContractLv = contractLv,
@@ -2077,6 +2474,14 @@ namespace SecondLife.Data
             contract.CompanyReq = null;
             player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star core's value of this name (Heat, StarWeight) changes by value; saved.</summary>
+        public static void ModifyStarCoreFieldEvent(LifePlayer player, string fieldName, int value)
+        {
+            var core = player.StarCore;
+            ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
+            core.Save(player, "ModifyStarCoreField");
         }
 
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
@@ -2601,6 +3006,662 @@ namespace SecondLife.Data
             var ev = WingjoyEventsFactory.CreateEvent<EventRelationship>(player.ID);
             ev.FillData(action, other?.ID ?? 0, money);
             events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's racing career.</summary>
+        [JsonProperty]
+        public CarRaceCoreValue carRaceCore { get; private set; } = new CarRaceCoreValue();
+
+        /// <summary>True while the player races for the team.</summary>
+        public bool IsCarRacer()
+        {
+            return carRaceCore.RacerState == EnumCarRacerState.CarRacer;
+        }
+
+        /// <summary>The races of the year the player signed up for that are open in the city the player is in.</summary>
+        public List<CarRaceMatch> GetCityMatchs()
+        {
+            return carRaceCore.CarRaceMatchData.YearsMatch.FindAll(match => match.CityName == CurrentCityName && match.MatchState == EnumCarRaceMatchState.Open);
+        }
+
+        public bool IsCurCityCarMatch()
+        {
+            return IsCarRacer() && GetCityMatchs().Count > 0;
+        }
+
+        public RaceCarInfo GetRaceCarInfo()
+        {
+            return carRaceCore.RaceCarInfo;
+        }
+
+        /// <summary>The durability left of the racer's car.</summary>
+        public OnIntChanged GetRaceCarHp()
+        {
+            return carRaceCore.RaceCarInfo.CurDurableLifeValue;
+        }
+
+        /// <summary>Whether the team would take the player: 18 to 40, in good health (60), free of a job, a star's career and prison.</summary>
+        public bool CheckBeCarRacerCondition()
+        {
+            return !IsCarRacer() && Age.Value >= 18 && Age.Value <= 40 && Health.Value >= 60 && CareerPathData.CurrentJobData == null
+                && !IsStar() && !IsPrisoner();
+        }
+
+        /// <summary>A karting race at the race track, in a kart of the track.</summary>
+        public CarRaceData GetCarKartingRaceData()
+        {
+            var database = DatabaseSet.GetDatabase<CarRaceDatabase>();
+            var venue = database.Venue;
+            return new CarRaceData(venue.KartingName, venue.KartingCircleCount, database.FindMap(venue.KartingMap).LapSeconds, 2, 3);
+        }
+
+        /// <summary>
+        /// The team signs the player (isFirstSign: after the exam; the new racer is told and sent back to the main
+        /// screen), or, when the contract ran out, offers the contract of the player's standing to renew or to leave.
+        /// </summary>
+        public void CarRaceSignContract(LifePlayer player, bool isFirstSign = false)
+        {
+            var core = player.carRaceCore;
+            if (isFirstSign)
+            {
+                core.SignContract(player);
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你加入了{0}，成为了一名赛车手。", core.FleetName));
+                DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}签订了{1}，年薪{2}元，合约{3}年。", core.FleetName,
+                        core.Contract.ContractName, core.Contract.Salary.Value.MoneyFormat(), core.Contract.TotalYears))
+                    .AddOption(Constant.LocStr.OK, () => App.Make<IEventDispatcher>().Raise(Life.SignRaceContractBackToMain)).Show();
+                return;
+            }
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().GetContractConfig(core.RacingScoreLevel);
+            DialogFactory.Dialog().SetTitle(core.FleetName).AddText(string.Format("你与{0}的合约到期了。车队按你的积分提出续签{1}，合约{2}年，是否续约？",
+                    core.FleetName, config.ContractName, config.Years))
+                .AddOption("续约", () =>
+                {
+                    core.SignContract(player);
+                    Life.CurrentLife.HistoryRecordAdd(string.Format("你与{0}续签了{1}。", core.FleetName, core.Contract.ContractName));
+                })
+                .AddOption("离开车队", () => ChangeCarRaceCareer(player, EnumCarRacerState.CultivateFollowFleet)).Show();
+        }
+
+        /// <summary>The racer leaves the team (or comes to the state): a contract with years left costs its breach payment; saved.</summary>
+        public static void ChangeCarRaceCareer(LifePlayer player, EnumCarRacerState state)
+        {
+            var core = player.carRaceCore;
+            if (core.RacerState == EnumCarRacerState.CarRacer && state != EnumCarRacerState.CarRacer)
+            {
+                if (core.Contract.SurplusYears > 0)
+                {
+                    player.MoneyModifyEvent(-core.Contract.RescindPayment);
+                }
+                Life.CurrentLife.HistoryRecordAdd(string.Format("你离开了{0}。", core.FleetName));
+            }
+            core.RacerState = state;
+            core.Save(player, "Career." + state);
+        }
+
+        /// <summary>The salary rises by value, never past the contract's cap; saved.</summary>
+        public static void ChangeCarRaceSalary(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.Salary.Value += value;
+            player.carRaceCore.Save(player, "Salary");
+        }
+
+        /// <summary>The team budget changes by value (a payment is negative); saved.</summary>
+        public static void ChangeCarRaceBudget(LifePlayer player, int value)
+        {
+            player.carRaceCore.Contract.RaceBudget.Value += value;
+            player.carRaceCore.Save(player, "Budget");
+        }
+
+        /// <summary>The car's durability changes by value, within 0 and its full; saved.</summary>
+        public static void ChangeCarDurability(LifePlayer player, int value)
+        {
+            player.GetRaceCarHp().Value += value;
+            player.carRaceCore.Save(player, "Durability");
+        }
+
+        /// <summary>
+        /// The racer signs up for the race of this year's calendar: refused for a race signed already and past the
+        /// year's two races. True when signed; saved.
+        /// </summary>
+        public static bool SignUpCarRace(LifePlayer player, string matchGuid)
+        {
+            var data = player.carRaceCore.CarRaceMatchData;
+            var config = DatabaseSet.GetDatabase<CarRaceDatabase>().FindMatch(matchGuid);
+            if (config == null || data.YearsMatch.Count >= CarRaceCoreValue.YearMatchMax || data.YearsMatch.Exists(match => match.Guid == matchGuid))
+            {
+                return false;
+            }
+            data.YearsMatch.Add(new CarRaceMatch
+            {
+                Guid = config.GUID, Name = config.MatchName, CityName = config.MatchPlace, RacingMatchLevel = config.RacingMatchLevel,
+                MatchState = EnumCarRaceMatchState.Open,
+            });
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你报名参加了在{0}举行的{1}。", config.MatchPlace, config.MatchName));
+            player.carRaceCore.Save(player, "SignUp");
+            return true;
+        }
+
+        /// <summary>The race ends at the place (see CarRaceCoreValue.EndRace); the racer is told what came of it.</summary>
+        public static void EndCarRaceAndRecord(LifePlayer player, int rank, string matchName, RaceEndMsg msg)
+        {
+            string desc = player.carRaceCore.EndRace(player, rank, matchName, msg);
+            if (desc == null)
+            {
+                return;
+            }
+            Life.CurrentLife.HistoryRecordAdd(desc);
+            DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[LifePlayerCarRace.MatchT]")).AddText(desc).Show();
+        }
+
+        /// <summary>An upgrade of the car made at once: the ability rises by value (the limits, for UpgradeCombinedAbility); saved.</summary>
+        public static void ChangeRaceCarPerformance(LifePlayer player, int value, EnumEventCarRaceCareer change)
+        {
+            player.carRaceCore.ChangePerformance(value, change);
+            player.carRaceCore.Save(player, "Performance." + change);
+        }
+
+        /// <summary>An upgrade goes into research for years; it changes the car when they have passed; saved.</summary>
+        public static void RecordRaceCarResearchTip(LifePlayer player, int years, string name, EnumEventCarRaceCareer change, int value)
+        {
+            player.GetRaceCarInfo().Performance.RaceCarTipResearchData.Add(new RaceCarResearchTip { name = name, eventCarRaceCareer = change, years = years, value = value });
+            player.carRaceCore.Save(player, "Research");
+        }
+
+        /// <summary>The limits of speed and durability rise by value; saved.</summary>
+        public static void PromoteCarSpeedAndDurValue(LifePlayer player, int value)
+        {
+            ChangeRaceCarPerformance(player, value, EnumEventCarRaceCareer.UpgradeCombinedAbility);
+        }
+
+        /// <summary>The car reaches the class and its type's name; saved.</summary>
+        public static void PromoteCarQuality(LifePlayer player, RacingCarLevel level)
+        {
+            var car = player.GetRaceCarInfo();
+            car.carLevel = level;
+            car.CarTypeName = DatabaseSet.GetDatabase<CarRaceDatabase>().carBodyConfigure.racingCarQualities.Find(quality => quality.racingCarLevel == level)?.TypeName ?? car.CarTypeName;
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你的赛车升级为{0}。", car.CarTypeName));
+            player.carRaceCore.Save(player, "Quality");
+        }
+
+        /// <summary>A team resource's change to the racing career; saved.</summary>
+        public static void MakeCarRaceInfluce(LifePlayer player, EnumRaceResult result, int value)
+        {
+            player.carRaceCore.Influence(player, result, value);
+        }
+
+        /// <summary>The player pays the fee to watch a race, and the mood rises by mood.</summary>
+        public static void GoWatchCarRace(LifePlayer player, int fee, int mood)
+        {
+            player.MoneyModifyEvent(-fee);
+            LifeEventHelper.ModifyPropertyValueEvent(player, nameof(Mood), mood, mood);
+            Life.CurrentLife.HistoryRecordAdd(string.Format("你花费{0}元在赛车场观看了一场赛车比赛。", fee.MoneyFormat()));
+        }
+
+        /// <summary>The turn of the year for a racer (CarRaceCoreValue.NextYear); a contract run out is offered for renewal.</summary>
+        internal void CarRaceNextYear()
+        {
+            if (carRaceCore.NextYear(this) && IsPlayerSelf)
+            {
+                App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.CarRaceRenewalThing);
+            }
+        }
+
+        /// <summary>The age a child starts primary school at.</summary>
+        private const int SchoolStartAge = 6;
+
+        /// <summary>The upper bound of a score or an ability.</summary>
+        private const int ScoreMax = 100;
+
+        /// <summary>What registering at the driving school costs.</summary>
+        public const long DriveRegisterFee = 10000;
+
+        /// <summary>The right answers of the five theory questions that pass the driving theory test.</summary>
+        public const int DriveTheoryPassCount = 4;
+
+        /// <summary>The most a middle exam (five subjects of 100) and a high exam (four papers of 150) can score, and the share of it that makes the first.</summary>
+        private const int MiddleExamMaxScore = 500;
+
+        private const int HighExamMaxScore = 600;
+
+        private const double NumOneShare = 0.95;
+
+        /// <summary>How much a school of each tier weighs its important study cards (ImportantRate).</summary>
+        private const int OrdinaryImportantRate = 30;
+
+        private const int KeyImportantRate = 60;
+
+        /// <summary>Where the player is on the way to each licence.</summary>
+        [JsonProperty]
+        private Dictionary<EnumCertificate, EnumCertificateState> m_Certificates = new Dictionary<EnumCertificate, EnumCertificateState>();
+
+        /// <summary>The schools the player went to, the present one last.</summary>
+        [JsonProperty]
+        public List<SchoolRecord> SchoolHistory { get; private set; } = new List<SchoolRecord>();
+
+        /// <summary>The school year; NoGrade out of school.</summary>
+        [JsonProperty]
+        public EnumGrade CurrentGrade { get; private set; }
+
+        [JsonProperty]
+        public IntField Chinese { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField Mathematics { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField English { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>Science at primary school, the combined subject (综合) after it.</summary>
+        [JsonProperty]
+        public IntField Science { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>PE (体育).</summary>
+        [JsonProperty]
+        public IntField Physical { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>The university's major courses, electives and general courses.</summary>
+        [JsonProperty]
+        public IntField ProfessionalCourses { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField ElectiveCourses { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField GeneralCourses { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField SingAbility { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField DanceAbility { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        [JsonProperty]
+        public IntField ActAbility { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>How much the school weighs the important study cards: the chance, in percent, that a card is one.</summary>
+        [JsonProperty]
+        public IntField ImportantRate { get; private set; } = new IntField(OrdinaryImportantRate, 0, ScoreMax);
+
+        /// <summary>The art the player is a student of.</summary>
+        [JsonProperty]
+        public ArtType ArtType { get; private set; }
+
+        /// <summary>The art of the training class the player joined.</summary>
+        [JsonProperty]
+        public ArtType JoinArtTrainType { get; private set; }
+
+        /// <summary>Whether the university major is an art major.</summary>
+        [JsonProperty]
+        public bool IsArtMajor { get; private set; }
+
+        /// <summary>The university the art exam was sat for, and its score.</summary>
+        [JsonProperty]
+        public string ArtSchoolGuid { get; private set; }
+
+        [JsonProperty]
+        public int ArtExamSroce { get; private set; }
+
+        /// <summary>The scores of the high exam; null before it.</summary>
+        [JsonProperty]
+        public IntField HighChinese { get; private set; }
+
+        [JsonProperty]
+        public IntField HighMathematics { get; private set; }
+
+        [JsonProperty]
+        public IntField HighEnglish { get; private set; }
+
+        [JsonProperty]
+        public IntField HighScience { get; private set; }
+
+        /// <summary>The high exam's total; 0 before it.</summary>
+        public int HighScoreSum => (HighChinese?.Value ?? 0) + (HighMathematics?.Value ?? 0) + (HighEnglish?.Value ?? 0) + (HighScience?.Value ?? 0);
+
+        /// <summary>True while the player goes to school or university.</summary>
+        public bool IsStudent => CurrentGrade != EnumGrade.NoGrade;
+
+        public bool HadRegisterDriveTest => GetCertificateState(EnumCertificate.Drive) >= EnumCertificateState.Registered;
+
+        /// <summary>Whether the player may sit the driving theory test: registered and not passed it yet.</summary>
+        public bool CheckDriveTheoryTest()
+        {
+            return GetCertificateState(EnumCertificate.Drive) == EnumCertificateState.Registered;
+        }
+
+        /// <summary>Whether the player may sit the road test: passed the theory and has no licence yet.</summary>
+        public bool CheckDriveTest()
+        {
+            return GetCertificateState(EnumCertificate.Drive) == EnumCertificateState.TheoryPassed;
+        }
+
+        public bool CheckHadCertificate(EnumCertificate certificate)
+        {
+            return GetCertificateState(certificate) == EnumCertificateState.Obtained;
+        }
+
+        public EnumCertificateState GetCertificateState(EnumCertificate certificate)
+        {
+            return m_Certificates.TryGetValue(certificate, out var state) ? state : EnumCertificateState.None;
+        }
+
+        /// <summary>The payer pays the driving school's fee and the player is registered for the licence.</summary>
+        public static void RegisterCertificate(LifePlayer payer, LifePlayer player, EnumCertificate certificate)
+        {
+            payer.MoneyModifyEvent(-DriveRegisterFee);
+            player.SaveCertificate(certificate, EnumCertificateState.Registered, true);
+        }
+
+        /// <summary>The theory test of the licence with this many right answers: true when it passes.</summary>
+        public static bool CertificateTest(LifePlayer player, EnumCertificate certificate, int rightCount)
+        {
+            bool passed = rightCount >= DriveTheoryPassCount;
+            player.SaveCertificate(certificate, passed ? EnumCertificateState.TheoryPassed : player.GetCertificateState(certificate), passed);
+            return passed;
+        }
+
+        /// <summary>The road test ended: passed, the player holds the driving licence.</summary>
+        public static void DriveTestFinish(LifePlayer player, bool passed)
+        {
+            player.SaveCertificate(EnumCertificate.Drive, passed ? EnumCertificateState.Obtained : player.GetCertificateState(EnumCertificate.Drive), passed);
+        }
+
+        private void SaveCertificate(EnumCertificate certificate, EnumCertificateState state, bool passed)
+        {
+            m_Certificates[certificate] = state;
+            var ev = WingjoyEventsFactory.CreateEvent<EventCertificate>(ID);
+            ev.FillData(certificate, state, passed);
+            SaveEvents(new List<IEvent> { ev });
+        }
+
+        /// <summary>
+        /// The year's class or university activity: a study raises the subject's score, play the mood, talking with
+        /// classmates and clubs the EQ, exercise PE and health, rest the mood and health.
+        /// </summary>
+        public void StudyActivity(EnumSchoolActivity activity, EnumSubject subject)
+        {
+            var events = new List<IEvent>();
+            switch (activity)
+            {
+                case EnumSchoolActivity.Study:
+                case EnumSchoolActivity.Course:
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, SubjectField(subject), 3, 8, -1, -1));
+                    break;
+                case EnumSchoolActivity.ClassContact:
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(Mood), 3, 8, -1, -1));
+                    break;
+                case EnumSchoolActivity.ClassCommunicate:
+                case EnumSchoolActivity.SocialActivity:
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(EQ), 2, 5, -1, -1));
+                    break;
+                case EnumSchoolActivity.ClassWifit:
+                case EnumSchoolActivity.PhysicalExercise:
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(Physical), 3, 8, -1, -1));
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(Health), 1, 3, -1, -1));
+                    break;
+                case EnumSchoolActivity.Rest:
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(Mood), 3, 8, -1, -1));
+                    events.Add(LifeEventHelper.ModifyIntProperty(this, nameof(Health), 1, 3, -1, -1));
+                    break;
+                default:
+                    throw new ArgumentException("Not an activity of its own: " + activity, nameof(activity));
+            }
+            var ev = WingjoyEventsFactory.CreateEvent<EventStudyActivity>(ID);
+            ev.FillData(activity, subject);
+            events.Add(ev);
+            SaveEvents(events);
+        }
+
+        /// <summary>The score of the subject, by the subject's name as a player attribute.</summary>
+        public static string SubjectField(EnumSubject subject)
+        {
+            switch (subject)
+            {
+                case EnumSubject.Chinese:
+                    return nameof(Chinese);
+                case EnumSubject.Math:
+                    return nameof(Mathematics);
+                case EnumSubject.English:
+                    return nameof(English);
+                case EnumSubject.Science:
+                    return nameof(Science);
+                case EnumSubject.Physical:
+                    return nameof(Physical);
+                case EnumSubject.Major:
+                    return nameof(ProfessionalCourses);
+                case EnumSubject.Elective:
+                    return nameof(ElectiveCourses);
+                case EnumSubject.General:
+                    return nameof(GeneralCourses);
+                default:
+                    throw new ArgumentException("A subject with no score of its own: " + subject, nameof(subject));
+            }
+        }
+
+        /// <summary>
+        /// The honours the present scores earn this year: each honour of the table whose subject reaches its score (for
+        /// AllSubjects, every subject of the stage does); none out of school.
+        /// </summary>
+        public List<LifeReward> GetStudyRewardsThisYear()
+        {
+            if (!IsStudent)
+            {
+                return new List<LifeReward>();
+            }
+            bool university = CurrentGrade >= EnumGrade.University1;
+            var subjects = university
+                ? new[] { EnumSubject.Major, EnumSubject.Elective, EnumSubject.General }
+                : new[] { EnumSubject.Chinese, EnumSubject.Math, EnumSubject.English, EnumSubject.Science, EnumSubject.Physical };
+            return DatabaseSet.GetDatabase<UniversityDatabase>().StudyRewards.FindAll(reward =>
+                reward.Subject == EnumSubject.AllSubjects
+                    ? subjects.All(s => GetIntField(SubjectField(s)).Value >= reward.MinScore)
+                    : subjects.Contains(reward.Subject) && GetIntField(SubjectField(reward.Subject)).Value >= reward.MinScore);
+        }
+
+        /// <summary>The school year in words (小学三年级, 初二, 大一 …).</summary>
+        public string GetGradeDescribe()
+        {
+            var grade = CurrentGrade;
+            if (grade >= EnumGrade.Primary1 && grade <= EnumGrade.Primary6)
+            {
+                return string.Format(CoreMain.Loc.GS("[LifePlayer.PrimaryGradeFormat]"), (grade - EnumGrade.Primary1 + 1).ArabToChinese());
+            }
+            if (grade >= EnumGrade.Middle1 && grade <= EnumGrade.Middle3)
+            {
+                return string.Format(CoreMain.Loc.GS("[LifePlayer.MiddleGradeFormat]"), (grade - EnumGrade.Middle1 + 1).ArabToChinese());
+            }
+            if (grade >= EnumGrade.High1 && grade <= EnumGrade.High3)
+            {
+                return string.Format(CoreMain.Loc.GS("[LifePlayer.HighGradeFormat]"), (grade - EnumGrade.High1 + 1).ArabToChinese());
+            }
+            if (grade == EnumGrade.HighRepeat)
+            {
+                return CoreMain.Loc.GS("[LifePlayer.HighRepeatGrade]");
+            }
+            if (grade >= EnumGrade.University1)
+            {
+                return string.Format(CoreMain.Loc.GS("[LifePlayer.UniversityGradeFormat]"), (grade - EnumGrade.University1 + 1).ArabToChinese());
+            }
+            return CoreMain.Loc.GS("[InfoUIGroupLogic.noDiploma]");
+        }
+
+        /// <summary>The player becomes an art student of this art.</summary>
+        public void ChooseArt(LifePlayer player, ArtType artType)
+        {
+            player.ArtType = artType;
+            var ev = WingjoyEventsFactory.CreateEvent<EventChooseArt>(player.ID);
+            ev.FillData(artType);
+            player.SaveEvents(new List<IEvent> { ev });
+        }
+
+        /// <summary>Records that the player joined an art training class of this art.</summary>
+        internal void JoinArtTraining(ArtType artType)
+        {
+            JoinArtTrainType = artType;
+            var ev = WingjoyEventsFactory.CreateEvent<EventJoinArtTraining>(ID);
+            ev.FillData(artType);
+            SaveEvents(new List<IEvent> { ev });
+        }
+
+        /// <summary>Records the university the art exam is sat for.</summary>
+        internal void SelectArtSchool(string schoolGuid)
+        {
+            ArtSchoolGuid = schoolGuid;
+            var ev = WingjoyEventsFactory.CreateEvent<EventSelectArtSchool>(ID);
+            ev.FillData(schoolGuid);
+            SaveEvents(new List<IEvent> { ev });
+        }
+
+        /// <summary>Changes the attribute of this name by a number drawn from min to max, as an event.</summary>
+        public void ModifyIntField(string propertyName, int min, int max)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, propertyName, min, max);
+        }
+
+        /// <summary>
+        /// The school part of the turn of the year: a child of 6 starts primary school, a student goes up a year, after
+        /// the last year of a school to the next school, and after the last year of university out of school.
+        /// </summary>
+        internal void SchoolNextYear(IFixedRandom random)
+        {
+            var grade = CurrentGrade;
+            if (grade == EnumGrade.NoGrade)
+            {
+                if (SchoolHistory.Count == 0 && Age.Value == SchoolStartAge)
+                {
+                    foreach (var subject in new[] { Chinese, Mathematics, English, Science, Physical })
+                    {
+                        subject.Value = IQ.Value / 2 + random.Range(0, 20, true);
+                    }
+                    EnterSchool(SchoolStage.PrimarySchool, EnumGrade.Primary1);
+                }
+                return;
+            }
+            if (grade == EnumGrade.Primary6)
+            {
+                EnterSchool(SchoolStage.MiddleSchool, EnumGrade.Middle1);
+            }
+            else if (grade == EnumGrade.Middle3)
+            {
+                EnterSchool(SchoolStage.HighSchool, EnumGrade.High1);
+            }
+            else if (grade == EnumGrade.High3 || grade == EnumGrade.HighRepeat)
+            {
+                CurrentGrade = EnumGrade.NoGrade;
+            }
+            else if (grade >= EnumGrade.University1)
+            {
+                var record = SchoolHistory[SchoolHistory.Count - 1];
+                int years = DatabaseSet.GetDatabase<UniversityDatabase>().FindMajor(record.UniversityGuid, record.MajorID)?.Years ?? 4;
+                CurrentGrade = grade - EnumGrade.University1 + 1 >= years ? EnumGrade.NoGrade : grade + 1;
+            }
+            else
+            {
+                CurrentGrade = grade + 1;
+            }
+        }
+
+        /// <summary>The player starts the school of this stage, in the city where the player lives.</summary>
+        private void EnterSchool(SchoolStage stage, EnumGrade grade)
+        {
+            SchoolHistory.Add(new SchoolRecord
+            {
+                Name = string.Format(CoreMain.Loc.GS("[LifePlayer.SchoolNameFormat." + stage + "]"), CurrentCityName),
+                Stage = stage,
+            });
+            CurrentGrade = grade;
+            ImportantRate.Value = OrdinaryImportantRate;
+        }
+
+        /// <summary>
+        /// The player goes to the university to study the major from its first year (the university weighs its
+        /// important cards by its tier); with skip, the player leaves school instead.
+        /// </summary>
+        public void EnterUniversity(University university, Major major, EnumUniversityFeePayway payWay, long moneyFee, bool isSelf, bool skip)
+        {
+            if (skip)
+            {
+                CurrentGrade = EnumGrade.NoGrade;
+                return;
+            }
+            SchoolHistory.Add(new SchoolRecord
+            {
+                Name = university.Name,
+                Stage = SchoolStage.CellegeStudent,
+                UniversityGuid = university.GUID,
+                MajorID = major.ID,
+                MajorName = major.Name,
+            });
+            PayUniversityFee(major, payWay, moneyFee);
+            CurrentGrade = EnumGrade.University1;
+            IsArtMajor = major.IsArtMajor;
+            ImportantRate.Value = university.Level == EnumUniversityLevel.Key ? KeyImportantRate : OrdinaryImportantRate;
+            ProfessionalCourses.Value = ElectiveCourses.Value = GeneralCourses.Value = IQ.Value / 2;
+        }
+
+        /// <summary>
+        /// The tuition is paid as chosen: by the student, by the fonder living parent, by a student loan the student
+        /// takes for the major's years, or not at all with the scholarship.
+        /// </summary>
+        private void PayUniversityFee(Major major, EnumUniversityFeePayway payWay, long moneyFee)
+        {
+            switch (payWay)
+            {
+                case EnumUniversityFeePayway.FULLPAYMetByScholarship:
+                case EnumUniversityFeePayway.None:
+                    return;
+                case EnumUniversityFeePayway.FULLPAYMetByFamily:
+                    var parent = new[] { Father, Mother }.Where(p => p != null && !p.IsDead).OrderByDescending(p => p.Favorability.Value).FirstOrDefault() ?? this;
+                    parent.MoneyModifyEvent(-moneyFee);
+                    return;
+                case EnumUniversityFeePayway.FULLPAYMetByLoan:
+                    Life.CurrentLife.PlayerBank.Loan(CoreMain.Loc.GS("[SelectPaywayUIGroupLogic.applyForLoan]"), moneyFee, major.Years);
+                    MoneyModifyEvent(-moneyFee);
+                    return;
+                default:
+                    MoneyModifyEvent(-moneyFee);
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// A top score of the middle exam (isMiddle) or the high exam, 95 in a hundred of the most there is, makes the
+        /// player the city's first (状元): a dialog and a line of the history say so.
+        /// </summary>
+        public static void ShowMidHighExamNumOne(LifePlayer player, bool isMiddle)
+        {
+            var scores = player.SchoolHistory.Count > 0 ? player.SchoolHistory[player.SchoolHistory.Count - 1].Scores : new List<int>();
+            int total = isMiddle ? scores.Sum() : player.HighScoreSum;
+            int max = isMiddle ? MiddleExamMaxScore : HighExamMaxScore;
+            if (total < max * NumOneShare)
+            {
+                return;
+            }
+            string text = string.Format(CoreMain.Loc.GS(isMiddle ? "[LifePlayer.MiddleExamNumOneFormat]" : "[LifePlayer.HighExamNumOneFormat]"), player.CurrentCityName, total);
+            DialogFactory.Dialog().SetTitle(Constant.LocStr.ExamTip).AddText(text).Show();
+            Life.CurrentLife.HistoryRecordAdd(text);
+        }
+
+        /// <summary>The middle exam's scores, kept with the middle school.</summary>
+        public void RecordMiddleScore(int chinese, int math, int english, int science, int physics)
+        {
+            SchoolHistory[SchoolHistory.Count - 1].Scores = new List<int> { chinese, math, english, science, physics };
+        }
+
+        /// <summary>The high exam's scores, kept with the high school.</summary>
+        public void CalHighSchoolScores(int chinese, int math, int english, int science)
+        {
+            HighChinese = new IntField(chinese, 0, int.MaxValue);
+            HighMathematics = new IntField(math, 0, int.MaxValue);
+            HighEnglish = new IntField(english, 0, int.MaxValue);
+            HighScience = new IntField(science, 0, int.MaxValue);
+            SchoolHistory[SchoolHistory.Count - 1].Scores = new List<int> { chinese, math, english, science };
+        }
+
+        private void SaveEvents(List<IEvent> newEvents)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            events.AddRange(newEvents);
             App.Make<IEventStore>().Save(events);
         }
     }

@@ -10,6 +10,8 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
+using SecondLife.Game.LifeAssets;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -65,7 +67,13 @@ namespace SecondLife.Helper
         /// True in the game as players have it: the rules hold (age limits, once-a-year limits, chances). A debug
         /// build turns it off to skip them.
         /// </summary>
-        public static bool DebugClose { get; } = true;
+        public static bool DebugClose { get; private set; } = true;
+
+        /// <summary>Turns the debug state over: the rules skipped, or held again.</summary>
+        public static void ToggleDebugState()
+        {
+            DebugClose = !DebugClose;
+        }
 
         /// <summary>The scene's bridge object: 3D and effect roots, coroutines.</summary>
         public static MonoBridge MonoBridge => App.Make<MonoBridge>();
@@ -100,6 +108,12 @@ namespace SecondLife.Helper
                 return TwoDecimals(value / TenThousand) + TenThousandUnit;
             }
             return TwoDecimals(value);
+        }
+
+        /// <summary>A time in milliseconds as minutes, seconds and milliseconds: 83456 is 01:23.456.</summary>
+        public static string GetTimeDisplay(int milliseconds)
+        {
+            return string.Format("{0:00}:{1:00}.{2:000}", milliseconds / 60000, milliseconds / 1000 % 60, milliseconds % 1000);
         }
 
         private static string TwoDecimals(decimal value)
@@ -171,6 +185,57 @@ namespace SecondLife.Helper
             return ((char)('A' + index)).ToString();
         }
 
+        /// <summary>The region's name (东部沿海 …).</summary>
+        public static string GetRegionDesc(this EnumRegion region)
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + region + "]");
+        }
+
+        /// <summary>The value kept within min and max.</summary>
+        public static int ValueLimit(int value, int min, int max)
+        {
+            return Math.Min(Math.Max(value, min), max);
+        }
+
+        /// <summary>A value of the enum drawn from the world's random.</summary>
+        public static T RandomEnum<T>() where T : Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            return values.GetRandomElement();
+        }
+
+        /// <summary>count of the question's answers in a random order: the right one (the first) and wrong ones drawn from the rest.</summary>
+        public static List<string> GetRandomAnswers(List<string> answers, int count)
+        {
+            var drawn = answers.Skip(1).ToList().GetRandomSpecificNumElement(count - 1);
+            drawn.Insert(App.Make<IFixedRandom>().Range(0, drawn.Count, true), answers[0]);
+            return drawn;
+        }
+
+        /// <summary>The subject's name: science is the combined subject (综合) after primary school.</summary>
+        public static string GetSubjectChineseStr(EnumSubject subject)
+        {
+            switch (subject)
+            {
+                case EnumSubject.Chinese:
+                    return Constant.LocStr.Chinese;
+                case EnumSubject.Math:
+                    return Constant.LocStr.Math;
+                case EnumSubject.English:
+                    return Constant.LocStr.English;
+                case EnumSubject.Science:
+                    return LifePlayer.SelfPlayer.SchoolHistory.Count > 1 ? Constant.LocStr.Comprehensive : Constant.LocStr.Science;
+                default:
+                    return CoreMain.Loc.GS("[UniversityActivity.UniversityTitle" + (subject == EnumSubject.Major ? "Main" : subject == EnumSubject.Elective ? "Choose" : "Normal") + "]");
+            }
+        }
+
+        /// <summary>How the self player is dressed on the student card: the school uniform, own clothes at university.</summary>
+        public static EnumIDPhotoType GetStudentPhotoType()
+        {
+            return LifePlayer.SelfPlayer.CurrentGrade >= EnumGrade.University1 ? EnumIDPhotoType.Idle : EnumIDPhotoType.SchoolUniform;
+        }
+
         /// <summary>
         /// The distance in metres between two places on the earth, given by latitude and longitude in degrees
         /// (a city's LatitudeLongitudea x and y), along the earth's surface.
@@ -204,6 +269,67 @@ namespace SecondLife.Helper
         public static string GetGenderStr(EnumGender gender)
         {
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
+        }
+
+        /// <summary>
+        /// The guests of a treat that cost cost in all: each likes the self player the more the more was spent on each
+        /// head (1 more for each InviteCostPerFavor, InviteFavorMax at most, at least 1), saved.
+        /// </summary>
+        public static void InviteResult(this List<LifePlayer> guests, long cost)
+        {
+            if (guests.Count == 0)
+            {
+                return;
+            }
+            int favor = (int)Math.Clamp(cost / (guests.Count + 1) / InviteCostPerFavor, 1, InviteFavorMax);
+            foreach (var guest in guests)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(guest, "Favorability", 1, favor);
+            }
+        }
+
+        /// <summary>The money a treat costs a head for each point a guest's favorability rises, and the most it rises.</summary>
+        public const int InviteCostPerFavor = 20;
+
+        public const int InviteFavorMax = 10;
+
+        /// <summary>How one is spoken to with respect after the gender: 先生 or 女士 (the wedding's officiant).</summary>
+        public static string GetGenderResoectDesc(this EnumGender gender)
+        {
+            return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Mr]" : "[CustomHelper.Ms]");
+        }
+
+        /// <summary>The word of the appellation (儿子, 女儿, 朋友 …).</summary>
+        public static string GetDescribe(EnumAppellation appellation)
+        {
+            return CoreMain.Loc.GS("[Appellation." + appellation + "]");
+        }
+
+        /// <summary>Orders the players in place by their appellation, in the order EnumAppellation lists them; equals keep their order.</summary>
+        public static void OrderByAppellation(List<LifePlayer> players)
+        {
+            var ordered = players.OrderBy(p => p.Appellation).ToList();
+            players.Clear();
+            players.AddRange(ordered);
+        }
+
+        /// <summary>
+        /// 多愁善感: a heart-to-heart moves a sentimental player; with the talent's chance the self player's mood
+        /// changes by the talent's mood change (nothing without the talent).
+        /// </summary>
+        public static void DouChouShanGanEvent()
+        {
+            var talent = Life.CurrentLife.TalentValue.SpecialDouChouShanGan;
+            if (talent.Probability > 0 && SatisfyProbility(talent.Probability))
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.Mood), talent.MoodValue, talent.MoodValue);
+            }
+        }
+
+        /// <summary>有效交道: the chance (in percent) that one's kin go along with one, raised by the talent's percent, at most 100.</summary>
+        public static double YouXiaoJiaoDaoPossibility(double possibility)
+        {
+            return Math.Min(100, possibility * (1 + Life.CurrentLife.TalentValue.SpecialYouXiaoJiaoDao.AddPercent / 100d));
         }
 
         /// <summary>The first player of the life that matches, the dead ones too; null when none does.</summary>
@@ -311,14 +437,14 @@ namespace SecondLife.Helper
 
         /// <summary>
         /// Lets the button of an activity take clicks when the self player's present city offers one of its
-        /// activities, or when the city check is skipped. Returns whether it can be entered and whether the city
-        /// really offers it.
+        /// activities (an activity of no list is offered everywhere), or when the city check is skipped. Returns
+        /// whether it can be entered and whether the city really offers it.
         /// </summary>
         public static (bool, bool) SetActivityButtonState(this Button button, List<EnumActivitiesType> activities,
             bool skipCityCheck = false)
         {
             var cityActivities = LifePlayer.SelfPlayer.CurrentCityDefinition.AviliableActivities;
-            bool inCity = activities.Exists(cityActivities.Contains);
+            bool inCity = activities == null || activities.Exists(cityActivities.Contains);
             bool canEnter = skipCityCheck || inCity;
             button.interactable = canEnter;
             return (canEnter, inCity);
@@ -442,12 +568,47 @@ namespace SecondLife.Helper
             return card;
         }
 
+        /// <summary>
+        /// Puts a car's button (asset "AssetButton": its picture, name, kind and price) under parent; tapping it runs
+        /// callback. The owner (the panel) keeps the picture's load until ClearAssetsInPlace(owner).
+        /// </summary>
+        public static Transform LoadCarButton(Car car, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(car, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = DatabaseSet.GetDatabase<CarDatabase>().GetCarTypeName(car.Type);
+            return button;
+        }
+
+        /// <summary>A home's button (asset "AssetButton": its picture, name, kind and price), as LoadCarButton.</summary>
+        public static Transform LoadRealEstateButton(RealEstate realEstate, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(realEstate, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = realEstate.RealEstateType;
+            return button;
+        }
+
+        private static Transform LoadAssetButton(LifeAsset asset, Transform parent, Action callback, long price, object owner)
+        {
+            var button = Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetButton"), parent).transform;
+            asset.Icon.LoadSprite(button.Find("Icon").GetComponent<Image>(), null, null, default, owner).Forget();
+            button.Find("Label").GetComponent<TextMeshProUGUI>().text = asset.Name;
+            button.Find("Price").GetComponent<TextMeshProUGUI>().text = price.MoneyFormat() + Definition.ConstantVariable.Constant.LocStr.Yuan;
+            button.GetComponent<Button>().AddListenerWithAudio(callback);
+            return button;
+        }
+
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
         public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
         {
             var handle = Addressables.LoadAssetAsync<Texture2D>(texture);
             Own(owner, handle);
             return await handle;
+        }
+
+        /// <summary>Loads the texture and shows it in raw.</summary>
+        public static async UniTask LoadTexture2DRawImage(AssetReferenceTexture2D texture, RawImage raw)
+        {
+            raw.texture = await Addressables.LoadAssetAsync<Texture2D>(texture);
         }
 
         /// <summary>Loads a prefab (to be instantiated by the caller).</summary>
@@ -542,6 +703,12 @@ namespace SecondLife.Helper
             return value >= region.x && value <= region.y;
         }
 
+        /// <summary>Whether the value lies within min and max, both included.</summary>
+        public static bool SatisfyRegion(float value, float min, float max)
+        {
+            return SatisfyRegion(value, new Vector2(min, max));
+        }
+
         /// <summary>True when value lies from range.x to range.y, both included.</summary>
         public static bool IsInRange(this Vector2Int range, int value)
         {
@@ -582,19 +749,6 @@ namespace SecondLife.Helper
         }
 
         /// <summary>
-        /// 多愁善感: after a chat, a life with the talent is moved by it, its mood swinging by up to the talent's
-        /// MoodSwing either way; without the talent nothing happens.
-        /// </summary>
-        public static void DouChouShanGanEvent()
-        {
-            int swing = Life.CurrentLife.TalentValue.SpecialDouChouShanGan.MoodSwing;
-            if (swing > 0)
-            {
-                LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.Mood), -swing, swing);
-            }
-        }
-
-        /// <summary>
         /// An element of the list drawn from random (the world's fixed random when null); isBaseH draws it from
         /// the engine's own random instead, for what is only shown (tips, comments) and must not move the world's
         /// random on.
@@ -603,6 +757,18 @@ namespace SecondLife.Helper
         {
             int index = isBaseH ? Random.Range(0, list.Count) : (random ?? App.Make<IFixedRandom>()).Range(0, list.Count);
             return list[index];
+        }
+
+        /// <summary>The count elements from start on (fewer when the list ends first).</summary>
+        public static List<T> GetElementFromIndex<T>(this List<T> list, int start, int count)
+        {
+            return list.Skip(start).Take(count).ToList();
+        }
+
+        /// <summary>Swaps the elements at the two indexes.</summary>
+        public static void ChangeElementIndex<T>(this IList<T> list, int from, int to)
+        {
+            (list[from], list[to]) = (list[to], list[from]);
         }
 
         /// <summary>
@@ -971,6 +1137,18 @@ namespace SecondLife.Helper
             var model = await ModelFactory.GetStrangerUIModel(stranger);
             SetCameraRT(model, camera, raw);
             recycleModels[stranger] = model;
+        }
+
+        /// <summary>Loads the player's model and films it into raw; the model goes into recycleModels so the panel can let its camera go.</summary>
+        public static async UniTask AsyncLoadPlayer(LifePlayer player, RawImage raw, List<ModelData> recycleModels,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.Default)
+        {
+            var model = await ModelFactory.GetUIModel(player);
+            SetCameraRT(model, camera, raw);
+            if (!recycleModels.Contains(model))
+            {
+                recycleModels.Add(model);
+            }
         }
 
         /// <summary>Loads the model of the child of the orphanage and films it into raw; the model goes into recycleModels.</summary>

@@ -47,6 +47,41 @@ namespace SecondLife.Model3D
         /// <summary>Where the model stands in the model scene when not shown in a panel's scene.</summary>
         public Vector3 LocalPosition { get; set; }
 
+        /// <summary>The motion the model plays and how.</summary>
+        public EnumModelMotion Motion { get; private set; }
+
+        public AnimPlayMode MotionMode { get; private set; }
+
+        /// <summary>The face the model keeps, and the one it made last on the way there.</summary>
+        public EnumModelEmotionType Emotion { get; private set; }
+
+        public EnumModelEmotionType PassingEmotion { get; private set; }
+
+        /// <summary>Whether the face is played over and over.</summary>
+        public bool EmotionLoops { get; private set; }
+
+        public void PlayAnim(EnumModelMotion motion, AnimPlayMode mode)
+        {
+            Motion = motion;
+            MotionMode = mode;
+        }
+
+        /// <summary>Makes the face passing, then keeps the face then.</summary>
+        public void PlayModelEmotion(EnumModelEmotionType passing, EnumModelEmotionType then)
+        {
+            PassingEmotion = passing;
+            Emotion = then;
+            EmotionLoops = false;
+        }
+
+        /// <summary>Makes the face and keeps it (loop: it is played over and over).</summary>
+        public void DoEmotion(EnumModelEmotionType emotion, bool loop = false)
+        {
+            PassingEmotion = emotion;
+            Emotion = emotion;
+            EmotionLoops = loop;
+        }
+
         /// <summary>Shows these looks and clothes.</summary>
         public void Dress(LifeAvatar avatar, LifePlayer.ClothData cloth)
         {
@@ -63,6 +98,33 @@ namespace SecondLife.Model3D
             Avatar.HairID = hairId;
             Avatar.HairTexID = hairTexId;
             ShowHair();
+        }
+
+        /// <summary>
+        /// Puts on the outfit of the usage over the model's own clothes, which are hidden meanwhile: a node
+        /// {usage}_{gender}_{stage} under the root (marry: the groom's suit or the bride's gown).
+        /// </summary>
+        public Cysharp.Threading.Tasks.UniTask SetSpecialCloth(EnumAvatarUsage usage)
+        {
+            HideSpecialCloth(usage);
+            new GameObject($"{usage}_{Gender}_{LifeStage}").transform.SetParent(Root, false);
+            Root.Find(LifePlayer.ClothData.NodeName)?.gameObject.SetActive(false);
+            return Cysharp.Threading.Tasks.UniTask.CompletedTask;
+        }
+
+        /// <summary>Takes the outfit of the usage off and shows the model's own clothes again.</summary>
+        public void HideSpecialCloth(EnumAvatarUsage usage)
+        {
+            for (int i = Root.childCount - 1; i >= 0; i--)
+            {
+                var child = Root.GetChild(i);
+                if (child.name.StartsWith(usage + "_"))
+                {
+                    child.SetParent(null);
+                    Object.Destroy(child.gameObject);
+                }
+            }
+            Root.Find(LifePlayer.ClothData.NodeName)?.gameObject.SetActive(true);
         }
 
         /// <summary>The camera of this kind filming the model, made on first use with its own render texture.</summary>

@@ -107,6 +107,8 @@ namespace SecondLife.Game.LifeDatabase
         public class CareerDesc
         {
             public JobDesc JobDescription = new JobDesc();
+
+            public StudyDescription StudyDescription = new StudyDescription();
         }
 
         /// <summary>What a project-based job's core value is, and how a project's steps are worked.</summary>

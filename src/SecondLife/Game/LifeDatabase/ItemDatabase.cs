@@ -30,6 +30,10 @@ namespace SecondLife.Game.LifeDatabase
 
         public List<DigitalItem> DigitalProducts = new List<DigitalItem>();
 
+        public List<BookItem> Books = new List<BookItem>();
+
+        public List<DessertItem> Desserts = new List<DessertItem>();
+
         /// <summary>The bags the clothes shop packs an outfit in.</summary>
         public DatabaseCollection<Item> ClothBags = new DatabaseCollection<Item>();
 
@@ -106,6 +110,32 @@ namespace SecondLife.Game.LifeDatabase
             return products;
         }
 
+        /// <summary>
+        /// The book store's books of a period: saleCount books for sale and, apart from them, shelfCount books on the
+        /// reading shelf (fewer when the table has not got so many).
+        /// </summary>
+        public (List<BookItem> forSale, List<BookItem> shelf) GetBooksItem(int shelfCount, int saleCount)
+        {
+            var books = Books.GetRandomSpecificNumElement(shelfCount + saleCount, Random);
+            int sale = System.Math.Min(saleCount, books.Count);
+            return (books.GetRange(0, sale), books.GetRange(sale, books.Count - sale));
+        }
+
+        /// <summary>The day's picks of a place: of the coffee bar, its desserts, books and snacks.</summary>
+        public List<Item> GetRandomReconmentItems(int count, EnumActivitiesType activity)
+        {
+            var pool = new List<Item>(Desserts);
+            pool.AddRange(Books);
+            pool.AddRange(Snacks);
+            return pool.GetRandomSpecificNumElement(count, Random);
+        }
+
+        /// <summary>The book of the GUID; null for none.</summary>
+        public BookItem GetBookByGUID(string guid)
+        {
+            return Books.Find(o => o.GUID == guid);
+        }
+
         /// <summary>The item of this type and GUID; null for none.</summary>
         public Item GetItemWithTypeAndID(EnumItemType itemType, string guid)
         {
@@ -121,7 +151,7 @@ namespace SecondLife.Game.LifeDatabase
         private IEnumerable<Item> AllItems()
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
-                .Concat(Medicines).Concat(DigitalProducts);
+                .Concat(Medicines).Concat(DigitalProducts).Concat(Books).Concat(Desserts).Concat(ClothBags.Values);
         }
     }
 }

@@ -59,7 +59,30 @@ namespace SecondLife.Game.LifeDialog
         /// <summary>The option buttons, in the order they were added.</summary>
         public List<Button> Options { get; } = new List<Button>();
 
+        /// <summary>The answer options of a question dialog, and its confirm option with what confirming does.</summary>
+        internal List<Button> AnswerOptions { get; } = new List<Button>();
+
+        internal Button QuestionConfirmButton { get; set; }
+
+        internal Action QuestionConfirmAction { get; set; }
+
         internal TextMeshProUGUI Title { get; }
+
+        /// <summary>The line above the title (Header), made when it is first asked for.</summary>
+        public TextMeshProUGUI HeaderLabel
+        {
+            get
+            {
+                if (m_Header == null)
+                {
+                    m_Header = AddNode("Header", false).AddComponent<TextMeshProUGUI>();
+                    m_Header.transform.SetSiblingIndex(Title.transform.GetSiblingIndex());
+                }
+                return m_Header;
+            }
+        }
+
+        private TextMeshProUGUI m_Header;
 
         internal EnumDialogPriorityType Priority { get; private set; }
 
@@ -169,6 +192,12 @@ namespace SecondLife.Game.LifeDialog
         {
             m_GameObject.SetActive(false);
             m_GameObject.transform.SetParent(null, false);
+        }
+
+        /// <summary>Closes the dialog without an option (Close).</summary>
+        public void DestroyDialog()
+        {
+            Close();
         }
 
         /// <summary>Destroys the dialog, runs its destroy action and Show callback, and lets the next one come up.</summary>

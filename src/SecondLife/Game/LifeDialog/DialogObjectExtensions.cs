@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
+using Cysharp.Threading.Tasks;
+using SecondLife.Game.LifeModel;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialogDefine;
+using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
@@ -70,6 +74,21 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>
+        /// Adds a line of an exam's progress: for each of the total questions, 对 or 错 for those answered so far
+        /// (results, in order), ○ for the rest.
+        /// </summary>
+        public static DialogObject AddQuestionRightNum(this DialogObject dialog, int total, List<bool> results)
+        {
+            var marks = new System.Text.StringBuilder();
+            for (int i = 0; i < total; i++)
+            {
+                marks.Append(i < results.Count ? (results[i] ? "对" : "错") : "○");
+            }
+            AddTextNode(dialog, string.Format("答题进度：{0}（答对{1}/{2}）", marks, results.FindAll(right => right).Count, total));
+            return dialog;
+        }
+
         /// <summary>Adds a text that the caller changes later through textMesh.</summary>
         public static DialogObject AddTextOut(this DialogObject dialog, string text, out TextMeshProUGUI textMesh, bool playAudio = false)
         {
@@ -104,6 +123,45 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Sets the line above the title (Header).</summary>
+        public static DialogObject SetHeader(this DialogObject dialog, string header)
+        {
+            dialog.HeaderLabel.text = header;
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds, as AddImageReferenceAfterTitle does, the image of an outfit's clothes bag (icon) with the outfit
+        /// (cloth) over it (ImageN/ClothImage).
+        /// </summary>
+        public static DialogObject AddClothImageReferenceAfterTitle(this DialogObject dialog, AssetReferenceSprite icon, AssetReferenceSprite cloth,
+            float maxHeight = 0, bool fullWidth = false)
+        {
+            dialog.AddImageReferenceAfterTitle(icon, maxHeight, fullWidth);
+            var image = dialog.Content.GetChild(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle);
+            var clothImage = new GameObject("ClothImage", typeof(RectTransform));
+            clothImage.transform.SetParent(image, false);
+            clothImage.AddComponent<Image>().sprite = Load(cloth);
+            return dialog;
+        }
+
+        /// <summary>Adds the box of an item's particulars (ItemInfoBoxN: its section, value, sell price, shelf life) for the caller to fill in through text.</summary>
+        public static DialogObject AddItemInfoBox(this DialogObject dialog, out TextMeshProUGUI text)
+        {
+            text = dialog.AddNode("ItemInfoBox").AddComponent<TextMeshProUGUI>();
+            return dialog;
+        }
+
+        /// <summary>Adds the head photo (HeadRawN) of a person with these looks in these clothes right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawAfterTitle(this DialogObject dialog, LifeAvatar avatar, LifePlayer.ClothData cloth)
+        {
+            var node = dialog.AddNode("HeadRaw");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            node.AddComponent<RawImage>().LoadAsyncTextureByAvatarAndCloth(avatar, cloth).Forget();
+            return dialog;
+        }
+
         /// <summary>Adds a game card (GameCardN: its art, name and rarity) at scale.</summary>
         public static DialogObject AddGameCardUI(this DialogObject dialog, GameCardItemData data, Vector3 scale)
         {
@@ -134,6 +192,73 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the head of the stranger (a RawImage, ImageN) right after the title and the images already there.</summary>
+        public static DialogObject AddStrangerHeadRawImageAfterTitle(this DialogObject dialog, SpecificStrangerData stranger)
+        {
+            var node = dialog.AddNode("Image");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            var raw = node.AddComponent<RawImage>();
+            FilmStranger(stranger, raw).Forget();
+            return dialog;
+        }
+
+        private static async UniTaskVoid FilmStranger(SpecificStrangerData stranger, RawImage raw)
+        {
+            var model = await ModelFactory.GetStrangerUIModel(stranger);
+            model.SetCameraRT(EnumPlayerModelCamera.StrangerHeadPortraitCamera, raw);
+        }
+
+        /// <summary>Adds the ticket of a lottery buy dialog (LotteryBuyItemN, see LotteryBuyItem).</summary>
+        public static DialogObject AddLotteryBuyItem(this DialogObject dialog, out LotteryBuyItem item)
+        {
+            item = new LotteryBuyItem();
+            item.Build(dialog.AddNode("LotteryBuyItem").transform);
+            return dialog;
+        }
+
+        /// <summary>Adds the scratching of the held lottery tickets (LotteryCrashItemN, see LotteryCrashItem).</summary>
+        public static DialogObject AddLotteryCrashItem(this DialogObject dialog, out LotteryCrashItem item)
+        {
+            item = new LotteryCrashItem();
+            item.Build(dialog.AddNode("LotteryCrashItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a car's info block (CarInfoItemN, asset "CarInfoItem": picture, plate, maker, kind, speed, durability,
+        /// upkeep and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddCarInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("CarInfoItem"), dialog.AddNode("CarInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a home's info block (AssetInfoItemN, asset "AssetInfoItem": picture, kind, city, floor space, rooms,
+        /// pet rooms, scenic spot and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddAssetInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetInfoItem"), dialog.AddNode("AssetInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the slider of a joint purchase (BuyAssetSliderN, asset "BuyAssetSlider": Slider from 0 to 100 in
+        /// whole numbers, the own share in percent, and the lover's mood Slider/Mood) for the caller to set up.
+        /// </summary>
+        public static DialogObject AddBuyAssetSlider(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("BuyAssetSlider"), dialog.AddNode("BuyAssetSlider").transform);
+            var slider = item.transform.Find("Slider").GetComponent<Slider>();
+            slider.minValue = 0;
+            slider.maxValue = 100;
+            slider.wholeNumbers = true;
+            return dialog;
+        }
+
         /// <summary>
         /// Adds an option (OptionN): choosing it runs action, then closes the dialog unless isClose is false.
         /// An Auto option is also chosen when the dialog's time runs out; a TimeOut option is only chosen then
@@ -145,6 +270,13 @@ namespace SecondLife.Game.LifeDialog
         {
             dialog.AddOptionButton(label, action, eventType, isClose);
             return dialog;
+        }
+
+        /// <summary>Adds an option labelled label after a text (TextN) that tells what choosing it does (desc), as AddOption does.</summary>
+        public static DialogObject AddOption(this DialogObject dialog, string desc, string label, Action action, EnumEventType eventType = EnumEventType.None,
+            bool isClose = true, bool addLifEvent = false, string eventDesc = "")
+        {
+            return dialog.AddText(desc).AddOption(label, action, eventType, isClose);
         }
 
         /// <summary>Adds an option as the other AddOption does; button is its Button, to enable or disable later.</summary>
@@ -172,6 +304,62 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>
+        /// Adds an answer of a question (OptionN: IndexIcon/IndexLabel shows index, Label the answer, Result the right or
+        /// wrong mark). Choosing it runs action and leaves the dialog up, and no answer can be chosen after it.
+        /// </summary>
+        public static DialogObject AddAnswerOption(this DialogObject dialog, string index, string label, EnumEventType eventType, Action action)
+        {
+            Button button = null;
+            button = dialog.AddOptionButton(label, () =>
+            {
+                dialog.AnswerOptions.ForEach(answer => answer.interactable = false);
+                action?.Invoke();
+            }, eventType, false);
+            button.transform.Find("Text").gameObject.name = "Label";
+            var indexIcon = new GameObject("IndexIcon", typeof(RectTransform));
+            indexIcon.transform.SetParent(button.transform, false);
+            var indexLabel = new GameObject("IndexLabel", typeof(RectTransform));
+            indexLabel.transform.SetParent(indexIcon.transform, false);
+            indexLabel.AddComponent<TextMeshProUGUI>().text = index;
+            var result = new GameObject("Result", typeof(RectTransform));
+            result.transform.SetParent(button.transform, false);
+            result.AddComponent<Image>().color = new Color(1, 1, 1, 0);
+            button.gameObject.AddComponent<Image>();
+            dialog.AnswerOptions.Add(button);
+            return dialog;
+        }
+
+        /// <summary>Adds the confirm option of a question dialog: it closes the dialog, running what SetQuestionResultConfirmButtonStatus set.</summary>
+        public static DialogObject AddQuestionResultConfirmOption(this DialogObject dialog)
+        {
+            dialog.QuestionConfirmButton = dialog.AddOptionButton(CoreMain.Loc.GS("[Constant.LocStr.OK]"), () => dialog.QuestionConfirmAction?.Invoke(),
+                EnumEventType.None, true);
+            return dialog;
+        }
+
+        /// <summary>Lets the confirm option of a question dialog be chosen or not, and sets what confirming does (when given).</summary>
+        public static DialogObject SetQuestionResultConfirmButtonStatus(this DialogObject dialog, bool interactable, Action action = null)
+        {
+            dialog.QuestionConfirmButton.interactable = interactable;
+            if (action != null)
+            {
+                dialog.QuestionConfirmAction = action;
+            }
+            return dialog;
+        }
+
+        /// <summary>Adds an exam's grades (ExamGrades) and, when showTotal, their total (ExamTotal).</summary>
+        public static DialogObject AddExamGradeItemText(this DialogObject dialog, string grades, string total, bool showTotal)
+        {
+            dialog.AddNode("ExamGrades", false).AddComponent<TextMeshProUGUI>().text = grades;
+            if (showTotal)
+            {
+                dialog.AddNode("ExamTotal", false).AddComponent<TextMeshProUGUI>().text = total;
+            }
+            return dialog;
+        }
+
         /// <summary>Adds an option that only closes the dialog.</summary>
         public static DialogObject AddCloseOption(this DialogObject dialog, string label)
         {
@@ -183,8 +371,9 @@ namespace SecondLife.Game.LifeDialog
         /// and the dialog closes unless isClose is false. customCancelCallBack runs if the ad is not watched to the
         /// end (the ad of this build always is).
         /// </summary>
+        /// <param name="requirePlatform">The ad needs an ad platform of the store; the ads of this build always have one.</param>
         public static DialogObject AddAdOption(this DialogObject dialog, string label, string adName, Action onWatched, EnumEventType eventType = EnumEventType.None,
-            bool isClose = true, Action customCancelCallBack = null)
+            bool isClose = true, Action customCancelCallBack = null, bool requirePlatform = false)
         {
             dialog.AddOptionButton(label, () => RewardAd.Play(adName, () =>
             {
@@ -328,6 +517,20 @@ namespace SecondLife.Game.LifeDialog
             }
             MakeToggle("Father", CoreMain.Loc.GS("[AdoptPanel.FatherLastName]"), onFather).SetIsOnWithoutNotify(true);
             MakeToggle("Mother", CoreMain.Loc.GS("[AdoptPanel.MotherLastName]"), onMother);
+            return dialog;
+        }
+
+        /// <summary>Adds the list of wished-for things (DemandScroVN: a ScrollRect whose Viewport/Content the caller fills).</summary>
+        public static DialogObject AddDemandScroVItem(this DialogObject dialog, out ScrollRect scrollRect)
+        {
+            var node = dialog.AddNode("DemandScroV");
+            scrollRect = node.AddComponent<ScrollRect>();
+            var viewport = new GameObject("Viewport", typeof(RectTransform));
+            viewport.transform.SetParent(node.transform, false);
+            var content = new GameObject("Content", typeof(RectTransform));
+            content.transform.SetParent(viewport.transform, false);
+            scrollRect.viewport = (RectTransform)viewport.transform;
+            scrollRect.content = (RectTransform)content.transform;
             return dialog;
         }
 

@@ -13,11 +13,20 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>天言蜜语: the favorability a call wins.</summary>
         public TianYanMiYu SpecialTianYanMiYu = new TianYanMiYu();
 
+        /// <summary>子弹时间: more time for an exam's paper and a super brain question.</summary>
+        public ZiDanShijian SpecialZiDanShijian = new ZiDanShijian();
+
         /// <summary>针锋相对: a chat may turn into an argument.</summary>
         public bool SpecialZhenFengXiangXiang;
 
-        /// <summary>多愁善感: a chat moves the mood.</summary>
+        /// <summary>彩票狂人: the lottery ticket's price.</summary>
+        public CaiPiaoKuangRen SpecialCaiPiaoKuangRen = new CaiPiaoKuangRen();
+
+        /// <summary>多愁善感: a chat may move the player's mood.</summary>
         public DouChouShanGan SpecialDouChouShanGan = new DouChouShanGan();
+
+        /// <summary>有效交道: one's kin go along with one more readily.</summary>
+        public YouXiaoJiaoDao SpecialYouXiaoJiaoDao = new YouXiaoJiaoDao();
 
         public class JingDaXiSuan
         {
@@ -25,16 +34,37 @@ namespace SecondLife.Game.LifeTalent
             public int FamilyTrainPercent;
         }
 
-        public class DouChouShanGan
+        public class ZiDanShijian
         {
-            /// <summary>The most the mood swings after a chat, either way.</summary>
-            public int MoodSwing;
+            /// <summary>The seconds added to each paper of an exam and each question of the super brain.</summary>
+            public float AddTime;
         }
 
         public class TianYanMiYu
         {
             /// <summary>The percent added to the favorability a call wins.</summary>
             public int AddFavorPercent;
+        }
+
+        public class CaiPiaoKuangRen
+        {
+            /// <summary>The percent added to a lottery ticket's price (negative for cheaper).</summary>
+            public int LowLotteryPricePercent;
+        }
+
+        public class DouChouShanGan
+        {
+            /// <summary>The chance, in percent, that a chat moves the player.</summary>
+            public int Probability;
+
+            /// <summary>How much the player's mood changes then.</summary>
+            public int MoodValue;
+        }
+
+        public class YouXiaoJiaoDao
+        {
+            /// <summary>The percent added to the chance that one's kin go along with one.</summary>
+            public int AddPercent;
         }
     }
 }

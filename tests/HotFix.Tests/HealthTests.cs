@@ -1,0 +1,368 @@
+using System;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.API;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeGym;
+using SecondLife.Game.LifeItem;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using SecondLife.Helper;
+using TMPro;
+using UnityEngine;
+using Wingjoy.Framework.Runtime;
+using Wingjoy.Framework.Runtime.HotFix;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// Health and the bill, played from their panels: the hospital, the gym, the community activities and the
+    /// year's bill; and the rules they rest on (who pays the doctor, the yearly limits, the cards' years).
+    /// </summary>
+    public class HealthTests
+    {
+        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private const string Gym = "GymPanel/Root/Scroll/Viewport/Content/";
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        /// <summary>A new life of twenty in a city (a village has no plastic surgery) with the cash given and no illness.</summary>
+        private void StartAdult(long cash)
+        {
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Self.CurrentCityLevel == EnumCityLevel.Village);
+            Self.Age.Value = 20;
+            Self.Sicks.Clear();
+            Self.MoneyModifyEvent(cash - Self.Money.Value);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                var r = m_Player.Execute(line); if (r != "ok") throw new Exception(r + "\n" + string.Join("\n", m_Player.Screen()));
+            }
+        }
+
+        private string Shown(string path)
+        {
+            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
+            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
+        }
+
+        [Fact]
+        public void AnIllnessIsTreatedForTheRegistrationAndTheTreatmentAndRefusedWithoutTheFee()
+        {
+            StartAdult(30);
+            CoreHotFix.UI.Open<HospitalPanel>();
+            Run("click " + Content + "GenericButton(Clone)");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.noDisease]"), Shown("Dialog/Text0"));
+
+            Self.GetSick("感冒");
+            Assert.Contains(Self.Sicks, o => o.Name == "感冒" && !o.IsCured);
+            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal("你的钱不足以支付挂号费用！", Shown("Dialog/Text0"));
+            Assert.Equal(30, Self.Money.Value);
+
+            Self.MoneyModifyEvent(970);
+            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(1000 - Constant.Int.NormalDoctorPrice, Self.Money.Value);
+            string option = Shown("Dialog/Options/Option0");
+            Assert.StartsWith("感冒", option);
+            Run("click Dialog/Options/Option0", "wait 1");
+            long treatment = 1000 - Constant.Int.NormalDoctorPrice - Self.Money.Value;
+            Assert.InRange(treatment, 100, 400);
+            bool cured = Self.Sicks.Single().IsCured;
+            Assert.Equal(CoreMain.Loc.GS(cured ? "[HospitalPanel.CureSuccess]" : "[HospitalPanel.cureFail]"), Shown("Dialog/Title"));
+            Assert.Equal(Constant.Int.NormalDoctorPrice + treatment, Life.CurrentLife.ExpenditureDictionary[CoreMain.Loc.GS("[EnumBillEntry.Hospital]")].Key);
+        }
+
+        [Fact]
+        public void AMinorsParentPaysTheDoctorAndAPlasticSurgeryIsNotRepeated()
+        {
+            StartAdult(0);
+            Self.Age.Value = 10;
+            long fatherCash = Self.Father.Money.Value = 100000;
+            Assert.Equal(Self.Father.GetAppellationName(), Self.DoctorCureSick(500));
+            Assert.Equal(fatherCash - 500, Self.Father.Money.Value);
+            Self.Father.Money.Value = Self.Mother.Money.Value = 0;
+            Self.Money.Value = 600;
+            Assert.Equal(CoreMain.Loc.GS("[HospitalPanel.me]"), Self.DoctorCureSick(500));
+            Assert.Equal(100, Self.Money.Value);
+
+            Self.Age.Value = 20;
+            Self.MoneyModifyEvent(100000);
+            CoreHotFix.UI.Open<HospitalPanel>();
+            Run("click " + Content + "GenericButton(Clone)#3", "click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            Assert.Contains("双眼皮", Self.Plastics);
+            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)#3", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[HospitalPanel.cantPlastic]"), Shown("Dialog/Title"));
+            Assert.Single(Self.Plastics);
+        }
+
+        [Fact]
+        public void AGymCardIsBoughtAndMakesTheWorkoutsFreeOnceAYear()
+        {
+            StartAdult(1000);
+            CoreHotFix.UI.Open<GymPanel>();
+            Run("wait 1", "click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
+                "click GymPanel/ChooseMembershipCard/Root/BuyCard");
+            Assert.Null(Life.CurrentLife.GymCard);
+            Assert.Equal(1000, Self.Money.Value);
+
+            Self.MoneyModifyEvent(4000);
+            Run("click Dialog/Options/Option0", "click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
+                "click GymPanel/ChooseMembershipCard/Root/BuyCard");
+            Assert.Equal(EnumGymMembershipCard.ThreeYear, Life.CurrentLife.GymCard.MembershipCardType);
+            Assert.Equal(2000, Self.Money.Value);
+            Assert.Equal("3/3", Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
+
+            Run("click GymPanel/ConfirmCardInfo/Root/ConfirmCardBtn", "click " + Gym + "GymProjectItem(Clone)", "click Dialog/Options/Option0",
+                "click " + Gym + "GymProjectItem(Clone)#3", "click Dialog/Options/Option0");
+            Assert.Equal(2000, Self.Money.Value);
+            Assert.Equal("2/3", Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
+            Run("click " + Gym + "GymProjectItem(Clone)#3");
+            Assert.Equal(CoreMain.Loc.GS("[Gym.HadDoneSpecialProject]"), Shown("Dialog/Text0"));
+
+            // The card runs its three years down; the workouts can be done again the next year.
+            for (int year = 0; year < 3; year++)
+            {
+                Assert.NotNull(Life.CurrentLife.GymCard);
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.Null(Life.CurrentLife.GymCard);
+            Assert.False(Life.CurrentLife.IsBehaviorTriggered(Constant.YearBehavior.DoGymSpecialProject));
+        }
+
+        [Fact]
+        public void TheBillListsTheYearsIncomeAndSpendingAndTheFamilysPart()
+        {
+            StartAdult(0);
+            CoreHotFix.UI.Open<BillPanel>();
+            Run("wait 1");
+            var content = GameObject.Find("UIRoot").transform.Find("BillPanel/Root/Scroll/Viewport/Content");
+            string Label(string name) => content.Find(name).GetComponent<TextMeshProUGUI>().text;
+            Assert.Equal(CoreMain.Loc.GS("[BillPanel.NoBillRecord]"), Label("IncomeLabel"));
+
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, 5000);
+            Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
+            Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -200);
+            Run("click BillPanel");
+            CoreHotFix.UI.Open<BillPanel>();
+            Run("wait 1");
+            Assert.Contains("出售资产 " + 5000L.MoneyFormat(), Label("IncomeLabel"));
+            Assert.Contains("健身 500", Label("ExpenditureLabel"));
+            Assert.Contains("500", Label("ExpenditureTotalBg/TotalExpenditureLabel"));
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Assert.Empty(Life.CurrentLife.IncomeDictionary);
+            Assert.Empty(Life.CurrentLife.ExpenditureDictionary);
+        }
+
+        [Fact]
+        public void ACommunityActivityIsJoinedOnceAYearWhenItsConditionHolds()
+        {
+            StartAdult(0);
+            Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 100;
+            CoreHotFix.UI.Open<CommunityActivityPanel>();
+            Run("wait 1", "click " + Content + "CommunityActivityItem(Clone)");
+            Assert.StartsWith("参与了公益活动", Shown("Dialog/Text0"));
+            Assert.True(Self.CommonwealValue > 0);
+            Run("click Dialog/Close", "click " + Content + "CommunityActivityItem(Clone)#2");
+            Assert.Equal("今年已经参加过社区活动了，明年再来吧！", Shown("Dialog/Text0"));
+
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 0;
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<CommunityActivityPanel>());
+            CoreHotFix.UI.Open<CommunityActivityPanel>();
+            Run("click Dialog/Close", "wait 1", "click " + Content + "CommunityActivityItem(Clone)");
+            var shown = Shown("Dialog/Text0");
+            Assert.Contains(DatabaseSet.GetDatabase<SecondLife.Game.LifeServiceCenter.CommunityBenefitDatabase>().BenefitDatas, o => o.FailConditionDesc == shown);
+        }
+        private const string Own = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
+
+        private const string Company = "RealEstateCompanyPanel/Root/Scroll/Viewport/Content/";
+
+        private const string Pay = "RealEstateCompanyPanel/RealestatePay/Root/";
+
+        [Fact]
+        public void AHomeIsBoughtWithCashOnceThereIsEnoughAndSoldFromTheOwnList()
+        {
+            StartAdult(1000);
+            var home = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0].RealEstates[0];
+            long price = home.Price.GetRegionPrice();
+            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
+                "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton");
+            Assert.Equal(CoreMain.Loc.GS("[RealEstateDevelopersPanel.moneyNotEnoughToPay]"), Shown("Dialog/Text0"));
+            Assert.Empty(Self.RealEstates);
+
+            Self.MoneyModifyEvent(price);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton",
+                "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            Assert.Equal(1000, Self.Money.Value);
+            Assert.Equal(home.Name, Self.RealEstates.Single().Name);
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnRealEstatePanel>());
+            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了我的房产{home.Name}", Shown("Dialog/Text0"));
+            Assert.Equal(1000 + price, Self.Money.Value);
+            Assert.Empty(Self.RealEstates);
+        }
+
+        [Fact]
+        public void ACarNeedsTheLicenceAndIsBoughtOnALoanAndSold()
+        {
+            StartAdult(20000);
+            var car = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[0];
+            long price = car.Price.GetRegionPrice();
+            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
+                "click " + Company + "AssetButton(Clone)");
+            Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), Shown("Dialog/Text0"));
+
+            LifePlayer.DriveTestFinish(Self, true);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan",
+                "click " + Pay + "BuyButton", "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            Assert.Equal(car.Name, Self.HoldCars.Single().Name);
+            Assert.Equal(car.GUID, Life.CurrentLife.PlayerBank.Loans.Single().AssetGUID);
+            Assert.Equal(20000, Self.Money.Value);
+
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
+            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnCarPanel>());
+            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
+            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal(20000 + price, Self.Money.Value);
+            Assert.Empty(Self.HoldCars);
+        }
+        private const string Center = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        [Fact]
+        public void TheHukouMovesHereAndTheNamesChangeOnceAYearWithinTheRules()
+        {
+            StartAdult(1000);
+            CoreHotFix.UI.Open<ServiceCenterPanel>();
+            Run("wait 1", "click " + Center + "GenericButton(Clone)");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"), Shown("Dialog/Text0"));
+            string home = Self.HukouArea.CityName;
+            string elsewhere = home == "洛阳" ? "温州" : "洛阳";
+            LifePlayer.ChangeRegion(Self, DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(elsewhere).Region, elsewhere, 300, false, true);
+            Assert.Equal(700, Self.Money.Value);
+            Assert.Equal(home, Self.HukouArea.CityName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(elsewhere, Self.HukouArea.CityName);
+
+            string given = Self.FirstName;
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3", "click Dialog/Options/Option1");
+            Assert.Equal(Self.Mother.LastName + given, Self.FullName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"), Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"), Shown("Dialog/Text0"));
+            Run("click Dialog/Options/Option0", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
+            Assert.Equal(Self.Mother.LastName + "小明", Self.FullName);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"), Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void CashIsDonatedOnceAYearAndGoodsOnceAPeriod()
+        {
+            StartAdult(10000);
+            CoreHotFix.UI.Open<PublicBenefitPanel>(OpenMode.TopSwitch);
+            int virtue = Self.Virtue.Value;
+            Run("wait 1", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option1");
+            Assert.Equal(5000, Self.Money.Value);
+            Assert.InRange(Self.Virtue.Value - virtue, 5, 7);
+            Assert.Equal(5000, Self.CommonwealValue);
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)");
+            Assert.Equal("今年已经参加过捐款了，明年再来吧！", Shown("Dialog/Text0"));
+
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 2500, 2);
+            const string Item = "DonationPanel/mainBg/ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)";
+            virtue = Self.Virtue.Value;
+            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#2", "wait 1");
+            Assert.Equal("ok", m_Player.Click(Item));
+            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[DonationPanel.DonationThingsCount]"), 1), Shown("Dialog/Text0"));
+            Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
+            Assert.Equal(5000 + 2500, Self.CommonwealValue);
+            Assert.Equal(3, Self.Virtue.Value - virtue);
+            Run("click Dialog/Close");
+            Assert.Equal("ok", m_Player.Click(Item));
+            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[DonationPanel.DonationThingsOutYears]"), Shown("Dialog/Text0"));
+            Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
+        }
+        [Fact]
+        public void TheBagsRoomTheStrongboxAndSellingKeepTheCounts()
+        {
+            StartAdult(100000);
+            var db = DatabaseSet.GetDatabase<ItemDatabase>();
+            var life = Life.CurrentLife;
+            life.BuyItem(db.Snacks[0].Name, db.Snacks[0], 10, 3);
+            life.BuyItem(db.Bags[0].Name, db.Bags[0], 120, 1);
+            life.BuyItem(db.StrongBoxItems[0].Name, db.StrongBoxItems[0], 1800, 1);
+            var snack = life.HoldItems[0];
+            Assert.Equal(BagItem.ComnomCapacity, life.PlayerCapacity[EnumBackpack.CommonNum]);
+            Assert.Equal(0, life.PlayerCapacity[EnumBackpack.Bag]);
+            life.EquipItem(life.HoldItems[1]);
+            life.EquipItem(life.HoldItems[2]);
+            Assert.Equal(((BagItem)db.Bags[0]).Capacity, life.PlayerCapacity[EnumBackpack.Bag]);
+            Assert.Equal(6, life.PlayerCapacity[EnumBackpack.StrongBox]);
+
+            life.ItemPutBox(db.Snacks[0], 2, snack);
+            Assert.Equal((1, 2), (snack.HoldCount, snack.BoxHoldCount));
+            life.ItemPutBox(db.Snacks[0], 3, snack, false);
+            Assert.Equal(2, snack.BoxHoldCount);
+            life.EquipItem(life.EquipBox, false);
+            Assert.Equal((3, 0), (snack.HoldCount, snack.BoxHoldCount));
+            Assert.Empty(life.HoldBoxItem);
+
+            Assert.False(life.SellItem(db.Snacks[0], 5, 4, snack, null, false));
+            Assert.True(life.SellItem(db.Snacks[0], life.GetItemInfoSellPrice(snack, db.Snacks[0]), 3, snack, null, false));
+            Assert.Equal(100000 - 30 - 120 - 1800 + 15, Self.Money.Value);
+            Assert.DoesNotContain(snack, life.HoldItems);
+        }
+        [Fact]
+        public void ACarIsBoughtJointlyWhenTheOwnShareIsInCash()
+        {
+            StartAdult(1000);
+            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
+            var spouse = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            spouse.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            LifePlayer.Marriage(spouse);
+            spouse.Money.Value = 1000000;
+            spouse.Favorability.Value = 100;
+            LifePlayer.DriveTestFinish(Self, true);
+            long price = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[1].Price.GetRegionPrice();
+            CoreHotFix.UI.Open<RealEstateDevelopersPanel>(OpenMode.TopSwitch, true);
+            Run("wait 1", "click " + Content + "GenericButton(Clone)", "wait 1", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2",
+                "click Dialog/Options/Option0");
+            Assert.Equal("你持有的现金不足以摊付", Shown("Dialog/Text0"));
+            Assert.Empty(Self.HoldCars);
+
+            Self.MoneyModifyEvent(price);
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
+            Assert.Equal(1000 + price - price / 2, Self.Money.Value);
+            Assert.Equal(1000000 - price / 2, spouse.Money.Value);
+            Assert.True(Self.HoldCars.Single().IsFamilyAsset);
+        }
+    }
+}

@@ -1,0 +1,422 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CatLib;
+using HotFixPlayer;
+using HotFixUIForm;
+using SecondLife.API;
+using SecondLife.CatlibBridge;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeExhibitionCenter;
+using SecondLife.Game.LifeItem;
+using SecondLife.Game.LifeStore;
+using UnityEngine;
+using UnityEngine.UI;
+using Wingjoy.Framework.Runtime.HotFix;
+using Wingjoy.Framework.Runtime.HotFix.UI;
+using WingjoyEventSource.Runtime.API;
+using Xunit;
+
+namespace HotFix.Tests
+{
+    /// <summary>
+    /// Leisure in town, played from its panels: the lottery station (buy, the lucky number, scratch, the rules), the
+    /// book store's shelf and its books for sale, and the exhibition center; the rules under them and the save.
+    /// </summary>
+    public class LeisureTests
+    {
+        private const string Lottery = "LotteryTicketStationPanel/Root/";
+
+        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+
+        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+
+        private GamePlayer m_Player;
+
+        private static LifePlayer Self => LifePlayer.SelfPlayer;
+
+        /// <summary>A new life in a town (not a village), with this cash.</summary>
+        private void StartWithCash(long cash)
+        {
+            m_Player = GamePlayer.Start(m_SaveDir);
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Self.CurrentCityLevel == EnumCityLevel.Village);
+            Self.MoneyModifyEvent(cash);
+        }
+
+        private void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.Equal("ok", m_Player.Execute(line));
+            }
+        }
+
+        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+
+        /// <summary>Closes the dialogs up one after the other (what was found out of a guest's likings comes after a treat).</summary>
+        private void CloseDialogs()
+        {
+            while (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+        }
+
+        private static List<LotteryData> Tickets => Life.CurrentLife.HoldItems.OfType<LotteryData>().ToList();
+
+        /// <summary>
+        /// Two tickets bought (one marked lucky behind the ad, offered once a life), both scratched: the cash pays
+        /// the tickets and gets the prizes, all on the year's bill and in the save; the rules list the prizes.
+        /// </summary>
+        [Fact]
+        public void LotteryTicketsAreBoughtScratchedAndKept()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            Run("click " + Lottery + "btnBuy", "click Dialog/Options/Option0");
+            string number = m_Player.Screen().First(l => l.Contains("Dialog/LotteryBuyItem0/Number")).Split(' ').Last();
+            Run("click Dialog/Options/Option1", "click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option2", "click Dialog/Close");
+            Assert.Equal(new[] { number }, Tickets.Where(t => !t.IsLuckyNum).Select(t => t.IspNumber));
+            Assert.Single(Tickets, t => t.IsLuckyNum);
+            Assert.Equal(600, Self.Money.Value);
+            Run("click " + Lottery + "btnBuy");
+            Assert.False(Shows("标记为幸运号码"));
+
+            Run("click Dialog/Options/Option2", "click " + Lottery + "btnCrash", "click Dialog/LotteryCrashItem0/Crash", "click Dialog/LotteryCrashItem0/Crash");
+            Assert.Equal("not interactable: Dialog/LotteryCrashItem0/Crash", m_Player.Execute("click Dialog/LotteryCrashItem0/Crash"));
+            var table = DatabaseSet.GetDatabase<LotteryDatabase>();
+            long won = Tickets.Sum(t => table.GetMoney(t.LotteryPrize));
+            Assert.DoesNotContain(Tickets, t => t.LotteryPrize == EnumLotteryPrize.None);
+            Assert.Equal(600 + won, Self.Money.Value);
+            Assert.Equal(400, Life.CurrentLife.ExpenditureDictionary["彩票"].Key);
+
+            Run("click Dialog/Close");
+            GameObject.Find("UIRoot").transform.Find(Lottery + "rulesTitle/Text (TMP)/rulesBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
+
+            var player = GamePlayer.Start(m_SaveDir);
+            App.Make<Main>().InitSystems();
+            player.Wait(0.1f);
+            Assert.Equal(2, Tickets.Count);
+            Assert.Equal(600 + won, Self.Money.Value);
+        }
+
+        /// <summary>The station refuses a ticket the cash can't pay (and offers no ad for it) and a scratch with no ticket of this year.</summary>
+        [Fact]
+        public void LotteryRefusesWhatCantBeDone()
+        {
+            StartWithCash(100);
+            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            Run("click " + Lottery + "btnCrash");
+            Assert.True(Shows("这张彩票还不能兑奖。"));
+            Run("click Dialog/Close", "click " + Lottery + "btnBuy");
+            Assert.False(Shows("标记为幸运号码"));
+            Run("click Dialog/Options/Option1");
+            Assert.True(Shows("你的钱不够买彩票。"));
+            Assert.Empty(Tickets);
+            Assert.Equal(100, Self.Money.Value);
+
+            // A ticket of last year is kept but can't be scratched.
+            Self.MoneyModifyEvent(100);
+            Run("click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option1", "click Dialog/Close");
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            Run("click " + Lottery + "btnCrash");
+            Assert.True(Shows("这张彩票还不能兑奖。"));
+            Assert.Equal(EnumLotteryPrize.None, Assert.Single(Tickets).LotteryPrize);
+        }
+
+        /// <summary>
+        /// The books for sale: two of one book bought, the cash and the bag changed and the line in the history; a
+        /// book out of stock takes no tap. A book of the shelf read: the year's read is used and the book does its good.
+        /// </summary>
+        [Fact]
+        public void BooksAreBoughtAndRead()
+        {
+            StartWithCash(1000);
+            var books = DatabaseSet.GetDatabase<ItemDatabase>().Books;
+            var store = new BookStore(EnumItemType.Book);
+            foreach (var book in books.Take(2))
+            {
+                store.SellingItemGUID.Add(book.GUID);
+                store.PriceDic[book.GUID] = 50;
+                store.ProductStoreDic[book.GUID] = book == books[0] ? 2 : 0;
+            }
+            CoreHotFix.UI.Open<BuyBookPanel>(OpenMode.TopSwitch, store);
+            Run("click " + Content + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.True(Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
+            Assert.Equal(900, Self.Money.Value);
+            Assert.Equal(2, Assert.Single(Life.CurrentLife.HoldItems).HoldCount);
+            Run("click Dialog/Close", "click " + Content + "ItemButton(Clone)#2");
+            Assert.False(Shows("Dialog/"));
+
+            SecondLife.Helper.LifeEventHelper.ModifyPropertyValueEvent(Self, "IQ", 50 - Self.IQ.Value, 50 - Self.IQ.Value);
+            int iq = Self.IQ.Value;
+            SecondLife.Game.LifeCustomTip.CustomTipFactory.Show<SecondLife.Game.LifeCustomTip.LifeBooksShelf>(new List<BookItem> { books[0] });
+            Run("click LifeBooksShelf/Book0");
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("BookStoreReadBook"));
+            Assert.True(Shows(books[0].DialogContent));
+            Assert.InRange(Self.IQ.Value - iq, books[0].BonusResult[0].Min, books[0].BonusResult[0].Max);
+        }
+
+        /// <summary>
+        /// The exhibitions of the year: one visited for its ticket (cash, bill, abilities), a second visited free
+        /// behind the ad, then no more; a ticket the cash can't pay is refused.
+        /// </summary>
+        [Fact]
+        public void ExhibitionsAreVisitedTwiceAYearAtMost()
+        {
+            StartWithCash(100);
+            var table = DatabaseSet.GetDatabase<ExhibitionCenterDatabase>().ExhibitionCenterTemplates;
+            var exhibitions = table.Take(3).Select((t, i) => new Exhibition
+            {
+                TemplateGUID = t.GUID, Title = t.Title, EnumExhibition = t.EnumExhibition, TicketPrice = new[] { 80, 500, 60 }[i],
+            }).ToList();
+            Life.CurrentLife.TriggerBehavior(Constant.YearBehavior.GetExhibitionData, exhibitions);
+            CoreHotFix.UI.Open<ExhibitionCenterPanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            Assert.True(Shows("你的钱不够买门票"));
+            Run("click Dialog/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(20, Self.Money.Value);
+            Assert.True(exhibitions[0].HadIn);
+            Assert.InRange(Self.ArtAbility.Value, 2, 5);
+            Assert.Equal(80, Life.CurrentLife.ExpenditureDictionary["展览门票"].Key);
+            Assert.True(Shows("LifeVisitExhibition/Feedback"));
+
+            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            Assert.True(exhibitions[1].HadIn);
+            Assert.Equal(20, Self.Money.Value);
+            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Science_0(Clone)");
+            Assert.True(Shows("你今年已经参观过展览了"));
+        }
+
+        private const string Coffee = "CoffeeBarOrderPanel/Root/Scroll/";
+
+        private const string Bar = "BarOrderPanel/Root/Scroll/";
+
+        private const string People = "ChoosePeople/ChoosePeopleRoot/PeopleScroll/Viewport/PeoPleContent/FamilyMembersRoot/InvitePeopleItem(Clone)";
+
+        /// <summary>
+        /// The coffee bar: two dishes ordered with the father invited; paid for both, the bill, the father likes the
+        /// self player more and the visit is kept; with nothing chosen Pay can't be tapped, and an order beyond the
+        /// cash is refused.
+        /// </summary>
+        [Fact]
+        public void TheCoffeeBarServesAnOrderWithAGuest()
+        {
+            StartWithCash(0);
+            CoreHotFix.UI.Open<CoffeeBarOrderPanel>(OpenMode.TopSwitch);
+            var dishes = (List<SecondLife.Game.LifeRestaurant.CoffeeBarDishesData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetCoffeeBarDisherData");
+            Assert.Equal("not interactable: " + Coffee + "CostRoot/Line/ConfirmPay", m_Player.Execute("click " + Coffee + "CostRoot/Line/ConfirmPay"));
+            Run("click " + Coffee + "Viewport/Content/DrinkContent/CoffeeBarInvitationItem(Clone)", "click " + Coffee + "Viewport/Content/DesertContent/CoffeeBarInvitationItem(Clone)");
+            long cost = dishes[0].Price + dishes[3].Price;
+            Assert.True(Shows(Coffee + "CostRoot/Line/CostLabel [Text] " + cost));
+            Run("click " + Coffee + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows("你的钱不够。"));
+            Assert.Equal(0, Self.Money.Value);
+
+            Self.MoneyModifyEvent(1000);
+            Self.Father.Favorability.Value = 0;
+            Run("click Dialog/Close", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem",
+                "click CoffeeBarOrderPanel/" + People, "click CoffeeBarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Coffee + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows($"你和{Self.Father.FullName}一起点了{dishes[0].Name}、{dishes[3].Name}"));
+            Assert.Equal(1000 - cost, Self.Money.Value);
+            Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary["咖啡店消费"].Key);
+            Assert.InRange(Self.Father.Favorability.Value, 1, 10);
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered("go_coffeebar_Pay"));
+        }
+
+        /// <summary>
+        /// The bar (for a grown-up): a snack alone is refused, a second guest too; a drink and a snack with the father
+        /// are paid, and the father, out at the bar once this year, can't be invited again.
+        /// </summary>
+        [Fact]
+        public void TheBarWantsADrinkAndOneGuestOnce()
+        {
+            StartWithCash(1000);
+            for (int i = 0; i < 18; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
+            var menu = (List<SecondLife.Game.LifeBar.BarItemData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetBarItemsData");
+            Run("click " + Bar + "Viewport/Content/RefreshmentsContent/BarInvitationItem(Clone)", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            Assert.True(Shows("请至少点一杯酒。"));
+            Run("click Dialog/Close", "click " + Bar + "Viewport/Content/DrinkContent/BarInvitationItem(Clone)",
+                "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People, "click BarOrderPanel/" + People);
+            Assert.True(Shows("邀请人数已达上限。"));
+            Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            long cost = menu.First(o => o.IsDrink).Price + menu.First(o => !o.IsDrink).Price;
+            Assert.Equal(1000 - cost, Self.Money.Value);
+            string guest = Life.GetAvaliablePlayers(Constant.LocStr.FamilyMember, true).Single(o => Life.CurrentLife.IsBehaviorTriggered("OutBar" + o.FullName)).FullName;
+            Assert.True(Shows($"你和{guest}一起点了"));
+
+            CloseDialogs();
+            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
+            Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
+            Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
+            Assert.True(Shows("Dialog/Text0 [Text] " + guest));
+            Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
+        }
+
+        private const string Lobby = "BookStoreCoffeeBarPanel/Root/Scroll/";
+
+        /// <summary>
+        /// The book store: a shelf book read (the year's read used, then once more behind the ad, then refused), a
+        /// book bought in its shop (the store's stock lowered), and its coffee bar opened.
+        /// </summary>
+        [Fact]
+        public void TheBookStoreLendsSellsAndLeadsToItsCoffeeBar()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
+            Run("click " + Content + "GenericButton(Clone)", "click LifeBooksShelf/Book0", "click Dialog/Close",
+                "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0", "click LifeBooksShelf/Book1",
+                "click Dialog/Close", "click " + Content + "GenericButton(Clone)");
+            Assert.True(Shows("你今年已经看过书了。"));
+
+            var store = (BookStore)Life.CurrentLife.GetTriggerBehaviorUserData("GetBookStoreData");
+            string guid = store.SellingItemGUID[0];
+            int stock = store.ProductStoreDic[guid];
+            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)#2", "click GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/ItemButton(Clone)",
+                "click Dialog/Options/Option0");
+            Assert.Equal(stock - 1, store.ProductStoreDic[guid]);
+            Assert.Equal(1000 - store.PriceDic[guid], Self.Money.Value);
+
+            Run("click Dialog/Close", "click GeneralActivityUIForm#2/Return");
+            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
+            Run("click " + m_Player.Screen().First(l => l.EndsWith("[Button] 咖啡吧")).Split(' ')[0]);
+            Assert.True(Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
+        }
+
+        /// <summary>
+        /// The coffee bar's lobby: a pick of the day bought once, the order panel opened until the coffee bar is paid
+        /// for, a stranger's book guessed once, the phone number refused, then a friend made behind the ad.
+        /// </summary>
+        [Fact]
+        public void TheCoffeeBarLobbySellsOrdersAndMakesFriends()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
+            var picks = (List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_Item");
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0", "click Dialog/Close",
+                "click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1");
+            Assert.True(Shows("你今年已经买过推荐商品了。"));
+            Assert.Equal(1000 - picks[0].Price, Self.Money.Value);
+            Assert.Equal(picks[0].ItemGuid, Assert.Single(Life.CurrentLife.HoldItems).GUID);
+
+            var npcs = (List<SpecificStrangerData>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_NPC");
+            var npc = npcs[0];
+            npc.LikePercent = 0;
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0",
+                "click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0");
+            Assert.True(Shows($"你今年已经和{npc.GetFullName()}聊过天了。"));
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            Assert.True(Shows($"{npc.GetFullName()}婉拒了你"));
+            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            Assert.Contains(LifePlayer.SelfPlayer.GetPlayers(new List<EnumAppellation> { EnumAppellation.Private }), o => o.FullName == npc.GetFullName());
+            Assert.DoesNotContain(npc, npcs);
+
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(Shows("CoffeeBarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
+            Life.CurrentLife.TriggerBehavior("go_coffeebar_Pay");
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(Shows("你今年已经去过咖啡吧了。"));
+        }
+
+        /// <summary>
+        /// The cinema: a film watched with a parent (both tickets paid, the bill, the parent pleased, the film not
+        /// shown again this year), the classic behind the ad once a year.
+        /// </summary>
+        [Fact]
+        public void TheCinemaShowsAFilmToTwoAndTheClassicOnce()
+        {
+            StartWithCash(1000);
+            Self.Father.Favorability.Value = Self.Mother.Favorability.Value = 0;
+            CoreHotFix.UI.Open<CinemaPanel>(OpenMode.TopSwitch);
+            Run("click CinemaPanel/Root/Scroll/counter", "click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            var film = ((List<SecondLife.Game.LifeMarket.Movie>)Life.CurrentLife.GetTriggerBehaviorUserData("lisMovieYear"))[0];
+            Run("click CinemaPanel/" + People);
+            string guestName = m_Player.Screen().First(l => l.Contains("ChoosedRoot/")).Split(' ').Last();
+            Run("click CinemaPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople");
+            if (Shows("双喜临门"))
+            {
+                Run("click Dialog/Options/Option2");
+            }
+            while (!Shows($"《{film.Name}》") && Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+            Assert.True(Shows($"《{film.Name}》"));
+            long price = film.MoviePrice.GetRegionPrice();
+            Assert.Equal(1000 - 2 * price, Self.Money.Value);
+            Assert.Equal(2 * price, Life.CurrentLife.ExpenditureDictionary["看电影"].Key);
+            Assert.Equal(15, new[] { Self.Father, Self.Mother }.Single(o => o.FullName == guestName).Favorability.Value);
+            CloseDialogs();
+            Run("click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            Assert.True(Shows("你今年已经看过这部电影了。"));
+
+            int mood = Self.Mood.Value;
+            Run("click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic", "click Dialog/Options/Option0", "click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic");
+            Assert.True(Shows("你今年已经看过免费电影了。"));
+            Assert.Equal(System.Math.Min(100, mood + 25), Self.Mood.Value);
+        }
+
+        /// <summary>The bar's lobby (opened as the recreation hub opens it): a drink of the day had at its price, and the order panel opened.</summary>
+        [Fact]
+        public void TheBarLobbyPoursTheDrinkOfTheDay()
+        {
+            StartWithCash(1000);
+            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.Bar);
+            var pick = ((List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_bar_Item"))[0];
+            Run("click " + Lobby + "BarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0");
+            Assert.Equal(1000 - pick.Price, Self.Money.Value);
+            Assert.Equal(pick.Price, Life.CurrentLife.ExpenditureDictionary["充值"].Key);
+            Assert.True(Shows("LifeBarItemInfo/Name"));
+            Run("click LifeBarItemInfo/Close", "click " + Lobby + "BarItem(Clone)/Order");
+            Assert.True(Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
+        }
+
+        /// <summary>
+        /// The stations' rules: a train goes to every town but a village, a coach within the region, never to the city
+        /// itself; a child may not go out alone; a journey pays its fare, moves the player and is kept in the save.
+        /// </summary>
+        [Fact]
+        public void StationsTakeGrownUpsToOtherCities()
+        {
+            StartWithCash(1000);
+            var cities = DatabaseSet.GetDatabase<CityDatabase>();
+            var here = Self.CurrentCityDefinition;
+            var byTrain = cities.GetAvailableCitiesToGo(here, true);
+            Assert.DoesNotContain(byTrain, o => o.Level == EnumCityLevel.Village || o.Name == here.Name);
+            Assert.All(cities.GetAvailableCitiesToGo(here, false), o => Assert.Equal(here.Region, o.Region));
+
+            Assert.False(Self.CheckCanGoOut());
+            m_Player.Wait(0.1f);
+            Assert.True(Shows("你还未成年"));
+            for (int i = 0; i < 18; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.True(Self.CheckCanGoOut());
+            var to = byTrain[0];
+            LifePlayer.ChangeRegion(Self, to.Region, to.Name, 300, false, true);
+            Assert.Equal(to.Name, Self.CurrentCityName);
+            Assert.Equal(700, Self.Money.Value);
+
+            var player = GamePlayer.Start(m_SaveDir);
+            App.Make<Main>().InitSystems();
+            player.Wait(0.1f);
+            Assert.Equal(to.Name, Self.CurrentCityName);
+            Assert.Equal(700, Self.Money.Value);
+        }
+    }
+}
