@@ -10,6 +10,7 @@ using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeModel;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
@@ -204,6 +205,31 @@ namespace HotFix.Tests
             LifePlayer.RefuseMarrige(Self);
             Assert.Null(Self.Lover);
             Assert.Equal(70, lover.Favorability.Value);
+        }
+
+        /// <summary>An art class, paid by its panel, runs its years free; a card payment leaves the cash, a transfer moves it.</summary>
+        [Fact]
+        public void ArtClassesRunTheirYearsAndTheCardPaysFromTheBalance()
+        {
+            StartAged(6, 10000);
+            var sing = DatabaseSet.GetDatabase<FamilyDatabase>().SingTrainingItems[0];
+            LifePlayer.ArtCultivate(Self, new List<LifePlayer.DoingFamilyTrainingThing>
+            {
+                new LifePlayer.DoingFamilyTrainingThing { GUID = sing.TrainGuid, Name = sing.Name, Cost = sing.Cost, NeedYear = sing.NeedYear },
+            });
+            Assert.Equal(10000, Self.Money.Value);
+            Assert.Equal(sing.NeedYear, Self.DoingFamilyTrainingThings.Single(t => t.GUID == sing.TrainGuid).RemainingYears);
+            for (int i = 0; i < sing.NeedYear; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.DoesNotContain(Self.DoingFamilyTrainingThings, t => t.GUID == sing.TrainGuid);
+
+            var bank = Life.CurrentLife.PlayerBank;
+            long cash = Self.Money.Value;
+            bank.MoneyInOut(3000, true);
+            bank.MoneyInOut(-1000, false);
+            Assert.Equal((2000L, cash - 3000), (bank.Money, Self.Money.Value));
         }
 
         /// <summary>The talents: 有效交道 raises the chance that kin go along (at most 100); 多愁善感 moves the mood after a chat.</summary>

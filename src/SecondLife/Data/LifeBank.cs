@@ -101,6 +101,19 @@ namespace SecondLife.Data
             return true;
         }
 
+        /// <summary>
+        /// Moves money into (positive) or out of (negative) the balance; withCash takes it from or gives it to the
+        /// self player's cash, otherwise it is paid by card or into the account. The caller saves the transfer.
+        /// </summary>
+        public void MoneyInOut(long money, bool withCash)
+        {
+            Money += money;
+            if (withCash)
+            {
+                LifePlayer.SelfPlayer.Money.Value -= money;
+            }
+        }
+
         /// <summary>The turn of the year: each loan's part of the year is paid from the cash, then the balance, as far as they go.</summary>
         internal void NextYear(LifePlayer player)
         {

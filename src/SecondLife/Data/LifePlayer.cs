@@ -2908,6 +2908,22 @@ namespace SecondLife.Data
             {
                 Life.CurrentLife.RecordBill(EnumBillEntry.FamilyTrain, -cost);
             }
+            StartTrainings(player, things);
+            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
+        }
+
+        /// <summary>
+        /// 艺术培训
+        /// The player joins these art classes, already paid for by the caller; each then runs its years.
+        /// </summary>
+        public static void ArtCultivate(LifePlayer player, List<DoingFamilyTrainingThing> things)
+        {
+            StartTrainings(player, things);
+            SaveRelation(SelfPlayer, "ArtCultivate", player, 0);
+        }
+
+        private static void StartTrainings(LifePlayer player, List<DoingFamilyTrainingThing> things)
+        {
             foreach (var t in things)
             {
                 player.DoingFamilyTrainingThings.Add(new DoingFamilyTrainingThing
@@ -2916,7 +2932,6 @@ namespace SecondLife.Data
                     RemainingYears = t.NeedYear,
                 });
             }
-            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
         }
 
         /// <summary>A year of the courses: each adds its attributes; a course with no years left ends.</summary>
@@ -3278,6 +3293,16 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public IntField ActAbility { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>The university the player went to last; null for none.</summary>
+        public University LifeUniversity
+        {
+            get
+            {
+                var record = SchoolHistory.FindLast(r => !string.IsNullOrEmpty(r.UniversityGuid));
+                return record == null ? null : DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.GUID == record.UniversityGuid);
+            }
+        }
 
         /// <summary>How much the school weighs the important study cards: the chance, in percent, that a card is one.</summary>
         [JsonProperty]
