@@ -168,5 +168,23 @@ namespace HotFix.Tests
         {
             return (float)Math.Round(UnityEngine.Time.time);
         }
+
+        /// <summary>An event of the school's store plays in a dialog: the answer tapped has its results.</summary>
+        [Fact]
+        public void AnEventPlaysItsAnswerTapped()
+        {
+            CatLib.App.Make<WingjoyEventSource.Runtime.API.IMessageBus>().SendCommand(new SecondLife.Commands.CommandCreateNewLife());
+            var self = SecondLife.Data.LifePlayer.SelfPlayer;
+            self.MoneyModifyEvent(1000);
+            var tree = SecondLife.Game.LifeDatabase.DatabaseSet.EventTree["学校"].Trees[0];
+            Assert.True(tree.InitDataResult());
+            CatLib.App.Make<SecondLife.Game.LifeEvent.ILifeEventHander>().ProgressEvent(null, tree.Root);
+            Assert.Equal("同桌借钱", TitleOnScreen());
+            Assert.Equal("ok", m_Player.Execute("click Dialog/Options/Option0"));
+            Assert.Equal("同桌借钱", TitleOnScreen());
+            Assert.Contains(m_Player.Screen(), line => line.Contains("同桌很感激你。"));
+            Assert.Equal(900, self.Money.Value);
+            Assert.False(new SecondLife.Game.LifeEvent.LifeTree { Root = new SecondLife.Game.LifeEvent.LifeEventNode { Value = tree.Root.Value, Children = { new SecondLife.Game.LifeEvent.LifeEventNode() } } }.InitDataResult());
+        }
     }
 }

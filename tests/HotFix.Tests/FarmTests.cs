@@ -306,5 +306,17 @@ namespace HotFix.Tests
             Assert.Equal(market, JsonConvert.SerializeObject(Life.CurrentLife.FarmMarket));
             Assert.Equal(40, Self.HoldCropsHarves.Single().HarvestCount);
         }
+
+        /// <summary>The farm's statistics of its fame level and its plots follow the farm as it stands.</summary>
+        [Fact]
+        public void TheStatisticsFollowTheFameAndThePlots()
+        {
+            StartFarm(0);
+            Self.FarmFameExpUp(100000);
+            Life.CurrentLife.RefreshStatisticsData();
+            Assert.Equal((int)Self.HoldFarmData.FameLevel, Life.CurrentLife.GetCropsStatistics(EnumFarmUpLevelConditionMehod.FarmFameLv));
+            Assert.NotEqual(0, (int)Self.HoldFarmData.FameLevel);
+            Assert.Equal(Self.GetAllLandCapcity(), Life.CurrentLife.GetCropsStatistics(EnumFarmUpLevelConditionMehod.FarmBuyLand));
+        }
     }
 }

@@ -5,6 +5,7 @@ using CatLib;
 using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
+using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
@@ -131,6 +132,24 @@ namespace HotFix.Tests
             Continue();
             var held = Assert.IsType<ClothBagData>(Assert.Single(Life.CurrentLife.HoldItems));
             Assert.Equal((400L, "风衣", bag.GUID, 1, 3), (Self.Money.Value, held.Name, held.GUID, held.Cloth.ModelIndex, held.Cloth.JacketIndexs[0]));
+        }
+
+        /// <summary>The skin darkens and lightens within its shades and keeps after a reload; the model's figures follow the fat value.</summary>
+        [Fact]
+        public void TheSkinKeepsItsShadeAndTheFigureFollowsTheFat()
+        {
+            StartTeenWithCash(0);
+            Assert.Equal(0, Self.CalColorValue(Self.Avatar.SkinColor));
+            Self.ModifySkinColor(-5);
+            Self.ModifySkinColor(130);
+            Self.ModifySkinColor(-45);
+            Assert.Equal(55, Self.CalColorValue(Self.Avatar.SkinColor));
+            Continue();
+            Assert.Equal(55, Self.CalColorValue(Self.Avatar.SkinColor));
+
+            var figures = DatabaseSet.GetDatabase<ModelFatWeightDatabase>();
+            Assert.Equal(new[] { EnumBodyType.Thin, EnumBodyType.Normal, EnumBodyType.Normal, EnumBodyType.Chubby, EnumBodyType.Fat },
+                new[] { 20, 21, 60, 74, 100 }.Select(figures.GetBodyType));
         }
     }
 }

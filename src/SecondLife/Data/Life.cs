@@ -1245,6 +1245,13 @@ namespace SecondLife.Data
             FarmMarket.RefreshOrders(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
         }
 
+        /// <summary>The farm's statistics that follow the farm as it stands are counted again, and the farming year is saved.</summary>
+        public void RefreshStatisticsData()
+        {
+            FarmMarket.RefreshStatistics(LifePlayer.SelfPlayer.HoldFarmData);
+            SaveFarm();
+        }
+
         /// <summary>Rolls this year's deposit rate.</summary>
         internal void RollDepositRate(IFixedRandom random)
         {

@@ -348,6 +348,23 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>The shade of the skin colour, from 0 (the lightest) to 100 (the darkest).</summary>
+        public int CalColorValue(Color color)
+        {
+            return Mathf.Clamp(Mathf.RoundToInt((LifeAvatar.LightSkin.r - color.r) / (LifeAvatar.LightSkin.r - LifeAvatar.DarkSkin.r) * 100), 0, 100);
+        }
+
+        /// <summary>The skin turns value shades darker (lighter when negative), within 0 to 100; recorded as an event and saved.</summary>
+        public void ModifySkinColor(int value)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventModifySkinColor>(ID);
+            ev.FillData(Mathf.Clamp(CalColorValue(Avatar.SkinColor) + value, 0, 100));
+            Avatar.SkinColor = LifeAvatar.LightSkin + (LifeAvatar.DarkSkin - LifeAvatar.LightSkin) * (ev.Value / 100f);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The clothes the player wears: everyday clothes of their gender and stage until they put on others, and again once they outgrow them.</summary>
         public ClothData CurrentCloth
         {

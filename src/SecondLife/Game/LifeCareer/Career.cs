@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using SecondLife.API;
+using UnityEngine.AddressableAssets;
 
 namespace SecondLife.Game.LifeCareer
 {
@@ -26,5 +27,10 @@ namespace SecondLife.Game.LifeCareer
         public List<CareerThing> Things = new List<CareerThing>();
 
         public List<CareerHonor> Honors = new List<CareerHonor>();
+
+        /// <summary>The work clothes of the career for a woman and for a man.</summary>
+        public AssetReferenceGameObject CareerCloth;
+
+        public AssetReferenceGameObject CareerMaleCloth;
     }
 }

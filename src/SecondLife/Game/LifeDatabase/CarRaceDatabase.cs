@@ -5,6 +5,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeCarRace.Config;
 using SecondLife.Helper;
+using UnityEngine.AddressableAssets;
 using WingjoyEventSource.Runtime.API;
 
 namespace SecondLife.Game.LifeDatabase
@@ -27,6 +28,11 @@ namespace SecondLife.Game.LifeDatabase
         public string FleetName;
 
         public string CarName;
+
+        /// <summary>The work clothes of the racer for a woman and for a man.</summary>
+        public AssetReferenceGameObject CareerCloth;
+
+        public AssetReferenceGameObject CareerMaleCloth;
 
         /// <summary>The points at which the Mid, High and World standings begin.</summary>
         public List<int> ScoreLevels = new List<int>();

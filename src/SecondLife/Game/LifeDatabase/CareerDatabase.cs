@@ -16,5 +16,11 @@ namespace SecondLife.Game.LifeDatabase
         {
             return Tables.Find(career => career.GUID == guid);
         }
+
+        /// <summary>The career of this name; null for none.</summary>
+        public Career FindCareerByName(string name)
+        {
+            return Tables.Find(career => career.Name == name);
+        }
     }
 }

@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeEvent;
 using UnityEngine;
 using WingjoyEventSource.Runtime.API;
 
@@ -58,6 +59,12 @@ namespace SecondLife.Game.LifeDatabase
         }
 
         /// <summary>The asset (prefab, atlas, material, texture) of this name.</summary>
+        /// <summary>The stores of the events that may happen at random, by the ages they happen at.</summary>
+        public static Dictionary<Vector2Int, Forest> RandomTree => GetDatabase<EventTreeDatabase>().RandomForests.ToDictionary(forest => forest.AgeRange);
+
+        /// <summary>The stores of the events of places and things of life, by name.</summary>
+        public static Dictionary<string, Forest> EventTree => GetDatabase<EventTreeDatabase>().Forests.ToDictionary(forest => forest.Name);
+
         public static T GetAsset<T>(string name) where T : UnityEngine.Object
         {
             return Resources.Load<T>(name);

@@ -26,6 +26,11 @@ namespace SecondLife.Game.LifeDatabase
         /// <summary>The logo of the entertainment industry, shown for a company without its own.</summary>
         public AssetReferenceSprite Icon;
 
+        /// <summary>The work clothes of the star for a woman and for a man.</summary>
+        public AssetReferenceGameObject CareerCloth;
+
+        public AssetReferenceGameObject CareerMaleCloth;
+
         /// <summary>One or two entertainment companies recruiting this year.</summary>
         public List<StarFindCompanyInfo> DrawCompanys(LifePlayer player)
         {

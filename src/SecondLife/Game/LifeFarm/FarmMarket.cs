@@ -94,6 +94,13 @@ namespace SecondLife.Game.LifeFarm
             return CropsStatistics.TryGetValue(condition, out var counts) ? counts.Values.Sum() : 0;
         }
 
+        /// <summary>The counts that follow the farm as it stands: its fame level and the acres of each plot it holds.</summary>
+        public void RefreshStatistics(HoldFarmData farm)
+        {
+            CropsStatistics[EnumFarmUpLevelConditionMehod.FarmFameLv] = new Dictionary<string, int> { { nameof(farm.FameLevel), (int)farm.FameLevel } };
+            CropsStatistics[EnumFarmUpLevelConditionMehod.FarmBuyLand] = farm.HoldFarmLandDatas.GroupBy(land => land.Name).ToDictionary(g => g.Key, g => g.Sum(land => land.Acres));
+        }
+
         /// <summary>
         /// The turn of the year: this year's prices become last year's and the forecast this year's, a new forecast
         /// is rolled (raised for the crops and kinds the guide names); the weather, the co-op's seeds and the plots

@@ -82,6 +82,7 @@ namespace Wingjoy.Framework.Runtime
             App.Singleton<UnlockData, UnlockData>();
             App.Singleton<LifeCondition, LifeCondition>();
             App.Singleton<Influence, Influence>();
+            App.Singleton<ILifeEventHander, LifeEventHander>();
             App.Singleton<UIActivityEventHelper, UIActivityEventHelper>();
             App.Singleton<AudioManager, AudioManager>();
             App.Singleton<TalentCenter, TalentCenter>();
