@@ -11,7 +11,8 @@ namespace SecondLife.Commands
     /// <summary>
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
-    /// living player is a year older and is paid for the year's work, and so are their pets older.
+    /// living player is a year older and is paid for the year's work, and so are their pets older. The year's own
+    /// events follow (the handlers of EventNextYear), then UIEventYearLogicEnd says the turn is done.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -31,7 +32,9 @@ namespace SecondLife.Commands
             }
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
-            return new List<IEvent> { ev };
+            var end = WingjoyEventsFactory.CreateEvent<UIEventYearLogicEnd>(life.ID);
+            end.GameTime = life.GameTime;
+            return new List<IEvent> { ev, end };
         }
     }
 }

@@ -250,7 +250,10 @@ namespace SecondLife.Data
             });
         }
 
-        /// <summary>Files the lines added since the last flush under the self player's present age.</summary>
+        /// <summary>
+        /// Files the lines added since the last flush under the self player's present age; each joins the lines
+        /// shown (HistorysInfo) and is handed to the main screen's history (MonoBridge.GenerateOneRecordCallBack).
+        /// </summary>
         public void FlushHistoryRecords()
         {
             int age = LifePlayer.SelfPlayer?.Age.Value ?? 0;
@@ -258,8 +261,20 @@ namespace SecondLife.Data
             {
                 record.Age = age;
                 m_HistoryRecords.Add(record);
+                HistorysInfo.Add(record);
+                CustomHelper.MonoBridge.GenerateOneRecordCallBack?.Invoke(record.Content, record.DecsribeStyle);
             }
             m_NewHistoryRecords.Clear();
+        }
+
+        /// <summary>The lines of the history the main screen shows, oldest first (InitAllHistoryMsgInfo fills it).</summary>
+        public List<HistoryRecord> HistorysInfo { get; } = new List<HistoryRecord>();
+
+        /// <summary>Fills HistorysInfo with the filed lines up to the age given (-1: all of them).</summary>
+        public void InitAllHistoryMsgInfo(int age = -1)
+        {
+            HistorysInfo.Clear();
+            HistorysInfo.AddRange(m_HistoryRecords.Where(record => age < 0 || record.Age <= age));
         }
 
         /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
@@ -737,7 +752,7 @@ namespace SecondLife.Data
         }
 
         /// <summary>A line of the history.</summary>
-        private class HistoryRecord
+        public class HistoryRecord
         {
             public int Age;
 

@@ -80,6 +80,16 @@ namespace SecondLife.Data
         [JsonProperty]
         public bool IsDead { get; private set; }
 
+        /// <summary>The title and text of the news of the player's death, and its cause; null while alive.</summary>
+        [JsonProperty]
+        public string DeadTitle { get; private set; }
+
+        [JsonProperty]
+        public string DeadContent { get; private set; }
+
+        [JsonProperty]
+        public string DeathReason { get; private set; }
+
         [JsonProperty]
         public IntField Age { get; private set; } = new IntField(0, 0, AgeMax);
 
@@ -477,6 +487,42 @@ namespace SecondLife.Data
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>The player dies as the event tells.</summary>
+        internal void Die(EventPlayerDeath ev)
+        {
+            IsDead = true;
+            DeadTitle = ev.Title;
+            DeadContent = ev.Content;
+            DeathReason = ev.DeathReason;
+        }
+
+        /// <summary>What joining a funeral costs in mood and gives in virtue, and what staying away costs in virtue.</summary>
+        private const int FuneralMoodCost = 5;
+
+        private const int FuneralVirtue = 3;
+
+        private const int FuneralRefuseVirtue = 5;
+
+        /// <summary>
+        /// The self player joins (or stays away from) the funeral of the dead player deadID (their appellation, as
+        /// the news named them): joining grieves and is kind, staying away is not; the history keeps which.
+        /// </summary>
+        public static void HandleFuneral(bool join, EnumAppellation appellation, int deadID)
+        {
+            string name = Find(deadID).GetAppellationAndName();
+            if (join)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Mood, -FuneralMoodCost, -FuneralMoodCost);
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Virtue, FuneralVirtue, FuneralVirtue);
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Death.JoinHistory]"), name));
+            }
+            else
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Virtue, -FuneralRefuseVirtue, -FuneralRefuseVirtue);
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Death.RefuseHistory]"), name));
+            }
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1236,6 +1282,72 @@ namespace SecondLife.Data
         /// <summary>The major of the player's university; empty for none.</summary>
         [JsonProperty]
         public string MajorName { get; internal set; }
+
+        /// <summary>The university the player studies at or studied at; empty for none.</summary>
+        [JsonProperty]
+        public string UniversityName { get; internal set; }
+
+        /// <summary>Where the player's university is; null for none (a pupil goes to school where registered).</summary>
+        [JsonProperty]
+        public AreaData UniversityArea { get; internal set; }
+
+        /// <summary>The ages of school (from the first class on) and of retirement.</summary>
+        private const int SchoolAge = 6;
+
+        private const int SchoolEndAge = 18;
+
+        private const int UniversityEndAge = 22;
+
+        private const int RetireAge = 60;
+
+        /// <summary>What the player's life is about now, from the age, the job, the term and the university.</summary>
+        public EnumLifeStatus LifeStatus
+        {
+            get
+            {
+                if (IsDead)
+                {
+                    return EnumLifeStatus.Dead;
+                }
+                if (IsPrisoner())
+                {
+                    return EnumLifeStatus.Prisoner;
+                }
+                if (CareerPathData.CurrentJobData != null)
+                {
+                    return EnumLifeStatus.Occupation;
+                }
+                if (Age.Value < SchoolAge)
+                {
+                    return EnumLifeStatus.Child;
+                }
+                if (Age.Value < SchoolEndAge || (Age.Value < UniversityEndAge && !string.IsNullOrEmpty(UniversityName)))
+                {
+                    return EnumLifeStatus.Student;
+                }
+                return Age.Value >= RetireAge ? EnumLifeStatus.Retired : EnumLifeStatus.NoJob;
+            }
+        }
+
+        /// <summary>True while the player is in the city of the school: the university's, else where registered.</summary>
+        public bool IsInUniversityArea()
+        {
+            return CurrentCityName == (UniversityArea ?? HukouArea).CityName;
+        }
+
+        /// <summary>True when the job can be done from where the player lives (a job of no place can be done anywhere).</summary>
+        public bool IsCanWork()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            return jobData != null && (jobData.JobPlace.Count == 0 || jobData.JobPlace.Contains(CurrentCityName));
+        }
+
+        /// <summary>The job's name and company as the main screen shows it; empty without a job.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            return jobData == null ? string.Empty : jobData.CompanyName + " " + jobData.Name;
+        }
 
         /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
         public int GetComprehensionValue(string careerId)

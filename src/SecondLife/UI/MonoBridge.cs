@@ -1,5 +1,8 @@
+using System;
 using System.Collections;
+using SecondLife.API;
 using UnityEngine;
+using UnityEngine.Rendering;
 
 namespace SecondLife.UI
 {
@@ -15,10 +18,30 @@ namespace SecondLife.UI
         /// <summary>The root of the UI effects drawn over the panels (the new-life description, transitions).</summary>
         public Transform UIEffectRoot { get; private set; }
 
+        /// <summary>The root of the canvases drawn behind the panels (the main screen's background and its 3D stage).</summary>
+        public Transform BackGroundCanvas { get; private set; }
+
+        /// <summary>The switcher of the main screen's background, set by the main screen.</summary>
+        public ChangeBg ChangeBg { get; set; }
+
+        /// <summary>The layer over the main screen where the life's event dialogs show their pictures.</summary>
+        public DialogEventPanel DialogEventPanel { get; private set; }
+
+        /// <summary>The post-processing volume over everything (the new life's depth-of-field blur); off until used.</summary>
+        public GameObject GlobalVolume { get; private set; }
+
+        /// <summary>Given each line of the history as it is filed (its text and style); the main screen sets it.</summary>
+        public Action<string, EnumDecsribeStyle> GenerateOneRecordCallBack { get; set; }
+
         private void Awake()
         {
             Root3D = CreateRoot("Root3D");
             UIEffectRoot = CreateRoot("UIEffectRoot");
+            BackGroundCanvas = CreateRoot("BackGroundCanvas");
+            DialogEventPanel = CreateRoot("DialogEventPanel").gameObject.AddComponent<DialogEventPanel>();
+            GlobalVolume = CreateRoot("GlobalVolume").gameObject;
+            GlobalVolume.AddComponent<Volume>();
+            GlobalVolume.SetActive(false);
         }
 
         private Transform CreateRoot(string rootName)

@@ -82,6 +82,8 @@ namespace Wingjoy.Framework.Runtime
             App.Singleton<AudioManager, AudioManager>();
             App.Singleton<TalentCenter, TalentCenter>();
             LifeSpecialSystem.Register();
+            LifeYearSystem.Register();
+            UnityEngine.UI.LoopScrollPrefabSource.CellFactory = LoopScrollHistoryIndex.MakeCell;
         }
 
         /// <summary>

@@ -1,0 +1,80 @@
+using System.Linq;
+using CatLib;
+using CatLib.EventDispatcher;
+using SecondLife.Commands;
+using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Evnets;
+using SecondLife.Helper;
+using Wingjoy.Framework.Runtime;
+using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Implement;
+
+namespace SecondLife.Systems
+{
+    /// <summary>
+    /// 年度系统
+    /// What the turn of a year brings to the people of the life: whoever has no health left dies of illness, and from
+    /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
+    /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
+    /// </summary>
+    public static class LifeYearSystem
+    {
+        /// <summary>The age from which a year may be the last, and how much the chance grows each year after.</summary>
+        public const int OldAge = 75;
+
+        public const double OldAgeChanceStep = 0.05;
+
+        /// <summary>Listens to the turn of the year and to deaths on the message bus.</summary>
+        public static void Register()
+        {
+            var bus = App.Make<IMessageBus>();
+            bus.RegisterEventHandler<EventNextYear>(OnNextYear);
+            bus.RegisterEventHandler<EventPlayerDeath>(OnPlayerDeath);
+        }
+
+        private static void OnNextYear(EventNextYear ev)
+        {
+            var random = App.Make<IFixedRandom>();
+            var bus = App.Make<IMessageBus>();
+            foreach (var player in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(p => !p.IsDead).ToList())
+            {
+                string cause;
+                if (player.Health.Value <= 0)
+                {
+                    cause = "Illness";
+                }
+                else if (player.Age.Value >= OldAge && random.Range(0.0, 1.0) < (player.Age.Value - OldAge + 1) * OldAgeChanceStep)
+                {
+                    cause = "OldAge";
+                }
+                else
+                {
+                    continue;
+                }
+                string content = player.IsPlayerSelf
+                    ? string.Format(CoreMain.Loc.GS("[Death.Self" + cause + "Content]"), player.Age.Value)
+                    : string.Format(CoreMain.Loc.GS("[Death.Other" + cause + "Content]"), player.GetAppellationAndName(), player.Age.Value);
+                bus.SendCommand(new CommandPlayerDeath
+                {
+                    TargetID = player.ID,
+                    Title = CoreMain.Loc.GS("[Death." + cause + "Title]"),
+                    Content = content,
+                    DeathReason = CoreMain.Loc.GS("[Death." + cause + "Reason]"),
+                });
+            }
+        }
+
+        private static void OnPlayerDeath(EventPlayerDeath ev)
+        {
+            var player = App.Make<IRepository>().Get<LifePlayer>(ev.AggregateID);
+            if (player.IsPlayerSelf)
+            {
+                Constant.UIMsg.MainPanelPlayerDeadState.LifeEventDispatcherRaiseEvent();
+                return;
+            }
+            App.Make<IEventDispatcher>().Raise(LifePlayer.OtherDeathEvent,
+                new LifePlayer.DeadInfo { DeadID = player.ID, DeadAppellation = player.Appellation });
+        }
+    }
+}
