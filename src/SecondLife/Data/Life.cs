@@ -414,6 +414,16 @@ namespace SecondLife.Data
 
         public string Store3CName => Constant.LocStr.Store3C;
 
+        public string PetMarketName => CoreMain.Loc.GS("[Constant.LocStr.PetMarket]");
+
+        public string BookStoreName => CoreMain.Loc.GS("[Constant.LocStr.BookStore]");
+
+        public string MarketName => CoreMain.Loc.GS("[Constant.LocStr.Market]");
+
+        public string ParkName => CoreMain.Loc.GS("[Constant.LocStr.Park]");
+
+        public string PharmacyName => CoreMain.Loc.GS("[PharmacyPanel.pharmacy]");
+
         public string StoreSnackName => Constant.LocStr.SnackStore;
 
         public string StoreClothName => CoreMain.Loc.GS("[Constant.LocStr.ClothStore]");

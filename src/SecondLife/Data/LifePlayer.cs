@@ -525,6 +525,24 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>The player's looks as others see them (what the clothes add counts in the looks already).</summary>
+        public int SumLooks => Looks.Value;
+
+        /// <summary>
+        /// Tells the screens of each change of the player's attributes and cash: the main screen's bars get
+        /// Refresh… with the change, the top bar RefreshSelfMoney.
+        /// </summary>
+        public void RegisterUIMsgAction()
+        {
+            Health.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshHealth, change);
+            Mood.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshMood, change);
+            IQ.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshIQ, change);
+            EQ.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshEQ, change);
+            Looks.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshLooks, change);
+            Virtue.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshVirtue, change);
+            Money.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfMoney, change);
+        }
+
         /// <summary>Sets up a new player from its creation event.</summary>
         internal void Init(EventPlayerInit ev)
         {

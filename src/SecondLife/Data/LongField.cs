@@ -9,7 +9,26 @@ namespace SecondLife.Data
     public class LongField
     {
         [JsonProperty]
-        public long Value { get; set; }
+        private long m_Value;
+
+        /// <summary>Called with the change after the value changes.</summary>
+        [JsonIgnore]
+        public System.Action<long> UIMsgAction;
+
+        [JsonIgnore]
+        public long Value
+        {
+            get => m_Value;
+            set
+            {
+                long change = value - m_Value;
+                m_Value = value;
+                if (change != 0)
+                {
+                    UIMsgAction?.Invoke(change);
+                }
+            }
+        }
 
         internal LongField(long value)
         {

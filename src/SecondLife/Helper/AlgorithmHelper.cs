@@ -1,4 +1,7 @@
+using CatLib;
+using CatLib.EventDispatcher;
 using SecondLife.API;
+using UnityEngine;
 using SecondLife.Data;
 
 namespace SecondLife.Helper
@@ -9,6 +12,28 @@ namespace SecondLife.Helper
     /// </summary>
     public static class AlgorithmHelper
     {
+        /// <summary>Raised on the event dispatcher with the diamonds a player is owed (an int); the main screen grants them.</summary>
+        public const string RewardStr = "AlgorithmHelper.RewardStr";
+
+        /// <summary>
+        /// The thank-you diamonds for rating the game, and the key that keeps where the rating stands: 1 once the
+        /// player went to the store's page to rate (CustomHelper.Jump2TapTap), 2 once thanked.
+        /// </summary>
+        private const int RegretReward = 200;
+
+        public const string RegretKey = "TapTapRate";
+
+        /// <summary>Back from rating the game in the store, the player is owed the thank-you diamonds once: raises RewardStr with them.</summary>
+        public static void CheckRegret()
+        {
+            if (PlayerPrefs.GetInt(RegretKey, 0) != 1)
+            {
+                return;
+            }
+            PlayerPrefs.SetInt(RegretKey, 2);
+            App.Make<IEventDispatcher>().Raise(RewardStr, RegretReward);
+        }
+
         /// <summary>
         /// The player's weight in kilograms: the usual weight of the age and gender (3.3 kg at birth, growing to
         /// 65 kg for a man and 52 kg for a woman at 18), from 85% of it at no health to 115% at full health.

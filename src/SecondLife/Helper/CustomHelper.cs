@@ -66,6 +66,12 @@ namespace SecondLife.Helper
         /// </summary>
         public static bool DebugClose { get; } = true;
 
+        /// <summary>The value kept within min..max.</summary>
+        public static int Clamp(int value, int min, int max)
+        {
+            return Math.Clamp(value, min, max);
+        }
+
         /// <summary>The scene's bridge object: 3D and effect roots, coroutines.</summary>
         public static MonoBridge MonoBridge => App.Make<MonoBridge>();
 
@@ -697,9 +703,13 @@ namespace SecondLife.Helper
             return UniTask.CompletedTask;
         }
 
-        /// <summary>Opens the game's page in the TapTap store, where the player can rate it.</summary>
+        /// <summary>Opens the game's page in the TapTap store, where the player can rate it (the thanks come back with AlgorithmHelper.CheckRegret).</summary>
         public static void Jump2TapTap()
         {
+            if (PlayerPrefs.GetInt(AlgorithmHelper.RegretKey, 0) == 0)
+            {
+                PlayerPrefs.SetInt(AlgorithmHelper.RegretKey, 1);
+            }
             NativePlugins.NativeStore.OpenStorePage("TapTap", TapTapAppID);
         }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeDatabase;
@@ -120,6 +122,75 @@ namespace SecondLife.Model3D
             {
                 Root.localEulerAngles = rotation.Value;
             }
+        }
+
+        /// <summary>How long an emotion played once shows before the standing face comes back, in seconds.</summary>
+        private const float EmotionSeconds = 1.5f;
+
+        /// <summary>The material slots of the model's body (the shoes and the dress are the fourth and fifth).</summary>
+        private const int BodyMaterialCount = 5;
+
+        private SkinnedMeshRenderer m_TouSkinnedMeshRenderer;
+
+        private int m_EmotionPlay;
+
+        /// <summary>The emotion the model shows now, and the standing face it comes back to.</summary>
+        public EnumModelEmotionType Emotion { get; private set; }
+
+        public EnumModelEmotionType IdleEmotion { get; private set; }
+
+        /// <summary>The renderer of the model's body (its node Tou), with the body's material slots.</summary>
+        public SkinnedMeshRenderer TouSkinnedMeshRenderer
+        {
+            get
+            {
+                if (m_TouSkinnedMeshRenderer == null)
+                {
+                    var tou = new GameObject("Tou");
+                    tou.transform.SetParent(Root, false);
+                    m_TouSkinnedMeshRenderer = tou.AddComponent<SkinnedMeshRenderer>();
+                    var materials = new Material[BodyMaterialCount];
+                    for (int i = 0; i < materials.Length; i++)
+                    {
+                        materials[i] = new Material { name = ModelKey + "_Body" + i };
+                    }
+                    m_TouSkinnedMeshRenderer.materials = materials;
+                }
+                return m_TouSkinnedMeshRenderer;
+            }
+        }
+
+        /// <summary>Turns (the turn played) to the emotion as the new standing face.</summary>
+        public void SwitchIdleEmotion(EnumModelEmotionType turn, EnumModelEmotionType emotion)
+        {
+            IdleEmotion = emotion;
+            Emotion = emotion;
+        }
+
+        /// <summary>Plays the turn and the emotion once, then the standing face comes back.</summary>
+        public void PlayModelEmotion(EnumModelEmotionType turn, EnumModelEmotionType emotion)
+        {
+            DoEmotion(emotion);
+        }
+
+        /// <summary>Plays the emotion once, then the standing face comes back (unless another emotion came since).</summary>
+        public async void DoEmotion(EnumModelEmotionType emotion)
+        {
+            Emotion = emotion;
+            int play = ++m_EmotionPlay;
+            await UniTask.Delay(TimeSpan.FromSeconds(EmotionSeconds));
+            if (play == m_EmotionPlay)
+            {
+                Emotion = IdleEmotion;
+            }
+        }
+
+        /// <summary>Makes the configured emotion the standing face, shown in a loop.</summary>
+        public UniTask LoopEmotion(ModelEmotionConfig config)
+        {
+            m_EmotionPlay++;
+            SwitchIdleEmotion(EnumModelEmotionType.Idle, config.EmotionType);
+            return UniTask.CompletedTask;
         }
 
         /// <summary>Puts the model back in the model scene where it stands, upright and at its own size.</summary>

@@ -6,6 +6,7 @@ using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Helper;
+using UnityEngine;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
@@ -17,6 +18,7 @@ namespace SecondLife.Systems
     /// What the turn of a year brings to the people of the life: whoever has no health left dies of illness, and from
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
+    /// The year the self player turns RatePromptAge asks, once a save, for a rating of the game.
     /// </summary>
     public static class LifeYearSystem
     {
@@ -24,6 +26,11 @@ namespace SecondLife.Systems
         public const int OldAge = 75;
 
         public const double OldAgeChanceStep = 0.05;
+
+        /// <summary>The age at which the self player's turn of the year asks, once a save, for a rating of the game.</summary>
+        public const int RatePromptAge = 18;
+
+        private const string RatePromptKey = "TapScorePrompted";
 
         /// <summary>Listens to the turn of the year and to deaths on the message bus.</summary>
         public static void Register()
@@ -35,6 +42,12 @@ namespace SecondLife.Systems
 
         private static void OnNextYear(EventNextYear ev)
         {
+            var self = LifePlayer.SelfPlayer;
+            if (!self.IsDead && self.Age.Value == RatePromptAge && PlayerPrefs.GetInt(RatePromptKey, 0) == 0)
+            {
+                PlayerPrefs.SetInt(RatePromptKey, 1);
+                App.Make<IEventDispatcher>().Raise(Life.PutTapSorce);
+            }
             var random = App.Make<IFixedRandom>();
             var bus = App.Make<IMessageBus>();
             foreach (var player in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(p => !p.IsDead).ToList())

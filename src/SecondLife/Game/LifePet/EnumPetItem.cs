@@ -8,5 +8,7 @@ namespace SecondLife.Game.LifePet
     {
         Play,
         PetDressUp,
+
+        Costumes = PetDressUp,
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 
 namespace SecondLife.Game.LifePet
 {
@@ -32,5 +33,8 @@ namespace SecondLife.Game.LifePet
         public Vector2Int LifetimeRange;
 
         public Vector2Int SterilizePriceRange;
+
+        /// <summary>The picture of a pet of this breed that died.</summary>
+        public AssetReferenceSprite DeadIcon;
     }
 }

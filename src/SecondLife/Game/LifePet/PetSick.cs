@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 
 namespace SecondLife.Game.LifePet
 {
@@ -18,5 +19,8 @@ namespace SecondLife.Game.LifePet
         public Vector2Int PriceRange;
 
         public int HealthChange;
+
+        /// <summary>The picture of the illness.</summary>
+        public AssetReferenceSprite Icon;
     }
 }
