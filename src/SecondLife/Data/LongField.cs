@@ -8,7 +8,7 @@ namespace SecondLife.Data
     /// </summary>
     public class LongField
     {
-        [JsonProperty]
+        [JsonProperty("Value")]
         private long m_Value;
 
         /// <summary>Called with the change after the value changes.</summary>

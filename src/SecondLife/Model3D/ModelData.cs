@@ -5,6 +5,7 @@ using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFacial;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,11 @@ namespace SecondLife.Model3D
             Root = new GameObject("Model_" + modelKey).transform;
             ResetPosition();
             Dress(avatar, cloth);
+        }
+
+        /// <summary>The model of a star of the company (StarNPC), named after them.</summary>
+        public ModelData(StarNPC npc) : this("StarNPC_" + npc.Name, npc.Avatar, npc.Cloth)
+        {
         }
 
         public string ModelKey { get; }

@@ -5,6 +5,8 @@ using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
+using SecondLife.Game.LifeStarCareer;
+using Newtonsoft.Json;
 using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
@@ -18,7 +20,9 @@ namespace SecondLife.Systems
     /// What the turn of a year brings to the people of the life: whoever has no health left dies of illness, and from
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
-    /// The year the self player turns RatePromptAge asks, once a save, for a rating of the game.
+    /// A single self player's parents urge a blind date at MarriageUrgeAges; a university student graduates at
+    /// GraduateAge and is asked about a job. The year the self player turns RatePromptAge asks, once a save, for a rating of the game; a star's company
+    /// may make an offer (CompanyEventChance).
     /// </summary>
     public static class LifeYearSystem
     {
@@ -31,6 +35,15 @@ namespace SecondLife.Systems
         public const int RatePromptAge = 18;
 
         private const string RatePromptKey = "TapScorePrompted";
+
+        /// <summary>The ages at which the parents of a single self player urge a blind date (the first time, the second).</summary>
+        public static readonly int[] MarriageUrgeAges = { 28, 32 };
+
+        /// <summary>The age at which a university student graduates.</summary>
+        public const int GraduateAge = 22;
+
+        /// <summary>The chance, each year, that a star's company makes one of its offers (an order, a course, a shared stage, a party).</summary>
+        public const double CompanyEventChance = 0.3;
 
         /// <summary>Listens to the turn of the year and to deaths on the message bus.</summary>
         public static void Register()
@@ -48,7 +61,20 @@ namespace SecondLife.Systems
                 PlayerPrefs.SetInt(RatePromptKey, 1);
                 App.Make<IEventDispatcher>().Raise(Life.PutTapSorce);
             }
+            int urge = System.Array.IndexOf(MarriageUrgeAges, self.Age.Value);
+            if (!self.IsDead && urge >= 0 && self.IsSingle())
+            {
+                App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.ShowMarriage, urge + 1);
+            }
+            if (!self.IsDead && self.Age.Value == GraduateAge && !string.IsNullOrEmpty(self.UniversityName) && self.CareerPathData.CurrentJobData == null)
+            {
+                App.Make<IEventDispatcher>().Raise(CatlibBridge.Main.GraduateEvent);
+            }
             var random = App.Make<IFixedRandom>();
+            if (!self.IsDead && self.StarCore.Contract != null && random.Range(0.0, 1.0) < CompanyEventChance)
+            {
+                CompanyEvent(self, random);
+            }
             var bus = App.Make<IMessageBus>();
             foreach (var player in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(p => !p.IsDead).ToList())
             {
@@ -76,6 +102,38 @@ namespace SecondLife.Systems
                     DeathReason = CoreMain.Loc.GS("[Death." + cause + "Reason]"),
                 });
             }
+        }
+
+        /// <summary>The company makes one of its offers at random: kept as the year's behaviour (its data as JSON) and raised.</summary>
+        private static void CompanyEvent(LifePlayer star, IFixedRandom random)
+        {
+            string key;
+            object offer;
+            switch (random.Range(0, 4))
+            {
+                case 0:
+                    key = Constant.LocStr.BigCompanyOrderContractData;
+                    offer = ConfirmJobOrder.Draw(star);
+                    break;
+                case 1:
+                    key = Constant.LocStr.BigCompanyGrowArrange;
+                    offer = GrowArrange.Draw(star);
+                    break;
+                case 2:
+                    key = Constant.LocStr.BigCompanyCoStage;
+                    offer = StarNPC.Draw(star);
+                    break;
+                default:
+                    key = Constant.LocStr.BigCompanyParty;
+                    offer = CompanyPartData.Draw(star);
+                    break;
+            }
+            if (offer == null)
+            {
+                return;
+            }
+            Life.CurrentLife.TriggerBehavior(key, JsonConvert.SerializeObject(offer));
+            App.Make<IEventDispatcher>().Raise(key);
         }
 
         private static void OnPlayerDeath(EventPlayerDeath ev)

@@ -40,6 +40,7 @@ namespace Wingjoy.Framework.Runtime
         private void Awake()
         {
             CoreHotFix.UI.Reset();
+            new GameObject("Splash").AddComponent<Splash.SplashComponent>();
             RegisterServices();
             var entranceType = typeof(CoreMain).Assembly.GetType(EntranceTypeName);
             if (entranceType == null)
