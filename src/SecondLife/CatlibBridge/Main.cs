@@ -46,6 +46,9 @@ namespace SecondLife.CatlibBridge
         /// <summary>
         /// Brings the systems up, raising DatabaseInitSystem.LoadNotify with the progress (ending at 1); the saved life
         /// is continued when the store holds a player, else none is taken up (the new-life panel creates one).
+        /// PlayerSystem.InitGame/InitGameDone are not raised here: at the start UIEntrance opens the first panels
+        /// itself (and InitGameDone's handler would open the top bar and the main screen a second time); they come
+        /// with a new life started from the game (LifePlayer.ContinueOrNewLife).
         /// </summary>
         public async UniTask InitSystems()
         {

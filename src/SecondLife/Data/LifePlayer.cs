@@ -480,7 +480,8 @@ namespace SecondLife.Data
         private static void StartNewLife()
         {
             var dispatcher = App.Make<IEventDispatcher>();
-            dispatcher.Raise(PlayerSystem.InitGame, true);
+            // false: the top bar and the main screen are opened by InitGameDone's handler, so each opens once.
+            dispatcher.Raise(PlayerSystem.InitGame, false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Life.CurrentLife.FlushHistoryRecords();
             App.Make<TalentCenter>().ApplyLoadedTalents(SelfPlayer);
