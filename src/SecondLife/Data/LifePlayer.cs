@@ -654,6 +654,34 @@ namespace SecondLife.Data
             RollPreferences();
         }
 
+        /// <summary>The favorability a parent gains when the self player goes to the blind date they arranged, or loses otherwise.</summary>
+        private const int BlindDateFavor = 5;
+
+        /// <summary>
+        /// The player becomes this to the self player with value as the favorability; a partner met on a blind date
+        /// (Partner) pairs with the self player, dating. Saved.
+        /// </summary>
+        public static void ChangeAppellation(LifePlayer player, EnumAppellation appellation, int value)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerAppellationChange>(player.ID);
+            ev.FillData(appellation, value, false, false);
+            player.ChangeAppellationLogic(appellation, value, false, false);
+            if (appellation == EnumAppellation.Partner)
+            {
+                Couple(SelfPlayer, player, appellation, EnumEmotionalState.Dating);
+            }
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The parent who arranged a blind date likes the self player more when they went (went), less when they ran away or refused.</summary>
+        public static void MarriageBlindDate(LifePlayer parent, bool went)
+        {
+            int change = went ? BlindDateFavor : -BlindDateFavor;
+            LifeEventHelper.ModifyPropertyValueEvent(parent, nameof(Favorability), change, change);
+        }
+
         /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>
         public void ChangeAppellationLogic(EnumAppellation appellation, int value, bool isShowDialog, bool isHistory)
         {

@@ -10,6 +10,7 @@ using SecondLife.Game.LifeTombstone;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.UI;
@@ -29,6 +30,12 @@ namespace SecondLife.Helper
     {
         /// <summary>No bound on the result.</summary>
         private const int NoBound = -1;
+
+        /// <summary>The stranger met joins the life as a player (a friend at the stranger's liking, until told otherwise); saved.</summary>
+        public static LifePlayer CreatePlayer(SpecificStrangerData stranger)
+        {
+            return App.Make<Influence>().BecomeFriend(stranger.data, EnumAppellation.Friend, stranger.LikePercent);
+        }
 
         /// <summary>
         /// Changes the player's attribute of this name (Health, Mood, IQ, EQ, Looks, Virtue, Favorability …) by a

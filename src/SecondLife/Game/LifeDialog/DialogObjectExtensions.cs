@@ -284,6 +284,33 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the head of the player (RawImageN, filmed by the camera of this kind) right after the title and the images already there.</summary>
+        public static DialogObject AddPlayerHeadRawImageAfterTitle(this DialogObject dialog, LifePlayer player,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.UI_Head)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetUIModel(player), camera, raw).Forget();
+            return dialog;
+        }
+
+        /// <summary>Adds the heads of the models (a RawImageN each, in order) right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawImageAfterTitle(this DialogObject dialog, params Model3D.ModelData[] models)
+        {
+            foreach (var model in models)
+            {
+                CustomHelper.SetCameraRT(model, EnumPlayerModelCamera.UI_Head, AddRawImageAfterTitle(dialog));
+            }
+            return dialog;
+        }
+
+        /// <summary>Adds the portrait of the dead player (RawImageN) right after the title, for the news of a death.</summary>
+        public static DialogObject AddDeadPhoto(this DialogObject dialog, LifePlayer dead)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetUIModel(dead), EnumPlayerModelCamera.Portrait, raw).Forget();
+            return dialog;
+        }
+
         /// <summary>Adds the head of the orphanage child (RawImageN) right after the title and the images already there.</summary>
         public static DialogObject AddAdoptChildHeadAfterTitle(this DialogObject dialog, AdoptChildData child)
         {
