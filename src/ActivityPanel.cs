@@ -6,14 +6,12 @@ using DG.Tweening;
 using SecondLife;
 using SecondLife.API;
 using SecondLife.Commands;
-using SecondLife.Config;
 using SecondLife.Data;
 using static SecondLife.Data.LifePlayer;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeEvent;
-using SecondLife.Game.LifeStudy;
 using SecondLife.Helper;
 using SecondLife.UI;
 using TMPro;
@@ -25,7 +23,6 @@ using WingjoyEventSource.Runtime.API;
 using Wingjoy.Framework.Runtime;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.UI;
-using TaskHelper = SecondLife.Helper.TaskHelper;
 
 namespace HotFixUIForm
 {

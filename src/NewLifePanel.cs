@@ -19,7 +19,6 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Implement;
-using WingjoyMarkets;
 using static Wingjoy.Framework.Runtime.HotFix.CoreHotFix;
 
 
