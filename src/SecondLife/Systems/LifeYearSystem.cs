@@ -8,6 +8,7 @@ using SecondLife.Evnets;
 using SecondLife.Game.LifeStarCareer;
 using Newtonsoft.Json;
 using SecondLife.Helper;
+using SecondLife.UI;
 using UnityEngine;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
@@ -21,7 +22,7 @@ namespace SecondLife.Systems
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
     /// A single self player's parents urge a blind date at MarriageUrgeAges; a university student graduates at
-    /// GraduateAge and is asked about a job. The year the self player turns RatePromptAge asks, once a save, for a rating of the game; a star's company
+    /// GraduateAge and is asked about a job. The year the self player turns RatePromptAge on the main screen asks, once a save, for a rating of the game; a star's company
     /// may make an offer (CompanyEventChance).
     /// </summary>
     public static class LifeYearSystem
@@ -56,7 +57,7 @@ namespace SecondLife.Systems
         private static void OnNextYear(EventNextYear ev)
         {
             var self = LifePlayer.SelfPlayer;
-            if (!self.IsDead && self.Age.Value == RatePromptAge && PlayerPrefs.GetInt(RatePromptKey, 0) == 0)
+            if (!self.IsDead && self.Age.Value == RatePromptAge && DialogEventPanel.IsInMainPanel && PlayerPrefs.GetInt(RatePromptKey, 0) == 0)
             {
                 PlayerPrefs.SetInt(RatePromptKey, 1);
                 App.Make<IEventDispatcher>().Raise(Life.PutTapSorce);
