@@ -76,17 +76,37 @@ namespace HotFixPlayer
 
         // ---- The screen ----
 
-        /// <summary>Each active node under UIRoot that shows text or takes input: "PATH [Kind] text", depth first.</summary>
+        /// <summary>
+        /// Each active node under UIRoot that shows text or takes input: "PATH [Kind] text", depth first; then those of
+        /// the other canvases drawn over it (a scene root with a Canvas, as the boot's rules screen), their path from
+        /// the root's name.
+        /// </summary>
         public List<string> Screen()
         {
             var lines = new List<string>();
             var root = GameObject.Find("UIRoot");
-            if (root == null)
-                return lines;
-            var t = root.transform;
-            for (int i = 0; i < t.childCount; i++)
-                Describe(t.GetChild(i), null, false, lines);
+            if (root != null)
+            {
+                var t = root.transform;
+                for (int i = 0; i < t.childCount; i++)
+                    Describe(t.GetChild(i), null, false, lines);
+            }
+            foreach (var overlay in OverlayRoots())
+                Describe(overlay, null, false, lines);
             return lines;
+        }
+
+        // The scene roots other than UIRoot that are canvases, as the screen shows them.
+        static List<Transform> OverlayRoots()
+        {
+            var roots = new List<Transform>();
+            foreach (var canvas in UnityEngine.Object.FindObjectsOfType<Canvas>())
+            {
+                var t = canvas.transform;
+                if (t.parent == null && t.name != "UIRoot" && !roots.Contains(t))
+                    roots.Add(t);
+            }
+            return roots;
         }
 
         static void Describe(Transform node, string parentPath, bool insideControl, List<string> lines)
@@ -277,14 +297,21 @@ namespace HotFixPlayer
             OnLoop(() => EngineLoop.Run(seconds));
         }
 
-        // The node at path under UIRoot, without creating anything (Transform.Find would make missing nodes inside a placeholder prefab).
+        // The node at path under UIRoot (or under an overlay canvas named by its first part), without creating anything (Transform.Find would make missing nodes inside a placeholder prefab).
         static Transform FindNode(string path)
         {
             var root = GameObject.Find("UIRoot");
             if (root == null || string.IsNullOrEmpty(path))
                 return null;
             var t = root.transform;
-            foreach (var part in path.Split('/'))
+            var parts = path.Split('/');
+            var overlay = OverlayRoots().Find(o => o.name == parts[0]);
+            if (overlay != null)
+            {
+                t = overlay;
+                parts[0] = "";
+            }
+            foreach (var part in parts)
             {
                 if (part.Length == 0)
                     continue;
