@@ -10,6 +10,7 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDialog;
@@ -183,6 +184,57 @@ namespace SecondLife.Helper
             return ((char)('A' + index)).ToString();
         }
 
+        /// <summary>The region's name (东部沿海 …).</summary>
+        public static string GetRegionDesc(this EnumRegion region)
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + region + "]");
+        }
+
+        /// <summary>The value kept within min and max.</summary>
+        public static int ValueLimit(int value, int min, int max)
+        {
+            return Math.Min(Math.Max(value, min), max);
+        }
+
+        /// <summary>A value of the enum drawn from the world's random.</summary>
+        public static T RandomEnum<T>() where T : Enum
+        {
+            var values = (T[])Enum.GetValues(typeof(T));
+            return values.GetRandomElement();
+        }
+
+        /// <summary>count of the question's answers in a random order: the right one (the first) and wrong ones drawn from the rest.</summary>
+        public static List<string> GetRandomAnswers(List<string> answers, int count)
+        {
+            var drawn = answers.Skip(1).ToList().GetRandomSpecificNumElement(count - 1);
+            drawn.Insert(App.Make<IFixedRandom>().Range(0, drawn.Count, true), answers[0]);
+            return drawn;
+        }
+
+        /// <summary>The subject's name: science is the combined subject (综合) after primary school.</summary>
+        public static string GetSubjectChineseStr(EnumSubject subject)
+        {
+            switch (subject)
+            {
+                case EnumSubject.Chinese:
+                    return Constant.LocStr.Chinese;
+                case EnumSubject.Math:
+                    return Constant.LocStr.Math;
+                case EnumSubject.English:
+                    return Constant.LocStr.English;
+                case EnumSubject.Science:
+                    return LifePlayer.SelfPlayer.SchoolHistory.Count > 1 ? Constant.LocStr.Comprehensive : Constant.LocStr.Science;
+                default:
+                    return CoreMain.Loc.GS("[UniversityActivity.UniversityTitle" + (subject == EnumSubject.Major ? "Main" : subject == EnumSubject.Elective ? "Choose" : "Normal") + "]");
+            }
+        }
+
+        /// <summary>How the self player is dressed on the student card: the school uniform, own clothes at university.</summary>
+        public static EnumIDPhotoType GetStudentPhotoType()
+        {
+            return LifePlayer.SelfPlayer.CurrentGrade >= EnumGrade.University1 ? EnumIDPhotoType.Idle : EnumIDPhotoType.SchoolUniform;
+        }
+
         /// <summary>
         /// The distance in metres between two places on the earth, given by latitude and longitude in degrees
         /// (a city's LatitudeLongitudea x and y), along the earth's surface.
@@ -216,6 +268,45 @@ namespace SecondLife.Helper
         public static string GetGenderStr(EnumGender gender)
         {
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
+        }
+
+        /// <summary>How one is spoken to with respect after the gender: 先生 or 女士 (the wedding's officiant).</summary>
+        public static string GetGenderResoectDesc(this EnumGender gender)
+        {
+            return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Mr]" : "[CustomHelper.Ms]");
+        }
+
+        /// <summary>The word of the appellation (儿子, 女儿, 朋友 …).</summary>
+        public static string GetDescribe(EnumAppellation appellation)
+        {
+            return CoreMain.Loc.GS("[Appellation." + appellation + "]");
+        }
+
+        /// <summary>Orders the players in place by their appellation, in the order EnumAppellation lists them; equals keep their order.</summary>
+        public static void OrderByAppellation(List<LifePlayer> players)
+        {
+            var ordered = players.OrderBy(p => p.Appellation).ToList();
+            players.Clear();
+            players.AddRange(ordered);
+        }
+
+        /// <summary>
+        /// 多愁善感: a heart-to-heart moves a sentimental player; with the talent's chance the self player's mood
+        /// changes by the talent's mood change (nothing without the talent).
+        /// </summary>
+        public static void DouChouShanGanEvent()
+        {
+            var talent = Life.CurrentLife.TalentValue.SpecialDouChouShanGan;
+            if (talent.Probability > 0 && SatisfyProbility(talent.Probability))
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.Mood), talent.MoodValue, talent.MoodValue);
+            }
+        }
+
+        /// <summary>有效交道: the chance (in percent) that one's kin go along with one, raised by the talent's percent, at most 100.</summary>
+        public static double YouXiaoJiaoDaoPossibility(double possibility)
+        {
+            return Math.Min(100, possibility * (1 + Life.CurrentLife.TalentValue.SpecialYouXiaoJiaoDao.AddPercent / 100d));
         }
 
         /// <summary>The first player of the life that matches, the dead ones too; null when none does.</summary>
@@ -460,6 +551,12 @@ namespace SecondLife.Helper
             var handle = Addressables.LoadAssetAsync<Texture2D>(texture);
             Own(owner, handle);
             return await handle;
+        }
+
+        /// <summary>Loads the texture and shows it in raw.</summary>
+        public static async UniTask LoadTexture2DRawImage(AssetReferenceTexture2D texture, RawImage raw)
+        {
+            raw.texture = await Addressables.LoadAssetAsync<Texture2D>(texture);
         }
 
         /// <summary>Loads a prefab (to be instantiated by the caller).</summary>
@@ -974,6 +1071,18 @@ namespace SecondLife.Helper
             var model = await ModelFactory.GetStrangerUIModel(stranger);
             SetCameraRT(model, camera, raw);
             recycleModels[stranger] = model;
+        }
+
+        /// <summary>Loads the player's model and films it into raw; the model goes into recycleModels so the panel can let its camera go.</summary>
+        public static async UniTask AsyncLoadPlayer(LifePlayer player, RawImage raw, List<ModelData> recycleModels,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.Default)
+        {
+            var model = await ModelFactory.GetUIModel(player);
+            SetCameraRT(model, camera, raw);
+            if (!recycleModels.Contains(model))
+            {
+                recycleModels.Add(model);
+            }
         }
 
         /// <summary>Loads the model of the child of the orphanage and films it into raw; the model goes into recycleModels.</summary>

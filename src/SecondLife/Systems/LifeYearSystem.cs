@@ -1,7 +1,9 @@
 using System.Linq;
 using CatLib;
 using CatLib.EventDispatcher;
+using SecondLife.API;
 using SecondLife.Commands;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
@@ -21,8 +23,8 @@ namespace SecondLife.Systems
     /// What the turn of a year brings to the people of the life: whoever has no health left dies of illness, and from
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
-    /// A single self player's parents urge a blind date at MarriageUrgeAges; a university student graduates at
-    /// GraduateAge and is asked about a job. The year the self player turns RatePromptAge on the main screen asks, once a save, for a rating of the game; a star's company
+    /// The school year brings its exams and the art offer (SchoolEvents). A single self player's parents urge a
+    /// blind date at MarriageUrgeAges. The year the self player turns RatePromptAge on the main screen asks, once a save, for a rating of the game; a star's company
     /// may make an offer (CompanyEventChance).
     /// </summary>
     public static class LifeYearSystem
@@ -39,9 +41,6 @@ namespace SecondLife.Systems
 
         /// <summary>The ages at which the parents of a single self player urge a blind date (the first time, the second).</summary>
         public static readonly int[] MarriageUrgeAges = { 28, 32 };
-
-        /// <summary>The age at which a university student graduates.</summary>
-        public const int GraduateAge = 22;
 
         /// <summary>The chance, each year, that a star's company makes one of its offers (an order, a course, a shared stage, a party).</summary>
         public const double CompanyEventChance = 0.3;
@@ -62,14 +61,14 @@ namespace SecondLife.Systems
                 PlayerPrefs.SetInt(RatePromptKey, 1);
                 App.Make<IEventDispatcher>().Raise(Life.PutTapSorce);
             }
+            if (!self.IsDead)
+            {
+                SchoolEvents(self);
+            }
             int urge = System.Array.IndexOf(MarriageUrgeAges, self.Age.Value);
             if (!self.IsDead && urge >= 0 && self.IsSingle())
             {
                 App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.ShowMarriage, urge + 1);
-            }
-            if (!self.IsDead && self.Age.Value == GraduateAge && !string.IsNullOrEmpty(self.UniversityName) && self.CareerPathData.CurrentJobData == null)
-            {
-                App.Make<IEventDispatcher>().Raise(CatlibBridge.Main.GraduateEvent);
             }
             var random = App.Make<IFixedRandom>();
             if (!self.IsDead && self.StarCore.Contract != null && random.Range(0.0, 1.0) < CompanyEventChance)
@@ -102,6 +101,41 @@ namespace SecondLife.Systems
                     Content = content,
                     DeathReason = CoreMain.Loc.GS("[Death." + cause + "Reason]"),
                 });
+            }
+        }
+
+        /// <summary>
+        /// The exams of the school year that begins: the middle exam in the last middle-school year, the art exam of
+        /// an art student and the high exam in the last high-school year (and a repeated one); at the start of high
+        /// school the parents may offer the art path, as the middle exam's total went.
+        /// </summary>
+        private static void SchoolEvents(LifePlayer self)
+        {
+            var dispatcher = App.Make<IEventDispatcher>();
+            switch (self.CurrentGrade)
+            {
+                case EnumGrade.Middle3:
+                    dispatcher.Raise(LifeSpecialSystem.ShowMiddleExam);
+                    break;
+                case EnumGrade.High1:
+                    var middle = self.SchoolHistory.FindLast(record => record.Stage == SchoolStage.MiddleSchool);
+                    if (self.ArtType == ArtType.None && middle != null && middle.Scores.Count > 0)
+                    {
+                        dispatcher.Raise(LifeSpecialSystem.AnotherWayBecomeArt, middle.Scores.Sum());
+                    }
+                    break;
+                case EnumGrade.High3:
+                case EnumGrade.HighRepeat:
+                    if (self.ArtType == ArtType.Sing)
+                    {
+                        dispatcher.Raise(LifeSpecialSystem.ShowSingExam);
+                    }
+                    else if (self.ArtType == ArtType.Dance)
+                    {
+                        dispatcher.Raise(LifeSpecialSystem.ShowDanceExam);
+                    }
+                    dispatcher.Raise(LifeSpecialSystem.ShowHighExam);
+                    break;
             }
         }
 

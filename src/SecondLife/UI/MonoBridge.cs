@@ -33,6 +33,12 @@ namespace SecondLife.UI
         /// <summary>Given each line of the history as it is filed (its text and style); the main screen sets it.</summary>
         public Action<string, EnumDecsribeStyle> GenerateOneRecordCallBack { get; set; }
 
+        /// <summary>Where panels of code outside the UI framework go.</summary>
+        public UIConfig UIConfig { get; } = new UIConfig();
+
+        /// <summary>The switch of the tap effect.</summary>
+        public TouchEffectContrl TouchEffectContrl { get; } = new TouchEffectContrl();
+
         private void Awake()
         {
             Root3D = CreateRoot("Root3D");
