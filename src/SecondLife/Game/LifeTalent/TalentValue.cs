@@ -25,10 +25,19 @@ namespace SecondLife.Game.LifeTalent
         /// <summary>有效交道: one's kin go along with one more readily.</summary>
         public YouXiaoJiaoDao SpecialYouXiaoJiaoDao = new YouXiaoJiaoDao();
 
+        /// <summary>两手准备: the parents offer the art path more readily.</summary>
+        public LiangShouZhunBei SpecialLiangShouZhunBei = new LiangShouZhunBei();
+
         public class JingDaXiSuan
         {
             /// <summary>The percent added to the fee of family training (negative for cheaper).</summary>
             public int FamilyTrainPercent;
+        }
+
+        public class LiangShouZhunBei
+        {
+            /// <summary>The percent added to the chance that the parents offer the art path (the art exam).</summary>
+            public int AddShowArtTestRate;
         }
 
         public class ZiDanShijian
