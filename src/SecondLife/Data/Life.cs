@@ -338,6 +338,12 @@ namespace SecondLife.Data
             HistorysInfo.AddRange(m_HistoryRecords.Where(record => age < 0 || record.Age <= age));
         }
 
+        /// <summary>The lines of the history filed so far, each with the self player's age it was filed at, oldest first.</summary>
+        public List<KeyValuePair<int, string>> GetHistoryRecords()
+        {
+            return m_HistoryRecords.Select(record => new KeyValuePair<int, string>(record.Age, record.Content)).ToList();
+        }
+
         /// <summary>Unlocks the tombstone style of the event, or puts it in use.</summary>
         internal void ApplyTombstone(EventTombstone ev)
         {
@@ -553,6 +559,13 @@ namespace SecondLife.Data
                 TriggerBehavior(ClothShopYearData, datas);
                 return datas;
             }
+        }
+
+        /// <summary>Draws the clothes shop's outfits of the year again (ClothShopDatas).</summary>
+        public void InitAllCloth()
+        {
+            ClearTirggerBehavior(ClothShopYearData);
+            _ = ClothShopDatas;
         }
 
         /// <summary>The icon of the outfit the clothes are of.</summary>
@@ -906,6 +919,24 @@ namespace SecondLife.Data
         public void RefreshFarmSeasonAndWeather()
         {
             FarmMarket.RefreshSeasonAndWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The crop prices move on a year.</summary>
+        public void ChangeCropPrice()
+        {
+            FarmMarket.ChangeCropPrice(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The farming weather of the year is drawn again.</summary>
+        public void RefreshWeatherInfluence()
+        {
+            FarmMarket.RefreshWeather(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
+        }
+
+        /// <summary>The village stalls move on a year.</summary>
+        public void RefreshYearVillageStall()
+        {
+            FarmMarket.RefreshStalls(DatabaseSet.GetDatabase<FarmingSeriesDatabase>(), App.Make<IFixedRandom>());
         }
 
         /// <summary>New offers in the negotiation hall.</summary>

@@ -16,6 +16,7 @@ using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeCloth;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeDialog;
 using SecondLife.Game.LifeDream;
 using SecondLife.Game.LifeEvent;
@@ -31,6 +32,8 @@ using SecondLife.Game.LifeRegion;
 using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Game.LifeTalent;
+using SecondLife.Game.LifeTrophy;
+using SecondLife.Game.LifeWeekOrder;
 using SecondLife.Helper;
 using SecondLife.Systems;
 using UnityEngine;
@@ -139,6 +142,16 @@ namespace SecondLife.Data
         /// <summary>How much this player likes the self player.</summary>
         [JsonProperty]
         public IntField Favorability { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How full the player is (饱腹度).</summary>
+        [JsonProperty]
+        public IntField Satiety { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The satiety changes by value (kept within its bounds), saved.</summary>
+        public void SatietyModifyEvent(int value)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(Satiety), value, value);
+        }
 
         /// <summary>The cash in hand.</summary>
         [JsonProperty]
@@ -776,6 +789,32 @@ namespace SecondLife.Data
             Looks.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshLooks, change);
             Virtue.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshVirtue, change);
             Money.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfMoney, change);
+        }
+
+        /// <summary>
+        /// Writes the tombstone record of the player's life (LifeTombInfo), not uploaded yet, among the save's values
+        /// under "{FullName}&amp;{Age}": name, age, cash, native place, children, mood, virtue, a summary, the trophies
+        /// won, the looks and clothes, and the tombstone style in use.
+        /// </summary>
+        public void GenerateTombInfo()
+        {
+            var children = Children;
+            var info = new LifeTombInfo
+            {
+                Name = FullName,
+                Age = Age.Value,
+                Money = Money.Value,
+                NativePlace = HukouArea.FullAreaName,
+                ChildrenName = children.Select(child => child.FullName).ToList(),
+                Mood = Mood.Value,
+                Virtue = Virtue.Value,
+                LifeSummary = string.Format(CoreMain.Loc.GS("[LifeTombInfo.LifeSummary]"), FullName, Age.Value, Money.Value.MoneyFormat(), children.Count),
+                TrophyGuids = DatabaseSet.GetDatabase<TrophyDatabase>().Trophies.Where(trophy => trophy.IsEarnedBy(this)).Select(trophy => trophy.GUID).ToList(),
+                Avatar = Avatar.Clone(),
+                Cloth = CurrentCloth.Clone(),
+                TombstoneIdx = Life.CurrentLife.TombstonePanelIdx,
+            };
+            LifeWeekOrderHelper.UpdateValueInDB(FullName + "&" + Age.Value, JsonConvert.SerializeObject(info, ServerHelper.ServerJsonSetting));
         }
 
         /// <summary>Sets up a new player from its creation event.</summary>
@@ -1753,17 +1792,21 @@ namespace SecondLife.Data
             return jobData != null && (jobData.JobPlace.Count == 0 || jobData.JobPlace.Contains(CurrentCityName));
         }
 
-        /// <summary>The job's name and company as the main screen shows it; empty without a job.</summary>
-        public string GetJobInfo()
-        {
-            var jobData = CareerPathData.CurrentJobData;
-            return jobData == null ? string.Empty : jobData.CompanyName + " " + jobData.Name;
-        }
-
         /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
         public int GetComprehensionValue(string careerId)
         {
             return CareerPathData.GetComprehension(careerId);
+        }
+
+        /// <summary>The job the player holds, as their card shows it (公司·职位); null when they have none.</summary>
+        public string GetJobInfo()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            if (jobData == null)
+            {
+                return null;
+            }
+            return string.IsNullOrEmpty(jobData.CompanyName) ? jobData.Name : jobData.CompanyName + "·" + jobData.Name;
         }
 
         /// <summary>The honours the career gave at the turn of this year.</summary>
@@ -2432,6 +2475,14 @@ namespace SecondLife.Data
             contract.CompanyReq = null;
             player.StarCore.AddHeat(player, req.RewardHeat, "StarFinishCompanyReq");
             Life.CurrentLife.HistoryRecordAdd(string.Format("你完成了{0}的要求：{1}", contract.CompanyName, req.ReqDesc));
+        }
+
+        /// <summary>The star core's value of this name (Heat, StarWeight) changes by value; saved.</summary>
+        public static void ModifyStarCoreFieldEvent(LifePlayer player, string fieldName, int value)
+        {
+            var core = player.StarCore;
+            ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
+            core.Save(player, "ModifyStarCoreField");
         }
 
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
