@@ -767,7 +767,7 @@ namespace HotFixUIForm
           "交个朋友吧！",
           () =>
           {
-            App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Partner);
+            App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Partner, npc.LikePercent);
             App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.HideMiddleExam);
           })
         .Show();

@@ -40,7 +40,7 @@ namespace UnityEngine.UI
             Refill();
         }
 
-        /// <summary>Scrolls to the cell at index; the cells first follow a changed totalCount.</summary>
+        /// <summary>Scrolls to the cell at index; the cells first follow a changed totalCount (a list never filled fills, as the real one fills its view).</summary>
         public void SrollToCell(int index, float speed)
         {
             if (totalCount >= 0 && (index < 0 || index >= totalCount))
@@ -50,6 +50,8 @@ namespace UnityEngine.UI
             }
             if (m_Filled)
                 SyncCells();
+            else
+                Refill();
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
