@@ -103,7 +103,7 @@ namespace HotFixUIForm
                 {
                     (go.transform as RectTransform).Find("Tag/TagLabel").GetComponent<TextMeshProUGUI>().text = tag;
                 }
-                (go.transform as RectTransform).Find("Lable").GetComponent<TextMeshProUGUI>().text = city.name;
+                (go.transform as RectTransform).Find("Lable").GetComponent<TextMeshProUGUI>().text = city.Name;
                 // Clears any listeners the prefab may carry before adding the destination handler.
                 btn.onClick.RemoveAllListeners();
                 (go.transform as RectTransform).Find("PriceBg/PriceLable").GetComponent<TextMeshProUGUI>().text = string.Format(CoreMain.Loc.GS("[SelectPaywayUIGroupLogic.feeFormat]"),CustomHelper.MoneyFormat(dis));
@@ -140,10 +140,8 @@ namespace HotFixUIForm
                 return CoreMain.Loc.GS("[ChooseDestinationPanel.HuKoPlaceT]");
             }
             var job = player.CareerPathData.CurrentJobData;
-            // The workplace match compares the job's stored place string against the city's level,
-            // region, name and coordinates joined with no separator. That string must be built the
-            // same way wherever JobPlace is written.
-            if (job != null && job.JobPlace == $"{city.Level}{city.Region}{city.Name}{city.LatitudeLongitudea}")
+            // The workplace match looks for the city's name among the job's places.
+            if (job != null && job.JobPlace.Contains(city.Name))
             {
                 return CoreMain.Loc.GS("[ChooseDestinationPanel.CompanyPlaceT]");
             }

@@ -7,6 +7,7 @@ using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
+using SecondLife.Model3D;
 using SecondLife.Commands;
 using SecondLife.Data.LifeCity;
 using SecondLife.Definition.ConstantVariable;
@@ -119,6 +120,18 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public IntField Virtue { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The feel for the arts, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField ArtAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>The power of reasoning, raised by exhibitions …</summary>
+        [JsonProperty]
+        public IntField RationalAbility { get; private set; } = new IntField(0, 0, AttributeMax);
+
+        /// <summary>How drunk the player is (0 sober).</summary>
+        [JsonProperty]
+        public IntField DrinkValue { get; private set; } = new IntField(0, 0, AttributeMax);
 
         /// <summary>What the player likes, by kind of thing.</summary>
         [JsonProperty]
@@ -258,6 +271,29 @@ namespace SecondLife.Data
             return lover == null || lover.IsDead;
         }
 
+        /// <summary>True when the household registration stands in the city the player lives in.</summary>
+        public bool IsHuKouInSameArea()
+        {
+            return HukouArea.Region == CurrentArea.Region && HukouArea.CityName == CurrentArea.CityName;
+        }
+
+        /// <summary>The player takes newName as the surname (isLastName) or the given name, saved as an event.</summary>
+        public static void ChangeName(LifePlayer player, string newName, bool isLastName)
+        {
+            if (isLastName)
+            {
+                player.LastName = newName;
+            }
+            else
+            {
+                player.FirstName = newName;
+            }
+            Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[LifePlayer.ChangeNameFormat]"), player.FullName));
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerChangeName>(player.ID);
+            ev.FillData(newName, isLastName);
+            player.SaveEvents(new List<IEvent> { ev });
+        }
+
         /// <summary>True when the other player lives in the same city of the same region.</summary>
         public bool IsPlayerSameCurrentArea(LifePlayer other)
         {
@@ -333,6 +369,12 @@ namespace SecondLife.Data
                 }
                 return m_CurrentCloth;
             }
+        }
+
+        /// <summary>The player puts on the clothes (a copy of them), or takes them off for everyday clothes (null).</summary>
+        public void WearCloth(ClothData cloth)
+        {
+            m_CurrentCloth = cloth?.Clone();
         }
 
         /// <summary>
@@ -683,6 +725,91 @@ namespace SecondLife.Data
         public List<string> GetPreferencesList(LifePlayer other)
         {
             return other.Preferences.Values.SelectMany(o => o).ToList();
+        }
+
+        /// <summary>The player drank: drunk is added to how drunk the player is (a snack's negative sobers), saved.</summary>
+        public void DrinkValueEvent(int drunk)
+        {
+            LifeEventHelper.ModifyPropertyValueEvent(this, nameof(DrinkValue), drunk, drunk);
+        }
+
+        /// <summary>The youngest age that goes out on its own to another city.</summary>
+        public const int GoOutMinAge = 18;
+
+        /// <summary>
+        /// Whether the player may go to another city: not in prison and GoOutMinAge or older; when not, the player is
+        /// told why.
+        /// </summary>
+        public bool CheckCanGoOut()
+        {
+            string reason = IsPrisoner() ? "[LifePlayer.CantGoOutInPrison]" : Age.Value < GoOutMinAge ? "[LifePlayer.CantGoOutTooYoung]" : null;
+            if (reason != null)
+            {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[Constant.LocStr.Station]")).AddText(CoreMain.Loc.GS(reason)).Show();
+            }
+            return reason == null;
+        }
+
+        /// <summary>
+        /// The player goes to live in the city of the region, paying fee for the journey by train (isRailWay) or
+        /// coach; with isEmigrate the registration (户籍) moves there instead, unless isHuKouInSameArea says it is
+        /// there already. Saved as an event; the words that tell of it are returned.
+        /// </summary>
+        public static string ChangeRegion(LifePlayer player, EnumRegion region, string cityName, long fee = 0, bool isEmigrate = false,
+            bool isRailWay = false, bool isHuKouInSameArea = false)
+        {
+            if (isEmigrate && isHuKouInSameArea)
+            {
+                return CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]");
+            }
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventChangeRegion>(player.ID);
+            ev.FillData(region, cityName, fee, isEmigrate);
+            events.Add(ev);
+            var area = new AreaData(region, cityName);
+            string desc;
+            if (isEmigrate)
+            {
+                player.HukouArea = area;
+                desc = string.Format(CoreMain.Loc.GS("[LifePlayer.EmigrateFormat]"), area.FullAreaName);
+            }
+            else
+            {
+                player.CurrentArea = area;
+                player.Money.Value -= fee;
+                if (fee > 0 && Life.CurrentLife != null)
+                {
+                    Life.CurrentLife.RecordBill(EnumBillEntry.TravelMoneyBill, -fee);
+                }
+                desc = string.Format(CoreMain.Loc.GS(isRailWay ? "[LifePlayer.GoByTrainFormat]" : "[LifePlayer.GoByCoachFormat]"), area.FullAreaName);
+            }
+            App.Make<IEventStore>().Save(events);
+            if (player.IsPlayerSelf && Life.CurrentLife != null)
+            {
+                Life.CurrentLife.HistoryRecordAdd(desc);
+            }
+            return desc;
+        }
+
+        /// <summary>The player leaves the super brain show after question questionIndex with bonus: it goes to the cash and the year's bill, saved.</summary>
+        public static void GetSuperBrainBonus(LifePlayer player, int bonus, int questionIndex)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventSuperBrain>(player.ID);
+            ev.FillData(bonus, questionIndex);
+            events.Add(ev);
+            player.Money.Value += bonus;
+            if (bonus > 0)
+            {
+                Life.CurrentLife.RecordBill(EnumBillEntry.SuperBrain, bonus);
+            }
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The player's model for the panels (ModelFactory).</summary>
+        public UniTask<ModelData> GetUIModel()
+        {
+            return ModelFactory.GetUIModel(this);
         }
 
         /// <summary>
@@ -1303,9 +1430,28 @@ namespace SecondLife.Data
                 SavePetEvent(OwnerId, "LearnTrain", Id, 0);
             }
 
-            public List<PetTrainData> GetAllTrainData()
+            /// <summary>The skills the pet has learnt, each with its proficiency in percent.</summary>
+            public List<KeyValuePair<int, PetTrain>> GetAllTrainData()
             {
-                return TrainDatas;
+                return TrainDatas.ConvertAll(o => new KeyValuePair<int, PetTrain>(o.GetProficiencyPercent(), o.GetPetTrainConfig()));
+            }
+
+            /// <summary>The species of the pet.</summary>
+            public EnumSpecies PetSpecies => Enum.Parse<EnumSpecies>(SpeciesId);
+
+            /// <summary>
+            /// The pet wins the medal at the contest: its owner gets the prize money (5000 for the champion, 3000 for
+            /// the second, 1000 for the third) and the pet's mood rises (10, 6 or 3, and extraMood more); returns the
+            /// prize.
+            /// </summary>
+            public long PetGetMedal(EnumGameMedal medal, int extraMood)
+            {
+                long prize = medal == EnumGameMedal.Champion ? 5000 : medal == EnumGameMedal.Silver ? 3000 : medal == EnumGameMedal.Copper ? 1000 : 0;
+                int mood = medal == EnumGameMedal.Champion ? 10 : medal == EnumGameMedal.Silver ? 6 : medal == EnumGameMedal.Copper ? 3 : 0;
+                Find(OwnerId).Money.Value += prize;
+                Mood.Value += mood + extraMood;
+                SavePetEvent(OwnerId, "Medal" + medal, Id, prize);
+                return prize;
             }
 
             /// <summary>The attribute of this name (Age, Favorbility, Mood, Health, IQ, Looks); null for none.</summary>
@@ -2692,6 +2838,10 @@ namespace SecondLife.Data
             return Part(lover, "BreakUp", 90);
         }
 
+        /// <summary>How many times the player has divorced.</summary>
+        [JsonProperty]
+        public int DivorceTimes { get; internal set; }
+
         /// <summary>
         /// The self player divorces the spouse; a spouse who likes the player 80 or more refuses half the time. The
         /// spouse takes half the self player's cash.
@@ -2699,7 +2849,7 @@ namespace SecondLife.Data
         public static UniTask<bool> Divorce(LifePlayer spouse)
         {
             long share = Math.Max(0, SelfPlayer.Money.Value / 2);
-            bool done = Part(spouse, "Divorce", 80, share);
+            bool done = Part(spouse, nameof(Divorce), 80, share);
             if (done && share > 0)
             {
                 SelfPlayer.MoneyModifyEvent(-share);
@@ -2958,6 +3108,10 @@ namespace SecondLife.Data
             {
                 Uncouple(SelfPlayer, partner);
                 partner.Favorability.Value -= 30;
+                if (action == nameof(Divorce))
+                {
+                    SelfPlayer.DivorceTimes++;
+                }
             }
             SaveRelation(SelfPlayer, done ? action : action + "Refused", partner, done ? money : 0);
             return done;

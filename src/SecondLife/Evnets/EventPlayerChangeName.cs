@@ -4,20 +4,20 @@ namespace SecondLife.Evnets
 {
     /// <summary>
     /// 改名事件
-    /// The player took a new last or first name.
+    /// The player took the surname (IsLastName) or the given name Name.
     /// </summary>
     public class EventPlayerChangeName : IEvent
     {
         public int AggregateID { get; set; }
 
-        public string LastName { get; set; }
+        public string Name { get; set; }
 
-        public string FirstName { get; set; }
+        public bool IsLastName { get; set; }
 
-        public void FillData(string lastName, string firstName)
+        public void FillData(string name, bool isLastName)
         {
-            LastName = lastName;
-            FirstName = firstName;
+            Name = name;
+            IsLastName = isLastName;
         }
     }
 }

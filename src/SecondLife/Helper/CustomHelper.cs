@@ -10,6 +10,7 @@ using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Data.LifeCity;
+using SecondLife.Game.LifeAssets;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
@@ -276,6 +277,28 @@ namespace SecondLife.Helper
             return CoreMain.Loc.GS(gender == EnumGender.Male ? "[CustomHelper.Male]" : "[CustomHelper.Female]");
         }
 
+        /// <summary>
+        /// The guests of a treat that cost cost in all: each likes the self player the more the more was spent on each
+        /// head (1 more for each InviteCostPerFavor, InviteFavorMax at most, at least 1), saved.
+        /// </summary>
+        public static void InviteResult(this List<LifePlayer> guests, long cost)
+        {
+            if (guests.Count == 0)
+            {
+                return;
+            }
+            int favor = (int)Math.Clamp(cost / (guests.Count + 1) / InviteCostPerFavor, 1, InviteFavorMax);
+            foreach (var guest in guests)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(guest, "Favorability", 1, favor);
+            }
+        }
+
+        /// <summary>The money a treat costs a head for each point a guest's favorability rises, and the most it rises.</summary>
+        public const int InviteCostPerFavor = 20;
+
+        public const int InviteFavorMax = 10;
+
         /// <summary>How one is spoken to with respect after the gender: 先生 or 女士 (the wedding's officiant).</summary>
         public static string GetGenderResoectDesc(this EnumGender gender)
         {
@@ -420,14 +443,14 @@ namespace SecondLife.Helper
 
         /// <summary>
         /// Lets the button of an activity take clicks when the self player's present city offers one of its
-        /// activities, or when the city check is skipped. Returns whether it can be entered and whether the city
-        /// really offers it.
+        /// activities (an activity of no list is offered everywhere), or when the city check is skipped. Returns
+        /// whether it can be entered and whether the city really offers it.
         /// </summary>
         public static (bool, bool) SetActivityButtonState(this Button button, List<EnumActivitiesType> activities,
             bool skipCityCheck = false)
         {
             var cityActivities = LifePlayer.SelfPlayer.CurrentCityDefinition.AviliableActivities;
-            bool inCity = activities.Exists(cityActivities.Contains);
+            bool inCity = activities == null || activities.Exists(cityActivities.Contains);
             bool canEnter = skipCityCheck || inCity;
             button.interactable = canEnter;
             return (canEnter, inCity);
@@ -551,6 +574,35 @@ namespace SecondLife.Helper
             return card;
         }
 
+        /// <summary>
+        /// Puts a car's button (asset "AssetButton": its picture, name, kind and price) under parent; tapping it runs
+        /// callback. The owner (the panel) keeps the picture's load until ClearAssetsInPlace(owner).
+        /// </summary>
+        public static Transform LoadCarButton(Car car, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(car, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = DatabaseSet.GetDatabase<CarDatabase>().GetCarTypeName(car.Type);
+            return button;
+        }
+
+        /// <summary>A home's button (asset "AssetButton": its picture, name, kind and price), as LoadCarButton.</summary>
+        public static Transform LoadRealEstateButton(RealEstate realEstate, Transform parent, Action callback, long price, object owner = null)
+        {
+            var button = LoadAssetButton(realEstate, parent, callback, price, owner);
+            button.Find("Type").GetComponent<TextMeshProUGUI>().text = realEstate.RealEstateType;
+            return button;
+        }
+
+        private static Transform LoadAssetButton(LifeAsset asset, Transform parent, Action callback, long price, object owner)
+        {
+            var button = Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetButton"), parent).transform;
+            asset.Icon.LoadSprite(button.Find("Icon").GetComponent<Image>(), null, null, default, owner).Forget();
+            button.Find("Label").GetComponent<TextMeshProUGUI>().text = asset.Name;
+            button.Find("Price").GetComponent<TextMeshProUGUI>().text = price.MoneyFormat() + Definition.ConstantVariable.Constant.LocStr.Yuan;
+            button.GetComponent<Button>().AddListenerWithAudio(callback);
+            return button;
+        }
+
         /// <summary>Loads the texture; the owner (the panel) keeps the load until ClearAssetsInPlace(owner).</summary>
         public static async UniTask<Texture2D> LoadTexture2D(this AssetReferenceTexture2D texture, object owner)
         {
@@ -657,6 +709,12 @@ namespace SecondLife.Helper
             return value >= region.x && value <= region.y;
         }
 
+        /// <summary>Whether the value lies within min and max, both included.</summary>
+        public static bool SatisfyRegion(float value, float min, float max)
+        {
+            return SatisfyRegion(value, new Vector2(min, max));
+        }
+
         /// <summary>True when value lies from range.x to range.y, both included.</summary>
         public static bool IsInRange(this Vector2Int range, int value)
         {
@@ -705,6 +763,18 @@ namespace SecondLife.Helper
         {
             int index = isBaseH ? Random.Range(0, list.Count) : (random ?? App.Make<IFixedRandom>()).Range(0, list.Count);
             return list[index];
+        }
+
+        /// <summary>The count elements from start on (fewer when the list ends first).</summary>
+        public static List<T> GetElementFromIndex<T>(this List<T> list, int start, int count)
+        {
+            return list.Skip(start).Take(count).ToList();
+        }
+
+        /// <summary>Swaps the elements at the two indexes.</summary>
+        public static void ChangeElementIndex<T>(this IList<T> list, int from, int to)
+        {
+            (list[from], list[to]) = (list[to], list[from]);
         }
 
         /// <summary>

@@ -2,8 +2,8 @@ namespace SecondLife.Model3D
 {
     /// <summary>
     /// 模型表情
-    /// What a person's model shows: the moods from very sad to overflowing, and the turns between them (a mood
-    /// rising from low or from high, or falling).
+    /// The faces a person's model makes: the moods, from very sad to overflowing, the turns a mood takes, and the
+    /// faces of a moment (happy, thinking).
     /// </summary>
     public enum EnumModelEmotionType
     {
@@ -18,5 +18,8 @@ namespace SecondLife.Model3D
         GoodFromUP,
         NoGoodFromLow,
         NoGoodFromUP,
+        HAPPY,
+        THINK,
+        Motion3,
     }
 }

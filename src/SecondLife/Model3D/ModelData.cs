@@ -55,6 +55,41 @@ namespace SecondLife.Model3D
         /// <summary>Where the model stands in the model scene when not shown in a panel's scene.</summary>
         public Vector3 LocalPosition { get; set; }
 
+        /// <summary>The motion the model plays and how.</summary>
+        public EnumModelMotion Motion { get; private set; }
+
+        public AnimPlayMode MotionMode { get; private set; }
+
+        /// <summary>The face the model keeps, and the one it made last on the way there.</summary>
+        public EnumModelEmotionType Emotion { get; private set; }
+
+        public EnumModelEmotionType PassingEmotion { get; private set; }
+
+        /// <summary>Whether the face is played over and over.</summary>
+        public bool EmotionLoops { get; private set; }
+
+        public void PlayAnim(EnumModelMotion motion, AnimPlayMode mode)
+        {
+            Motion = motion;
+            MotionMode = mode;
+        }
+
+        /// <summary>Makes the face passing, then keeps the face then.</summary>
+        public void PlayModelEmotion(EnumModelEmotionType passing, EnumModelEmotionType then)
+        {
+            PassingEmotion = passing;
+            Emotion = then;
+            EmotionLoops = false;
+        }
+
+        /// <summary>Makes the face and keeps it (loop: it is played over and over).</summary>
+        public void DoEmotion(EnumModelEmotionType emotion, bool loop = false)
+        {
+            PassingEmotion = emotion;
+            Emotion = emotion;
+            EmotionLoops = loop;
+        }
+
         /// <summary>Shows these looks and clothes.</summary>
         public void Dress(LifeAvatar avatar, LifePlayer.ClothData cloth)
         {
@@ -157,20 +192,10 @@ namespace SecondLife.Model3D
             }
         }
 
-        /// <summary>How long an emotion played once shows before the standing face comes back, in seconds.</summary>
-        private const float EmotionSeconds = 1.5f;
-
         /// <summary>The material slots of the model's body (the shoes and the dress are the fourth and fifth).</summary>
         private const int BodyMaterialCount = 5;
 
         private SkinnedMeshRenderer m_TouSkinnedMeshRenderer;
-
-        private int m_EmotionPlay;
-
-        /// <summary>The emotion the model shows now, and the standing face it comes back to.</summary>
-        public EnumModelEmotionType Emotion { get; private set; }
-
-        public EnumModelEmotionType IdleEmotion { get; private set; }
 
         /// <summary>The renderer of the model's body (its node Tou), with the body's material slots.</summary>
         public SkinnedMeshRenderer TouSkinnedMeshRenderer
@@ -193,36 +218,16 @@ namespace SecondLife.Model3D
             }
         }
 
-        /// <summary>Turns (the turn played) to the emotion as the new standing face.</summary>
+        /// <summary>Makes the face turn, then keeps the face emotion as the standing face (an idle emotion).</summary>
         public void SwitchIdleEmotion(EnumModelEmotionType turn, EnumModelEmotionType emotion)
         {
-            IdleEmotion = emotion;
-            Emotion = emotion;
+            PlayModelEmotion(turn, emotion);
         }
 
-        /// <summary>Plays the turn and the emotion once, then the standing face comes back.</summary>
-        public void PlayModelEmotion(EnumModelEmotionType turn, EnumModelEmotionType emotion)
-        {
-            DoEmotion(emotion);
-        }
-
-        /// <summary>Plays the emotion once, then the standing face comes back (unless another emotion came since).</summary>
-        public async void DoEmotion(EnumModelEmotionType emotion)
-        {
-            Emotion = emotion;
-            int play = ++m_EmotionPlay;
-            await UniTask.Delay(TimeSpan.FromSeconds(EmotionSeconds));
-            if (play == m_EmotionPlay)
-            {
-                Emotion = IdleEmotion;
-            }
-        }
-
-        /// <summary>Makes the configured emotion the standing face, shown in a loop.</summary>
+        /// <summary>Keeps the configured emotion, played over and over.</summary>
         public UniTask LoopEmotion(ModelEmotionConfig config)
         {
-            m_EmotionPlay++;
-            SwitchIdleEmotion(EnumModelEmotionType.Idle, config.EmotionType);
+            DoEmotion(config.EmotionType, true);
             return UniTask.CompletedTask;
         }
 

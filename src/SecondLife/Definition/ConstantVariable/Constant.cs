@@ -68,6 +68,7 @@ namespace SecondLife.Definition.ConstantVariable
             public static string Chinese => CoreMain.Loc.GS("[Constant.LocStr.Chinese]");
             public static string ChoiceMade => CoreMain.Loc.GS("[Constant.LocStr.ChoiceMade]");
             public static string ClassActivity => CoreMain.Loc.GS("[Constant.LocStr.ClassActivity]");
+            public static string Close => CoreMain.Loc.GS("[Constant.LocStr.Close]");
             public static string Communicate => CoreMain.Loc.GS("[Constant.LocStr.Communicate]");
             public static string Comprehensive => CoreMain.Loc.GS("[Constant.LocStr.Comprehensive]");
             public static string Credit => CoreMain.Loc.GS("[Constant.LocStr.Credit]");
@@ -190,6 +191,12 @@ namespace SecondLife.Definition.ConstantVariable
         /// <summary>Behaviour trigger keys that hold for the current year; a "…Format" key is filled with its callers' ids.</summary>
         public static class YearBehavior
         {
+            /// <summary>The player took a parent's surname this year (改姓).</summary>
+            public const string ChangeLastName = nameof(ChangeLastName);
+
+            /// <summary>The player changed the given name this year (改名).</summary>
+            public const string ChangeFirstName = nameof(ChangeFirstName);
+
             public const string AdAdoptFormat = "AdAdopt";
             public const string AdBeFriendFormat = "AdBeFriend";
             public const string AdCompanyBenefits = "AdCompanyBenefits";

@@ -15,6 +15,9 @@ namespace SecondLife.Game.LifeDatabase
         /// <summary>The seconds, from x to y, between two of the project team's passing words.</summary>
         public Vector2 ScrollDescIntervalRange;
 
+        /// <summary>The rules of the super brain show.</summary>
+        public SuperBrainRule SuperBrainRule = new SuperBrainRule();
+
         /// <summary>The numbers of the middle exam's game.</summary>
         public MiddleExamConfig MiddleExamConfig = new MiddleExamConfig();
     }

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using SecondLife.API;
+using Cysharp.Threading.Tasks;
+using SecondLife.Game.LifeModel;
 using SecondLife.Data;
 using SecondLife.Game.LifeAudio;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeDialogDefine;
 using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
@@ -120,6 +123,35 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Sets the line above the title (Header).</summary>
+        public static DialogObject SetHeader(this DialogObject dialog, string header)
+        {
+            dialog.HeaderLabel.text = header;
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds, as AddImageReferenceAfterTitle does, the image of an outfit's clothes bag (icon) with the outfit
+        /// (cloth) over it (ImageN/ClothImage).
+        /// </summary>
+        public static DialogObject AddClothImageReferenceAfterTitle(this DialogObject dialog, AssetReferenceSprite icon, AssetReferenceSprite cloth,
+            float maxHeight = 0, bool fullWidth = false)
+        {
+            dialog.AddImageReferenceAfterTitle(icon, maxHeight, fullWidth);
+            var image = dialog.Content.GetChild(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle);
+            var clothImage = new GameObject("ClothImage", typeof(RectTransform));
+            clothImage.transform.SetParent(image, false);
+            clothImage.AddComponent<Image>().sprite = Load(cloth);
+            return dialog;
+        }
+
+        /// <summary>Adds the box of an item's particulars (ItemInfoBoxN: its section, value, sell price, shelf life) for the caller to fill in through text.</summary>
+        public static DialogObject AddItemInfoBox(this DialogObject dialog, out TextMeshProUGUI text)
+        {
+            text = dialog.AddNode("ItemInfoBox").AddComponent<TextMeshProUGUI>();
+            return dialog;
+        }
+
         /// <summary>Adds the head photo (HeadRawN) of a person with these looks in these clothes right after the title and the images already there.</summary>
         public static DialogObject AddHeadRawAfterTitle(this DialogObject dialog, LifeAvatar avatar, LifePlayer.ClothData cloth)
         {
@@ -160,6 +192,73 @@ namespace SecondLife.Game.LifeDialog
             return dialog;
         }
 
+        /// <summary>Adds the head of the stranger (a RawImage, ImageN) right after the title and the images already there.</summary>
+        public static DialogObject AddStrangerHeadRawImageAfterTitle(this DialogObject dialog, SpecificStrangerData stranger)
+        {
+            var node = dialog.AddNode("Image");
+            node.transform.SetSiblingIndex(dialog.Title.transform.GetSiblingIndex() + dialog.ImagesAfterTitle + 1);
+            dialog.ImagesAfterTitle++;
+            var raw = node.AddComponent<RawImage>();
+            FilmStranger(stranger, raw).Forget();
+            return dialog;
+        }
+
+        private static async UniTaskVoid FilmStranger(SpecificStrangerData stranger, RawImage raw)
+        {
+            var model = await ModelFactory.GetStrangerUIModel(stranger);
+            model.SetCameraRT(EnumPlayerModelCamera.StrangerHeadPortraitCamera, raw);
+        }
+
+        /// <summary>Adds the ticket of a lottery buy dialog (LotteryBuyItemN, see LotteryBuyItem).</summary>
+        public static DialogObject AddLotteryBuyItem(this DialogObject dialog, out LotteryBuyItem item)
+        {
+            item = new LotteryBuyItem();
+            item.Build(dialog.AddNode("LotteryBuyItem").transform);
+            return dialog;
+        }
+
+        /// <summary>Adds the scratching of the held lottery tickets (LotteryCrashItemN, see LotteryCrashItem).</summary>
+        public static DialogObject AddLotteryCrashItem(this DialogObject dialog, out LotteryCrashItem item)
+        {
+            item = new LotteryCrashItem();
+            item.Build(dialog.AddNode("LotteryCrashItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a car's info block (CarInfoItemN, asset "CarInfoItem": picture, plate, maker, kind, speed, durability,
+        /// upkeep and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddCarInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("CarInfoItem"), dialog.AddNode("CarInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds a home's info block (AssetInfoItemN, asset "AssetInfoItem": picture, kind, city, floor space, rooms,
+        /// pet rooms, scenic spot and description) for the caller to fill in through item.
+        /// </summary>
+        public static DialogObject AddAssetInfoItem(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("AssetInfoItem"), dialog.AddNode("AssetInfoItem").transform);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Adds the slider of a joint purchase (BuyAssetSliderN, asset "BuyAssetSlider": Slider from 0 to 100 in
+        /// whole numbers, the own share in percent, and the lover's mood Slider/Mood) for the caller to set up.
+        /// </summary>
+        public static DialogObject AddBuyAssetSlider(this DialogObject dialog, out GameObject item)
+        {
+            item = UnityEngine.Object.Instantiate(DatabaseSet.GetAsset<GameObject>("BuyAssetSlider"), dialog.AddNode("BuyAssetSlider").transform);
+            var slider = item.transform.Find("Slider").GetComponent<Slider>();
+            slider.minValue = 0;
+            slider.maxValue = 100;
+            slider.wholeNumbers = true;
+            return dialog;
+        }
+
         /// <summary>
         /// Adds an option (OptionN): choosing it runs action, then closes the dialog unless isClose is false.
         /// An Auto option is also chosen when the dialog's time runs out; a TimeOut option is only chosen then
@@ -171,6 +270,13 @@ namespace SecondLife.Game.LifeDialog
         {
             dialog.AddOptionButton(label, action, eventType, isClose);
             return dialog;
+        }
+
+        /// <summary>Adds an option labelled label after a text (TextN) that tells what choosing it does (desc), as AddOption does.</summary>
+        public static DialogObject AddOption(this DialogObject dialog, string desc, string label, Action action, EnumEventType eventType = EnumEventType.None,
+            bool isClose = true, bool addLifEvent = false, string eventDesc = "")
+        {
+            return dialog.AddText(desc).AddOption(label, action, eventType, isClose);
         }
 
         /// <summary>Adds an option as the other AddOption does; button is its Button, to enable or disable later.</summary>
@@ -265,8 +371,9 @@ namespace SecondLife.Game.LifeDialog
         /// and the dialog closes unless isClose is false. customCancelCallBack runs if the ad is not watched to the
         /// end (the ad of this build always is).
         /// </summary>
+        /// <param name="requirePlatform">The ad needs an ad platform of the store; the ads of this build always have one.</param>
         public static DialogObject AddAdOption(this DialogObject dialog, string label, string adName, Action onWatched, EnumEventType eventType = EnumEventType.None,
-            bool isClose = true, Action customCancelCallBack = null)
+            bool isClose = true, Action customCancelCallBack = null, bool requirePlatform = false)
         {
             dialog.AddOptionButton(label, () => RewardAd.Play(adName, () =>
             {

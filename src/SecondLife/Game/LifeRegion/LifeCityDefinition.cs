@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Data.LifeCity;
+using UnityEngine;
 using UnityEngine.AddressableAssets;
+using Wingjoy.Framework.Runtime;
 
 namespace SecondLife.Game.LifeRegion
 {
@@ -16,6 +18,9 @@ namespace SecondLife.Game.LifeRegion
 
         public EnumRegion Region;
 
+        /// <summary>The name without the word for a city.</summary>
+        public string ShortName => Name.TrimEnd('市');
+
         /// <summary>The picture of the city's sights.</summary>
         public AssetReferenceSprite Icon;
 
@@ -24,5 +29,14 @@ namespace SecondLife.Game.LifeRegion
         public EnumCityLevel Level;
 
         public List<EnumActivitiesType> AviliableActivities = new List<EnumActivitiesType>();
+
+        /// <summary>Where the city lies: its latitude (x) and longitude (y), in degrees.</summary>
+        public Vector2 LatitudeLongitudea;
+
+        /// <summary>The name of the region the city lies in.</summary>
+        public string GetCityRegionName()
+        {
+            return CoreMain.Loc.GS("[EnumRegion." + Region + "]");
+        }
     }
 }
