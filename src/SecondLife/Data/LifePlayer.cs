@@ -900,6 +900,12 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>True when the player owns a home in the city they live in.</summary>
+        public bool IsHaveRealStateInCurrentCity => RealEstates.Any(home => home.CityName == CurrentCityName);
+
+        /// <summary>True when the player owns a car of the city they live in (its plate starts with the city, GetRandomCarNum).</summary>
+        public bool IsHaveCarInCurrentCity => HoldCars.Any(car => car.CarNum != null && car.CarNum.StartsWith(CurrentCityName.Substring(0, 1)));
+
         /// <summary>The player's looks as others see them (what the clothes add counts in the looks already).</summary>
         public int SumLooks => Looks.Value;
 

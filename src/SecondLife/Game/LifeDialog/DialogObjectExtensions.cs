@@ -12,6 +12,7 @@ using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
+using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.UI;
@@ -37,6 +38,14 @@ namespace SecondLife.Game.LifeDialog
         public static DialogObject SetTitle(this DialogObject dialog, string title, string subTitle = null)
         {
             dialog.Title.text = subTitle == null ? title : title + "\n" + subTitle;
+            return dialog;
+        }
+
+        /// <summary>Adds a text (TextN) about the illness, and a text of what treating it costs and how likely it cures.</summary>
+        public static DialogObject AddText<TSick>(this DialogObject dialog, string text, bool playAudio, bool closeDialogIcon, TSick sick) where TSick : Sick
+        {
+            dialog.AddText(text, playAudio, closeDialogIcon);
+            AddTextNode(dialog, string.Format(CoreMain.Loc.GS("[Dialog.SickCureFormat]"), sick.RangePrice.x, sick.RangePrice.y, sick.CureProbability));
             return dialog;
         }
 
