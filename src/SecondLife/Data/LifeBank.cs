@@ -36,6 +36,19 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<Loan> Loans { get; private set; } = new List<Loan>();
 
+        /// <summary>
+        /// The balance changes by money; withCash, the money comes from (or goes to) the self player's cash, else it
+        /// is paid by card or paid in.
+        /// </summary>
+        public void MoneyInOut(long money, bool withCash)
+        {
+            Money += money;
+            if (withCash)
+            {
+                LifePlayer.SelfPlayer.Money.Value -= money;
+            }
+        }
+
         /// <summary>The yearly rate in percent of a loan of this many years.</summary>
         private static float LoanRate(int years)
         {

@@ -1925,15 +1925,20 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>The university the player studies at or studied at; null for none.</summary>
+        public University LifeUniversity
+        {
+            get
+            {
+                var record = SchoolHistory.LastOrDefault(r => r.Stage == SchoolStage.CellegeStudent);
+                return record == null ? null : DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.GUID == record.UniversityGuid);
+            }
+        }
+
         /// <summary>True while the player is in the city of the university studied at (a school goes with the family).</summary>
         public bool IsInUniversityArea()
         {
-            var record = SchoolHistory.LastOrDefault();
-            if (CurrentGrade < EnumGrade.University1 || record == null)
-            {
-                return true;
-            }
-            var university = DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.GUID == record.UniversityGuid);
+            var university = CurrentGrade >= EnumGrade.University1 ? LifeUniversity : null;
             return university == null || university.City == CurrentCityName;
         }
 
@@ -3061,6 +3066,19 @@ namespace SecondLife.Data
             {
                 Life.CurrentLife.RecordBill(EnumBillEntry.FamilyTrain, -cost);
             }
+            StartCourses(player, things);
+            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
+        }
+
+        /// <summary>The player joins these art classes, paid already by the relative who sends them; each runs its years.</summary>
+        public static void ArtCultivate(LifePlayer player, List<DoingFamilyTrainingThing> things)
+        {
+            StartCourses(player, things);
+            SaveRelation(SelfPlayer, "ArtCultivate", player, 0);
+        }
+
+        private static void StartCourses(LifePlayer player, List<DoingFamilyTrainingThing> things)
+        {
             foreach (var t in things)
             {
                 player.DoingFamilyTrainingThings.Add(new DoingFamilyTrainingThing
@@ -3069,7 +3087,6 @@ namespace SecondLife.Data
                     RemainingYears = t.NeedYear,
                 });
             }
-            SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
         }
 
         /// <summary>A year of the courses: each adds its attributes; a course with no years left ends.</summary>
