@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CatLib;
 using Cysharp.Threading.Tasks;
-using HotFixLogic;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;

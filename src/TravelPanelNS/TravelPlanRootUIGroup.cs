@@ -14,9 +14,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Wingjoy.Framework.Runtime;
-using Wingjoy.Framework.Runtime.Extension;
 using Wingjoy.Framework.Runtime.HotFix.UI;
-using WingjoyMarkets.Runtime;
 
 namespace HotFixUIForm.TravelPanelNS
 {
