@@ -315,7 +315,10 @@ namespace SecondLife.Data
             });
         }
 
-        /// <summary>Files the lines added since the last flush under the self player's present age.</summary>
+        /// <summary>
+        /// Files the lines added since the last flush under the self player's present age; each joins the lines
+        /// shown (HistorysInfo) and is handed to the main screen's history (MonoBridge.GenerateOneRecordCallBack).
+        /// </summary>
         public void FlushHistoryRecords()
         {
             int age = LifePlayer.SelfPlayer?.Age.Value ?? 0;
@@ -323,8 +326,20 @@ namespace SecondLife.Data
             {
                 record.Age = age;
                 m_HistoryRecords.Add(record);
+                HistorysInfo.Add(record);
+                CustomHelper.MonoBridge.GenerateOneRecordCallBack?.Invoke(record.Content, record.DecsribeStyle);
             }
             m_NewHistoryRecords.Clear();
+        }
+
+        /// <summary>The lines of the history the main screen shows, oldest first (InitAllHistoryMsgInfo fills it).</summary>
+        public List<HistoryRecord> HistorysInfo { get; } = new List<HistoryRecord>();
+
+        /// <summary>Fills HistorysInfo with the filed lines up to the age given (-1: all of them).</summary>
+        public void InitAllHistoryMsgInfo(int age = -1)
+        {
+            HistorysInfo.Clear();
+            HistorysInfo.AddRange(m_HistoryRecords.Where(record => age < 0 || record.Age <= age));
         }
 
         /// <summary>The lines of the history filed so far, each with the self player's age it was filed at, oldest first.</summary>
@@ -795,6 +810,14 @@ namespace SecondLife.Data
         public string CinemaName => CoreMain.Loc.GS("[Constant.LocStr.Cinema]");
 
         public string Store3CName => Constant.LocStr.Store3C;
+
+        public string PetMarketName => CoreMain.Loc.GS("[Constant.LocStr.PetMarket]");
+
+        public string BookStoreName => CoreMain.Loc.GS("[Constant.LocStr.BookStore]");
+
+        public string MarketName => CoreMain.Loc.GS("[Constant.LocStr.Market]");
+
+        public string ParkName => CoreMain.Loc.GS("[Constant.LocStr.Park]");
 
         /// <summary>The names the places of the recreation hub go by.</summary>
         public string TravelName => CoreMain.Loc.GS("[Constant.LocStr.Travel]");
@@ -1340,7 +1363,7 @@ namespace SecondLife.Data
         }
 
         /// <summary>A line of the history.</summary>
-        private class HistoryRecord
+        public class HistoryRecord
         {
             public int Age;
 

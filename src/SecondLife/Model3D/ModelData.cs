@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 using SecondLife.API;
 using SecondLife.Data;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFacial;
+using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,6 +31,11 @@ namespace SecondLife.Model3D
             Root = new GameObject("Model_" + modelKey).transform;
             ResetPosition();
             Dress(avatar, cloth);
+        }
+
+        /// <summary>The model of a star of the company (StarNPC), named after them.</summary>
+        public ModelData(StarNPC npc) : this("StarNPC_" + npc.Name, npc.Avatar, npc.Cloth)
+        {
         }
 
         public string ModelKey { get; }
@@ -182,6 +190,45 @@ namespace SecondLife.Model3D
             {
                 Root.localEulerAngles = rotation.Value;
             }
+        }
+
+        /// <summary>The material slots of the model's body (the shoes and the dress are the fourth and fifth).</summary>
+        private const int BodyMaterialCount = 5;
+
+        private SkinnedMeshRenderer m_TouSkinnedMeshRenderer;
+
+        /// <summary>The renderer of the model's body (its node Tou), with the body's material slots.</summary>
+        public SkinnedMeshRenderer TouSkinnedMeshRenderer
+        {
+            get
+            {
+                if (m_TouSkinnedMeshRenderer == null)
+                {
+                    var tou = new GameObject("Tou");
+                    tou.transform.SetParent(Root, false);
+                    m_TouSkinnedMeshRenderer = tou.AddComponent<SkinnedMeshRenderer>();
+                    var materials = new Material[BodyMaterialCount];
+                    for (int i = 0; i < materials.Length; i++)
+                    {
+                        materials[i] = new Material { name = ModelKey + "_Body" + i };
+                    }
+                    m_TouSkinnedMeshRenderer.materials = materials;
+                }
+                return m_TouSkinnedMeshRenderer;
+            }
+        }
+
+        /// <summary>Makes the face turn, then keeps the face emotion as the standing face (an idle emotion).</summary>
+        public void SwitchIdleEmotion(EnumModelEmotionType turn, EnumModelEmotionType emotion)
+        {
+            PlayModelEmotion(turn, emotion);
+        }
+
+        /// <summary>Keeps the configured emotion, played over and over.</summary>
+        public UniTask LoopEmotion(ModelEmotionConfig config)
+        {
+            DoEmotion(config.EmotionType, true);
+            return UniTask.CompletedTask;
         }
 
         /// <summary>Puts the model back in the model scene where it stands, upright and at its own size.</summary>

@@ -12,6 +12,7 @@ using SecondLife.Game.LifeFacial;
 using SecondLife.Game.LifeFarm;
 using SecondLife.Game.LifeItem;
 using SecondLife.Game.LifeModel;
+using SecondLife.Game.LifeSick;
 using SecondLife.Game.LifeStarCareer;
 using SecondLife.Helper;
 using SecondLife.UI;
@@ -37,6 +38,14 @@ namespace SecondLife.Game.LifeDialog
         public static DialogObject SetTitle(this DialogObject dialog, string title, string subTitle = null)
         {
             dialog.Title.text = subTitle == null ? title : title + "\n" + subTitle;
+            return dialog;
+        }
+
+        /// <summary>Adds a text (TextN) about the illness, and a text of what treating it costs and how likely it cures.</summary>
+        public static DialogObject AddText<TSick>(this DialogObject dialog, string text, bool playAudio, bool closeDialogIcon, TSick sick) where TSick : Sick
+        {
+            dialog.AddText(text, playAudio, closeDialogIcon);
+            AddTextNode(dialog, string.Format(CoreMain.Loc.GS("[Dialog.SickCureFormat]"), sick.RangePrice.x, sick.RangePrice.y, sick.CureProbability));
             return dialog;
         }
 
@@ -470,6 +479,33 @@ namespace SecondLife.Game.LifeDialog
         {
             var raw = AddRawImageAfterTitle(dialog);
             Film(ModelFactory.GetStrangerUIModel(stranger), camera, raw).Forget();
+            return dialog;
+        }
+
+        /// <summary>Adds the head of the player (RawImageN, filmed by the camera of this kind) right after the title and the images already there.</summary>
+        public static DialogObject AddPlayerHeadRawImageAfterTitle(this DialogObject dialog, LifePlayer player,
+            EnumPlayerModelCamera camera = EnumPlayerModelCamera.UI_Head)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetUIModel(player), camera, raw).Forget();
+            return dialog;
+        }
+
+        /// <summary>Adds the heads of the models (a RawImageN each, in order) right after the title and the images already there.</summary>
+        public static DialogObject AddHeadRawImageAfterTitle(this DialogObject dialog, params Model3D.ModelData[] models)
+        {
+            foreach (var model in models)
+            {
+                CustomHelper.SetCameraRT(model, EnumPlayerModelCamera.UI_Head, AddRawImageAfterTitle(dialog));
+            }
+            return dialog;
+        }
+
+        /// <summary>Adds the portrait of the dead player (RawImageN) right after the title, for the news of a death.</summary>
+        public static DialogObject AddDeadPhoto(this DialogObject dialog, LifePlayer dead)
+        {
+            var raw = AddRawImageAfterTitle(dialog);
+            Film(ModelFactory.GetUIModel(dead), EnumPlayerModelCamera.Portrait, raw).Forget();
             return dialog;
         }
 

@@ -44,6 +44,7 @@ namespace Wingjoy.Framework.Runtime
         private void Awake()
         {
             CoreHotFix.UI.Reset();
+            new GameObject("Splash").AddComponent<Splash.SplashComponent>();
             RegisterServices();
             var entranceType = typeof(CoreMain).Assembly.GetType(EntranceTypeName);
             if (entranceType == null)
@@ -87,6 +88,8 @@ namespace Wingjoy.Framework.Runtime
             App.Singleton<AudioManager, AudioManager>();
             App.Singleton<TalentCenter, TalentCenter>();
             LifeSpecialSystem.Register();
+            LifeYearSystem.Register();
+            UnityEngine.UI.LoopScrollPrefabSource.CellFactory = LoopScrollHistoryIndex.MakeCell;
             PhotoHelper.Register();
         }
 
