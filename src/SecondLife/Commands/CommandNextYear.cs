@@ -12,7 +12,8 @@ namespace SecondLife.Commands
     /// 下一年命令
     /// The current life goes on a year: the year's behaviours are forgotten, the bank pays its interest, every
     /// living player is a year older and is paid for the year's work, and so are their pets older; the self player's
-    /// school year moves on.
+    /// school year moves on. The year's own events follow (the handlers of EventNextYear), then UIEventYearLogicEnd
+    /// says the turn is done.
     /// </summary>
     public class CommandNextYear : ICommand
     {
@@ -36,7 +37,9 @@ namespace SecondLife.Commands
             LifePlayer.BirthNextYear();
             var ev = WingjoyEventsFactory.CreateEvent<EventNextYear>(life.ID);
             ev.FillData(life.GameTime);
-            return new List<IEvent> { ev };
+            var end = WingjoyEventsFactory.CreateEvent<UIEventYearLogicEnd>(life.ID);
+            end.GameTime = life.GameTime;
+            return new List<IEvent> { ev, end };
         }
     }
 }

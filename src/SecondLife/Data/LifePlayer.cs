@@ -90,6 +90,16 @@ namespace SecondLife.Data
         [JsonProperty]
         public bool IsDead { get; private set; }
 
+        /// <summary>The title and text of the news of the player's death, and its cause; null while alive.</summary>
+        [JsonProperty]
+        public string DeadTitle { get; private set; }
+
+        [JsonProperty]
+        public string DeadContent { get; private set; }
+
+        [JsonProperty]
+        public string DeathReason { get; private set; }
+
         [JsonProperty]
         public IntField Age { get; private set; } = new IntField(0, 0, AgeMax);
 
@@ -861,13 +871,74 @@ namespace SecondLife.Data
         private static void StartNewLife()
         {
             var dispatcher = App.Make<IEventDispatcher>();
-            dispatcher.Raise(PlayerSystem.InitGame, true);
+            // false: the top bar and the main screen are opened by InitGameDone's handler, so each opens once.
+            dispatcher.Raise(PlayerSystem.InitGame, false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Life.CurrentLife.FlushHistoryRecords();
             App.Make<TalentCenter>().ApplyLoadedTalents(SelfPlayer);
             App.Make<IRepository>().Flush();
             ((SQLLiteEventStore)App.Make<IEventStore>()).SaveWorldForRestore();
             dispatcher.Raise(PlayerSystem.InitGameDone, SelfPlayer);
+        }
+
+        /// <summary>The player dies as the event tells.</summary>
+        internal void Die(EventPlayerDeath ev)
+        {
+            IsDead = true;
+            DeadTitle = ev.Title;
+            DeadContent = ev.Content;
+            DeathReason = ev.DeathReason;
+        }
+
+        /// <summary>What joining a funeral costs in mood and gives in virtue, and what staying away costs in virtue.</summary>
+        private const int FuneralMoodCost = 5;
+
+        private const int FuneralVirtue = 3;
+
+        private const int FuneralRefuseVirtue = 5;
+
+        /// <summary>
+        /// The self player joins (or stays away from) the funeral of the dead player deadID (their appellation, as
+        /// the news named them): joining grieves and is kind, staying away is not; the history keeps which.
+        /// </summary>
+        public static void HandleFuneral(bool join, EnumAppellation appellation, int deadID)
+        {
+            string name = Find(deadID).GetAppellationAndName();
+            if (join)
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Mood, -FuneralMoodCost, -FuneralMoodCost);
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Virtue, FuneralVirtue, FuneralVirtue);
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Death.JoinHistory]"), name));
+            }
+            else
+            {
+                LifeEventHelper.ModifyPropertyValueEvent(SelfPlayer, Constant.Property.Virtue, -FuneralRefuseVirtue, -FuneralRefuseVirtue);
+                Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS("[Death.RefuseHistory]"), name));
+            }
+        }
+
+        /// <summary>True when the player owns a home in the city they live in.</summary>
+        public bool IsHaveRealStateInCurrentCity => RealEstates.Any(home => home.CityName == CurrentCityName);
+
+        /// <summary>True when the player owns a car of the city they live in (its plate starts with the city, GetRandomCarNum).</summary>
+        public bool IsHaveCarInCurrentCity => HoldCars.Any(car => car.CarNum != null && car.CarNum.StartsWith(CurrentCityName.Substring(0, 1)));
+
+        /// <summary>The player's looks as others see them (what the clothes add counts in the looks already).</summary>
+        public int SumLooks => Looks.Value;
+
+        /// <summary>
+        /// Tells the screens of each change of the player's attributes and cash: the main screen's bars get
+        /// Refresh… with the change, the top bar RefreshSelfMoney.
+        /// </summary>
+        public void RegisterUIMsgAction()
+        {
+            Health.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshHealth, change);
+            Mood.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshMood, change);
+            IQ.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshIQ, change);
+            EQ.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshEQ, change);
+            Looks.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshLooks, change);
+            Virtue.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshVirtue, change);
+            Money.UIMsgAction = change => CoreHotFix.UI.SendUIMessage(Constant.UIMsg.RefreshSelfMoney, change);
         }
 
         /// <summary>
@@ -977,6 +1048,34 @@ namespace SecondLife.Data
                 : DatabaseSet.GetDatabase<CityDatabase>().FindCity(region, cityLevel);
             CurrentArea = HukouArea = BirthArea = new AreaData(city.Region, city.Name);
             RollPreferences();
+        }
+
+        /// <summary>The favorability a parent gains when the self player goes to the blind date they arranged, or loses otherwise.</summary>
+        private const int BlindDateFavor = 5;
+
+        /// <summary>
+        /// The player becomes this to the self player with value as the favorability; a partner met on a blind date
+        /// (Partner) pairs with the self player, dating. Saved.
+        /// </summary>
+        public static void ChangeAppellation(LifePlayer player, EnumAppellation appellation, int value)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventPlayerAppellationChange>(player.ID);
+            ev.FillData(appellation, value, false, false);
+            player.ChangeAppellationLogic(appellation, value, false, false);
+            if (appellation == EnumAppellation.Partner)
+            {
+                Couple(SelfPlayer, player, appellation, EnumEmotionalState.Dating);
+            }
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
+        /// <summary>The parent who arranged a blind date likes the self player more when they went (went), less when they ran away or refused.</summary>
+        public static void MarriageBlindDate(LifePlayer parent, bool went)
+        {
+            int change = went ? BlindDateFavor : -BlindDateFavor;
+            LifeEventHelper.ModifyPropertyValueEvent(parent, nameof(Favorability), change, change);
         }
 
         /// <summary>The player becomes this to the self player, with value as the favorability from then on.</summary>
@@ -1807,6 +1906,55 @@ namespace SecondLife.Data
         /// <summary>The major of the player's university; empty for none.</summary>
         [JsonProperty]
         public string MajorName { get; internal set; }
+
+        /// <summary>The university the player studies at or studied at; null for none.</summary>
+        public string UniversityName => SchoolHistory.LastOrDefault(record => record.Stage == SchoolStage.CellegeStudent)?.Name;
+
+        /// <summary>The age of retirement.</summary>
+        private const int RetireAge = 60;
+
+        /// <summary>What the player's life is about now, from the age, the job, the term and the school.</summary>
+        public EnumLifeStatus LifeStatus
+        {
+            get
+            {
+                if (IsDead)
+                {
+                    return EnumLifeStatus.Dead;
+                }
+                if (IsPrisoner())
+                {
+                    return EnumLifeStatus.Prisoner;
+                }
+                if (CareerPathData.CurrentJobData != null)
+                {
+                    return EnumLifeStatus.Occupation;
+                }
+                if (IsStudent)
+                {
+                    return EnumLifeStatus.Student;
+                }
+                if (Age.Value < SchoolStartAge)
+                {
+                    return EnumLifeStatus.Child;
+                }
+                return Age.Value >= RetireAge ? EnumLifeStatus.Retired : EnumLifeStatus.NoJob;
+            }
+        }
+
+        /// <summary>True while the player is in the city of the university studied at (a school goes with the family).</summary>
+        public bool IsInUniversityArea()
+        {
+            var university = CurrentGrade >= EnumGrade.University1 ? LifeUniversity : null;
+            return university == null || university.City == CurrentCityName;
+        }
+
+        /// <summary>True when the job can be done from where the player lives (a job of no place can be done anywhere).</summary>
+        public bool IsCanWork()
+        {
+            var jobData = CareerPathData.CurrentJobData;
+            return jobData != null && (jobData.JobPlace.Count == 0 || jobData.JobPlace.Contains(CurrentCityName));
+        }
 
         /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>
         public int GetComprehensionValue(string careerId)
@@ -3596,6 +3744,10 @@ namespace SecondLife.Data
                 var record = SchoolHistory[SchoolHistory.Count - 1];
                 int years = DatabaseSet.GetDatabase<UniversityDatabase>().FindMajor(record.UniversityGuid, record.MajorID)?.Years ?? 4;
                 CurrentGrade = grade - EnumGrade.University1 + 1 >= years ? EnumGrade.NoGrade : grade + 1;
+                if (CurrentGrade == EnumGrade.NoGrade && IsPlayerSelf && CareerPathData.CurrentJobData == null)
+                {
+                    App.Make<IEventDispatcher>().Raise(CatlibBridge.Main.GraduateEvent);
+                }
             }
             else
             {
