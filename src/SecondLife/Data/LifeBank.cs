@@ -36,19 +36,6 @@ namespace SecondLife.Data
         [JsonProperty]
         public List<Loan> Loans { get; private set; } = new List<Loan>();
 
-        /// <summary>
-        /// The balance changes by money; withCash, the money comes from (or goes to) the self player's cash, else it
-        /// is paid by card or paid in.
-        /// </summary>
-        public void MoneyInOut(long money, bool withCash)
-        {
-            Money += money;
-            if (withCash)
-            {
-                LifePlayer.SelfPlayer.Money.Value -= money;
-            }
-        }
-
         /// <summary>The yearly rate in percent of a loan of this many years.</summary>
         private static float LoanRate(int years)
         {
@@ -112,6 +99,19 @@ namespace SecondLife.Data
             Loans.Remove(loan);
             SaveLoanEvent(player, description, -value);
             return true;
+        }
+
+        /// <summary>
+        /// Moves money into (positive) or out of (negative) the balance; withCash takes it from or gives it to the
+        /// self player's cash, otherwise it is paid by card or into the account. The caller saves the transfer.
+        /// </summary>
+        public void MoneyInOut(long money, bool withCash)
+        {
+            Money += money;
+            if (withCash)
+            {
+                LifePlayer.SelfPlayer.Money.Value -= money;
+            }
         }
 
         /// <summary>The turn of the year: each loan's part of the year is paid from the cash, then the balance, as far as they go.</summary>

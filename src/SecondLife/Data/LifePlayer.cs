@@ -358,6 +358,23 @@ namespace SecondLife.Data
             }
         }
 
+        /// <summary>The shade of the skin colour, from 0 (the lightest) to 100 (the darkest).</summary>
+        public int CalColorValue(Color color)
+        {
+            return Mathf.Clamp(Mathf.RoundToInt((LifeAvatar.LightSkin.r - color.r) / (LifeAvatar.LightSkin.r - LifeAvatar.DarkSkin.r) * 100), 0, 100);
+        }
+
+        /// <summary>The skin turns value shades darker (lighter when negative), within 0 to 100; recorded as an event and saved.</summary>
+        public void ModifySkinColor(int value)
+        {
+            var events = WingjoyEventCache.GetEventList();
+            var ev = WingjoyEventsFactory.CreateEvent<EventModifySkinColor>(ID);
+            ev.FillData(Mathf.Clamp(CalColorValue(Avatar.SkinColor) + value, 0, 100));
+            Avatar.SkinColor = LifeAvatar.LightSkin + (LifeAvatar.DarkSkin - LifeAvatar.LightSkin) * (ev.Value / 100f);
+            events.Add(ev);
+            App.Make<IEventStore>().Save(events);
+        }
+
         /// <summary>The clothes the player wears: everyday clothes of their gender and stage until they put on others, and again once they outgrow them.</summary>
         public ClothData CurrentCloth
         {
@@ -1925,16 +1942,6 @@ namespace SecondLife.Data
             }
         }
 
-        /// <summary>The university the player studies at or studied at; null for none.</summary>
-        public University LifeUniversity
-        {
-            get
-            {
-                var record = SchoolHistory.LastOrDefault(r => r.Stage == SchoolStage.CellegeStudent);
-                return record == null ? null : DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.GUID == record.UniversityGuid);
-            }
-        }
-
         /// <summary>True while the player is in the city of the university studied at (a school goes with the family).</summary>
         public bool IsInUniversityArea()
         {
@@ -3066,18 +3073,21 @@ namespace SecondLife.Data
             {
                 Life.CurrentLife.RecordBill(EnumBillEntry.FamilyTrain, -cost);
             }
-            StartCourses(player, things);
+            StartTrainings(player, things);
             SaveRelation(SelfPlayer, free ? "CultivateFree" : "Cultivate", player, -cost);
         }
 
-        /// <summary>The player joins these art classes, paid already by the relative who sends them; each runs its years.</summary>
+        /// <summary>
+        /// 艺术培训
+        /// The player joins these art classes, already paid for by the caller; each then runs its years.
+        /// </summary>
         public static void ArtCultivate(LifePlayer player, List<DoingFamilyTrainingThing> things)
         {
-            StartCourses(player, things);
+            StartTrainings(player, things);
             SaveRelation(SelfPlayer, "ArtCultivate", player, 0);
         }
 
-        private static void StartCourses(LifePlayer player, List<DoingFamilyTrainingThing> things)
+        private static void StartTrainings(LifePlayer player, List<DoingFamilyTrainingThing> things)
         {
             foreach (var t in things)
             {
@@ -3448,6 +3458,16 @@ namespace SecondLife.Data
 
         [JsonProperty]
         public IntField ActAbility { get; private set; } = new IntField(0, 0, ScoreMax);
+
+        /// <summary>The university the player went to last; null for none.</summary>
+        public University LifeUniversity
+        {
+            get
+            {
+                var record = SchoolHistory.FindLast(r => !string.IsNullOrEmpty(r.UniversityGuid));
+                return record == null ? null : DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.GUID == record.UniversityGuid);
+            }
+        }
 
         /// <summary>How much the school weighs the important study cards: the chance, in percent, that a card is one.</summary>
         [JsonProperty]
