@@ -25,9 +25,14 @@ namespace HotFixPlayer
         {
         }
 
-        /// <summary>A fresh game: the engine's static state reset, the boot object created, the loop run until idle.</summary>
-        public static GamePlayer Start(string dataDir = null)
+        /// <summary>
+        /// A fresh game: the engine's static state reset, the boot object created, the loop run until idle; with
+        /// entrance false the boot brings up the game's services without the hot-fix entrance (no rules screen, no
+        /// first panels, no new life of its own).
+        /// </summary>
+        public static GamePlayer Start(string dataDir = null, bool entrance = true)
         {
+            Wingjoy.Framework.Runtime.CoreMain.LaunchEntrance = entrance;
             if (dataDir != null)
                 Environment.SetEnvironmentVariable("HOTFIX_DATA_DIR", dataDir);
             InstallHandlers();

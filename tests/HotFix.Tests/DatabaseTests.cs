@@ -38,7 +38,7 @@ namespace HotFix.Tests
 
         public DatabaseTests()
         {
-            m_Player = GamePlayer.Start(m_DataDir);
+            m_Player = GamePlayer.Start(m_DataDir, entrance: false);
             Life.CurrentLife = null;
             LifePlayer.SelfPlayer = null;
         }
@@ -98,7 +98,7 @@ namespace HotFix.Tests
             var name = LifePlayer.SelfPlayer.FullName;
             Run(App.Make<IRepository>().Flush());
 
-            m_Player = GamePlayer.Start(m_DataDir);
+            m_Player = GamePlayer.Start(m_DataDir, entrance: false);
             Life.CurrentLife = null;
             LifePlayer.SelfPlayer = null;
             Run(App.Make<Main>().InitSystems());
@@ -112,7 +112,7 @@ namespace HotFix.Tests
         {
             var first = App.Make<DailySignCenter>().CheckShowSign();
             var second = App.Make<DailySignCenter>().CheckShowSign();
-            m_Player = GamePlayer.Start(m_DataDir);
+            m_Player = GamePlayer.Start(m_DataDir, entrance: false);
             var afterRestart = App.Make<DailySignCenter>().CheckShowSign();
 
             Assert.True(first.GetAwaiter().GetResult());
@@ -139,7 +139,7 @@ namespace HotFix.Tests
             App.Make<AchivementTaskCenter>().ChangeDiamondNum(30);
             App.Make<AchivementTaskCenter>().ChangeDiamondNum(-12);
 
-            m_Player = GamePlayer.Start(m_DataDir);
+            m_Player = GamePlayer.Start(m_DataDir, entrance: false);
 
             Assert.Equal(18, App.Make<AchivementTaskCenter>().DiamondNum);
         }

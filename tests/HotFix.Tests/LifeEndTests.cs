@@ -39,7 +39,7 @@ namespace HotFix.Tests
         /// <summary>A second life (talents are unlocked from the second) with diamonds to spend.</summary>
         public LifeEndTests()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Diamonds.ChangeDiamondNum(500);
@@ -240,7 +240,7 @@ namespace HotFix.Tests
         /// <summary>A second start on the save folder, the saved life taken up as the entrance does.</summary>
         private void Restart()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<Main>().InitSystems().Forget();
             m_Player.Wait(0.1f);
         }

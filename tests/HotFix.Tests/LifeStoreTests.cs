@@ -29,7 +29,7 @@ namespace HotFix.Tests
         /// <summary>A start of the game on the save folder, its systems brought up as the entrance does (a saved life is taken up).</summary>
         private void Continue()
         {
-            var player = GamePlayer.Start(m_SaveDir);
+            var player = GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -38,7 +38,7 @@ namespace HotFix.Tests
         /// <summary>A first start on an empty save folder, and a new life as the new-life panel starts it.</summary>
         private void StartNewLife()
         {
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             Assert.Equal(0, App.Make<ILifeDashboard>().PlayerID);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Life.CurrentLife.FlushHistoryRecords();
@@ -223,7 +223,7 @@ namespace HotFix.Tests
         [Fact]
         public void RangeExcludesMaxUnlessAskedToIncludeIt()
         {
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var random = App.Make<IFixedRandom>();
             var exclusive = Enumerable.Range(0, 200).Select(_ => random.Range(3, 5)).Distinct().OrderBy(v => v);
             var inclusive = Enumerable.Range(0, 200).Select(_ => random.Range(2, 3, true)).Distinct().OrderBy(v => v);

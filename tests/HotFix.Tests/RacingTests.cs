@@ -36,7 +36,7 @@ namespace HotFix.Tests
         /// <summary>A new life of 20 in good health, in Luoyang, where races of the low and the high tier are held.</summary>
         private void Start()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
@@ -96,7 +96,7 @@ namespace HotFix.Tests
 
             LifePlayer.SignUpCarRace(Me, Match(EnumRacingMatchLevel.Di, true));
             string saved = JsonConvert.SerializeObject(Me);
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);

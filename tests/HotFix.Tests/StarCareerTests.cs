@@ -27,7 +27,7 @@ namespace HotFix.Tests
         /// <summary>A new life, a star under contract whose company asks for a communication order.</summary>
         private void SignStar()
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Me.StarCore.StarState = EnumStarState.Employee;
             Me.StarCore.Contract = new StarCareer

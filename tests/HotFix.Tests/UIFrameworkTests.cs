@@ -60,7 +60,7 @@ namespace HotFix.Tests
 
         public UIFrameworkTests()
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             Log.Clear();
         }
 

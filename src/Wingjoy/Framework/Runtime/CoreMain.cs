@@ -34,9 +34,10 @@ namespace Wingjoy.Framework.Runtime
     /// </summary>
     public class CoreMain : MonoBehaviour
     {
-        private const string EntranceTypeName = "UIEntrance";
-
         private WingjoyFrameworkHotFixComponent m_HotFixEntrance;
+
+        /// <summary>Whether the boot makes the hot-fix entrance (the scene always does; a host may start the services alone).</summary>
+        public static bool LaunchEntrance = true;
 
         /// <summary>The ads (reward videos).</summary>
         public static AdsComponent Ads { get; } = new AdsComponent();
@@ -46,13 +47,10 @@ namespace Wingjoy.Framework.Runtime
             CoreHotFix.UI.Reset();
             new GameObject("Splash").AddComponent<Splash.SplashComponent>();
             RegisterServices();
-            var entranceType = typeof(CoreMain).Assembly.GetType(EntranceTypeName);
-            if (entranceType == null)
+            if (LaunchEntrance)
             {
-                Debug.LogWarning("The hot-fix entrance " + EntranceTypeName + " is not in this build.");
-                return;
+                m_HotFixEntrance = new UIEntrance();
             }
-            m_HotFixEntrance = (WingjoyFrameworkHotFixComponent)Activator.CreateInstance(entranceType);
         }
 
         private void Start()
