@@ -41,7 +41,7 @@ namespace HotFix.Tests
         /// <summary>A new life with cash, born in a city (villages=true: in a village), in the bank's lobby.</summary>
         private void EnterBank(long cash, bool village = false)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
@@ -283,7 +283,7 @@ namespace HotFix.Tests
             Life.BuyFunds(Life.CurrentLife, "成长混合", 20000);
             string saved = JsonConvert.SerializeObject(Life.CurrentLife);
 
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
 

@@ -29,7 +29,7 @@ namespace HotFix.Tests
 
         private GamePlayer NewLife(long cash)
         {
-            var player = GamePlayer.Start(m_SaveDir);
+            var player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
             return player;
@@ -70,7 +70,7 @@ namespace HotFix.Tests
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
             var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
 
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             Assert.Equal(ids, Life.CurrentLife.HoldGameCardItems.Select(o => o.ID));
         }

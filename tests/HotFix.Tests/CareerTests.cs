@@ -38,7 +38,7 @@ namespace HotFix.Tests
         /// <summary>A new life of 22, hired as the accountant's first job at 70,000 a year.</summary>
         private void Hire()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Me.Age.Value = 22;
             LifePlayer.PlayerGetJobEvent(Me, Accountant, 0, "信达会计师事务所", 70000);
@@ -97,7 +97,7 @@ namespace HotFix.Tests
             Assert.Equal(0, Me.CareerPathData.CurrentJobWorkTime());
 
             string saved = JsonConvert.SerializeObject(Me);
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -129,7 +129,7 @@ namespace HotFix.Tests
         [Fact]
         public void AProjectJobPlaysCardsOnItsProjectAndAFinishedOrExpiredProjectGivesWayToANewOne()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             LifePlayer.PlayerGetJobEvent(Me, "career_researcher", 0, "中科新材研究所", 100000);
             var project = Me.CareerPathData.CurrentJobData.CareerProject;

@@ -20,7 +20,7 @@ namespace HotFix.Tests
 
         public DialogTests()
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
         }
 
         private static DialogObject Titled(string title, EnumDialogPriorityType priority, List<string> chosen)

@@ -41,7 +41,7 @@ namespace HotFix.Tests
         /// <summary>A new life with cash and a farm in the hukou town, holding a lot of wheat.</summary>
         private void StartFarm(long cash, int wheat = 50)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Self.MoneyModifyEvent(cash);
             LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
@@ -213,7 +213,7 @@ namespace HotFix.Tests
             Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
             Assert.Equal(name, Shown(List + "ItemButton(Clone)#" + seeds));
 
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -297,7 +297,7 @@ namespace HotFix.Tests
             string saved = JsonConvert.SerializeObject(Self);
             string market = JsonConvert.SerializeObject(Life.CurrentLife.FarmMarket);
 
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
 

@@ -39,7 +39,7 @@ namespace HotFix.Tests
         /// <summary>A new life of twenty in a city (a village has no plastic surgery) with the cash given and no illness.</summary>
         private void StartAdult(long cash)
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());

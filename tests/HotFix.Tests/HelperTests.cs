@@ -34,7 +34,7 @@ namespace HotFix.Tests
 
         public HelperTests()
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             s_Clicks = 0;
         }
 

@@ -42,7 +42,7 @@ namespace HotFix.Tests
         /// <summary>A new life in a town (not a village), with this cash.</summary>
         private void StartWithCash(long cash)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
@@ -102,7 +102,7 @@ namespace HotFix.Tests
             GameObject.Find("UIRoot").transform.Find(Lottery + "rulesTitle/Text (TMP)/rulesBtn").GetComponent<Button>().onClick.Invoke();
             Assert.True(Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
 
-            var player = GamePlayer.Start(m_SaveDir);
+            var player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(2, Tickets.Count);
@@ -412,7 +412,7 @@ namespace HotFix.Tests
             Assert.Equal(to.Name, Self.CurrentCityName);
             Assert.Equal(700, Self.Money.Value);
 
-            var player = GamePlayer.Start(m_SaveDir);
+            var player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(to.Name, Self.CurrentCityName);

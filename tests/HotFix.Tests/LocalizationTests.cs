@@ -20,7 +20,7 @@ namespace HotFix.Tests
     {
         public LocalizationTests()
         {
-            GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace HotFix.Tests
 
         private void StartTeenWithCash(long cash)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             for (int i = 0; i < 14; i++)
             {
@@ -51,7 +51,7 @@ namespace HotFix.Tests
         private void Continue()
         {
             var self = Self;
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);

@@ -41,7 +41,7 @@ namespace HotFix.Tests
         /// <summary>A new life with cash and a two-year-old corgi that has a cold.</summary>
         private LifePlayer.PetData StartWithPet(long cash)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Self.MoneyModifyEvent(cash);
             var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
@@ -66,7 +66,7 @@ namespace HotFix.Tests
         [Fact]
         public void AMarketDogIsBoughtForItsPriceAndRefusedWithoutTheCash()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             CoreHotFix.UI.Open<PetMarketPanel>();
             Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
@@ -153,7 +153,7 @@ namespace HotFix.Tests
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(Self.HoldPets);
             App.Make<IRepository>().Flush();
-            GamePlayer.Start(m_SaveDir);
+            GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player?.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -292,7 +292,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheDogIsWalkedInTheParkOnceAYear()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
@@ -315,7 +315,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheParkOffersAChatAFriendAndExerciseOnceAYear()
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             do
             {
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());

@@ -16,7 +16,7 @@ namespace HotFix.Tests
         [Fact]
         public void ClickTapsAButtonAndRefusesAnInactiveOrNonInteractableOne()
         {
-            var player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            var player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             var form = CoreHotFix.UI.Open<UIFrameworkTests.ShopForm>(OpenMode.Cover);
             var button = form.Transform.Find("Ok").GetComponent<Button>();
             int taps = 0;

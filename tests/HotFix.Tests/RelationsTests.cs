@@ -36,7 +36,7 @@ namespace HotFix.Tests
 
         private void StartAged(int age, long cash)
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             for (int i = 0; i < age; i++)
             {

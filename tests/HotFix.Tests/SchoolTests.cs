@@ -36,7 +36,7 @@ namespace HotFix.Tests
         /// <summary>A new life grown to the age given, every year turned as the game turns it.</summary>
         private LifePlayer StartLife(int age)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             for (int i = 0; i < age; i++)
             {
@@ -100,7 +100,7 @@ namespace HotFix.Tests
 
             // The card's result comes back with the life.
             App.Make<IRepository>().Flush();
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);

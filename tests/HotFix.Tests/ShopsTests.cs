@@ -36,7 +36,7 @@ namespace HotFix.Tests
 
         private void StartWithCash(long cash)
         {
-            m_Player = GamePlayer.Start(m_SaveDir);
+            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             Self.MoneyModifyEvent(cash);
         }
@@ -134,7 +134,7 @@ namespace HotFix.Tests
             Assert.Equal(940, Self.Money.Value);
             Assert.Equal(60, life.GetTotalExpenditure());
 
-            var player = GamePlayer.Start(m_SaveDir);
+            var player = GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
