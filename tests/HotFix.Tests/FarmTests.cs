@@ -48,19 +48,9 @@ namespace HotFix.Tests
             Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = wheat, TimeOut = 2 });
         }
 
-        private void Run(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                Assert.Equal("ok", m_Player.Execute(line));
-            }
-        }
+        private void Run(params string[] lines) => m_Player.Run(lines);
 
-        private string Shown(string path)
-        {
-            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
-            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
-        }
+        private string Shown(string path) => m_Player.Shown(path);
 
         private static int Price(string crop) => Life.CurrentLife.CropsPriceTrend[crop][1].Round();
 

@@ -51,13 +51,7 @@ namespace HotFix.Tests
             Self.MoneyModifyEvent(cash);
         }
 
-        private void Run(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                Assert.Equal("ok", m_Player.Execute(line));
-            }
-        }
+        private void Run(params string[] lines) => m_Player.Run(lines);
 
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 

@@ -58,13 +58,7 @@ namespace HotFix.Tests
             Assert.NotSame(self, Self);
         }
 
-        private void Run(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                Assert.Equal("ok", m_Player.Execute(line));
-            }
-        }
+        private void Run(params string[] lines) => m_Player.Run(lines);
 
         private static string Item(int index) => index == 0 ? HairItem : HairItem + "#" + (index + 1);
 

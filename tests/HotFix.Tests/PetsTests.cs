@@ -49,19 +49,9 @@ namespace HotFix.Tests
             return pet;
         }
 
-        private void Run(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                Assert.Equal("ok", m_Player.Execute(line));
-            }
-        }
+        private void Run(params string[] lines) => m_Player.Run(lines);
 
-        private string Shown(string path)
-        {
-            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
-            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
-        }
+        private string Shown(string path) => m_Player.Shown(path);
 
         [Fact]
         public void AMarketDogIsBoughtForItsPriceAndRefusedWithoutTheCash()

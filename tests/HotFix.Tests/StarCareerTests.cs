@@ -45,11 +45,7 @@ namespace HotFix.Tests
             return grid;
         }
 
-        private string Shown(string path)
-        {
-            var line = m_Player.Screen().Find(l => l.StartsWith(path + " ["));
-            return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
-        }
+        private string Shown(string path) => m_Player.Shown(path);
 
         [Fact]
         public void AnOrderCellPaysTheTakenOrderMeetsTheCompanysRequirementAndIsRefusedTheSecondTime()
