@@ -1,5 +1,11 @@
 using System;
+using System.IO;
+using CatLib;
 using HotFixPlayer;
+using SecondLife.API;
+using SecondLife.Commands;
+using SecondLife.Data;
+using WingjoyEventSource.Runtime.API;
 using Xunit;
 
 namespace HotFix.Tests
@@ -20,6 +26,48 @@ namespace HotFix.Tests
         {
             var line = player.Screen().Find(l => l.StartsWith(path + " ["));
             return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
+        }
+
+        /// <summary>
+        /// The start on an empty save, as a player has it: the boot, a tap on the new life's screen and the sign-in
+        /// closed, the main screen shown. The life is born in a town that town accepts (another save is started until
+        /// one is), lives age years before the tap and is given cash.
+        /// </summary>
+        public static GamePlayer EnterNewLife(int age = 0, long cash = 0, Func<LifePlayer, bool> town = null)
+        {
+            GamePlayer player;
+            do
+            {
+                player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()));
+            }
+            while (town != null && !town(LifePlayer.SelfPlayer));
+            for (int i = 0; i < age; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            player.Run("click NewLifePanel");
+            player.Wait(8);
+            player.Run("click SignPanel/Return");
+            while (player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
+            {
+                player.Run("click Dialog/Close");
+            }
+            if (cash != 0)
+            {
+                LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
+            }
+            return player;
+        }
+
+        /// <summary>From the main screen: Activity, then the facility whose button reads label.</summary>
+        public static void GoTo(this GamePlayer player, string label)
+        {
+            player.Run("click MainCanvasPanel/MainButtons/Activity");
+            player.Wait(1);
+            var button = player.Screen().Find(l => l.StartsWith("GeneralActivityUIForm") && l.EndsWith("[Button] " + label));
+            Assert.NotNull(button);
+            player.Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)));
+            player.Wait(1);
         }
     }
 }
