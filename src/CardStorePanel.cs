@@ -89,6 +89,7 @@ namespace HotFixUIForm
                                 // receives the bought count as userData.
                                 if (targetCount > 0 && SecondLife.Data.Life.CurrentLife.BuyCardPack(targetCount, targetCount * singlePrice))
                                 {
+                                    dialogObject.Close();
                                     CoreHotFix.UI.Open<OpenCardPackPanel>(mode: OpenMode.TopSwitch, arg: targetCount);
                                 }
                             }, false, true)

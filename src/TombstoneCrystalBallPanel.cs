@@ -132,6 +132,7 @@ namespace HotFixUIForm
             string keyInDB = string.Empty;
             // The talent button listener is chosen per opening from the current unlock state, so
             // unlocking the talent system takes effect the next time the panel opens.
+            m_GetTalentButton.onClick.RemoveAllListeners();
             if (App.Make<UnlockData>().UnLockTalent)
             {
                 m_GetTalentButton.AddOpenPanelButtonListener(() => CoreHotFix.UI.Open<TalentPanel>(OpenMode.TopSwitch, null, null), GameObject);

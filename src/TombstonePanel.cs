@@ -139,7 +139,8 @@ namespace HotFixUIForm
 
 
             // The talent button listener is attached on each open, not once in OnInit, because the
-            // unlock state can change between opens.
+            // unlock state can change between opens; the previous open's listener is removed first.
+            m_GetTalentButton.onClick.RemoveAllListeners();
             if (App.Make<UnlockData>().UnLockTalent)
             {
                 CustomHelper.AddOpenPanelButtonListener(m_GetTalentButton, () =>

@@ -28,7 +28,7 @@ namespace HotFix.Tests
     /// </summary>
     public class BankTests
     {
-        private const string Lobby = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+        private const string Lobby = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
 
         private const string Loans = "BankLoanPanel/Root/Scroll/";
 
@@ -38,18 +38,19 @@ namespace HotFix.Tests
 
         private GamePlayer m_Player;
 
-        /// <summary>A new life with cash, born in a city (villages=true: in a village), in the bank's lobby.</summary>
+        /// <summary>From the start: a life of three with cash, born in a city (village=true: in a village), in the bank's lobby.</summary>
         private void EnterBank(long cash, bool village = false)
         {
+            m_Player = PlayerSteps.EnterNewLife(3, cash, p => p.CurrentCityLevel == EnumCityLevel.Village == village);
+            m_Player.GoTo("银行");
+        }
+
+        /// <summary>A rule test's game: a new life with cash, no screens.</summary>
+        private void NewLife(long cash)
+        {
             m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            do
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            }
-            while (LifePlayer.SelfPlayer.CurrentCityLevel == EnumCityLevel.Village != village);
+            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
-            CoreHotFix.UI.Open<BankChooseServicesPanel>();
-            m_Player.Wait(1);
         }
 
         private void Run(params string[] lines) => m_Player.Run(lines);
@@ -135,10 +136,7 @@ namespace HotFix.Tests
             Assert.True(Bank.Loan(Credit, 50000, 5));
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             Assert.True(Bank.Loan(Credit, 300000, 10));
-            CoreHotFix.UI.Open<BankLoanPanel>();
-            m_Player.Wait(1);
-
-            Run("click " + Loans + "BankLoanInfo/LoanRoot/SecondLoan", "click " + Loans + "Viewport/Content/Repay");
+            Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "BankLoanInfo/LoanRoot/SecondLoan", "click " + Loans + "Viewport/Content/Repay");
 
             Assert.Equal(Bank.Loans[1].Value.MoneyFormat(), Shown("BankLoanPanel/RepayLoanWindow/Root/MidRoot/LoanLeftNum"));
         }
@@ -148,7 +146,7 @@ namespace HotFix.Tests
         [Fact]
         public void CreditIsTenTimesCashAndSavingsAtLeastFiftyThousandWithTwoLoansAtMost()
         {
-            EnterBank(20000);
+            NewLife(20000);
             Assert.False(Bank.Loan(Credit, 300000, 2));
             Assert.True(Life.CurrentLife.IsBehaviorTriggered(LifeBank.ApplyLoanBehavior));
             Assert.True(Bank.Loan(Credit, 200000, 2));
@@ -160,7 +158,7 @@ namespace HotFix.Tests
         [Fact]
         public void EachYearALoanTakesItsPartFromCashThenSavingsAndTheLastYearTheRest()
         {
-            EnterBank(10000);
+            NewLife(10000);
             Assert.True(Bank.Loan(Credit, 100000, 2));
             var loan = Bank.Loans[0];
             Assert.Equal((109500L, 54750L), (loan.TotalLoanMoney, loan.LoanMoneyThisYear));
@@ -241,7 +239,7 @@ namespace HotFix.Tests
         [Fact]
         public void ASuspendedStockCantBeTradedForTwoYearsAndKeepsItsPrice()
         {
-            EnterBank(100000);
+            NewLife(100000);
             var market = Life.CurrentLife.StockMarketDetail.Values;
             StockInfo stock;
             do
@@ -265,7 +263,7 @@ namespace HotFix.Tests
         [Fact]
         public void SavingsLoansStocksAndFundsComeBackInTheNextStart()
         {
-            EnterBank(500000);
+            NewLife(500000);
             Assert.True(Life.CurrentLife.Ersparnisse(100000));
             Assert.True(Bank.Loan(Credit, 300000, 5));
             var stock = Life.CurrentLife.StockMarketDetail.Values.First(s => s.RemainingStopTransactionTimes == 0);

@@ -20,12 +20,30 @@ using Xunit;
 
 namespace HotFix.Tests
 {
-    /// <summary>The game cards: the card store, packs, the collection and its sale, the collection book, the card table's match.</summary>
+    /// <summary>
+    /// The game cards, played from the start: the card store (Activity, 娱乐中心), packs, the collection (Asset, 卡册) and
+    /// its sale, the collection book (Menu, 人生成就); and the card table's match, which nothing in the game opens.
+    /// </summary>
     public class CardsTests
     {
-        private const string Store = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)";
-
         private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-cards-" + Guid.NewGuid());
+
+        /// <summary>From the start: a life of three with cash, born in a city (villages have no card store), in the card store of the recreation centre.</summary>
+        private static GamePlayer EnterStore(long cash)
+        {
+            var player = PlayerSteps.EnterNewLife(3, cash, p => p.CurrentCityLevel != EnumCityLevel.Village);
+            player.GoTo("娱乐中心");
+            Tap(player, "卡牌商店");
+            return player;
+        }
+
+        /// <summary>The last button shown that reads label.</summary>
+        private static void Tap(GamePlayer player, string label)
+        {
+            var line = player.Screen().Last(o => o.EndsWith("[Button] " + label));
+            Ok(player, "click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)));
+            player.Wait(1);
+        }
 
         private GamePlayer NewLife(long cash)
         {
@@ -48,15 +66,15 @@ namespace HotFix.Tests
         [Fact]
         public void BuyingTwoPacksOpensThemAndTheCardsStayAfterAReload()
         {
-            var player = NewLife(5000);
-            CoreHotFix.UI.Open<CardStorePanel>(OpenMode.TopSwitch);
-            Ok(player, "click " + Store);
+            var player = EnterStore(5000);
+            Tap(player, "购买卡包");
             int stock = (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun");
             long price = (int)Life.CurrentLife.GetTriggerBehaviorUserData("RandomCardPackPrice");
             Ok(player, "click Dialog/CountControl0/Sub");
             Assert.Equal("not interactable: Dialog/Options/Option0", player.Execute("click Dialog/Options/Option0"));
             Ok(player, "click Dialog/CountControl0/Add");
             Ok(player, "click Dialog/Options/Option0");
+            Assert.DoesNotContain(player.Screen(), o => o.StartsWith("Dialog/"));
             Assert.Equal(5000 - price, LifePlayer.SelfPlayer.Money.Value);
             Assert.Equal(stock - 1, (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun"));
 
@@ -66,11 +84,10 @@ namespace HotFix.Tests
             Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
             Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
             Ok(player, "click OpenCardPackPanel/Display/Skip");
-            Ok(player, "click Dialog/Options/Option1");
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
             var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
 
-            GamePlayer.Start(m_SaveDir, entrance: false);
+            GamePlayer.Start(UnityEngine.Application.persistentDataPath, entrance: false);
             var init = App.Make<Main>().InitSystems();
             Assert.Equal(ids, Life.CurrentLife.HoldGameCardItems.Select(o => o.ID));
         }
@@ -78,9 +95,8 @@ namespace HotFix.Tests
         [Fact]
         public void AStoreCardIsBoughtOnceAndShortCashBuysNothing()
         {
-            var player = NewLife(100);
-            CoreHotFix.UI.Open<CardStorePanel>(OpenMode.TopSwitch);
-            Ok(player, "click " + Store);
+            var player = EnterStore(100);
+            Tap(player, "购买卡包");
             Ok(player, "click Dialog/Options/Option0");
             Ok(player, "click Dialog/Options/Option1");
             Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
@@ -89,9 +105,9 @@ namespace HotFix.Tests
             Ok(player, "click Dialog/Options/Option0");
 
             LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
-            Ok(player, "click " + Store + "#2");
+            Tap(player, "购买卡牌");
             var stock = JsonOf();
-            string tile = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/GameCardProductItem(Clone)";
+            string tile = Path0(player, "GameCardProductItem(Clone) [Button]");
             Ok(player, "click " + tile);
             Ok(player, "click Dialog/Options/Option0");
             Assert.Equal(100100 - stock.Cards[0].BuyPrice, LifePlayer.SelfPlayer.Money.Value);
@@ -108,24 +124,25 @@ namespace HotFix.Tests
         [Fact]
         public void TheCollectionSellsACardOrTheChosenRarities()
         {
-            var player = NewLife(100000);
+            var player = PlayerSteps.EnterNewLife(0, 100000);
             var life = Life.CurrentLife;
             life.TriggerBehavior("CardPackKuCun", 3);
             Assert.True(life.BuyCardPack(3, 0));
             var cards = life.OpenCardPack(3);
             Assert.Equal(15, cards.Count);
             Assert.Empty(life.OpenCardPack(1));
-            var panel = CoreHotFix.UI.Open<GameCardCollectPanel>(OpenMode.TopSwitch);
+            Ok(player, "click MainCanvasPanel/MainButtons/Asset");
+            player.Wait(1);
+            Tap(player, "卡册");
 
-            var card = cards[0];
-            long cash = LifePlayer.SelfPlayer.Money.Value;
-            panel.GameCardInfoWindowUIGroup.Open(new KeyValuePair<List<GameCardItemData>, GameCardItemData>(cards, card));
+            long cash = LifePlayer.SelfPlayer.Money.Value, worth = life.HoldGameCardItems.Sum(o => o.SellPrice);
+            Ok(player, "click GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)");
             player.Wait(0.1f);
             Ok(player, "click GameCardCollectPanel/GameCardInfoWindow/DialogPrefab(Clone)/BtnRoot/Sell");
-            Assert.Equal(cash + card.SellPrice, LifePlayer.SelfPlayer.Money.Value);
-            Assert.DoesNotContain(life.HoldGameCardItems, o => o.ID == card.ID);
+            Assert.Equal(14, life.HoldGameCardItems.Count);
+            Assert.Equal(cash + worth - life.HoldGameCardItems.Sum(o => o.SellPrice), LifePlayer.SelfPlayer.Money.Value);
 
-            panel.SellWindowUIGroup.Open();
+            Ok(player, "click GameCardCollectPanel/Kuang/BatchSell");
             player.Wait(0.1f);
             var all = "GameCardCollectPanel/SellWindow/Root/Container/Rid/All";
             Ok(player, "click " + all);
@@ -148,10 +165,12 @@ namespace HotFix.Tests
         [Fact]
         public void TheCollectionBookShowsASetsCardsWithTheirLevels()
         {
-            var player = NewLife(0);
+            var player = PlayerSteps.EnterNewLife();
             var center = App.Make<SecondLife.Data.AchievementTask.AchivementTaskCenter>();
             center.TaskCheck(SecondLife.Data.AchievementTask.EnumTaskJudge.BuyItem);
-            CoreHotFix.UI.Open<CollectBookPanel>(OpenMode.TopSwitch);
+            Ok(player, "click TopInfoPanel/Menu");
+            player.Wait(1);
+            Tap(player, "人生成就");
             Ok(player, "click CollectBookPanel/Scroll/Viewport/Content/AchievementUnionItem(Clone)");
             var screen = player.Screen();
             Assert.Contains("CollectCardsPanel/UnionInfo/Name [Text] 生活达人", screen);

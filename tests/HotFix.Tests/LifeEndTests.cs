@@ -17,6 +17,7 @@ using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeDeathReview;
 using SecondLife.Game.LifeTalent;
 using SecondLife.Helper;
+using SecondLife.Systems;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
@@ -27,8 +28,9 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The menu's pages: the week-order rewards, the settings, feedback, the sign-in, the talents and the star map,
-    /// the tombstone styles, the tasks and the strange dream, played through the player.
+    /// Life's end and the menu's pages, played from the start: the death, its review and the tombstone, a new life
+    /// from the menu and the week-order rewards, the rankings, the settings, feedback, the sign-in, the talents and the
+    /// star map, the tombstone styles, the tasks, the time machine and the strange dream; and the rules they rest on.
     /// </summary>
     public class LifeEndTests
     {
@@ -36,8 +38,8 @@ namespace HotFix.Tests
 
         private GamePlayer m_Player;
 
-        /// <summary>A second life (talents are unlocked from the second) with diamonds to spend.</summary>
-        public LifeEndTests()
+        /// <summary>A rule test's game: a second life (talents are unlocked from the second) with diamonds, no screens.</summary>
+        private void TwoLives()
         {
             m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
@@ -45,31 +47,154 @@ namespace HotFix.Tests
             Diamonds.ChangeDiamondNum(500);
         }
 
-        private static AchivementTaskCenter Diamonds => App.Make<AchivementTaskCenter>();
-
-        private void Open<T>() where T : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase, new()
+        /// <summary>The start with 500 diamonds; each further life is begun from the menu (through the star map once talents are unlocked).</summary>
+        private void Enter(int lives = 1, int age = 0)
         {
-            CoreHotFix.UI.Open<T>(OpenMode.Cover);
+            m_Player = PlayerSteps.EnterNewLife(age);
+            for (int i = 1; i < lives; i++)
+            {
+                Page("开始新人生");
+                if (Screen.Contains("StarMapPreditPanel/Bottom/StartNewLife ["))
+                {
+                    Do("click StarMapPreditPanel/Bottom/StartNewLife");
+                }
+                Assert.Equal("ok", Do("click Dialog/Options/Option0"));
+                m_Player.Wait(1);
+                CloseDialogs();
+            }
+            Diamonds.ChangeDiamondNum(500 - Diamonds.DiamondNum);
+        }
+
+        /// <summary>The dialogs that came up (the year's illnesses …) closed.</summary>
+        private void CloseDialogs()
+        {
+            m_Player.Wait(1);
+            while (Screen.Contains("Dialog/Close ["))
+            {
+                Do("click Dialog/Close");
+            }
+        }
+
+        /// <summary>On the main screen: the top bar's Menu, then the page whose button reads label.</summary>
+        private void Page(string label)
+        {
+            Assert.Equal("ok", Do("click TopInfoPanel/Menu"));
+            m_Player.Wait(1);
+            Tap(label);
+        }
+
+        /// <summary>The last button shown that reads label.</summary>
+        private void Tap(string label)
+        {
+            var line = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
+            Assert.Equal("ok", Do("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal))));
             m_Player.Wait(1);
         }
+
+        private static AchivementTaskCenter Diamonds => App.Make<AchivementTaskCenter>();
 
         private string Do(string line) => m_Player.Execute(line);
 
         private string Screen => string.Join("\n", m_Player.Screen());
 
         [Fact]
-        public void WeekOrderRewardsAreSplitByThePlaythrough()
+        public void ANewLifeFromTheMenuUnlocksTheSecondPlaythroughsRewards()
         {
-            Open<WeekOrderPanel>();
+            Enter();
+            string first = LifePlayer.SelfPlayer.FullName;
+            Page("开始新人生");
+            Do("click Dialog/Options/Option1");
+            Assert.Equal(first, LifePlayer.SelfPlayer.FullName);
+            Enter(2);
+            Assert.Equal(2, Life.CurrentLife.CurrentWeekOrder);
+            Assert.Equal(0, LifePlayer.SelfPlayer.Age.Value);
+            Page("周目奖励");
             Assert.Contains("UnlockRoot/WeekOrderItem(Clone)/Title [Text] 二周目奖励", Screen);
             Assert.Contains("lockRoot/WeekOrderItem(Clone)/Title [Text] 三周目奖励", Screen);
             Assert.Contains("DiamondNum [Text] 500", Screen);
         }
 
         [Fact]
+        public void ALifeEndedAtThirtyIsReviewedAndEntombedAndTheNextYearBeginsANewOne()
+        {
+            Enter(age: 30);
+            var dead = LifePlayer.SelfPlayer;
+            Do("click MainCanvasPanel/MainButtons/Activity");
+            m_Player.Wait(1);
+            Tap("结束人生");
+            Do("click Dialog/Options/Option0");
+            m_Player.Wait(2);
+            Assert.Contains("Dialog/Title [Text] 人生落幕", Screen);
+            Do("click Dialog/Options/Option0");
+            m_Player.Wait(3);
+            Assert.True(dead.IsDead);
+            foreach (var label in new[] { "跳过", "关闭" })
+            {
+                if (Screen.Contains("DeathReviewPanel/Close [Button] " + label))
+                {
+                    Tap(label);
+                }
+            }
+            Assert.Contains("TombstonePanel/Root/Photo/NameBg/NameLabel [Text] " + dead.FullName, Screen);
+            Do("type Dialog/Input0 ");
+            Do("click Dialog/Options/Option0");
+            Assert.Contains("Dialog/Text0 [Text] 请输入名字", Screen);
+            Do("click Dialog/Close");
+            Do("type Dialog/Input0 小明");
+            Do("click Dialog/Options/Option0");
+            Assert.Equal("小明", PlayerPrefs.GetString("PlaySaveName", ""));
+
+            Do("click TombstonePanel/Root/Close");
+            m_Player.Wait(1);
+            Do("click MainCanvasPanel/MainButtons/Activity");
+            m_Player.Wait(1);
+            Do("click TombstonePanel/Root/GetTalent");
+            Do("click Dialog/Close");
+            Assert.DoesNotContain("Dialog/", Screen);
+            Do("click TombstonePanel/Root/Close");
+            m_Player.Wait(1);
+            Do("click MainCanvasPanel/MainButtons/NextYear");
+            m_Player.Wait(2);
+            Assert.NotSame(dead, LifePlayer.SelfPlayer);
+            Assert.Equal((0, false, 2), (LifePlayer.SelfPlayer.Age.Value, LifePlayer.SelfPlayer.IsDead, Life.CurrentLife.CurrentWeekOrder));
+            Assert.Contains("NameLabel [Text] " + LifePlayer.SelfPlayer.FullName, Screen);
+        }
+
+        [Fact]
+        public void ABoardRowOpensItsTombstoneAndTheRecordNameIsChecked()
+        {
+            Enter();
+            var self = LifePlayer.SelfPlayer;
+            self.GenerateTombInfo();
+            var record = JsonConvert.DeserializeObject<LifeTombInfo>(SecondLife.Game.LifeWeekOrder.LifeWeekOrderHelper.GetValueInDB(self.FullName + "&0"));
+            record.SaveName = "小明";
+            record.TombstoneIdx = 2;
+            Assert.True(Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record))));
+            Page("排行榜");
+            Tap("修改记录名称");
+            Do("type Dialog/Input0 一二三四五六");
+            Do("click Dialog/Options/Option0");
+            Assert.Contains("Dialog/Text0 [Text] 名字最多五个字符", Screen);
+            CloseDialogs();
+            Tap("修改记录名称");
+            Do("type Dialog/Input0 小红");
+            Do("click Dialog/Options/Option0");
+            Assert.Equal("小红", PlayerPrefs.GetString("PlaySaveName", ""));
+            CloseDialogs();
+
+            Tap("寿命榜");
+            const string row = "RankingListPanel/Root/Scroll/Viewport/Content/RankTopButton(Clone)";
+            Assert.Contains(row + " [Button] 小明", Screen);
+            Do("click " + row);
+            m_Player.Wait(2);
+            Assert.Contains("TombstoneCrystalBallPanel/Root/Photo/NameBg/NameLabel [Text] " + self.FullName, Screen);
+        }
+
+        [Fact]
         public void SettingsAreSavedOnOk()
         {
-            Open<SettingPanel>();
+            Enter();
+            Page("设置");
             Assert.Equal("ok", Do("click SettingPanel/Root/VibrationSetting/VibrationButton"));
             Assert.Contains("VibrationLable [Text] 震动 关", Screen);
             Assert.Equal("ok", Do("click SettingPanel/Root/MusicVolumeSlider/MusicVolumeToggle"));
@@ -82,7 +207,8 @@ namespace HotFix.Tests
         [Fact]
         public void FeedbackIsRefusedEmptyAndASaveReportIsMailed()
         {
-            Open<ContactUSPanel>();
+            Enter();
+            Page("联系我们");
             Do("click ContactUSPanel/BgRoot/SubButton");
             Assert.Contains("Dialog/Text0 [Text] 请输入你的意见或建议。", Screen);
             Do("click Dialog/Close");
@@ -97,9 +223,9 @@ namespace HotFix.Tests
         [Fact]
         public void TheDayOfTheSignInIsClaimedOnce()
         {
+            Enter();
             var sign = App.Make<DailySignCenter>();
-            sign.CheckShowSign();
-            Open<SignPanel>();
+            Page("签到奖励");
             Assert.StartsWith("not interactable", Do("click SignPanel/Root/Six/SmallTemplate(Clone)#2"));
             Assert.Equal("ok", Do("click SignPanel/Root/Six/SmallTemplate(Clone)"));
             Assert.Equal(520, Diamonds.DiamondNum);
@@ -109,7 +235,8 @@ namespace HotFix.Tests
         [Fact]
         public void ATalentIsDrawnForDiamondsAndEquippedOnTheStarMap()
         {
-            Open<TalentPanel>();
+            Enter(2);
+            Page("天赋");
             Do("click TalentPanel/StarMap/SideCircle/TgGroup/StarBody");
             Do("click TalentPanel/StarMap/SideCircle/TgGroup/Predit");
             m_Player.Wait(1);
@@ -119,7 +246,8 @@ namespace HotFix.Tests
             Assert.Contains("TalentInfo/Title [Text] 预兆·", Screen);
             var omen = App.Make<TalentCenter>().GetTalentsData(false).Single();
 
-            Open<StarMapPreditPanel>();
+            Do("click TalentPanel/Return");
+            Page("开始新人生");
             var slot = TalentCenter.SlotOf(omen) == EnumTalent.GodlySpeech ? "PowerChoose" : TalentCenter.SlotOf(omen) == EnumTalent.MidasTouch ? "WealthChoose" : "LifeChoose";
             Assert.StartsWith("not interactable", Do("click StarMapPreditPanel/MapRoot/StarChoose"));
             Do("click StarMapPreditPanel/MapRoot/" + slot);
@@ -127,7 +255,8 @@ namespace HotFix.Tests
             Assert.Contains("PreditDesc [Text] " + omen.GetSmallLvDesc(1), Screen);
 
             Diamonds.ChangeDiamondNum(-Diamonds.DiamondNum);
-            Open<TalentPanel>();
+            Do("click StarMapPreditPanel/MapRoot/GetTalent");
+            m_Player.Wait(1);
             Do("click TalentPanel/Draw");
             Assert.Contains("Dialog/Text0 [Text] 钻石不足", Screen);
         }
@@ -135,7 +264,8 @@ namespace HotFix.Tests
         [Fact]
         public void ATombstoneStyleIsUnlockedForDiamondsAndPutInUse()
         {
-            Open<SwitchTombstonePanel>();
+            Enter(3);
+            Page("更换墓碑");
             for (int i = 0; i < 4; i++)
             {
                 Do("click SwitchTombstonePanel/MainBg/RightBtn");
@@ -164,7 +294,9 @@ namespace HotFix.Tests
         [Fact]
         public void ADoneTaskIsClaimedOnceAndTheDailyTasksAreRedrawnByAnAd()
         {
-            Open<TaskPanel>();
+            Enter();
+            Do("click TopInfoPanel/Task");
+            m_Player.Wait(1);
             const string item = "click TaskPanel/Root/Special/SpecialScroll/Viewport/Content/SpecialTaskItem(Clone)";
             Assert.Equal("ok", Do(item));
             m_Player.Wait(5);
@@ -178,8 +310,10 @@ namespace HotFix.Tests
         [Fact]
         public void TheStrangeDreamGivesThePickedItem()
         {
+            Enter();
             var self = LifePlayer.SelfPlayer;
-            Open<WonderfulDreamPanel>();
+            App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.ShowStrangeDream);
+            m_Player.Wait(3);
             Do("click WonderfulDreamPanel/DreamLandRoot/LandBtnRoot/FirstLand");
             m_Player.Wait(1);
             Do("click WonderfulDreamPanel/Mubu");
@@ -205,6 +339,7 @@ namespace HotFix.Tests
         [Fact]
         public void DrawsRaiseHeldTalentsPayBackAtTheTopAndMakeANewOneSure()
         {
+            TwoLives();
             var center = App.Make<TalentCenter>();
             var database = DatabaseSet.GetDatabase<TalentDatabase>();
             Diamonds.ChangeDiamondNum(100000);
@@ -240,7 +375,7 @@ namespace HotFix.Tests
         /// <summary>A second start on the save folder, the saved life taken up as the entrance does.</summary>
         private void Restart()
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
+            m_Player = GamePlayer.Start(Application.persistentDataPath, entrance: false);
             App.Make<Main>().InitSystems().Forget();
             m_Player.Wait(0.1f);
         }
@@ -254,13 +389,15 @@ namespace HotFix.Tests
         [Fact]
         public void TheTimeMachineLoadsASavedLifeAsItWasLeft()
         {
-            Store.SaveWorldForRestore();
+            Enter();
+            int world = Store.CurrentWorldID;
             var older = LifePlayer.SelfPlayer;
             older.MoneyModifyEvent(1234);
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             NewSavedLife();
-            Assert.Equal(1, Store.RecordWorlds[2].Age);
-            Open<TimeMachinePanel>();
+            Assert.Equal(1, Store.RecordWorlds[world].Age);
+            CloseDialogs();
+            Page("时光机");
             const string rows = "TimeMachinePanel/Root/Scroll/Viewport/Content/TimeMachineItem(Clone)";
             Assert.Contains(rows + "#2 [Button] " + older.FullName, Screen);
             Do("click " + rows + "#2");
@@ -269,16 +406,16 @@ namespace HotFix.Tests
             Assert.Equal(older.FullName, LifePlayer.SelfPlayer.FullName);
             Assert.Equal(1234, LifePlayer.SelfPlayer.Money.Value);
             Restart();
-            Assert.Equal(2, Store.CurrentWorldID);
+            Assert.Equal(world, Store.CurrentWorldID);
             Assert.Equal(older.FullName, LifePlayer.SelfPlayer.FullName);
         }
 
         [Fact]
         public void TheTimeMachineDeletesASavedLifeButNotTheOneInPlay()
         {
-            Store.SaveWorldForRestore();
+            Enter();
             NewSavedLife();
-            Open<TimeMachinePanel>();
+            Page("时光机");
             const string rows = "TimeMachinePanel/Root/Scroll/Viewport/Content/TimeMachineItem(Clone)";
             Do("click " + rows);
             Assert.Contains("Dialog/Options/Option0 [Button] 确定", Screen);
@@ -288,14 +425,16 @@ namespace HotFix.Tests
             Do("click Dialog/Options/Option1");
             Do("click Dialog/Options/Option0");
             Assert.DoesNotContain(rows + "#2", Screen);
-            Assert.Equal(new[] { 3 }, Store.RecordWorlds.Keys);
-            Open<TimeMachinePanel>();
+            Assert.Equal(new[] { Store.CurrentWorldID }, Store.RecordWorlds.Keys);
+            Do("click TimeMachinePanel/Return");
+            Page("时光机");
             Assert.DoesNotContain(rows + "#2", Screen);
         }
 
         [Fact]
         public void TheTombRecordGoesToTheBoardsUnderItsNameAndComesBackInDetail()
         {
+            TwoLives();
             var self = LifePlayer.SelfPlayer;
             self.MoneyModifyEvent(12000000);
             LifeEventHelper.ModifyPropertyValueEvent(self, "Mood", -100, -100);
@@ -328,6 +467,7 @@ namespace HotFix.Tests
         [Fact]
         public void ReviewPhotosAreKeptForTheirLifeAndDescribed()
         {
+            TwoLives();
             var dispatcher = App.Make<IEventDispatcher>();
             dispatcher.Raise(PhotoHelper.TakeDeathReviewPhotoEvent, new ReviewUserData(EnumDeathReviewPoint.MiddleExamEnd, "612"));
             dispatcher.Raise(PhotoHelper.TakeDeathReviewPhotoEvent, new ReviewUserData(EnumDeathReviewPoint.SCHOOL_CARD, "清华大学"));
@@ -346,6 +486,7 @@ namespace HotFix.Tests
         [Fact]
         public void ASentencePaysTheFineAndKeepsThePlayerInForTheTerm()
         {
+            TwoLives();
             var self = LifePlayer.SelfPlayer;
             self.MoneyModifyEvent(50000);
             App.Make<IMessageBus>().SendCommand(new CommandPlayerInPrison { TargetID = self.ID, Title = "盗窃罪", PrisonTerm = 4, Fine = 30000 });
