@@ -186,6 +186,7 @@ namespace HotFixUIForm
             // Cancels the typewriter so it does not keep writing while the procedure panel opens
             // on top.
             generateEntranPaperSource.SafeCancel();
+            LifePlayer.SelfPlayer.MoneyModifyEvent(-500);
             CurrentLife.TriggerBehavior(Constant.YearBehavior.EntrancePetConpetition);
             CoreHotFix.UI.Open<PetCompetitionProcedurePanel>(UIEnumOpenMode.TopSwitch, new KeyValuePair<PetData, EnumPetContest>(ChoosePet, ContestType));
             //宠物参赛成就+1

@@ -126,7 +126,7 @@ namespace HotFixUIForm
                     var likePercent = AlgorithmHelper.CalLikePercent(gender, EnumActivitiesType.PetContest);
                     var kindness = fixedRandom.Range(25, 90);
                     var npc = CustomHelper.GetSpecificStrangerData(age, gender, likePercent, randomPersonality[i],
-                        kindness);
+                        kindness, true);
                     npcThisYear.Add(npc);
                 }
 

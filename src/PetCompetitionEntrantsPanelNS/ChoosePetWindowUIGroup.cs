@@ -74,8 +74,8 @@ namespace HotFixUIForm.PetCompetitionEntrantsPanelNS
             // list in step with the rows now shown.
             CustomHelper.ClearChilds(m_PetScrollScrollRect.content);
             allPetInsList.Clear();
-            // Dead pets are never listed, so none can be chosen.
-            foreach (var pet in SelfPlayer.HoldPets.FindAll(o => o.isDead == false))
+            // Dead pets and pets under 2 are never listed, so none can be chosen.
+            foreach (var pet in SelfPlayer.HoldPets.FindAll(o => o.isDead == false && o.Age.Value >= 2))
             {
                 var relaPet = GameObject.Instantiate(relaPetItem, m_PetScrollScrollRect.content).transform;
                 var choosed = relaPet.Find("Choosed").gameObject;

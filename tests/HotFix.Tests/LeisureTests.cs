@@ -31,27 +31,37 @@ namespace HotFix.Tests
     {
         private const string Lottery = "LotteryTicketStationPanel/Root/";
 
-        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
-
-        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+        /// <summary>The list of a facility reached from Activity (the activities' list is the first of the form).</summary>
+        private const string Content = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
 
         private GamePlayer m_Player;
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
-        /// <summary>A new life in a town (not a village), with this cash.</summary>
+        /// <summary>A grown-up new life in a town (not a village), from the start, with this cash.</summary>
         private void StartWithCash(long cash)
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            do
+            m_Player = PlayerSteps.EnterNewLife(18, cash, p => p.CurrentCityLevel != EnumCityLevel.Village);
+        }
+
+        /// <summary>Activity, the facility, then (when given) its button whose text reads label.</summary>
+        private void GoTo(string facility, string label = null)
+        {
+            m_Player.GoTo(facility);
+            if (label != null)
             {
-                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+                Tap(label);
             }
-            while (Self.CurrentCityLevel == EnumCityLevel.Village);
-            Self.MoneyModifyEvent(cash);
         }
 
         private void Run(params string[] lines) => m_Player.Run(lines);
+
+        /// <summary>Taps the last button shown whose text reads label.</summary>
+        private void Tap(string label)
+        {
+            var button = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
+            Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
 
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 
@@ -74,7 +84,7 @@ namespace HotFix.Tests
         public void LotteryTicketsAreBoughtScratchedAndKept()
         {
             StartWithCash(1000);
-            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            GoTo("娱乐中心", "彩票站");
             Run("click " + Lottery + "btnBuy", "click Dialog/Options/Option0");
             string number = m_Player.Screen().First(l => l.Contains("Dialog/LotteryBuyItem0/Number")).Split(' ').Last();
             Run("click Dialog/Options/Option1", "click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option2", "click Dialog/Close");
@@ -96,7 +106,7 @@ namespace HotFix.Tests
             GameObject.Find("UIRoot").transform.Find(Lottery + "rulesTitle/Text (TMP)/rulesBtn").GetComponent<Button>().onClick.Invoke();
             Assert.True(Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
 
-            var player = GamePlayer.Start(m_SaveDir, entrance: false);
+            var player = GamePlayer.Start(null, entrance: false);
             App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(2, Tickets.Count);
@@ -108,7 +118,7 @@ namespace HotFix.Tests
         public void LotteryRefusesWhatCantBeDone()
         {
             StartWithCash(100);
-            CoreHotFix.UI.Open<LotteryTicketStationPanel>(OpenMode.TopSwitch);
+            GoTo("娱乐中心", "彩票站");
             Run("click " + Lottery + "btnCrash");
             Assert.True(Shows("这张彩票还不能兑奖。"));
             Run("click Dialog/Close", "click " + Lottery + "btnBuy");
@@ -122,6 +132,7 @@ namespace HotFix.Tests
             Self.MoneyModifyEvent(100);
             Run("click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option1", "click Dialog/Close");
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            CloseDialogs();
             Run("click " + Lottery + "btnCrash");
             Assert.True(Shows("这张彩票还不能兑奖。"));
             Assert.Equal(EnumLotteryPrize.None, Assert.Single(Tickets).LotteryPrize);
@@ -136,24 +147,26 @@ namespace HotFix.Tests
         {
             StartWithCash(1000);
             var books = DatabaseSet.GetDatabase<ItemDatabase>().Books;
-            var store = new BookStore(EnumItemType.Book);
+            var store = new BookStore(EnumItemType.Book) { bookShelfBooksGUIDs = { books[0].GUID } };
             foreach (var book in books.Take(2))
             {
                 store.SellingItemGUID.Add(book.GUID);
                 store.PriceDic[book.GUID] = 50;
                 store.ProductStoreDic[book.GUID] = book == books[0] ? 2 : 0;
             }
-            CoreHotFix.UI.Open<BuyBookPanel>(OpenMode.TopSwitch, store);
-            Run("click " + Content + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Life.CurrentLife.TriggerBehavior("GetBookStoreData", store);
+            GoTo(Life.CurrentLife.BookStoreName, "买书");
+            Run("click " + Books + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
             Assert.True(Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
             Assert.Equal(900, Self.Money.Value);
             Assert.Equal(2, Assert.Single(Life.CurrentLife.HoldItems).HoldCount);
-            Run("click Dialog/Close", "click " + Content + "ItemButton(Clone)#2");
+            Run("click Dialog/Close", "click " + Books + "ItemButton(Clone)#2");
             Assert.False(Shows("Dialog/"));
 
             SecondLife.Helper.LifeEventHelper.ModifyPropertyValueEvent(Self, "IQ", 50 - Self.IQ.Value, 50 - Self.IQ.Value);
             int iq = Self.IQ.Value;
-            SecondLife.Game.LifeCustomTip.CustomTipFactory.Show<SecondLife.Game.LifeCustomTip.LifeBooksShelf>(new List<BookItem> { books[0] });
+            Run("click GeneralActivityUIForm#3/Return");
+            Tap("看书");
             Run("click LifeBooksShelf/Book0");
             Assert.True(Life.CurrentLife.IsBehaviorTriggered("BookStoreReadBook"));
             Assert.True(Shows(books[0].DialogContent));
@@ -174,7 +187,7 @@ namespace HotFix.Tests
                 TemplateGUID = t.GUID, Title = t.Title, EnumExhibition = t.EnumExhibition, TicketPrice = new[] { 80, 500, 60 }[i],
             }).ToList();
             Life.CurrentLife.TriggerBehavior(Constant.YearBehavior.GetExhibitionData, exhibitions);
-            CoreHotFix.UI.Open<ExhibitionCenterPanel>(OpenMode.TopSwitch);
+            GoTo(Self.CurrentCityName + "展览中心");
             Run("click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
             Assert.True(Shows("你的钱不够买门票"));
             Run("click Dialog/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)", "click Dialog/Options/Option0");
@@ -206,7 +219,8 @@ namespace HotFix.Tests
         public void TheCoffeeBarServesAnOrderWithAGuest()
         {
             StartWithCash(0);
-            CoreHotFix.UI.Open<CoffeeBarOrderPanel>(OpenMode.TopSwitch);
+            GoTo(Life.CurrentLife.BookStoreName, "咖啡吧");
+            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
             var dishes = (List<SecondLife.Game.LifeRestaurant.CoffeeBarDishesData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetCoffeeBarDisherData");
             Assert.Equal("not interactable: " + Coffee + "CostRoot/Line/ConfirmPay", m_Player.Execute("click " + Coffee + "CostRoot/Line/ConfirmPay"));
             Run("click " + Coffee + "Viewport/Content/DrinkContent/CoffeeBarInvitationItem(Clone)", "click " + Coffee + "Viewport/Content/DesertContent/CoffeeBarInvitationItem(Clone)");
@@ -235,11 +249,8 @@ namespace HotFix.Tests
         public void TheBarWantsADrinkAndOneGuestOnce()
         {
             StartWithCash(1000);
-            for (int i = 0; i < 18; i++)
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
-            }
-            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
+            GoTo("娱乐中心", "酒吧");
+            Run("click " + Lobby + "BarItem(Clone)/Order");
             var menu = (List<SecondLife.Game.LifeBar.BarItemData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetBarItemsData");
             Run("click " + Bar + "Viewport/Content/RefreshmentsContent/BarInvitationItem(Clone)", "click " + Bar + "CostRoot/Line/ConfirmPay");
             Assert.True(Shows("请至少点一杯酒。"));
@@ -253,14 +264,15 @@ namespace HotFix.Tests
             Assert.True(Shows($"你和{guest}一起点了"));
 
             CloseDialogs();
-            CoreHotFix.UI.Open<BarOrderPanel>(OpenMode.TopSwitch);
-            Run("click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
+            Run("click " + Lobby + "BarItem(Clone)/Order", "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
             Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
             Assert.True(Shows("Dialog/Text0 [Text] " + guest));
             Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
         }
 
         private const string Lobby = "BookStoreCoffeeBarPanel/Root/Scroll/";
+
+        private const string Books = "GeneralActivityUIForm#3/Root/Scroll/Viewport/Content/";
 
         /// <summary>
         /// The book store: a shelf book read (the year's read used, then once more behind the ad, then refused), a
@@ -270,7 +282,7 @@ namespace HotFix.Tests
         public void TheBookStoreLendsSellsAndLeadsToItsCoffeeBar()
         {
             StartWithCash(1000);
-            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
+            GoTo(Life.CurrentLife.BookStoreName);
             Run("click " + Content + "GenericButton(Clone)", "click LifeBooksShelf/Book0", "click Dialog/Close",
                 "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0", "click LifeBooksShelf/Book1",
                 "click Dialog/Close", "click " + Content + "GenericButton(Clone)");
@@ -279,14 +291,14 @@ namespace HotFix.Tests
             var store = (BookStore)Life.CurrentLife.GetTriggerBehaviorUserData("GetBookStoreData");
             string guid = store.SellingItemGUID[0];
             int stock = store.ProductStoreDic[guid];
-            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)#2", "click GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/ItemButton(Clone)",
-                "click Dialog/Options/Option0");
+            Run("click Dialog/Close");
+            Tap("买书");
+            Run("click " + Books + "ItemButton(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(stock - 1, store.ProductStoreDic[guid]);
             Assert.Equal(1000 - store.PriceDic[guid], Self.Money.Value);
 
-            Run("click Dialog/Close", "click GeneralActivityUIForm#2/Return");
-            CoreHotFix.UI.Open<BookStorePanel>(OpenMode.TopSwitch);
-            Run("click " + m_Player.Screen().First(l => l.EndsWith("[Button] 咖啡吧")).Split(' ')[0]);
+            Run("click Dialog/Close", "click GeneralActivityUIForm#3/Return");
+            Tap("咖啡吧");
             Assert.True(Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
         }
 
@@ -298,7 +310,7 @@ namespace HotFix.Tests
         public void TheCoffeeBarLobbySellsOrdersAndMakesFriends()
         {
             StartWithCash(1000);
-            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
+            GoTo(Life.CurrentLife.BookStoreName, "咖啡吧");
             var picks = (List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_Item");
             Run("click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0", "click Dialog/Close",
                 "click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1");
@@ -321,8 +333,7 @@ namespace HotFix.Tests
             Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
             Assert.True(Shows("CoffeeBarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
             Life.CurrentLife.TriggerBehavior("go_coffeebar_Pay");
-            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.BookStoreCoffeeBar);
-            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Run("click CoffeeBarOrderPanel/Return", "click " + Lobby + "CoffeeBarItem(Clone)/Order");
             Assert.True(Shows("你今年已经去过咖啡吧了。"));
         }
 
@@ -335,7 +346,7 @@ namespace HotFix.Tests
         {
             StartWithCash(1000);
             Self.Father.Favorability.Value = Self.Mother.Favorability.Value = 0;
-            CoreHotFix.UI.Open<CinemaPanel>(OpenMode.TopSwitch);
+            GoTo("商场", Life.CurrentLife.CinemaName);
             Run("click CinemaPanel/Root/Scroll/counter", "click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
             var film = ((List<SecondLife.Game.LifeMarket.Movie>)Life.CurrentLife.GetTriggerBehaviorUserData("lisMovieYear"))[0];
             Run("click CinemaPanel/" + People);
@@ -369,7 +380,7 @@ namespace HotFix.Tests
         public void TheBarLobbyPoursTheDrinkOfTheDay()
         {
             StartWithCash(1000);
-            CoreHotFix.UI.Open<BookStoreCoffeeBarPanel>(OpenMode.TopSwitch, EnumActivitiesType.Bar);
+            GoTo("娱乐中心", "酒吧");
             var pick = ((List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_bar_Item"))[0];
             Run("click " + Lobby + "BarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0");
             Assert.Equal(1000 - pick.Price, Self.Money.Value);
@@ -379,6 +390,122 @@ namespace HotFix.Tests
             Assert.True(Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
         }
 
+        private static string Loc(string key) => Wingjoy.Framework.Runtime.CoreMain.Loc.GS(key);
+
+        /// <summary>The whole number in the text shown at path ("票价： 1357元" gives 1357).</summary>
+        private long Number(string path) => long.Parse(new string(m_Player.Shown(path).Where(char.IsDigit).ToArray()));
+
+        private const string Destinations = "ChooseDestinationPanel/Root/Scroll/Viewport/Content/CarStationButton(Clone)";
+
+        private const string Ticket = "ChooseDestinationPanel/SecondWindow/BuyTicketRoot/";
+
+        /// <summary>
+        /// The station: a train ticket the cash can't pay is refused; paid, the train takes the player to the town
+        /// and back to the main screen.
+        /// </summary>
+        [Fact]
+        public void ATrainTicketTakesThePlayerToAnotherTown()
+        {
+            StartWithCash(0);
+            GoTo("车站", "火车站");
+            string town = m_Player.Shown(Destinations);
+            Run("click " + Destinations, "click " + Ticket + "SetOut");
+            Assert.True(Shows(Loc("[SecondWindowUIGroup.NoMoneyPayTiket]")));
+            long fare = Number(Ticket + "TicketPriceLabel");
+            Self.MoneyModifyEvent(fare + 100);
+            Run("click Dialog/Close", "click " + Ticket + "SetOut", "wait 4", "click ChooseDestinationPanel/SecondWindow/ArriveRoot/Confirm", "wait 1");
+            Assert.Equal(town, Self.CurrentCityName);
+            Assert.Equal(100, Self.Money.Value);
+            Assert.EndsWith(town, m_Player.Shown("MainCanvasPanel/MainButtons/LocationBg/LocationLabel"));
+        }
+
+        private const string Order = "RestaurantOrderPanel/Root/Scroll/";
+
+        /// <summary>
+        /// A restaurant of the market hall: a dish beyond the cash can't be paid; with the cash the dish is paid, on
+        /// the year's bill, and the player is back on the main screen.
+        /// </summary>
+        [Fact]
+        public void ARestaurantMealIsPaidFor()
+        {
+            StartWithCash(10);
+            GoTo("商场");
+            Run("click " + Content + "GenericButton(Clone)", "wait 1");
+            Assert.Equal("not interactable: " + Order + "CostRoot/Line/ConfirmPay", m_Player.Click(Order + "CostRoot/Line/ConfirmPay"));
+            var dish = m_Player.Screen().First(l => l.StartsWith(Order + "Viewport/Content/") && l.Contains("[Button]")).Split(' ')[0];
+            Run("click " + dish);
+            long cost = Number(Order + "CostRoot/Line/CostLabel");
+            Assert.Equal("not interactable: " + Order + "CostRoot/Line/ConfirmPay", m_Player.Click(Order + "CostRoot/Line/ConfirmPay"));
+
+            Self.MoneyModifyEvent(990);
+            Run("click " + dish, "click " + dish, "click " + Order + "CostRoot/Line/ConfirmPay", "wait 1");
+            Assert.Equal(1000 - cost, Self.Money.Value);
+            Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary[Loc("[EnumBillEntry.Restaurant]")].Key);
+            Assert.False(CoreHotFix.UI.Has<RestaurantOrderPanel>());
+        }
+
+        private const string Brain = "SuperBrainPanel/AnswerPlate/GameStage/";
+
+        /// <summary>
+        /// The quiz show of the recreation hall: the entry fee paid, the first question answered right (the second
+        /// comes), the second answered wrong: the show is over.
+        /// </summary>
+        [Fact]
+        public void TheQuizShowTakesItsFeeAndEndsOnAWrongAnswer()
+        {
+            StartWithCash(3000);
+            GoTo("娱乐中心", "最强大脑");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal(1000, Self.Money.Value);
+            Assert.Equal(2000, Life.CurrentLife.ExpenditureDictionary[Loc("[EnumBillEntry.SuperBrain]")].Key);
+
+            Run("click SuperBrainPanel/AnswerPlate/ReadyStage/ReadyBtn", "wait 5");
+            for (int n = 0; n < 2; n++)
+            {
+                var question = DatabaseSet.GetDatabase<QuestionDatabase>().SuperBrainQuestions.First(q => q.Content == m_Player.Shown(Brain + "QuestionContent"));
+                var answer = m_Player.Screen().First(l => l.StartsWith(Brain + "AnserRoot/") && l.EndsWith(". " + question.Answer[0]) == (n == 0)).Split(' ')[0];
+                Run("click " + answer, "click Dialog/Options/Option0", "wait 5");
+            }
+            Assert.Contains("第二题", m_Player.Shown(Brain + "BonusContent"));
+            Assert.True(Shows("Dialog/"));
+        }
+
+        private const string Plan = "TravelPanel/TravelPlanRoot/TravelPlan/";
+
+        private const string Invite = "TravelPanel/TravelPlanInviteRoot/TravelPlanInvite/";
+
+        /// <summary>
+        /// The travel agency: a trip beyond the cash is refused; a trip paid (its cost as planned) and the agency
+        /// closed for the rest of the year.
+        /// </summary>
+        [Fact]
+        public void ATripIsPaidAndTakenOnceAYear()
+        {
+            StartWithCash(100);
+            // A sight of another region (one in the player's own town is a stay at home, which the year does not count).
+            string region = "TravelPanel/Root/TogGroup/" + (Self.CurrentCityDefinition.Region == SecondLife.Data.LifeCity.EnumRegion.EastCoast ? "TogCentralSection" : "TogEastCoast");
+            GoTo("娱乐中心", "旅行社");
+            Run("click " + region);
+            string sight = m_Player.Shown("TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)");
+            Run("click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
+            long cost = Number(Invite + "CostBg/CostLable");
+            Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
+            Assert.True(Shows(Loc("[Travel.MoneyNotEnough]")));
+            Assert.Equal(100, Self.Money.Value);
+
+            Self.MoneyModifyEvent(10000);
+            CloseDialogs();
+            GoTo("娱乐中心", "旅行社");
+            Run("click " + region, "click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
+            cost = Number(Invite + "CostBg/CostLable");
+            Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
+            Assert.True(Shows($"你去{sight}旅行了一趟"));
+            Assert.Equal(10100 - cost, Self.Money.Value);
+            CloseDialogs();
+            GoTo("娱乐中心", "旅行社");
+            Assert.True(Shows(Loc("[Travel.TravelOut]")));
+        }
+
         /// <summary>
         /// The stations' rules: a train goes to every town but a village, a coach within the region, never to the city
         /// itself; a child may not go out alone; a journey pays its fare, moves the player and is kept in the save.
@@ -386,7 +513,13 @@ namespace HotFix.Tests
         [Fact]
         public void StationsTakeGrownUpsToOtherCities()
         {
-            StartWithCash(1000);
+            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
+            do
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            while (Self.CurrentCityLevel == EnumCityLevel.Village);
+            Self.MoneyModifyEvent(1000);
             var cities = DatabaseSet.GetDatabase<CityDatabase>();
             var here = Self.CurrentCityDefinition;
             var byTrain = cities.GetAvailableCitiesToGo(here, true);
@@ -406,7 +539,7 @@ namespace HotFix.Tests
             Assert.Equal(to.Name, Self.CurrentCityName);
             Assert.Equal(700, Self.Money.Value);
 
-            var player = GamePlayer.Start(m_SaveDir, entrance: false);
+            var player = GamePlayer.Start(null, entrance: false);
             App.Make<Main>().InitSystems();
             player.Wait(0.1f);
             Assert.Equal(to.Name, Self.CurrentCityName);

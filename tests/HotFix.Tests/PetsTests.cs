@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Linq;
 using CatLib;
 using Cysharp.Threading.Tasks;
 using HotFixPlayer;
@@ -32,18 +32,25 @@ namespace HotFix.Tests
 
         private const string Grooming = "PetGroomingPanel/ChooseProject/";
 
-        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
-
         private GamePlayer m_Player;
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
-        /// <summary>A new life with cash and a two-year-old corgi that has a cold.</summary>
-        private LifePlayer.PetData StartWithPet(long cash)
+        /// <summary>
+        /// A grown-up new life in a town, from the start, with cash and a two-year-old corgi that has a cold; for the
+        /// rules, a newborn's life with no screen (Start with no entrance).
+        /// </summary>
+        private LifePlayer.PetData StartWithPet(long cash, bool rules = false)
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            Self.MoneyModifyEvent(cash);
+            if (rules)
+            {
+                m_Player = GamePlayer.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
+                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
+            }
+            else
+            {
+                m_Player = PlayerSteps.EnterNewLife(18, cash, p => p.CurrentCityLevel != EnumCityLevel.Village);
+            }
             var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
             pet.Sicks.Add("sick-cold");
             return pet;
@@ -53,12 +60,26 @@ namespace HotFix.Tests
 
         private string Shown(string path) => m_Player.Shown(path);
 
+        /// <summary>Activity, the pets' place, then its service whose button reads label.</summary>
+        private void GoToPets(string label)
+        {
+            m_Player.GoTo(Life.CurrentLife.PetMarketName);
+            var button = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
+            Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>The main screen's Relationship, the pets' tab, then the row (a pet, or AddPetItem for the market).</summary>
+        private void GoToPetList(string row)
+        {
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1",
+                "click RelationshipPanel/Root/PetsScroll/Viewport/Content/" + row, "wait 1");
+        }
+
         [Fact]
         public void AMarketDogIsBoughtForItsPriceAndRefusedWithoutTheCash()
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            CoreHotFix.UI.Open<PetMarketPanel>();
+            m_Player = PlayerSteps.EnterNewLife(18);
+            GoToPetList("AddPetItem(Clone)");
             Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
                 "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
             Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.MoneyNotEnough]"), Shown("Dialog/Text0"));
@@ -73,8 +94,9 @@ namespace HotFix.Tests
             Assert.False(CoreHotFix.UI.Has<PetMarketPanel>());
 
             // The pet bought is gone from this year's market.
-            CoreHotFix.UI.Open<PetMarketPanel>();
-            Run("wait 1", "click " + Market + "ToggleGroup/Cats", "click " + Market + "ToggleGroup/Dogs");
+            Run("click Dialog/Close");
+            GoToPetList("AddPetItem(Clone)");
+            Run("click " + Market + "ToggleGroup/Cats", "click " + Market + "ToggleGroup/Dogs");
             Assert.Null(Shown(Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#6"));
         }
 
@@ -82,7 +104,7 @@ namespace HotFix.Tests
         public void TheHospitalCuresVaccinatesAndSterilizesForTheYearsPrices()
         {
             var pet = StartWithPet(100);
-            CoreHotFix.UI.Open<PetHospitalPanel>();
+            GoToPets("宠物医院");
             Run("click PetHospitalPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)", "click " + Hospital + "Diagnosis",
                 "click Dialog/Options/Option0");
             Assert.Equal(CoreMain.Loc.GS("[Pet.PetLackOfMoney]"), Shown("Dialog/Text0"));
@@ -109,7 +131,7 @@ namespace HotFix.Tests
         public void GroomingIsPaidOnceAYearAndBeautifiesThePet()
         {
             var pet = StartWithPet(10000);
-            CoreHotFix.UI.Open<PetGroomingPanel>();
+            GoToPets("宠物美容");
             Run("click PetGroomingPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)");
             Assert.Equal("not interactable: " + Grooming + "btnDefine", m_Player.Click(Grooming + "btnDefine"));
             Run("click " + Grooming + "ProjectRoot/ProjectScroll/Viewport/Content/PetGroomingItem(Clone)#2", "click " + Grooming + "btnDefine",
@@ -124,7 +146,7 @@ namespace HotFix.Tests
         [Fact]
         public void PetsAgeFallIllAndDieWithTheYearsAndAllOfItSurvivesTheSave()
         {
-            var pet = StartWithPet(0);
+            var pet = StartWithPet(0, true);
             pet.VaccineDic["vaccine-dog"] = 2;
             for (int year = 0; year < 8; year++)
             {
@@ -143,7 +165,7 @@ namespace HotFix.Tests
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(Self.HoldPets);
             App.Make<IRepository>().Flush();
-            GamePlayer.Start(m_SaveDir, entrance: false);
+            GamePlayer.Start(null, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player?.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -159,8 +181,7 @@ namespace HotFix.Tests
         {
             var pet = StartWithPet(cash);
             pet.Sicks.Clear();
-            CoreHotFix.UI.Open<PetInteractionPanel>(OpenMode.TopSwitch, pet);
-            Run("wait 1");
+            GoToPetList("RelaPetItem(Clone)");
             return pet;
         }
 
@@ -257,8 +278,10 @@ namespace HotFix.Tests
         [Fact]
         public void TwoOwnPetsThatLikeTheOwnerAlikeAlwaysHaveYoung()
         {
-            var pet = OpenPetHome(0);
+            var pet = StartWithPet(0);
+            pet.Sicks.Clear();
             LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 3, 50, 50, 50, 50, 50, 12, 0, 0);
+            GoToPetList("RelaPetItem(Clone)");
             Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetBreeding",
                 "click PetInteractionPanel/MoreWindow/MoreRoot/ChooseBreedingRoot/ChoosePet",
                 "click PetInteractionPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
@@ -282,18 +305,8 @@ namespace HotFix.Tests
         [Fact]
         public void TheDogIsWalkedInTheParkOnceAYear()
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            do
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            } while (!Self.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
-            for (int year = 0; year < 3; year++)
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
-            }
-            var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
-            CoreHotFix.UI.Open<PetInteractionPanel>(OpenMode.TopSwitch, pet);
-            Run("wait 1", "click " + Home + "PetModelArea/PetRaw/Walk", "click " + Park + "ConstantBtnRoot/PetsSquare",
+            var pet = OpenPetHome(0);
+            Run("click " + Home + "PetModelArea/PetRaw/Walk", "click " + Park + "ConstantBtnRoot/PetsSquare",
                 "click ParkPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
                 "click ParkPanel/ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
             Assert.Contains("旺财", Shown("Dialog/Text0"));
@@ -305,13 +318,9 @@ namespace HotFix.Tests
         [Fact]
         public void TheParkOffersAChatAFriendAndExerciseOnceAYear()
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            do
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            } while (!Self.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
-            CoreHotFix.UI.Open<ParkPanel>();
-            Run("wait 1", "click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
+            m_Player = PlayerSteps.EnterNewLife(18, 0, p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
+            m_Player.GoTo("公园");
+            Run("click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
             Assert.Equal(CoreMain.Loc.GS("[ParkPanel.ExeOut]"), Shown("Dialog/Text0"));
 
             string npc = Park + "Viewport/Content/NpcButton(Clone)";
@@ -330,10 +339,60 @@ namespace HotFix.Tests
             Assert.Equal(friends + 1, SecondLife.Helper.CustomHelper.FindPlayers(p => true).Count);
         }
 
+        private const string Entry = "PetCompetitionEntrantsPanel/";
+
+        /// <summary>
+        /// The pet contest from the pets' place: refused with no pet; a pet of two that knows a move entered in the
+        /// training contest for its fee (a younger one is not offered), the move performed, the intermission, the
+        /// ranks applauded: a medal pays its prize, and the contest is over for the year.
+        /// </summary>
+        [Fact]
+        public void APetIsEnteredInTheContestForItsFee()
+        {
+            m_Player = PlayerSteps.EnterNewLife(18, 1000, p => p.CurrentCityLevel != EnumCityLevel.Village);
+            GoToPets("宠物大赛");
+            Assert.Equal("你还没有宠物，暂时不能去宠物大赛。", Shown("Dialog/Text0"));
+            var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
+            pet.PetLearnTrain("train-sit");
+            LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 1, 50, 50, 50, 50, 50, 12, 0, 0);
+            Run("click Dialog/Close", "click " + m_Player.Screen().Last(l => l.EndsWith("[Button] 宠物大赛")).Split(' ')[0], "wait 1",
+                "click PetCompetitionPanel/Root/Scroll/Entrants", "wait 1", "click " + Entry + "Root/Board/Excel/PhotoRoot/ChoosePet");
+            Assert.Null(Shown(Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)#2"));
+            Run("click " + Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
+                "click " + Entry + "ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
+            Assert.Equal("not interactable: " + Entry + "Root/Board/Confirm", m_Player.Click(Entry + "Root/Board/Confirm"));
+            Run("click " + Entry + "Root/Board/Excel/ToggleGroup/TrainProj", "wait 2", "click " + Entry + "Root/Board/Confirm", "wait 2");
+            Assert.Equal(500, Self.Money.Value);
+
+            Run("click PetCompetitionProcedurePanel/TapContinue", "wait 1",
+                "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 2",
+                "click PetCompetitionProcedurePanel/MidRest/DialogRoot/ConfirmRest", "wait 2", "click PetCompetitionProcedurePanel/TapContinue", "wait 2");
+            for (int card = 0; card < 10 && Shown("Dialog/Text0") == null; card++)
+            {
+                Run("click PetCompetitionProcedurePanel/PublishRank/OtherRankUIRoot/Pink", "wait 2");
+            }
+            long prize = Self.Money.Value - 500;
+            Assert.Contains(prize, new long[] { 0, 1000, 3000, 5000 });
+            Assert.Equal(prize == 0, Shown("Dialog/Text0") == "很遗憾，这次没有获奖。");
+            CloseDialogs();
+            Assert.NotNull(Shown("MainCanvasPanel/MainButtons/NextYear"));
+            GoToPets("宠物大赛");
+            Run("click PetCompetitionPanel/Root/Scroll/Entrants");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadJoinGame]"), CoreMain.Loc.GS("[Constant.LocStr.PetCompetition]")), Shown("Dialog/Text0"));
+        }
+
+        private void CloseDialogs()
+        {
+            while (Shown("Dialog/Close") != null)
+            {
+                Run("click Dialog/Close", "wait 1");
+            }
+        }
+
         [Fact]
         public void ContestEntriesRankByScoreAndTheMedalPaysTheOwner()
         {
-            var pet = StartWithPet(0);
+            var pet = StartWithPet(0, true);
             var ranks = new List<PetCompetitionRankData> { new PetCompetitionRankData(70, 1, "打滚"), new PetCompetitionRankData { Score = 95 },
                 new PetCompetitionRankData(80, 2, "跳圈") };
             ranks[0].LoadResources(Vector3.zero, pet.PetSpecies);
