@@ -191,6 +191,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         // previous life remains on screen.
         UI.CloseAll(true);
         UI.ReleaseAll(true);
+        CustomHelper.LifeEventDispatcherClear();
         ModelFactory.ClearAllModels();
         if (showEducation)
         {

@@ -916,6 +916,9 @@ namespace SecondLife.Helper
 
         #region Life events
 
+        /// <summary>The handlers added to the life events, which end with the life (LifeEventDispatcherClear).</summary>
+        private static readonly List<KeyValuePair<string, EventHandler>> s_LifeEventHandlers = new List<KeyValuePair<string, EventHandler>>();
+
         /// <summary>
         /// Adds the handler to the life event; removeBeforeAdd first takes it off (it then listens last, and once).
         /// </summary>
@@ -926,6 +929,20 @@ namespace SecondLife.Helper
                 Dispatcher.RemoveListener(eventName, handler);
             }
             Dispatcher.AddListener(eventName, handler);
+            s_LifeEventHandlers.Add(new KeyValuePair<string, EventHandler>(eventName, handler));
+        }
+
+        /// <summary>
+        /// Takes off every handler added to the life events: a new life's panels are made anew and add their own, so
+        /// those of the panels released with the last life must not answer too.
+        /// </summary>
+        public static void LifeEventDispatcherClear()
+        {
+            foreach (var pair in s_LifeEventHandlers)
+            {
+                Dispatcher.RemoveListener(pair.Key, pair.Value);
+            }
+            s_LifeEventHandlers.Clear();
         }
 
         /// <summary>Raises the life event: its handlers get sender and args.</summary>

@@ -40,7 +40,7 @@ namespace SecondLife.Game.LifeStarCareer
                 Name = name,
                 Heat = random.Range(MinHeat, MaxHeat, true),
                 Avatar = new LifeAvatar { Gender = gender, LifeStage = EnumLifeStage.Four },
-                Cloth = new LifePlayer.ClothData { Gender = gender, LifeStage = EnumLifeStage.Four },
+                Cloth = DatabaseSet.GetDatabase<ClothDatabase>().GetRandomDefaultCloth(EnumLifeStage.Four, gender),
                 Content = string.Format(CoreMain.Loc.GS("[StarCompany.CoStageContent]"), player.StarCore.Contract.CompanyName, name),
             };
         }
