@@ -136,25 +136,25 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void APetsDeathAndAnIllnessAreToldAtTheTurnOfTheYear()
+        public void APetsDeathAndAnIllnessAreTold()
         {
-            var player = PlayerSteps.EnterNewLife(age: 5);
+            var player = PlayerSteps.EnterNewLife();
             LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 2, 0, 0);
             player.Run(NextYear);
-            bool petDeath = false, illness = false;
-            for (int year = 0; year < 10 && !(petDeath && illness); year++)
+            bool petDeath = false;
+            while (Shows(player, "Dialog/Title"))
             {
-                while (Shows(player, "Dialog/Close"))
-                {
-                    petDeath |= player.Shown("Dialog/Text0").Contains("旺财");
-                    illness |= player.Shown("Dialog/Text0").EndsWith(CoreMainLoc("[History.GoHospital]"));
-                    player.Run("click Dialog/Close");
-                }
-                player.Run(NextYear);
+                petDeath |= player.Shown("Dialog/Text0").Contains("旺财");
+                Dismiss(player);
             }
             Assert.True(petDeath);
-            Assert.True(illness);
             Assert.Contains(Life.CurrentLife.HistorysInfo, record => record.Content.Contains("旺财"));
+
+            var sick = DatabaseSet.GetDatabase<SickDatabase>().Sicks.First(s => !Self.Sicks.Exists(o => o.Name == s.Name));
+            Self.GetSick(sick.GUID);
+            player.Wait(1);
+            Assert.Equal("坏消息", player.Shown("Dialog/Title"));
+            Assert.Equal("我得了" + sick.Name + "。" + CoreMainLoc("[History.GoHospital]"), player.Shown("Dialog/Text0"));
         }
 
         private static string CoreMainLoc(string key) => Wingjoy.Framework.Runtime.CoreMain.Loc.GS(key);
