@@ -76,6 +76,7 @@ namespace HotFixUIForm
             SecondLife.Helper.CustomHelper.ClearChilds(m_ScrollScrollRect.content);
             LoadVillageOffice();
             LoadHospital();
+            LoadPharmacy();
             LoadServiceCenter();
             LoadBank();
             LoadMarket();
@@ -315,6 +316,7 @@ namespace HotFixUIForm
         {
             CheckVillageOffice();
             CheckHospital();
+            CheckPharmacy();
             CheckBank();
             CheckBookstore();
             CheckGym();

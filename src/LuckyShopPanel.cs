@@ -214,7 +214,7 @@ namespace HotFixUIForm
                     .AddOption(Constant.LocStr.Buy, EnumEventType.Nothing, out buy, () =>
                     {
                         BuyItems(bag, singlePrice, buyNum, button);
-                    }, false, true)
+                    }, true, true)
                     .AddOption(Constant.LocStr.Cancel)
                     .Show(EnumDialogPriorityType.High, sfxAudio: EnumSfxAudio.Click);
                 // Sets the total line from the starting count of 1, since the control callback has

@@ -45,8 +45,10 @@ namespace HotFixUIForm {
             if (LoadRestaurantsUI()) {
                 LoadMarketItems();
             } else if (!SecondLife.Data.LifePlayer.SelfPlayer.CurrentCloth.IsCareerCloth) {
+                CacheItems["BarberShop"].onClick.RemoveAllListeners();
                 CustomHelper.AddOpenPanelButtonListener(CacheItems["BarberShop"], WarpOneTouchClick(BarberShopCB), GameObject, EnumSfxAudio.UI_PopWindow4);
             } else {
+                CacheItems["BarberShop"].onClick.RemoveAllListeners();
                 CustomHelper.AddListenerWithAudio(CacheItems["BarberShop"],
                 WarpOneTouchClick(BarberShopCB));
             }

@@ -189,7 +189,7 @@ namespace HotFixUIForm
                     {
                         BuyItems(luckyItem, singlePrice, backupNum, button);
                     }
-                    , false, true)
+                    , true, true)
                 .AddOption(Constant.LocStr.Cancel).Show();
 
                 // The total text is set again after Show so it starts in the same format the count

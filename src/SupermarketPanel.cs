@@ -277,7 +277,7 @@ namespace HotFixUIForm
                                                   }, out _)
                          .AddText(string.Format(CoreMain.Loc.GS("[BookStore.TotalMoneyFormat]"), CustomHelper.MoneyFormat(finalNum * singlePrice)), out cost)
                          .AddOption(ConstantVariable.Constant.LocStr.Buy, EnumEventType.Game, out buy,
-                                    () => { BuyItems(bag, singlePrice, finalNum,button); },false)
+                                    () => { BuyItems(bag, singlePrice, finalNum,button); })
                          .AddOption(ConstantVariable.Constant.LocStr.Cancel);
                 // This sets the initial purchase summary for the default quantity of 1, because
                 // the callback has not run yet.

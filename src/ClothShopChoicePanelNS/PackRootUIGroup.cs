@@ -88,15 +88,13 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
             clothPackItem = DatabaseSet.GetAsset<GameObject>("ClothPackItem");
             dicClothPackItems = new List<GameObject>();
             m_CancleButtonButton.AddListenerWithAudio(() => { Close(); });
+            OnBuyButton();
         }
 
         public override void OnOpen(object userData)
         {
             base.OnOpen(userData);
             RefreshPanel();
-            // The buy listener is added on every open and never removed in the shown code, so each
-            // reopen stacks another handler on the same button.
-            OnBuyButton();
         }
 
         private void RefreshPanel()

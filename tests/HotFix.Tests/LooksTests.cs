@@ -29,6 +29,10 @@ namespace HotFix.Tests
     {
         private const string Barber = "BarberShopPanel/Root/BarberShopRoot/";
 
+        private const string Shop = "ClothShopChoicePanel/";
+
+        private const string Pack = Shop + "PackRoot/PackRootBg/";
+
         private const string HairItem = Barber + "DownBg/ScrollHairItem/Viewport/Content/HairItem(Clone)";
 
         private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
@@ -48,10 +52,26 @@ namespace HotFix.Tests
             Self.MoneyModifyEvent(cash - Self.Money.Value);
         }
 
+        /// <summary>From the start, a life of age with cash in a town with a market hall, in the hall's shop whose button reads shop.</summary>
+        private void EnterShop(int age, long cash, string shop)
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: age, cash: cash, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            Self.MoneyModifyEvent(cash - Self.Money.Value);
+            m_Player.GoTo("商场");
+            Tap("[Button] " + shop);
+        }
+
+        /// <summary>Taps the last shown node whose screen line holds part.</summary>
+        private void Tap(string part)
+        {
+            var line = m_Player.Screen().Last(l => l.Contains(part));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 2");
+        }
+
         private void Continue()
         {
             var self = Self;
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
+            m_Player = GamePlayer.Start(entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -66,9 +86,8 @@ namespace HotFix.Tests
         [Fact]
         public void AHaircutIsPaidForAndKept()
         {
-            StartTeenWithCash(5000);
+            EnterShop(14, 5000, "理发店");
             int style = (Self.Avatar.HairID + 1) % 3;
-            CoreHotFix.UI.Open<BarberShopPanel>(OpenMode.TopSwitch);
             Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item(style), "wait 2");
             Assert.Contains(m_Player.Screen(), l => l.Contains("更换发型需花费3000元"));
             Run("click " + Barber + "DownBg/BtnOk", "click " + Item(0), "wait 2", "click " + Barber + "DownBg/BtnOk");
@@ -86,9 +105,8 @@ namespace HotFix.Tests
         [Fact]
         public void AHaircutWithoutTheCashIsRefused()
         {
-            StartTeenWithCash(100);
+            EnterShop(14, 100, "理发店");
             var before = (Self.Avatar.HairID, Self.Avatar.HairTexID);
-            CoreHotFix.UI.Open<BarberShopPanel>(OpenMode.TopSwitch);
             Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item((before.HairID + 1) % 3), "wait 2",
                 "click " + Barber + "DownBg/BtnOk", "click " + Barber + "DownBg/BtnOk", "click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
 
@@ -97,6 +115,55 @@ namespace HotFix.Tests
             Assert.Equal(before, (Self.Avatar.HairID, Self.Avatar.HairTexID));
             var model = ModelFactory.GetPlayerModel(Self);
             Assert.Equal(before, (model.Avatar.HairID, model.Avatar.HairTexID));
+        }
+
+        /// <summary>
+        /// At the clothes shop from the market hall: the entrance of the player's own stage lists its outfits; one is
+        /// tried on with another variant and reset; packed (the pack opened twice), it is refused without a name and
+        /// bought once under the name typed, the shop closing.
+        /// </summary>
+        [Fact]
+        public void AnOutfitIsTriedOnNamedAndBought()
+        {
+            EnterShop(20, 100000, "服装店");
+            Run("click " + Shop + "Root/ClothShopRoot/ClothTypeEntranceItem3/" + (Self.Gender == EnumGender.Male ? "MaleButton" : "FemaleButton"), "wait 1");
+            long price = long.Parse(m_Player.Shown(Shop + "Root/ChooseClothRoot/ChooseCloth/Viewport/ChooseClothContent/ClothItem(Clone)/Root").TrimEnd('元'));
+            Tap("ClothItem(Clone)/Root [Button]");
+            Tap("/ClothMaterialItem(Clone)#2 [Button]");
+            Assert.Equal("已换1处搭配", m_Player.Shown(Shop + "Root/DressRoot/ChangeClothDesLable"));
+            Run("click " + Shop + "Root/DressRoot/RawImagePlayerBg/ResetButton", "wait 2");
+            Assert.Equal("已换0处搭配", m_Player.Shown(Shop + "Root/DressRoot/ChangeClothDesLable"));
+
+            Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "CancleButton", "click " + Shop + "Root/DressRoot/PackButton",
+                "type " + Pack + "ReNameBg/InputField ", "click " + Pack + "BuyButton");
+            Assert.Equal("请给这套搭配起个名字。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "type " + Pack + "ReNameBg/InputField 风衣", "click " + Pack + "BuyButton", "wait 1");
+
+            Assert.Null(m_Player.Shown(Shop + "Return"));
+            Assert.Null(m_Player.Shown("Dialog/Text0"));
+            var held = Assert.IsType<ClothBagData>(Assert.Single(Life.CurrentLife.HoldItems));
+            Assert.Equal(("风衣", 100000 - price), (held.Name, Self.Money.Value));
+        }
+
+        /// <summary>From a daughter's card, an outfit bought for her is offered as a gift: the gift panel opens on her with the outfit.</summary>
+        [Fact]
+        public void AnOutfitBoughtForAChildIsGivenToHer()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 30, cash: 100000, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            var kid = App.Make<IRepository>().CreateInstance<LifePlayer>();
+            kid.InitPlayer(EnumAppellation.Daughter, EnumGender.Female, Self.CurrentRegion, Self.CurrentCityLevel, Self.ID, 0, false,
+                CustomHelper.GetBlindDataNpcData(Self, EnumGender.Female, 8).data, 0, false, true);
+            kid.Age.Value = 8;
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
+            Tap("（女儿）");
+            Tap("[Button] 给孩子买衣服");
+            Tap("ClothItem(Clone)/Root [Button]");
+            Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "BuyButton", "wait 1", "click Dialog/Options/Option0", "wait 1");
+
+            var held = Assert.IsType<ClothBagData>(Assert.Single(Life.CurrentLife.HoldItems));
+            Assert.Equal(kid.GetAppellationAndName(), held.Des);
+            Assert.Equal(kid.FullName, m_Player.Shown("GiveGiftPanel/mainBg/characterBg/nameBg/tPCharaName"));
+            Assert.Contains(m_Player.Screen(), l => l.Contains("/BagClothItem(Clone) [Button] " + held.Name));
         }
 
         /// <summary>

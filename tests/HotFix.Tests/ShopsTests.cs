@@ -6,7 +6,9 @@ using CatLib;
 using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
+using SecondLife.API;
 using SecondLife.CatlibBridge;
+using SecondLife.Helper;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
@@ -21,12 +23,13 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The shops of the city, played from their panels: buying with a count, the stock of the year, sold-out tiles and
-    /// the purchases they refuse; and the rules under them (Life.BuyItem, the save).
+    /// The shops of the city, played from the start through the market hall: buying with a count, the stock of the
+    /// year, sold-out tiles and the purchases they refuse; the hall's restaurants and cinema; and the rules under them
+    /// (Life.BuyItem, the save).
     /// </summary>
     public class ShopsTests
     {
-        private const string Tile = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/ItemButton(Clone)";
+        private const string Tile = "/Root/Scroll/Viewport/Content/ItemButton(Clone)";
 
         private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
 
@@ -41,58 +44,70 @@ namespace HotFix.Tests
             Self.MoneyModifyEvent(cash);
         }
 
+        /// <summary>A life of 20 with cash in a town with a market hall, at the facility whose button reads place (the hall, else a shop in it).</summary>
+        private void EnterShop(long cash, string shop, string place = "商场")
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 20, cash: cash, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            m_Player.GoTo(place);
+            if (shop != null)
+            {
+                Tap("[Button] " + shop);
+            }
+        }
+
+        /// <summary>Taps the last shown node whose screen line holds part.</summary>
+        private void Tap(string part)
+        {
+            var line = m_Player.Screen().Last(l => l.Contains(part));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
         private void Run(params string[] lines) => m_Player.Run(lines);
 
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 
         private static StoreBase Store(string key) => (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData(key + Self.CurrentCityName);
 
-        /// <summary>Opens the shop, taps its tile and Buy: one item bought at the year's price, the stock one less.</summary>
+        /// <summary>Goes to the shop, taps its tile and Buy: one item bought at the year's price, the stock one less, the buy dialog closed for the success.</summary>
         [Theory]
-        [InlineData("Supermarket", "SupermarketYearData", "")]
-        [InlineData("Snack", "SnackStorePanelYearData", "")]
-        [InlineData("Lucky", "LuckyShopPanelYearData", "")]
-        [InlineData("Bag", "BagShopPanelYearData", "#2")]
-        [InlineData("Pharmacy", "PharmacyPanelYearData", "#2")]
-        [InlineData("Store3C", Constant.YearBehavior.Get3CStoreData, "")]
+        [InlineData("超市", "SupermarketYearData", "")]
+        [InlineData("零食店", "SnackStorePanelYearData", "")]
+        [InlineData("幸运商店", "LuckyShopPanelYearData", "")]
+        [InlineData("背包店", "BagShopPanelYearData", "#2")]
+        [InlineData(null, "PharmacyPanelYearData", "#2")]
+        [InlineData("数码店", Constant.YearBehavior.Get3CStoreData, "")]
         public void EachShopSellsItsGoodsOfTheYear(string shop, string key, string tile)
         {
-            StartWithCash(100000);
-            switch (shop)
-            {
-                case "Supermarket": CoreHotFix.UI.Open<SupermarketPanel>(OpenMode.TopSwitch); break;
-                case "Snack": CoreHotFix.UI.Open<SnackStorePanel>(OpenMode.TopSwitch); break;
-                case "Lucky": CoreHotFix.UI.Open<LuckyShopPanel>(OpenMode.TopSwitch); break;
-                case "Bag": CoreHotFix.UI.Open<BagShopPanel>(OpenMode.TopSwitch); break;
-                case "Pharmacy": CoreHotFix.UI.Open<PharmacyPanel>(OpenMode.TopSwitch); break;
-                default: CoreHotFix.UI.Open<Store3CPanel>(OpenMode.TopSwitch); break;
-            }
+            EnterShop(100000, shop, shop == null ? "药店" : "商场");
             var store = Store(key);
             var stock = new Dictionary<string, int>(store.ProductStoreDic);
-            Run("click " + Tile + tile, "click Dialog/Options/Option0");
+            Tap(Tile + tile + " [Button]");
+            Run("click Dialog/Options/Option0");
 
             var held = Assert.Single(Life.CurrentLife.HoldItems);
             Assert.Equal(1, held.HoldCount);
             Assert.Equal(100000 - store.PriceDic[held.GUID], Self.Money.Value);
             Assert.Equal(stock[held.GUID] - 1, store.ProductStoreDic[held.GUID]);
-            Assert.True(Shows(held.Name));
+            Assert.Contains(held.Name, m_Player.Shown("Dialog/Text0"));
         }
 
         /// <summary>The shops refuse a purchase the cash can't pay, and a strongbox to one who owns no home.</summary>
         [Fact]
         public void ShopsRefuseWhatCantBeBought()
         {
-            StartWithCash(0);
-            CoreHotFix.UI.Open<SupermarketPanel>(OpenMode.TopSwitch);
-            Run("click " + Tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1");
-            Assert.True(Shows("的钱不够"));
+            EnterShop(0, "超市");
+            Tap(Tile + " [Button]");
+            Run("click Dialog/Options/Option0");
+            Assert.Contains("的钱不够", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
 
             Run("click Dialog/Close");
             Self.MoneyModifyEvent(100000);
-            CoreHotFix.UI.Open<BagShopPanel>(OpenMode.TopSwitch);
-            Run("click " + Tile.Replace("Form/", "Form#2/"), "click Dialog/Options/Option0");
-            Assert.True(Shows("持有房产才可以购买保险箱！"));
+            Tap("/Return [Button]");
+            Tap("[Button] 背包店");
+            Tap(Tile + " [Button]");
+            Run("click Dialog/Options/Option0");
+            Assert.Equal("持有房产才可以购买保险箱！", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
             Assert.Equal(100000, Self.Money.Value);
         }
@@ -101,11 +116,44 @@ namespace HotFix.Tests
         [Fact]
         public void ASoldOutTileTakesNoMoreTaps()
         {
-            StartWithCash(100000);
-            CoreHotFix.UI.Open<LuckyShopPanel>(OpenMode.TopSwitch);
-            Run("click " + Tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1", "click Dialog/Close", "click " + Tile);
+            EnterShop(100000, "幸运商店");
+            Tap(Tile + " [Button]");
+            Run("click Dialog/Options/Option0", "click Dialog/Close");
+            Tap(Tile + " [Button]");
             Assert.False(Shows("Dialog/"));
             Assert.Equal(0, Store("LuckyShopPanelYearData").ProductStoreDic[Life.CurrentLife.HoldItems[0].GUID]);
+        }
+
+        /// <summary>The pharmacy's first tile weighs the player.</summary>
+        [Fact]
+        public void ThePharmacyWeighs()
+        {
+            EnterShop(0, null, "药店");
+            Tap(Tile + " [Button]");
+            Assert.Equal($"你现在的体重是{AlgorithmHelper.CalPlayerWeight(Self):f2}公斤。", m_Player.Shown("Dialog/Text0"));
+        }
+
+        /// <summary>
+        /// The market hall leads to a restaurant of its own and to the cinema; the barber's opens once however often the
+        /// hall was come back to.
+        /// </summary>
+        [Fact]
+        public void TheMarketHallLeadsToEatAndToTheBarber()
+        {
+            EnterShop(0, "电影院");
+            Assert.True(Shows("CinemaPanel/Root/Scroll/counter"));
+            Run("click CinemaPanel/Root/Return", "wait 1");
+            var restaurant = ((List<RestaurantDatabase.RestaurantData>)Life.CurrentLife.GetTriggerBehaviorUserData("LoadRestaurants"))[0].Name;
+            Tap("[Button] " + restaurant);
+            Assert.Equal(restaurant, m_Player.Shown("RestaurantOrderPanel/Root/Title/TitleLabel"));
+            Run("click RestaurantOrderPanel/Return", "wait 1");
+
+            Tap("[Button] 理发店");
+            Run("click BarberShopPanel/Return", "wait 1");
+            Tap("[Button] 理发店");
+            var people = m_Player.Screen().FindAll(l => l.Contains("/ScrollPlayer/") && l.Contains("HeadIcon [Button]"));
+            Assert.Equal(Self.FullName, people[0].Substring(people[0].LastIndexOf("] ", StringComparison.Ordinal) + 2));
+            Assert.Equal(people.Count, people.Select(l => l.Substring(l.LastIndexOf("] ", StringComparison.Ordinal))).Distinct().Count());
         }
 
         /// <summary>
