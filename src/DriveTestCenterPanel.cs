@@ -234,7 +234,7 @@ namespace HotFixUIForm
                     answering = false;
                     });
                 }
-                var rightidx= fixRandom.Range(0, que.Answer.Count-1);
+                var rightidx= fixRandom.Range(0, que.Answer.Count);
                 DebugDev.LogError($"第{rightidx+1}个是正确答案");
                 // Buttons are added in data order, so the correct option is always created first.
                 // Moving it to a random sibling index changes only where it is shown; the isRight

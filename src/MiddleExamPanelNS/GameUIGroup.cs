@@ -438,14 +438,13 @@ namespace HotFixUIForm.MiddleExamPanelNS
                     instance.GetComponent<RectTransform>().anchoredPosition = posList[i];
                     var speed = CustomHelper.RandomInRange(middleExamConfig.AnswerSpeed);
                     // Distance left to the top line (-241) divided by speed. For example, starting
-                    // at y = -1000 with speed 200 gives (-241 + 1000) / 200 = 3.795. This value is
-                    // stored in AnswerBall, while speed itself is what DoUpAnim receives as its
-                    // tween duration.
+                    // at y = -1000 with speed 200 gives (-241 + 1000) / 200 = 3.795 s, the
+                    // duration DoUpAnim receives.
                     var time = ((-241) - instance.GetComponent<RectTransform>().anchoredPosition.y) / speed;
                     // The first answer bubble to reach the top line decides the question. It turns
                     // green or red, is recorded as right or wrong, and freezes everything for 1.1
                     // s before the question token is cancelled.
-                    var seq = DoUpAnim(instance.transform, speed, -241, async () =>
+                    var seq = DoUpAnim(instance.transform, time, -241, async () =>
                     {
                         if (instance != null)
                         {

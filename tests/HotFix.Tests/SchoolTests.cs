@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using CatLib;
+using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
@@ -13,6 +14,7 @@ using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeQuestion;
 using SecondLife.Helper;
+using SecondLife.Systems;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
@@ -21,9 +23,10 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// School life: the study cards, the class and university activities, the honours and quitting on the study
-    /// screen, joining an art class, choosing the art exam's school, and the rules under them (the school years, the
-    /// honours, the driving licence).
+    /// School life from the start: the study cards, the class and university activities, the honours and quitting on
+    /// the study screen (the main screen's Job), the middle and high exams and the university choice raised by the
+    /// year, joining an art class, choosing the art exam's school, the driving school; and the rules under them (the
+    /// school years, the honours, the driving licence).
     /// </summary>
     public class SchoolTests
     {
@@ -45,10 +48,30 @@ namespace HotFix.Tests
             return LifePlayer.SelfPlayer;
         }
 
-        private void OpenStudyCareer()
+        /// <summary>From the start: a life of the age given, the main screen's Job (the study screen of a student).</summary>
+        private LifePlayer StartAtSchool(int age, Action<LifePlayer> before = null)
         {
-            CoreHotFix.UI.Open<StudyCareerPanel>(OpenMode.TopSwitch, LifePlayer.SelfPlayer);
-            m_Player.Wait(1);
+            m_Player = PlayerSteps.EnterNewLife(age);
+            before?.Invoke(LifePlayer.SelfPlayer);
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "wait 1");
+            return LifePlayer.SelfPlayer;
+        }
+
+        /// <summary>Taps the button whose text is label among those whose path starts with prefix.</summary>
+        private void Tap(string prefix, string label)
+        {
+            var line = m_Player.Screen().First(l => l.StartsWith(prefix) && l.EndsWith("] " + label));
+            Click(line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)));
+        }
+
+        /// <summary>Closes what else the year brought in front until the screen shows text.</summary>
+        private void CloseUntil(string text)
+        {
+            for (int i = 0; i < 5 && !Screen().Contains(text); i++)
+            {
+                Click("Dialog/Close");
+            }
+            Assert.Contains(text, Screen());
         }
 
         private string Screen() => string.Join("\n", m_Player.Screen());
@@ -56,6 +79,11 @@ namespace HotFix.Tests
         /// <summary>The path of the dialog option labelled label.</summary>
         private string Option(string label)
         {
+            // What else the year brought may stand in front of the dialog: it is closed first.
+            for (int i = 0; i < 5 && !m_Player.Screen().Any(l => l.StartsWith("Dialog/Options/") && l.EndsWith("] " + label)) && Screen().Contains("Dialog/Close "); i++)
+            {
+                Click("Dialog/Close");
+            }
             var line = m_Player.Screen().First(l => l.StartsWith("Dialog/Options/") && l.EndsWith("] " + label));
             return line.Substring(0, line.IndexOf(' '));
         }
@@ -81,9 +109,8 @@ namespace HotFix.Tests
         [Fact]
         public void AStudyCardIsDoneByAnsweringItsQuestionAndItsResultIsKept()
         {
-            var self = StartLife(8);
+            var self = StartAtSchool(8);
             Assert.Equal(EnumGrade.Primary3, self.CurrentGrade);
-            OpenStudyCareer();
             Assert.Contains(Panel + "StudentCard/GradeArea/GradeLabel [Text] 小学三年级", Screen());
 
             Click(Panel + "Desk/TwoBooks/Book1");
@@ -100,7 +127,7 @@ namespace HotFix.Tests
 
             // The card's result comes back with the life.
             App.Make<IRepository>().Flush();
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
+            m_Player = GamePlayer.Start(UnityEngine.Application.persistentDataPath, entrance: false);
             var init = App.Make<Main>().InitSystems();
             m_Player.Wait(0.1f);
             Assert.Equal(UniTaskStatus.Succeeded, init.Status);
@@ -112,8 +139,7 @@ namespace HotFix.Tests
         [Fact]
         public void AWrongAnswerFailsTheCardAndAnAdRefreshOffersNewCardsOnce()
         {
-            StartLife(8);
-            OpenStudyCareer();
+            StartAtSchool(8);
             Click(Panel + "Desk/TwoBooks/Book2");
             Answer(false);
             Assert.Contains("可惜没能成功", Screen());
@@ -136,8 +162,7 @@ namespace HotFix.Tests
         [Fact]
         public void AClassActivityRaisesItsScoreOnceAYearWithOneAdRetry()
         {
-            var self = StartLife(8);
-            OpenStudyCareer();
+            var self = StartAtSchool(8);
             const string window = Panel + "ClassActivityWindow/ClassActivityWindowRoot/";
             for (int round = 0; round < 2; round++)
             {
@@ -160,8 +185,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheHonoursShowWhatTheScoresEarnAndQuittingIsTalkedOut()
         {
-            var self = StartLife(8);
-            OpenStudyCareer();
+            var self = StartAtSchool(8);
             Click(Panel + "BtnArea/HonorThisyear");
             Assert.Contains("你今年还没有获得荣誉。", Screen());
             Click("Dialog/Close");
@@ -182,13 +206,14 @@ namespace HotFix.Tests
         [Fact]
         public void AUniversityStudentTakesACourseOrACampusEvent()
         {
-            var self = StartLife(8);
-            var university = DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection[0];
-            self.SchoolHistory.Add(new SchoolRecord());
-            self.SchoolHistory.Add(new SchoolRecord());
-            self.EnterUniversity(university, university.SchoolMajors[0], EnumUniversityFeePayway.FULLPAY, 0, true, false);
+            var self = StartAtSchool(8, me =>
+            {
+                var university = DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection[0];
+                me.SchoolHistory.Add(new SchoolRecord());
+                me.SchoolHistory.Add(new SchoolRecord());
+                me.EnterUniversity(university, university.SchoolMajors[0], EnumUniversityFeePayway.FULLPAY, 0, true, false);
+            });
             Assert.Equal(4, self.SchoolHistory.Count);
-            OpenStudyCareer();
             Assert.Contains(Panel + "BtnArea/ClassActivity [Button] 大学活动", Screen());
             const string window = Panel + "UniversityActivityWindow/UniversityActivityWindowRoot/";
 
@@ -211,8 +236,19 @@ namespace HotFix.Tests
         [Fact]
         public void JoiningAnArtClassMakesAnArtStudentAndTheParentPays()
         {
-            var self = StartLife(15);
-            CoreHotFix.UI.Open<ArtTrainPanel>(OpenMode.Cover, Life.CurrentLife.GetArtAvailableTrainings(self.JoinArtTrainType));
+            // The year after the middle exam the parents may offer the art path (a chance drawn each time).
+            m_Player = PlayerSteps.EnterNewLife(15);
+            var self = LifePlayer.SelfPlayer;
+            for (int i = 0; i < 40 && !Screen().Contains("Dialog/Title [Text] 另一条路"); i++)
+            {
+                App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.AnotherWayBecomeArt, 0);
+                m_Player.Wait(0.1f);
+                if (Screen().Contains("Dialog/Close") && !Screen().Contains("另一条路"))
+                {
+                    Click("Dialog/Close");
+                }
+            }
+            Click(Option("我愿意"));
             m_Player.Wait(1);
             const string root = "ArtTrainPanel/TrainWindowRoot/";
             Click(root + "ConfirmTrain");
@@ -233,9 +269,12 @@ namespace HotFix.Tests
         [Fact]
         public void AnArtStudentChoosesTheExamSchoolAndGoesToTheExam()
         {
-            var self = StartLife(17);
+            m_Player = PlayerSteps.EnterNewLife(16);
+            var self = LifePlayer.SelfPlayer;
             self.ChooseArt(self, ArtType.Sing);
-            CoreHotFix.UI.Open<SelectSchoolPanel>(OpenMode.TopSwitch);
+            Click("MainCanvasPanel/MainButtons/NextYear");
+            CloseUntil("Dialog/Text0 [Text] 即将开始音乐考试");
+            Click(Option("准备好了"));
             m_Player.Wait(1);
             const string content = "SelectSchoolPanel/Root/Scroll/Viewport/Content/";
             Assert.DoesNotContain("东海理工大学", Screen());
@@ -250,6 +289,131 @@ namespace HotFix.Tests
             Click("LifeMiddleExamTip/Ready");
             m_Player.Wait(1);
             Assert.True(CoreHotFix.UI.Has<SingTestPanel>());
+        }
+
+        [Fact]
+        public void TheMiddleExamComesWithItsYearAndEveryQuestionIsSettledByARisingAnswer()
+        {
+            m_Player = PlayerSteps.EnterNewLife(13);
+            var self = LifePlayer.SelfPlayer;
+            Click("MainCanvasPanel/MainButtons/NextYear");
+            Assert.Equal(EnumGrade.Middle3, self.CurrentGrade);
+            CloseUntil("中考就要开始了");
+            Click(Option("准备好了"));
+            m_Player.Wait(1);
+            const string game = "MiddleExamPanel/Game/TopRoot/QuestinRoot/";
+            foreach (var subject in new[] { "语文", "数学", "英语", "综合" })
+            {
+                for (int i = 1; i <= 2; i++)
+                {
+                    Assert.Equal(subject + " 第" + i + "题", m_Player.Shown(game + "MidTip/MidTitle"));
+                    // The first answer to rise to the top line answers the question.
+                    Click(game + "MidTip/ConfirmQuestion");
+                }
+                CloseUntil("Dialog/Options/Option0");
+                Click("Dialog/Options/Option0");
+            }
+            CloseUntil("Dialog/Title [Text] 成绩公布");
+            var scores = self.SchoolHistory.Last().Scores;
+            Assert.Equal(5, scores.Count);
+            Assert.Contains("Dialog/ExamTotal [Text] 总分：" + scores.Sum(), Screen());
+            Click("Dialog/Close");
+            Assert.False(CoreHotFix.UI.Has<MiddleExamPanel>());
+            Assert.True(Life.CurrentLife.IsBehaviorTriggered(SecondLife.Definition.ConstantVariable.Constant.LocStr.ChooseToBeArtStudent));
+        }
+
+        [Fact]
+        public void TheHighExamIsAnsweredPaperByPaperAndItsScoreBuysAUniversityPlace()
+        {
+            m_Player = PlayerSteps.EnterNewLife(16, cash: 100000);
+            var self = LifePlayer.SelfPlayer;
+            self.Chinese.Value = self.Mathematics.Value = self.English.Value = self.Science.Value = 100;
+            Click("MainCanvasPanel/MainButtons/NextYear");
+            const string start = "StartExamFakePanel(Clone)/Root/ButtonArea/";
+            Assert.Contains("not interactable", m_Player.Click(start + "Button"));
+            Click(start + "CheckRead/toggle");
+            Click(start + "Button");
+            var database = DatabaseSet.GetDatabase<QuestionDatabase>();
+            for (int paper = 0; paper < 4; paper++)
+            {
+                foreach (var item in new[] { "SingleSelectQuestion(Clone)/", "SingleSelectQuestion(Clone)#2/" })
+                {
+                    string question = "ExamFakePanel(Clone)/Root/QuestionArea/" + item;
+                    string content = m_Player.Shown(question + "QuestionContent");
+                    Tap(question + "SingeSelectButton(Clone)", database.HighExamQuestions.First(q => q.Content == content).Answer[0]);
+                }
+                // The paper's time runs out while the player answers (each tap lets game time run on), else it is handed in.
+                Click(Screen().Contains("Dialog/Options/Option0") ? "Dialog/Options/Option0" : "ExamFakePanel(Clone)/Root/ButtonArea/Button");
+            }
+            if (m_Player.Shown("Dialog/Title") == "考试结束")
+            {
+                Click(Option(Constant.OK));
+            }
+            Assert.Equal(600, self.HighScoreSum);
+            CloseUntil("Dialog/ExamTotal [Text] 总分：600");
+            Click(Option("填报志愿"));
+            if (Screen().Contains("高考状元"))
+            {
+                Click("Dialog/Close");
+            }
+
+            const string panel = "StudentVoluntaryPanel/mainBg/";
+            Assert.Equal("总分：600", m_Player.Shown(panel + "Grades/TotalScore"));
+            Assert.Contains("not interactable", m_Player.Click(panel + "Procedure/MajorChoose"));
+            Click(panel + "Procedure/Chooose");
+            Tap(panel + "SelectSchool/Root/Scroll/", "中原师范学院");
+            Tap(panel + "SelectMajor/Root/ChooseMajor/Scroll/", "汉语言文学");
+            Click(panel + "Procedure/ChoosePayWay");
+            long money = self.Money.Value;
+            Tap(panel + "SelectPayway/Root/Scroll/", "全额支付");
+            Click(Option(Constant.OK));
+            Assert.Equal(EnumGrade.University1, self.CurrentGrade);
+            Assert.Equal("中原师范学院", self.LifeUniversity.Name);
+            Assert.True(money > self.Money.Value);
+            Assert.Contains("MainCanvasPanel/MainButtons/NextYear [Button]", Screen());
+        }
+
+        [Fact]
+        public void TheDrivingSchoolTakesTheFeeThenTheTheoryThenTheRoadTest()
+        {
+            m_Player = PlayerSteps.EnterNewLife(18, cash: 5000, town: p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.DrivingTest));
+            var self = LifePlayer.SelfPlayer;
+            m_Player.GoTo("驾校");
+            const string buttons = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
+            Assert.Contains("not interactable", m_Player.Click(buttons + "GenericButton(Clone)#2"));
+            Tap(buttons, "报名");
+            Click(Option("是"));
+            Assert.Contains("你的钱不够支付驾考费用。", Screen());
+            Click("Dialog/Close");
+            self.MoneyModifyEvent(10000);
+            Tap(buttons, "报名");
+            Click(Option("是"));
+            Assert.Equal(5000, self.Money.Value);
+            Click("Dialog/Close");
+
+            Tap(buttons, "科目一");
+            Click(Option("准备好了"));
+            var database = DatabaseSet.GetDatabase<QuestionDatabase>();
+            for (int i = 0; i < 5; i++)
+            {
+                string content = m_Player.Shown("Dialog/Text2");
+                Click(Option(database.DriveTheoryQuestions.First(q => q.Content == content).Answer[i == 0 ? 1 : 0]));
+            }
+            Assert.Contains("五道题中你答对了4道，恭喜你通过了考试！", Screen());
+            Click("Dialog/Close");
+            Assert.True(self.CheckDriveTest());
+
+            // The road test: the engine starts, and switching it off again fails the test (the wheel and the pedals
+            // want a held press, which the player has not).
+            Tap(buttons, "路考");
+            Click(Option("我知道了，开始考试"));
+            Click("DriveTestPanel/GameView/EngineBoard/StartEngine");
+            m_Player.Wait(3);
+            Click("DriveTestPanel/GameView/EngineBoard/StartEngine");
+            m_Player.Wait(3);
+            Assert.Contains("违规关闭发动机", Screen());
+            Assert.False(self.CheckHadCertificate(EnumCertificate.Car));
+            Assert.False(CoreHotFix.UI.Has<DriveTestPanel>());
         }
 
         [Fact]

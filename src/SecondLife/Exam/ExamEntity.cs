@@ -287,7 +287,7 @@ namespace SecondLife.Exam
         {
             // r picks the slot for the right answer among the num answers; the log shows it
             // 1-based.
-            var r = App.Make<IFixedRandom>().Range(0, num - 1, false);
+            var r = App.Make<IFixedRandom>().Range(0, num - 1, true);
             // Answer buttons are cloned under the question item after its three named children
             // (index label, content and template button), so adding 3 moves the right answer to
             // answer slot r.
