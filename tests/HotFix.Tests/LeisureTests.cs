@@ -24,8 +24,9 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// Leisure in town, played from its panels: the lottery station (buy, the lucky number, scratch, the rules), the
-    /// book store's shelf and its books for sale, and the exhibition center; the rules under them and the save.
+    /// Leisure in town, played from the start through Activity: the lottery station, the book store and its coffee bar,
+    /// the exhibition center, the bar, the cinema, the restaurants, the quiz show, the travel agency and the station;
+    /// the rules under them and the save.
     /// </summary>
     public class LeisureTests
     {
@@ -422,8 +423,8 @@ namespace HotFix.Tests
         private const string Order = "RestaurantOrderPanel/Root/Scroll/";
 
         /// <summary>
-        /// A restaurant of the market hall: a dish beyond the cash can't be paid; with the cash the dish is paid, on
-        /// the year's bill, and the player is back on the main screen.
+        /// A restaurant of the market hall: a dish beyond the cash can't be paid; with the cash and a parent invited
+        /// the meal is paid, on the year's bill, and the player is back on the main screen.
         /// </summary>
         [Fact]
         public void ARestaurantMealIsPaidFor()
@@ -438,7 +439,12 @@ namespace HotFix.Tests
             Assert.Equal("not interactable: " + Order + "CostRoot/Line/ConfirmPay", m_Player.Click(Order + "CostRoot/Line/ConfirmPay"));
 
             Self.MoneyModifyEvent(990);
-            Run("click " + dish, "click " + dish, "click " + Order + "CostRoot/Line/ConfirmPay", "wait 1");
+            Run("click " + Order + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click RestaurantOrderPanel/" + People);
+            string guest = m_Player.Screen().First(l => l.Contains("ChoosedRoot/")).Split(' ').Last();
+            Run("click RestaurantOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + dish, "click " + dish);
+            cost = Number(Order + "CostRoot/Line/CostLabel");
+            Run("click " + Order + "CostRoot/Line/ConfirmPay", "wait 1");
+            Assert.Contains(guest, m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1000 - cost, Self.Money.Value);
             Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary[Loc("[EnumBillEntry.Restaurant]")].Key);
             Assert.False(CoreHotFix.UI.Has<RestaurantOrderPanel>());

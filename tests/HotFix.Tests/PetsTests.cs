@@ -21,8 +21,8 @@ using Wingjoy.Framework.Runtime.HotFix.UI;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The pets, played from their panels: the market, the hospital and the grooming shop; and the rules they rest
-    /// on (the pets' year, the save).
+    /// The pets, played from the start: the market and the pet's home from Relationship, the hospital, the grooming
+    /// shop and the contest from Activity's pets' place, the park; and the rules they rest on (the pets' year, the save).
     /// </summary>
     public class PetsTests
     {
