@@ -55,6 +55,17 @@ namespace HotFix.Tests
 
         private void Run(params string[] lines) => m_Player.Run(lines);
 
+        /// <summary>The next year while the screens are up: the dialogs it brings (an illness …) are closed.</summary>
+        private void NextYear()
+        {
+            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            m_Player.Wait(1);
+            while (Shown("Dialog/Close") != null)
+            {
+                Run("click Dialog/Close");
+            }
+        }
+
         private string Shown(string path) => m_Player.Shown(path);
 
         private static long Cash => LifePlayer.SelfPlayer.Money.Value;
@@ -134,7 +145,7 @@ namespace HotFix.Tests
         {
             EnterBank(100000);
             Assert.True(Bank.Loan(Credit, 50000, 5));
-            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            NextYear();
             Assert.True(Bank.Loan(Credit, 300000, 10));
             Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "BankLoanInfo/LoanRoot/SecondLoan", "click " + Loans + "Viewport/Content/Repay");
 
@@ -231,7 +242,7 @@ namespace HotFix.Tests
                 "type Dialog/CountControl0/Value 40000", "click Dialog/Options/Option0");
             Assert.Equal((140000L, 59900L), (Cash, hold.HoldMoney));
 
-            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            NextYear();
             long gain = (long)Math.Round(59900 * (double)fund.Datas[fund.Datas.Count - 1]);
             Assert.Equal((59900 + gain, gain, gain), (hold.HoldMoney, hold.FondsYear, Life.CurrentLife.TotalEarn));
         }
