@@ -141,11 +141,9 @@ namespace HotFixUIForm
                             ClearScrollAndCache();
                             LoadCars();
 
-                            // This report always quotes the full carData.Price, even for family
-                            // cars where sellPrice was shown as the partial share.
                             DialogFactory.Dialog(EnumDialogType.Modal, EnumDialogStyle.SellHouse)
                             .SetTitle(CoreMain.Loc.GS("[Car.Sell]"))
-                            .AddText($"我以{CustomHelper.MoneyFormat(carData.Price)}元出售了{CoreMain.Loc.GS("[OwnCarPanel.CarTitle]")}{carData.Name}")
+                            .AddText($"我以{CustomHelper.MoneyFormat(sellPrice)}元出售了{CoreMain.Loc.GS("[OwnCarPanel.CarTitle]")}{carData.Name}")
                             .Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sfxAudio: EnumSfxAudio.buyAssets);
 
                         }).AddOption(Constant.LocStr.Cancel).Show(SecondLife.UI.EnumDialogPriorityType.AssetReplacement, sfxAudio: EnumSfxAudio.buyAssets);

@@ -166,7 +166,7 @@ namespace HotFixUIForm
                                 LoadRealEstates();
                                 DialogFactory.Dialog(EnumDialogType.Warning, EnumDialogStyle.Card)
                                 .SetTitle(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[Car.Sell]"))
-                                .AddText(string.Format("我以{0}元出售了{1}{2}", CustomHelper.MoneyFormat(rsData.Price), Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]"), rsData.Name)).Show();
+                                .AddText(string.Format("我以{0}元出售了{1}{2}", CustomHelper.MoneyFormat(sellPrice), Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[OwnRealEstatePanel.EstateTitle]"), rsData.Name)).Show();
                             }).AddOption(Constant.LocStr.Cancel).Show();
                         }).AddOption(Constant.LocStr.Cancel).Show();
                     }, rsData.Price, this);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CatLib;
@@ -23,31 +24,63 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// Health and the bill, played from their panels: the hospital, the gym, the community activities and the
-    /// year's bill; and the rules they rest on (who pays the doctor, the yearly limits, the cards' years).
+    /// Health, services, assets, the bag and the bill, played from the start as a person reaches them (Activity and a
+    /// facility, the Asset button, the top bar's BackPack and Bill); and the rules they rest on (who pays the doctor,
+    /// the yearly limits, the cards' years, the bag's room).
     /// </summary>
     public class HealthTests
     {
-        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
-
         private const string Gym = "GymPanel/Root/Scroll/Viewport/Content/";
 
         private GamePlayer m_Player;
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
-        /// <summary>A new life of twenty in a city (a village has no plastic surgery) with the cash given and no illness.</summary>
+        /// <summary>From the start: a new life born in a city (a village has no plastic surgery), twenty, with the cash given and no illness.</summary>
         private void StartAdult(long cash)
         {
-            m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
-            do
-            {
-                App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            }
-            while (Self.CurrentCityLevel == EnumCityLevel.Village);
+            m_Player = PlayerSteps.EnterNewLife(cash: cash, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
             Self.Age.Value = 20;
             Self.Sicks.Clear();
-            Self.MoneyModifyEvent(cash - Self.Money.Value);
+        }
+
+        /// <summary>The paths of the buttons on the screen whose text is label (all when label is null) under nodes named node.</summary>
+        private List<string> Buttons(string node, string label = null)
+        {
+            return m_Player.Screen().Where(l => l.Contains("/" + node + " [Button]") || l.Contains("/" + node + "#") && l.Contains(" [Button]"))
+                .Where(l => label == null || l.EndsWith("[Button] " + label))
+                .Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
+        }
+
+        /// <summary>Taps the button on the screen whose text is label.</summary>
+        private void Tap(string label)
+        {
+            var line = m_Player.Screen().Find(l => l.EndsWith("[Button] " + label));
+            Assert.NotNull(line);
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>Taps Return on the list shown (the hospital, the own homes …: the GeneralActivityUIForm panels).</summary>
+        private void Back()
+        {
+            var line = m_Player.Screen().Last(l => l.StartsWith("GeneralActivityUIForm") && l.EndsWith("/Return [Button]"));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>
+        /// Closes the dialogs shown and those waiting behind them (a question is answered with its last option, so no
+        /// event of the year waits on it); their titles.
+        /// </summary>
+        private List<string> CloseDialogs()
+        {
+            var titles = new List<string>();
+            for (Run("wait 1"); m_Player.Screen().Exists(l => l.StartsWith("Dialog/")); Run("wait 1"))
+            {
+                titles.Add(Shown("Dialog/Title"));
+                var option = m_Player.Screen().LastOrDefault(l => l.StartsWith("Dialog/Options/"));
+                Run(Shown("Dialog/Close") != null || option == null ? "click Dialog/Close" : "click " + option.Substring(0, option.IndexOf(" [", StringComparison.Ordinal)));
+            }
+            return titles;
         }
 
         private void Run(params string[] lines)
@@ -64,26 +97,30 @@ namespace HotFix.Tests
         public void AnIllnessIsTreatedForTheRegistrationAndTheTreatmentAndRefusedWithoutTheFee()
         {
             StartAdult(30);
-            CoreHotFix.UI.Open<HospitalPanel>();
-            Run("click " + Content + "GenericButton(Clone)");
+            m_Player.GoTo("医院");
+            Tap("门诊部");
             Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.noDisease]"), Shown("Dialog/Text0"));
 
             Self.GetSick("感冒");
             Assert.Contains(Self.Sicks, o => o.Name == "感冒" && !o.IsCured);
-            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            CloseDialogs();
+            Tap("门诊部");
+            Run("click Dialog/Options/Option0");
             Assert.Equal("你的钱不足以支付挂号费用！", Shown("Dialog/Text0"));
             Assert.Equal(30, Self.Money.Value);
 
             Self.MoneyModifyEvent(970);
-            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Run("click Dialog/Close");
+            Tap("门诊部");
+            Run("click Dialog/Options/Option0");
             Assert.Equal(1000 - Constant.Int.NormalDoctorPrice, Self.Money.Value);
             string option = Shown("Dialog/Options/Option0");
-            Assert.StartsWith("感冒", option);
             Run("click Dialog/Options/Option0", "wait 1");
             long treatment = 1000 - Constant.Int.NormalDoctorPrice - Self.Money.Value;
             Assert.InRange(treatment, 100, 400);
+            Assert.Equal($"感冒（{treatment}元）", option);
             bool cured = Self.Sicks.Single().IsCured;
-            Assert.Equal(CoreMain.Loc.GS(cured ? "[HospitalPanel.CureSuccess]" : "[HospitalPanel.cureFail]"), Shown("Dialog/Title"));
+            Assert.Contains(CoreMain.Loc.GS(cured ? "[HospitalPanel.CureSuccess]" : "[HospitalPanel.cureFail]"), CloseDialogs());
             Assert.Equal(Constant.Int.NormalDoctorPrice + treatment, Life.CurrentLife.ExpenditureDictionary[CoreMain.Loc.GS("[EnumBillEntry.Hospital]")].Key);
         }
 
@@ -102,10 +139,13 @@ namespace HotFix.Tests
 
             Self.Age.Value = 20;
             Self.MoneyModifyEvent(100000);
-            CoreHotFix.UI.Open<HospitalPanel>();
-            Run("click " + Content + "GenericButton(Clone)#3", "click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            m_Player.GoTo("医院");
+            Tap("整形科");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
             Assert.Contains("双眼皮", Self.Plastics);
-            Run("click Dialog/Close", "click " + Content + "GenericButton(Clone)#3", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Run("click Dialog/Close");
+            Tap("整形科");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
             Assert.Equal(CoreMain.Loc.GS("[HospitalPanel.cantPlastic]"), Shown("Dialog/Title"));
             Assert.Single(Self.Plastics);
         }
@@ -114,8 +154,8 @@ namespace HotFix.Tests
         public void AGymCardIsBoughtAndMakesTheWorkoutsFreeOnceAYear()
         {
             StartAdult(1000);
-            CoreHotFix.UI.Open<GymPanel>();
-            Run("wait 1", "click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
+            m_Player.GoTo("健身房");
+            Run("click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
                 "click GymPanel/ChooseMembershipCard/Root/BuyCard");
             Assert.Null(Life.CurrentLife.GymCard);
             Assert.Equal(1000, Self.Money.Value);
@@ -139,6 +179,7 @@ namespace HotFix.Tests
             {
                 Assert.NotNull(Life.CurrentLife.GymCard);
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+                CloseDialogs();
             }
             Assert.Null(Life.CurrentLife.GymCard);
             Assert.False(Life.CurrentLife.IsBehaviorTriggered(Constant.YearBehavior.DoGymSpecialProject));
@@ -148,8 +189,7 @@ namespace HotFix.Tests
         public void TheBillListsTheYearsIncomeAndSpendingAndTheFamilysPart()
         {
             StartAdult(0);
-            CoreHotFix.UI.Open<BillPanel>();
-            Run("wait 1");
+            Run("click TopInfoPanel/Bill", "wait 1");
             var content = GameObject.Find("UIRoot").transform.Find("BillPanel/Root/Scroll/Viewport/Content");
             string Label(string name) => content.Find(name).GetComponent<TextMeshProUGUI>().text;
             Assert.Equal(CoreMain.Loc.GS("[BillPanel.NoBillRecord]"), Label("IncomeLabel"));
@@ -157,14 +197,13 @@ namespace HotFix.Tests
             Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, 5000);
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -200);
-            Run("click BillPanel");
-            CoreHotFix.UI.Open<BillPanel>();
-            Run("wait 1");
+            Run("click BillPanel", "click TopInfoPanel/Bill", "wait 1");
             Assert.Contains("出售资产 " + 5000L.MoneyFormat(), Label("IncomeLabel"));
             Assert.Contains("健身 500", Label("ExpenditureLabel"));
             Assert.Contains("500", Label("ExpenditureTotalBg/TotalExpenditureLabel"));
 
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            CloseDialogs();
             Assert.Empty(Life.CurrentLife.IncomeDictionary);
             Assert.Empty(Life.CurrentLife.ExpenditureDictionary);
         }
@@ -174,23 +213,25 @@ namespace HotFix.Tests
         {
             StartAdult(0);
             Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 100;
-            CoreHotFix.UI.Open<CommunityActivityPanel>();
-            Run("wait 1", "click " + Content + "CommunityActivityItem(Clone)");
+            m_Player.GoTo("服务中心");
+            Tap("公益窗口");
+            Tap("社区活动");
+            var items = Buttons("CommunityActivityItem(Clone)");
+            Run("click " + items[0]);
             Assert.StartsWith("参与了公益活动", Shown("Dialog/Text0"));
             Assert.True(Self.CommonwealValue > 0);
-            Run("click Dialog/Close", "click " + Content + "CommunityActivityItem(Clone)#2");
+            Run("click Dialog/Close", "click " + items[1]);
             Assert.Equal("今年已经参加过社区活动了，明年再来吧！", Shown("Dialog/Text0"));
 
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 0;
-            CoreHotFix.UI.Close(CoreHotFix.UI.Get<CommunityActivityPanel>());
-            CoreHotFix.UI.Open<CommunityActivityPanel>();
-            Run("click Dialog/Close", "wait 1", "click " + Content + "CommunityActivityItem(Clone)");
+            CloseDialogs();
+            Back();
+            Tap("社区活动");
+            Run("click " + Buttons("CommunityActivityItem(Clone)")[0]);
             var shown = Shown("Dialog/Text0");
             Assert.Contains(DatabaseSet.GetDatabase<SecondLife.Game.LifeServiceCenter.CommunityBenefitDatabase>().BenefitDatas, o => o.FailConditionDesc == shown);
         }
-        private const string Own = "GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/";
-
         private const string Company = "RealEstateCompanyPanel/Root/Scroll/Viewport/Content/";
 
         private const string Pay = "RealEstateCompanyPanel/RealestatePay/Root/";
@@ -199,24 +240,28 @@ namespace HotFix.Tests
         public void AHomeIsBoughtWithCashOnceThereIsEnoughAndSoldFromTheOwnList()
         {
             StartAdult(1000);
-            var home = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0].RealEstates[0];
+            var developer = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0];
+            var home = developer.RealEstates[0];
             long price = home.Price.GetRegionPrice();
-            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
-            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
-                "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton");
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("房产");
+            Tap(CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"));
+            Tap(developer.Name);
+            Run("click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan", "click " + Pay + "BuyButton");
+            Assert.Equal(CoreMain.Loc.GS("[Bank.LoanRefused]"), Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton");
             Assert.Equal(CoreMain.Loc.GS("[RealEstateDevelopersPanel.moneyNotEnoughToPay]"), Shown("Dialog/Text0"));
             Assert.Empty(Self.RealEstates);
 
             Self.MoneyModifyEvent(price);
-            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BuyButton",
+            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton",
                 "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
             Assert.Equal(1000, Self.Money.Value);
             Assert.Equal(home.Name, Self.RealEstates.Single().Name);
-            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
-            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnRealEstatePanel>());
-            CoreHotFix.UI.Open<OwnRealEstatePanel>(OpenMode.TopSwitch);
-            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal($"我以{price.MoneyFormat()}元出售了我的房产{home.Name}", Shown("Dialog/Text0"));
+            Back();
+            Tap(home.Name);
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了房产{home.Name}", Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
             Assert.Empty(Self.RealEstates);
         }
@@ -225,11 +270,14 @@ namespace HotFix.Tests
         public void ACarNeedsTheLicenceAndIsBoughtOnALoanAndSold()
         {
             StartAdult(20000);
-            var car = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[0];
+            var producer = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0];
+            var car = producer.Cars[0];
             long price = car.Price.GetRegionPrice();
-            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
-            Run("wait 1", "click GeneralActivityUIForm/Root/Scroll/Viewport/Content/GenericButton(Clone)", "wait 1", "click " + Own + "GenericButton(Clone)", "wait 1",
-                "click " + Company + "AssetButton(Clone)");
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("车辆");
+            Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
+            Tap(producer.Name);
+            Run("click " + Company + "AssetButton(Clone)");
             Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), Shown("Dialog/Text0"));
 
             LifePlayer.DriveTestFinish(Self, true);
@@ -239,40 +287,48 @@ namespace HotFix.Tests
             Assert.Equal(car.GUID, Life.CurrentLife.PlayerBank.Loans.Single().AssetGUID);
             Assert.Equal(20000, Self.Money.Value);
 
-            CoreHotFix.UI.Close(CoreHotFix.UI.Get<RealEstateDevelopersPanel>());
-            CoreHotFix.UI.Close(CoreHotFix.UI.Get<OwnCarPanel>());
-            CoreHotFix.UI.Open<OwnCarPanel>(OpenMode.TopSwitch);
-            Run("wait 1", "click " + Own + "AssetButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Back();
+            Tap(car.Name);
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了车辆{car.Name}", Shown("Dialog/Text0"));
             Assert.Equal(20000 + price, Self.Money.Value);
             Assert.Empty(Self.HoldCars);
         }
-        private const string Center = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
-
         [Fact]
         public void TheHukouMovesHereAndTheNamesChangeOnceAYearWithinTheRules()
         {
             StartAdult(1000);
-            CoreHotFix.UI.Open<ServiceCenterPanel>();
-            Run("wait 1", "click " + Center + "GenericButton(Clone)");
+            m_Player.GoTo("服务中心");
+            Tap("迁入户口");
             Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"), Shown("Dialog/Text0"));
             string home = Self.HukouArea.CityName;
             string elsewhere = home == "洛阳" ? "温州" : "洛阳";
             LifePlayer.ChangeRegion(Self, DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(elsewhere).Region, elsewhere, 300, false, true);
             Assert.Equal(700, Self.Money.Value);
             Assert.Equal(home, Self.HukouArea.CityName);
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option0");
+            Run("click Dialog/Close");
+            Tap("迁入户口");
+            Run("click Dialog/Options/Option0");
             Assert.Equal(elsewhere, Self.HukouArea.CityName);
 
             string given = Self.FirstName;
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3", "click Dialog/Options/Option1");
+            Run("click Dialog/Close");
+            Tap("改姓");
+            Run("click Dialog/Options/Option1");
             Assert.Equal(Self.Mother.LastName + given, Self.FullName);
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#3");
+            Run("click Dialog/Close");
+            Tap("改姓");
             Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
+            Run("click Dialog/Close");
+            Tap("改名");
+            Run("type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
             Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Options/Option0", "click " + Center + "GenericButton(Clone)#4", "type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
+            Run("click Dialog/Options/Option0");
+            Tap("改名");
+            Run("type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
             Assert.Equal(Self.Mother.LastName + "小明", Self.FullName);
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#4");
+            Run("click Dialog/Close");
+            Tap("改名");
             Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"), Shown("Dialog/Text0"));
         }
 
@@ -280,20 +336,24 @@ namespace HotFix.Tests
         public void CashIsDonatedOnceAYearAndGoodsOnceAPeriod()
         {
             StartAdult(10000);
-            CoreHotFix.UI.Open<PublicBenefitPanel>(OpenMode.TopSwitch);
+            m_Player.GoTo("服务中心");
+            Tap("公益窗口");
             int virtue = Self.Virtue.Value;
-            Run("wait 1", "click " + Center + "GenericButton(Clone)", "click Dialog/Options/Option1");
+            Tap("捐赠现金");
+            Run("click Dialog/Options/Option1");
             Assert.Equal(5000, Self.Money.Value);
             Assert.InRange(Self.Virtue.Value - virtue, 5, 7);
             Assert.Equal(5000, Self.CommonwealValue);
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)");
+            Run("click Dialog/Close");
+            Tap("捐赠现金");
             Assert.Equal("今年已经参加过捐款了，明年再来吧！", Shown("Dialog/Text0"));
 
             var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
             Life.CurrentLife.BuyItem(snack.Name, snack, 2500, 2);
             const string Item = "DonationPanel/mainBg/ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)";
             virtue = Self.Virtue.Value;
-            Run("click Dialog/Close", "click " + Center + "GenericButton(Clone)#2", "wait 1");
+            Run("click Dialog/Close");
+            Tap("捐赠物品");
             Assert.Equal("ok", m_Player.Click(Item));
             Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
             Assert.Equal(string.Format(CoreMain.Loc.GS("[DonationPanel.DonationThingsCount]"), 1), Shown("Dialog/Text0"));
@@ -306,6 +366,63 @@ namespace HotFix.Tests
             Assert.Equal(CoreMain.Loc.GS("[DonationPanel.DonationThingsOutYears]"), Shown("Dialog/Text0"));
             Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
         }
+        private const string BagItem1 = "BagPanel/scroBg/Scroll View/Viewport/Content/bagItemGroup(Clone)/BagItem(Clone)";
+
+        [Fact]
+        public void TheBagsItemsAreUsedAndSoldFromTheTopBar()
+        {
+            StartAdult(1000);
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
+            var held = Life.CurrentLife.HoldItems.Single();
+            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
+            Assert.Equal("3", Shown(BagItem1));
+
+            // A count of none uses nothing; two are used, the last one sold.
+            Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Sub", "click Dialog/Options/Option0");
+            Assert.Equal(3, held.HoldCount);
+            Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.Equal("1", Shown(BagItem1));
+            Run("click " + BagItem1, "click Dialog/Options/Option1");
+            Assert.Null(Shown(BagItem1));
+            Assert.Equal(970 + Life.CurrentLife.GetItemInfoSellPrice(held, snack), Self.Money.Value);
+        }
+
+        [Fact]
+        public void AStrongboxIsEquippedFromTheBagAndKeepsWhatIsPutIn()
+        {
+            StartAdult(10000);
+            var db = DatabaseSet.GetDatabase<ItemDatabase>();
+            Life.CurrentLife.BuyItem(db.StrongBoxItems[0].Name, db.StrongBoxItems[0], 1800, 1);
+            Life.CurrentLife.BuyItem(db.Snacks[0].Name, db.Snacks[0], 10, 2);
+            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1, "click Dialog/Options/Option0");
+            Assert.NotNull(Life.CurrentLife.EquipBox);
+            Run("click " + BagItem1, "click Dialog/Options/Option1", "click Dialog/Options/Option0");
+            Assert.Equal((1, 1), (Life.CurrentLife.HoldItems[1].HoldCount, Life.CurrentLife.HoldItems[1].BoxHoldCount));
+            Assert.Contains(m_Player.Screen(), l => l.EndsWith("1/6"));
+        }
+
+        [Fact]
+        public void TheAssetsOpenTheFarmTheAlbumAndTheWillFromEighteen()
+        {
+            m_Player = PlayerSteps.EnterNewLife();
+            Self.Age.Value = 10;
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Assert.StartsWith("not interactable", m_Player.Execute("click " + Buttons("GenericButton(Clone)", CoreMain.Loc.GS("[Property.TestamentTitle]"))[0]));
+
+            Back();
+            Self.Age.Value = 20;
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap(CoreMain.Loc.GS("[FarmMainPanel.Farm]"));
+            Assert.Equal("需持有村镇户口，并前往对应村镇的村办公室建设农场！", Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+            Tap("卡册");
+            Assert.NotNull(Shown("GameCardCollectPanel/Kuang/ContainTag/ContainDesc"));
+            Run("click GameCardCollectPanel/Return", "wait 1");
+            Tap(CoreMain.Loc.GS("[Property.TestamentTitle]"));
+            Assert.NotNull(Shown("TestamentPanel/Root/Rule"));
+        }
+
         [Fact]
         public void TheBagsRoomTheStrongboxAndSellingKeepTheCounts()
         {
@@ -347,10 +464,13 @@ namespace HotFix.Tests
             spouse.Money.Value = 1000000;
             spouse.Favorability.Value = 100;
             LifePlayer.DriveTestFinish(Self, true);
-            long price = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0].Cars[1].Price.GetRegionPrice();
-            CoreHotFix.UI.Open<RealEstateDevelopersPanel>(OpenMode.TopSwitch, true);
-            Run("wait 1", "click " + Content + "GenericButton(Clone)", "wait 1", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2",
-                "click Dialog/Options/Option0");
+            var producer = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0];
+            long price = producer.Cars[1].Price.GetRegionPrice();
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("车辆");
+            Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
+            Tap(producer.Name);
+            Run("click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
             Assert.Equal("你持有的现金不足以摊付", Shown("Dialog/Text0"));
             Assert.Empty(Self.HoldCars);
 
@@ -359,6 +479,14 @@ namespace HotFix.Tests
             Assert.Equal(1000 + price - price / 2, Self.Money.Value);
             Assert.Equal(1000000 - price / 2, spouse.Money.Value);
             Assert.True(Self.HoldCars.Single().IsFamilyAsset);
+
+            // Sold, the family car brings the own share, and the report says so.
+            Run("click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            Back();
+            Tap(producer.Cars[1].Name);
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", Shown("Dialog/Text0"));
+            Assert.Equal(1000 + price, Self.Money.Value);
         }
     }
 }

@@ -4,6 +4,8 @@ using CatLib;
 using Newtonsoft.Json;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeBank;
+using SecondLife.Game.LifeDialog;
+using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 using WingjoyEventSource.Runtime.Helper;
@@ -72,7 +74,10 @@ namespace SecondLife.Data
             return true;
         }
 
-        /// <summary>Counts this year's application and adds the loan unless two run or it is beyond the player's credit.</summary>
+        /// <summary>
+        /// Counts this year's application and adds the loan unless two run or it is beyond the player's credit (the
+        /// player is told of a refusal).
+        /// </summary>
         private bool Grant(string description, string assetGuid, long money, int years, float rate)
         {
             var player = LifePlayer.SelfPlayer;
@@ -80,6 +85,8 @@ namespace SecondLife.Data
             long credit = Math.Max(MinCredit, (player.Money.Value + Money) * CreditTimes);
             if (Loans.Count >= MaxLoans || money <= 0 || years <= 0 || money > credit)
             {
+                DialogFactory.Dialog().SetTitle(CoreMain.Loc.GS("[ActivityPanelLogic.Bank.ToLoan]"))
+                    .AddText(CoreMain.Loc.GS("[Bank.LoanRefused]")).Show();
                 return false;
             }
             Loans.Add(new Loan(description, assetGuid, money, years, rate));
