@@ -124,7 +124,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheCollectionSellsACardOrTheChosenRarities()
         {
-            var player = PlayerSteps.EnterNewLife(0, 100000);
+            var player = PlayerSteps.EnterNewLife(16, 100000);
             var life = Life.CurrentLife;
             life.TriggerBehavior("CardPackKuCun", 3);
             Assert.True(life.BuyCardPack(3, 0));
