@@ -456,8 +456,7 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
             m_SelfWorkingCardButton.enabled = true;
             m_SelfWorkingCardButton.transform.Find("Choosed").gameObject.SetActive(false);
             m_SelfWorkingCardButton.transform.Find("Mask").gameObject.SetActive(false);
-            // AddListenerWithAudio is called again on every LoadCards, and this button is never
-            // cleared here the way BindBtns clears its buttons with RemoveAllListeners.
+            m_SelfWorkingCardButton.onClick.RemoveAllListeners();
             m_SelfWorkingCardButton.AddListenerWithAudio(() =>
             {
                 DialogFactory.Dialog(EnumDialogType.Normal).SetTitle(Loc.GS("[ProfessionPanel.Title]"))
@@ -667,8 +666,6 @@ namespace HotFixUIForm.ProfessionHidenPanelNS
                 FinishProject(SelfPlayer, projectTpls, stepIndex);
                 //生涯项目清除
                 ClearFinshedCareerProject();
-
-                CareerExp(SelfPlayer, AwardExp);
 
                 moneyReward = projectTpls.FinishMoneyRewardRange.RandomInRange(false);
                 SelfPlayer.MoneyModifyEvent(moneyReward);

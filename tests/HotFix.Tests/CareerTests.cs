@@ -6,6 +6,7 @@ using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
 using Newtonsoft.Json;
+using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
@@ -20,8 +21,9 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The working life: the year's honours shown by ShowHonorPanel, and the rules of the job (salary, work things,
-    /// promotion, resigning, the save).
+    /// The working life from the start: finding a job in the talent market, the job screens (ProfessionPanel,
+    /// ProfessionHidenPanel) and the year's honours shown by ShowHonorPanel; and the rules of the job (salary, work
+    /// things, promotion, resigning, the save).
     /// </summary>
     public class CareerTests
     {
@@ -49,16 +51,98 @@ namespace HotFix.Tests
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
         }
 
+        /// <summary>A new life of 22 from the start, hired as the career's first job, the main screen's Job button tapped.</summary>
+        private void WorkAt(string careerId, string company)
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.PlayerGetJobEvent(Me, careerId, 0, company, 70000);
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            m_Player.Wait(1);
+        }
+
+        /// <summary>Taps the button that reads label.</summary>
+        private void Tap(string label)
+        {
+            var line = m_Player.Screen().Find(l => l.EndsWith("[Button] " + label));
+            Assert.NotNull(line);
+            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)));
+            m_Player.Wait(1);
+        }
+
+        [Fact]
+        public void TheTalentMarketHiresForAPositionWhoseRequirementsAreMet()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            Me.IQ.Value = 100;
+            Me.EQ.Value = 100;
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            m_Player.Wait(1);
+            Tap("找工作");
+            if (m_Player.Shown("Dialog/Close") != null)
+            {
+                m_Player.Run("click Dialog/Close");
+            }
+            var open = DatabaseSet.GetDatabase<CareerDatabase>().Tables.SelectMany(c => c.Jobs).Where(j => string.IsNullOrEmpty(j.Major)).Select(j => "] " + j.Name).ToList();
+            string position = m_Player.Screen().Find(l => l.Contains("TalentMarketJobItem") && open.Exists(l.EndsWith));
+            if (position == null)
+            {
+                var companies = DatabaseSet.GetDatabase<CareerDatabase>().Tables.SelectMany(c => c.CompanyNames).ToList();
+                Tap(companies.First(name => m_Player.Screen().Exists(l => l.Contains("TalentMarketCompanyItem") && l.EndsWith("] " + name))));
+                position = m_Player.Screen().Find(l => l.Contains("TalentMarketJobItem(Clone) ["));
+            }
+            position = position.Substring(0, position.IndexOf(" [", StringComparison.Ordinal));
+            Me.IQ.Value = 0;
+            Me.EQ.Value = 0;
+            m_Player.Run("click " + position);
+            m_Player.Wait(1);
+            Assert.StartsWith("很遗憾", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            Assert.Equal(EnumLifeStatus.NoJob, Me.LifeStatus);
+
+            Me.IQ.Value = 100;
+            Me.EQ.Value = 100;
+            m_Player.Run("click " + position);
+            m_Player.Wait(1);
+            Assert.StartsWith("恭喜你被", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            Assert.Equal(EnumLifeStatus.Occupation, Me.LifeStatus);
+            Assert.Equal(Me.GetJobInfo(), m_Player.Shown("MainCanvasPanel/MainButtons/Proffession/ProffessionLabel"));
+        }
+
+        [Fact]
+        public void TheJobScreenDoesAWorkThingOnceAndRefusesASecondRaiseAndAnEarlyPromotion()
+        {
+            WorkAt(Accountant, "信达会计师事务所");
+            string thing = m_Player.Screen().Find(l => l.StartsWith("ProfessionPanel/Desk/") && l.Contains("/Thing") && l.Contains(" [Button] "));
+            thing = thing.Substring(0, thing.IndexOf(" [", StringComparison.Ordinal));
+            m_Player.Run("click " + thing);
+            m_Player.Run("click Dialog/Options/Option0");
+            var confirm = m_Player.Screen().Find(l => l.StartsWith("Dialog/") && l.EndsWith("[Button] 确定"));
+            m_Player.Run(confirm != null ? "click " + confirm.Substring(0, confirm.IndexOf(" [", StringComparison.Ordinal)) : "wait 0");
+            m_Player.Wait(1);
+            Assert.NotNull(m_Player.Shown(thing + thing.Substring(thing.LastIndexOf('/')) + "Title"));
+
+            m_Player.Run("click ProfessionPanel/BtnArea/UpSalary");
+            m_Player.Run(m_Player.Shown("Dialog/Close") != null ? "click Dialog/Close" : "wait 0");
+            m_Player.Run("click ProfessionPanel/BtnArea/UpSalary");
+            Assert.Equal("你今年已经申请过加薪了。", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click ProfessionPanel/BtnArea/UpPosition");
+            Assert.Equal("升职申请没有通过：你在这个职位上的年限还不够。", m_Player.Shown("Dialog/Text0"));
+        }
+
         [Fact]
         public void AWorkThingDoneWellBringsTheYearsHonourThatShowHonorPanelShows()
         {
-            Hire();
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.PlayerGetJobEvent(Me, Accountant, 0, "信达会计师事务所", 70000);
             Career.Things[0].HandleResult(1);
             NextYear();
             var honors = Me.GetCareerRewardsThisYear();
             Assert.Equal(new[] { "优秀员工" }, honors.ConvertAll(h => h.Name));
 
-            CoreHotFix.UI.Open<ShowHonorPanel>(OpenMode.Cover, honors);
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click ProfessionPanel/Info/PropertyRooot/Honor/PhoneIcon");
             m_Player.Wait(1);
             var screen = string.Join("\n", m_Player.Screen());
             Assert.Contains("ShowHonorPanel/Root/AllRewardContent [Text] " + string.Format(CoreMain.Loc.GS("[ShowYearRewardUIGroupLogic.totalHonorThisYearFormat]"), "一"), screen);
@@ -69,6 +153,28 @@ namespace HotFix.Tests
 
             NextYear();
             Assert.Empty(Me.GetCareerRewardsThisYear());
+        }
+
+        [Fact]
+        public void AProjectStepPlayedByHandTakesOneTapAndItsFinishGivesTheComprehensionItTells()
+        {
+            WorkAt("career_researcher", "中科新材研究所");
+            var project = Me.CareerPathData.CurrentJobData.CareerProject;
+            project.CurProjectValue1 = project.ProjectValue1 - 10;
+            project.CurProjectValue2 = project.ProjectValue2 - 10;
+            const string window = "ProfessionHidenPanel/DoCareerProjectWindow/";
+            m_Player.Run("click ProfessionHidenPanel/Desk/ProjectRoot/Step1Root/StartStep1", "click " + window + "ChooseCard/RefreshCard",
+                "click " + window + "ChooseCard/SelfWorkingCard", "click Dialog/Options/Option0");
+            m_Player.Wait(3);
+            Assert.Null(m_Player.Shown("Dialog/Title"));
+            Assert.Single(project.CardChoosed);
+            string told = m_Player.Shown("ProfessionHidenPanel/Desk/ProjectFinish/FinishResultDesc");
+            Assert.Contains("职业感悟+" + Me.GetComprehensionValue("career_researcher") + "，", told);
+
+            m_Player.Run("click " + window + "CloseProjectWindow", "click ProfessionHidenPanel/Info/CompanyBenefit",
+                "click ProfessionHidenPanel/CompanyBenefitsWindow/BenefitsRoot/CompanyBenefitItem(Clone)");
+            m_Player.Wait(1);
+            Assert.False(string.IsNullOrEmpty(Me.GetChooseBenefitResultDesc()));
         }
 
         [Fact]
@@ -175,6 +281,24 @@ namespace HotFix.Tests
             LifePlayer.UseCompanyBenefit(Me, benefit);
             Assert.InRange(Me.Mood.Value, 53, 56);
             Assert.Equal("心情+" + (Me.Mood.Value - 50), Me.GetChooseBenefitResultDesc());
+        }
+
+        [Fact]
+        public void ThePrisonersJobButtonLeadsToTheOfficeWhereACommutationCostsItsPoints()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            App.Make<IMessageBus>().SendCommand(new CommandPlayerInPrison { TargetID = Me.ID, Title = "盗窃罪", PrisonTerm = 3 });
+            Me.EventPrisonScore(50);
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            Assert.Equal("剩余刑期：3年", m_Player.Shown("PrisonCareerPanel/MainBg/MidBg/SurLabel"));
+            m_Player.Run("click PrisonCareerPanel/MainBg/MidBg/PrisonOfficeBtn");
+            Assert.Equal("监狱办公室", m_Player.Shown("PrisonActivityUIForm/MainBg/Title/TitleLabel"));
+            const string commute = "PrisonActivityUIForm/MainBg/Scroll/Viewport/Content/PlaygroundBtn(Clone)";
+            m_Player.Run("click " + commute, "click Dialog/Options/Option0", "click Dialog/Close");
+            Assert.Equal(20, Me.InPrisonData.Score);
+            m_Player.Run("click " + commute);
+            Assert.Equal("你目前的分数不足，你无法减刑", m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]

@@ -13,13 +13,16 @@ using SecondLife.Game.LifeCarRace;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeYearData;
 using SecondLife.Systems;
+using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
+using static Wingjoy.Framework.Runtime.CoreMain;
 using Xunit;
 
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The racing career that RacingCareerPanel and RacingVenuePanel rest on: joining the team, the contract and its
+    /// The racer's screen (RacingCareerPanel) and the race track (RacingVenuePanel) from the start, and the racing
+    /// career that they rest on: joining the team, the contract and its
     /// year, signing up for races and what the places bring, the car's upgrades and wear, the race itself and the
     /// race track's year.
     /// </summary>
@@ -63,6 +66,55 @@ namespace HotFix.Tests
         private static string Match(EnumRacingMatchLevel level, bool here)
         {
             return Database.MatchConfigs.Find(match => match.RacingMatchLevel == level && (match.MatchPlace == Me.CurrentCityName) == here).GUID;
+        }
+
+        /// <summary>A new racer of 22 from the start (the years given), in a town that holds one of the year's lowest races, the racer's screen opened by Job.</summary>
+        private string RaceFromTheStart()
+        {
+            m_Player = PlayerSteps.EnterNewLife(town: p => Database.GetYearMatchData().Exists(match => match.MatchPlace == p.CurrentCityName && match.RacingMatchLevel == EnumRacingMatchLevel.Di));
+            Me.Age.Value = 22;
+            Me.Health.Value = 90;
+            Me.CarRaceSignContract(Me, true);
+            m_Player.Wait(0.1f);
+            m_Player.Run("click Dialog/Options/Option0");
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            m_Player.Wait(1);
+            return Me.CurrentCityName + Loc.GS("[LifePlayerCarRace.CarMatchT]");
+        }
+
+        /// <summary>The path of the race row whose place reads place, and the node under it.</summary>
+        private string Row(string place, string node)
+        {
+            var line = m_Player.Screen().Find(l => l.Contains("/MatchItem(Clone)") && l.EndsWith("/PointLabel [Text] " + place));
+            return line.Substring(0, line.IndexOf("/PointLabel", StringComparison.Ordinal)) + "/" + node;
+        }
+
+        [Fact]
+        public void TheRacersScreenRefusesASecondRaiseAndSignsUpForARaceOfTheCarsTier()
+        {
+            string place = RaceFromTheStart();
+            m_Player.Run("click RacingCareerPanel/MainRoot/BtnArea/SalaryBtn", "click Dialog/Close", "click RacingCareerPanel/MainRoot/BtnArea/SalaryBtn");
+            Assert.Equal("你今年已经申请过加薪了。", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click RacingCareerPanel/MainRoot/WorkRoot/MatchBtn");
+            m_Player.Run("click " + Row(place, "Btn"));
+            Assert.StartsWith("你成功报名了" + Me.CurrentCityName, m_Player.Shown("Dialog/Text0"));
+            Assert.True(Me.IsCurCityCarMatch());
+        }
+
+        [Fact]
+        public void TheRaceTrackRunsTheRaceSignedUpForInItsTown()
+        {
+            string place = RaceFromTheStart();
+            m_Player.Run("click RacingCareerPanel/MainRoot/WorkRoot/MatchBtn");
+            m_Player.Run("click " + Row(place, "Btn"), "click Dialog/Close");
+            m_Player.Run("click " + Row(place, "BlackBg/BtnGo"));
+            m_Player.Wait(1);
+            var racePlace = m_Player.Screen().Find(l => l.StartsWith("GeneralActivityUIForm/") && l.EndsWith("[Button] 比赛场"));
+            m_Player.Run("click " + racePlace.Substring(0, racePlace.IndexOf(" [", StringComparison.Ordinal)), "click Dialog/Options/Option0");
+            m_Player.Wait(30);
+            Assert.Equal("比赛结果", m_Player.Shown("Dialog/Title"));
+            Assert.False(Me.IsCurCityCarMatch());
         }
 
         [Fact]

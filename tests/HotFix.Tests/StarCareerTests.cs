@@ -8,14 +8,17 @@ using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeStarCareer;
+using Wingjoy.Framework.Runtime.HotFix;
 using WingjoyEventSource.Runtime.API;
 using Xunit;
 
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The star career's schedule board (GridData), landed on as StarCareerPanel does: the company, the order
+    /// The star's job screen (StarCareerPanel) from the start, and its schedule board (GridData), landed on as
+    /// StarCareerPanel does: the company, the order
     /// cells and the company's requirement, the chances; and the star's year.
     /// </summary>
     public class StarCareerTests
@@ -46,6 +49,28 @@ namespace HotFix.Tests
         }
 
         private string Shown(string path) => m_Player.Shown(path);
+
+        [Fact]
+        public void TheStarsJobScreenRefusesAFaceItCantPayForAndPlaysTheYearsSchedule()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.SignContract(Me, DatabaseSet.GetDatabase<StarCareerDatabase>().Companys[0], EnumContractLv.Trainee);
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click StarCareerPanel/CompanyReqWindow/CloseCompanyReq", "click StarCareerPanel/Desk/Face",
+                "click Dialog/Options/Option1");
+            Assert.Equal("你的咖力不足。", Shown("Dialog/Text0"));
+            Assert.Null(Me.StarCore.WeightFace);
+
+            m_Player.Run("click Dialog/Close", "click StarCareerPanel/Desk/Schedule", "click StarCareerPanel/ScheduleWindow/Board/Trriger");
+            m_Player.Wait(10);
+            for (int i = 0; i < 3 && Shown("Dialog/Title") != null; i++)
+            {
+                m_Player.Run(Shown("Dialog/Close") != null ? "click Dialog/Close" : "click Dialog/Options/Option0");
+                m_Player.Wait(1);
+            }
+            Assert.NotNull(Shown("StarCareerPanel/Desk/ScheduleResult/ScResultSecond"));
+            Assert.Null(Shown("StarCareerPanel/Desk/Schedule"));
+        }
 
         [Fact]
         public void AnOrderCellPaysTheTakenOrderMeetsTheCompanysRequirementAndIsRefusedTheSecondTime()

@@ -1926,7 +1926,7 @@ namespace SecondLife.Data
                 {
                     return EnumLifeStatus.Prisoner;
                 }
-                if (CareerPathData.CurrentJobData != null)
+                if (CareerPathData.CurrentJobData != null || IsStar() || IsCarRacer())
                 {
                     return EnumLifeStatus.Occupation;
                 }
@@ -1949,11 +1949,11 @@ namespace SecondLife.Data
             return university == null || university.City == CurrentCityName;
         }
 
-        /// <summary>True when the job can be done from where the player lives (a job of no place can be done anywhere).</summary>
+        /// <summary>True when the job can be done from where the player lives (a job of no place can be done anywhere, a star's or a racer's too).</summary>
         public bool IsCanWork()
         {
             var jobData = CareerPathData.CurrentJobData;
-            return jobData != null && (jobData.JobPlace.Count == 0 || jobData.JobPlace.Contains(CurrentCityName));
+            return IsStar() || IsCarRacer() || jobData != null && (jobData.JobPlace.Count == 0 || jobData.JobPlace.Contains(CurrentCityName));
         }
 
         /// <summary>The comprehension (职业领悟) of the career, 0 for one never worked in.</summary>

@@ -117,7 +117,7 @@ namespace UnityEngine
         /// <summary>
         /// Finds a descendant by a path of child names ("a/b/c"), inactive ones included. Inside a placeholder,
         /// missing nodes are created (with a RectTransform) as the prefab would have had them: a pop-up window
-        /// (a node named "…Window" or "…Screen", or one of the pop-ups named otherwise) and a
+        /// (a node named "…Window" or "…Screen" but not its "Close…" button, or one of the pop-ups named otherwise) and a
         /// selection mark ("Choosed", "ChooseMark") hidden until its panel shows it.
         /// </summary>
         public Transform Find(string n)
@@ -175,7 +175,7 @@ namespace UnityEngine
         {
             var go = new GameObject(childName, true, true);
             go.m_Placeholder = true;
-            go.m_ActiveSelf = !childName.EndsWith("Window", StringComparison.Ordinal) && !childName.EndsWith("Screen", StringComparison.Ordinal)
+            go.m_ActiveSelf = (childName.StartsWith("Close", StringComparison.Ordinal) || !childName.EndsWith("Window", StringComparison.Ordinal) && !childName.EndsWith("Screen", StringComparison.Ordinal))
                 && Array.IndexOf(s_PopUps, childName) < 0;
             var t = go.m_Transform;
             t.m_Parent = this;
