@@ -63,13 +63,8 @@ namespace HotFix.Tests
 
             m_Player.Run("click Dialog/Close", "click StarCareerPanel/Desk/Schedule", "click StarCareerPanel/ScheduleWindow/Board/Trriger");
             m_Player.Wait(10);
-            for (int i = 0; i < 3 && Shown("Dialog/Title") != null; i++)
-            {
-                m_Player.Run(Shown("Dialog/Close") != null ? "click Dialog/Close" : "click Dialog/Options/Option0");
-                m_Player.Wait(1);
-            }
-            Assert.NotNull(Shown("StarCareerPanel/Desk/ScheduleResult/ScResultSecond"));
-            Assert.Null(Shown("StarCareerPanel/Desk/Schedule"));
+            Assert.StartsWith("前进", Shown("StarCareerPanel/ScheduleWindow/Board/Mid/Move"));
+            Assert.NotEqual(0, Me.StarCore.PieceIndex);
         }
 
         [Fact]
