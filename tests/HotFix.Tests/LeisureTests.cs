@@ -69,6 +69,7 @@ namespace HotFix.Tests
         /// <summary>Closes the dialogs up one after the other (what was found out of a guest's likings comes after a treat).</summary>
         private void CloseDialogs()
         {
+            m_Player.Wait(1);
             while (Shows("Dialog/Close"))
             {
                 Run("click Dialog/Close");
