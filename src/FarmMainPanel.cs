@@ -380,6 +380,7 @@ namespace HotFixUIForm
             // visible.
             m_FarmMainScrollRectTransform.gameObject.SetActive(true);
             RefreshPanel();
+            m_ReturnButton.onClick.RemoveAllListeners();
             CustomHelper.AddReturnListenerWithAudio(m_ReturnButton, ()=>{
                 CoreHotFix.UI.CloseAll(closePanelLock:false);
                 CoreHotFix.UI.Open<MainCanvasPanel>(OpenMode.TopSwitch);  

@@ -825,6 +825,7 @@ namespace HotFixUIForm.FarmMainPanelNS
         public void OnReturnBtn()
         {
             m_Parent.m_TitleLabelTextMeshProUGUI.text = CoreMain.Loc.GS("[FarmLandRootUIGroup.Land]");
+            m_Parent.m_ReturnButton.onClick.RemoveAllListeners();
             CustomHelper.AddReturnListenerWithAudio(m_Parent.m_ReturnButton, () =>
             {
                 Close(default, default);

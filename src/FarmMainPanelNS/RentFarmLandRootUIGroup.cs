@@ -119,6 +119,7 @@ namespace HotFixUIForm.FarmMainPanelNS
             if (userData != null)
             {
                 m_Parent.m_TitleLabelTextMeshProUGUI.text = "租赁土地";
+                m_Parent.m_ReturnButton.onClick.RemoveAllListeners();
                 m_Parent.m_ReturnButton.AddReturnListenerWithAudio(() =>
                 {
                     Close();
@@ -239,6 +240,7 @@ namespace HotFixUIForm.FarmMainPanelNS
         public void OnReturnBtn()
         {
             m_Parent.m_TitleLabelTextMeshProUGUI.text = "租赁土地";
+            m_Parent.m_ReturnButton.onClick.RemoveAllListeners();
             m_Parent.m_ReturnButton.AddReturnListenerWithAudio(() =>
             {
                 Close();

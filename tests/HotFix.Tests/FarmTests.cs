@@ -6,6 +6,7 @@ using Cysharp.Threading.Tasks;
 using HotFixPlayer;
 using HotFixUIForm;
 using Newtonsoft.Json;
+using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
@@ -28,9 +29,10 @@ namespace HotFix.Tests
     /// </summary>
     public class FarmTests
     {
-        private const string List = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
+        /// <summary>The list of the activity form shown on top.</summary>
+        private string List => m_Player.Screen().Last(l => l.StartsWith("GeneralActivityUIForm")).Split('/')[0] + "/Root/Scroll/Viewport/Content/";
 
-        private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
+        private string m_SaveDir;
 
         private GamePlayer m_Player;
 
@@ -38,29 +40,160 @@ namespace HotFix.Tests
 
         private static FarmingSeriesDatabase Table => DatabaseSet.GetDatabase<FarmingSeriesDatabase>();
 
-        /// <summary>A new life with cash and a farm in the hukou town, holding a lot of wheat.</summary>
-        private void StartFarm(long cash, int wheat = 50)
+        /// <summary>A new life of 20 in a village with cash and a farm (of the level) in the hukou town, holding a lot of wheat.</summary>
+        private void StartFarm(long cash, int wheat = 50, int level = 1)
         {
-            m_Player = GamePlayer.Start(m_SaveDir, entrance: false);
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            Self.MoneyModifyEvent(cash);
-            LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
+            m_Player = PlayerSteps.EnterNewLife(age: 20, cash: cash, town: Village);
+            m_SaveDir = Environment.GetEnvironmentVariable("HOTFIX_DATA_DIR");
+            LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, level, true);
             Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = wheat, TimeOut = 2 });
         }
 
         private void Run(params string[] lines) => m_Player.Run(lines);
 
+        /// <summary>From the main screen to the village market's co-op.</summary>
+        private void ToCoop()
+        {
+            m_Player.GoTo("摆摊");
+            Tap("供销社");
+        }
+
         private string Shown(string path) => m_Player.Shown(path);
 
         private static int Price(string crop) => Life.CurrentLife.CropsPriceTrend[crop][1].Round();
+
+        private static bool Village(LifePlayer p) => p.CurrentCityLevel == EnumCityLevel.Village;
+
+        /// <summary>Taps the last shown button that reads label.</summary>
+        private void Tap(string label)
+        {
+            var line = m_Player.Screen().Last(l => l.Contains("[Button] ") && l.EndsWith("] " + label));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        private void CloseDialogs()
+        {
+            while (m_Player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
+            {
+                Run("click Dialog/Close");
+            }
+        }
+
+        /// <summary>
+        /// From the village office: building is refused without the cash, then paid; a crop planted on the plot that came
+        /// with the farm, a plot rented, the land list left back to the farm; a year on, the farm opens from the assets on
+        /// the ripe plot and the crop is harvested.
+        /// </summary>
+        [Fact]
+        public void AFarmIsBuiltPlantedRentedAndHarvested()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 20, cash: 40000, town: Village);
+            m_Player.GoTo("村委会");
+            Tap("建设农场");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal("你的钱不足以支付建设农场的费用！", Shown("Dialog/Text0"));
+            Assert.Null(Self.HoldFarmData?.HoldFarmLandDatas.FirstOrDefault());
+            Run("click Dialog/Close");
+            Self.MoneyModifyEvent(20000);
+            Tap("建设农场");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal(10000, Self.Money.Value);
+
+            const string lands = "FarmMainPanel/Root/FarmLandRoot/Viewport/FarmLandContent/";
+            Tap("农田");
+            Run("click " + lands + "FarmLandItem(Clone)/LandButton");
+            Tap("种植");
+            Run("click Dialog/Options/Option0");
+            var land = Self.HoldFarmData.HoldFarmLandDatas.Single();
+            Assert.StartsWith("你在2亩的地块1上种下了" + land.Crop.Name, Shown("Dialog/Text0"));
+            Assert.Equal(10000 - Life.CurrentLife.CropsPriceTrend[land.Crop.Name][4].Round() * 2, Self.Money.Value);
+            Run("click Dialog/Close", "click " + lands + "GeneralFarmButton(Clone)", "wait 1",
+                "click FarmMainPanel/Root/RentFarmLandRoot/Viewport/RentFarmLandContent/FarmLandItem(Clone)/LandButton", "click Dialog/Options/Option0");
+            Assert.Equal(2, Self.HoldFarmData.HoldFarmLandDatas.Count);
+            Run("click FarmMainPanel/Return", "wait 1");
+            Assert.Equal("农田", Shown("FarmMainPanel/Root/Title/TitleLabel"));
+            Run("click FarmMainPanel/Return", "wait 1");
+            Assert.Equal("农场", Shown("FarmMainPanel/Root/Title/TitleLabel"));
+
+            Run("click FarmMainPanel/Return", "wait 1", "click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            CloseDialogs();
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("农场");
+            Assert.Equal("可收获", Shown(lands + "FarmLandItem(Clone)/Lable"));
+            var (crop, count) = (land.Crop.Name, land.Crop.CropsHarvestDatas.Single().HarvestCount);
+            Run("click " + lands + "FarmLandItem(Clone)/LandButton");
+            Tap("收获");
+            Run("click Dialog/Options/Option0");
+            Assert.Equal(count, Self.HoldCropsHarves.Single(h => h.Name == crop).HarvestCount);
+        }
+
+        /// <summary>The farm's warehouse: the lots by type, some destroyed (at most what is held), and on to the village market.</summary>
+        [Fact]
+        public void TheWarehouseShowsTheLotsDestroysSomeAndLeadsToTheMarket()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 20, town: Village);
+            LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
+            Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = 50, TimeOut = 2 });
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("农场");
+            Tap("仓库");
+            const string row = "FarmWarehousePanel/Root/Scroll/Viewport/Content/GeneralFarmButton(Clone)";
+            Assert.Equal("今年产小麦50斤", Shown(row));
+            Run("click FarmWarehousePanel/Root/TogRoot/TogVegetables", "wait 1");
+            Assert.Null(Shown(row));
+            Run("click FarmWarehousePanel/Root/TogRoot/TogGrain", "wait 1", "click " + row);
+            Tap("销毁");
+            Run("type Dialog/CountControl0/Value 99");
+            Assert.Equal("50", Shown("Dialog/CountControl0/Value"));
+            Run("type Dialog/CountControl0/Value 20", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal("今年产小麦30斤", Shown(row));
+            Assert.Equal(0, Self.Money.Value);
+
+            Run("click " + row);
+            Tap("前往集市");
+            Assert.Contains(m_Player.Screen(), l => l.EndsWith("[Button] " + Life.CurrentLife.ThisVillageStalls[0].Name));
+        }
+
+        /// <summary>The village office finds a job among its offers; a second visit is refused while employed.</summary>
+        [Fact]
+        public void TheVillageOfficeFindsAJob()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22, town: Village);
+            m_Player.GoTo("村委会");
+            Tap("帮忙找工作");
+            while (Shown("Dialog/Title") != "求职成功")
+            {
+                var offers = m_Player.Screen().Where(l => l.Contains("TalentMarketJobItem(Clone)")).Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
+                Assert.InRange(offers.Count, 3, 4);
+                foreach (var offer in offers.TakeWhile(o => Shown("Dialog/Title") != "求职成功"))
+                {
+                    CloseDialogs();
+                    Run("click " + offer);
+                }
+                if (Shown("Dialog/Title") != "求职成功")
+                {
+                    Assert.Equal("坏消息", Shown("Dialog/Title"));
+                    Assert.NotEqual(EnumLifeStatus.Occupation, Self.LifeStatus);
+                    CloseDialogs();
+                    Run("click " + m_Player.Screen().Last(l => l.Contains("/Return [")).Split(' ')[0], "wait 1");
+                    Tap("帮忙找工作");
+                }
+            }
+            Assert.Equal("求职成功", Shown("Dialog/Title"));
+            Assert.Equal(EnumLifeStatus.Occupation, Self.LifeStatus);
+            CloseDialogs();
+            m_Player.GoTo("村委会");
+            Tap("帮忙找工作");
+            Assert.Equal("你已经有工作了。", Shown("Dialog/Text0"));
+        }
 
         [Fact]
         public void TheBuyingPostPaysEightyFivePercentAndTheStallFullPrice()
         {
             StartFarm(0);
             Life.CurrentLife.CropsPriceTrend["小麦"][1] = 20;
-            CoreHotFix.UI.Open<AcquisitionPanel>();
-            m_Player.Wait(1);
+            ToCoop();
+            Tap("收购处");
             Assert.Equal("收购价:17元/斤", Shown(List + "AcquisitionItem(Clone)/PriceLable"));
             Run("click " + List + "AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 10");
             Assert.Equal("出售可得: 170元", Shown("Dialog/Text1"));
@@ -71,9 +204,8 @@ namespace HotFix.Tests
             Assert.False(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 41, 17));
             Assert.True(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 40, 17));
             Assert.Empty(Self.HoldCropsHarves);
-            CoreHotFix.UI.Close<AcquisitionPanel>();
-            CoreHotFix.UI.Open<AcquisitionPanel>();
-            m_Player.Wait(1);
+            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            Tap("收购处");
             Assert.Equal("当前没有可以收购的作物", Shown(List + "WarehouseEmptyItem(Clone)/Lable"));
         }
 
@@ -85,10 +217,9 @@ namespace HotFix.Tests
             var stall = Life.CurrentLife.ThisVillageStalls[0];
             var lot = stall.HoldCropsHarves[0];
             int price = (Life.CurrentLife.CropsPriceTrend[lot.Name][1] * 1.25f).Round();
-            CoreHotFix.UI.Open<StallPanel>();
-            m_Player.Wait(1);
-            Assert.Equal(stall.Name, Shown(List + "GeneralFarmButton(Clone)"));
-            Run("click " + List + "GeneralFarmButton(Clone)", "wait 1", "click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)",
+            m_Player.GoTo("摆摊");
+            Tap(stall.Name);
+            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)",
                 "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
             Assert.Equal("钱不够", Shown("Dialog/Title"));
             Run("click Dialog/Options/Option0");
@@ -107,17 +238,17 @@ namespace HotFix.Tests
             Assert.Empty(stall.HoldCropsSeeds);
 
             Run("click StallMainPanel/Root/GeneralFarmButton", "wait 1");
-            Assert.Equal($"收购价:{Price(lot.Name)}元/{Table.GetCropsUnit(lot.CropsType)}", Shown("GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/PriceLable"));
+            Assert.Equal($"收购价:{Price(lot.Name)}元/{Table.GetCropsUnit(lot.CropsType)}", Shown(List + "AcquisitionItem(Clone)/PriceLable"));
         }
 
         [Fact]
         public void AnOrderIsSignedForItsBondDeliveredThroughTheHallAndPaid()
         {
-            StartFarm(1000, 600);
+            StartFarm(1000, 600, 3);
             Life.CurrentLife.YearsCropsOrderData.Clear();
             Life.CurrentLife.YearsCropsOrderData.AddRange(Table.Orders.Take(3).Select(o => JsonConvert.DeserializeObject<CropsOrderData>(JsonConvert.SerializeObject(o))));
-            CoreHotFix.UI.Open<NegotiationHallPanel>();
-            m_Player.Wait(1);
+            ToCoop();
+            Tap("洽谈大厅");
             Run("click " + List + "CropOrderItem(Clone)#3");
             Assert.Equal("需要农场名气等级达到铜星", Shown("Dialog/Text0"));
             Run("click Dialog/Close", "click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
@@ -135,9 +266,9 @@ namespace HotFix.Tests
             Run("click Dialog/Close");
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             Assert.Equal(EnumCropsOrderState.Orders, Self.HoldFarmData.HoldOrderData.CropsOrderState);
-            CoreHotFix.UI.Close<NegotiationHallPanel>();
-            CoreHotFix.UI.Open<NegotiationHallPanel>();
-            Run("wait 1", "click " + List + "GeneralFarmButton(Clone)", "wait 1");
+            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            Tap("洽谈大厅");
+            Run("click " + List + "GeneralFarmButton(Clone)", "wait 1");
             Assert.Equal("需要：小麦0/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
             Run("click SubCropOrderPanel/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 900", "click Dialog/Options/Option0");
             Assert.Equal("需要：小麦500/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
@@ -157,8 +288,8 @@ namespace HotFix.Tests
         public void TheGuideAndTheSeedShopShowTheYearsMarket()
         {
             StartFarm(100000);
-            CoreHotFix.UI.Open<MarketGuidePanel>();
-            m_Player.Wait(1);
+            ToCoop();
+            Tap("市场指导处");
             string first = Life.CurrentLife.InfluenceCropsName[0];
             Assert.Equal(first, Shown("MarketGuidePanel/TopBg/GuideBg/CropsRoot/Viewport/CropsRootContent/CropGuideItem(Clone)/Bg/NameLable"));
             Assert.Equal(Life.CurrentLife.NextYearVillageStalls[0].Name, Shown("MarketGuidePanel/DownBg/StallRoot/Viewport/StallContent/CropStallItem(Clone)/NameLable"));
@@ -178,8 +309,7 @@ namespace HotFix.Tests
         public void TheCoopSellsTheYearsGoodsAndSeedsAndKeepsTheStockOfTheYear()
         {
             StartFarm(0);
-            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
-            m_Player.Wait(1);
+            ToCoop();
             int seeds = Table.GetYearsCropsSeed().Count;
             var store = (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData("StallGoods" + Self.CurrentCityName);
             string guid = store.SellingItemGUID[0], tile = List + "ItemButton(Clone)#" + (seeds + 1);
@@ -219,24 +349,23 @@ namespace HotFix.Tests
         public void TheCoopOpensTheHallToAKnownFarmAndLeadsToThePostAndTheGuide()
         {
             StartFarm(0);
-            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
-            m_Player.Wait(1);
+            ToCoop();
             Run("click " + List + "GenericButton(Clone)");
             Assert.Equal("需要三级农场或者农场名气等级达到铜星才可以解锁洽谈大厅！", Shown("Dialog/Text0"));
             Assert.False(CoreHotFix.UI.Has<NegotiationHallPanel>());
 
-            Run("click Dialog/Close", "click " + List + "GenericButton(Clone)#2", "wait 1");
+            Run("click Dialog/Close");
+            Tap("收购处");
             Assert.True(CoreHotFix.UI.Has<AcquisitionPanel>());
-            CoreHotFix.UI.Close<AcquisitionPanel>();
-            string coop = List.Replace("Form/", "Form#2/");
-            Run("wait 1", "click " + coop + "GenericButton(Clone)#3", "wait 1");
+            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            Tap("市场指导处");
             Assert.True(CoreHotFix.UI.Has<MarketGuidePanel>());
-            CoreHotFix.UI.Close<MarketGuidePanel>();
+            Run("click MarketGuidePanel/Return", "wait 1");
 
             Self.FarmFameExpUp(100);
-            CoreHotFix.UI.Close<SupplyandSellPanel>();
-            CoreHotFix.UI.Open<SupplyandSellPanel>(OpenMode.TopSwitch);
-            Run("wait 1", "click " + coop + "GenericButton(Clone)", "wait 1");
+            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            Tap("供销社");
+            Tap("洽谈大厅");
             Assert.True(CoreHotFix.UI.Has<NegotiationHallPanel>());
         }
 
@@ -259,7 +388,7 @@ namespace HotFix.Tests
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             land = Self.HoldFarmData.HoldFarmLandDatas.Single();
             Assert.Equal(EnumPlantSate.CanHarvest, land.Crop.PlantState);
-            int count = land.Crop.CropsHarvestDatas.Single().HarvestCount;
+            var (crop, count) = (land.Crop.Name, land.Crop.CropsHarvestDatas.Single().HarvestCount);
             Assert.True(count > 0);
             Assert.Equal(99500 - land.ThisYearRent, Self.Money.Value);
 

@@ -79,6 +79,59 @@ namespace HotFix.Tests
             return other;
         }
 
+        /// <summary>Taps the last shown button that reads label.</summary>
+        private void Tap(string label)
+        {
+            var line = m_Player.Screen().Last(l => l.Contains("[Button] ") && l.EndsWith("] " + label));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>From the main screen's Relationship to a parent's interactions.</summary>
+        private void ToParent(LifePlayer parent)
+        {
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
+            Tap(parent.FullName + (parent == Self.Mother ? "（母亲）" : "（父亲）"));
+        }
+
+        /// <summary>With the mother: time together once a year (a second time is refused), money given from the cash.</summary>
+        [Fact]
+        public void TheMotherIsMetOnceAYearAndGivenMoney()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 5000);
+            var mother = Self.Mother;
+            mother.Favorability.Value = 50;
+            ToParent(mother);
+            Tap("相处");
+            Assert.True(mother.Favorability.Value > 50);
+            Run("click Dialog/Close");
+            Tap("相处");
+            Assert.Equal($"你今年已经和母亲{mother.FullName}相处过了。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+
+            long theirs = mother.Money.Value;
+            Tap("给钱");
+            Run("type Dialog/CountControl0/Value 1000", "click Dialog/Options/Option0");
+            Assert.Equal((4000L, theirs + 1000), (Self.Money.Value, mother.Money.Value));
+        }
+
+        /// <summary>A course for a parent: refused with none chosen, then chosen and paid.</summary>
+        [Fact]
+        public void ACourseIsChosenForAParentAndPaid()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000);
+            var parent = Self.Mother.GetAvailableTrainings().Count > 0 ? Self.Mother : Self.Father;
+            ToParent(parent);
+            Tap("培训班");
+            const string train = "RelationshipInteractionPanel/TrainWindow/TrainWindowRoot/";
+            Run("click " + train + "ConfirmTrain");
+            Assert.Equal("请选择一个项目。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click " + train + "TrainWindowScroll/Viewport/Content/TrainItem(Clone)");
+            int cost = int.Parse(m_Player.Shown(train + "TrainWindowScroll/Viewport/Content/TrainItem(Clone)"));
+            Run("click " + train + "ConfirmTrain");
+            Assert.Equal(100000 - cost, Self.Money.Value);
+            Assert.Single(parent.DoingFamilyTrainingThings);
+        }
+
         /// <summary>The mother's card: her name, the likings her favorability has found out first and the rest as "?", her gift wishes; a tap closes it.</summary>
         [Fact]
         public void APersonsCardShowsWhatTheFavorabilityFoundOut()

@@ -169,7 +169,7 @@ namespace UnityEngine
         /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
         private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign",
             "CarRaceContractRoot", "JoinMatchRoot", "CarPerformanceRoot", "MatchInfoRoot", "ChooseMembershipCard", "ConfirmCardInfo", "RealestatePay",
-            "Selected", "ChoosePeople", "Root1", "Game", "SelectSchool", "SelectMajor", "SelectPayway" };
+            "Selected", "ChoosePeople", "Root1", "Game", "SelectSchool", "SelectMajor", "SelectPayway", "FarmLandRoot", "RentFarmLandRoot", "FarmWarehouseRoot" };
 
         internal Transform CreatePlaceholderChild(string childName)
         {
