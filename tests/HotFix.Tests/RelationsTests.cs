@@ -28,8 +28,6 @@ namespace HotFix.Tests
     /// </summary>
     public class RelationsTests
     {
-        private const string Content = "GeneralActivityUIForm/Root/Scroll/Viewport/Content/";
-
         private GamePlayer m_Player;
 
         private static LifePlayer Self => LifePlayer.SelfPlayer;
@@ -53,15 +51,26 @@ namespace HotFix.Tests
 
         private static Transform Card(string path) => GameObject.Find("UIRoot").transform.Find("PropertyWindow/" + path);
 
-        private void OpenCard(LifePlayer player, Button opener)
+        private const string CardButton = "RelationshipInteractionPanel/Root/Info/InfoRoot/BtnProperty";
+
+        /// <summary>From the person's interactions: the card, the likings' tip closed.</summary>
+        private void OpenCard()
         {
-            CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(player, opener));
-            Run("wait 1");
+            Run("click " + CardButton, "wait 1");
             if (Shows("Dialog/Close"))
             {
                 Run("click Dialog/Close");
             }
         }
+
+        /// <summary>Taps the first shown button of the facility's list whose node is node.</summary>
+        private void TapItem(string node)
+        {
+            var line = m_Player.Screen().First(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node + " ["));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        private int Items(string node) => m_Player.Screen().Count(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node));
 
         /// <summary>A friend of the other gender who, after a refusal while liked 50, says yes to the self player's confession.</summary>
         private LifePlayer Lover()
@@ -136,12 +145,11 @@ namespace HotFix.Tests
         [Fact]
         public void APersonsCardShowsWhatTheFavorabilityFoundOut()
         {
-            StartAged(10, 0);
+            m_Player = PlayerSteps.EnterNewLife(age: 10);
             var mother = Self.Mother;
             mother.Favorability.Value = 80;
-            var opener = new GameObject("JobButton").AddComponent<Button>();
-            opener.enabled = false;
-            OpenCard(mother, opener);
+            ToParent(mother);
+            OpenCard();
             Assert.Equal(mother.FullName, Card("PropertyRoot/NameBg/NameProperty").GetComponent<TextMeshProUGUI>().text);
             var likings = Self.GetPreferencesList(mother);
             var tags = Card("PropertyRoot/favorTagBg");
@@ -153,7 +161,7 @@ namespace HotFix.Tests
             Assert.InRange(Card("DownBg/ScrollView/Viewport/Content").childCount, 1, 2);
 
             Run("click PropertyWindow");
-            Assert.True(opener.enabled);
+            Assert.True(GameObject.Find("UIRoot").transform.Find(CardButton).GetComponent<Button>().enabled);
             Assert.False(Card("").gameObject.activeSelf);
         }
 
@@ -161,17 +169,18 @@ namespace HotFix.Tests
         [Fact]
         public void TheFavorabilityBandsFindOutLikings()
         {
-            StartAged(10, 0);
+            m_Player = PlayerSteps.EnterNewLife(age: 10);
             var father = Self.Father;
-            var opener = new GameObject("JobButton").AddComponent<Button>();
+            ToParent(father);
             foreach (var (favor, found) in new[] { (10, 0), (30, 1), (30, 1), (60, 2), (100, 5) })
             {
                 father.Favorability.Value = favor;
-                OpenCard(father, opener);
+                OpenCard();
                 Run("click PropertyWindow");
                 Assert.Equal((favor, Math.Min(found, father.PreferencesIsUnlock.Count)), (favor, father.PreferencesIsUnlock.Count(u => u)));
             }
-            OpenCard(Self, opener);
+            CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(Self, new GameObject("JobButton").AddComponent<Button>()));
+            Run("wait 1");
             Assert.DoesNotContain(true, Self.PreferencesIsUnlock);
             Assert.False(Card("DownBg").gameObject.activeSelf);
             Assert.False(Card("PropertyRoot/favorTagBg").gameObject.activeSelf);
@@ -303,22 +312,26 @@ namespace HotFix.Tests
         [Fact]
         public void TheMatchmakingCornerMakesAFriendOfAStranger()
         {
-            StartAged(25, 0);
-            CoreHotFix.UI.Open<MatchmakingCornerPanel>(OpenMode.TopSwitch, true);
-            int strangers = m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)"));
+            m_Player = PlayerSteps.EnterNewLife(age: 25, town: p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
+            m_Player.GoTo("公园");
+            Run("click ParkPanel/Root/Scroll/ConstantBtnRoot/MatchmakingCorner", "wait 1");
+            int strangers = Items("NpcButton(Clone)");
             Assert.InRange(strangers, 3, 4);
-            Run("click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+            TapItem("NpcButton(Clone)");
+            Run("click Dialog/Options/Option0");
             if (Shows("拒绝了你"))
             {
-                Run("click Dialog/Close", "click " + Content + "NpcButton(Clone)", "click Dialog/Options/Option0");
+                Run("click Dialog/Close");
+                TapItem("NpcButton(Clone)");
+                Run("click Dialog/Options/Option0");
             }
             Assert.Equal(4, People);
             var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Parents);
             Assert.InRange(friend.Favorability.Value, 40, 70);
             Assert.NotEqual(Self.Gender, friend.Gender);
-            Assert.Equal(strangers - 1, m_Player.Screen().Count(l => l.Contains("NpcButton(Clone)")));
+            Assert.Equal(strangers - 1, Items("NpcButton(Clone)"));
 
-            Run("click " + Content + "SubmissionDataButton(Clone)");
+            TapItem("SubmissionDataButton(Clone)");
             if (Shows("接受"))
             {
                 Run("click Dialog/Options/Option0");
@@ -328,7 +341,7 @@ namespace HotFix.Tests
             {
                 Run("click Dialog/Close");
             }
-            Run("click " + Content + "SubmissionDataButton(Clone)");
+            TapItem("SubmissionDataButton(Clone)");
             Assert.True(Shows("今年已经提交过资料"));
         }
 
@@ -336,21 +349,20 @@ namespace HotFix.Tests
         [Fact]
         public void TheOrphanageGivesAChildToAGrownPlayerWithAHome()
         {
-            StartAged(12, 0);
-            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
-            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            ToOrphanage(12, 0);
+            TapItem("AdoptChildButton(Clone)");
+            Run("click Dialog/Options/Option1");
             Assert.True(Shows("太年轻"));
             Run("click Dialog/Close");
             CoreHotFix.UI.CloseAll();
 
-            StartAged(30, 100000);
-            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
-            Self.Virtue.Value = 60;
-            CoreHotFix.UI.Open<AdoptPanel>(OpenMode.TopSwitch);
-            Run("click " + Content + "AdoptChildButton(Clone)", "click Dialog/Options/Option1");
+            ToOrphanage(30, 100000);
+            TapItem("AdoptChildButton(Clone)");
+            Run("click Dialog/Options/Option1");
             if (!Shows("我们回家吧"))
             {
-                Run("click Dialog/Close", "click " + Content + "AdoptChildButton(Clone)");
+                Run("click Dialog/Close");
+                TapItem("AdoptChildButton(Clone)");
                 Assert.True(Shows("看广告"));
                 Run("click Dialog/Options/Option1");
             }
@@ -361,12 +373,24 @@ namespace HotFix.Tests
             Assert.True(Life.CurrentLife.IsBehaviorTriggered("AdoptChildThisYear"));
         }
 
+        /// <summary>From the start to the orphanage: the service center's charity window; a grown player owns a home and is good.</summary>
+        private void ToOrphanage(int age, long cash)
+        {
+            m_Player = PlayerSteps.EnterNewLife(age, cash, p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.ServiceCenter));
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
+            Self.Virtue.Value = 60;
+            m_Player.GoTo("服务中心");
+            Tap("公益窗口");
+            Tap("儿童福利院");
+        }
+
         /// <summary>The default rule names the father heir; a chosen heir is kept as chosen.</summary>
         [Fact]
         public void TheTestamentNamesAnHeir()
         {
-            StartAged(20, 0);
-            CoreHotFix.UI.Open<TestamentPanel>(OpenMode.TopSwitch);
+            m_Player = PlayerSteps.EnterNewLife(age: 20);
+            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            Tap("遗嘱");
             Assert.True(Shows("还未决定受益人"));
             Run("click TestamentPanel/Root/TestamentBg/TestamentBtnArea", "click Dialog/Options/Option0");
             Assert.Equal(Self.Father.ID, Life.CurrentLife.TestamentID);

@@ -89,13 +89,18 @@ namespace SecondLife.Helper
         }
 
         /// <summary>
-        /// The self player finds out that the player likes preference (nothing when the player has no such liking or it
-        /// is known already), saved; with showTip the player is told.
+        /// The self player finds out that the player likes preference (the first of its places not known yet, as a liking
+        /// of two kinds has two; nothing when none is left), saved; with showTip the player is told.
         /// </summary>
         public static void PreferenceUnlockModifyEvent(LifePlayer player, string preference, bool showTip = false)
         {
-            int index = LifePlayer.SelfPlayer.GetPreferencesList(player).IndexOf(preference);
-            if (index < 0 || index < player.PreferencesIsUnlock.Count && player.PreferencesIsUnlock[index])
+            var preferences = LifePlayer.SelfPlayer.GetPreferencesList(player);
+            int index = preferences.IndexOf(preference);
+            while (index >= 0 && index < player.PreferencesIsUnlock.Count && player.PreferencesIsUnlock[index])
+            {
+                index = preferences.IndexOf(preference, index + 1);
+            }
+            if (index < 0)
             {
                 return;
             }
