@@ -207,7 +207,7 @@ namespace HotFixUIForm
         {
             base.OnOpen(userData);
             // userData must be a List<object> laid out as [0] the partner LifePlayer, [1] the
-            // wedding place id and [2] a gender flag. A different type or order throws on the
+            // wedding place id and [2] the guest scope. A different type or order throws on the
             // casts below.
             InitWeddingScene((List<object>)userData);
             // ShowFade awaits InitModelScene, so both models and the render camera exist before
@@ -238,7 +238,7 @@ namespace HotFixUIForm
             ChangeBg((int)data[1]);
 
             //根据性别播放不同的背景音乐
-            audioManager.Play((int)data[2] == 1 ? EnumSfxAudio.MaleOfficialWedding : EnumSfxAudio.FemaleOfficialWedding);
+            audioManager.Play(LifePlayer.SelfPlayer.Gender == EnumGender.Male ? EnumSfxAudio.MaleOfficialWedding : EnumSfxAudio.FemaleOfficialWedding);
 
             m_WeddingMcTalkImage.gameObject.SetActive(false);
             m_WeddingMcTalkLabelTextMeshProUGUI.text = string.Empty;

@@ -72,13 +72,20 @@ namespace HotFix.Tests
 
         private int Items(string node) => m_Player.Screen().Count(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node));
 
-        /// <summary>A friend of the other gender who, after a refusal while liked 50, says yes to the self player's confession.</summary>
-        private LifePlayer Lover()
+        /// <summary>A stranger of 25 and the other gender made a friend, liked favor.</summary>
+        private static LifePlayer Friend(int favor)
         {
             var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
             var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
             other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
-            other.Favorability.Value = 50;
+            other.Favorability.Value = favor;
+            return other;
+        }
+
+        /// <summary>A friend of the other gender who, after a refusal while liked 50, says yes to the self player's confession.</summary>
+        private LifePlayer Lover()
+        {
+            var other = Friend(50);
             Assert.Equal(LifePlayer.ConfessionResult.unWilling, LifePlayer.Confession(other));
             do
             {
@@ -100,6 +107,94 @@ namespace HotFix.Tests
         {
             Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
             Tap(parent.FullName + (parent == Self.Mother ? "（母亲）" : "（父亲）"));
+        }
+
+        /// <summary>From the main screen's Relationship, the tab listing the person, to the person's interactions.</summary>
+        private void ToPerson(LifePlayer person, string tab)
+        {
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/" + tab, "wait 1");
+            var line = m_Player.Screen().Find(l => l.Contains("[Button] " + person.FullName + "（"));
+            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>
+        /// From a friend's card to the wedding: a confession refused while liked 50 and not taken twice a year; a friend
+        /// liked 100 says yes (another is asked when one says no), is proposed to and wed: the plan paid, the officiant's
+        /// music of the player's gender, a yes at the altar.
+        /// </summary>
+        [Fact]
+        public void AFriendIsWonProposedToAndWed()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000);
+            var friend = Friend(50);
+            ToPerson(friend, "Friends");
+            Tap("表白");
+            Run("click Dialog/Close");
+            Tap("表白");
+            Assert.Equal($"你今年已经向{friend.FullName}表白过了。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close", "click RelationshipInteractionPanel/Return");
+            Assert.Null(Self.Lover);
+
+            Self.Looks.Value = 100;
+            do
+            {
+                friend = Friend(100);
+                ToPerson(friend, "Friends");
+                Tap("表白");
+                Run("click Dialog/Close");
+            }
+            while (Self.Lover != friend);
+            Tap("求婚");
+            Assert.Contains(friend.Appellation, new[] { EnumAppellation.Fiance, EnumAppellation.Fiancee });
+            Run("click Dialog/Close");
+
+            Tap("结婚");
+            Assert.Equal("花费：6500元", m_Player.Shown("WeddingPlanPanel/Root/Cost"));
+            Run("click WeddingPlanPanel/Root/Ready", "wait 3");
+            Assert.Equal(93500, Self.Money.Value);
+            var music = Self.Gender == EnumGender.Male ? "MaleOfficialWedding" : "FemaleOfficialWedding";
+            Assert.Contains(GameObject.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.EndsWith(music));
+            Run("click WeddingPanel/Agree", "wait 5", "click Dialog/Options/Option0", "wait 2");
+            Assert.Contains(friend.Appellation, new[] { EnumAppellation.Husband, EnumAppellation.Wife });
+            Assert.Equal(EnumEmotionalState.Lover, Self.EmotionalState);
+        }
+
+        /// <summary>
+        /// With the spouse: no baby without a home to raise it; with one, a pregnancy (asked again until it comes), not
+        /// two at once; a divorce confirmed hands over half the cash and closes the card.
+        /// </summary>
+        [Fact]
+        public void TheSpouseHasABabyAndIsDivorced()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 10000);
+            var spouse = Lover();
+            while (!LifePlayer.Propose(spouse))
+            {
+                spouse.Favorability.Value = 100;
+            }
+            LifePlayer.Marriage(spouse);
+            ToPerson(spouse, "Family");
+            Tap("生孩子");
+            Assert.Equal("现在房屋已经有些拥挤，不适合再要孩子了，去换个大房子吧", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+
+            Self.RealEstates.Add(new RealEstateData { GUID = "home" });
+            do
+            {
+                Tap("生孩子");
+                Run("click Dialog/Close");
+            }
+            while (!spouse.IsPregnant && !Self.IsPregnant);
+            Tap("生孩子");
+            Assert.NotEqual("好消息，怀上孩子了！", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+
+            spouse.Favorability.Value = 10;
+            Tap("离婚");
+            Run("click Dialog/Options/Option0", "wait 1");
+            Assert.Equal("你们离婚了。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal((5000L, EnumAppellation.Friend), (Self.Money.Value, spouse.Appellation));
+            Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
         }
 
         /// <summary>With the mother: time together once a year (a second time is refused), money given from the cash.</summary>
