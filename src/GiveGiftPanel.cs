@@ -185,6 +185,7 @@ namespace HotFixUIForm
 
                     
                     obj.transform.Find("tag1").gameObject.SetActive(false);
+                    obj.transform.Find("tag1").gameObject.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = "0";
                     var iconImg = obj.transform.Find("Image").GetComponent<UnityEngine.UI.Image>();
                     CustomHelper.LoadSprite(item.Icon, iconImg, new Vector2(154.5f, 154.5f), null, default, this).Forget();
                     // The lambda captures the loop's own itemData and obj, so each cell opens the

@@ -125,6 +125,7 @@ namespace HotFixUIForm
 			
 			// OK stays disabled until an item is selected.
 			m_ButtonOkButton.interactable = false;
+			m_ButtonOkButton.onClick.RemoveAllListeners();
 			m_ButtonOkButton.AddListenerWithAudio(() =>
 			{
 				if (userData is List<LifePlayer>)
@@ -196,6 +197,7 @@ namespace HotFixUIForm
 				}
 			});
 
+			m_ButtonCanCelButton.onClick.RemoveAllListeners();
 			m_ButtonCanCelButton.AddListenerWithAudio(() =>
 			{
 				CoreHotFix.UI.Close(this);

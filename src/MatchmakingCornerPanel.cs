@@ -176,7 +176,7 @@ namespace HotFixUIForm
                     {
                         System.Action condition = () =>
                         {
-                            CatLib.App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Parents, calNPCFavor());
+                            CatLib.App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Friend, calNPCFavor());
                             Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(CommonLocKey.HistoryMatchmakingCornaerHaveFriendFormat), npc.GetFullName()), EnumDecsribeStyle.Default);
                             RemoveNpc(npc);
                         };
@@ -283,7 +283,7 @@ namespace HotFixUIForm
                 if (CustomHelper.SatisfyProbility((float)AlgorithmHelper.GetMakeFriendRate(LifePlayer.SelfPlayer, npc.data, GetTryRecognizeTimes())))
                 {
                     //成功率与男女双方颜值和当前选择的活动喜好相关，颜值越高，成功率越大
-                    CatLib.App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Parents, calNPCFavor());
+                    CatLib.App.Make<Influence>().BecomeFriend(npc.data, EnumAppellation.Friend, calNPCFavor());
                     Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(CommonLocKey.HistoryMatchmakingCornaerHaveFriendFormat), npc.GetFullName()), EnumDecsribeStyle.Default);
                     RemoveNpc(npc);
                 }
@@ -378,7 +378,7 @@ namespace HotFixUIForm
                     {
                         // Accepting befriends the stranger with favor drawn from Range(50, 60),
                         // whatever the player's looks.
-                        CatLib.App.Make<Influence>().BecomeFriend(haveFriendNpc.data, EnumAppellation.Parents, FixedRandom.Range(50, 60));
+                        CatLib.App.Make<Influence>().BecomeFriend(haveFriendNpc.data, EnumAppellation.Friend, FixedRandom.Range(50, 60));
                         Life.CurrentLife.HistoryRecordAdd(string.Format(CoreMain.Loc.GS(CommonLocKey.HistoryMatchmakingCornaerHaveFriendBySubmitDataFormat), haveFriendNpc.GetFullName()), EnumDecsribeStyle.Default);
                     }, EnumEventType.NPC)
                     .AddOption(Constant.LocStr.Refuse)

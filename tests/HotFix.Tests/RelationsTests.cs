@@ -11,6 +11,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeAssets;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifeDatabase;
+using SecondLife.Game.LifeItem;
 using SecondLife.Helper;
 using TMPro;
 using UnityEngine;
@@ -421,7 +422,7 @@ namespace HotFix.Tests
                 Run("click Dialog/Options/Option0");
             }
             Assert.Equal(4, People);
-            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Parents);
+            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Friend);
             Assert.InRange(friend.Favorability.Value, 40, 70);
             Assert.NotEqual(Self.Gender, friend.Gender);
             Assert.Equal(strangers - 1, Items("NpcButton(Clone)"));
@@ -438,6 +439,59 @@ namespace HotFix.Tests
             }
             TapItem("SubmissionDataButton(Clone)");
             Assert.True(Shows("今年已经提交过资料"));
+        }
+
+        /// <summary>
+        /// The village office's blind-date help: OK waits for a pick; once opened again (after a cancel) a pick and OK
+        /// try once: a friend made, or a refusal, after which the same one is befriended behind the ad.
+        /// </summary>
+        [Fact]
+        public void TheVillageOfficeHelpsToABlindDate()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, town: p => p.CurrentCityLevel == EnumCityLevel.Village);
+            m_Player.GoTo("村委会");
+            Tap("帮忙找对象");
+            const string help = "MatchmakingCornerHelpPanel/Root/";
+            Assert.NotEqual("ok", m_Player.Execute("click " + help + "ButtonOk"));
+            Run("click " + help + "ButtonCanCel", "wait 1");
+            Tap("帮忙找对象");
+            int people = People;
+            Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)", "click " + help + "ButtonOk", "wait 1");
+            if (People == people)
+            {
+                Assert.Contains("拒绝了你", m_Player.Shown("Dialog/Text0"));
+                Run("click Dialog/Close", "click " + help + "ButtonOk");
+                Assert.Equal("你好", m_Player.Shown("Dialog/Options/Option0"));
+                Run("click Dialog/Options/Option0", "wait 1");
+            }
+            Assert.False(Shows("Dialog/"));
+            Assert.Equal(people + 1, People);
+            Assert.NotNull(CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Friend && p.Gender != Self.Gender));
+        }
+
+        /// <summary>A gift from the bag for the mother: nothing to give until a count is chosen (at most the held ones); given, it is gone and she likes the player more.</summary>
+        [Fact]
+        public void AGiftFromTheBagIsGivenToTheMother()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 1000);
+            var cat = DatabaseSet.GetDatabase<ItemDatabase>().GetItemWithTypeAndID(EnumItemType.Lucky, "lucky_cat");
+            Life.CurrentLife.BuyItem(cat.Name, cat, 168, 3, showTips: false);
+            var mother = Self.Mother;
+            mother.Favorability.Value = 50;
+            ToParent(mother);
+            Tap("送礼物");
+            while (Shows("Dialog/Close"))
+            {
+                Run("click Dialog/Close");
+            }
+            const string gift = "GiveGiftPanel/mainBg/";
+            Assert.NotEqual("ok", m_Player.Execute("click " + gift + "btnDefine"));
+            Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
+            Assert.Equal("已选：3", m_Player.Shown(gift + "ScrollBg/DownBg/tpSelectInfo"));
+            Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 2", "click Dialog/Options/Option0");
+            Run("click " + gift + "btnDefine", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal($"你把礼物送给了{mother.FullName}。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal((1, 51), (Life.CurrentLife.HoldItems.Single().HoldCount, mother.Favorability.Value));
         }
 
         /// <summary>An adoption refused for age; a grown player with a home adopts a child (behind the ad when the child says no) and names it.</summary>
