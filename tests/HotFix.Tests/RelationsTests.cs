@@ -74,11 +74,14 @@ namespace HotFix.Tests
         private int Items(string node) => m_Player.Screen().Count(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node));
 
         /// <summary>A stranger of 25 and the other gender made a friend, liked favor.</summary>
-        private static LifePlayer Friend(int favor)
+        private static LifePlayer Friend(int favor) => Known(EnumAppellation.Friend, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, favor);
+
+        /// <summary>A stranger of 25 made the self player's appellation, liked favor.</summary>
+        private static LifePlayer Known(EnumAppellation appellation, EnumGender gender, int favor)
         {
-            var stranger = CustomHelper.GetBlindDataNpcData(Self, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 25);
+            var stranger = CustomHelper.GetBlindDataNpcData(Self, gender, 25);
             var other = App.Make<IRepository>().CreateInstance<LifePlayer>();
-            other.InitPlayer(EnumAppellation.Friend, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            other.InitPlayer(appellation, stranger.data.Gender, Self.CurrentRegion, Self.CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
             other.Favorability.Value = favor;
             return other;
         }
@@ -467,6 +470,35 @@ namespace HotFix.Tests
             Assert.False(Shows("Dialog/"));
             Assert.Equal(people + 1, People);
             Assert.NotNull(CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Friend && p.Gender != Self.Gender));
+        }
+
+        /// <summary>A blind date arranged for a grown son: one of five candidates picked; a match, or a refusal after which one more try waits behind the ad.</summary>
+        [Fact]
+        public void ASonIsArrangedABlindDate()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 30);
+            var son = Known(EnumAppellation.Son, EnumGender.Male, 80);
+            int people = People;
+            ToPerson(son, "Family");
+            Tap("安排相亲");
+            const string help = "MatchmakingCornerHelpPanel/Root/";
+            Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)")));
+            Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)#2", "click " + help + "ButtonOk", "wait 1");
+            if (son.Lover == null)
+            {
+                Assert.True(Shows("仍然没和"));
+                while (Shows("Dialog/Close"))
+                {
+                    Run("click Dialog/Close");
+                }
+                Tap("安排相亲");
+                Assert.True(Shows($"是否再次安排{son.FullName}相亲？"));
+            }
+            else
+            {
+                Assert.Equal((EnumEmotionalState.Dating, people + 1), (son.EmotionalState, People));
+                Assert.Equal(son, son.Lover.Lover);
+            }
         }
 
         /// <summary>A gift from the bag for the mother: nothing to give until a count is chosen (at most the held ones); given, it is gone and she likes the player more.</summary>

@@ -2793,10 +2793,16 @@ namespace SecondLife.Data
             return CareerPathData.CurrentJobData == null;
         }
 
-        /// <summary>The player's partner, for a wedding: the lover.</summary>
+        /// <summary>
+        /// Someone proposed to this (single) player for a blind date the self player arranges: of the other gender and
+        /// about as old, not yet in the life (the panel makes the chosen one a player).
+        /// </summary>
         public LifePlayer GetPlayerForMarriage()
         {
-            return Lover;
+            var stranger = CustomHelper.GetBlindDataNpcData(this, Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, Age.Value);
+            var candidate = new LifePlayer();
+            candidate.InitPlayer(EnumAppellation.OtherPlayer, stranger.data.Gender, CurrentRegion, CurrentCityLevel, 0, 0, false, stranger.data, 0, false, true);
+            return candidate;
         }
 
         /// <summary>
