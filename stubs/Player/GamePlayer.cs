@@ -47,6 +47,9 @@ namespace HotFixPlayer
                 PlayerSynchronizationContext.Instance.Reset();
                 new GameObject("CoreMain").AddComponent<Wingjoy.Framework.Runtime.CoreMain>();
             });
+            // As on Unity's main thread, the thread that runs the game keeps the player's context: game code called
+            // from it between commands (a test's own calls) posts its continuations to the loop too.
+            SynchronizationContext.SetSynchronizationContext(PlayerSynchronizationContext.Instance);
             return player;
         }
 
