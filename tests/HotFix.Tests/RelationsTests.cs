@@ -201,6 +201,34 @@ namespace HotFix.Tests
             Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
         }
 
+        /// <summary>
+        /// The lover, listed with the family, left: a cancelled breakup changes nothing, a confirmed one parts them and
+        /// closes the card; the ex, now a friend, is broken with for good.
+        /// </summary>
+        [Fact]
+        public void ALoverIsLeftAndThenBrokenWith()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25);
+            var lover = Lover();
+            lover.Favorability.Value = 50;
+            ToPerson(lover, "Family");
+            Tap("分手");
+            Run("click Dialog/Options/Option1");
+            Assert.Equal(lover, Self.Lover);
+            Tap("分手");
+            Run("click Dialog/Options/Option0", "wait 1");
+            Assert.StartsWith($"你和{lover.FullName}分手了", m_Player.Shown("Dialog/Text0"));
+            Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
+            Assert.Equal((null, EnumAppellation.Friend), (Self.Lover, lover.Appellation));
+
+            Run("click Dialog/Close", "click RelationshipPanel/Return");
+            ToPerson(lover, "Friends");
+            Tap("断绝关系");
+            Run("click Dialog/Options/Option0", "wait 1");
+            Assert.Equal(EnumAppellation.OtherPlayer, lover.Appellation);
+            Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
+        }
+
         /// <summary>With the mother: time together once a year (a second time is refused), money given from the cash.</summary>
         [Fact]
         public void TheMotherIsMetOnceAYearAndGivenMoney()
