@@ -123,13 +123,13 @@ namespace HotFix.Tests
 
         /// <summary>
         /// From a friend's card to the wedding: a confession refused while liked 50 and not taken twice a year; a friend
-        /// liked 100 says yes (another is asked when one says no), is proposed to and wed: the plan paid, the officiant's
-        /// music of the player's gender, a yes at the altar.
+        /// liked 100 says yes (another is asked when one says no), is proposed to and wed: the plan refused without the
+        /// cash, then paid; the officiant's music of the player's gender, a yes at the altar.
         /// </summary>
         [Fact]
         public void AFriendIsWonProposedToAndWed()
         {
-            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000);
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 5000);
             var friend = Friend(50);
             ToPerson(friend, "Friends");
             Tap("表白");
@@ -154,8 +154,12 @@ namespace HotFix.Tests
 
             Tap("结婚");
             Assert.Equal("花费：6500元", m_Player.Shown("WeddingPlanPanel/Root/Cost"));
+            Run("click WeddingPlanPanel/Root/Ready");
+            Assert.Equal("你的钱不够办这场婚礼。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Options/Option0");
+            Self.MoneyModifyEvent(5000);
             Run("click WeddingPlanPanel/Root/Ready", "wait 3");
-            Assert.Equal(93500, Self.Money.Value);
+            Assert.Equal(3500, Self.Money.Value);
             var music = Self.Gender == EnumGender.Male ? "MaleOfficialWedding" : "FemaleOfficialWedding";
             Assert.Contains(GameObject.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.EndsWith(music));
             Run("click WeddingPanel/Agree", "wait 5", "click Dialog/Options/Option0", "wait 2");
