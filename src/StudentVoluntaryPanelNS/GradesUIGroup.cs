@@ -77,9 +77,9 @@ namespace HotFixUIForm.StudentVoluntaryPanelNS
             // The student ID is a fixed literal, so every player sees the same number.
             m_StudentIDTextMeshProUGUI.text = string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[GradesUIGroupLogic.schoolNumFormat]"), 1642829100);
             m_GradeContentTextMeshProUGUI.text = string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[GradesUIGroupLogic.highGradesFormat]"),
-                SecondLife.Data.LifePlayer.SelfPlayer.HighChinese.Value,
-                SecondLife.Data.LifePlayer.SelfPlayer.HighMathematics.Value,
-                SecondLife.Data.LifePlayer.SelfPlayer.HighEnglish.Value,
+                SecondLife.Data.LifePlayer.SelfPlayer.HighChinese?.Value,
+                SecondLife.Data.LifePlayer.SelfPlayer.HighMathematics?.Value,
+                SecondLife.Data.LifePlayer.SelfPlayer.HighEnglish?.Value,
                 SecondLife.Data.LifePlayer.SelfPlayer.HighScience);
             m_TotalScoreTextMeshProUGUI.text = string.Format(Wingjoy.Framework.Runtime.CoreMain.Loc.GS("[ExamGrade.High2]"), SecondLife.Data.LifePlayer.SelfPlayer.HighScoreSum);
         }

@@ -111,6 +111,18 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void FurtherStudyAtTheTalentMarketOpensTheApplicationWithTheScoresOfALifeWithoutTheExam()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            m_Player.Wait(1);
+            Tap("进修");
+            Assert.Equal("总分：0", m_Player.Shown("StudentVoluntaryPanel/mainBg/Grades/TotalScore"));
+            m_Player.Run("click StudentVoluntaryPanel/mainBg/Procedure/Chooose");
+            Assert.Equal("可报考0所学校", m_Player.Shown("StudentVoluntaryPanel/mainBg/SelectSchool/Root/Upper/CanReadNum"));
+        }
+
+        [Fact]
         public void TheJobScreenDoesAWorkThingOnceAndRefusesASecondRaiseAndAnEarlyPromotion()
         {
             WorkAt(Accountant, "信达会计师事务所");
@@ -121,7 +133,8 @@ namespace HotFix.Tests
             var confirm = m_Player.Screen().Find(l => l.StartsWith("Dialog/") && l.EndsWith("[Button] 确定"));
             m_Player.Run(confirm != null ? "click " + confirm.Substring(0, confirm.IndexOf(" [", StringComparison.Ordinal)) : "wait 0");
             m_Player.Wait(1);
-            Assert.NotNull(m_Player.Shown(thing + thing.Substring(thing.LastIndexOf('/')) + "Title"));
+            // Done or failed (a roll), the thing is not offered again this year.
+            Assert.StartsWith("not interactable", m_Player.Execute("click " + thing));
 
             m_Player.Run("click ProfessionPanel/BtnArea/UpSalary");
             m_Player.Run(m_Player.Shown("Dialog/Close") != null ? "click Dialog/Close" : "wait 0");
@@ -299,6 +312,33 @@ namespace HotFix.Tests
             Assert.Equal(20, Me.InPrisonData.Score);
             m_Player.Run("click " + commute);
             Assert.Equal("你目前的分数不足，你无法减刑", m_Player.Shown("Dialog/Text0"));
+        }
+
+        [Fact]
+        public void ThePrisonMarketSellsForPointsAndTheLabourPlaygroundAndClassroomTakeOneTurnAYear()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            App.Make<IMessageBus>().SendCommand(new CommandPlayerInPrison { TargetID = Me.ID, Title = "盗窃罪", PrisonTerm = 3 });
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            const string content = "PrisonActivityUIForm/MainBg/Scroll/Viewport/Content/";
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click PrisonCareerPanel/MainBg/DownBg/PrisonMarketBtn",
+                "click " + content + "ItemBtn(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option1");
+            Assert.StartsWith("你的监狱分数不足以兑换", m_Player.Shown("Dialog/Text0"));
+            Me.EventPrisonScore(50);
+            m_Player.Run("click Dialog/Close", "click " + content + "ItemBtn(Clone)");
+            int price = int.Parse(m_Player.Shown("Dialog/Text1").Substring("需要分数：".Length));
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option1");
+            Assert.StartsWith("你使用了" + price + "点监狱分数兑换了1", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal(50 - price, Me.InPrisonData.Score);
+
+            m_Player.Run("click Dialog/Close", "click PrisonActivityUIForm/Return");
+            foreach (var (facility, row) in new[] { ("WorkBtn", "WorkBtn(Clone)"), ("PlayGroundBtn", "PlaygroundBtn(Clone)"), ("MultiMediaClassroomBtn", "PlaygroundBtn(Clone)") })
+            {
+                m_Player.Run("click PrisonCareerPanel/MainBg/DownBg/" + facility, "click " + content + row, "click Dialog/Close");
+                Assert.StartsWith("not interactable", m_Player.Execute("click " + content + row + "#2"));
+                Assert.Equal(Me.InPrisonData.Score.ToString(), m_Player.Shown("PrisonActivityUIForm/MainBg/Title/ScoreBg/ScoreLabel"));
+                m_Player.Run("click PrisonActivityUIForm/Return");
+            }
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using CatLib;
 using HotFixPlayer;
 using HotFixUIForm;
 using Newtonsoft.Json;
+using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
@@ -49,6 +50,28 @@ namespace HotFix.Tests
         }
 
         private string Shown(string path) => m_Player.Shown(path);
+
+        [Fact]
+        public void AnArtGraduateSignsAsAnArtistWithAnEntertainmentCompanyOfTheJobFair()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22, cash: 100000);
+            // An art graduate: enrolled in an art major and left school.
+            var university = DatabaseSet.GetDatabase<UniversityDatabase>().UniversitiesCollection.Find(u => u.SchoolMajors.Exists(m => m.IsArtMajor));
+            Me.EnterUniversity(university, university.SchoolMajors.Find(m => m.IsArtMajor), EnumUniversityFeePayway.FULLPAY, 60000, true, false);
+            Me.EnterUniversity(null, null, EnumUniversityFeePayway.None, 0, true, true);
+            // The big company's answer to this year's try, a roll, is pinned: it takes the player.
+            Life.CurrentLife.TriggerBehavior("BigCompanyContractResult_star_company_tianyu", true);
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            m_Player.Wait(1);
+            var company = m_Player.Screen().Find(l => l.Contains("TalentMarketCompanyItem") && (l.EndsWith("] 天宇传媒") || l.EndsWith("] 星光娱乐")));
+            m_Player.Run("click " + company.Substring(0, company.IndexOf(" [", StringComparison.Ordinal)), "wait 1",
+                "click GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/TalentMarketJobItem(Clone)");
+            Assert.Equal("签订合同", Shown("Dialog/Title"));
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
+            Assert.True(Me.IsStar());
+            Assert.EndsWith(Me.StarCore.Contract.CompanyName, company);
+            Assert.Contains("MainCanvasPanel/MainButtons/Job [Button]", m_Player.Screen());
+        }
 
         [Fact]
         public void TheStarsJobScreenRefusesAFaceItCantPayForAndPlaysTheYearsSchedule()
