@@ -10,6 +10,7 @@ using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
+using SecondLife.Data.LifeCity;
 using SecondLife.Game.LifeCropsOrder;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeFarm;
@@ -87,7 +88,8 @@ namespace HotFix.Tests
         [Fact]
         public void AFarmIsBuiltPlantedRentedAndHarvested()
         {
-            m_Player = PlayerSteps.EnterNewLife(age: 20, cash: 40000, town: Village);
+            // Not in the north-west: its plain plots for rent may be larger than what the farm has left.
+            m_Player = PlayerSteps.EnterNewLife(age: 20, cash: 40000, town: p => Village(p) && p.CurrentRegion != EnumRegion.NorthWestern);
             m_Player.GoTo("村委会");
             Tap("建设农场");
             Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
@@ -119,6 +121,12 @@ namespace HotFix.Tests
             CloseDialogs();
             Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
             Tap("农场");
+            if (Self.HoldFarmData.HoldFarmLandDatas[0].Disaster == EnumDisasterType.Rotten)
+            {
+                // A rotten year (2 in 100) spoils the sown plot: there is nothing to harvest.
+                Assert.Equal("当前状态：作物枯萎", Shown("FarmMainPanel/Root/FarmMainScroll/FarmInfoBg/FarmInfoStateLable"));
+                return;
+            }
             Assert.Equal("可收获", Shown(lands + "FarmLandItem(Clone)/Lable"));
             var (crop, count) = (land.Crop.Name, land.Crop.CropsHarvestDatas.Single().HarvestCount);
             Run("click " + lands + "FarmLandItem(Clone)/LandButton");
@@ -265,6 +273,7 @@ namespace HotFix.Tests
 
             Run("click Dialog/Close");
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            m_Player.CloseDialogs();
             Assert.Equal(EnumCropsOrderState.Orders, Self.HoldFarmData.HoldOrderData.CropsOrderState);
             Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
             Tap("洽谈大厅");
@@ -387,6 +396,12 @@ namespace HotFix.Tests
 
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             land = Self.HoldFarmData.HoldFarmLandDatas.Single();
+            if (land.Disaster == EnumDisasterType.Rotten)
+            {
+                // A rotten year (2 in 100) spoils the sown plot.
+                Assert.Equal(EnumPlantSate.Bad, land.Crop.PlantState);
+                return;
+            }
             Assert.Equal(EnumPlantSate.CanHarvest, land.Crop.PlantState);
             var (crop, count) = (land.Crop.Name, land.Crop.CropsHarvestDatas.Single().HarvestCount);
             Assert.True(count > 0);

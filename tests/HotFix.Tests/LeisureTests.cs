@@ -322,10 +322,11 @@ namespace HotFix.Tests
 
             var npcs = (List<SpecificStrangerData>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_NPC");
             var npc = npcs[0];
-            npc.LikePercent = 0;
             Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0",
                 "click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0");
             Assert.True(Shows($"你今年已经和{npc.GetFullName()}聊过天了。"));
+            // After the chat (the right book, drawn at random, raises the liking): no liking, so the first ask is refused.
+            npc.LikePercent = 0;
             Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
             Assert.True(Shows($"{npc.GetFullName()}婉拒了你"));
             Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");

@@ -48,15 +48,22 @@ namespace HotFix.Tests
             player.Run("click NewLifePanel");
             player.Wait(8);
             player.Run("click SignPanel/Return");
-            while (player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
-            {
-                player.Run("click Dialog/Close");
-            }
+            player.CloseDialogs();
             if (cash != 0)
             {
                 LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
             }
             return player;
+        }
+
+        /// <summary>Lets a moment pass (what the year brought comes a little later), then closes the dialogs up one after the other.</summary>
+        public static void CloseDialogs(this GamePlayer player)
+        {
+            player.Wait(1);
+            while (player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
+            {
+                player.Run("click Dialog/Close");
+            }
         }
 
         /// <summary>From the main screen: Activity, then the facility whose button reads label.</summary>

@@ -329,6 +329,8 @@ namespace HotFix.Tests
             var self = LifePlayer.SelfPlayer;
             self.Chinese.Value = self.Mathematics.Value = self.English.Value = self.Science.Value = 100;
             Click("MainCanvasPanel/MainButtons/NextYear");
+            // What else the year brought stays behind the exam and would stand in front of its end: it is closed first.
+            m_Player.CloseDialogs();
             const string start = "StartExamFakePanel(Clone)/Root/ButtonArea/";
             Assert.Contains("not interactable", m_Player.Click(start + "Button"));
             Click(start + "CheckRead/toggle");

@@ -148,6 +148,8 @@ namespace HotFix.Tests
             Assert.Equal(restaurant, m_Player.Shown("RestaurantOrderPanel/Root/Title/TitleLabel"));
             Run("click RestaurantOrderPanel/Return", "wait 1");
 
+            // A son may draw his father's given name (one life in 40): the names the list shows are told apart first.
+            LifePlayer.ChangeName(Self, "新名", false);
             Tap("[Button] 理发店");
             Run("click BarberShopPanel/Return", "wait 1");
             Tap("[Button] 理发店");
