@@ -254,12 +254,12 @@ namespace HotFix.Tests
             Assert.Equal((4000L, theirs + 1000), (Self.Money.Value, mother.Money.Value));
         }
 
-        /// <summary>A course for a parent: refused with none chosen, then chosen and paid.</summary>
+        /// <summary>A course for a parent (born to a mother young enough for the sports course): refused with none chosen, then chosen and paid.</summary>
         [Fact]
         public void ACourseIsChosenForAParentAndPaid()
         {
-            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000);
-            var parent = Self.Mother.GetAvailableTrainings().Count > 0 ? Self.Mother : Self.Father;
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000, town: p => p.Mother.Age.Value <= 35);
+            var parent = Self.Mother;
             ToParent(parent);
             Tap("培训班");
             const string train = "RelationshipInteractionPanel/TrainWindow/TrainWindowRoot/";
