@@ -167,6 +167,8 @@ namespace HotFix.Tests
         public void TheVillageOfficeFindsAJob()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 22, town: Village);
+            // A life of low IQ and EQ may meet no offer at all: only the offers asking for a major then refuse.
+            Self.IQ.Value = Self.EQ.Value = 100;
             m_Player.GoTo("村委会");
             Tap("帮忙找工作");
             while (Shown("Dialog/Title") != "求职成功")
