@@ -9,6 +9,7 @@ using SecondLife.API;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Game.LifeAssets;
+using SecondLife.Game.LifeHobbyKey;
 using SecondLife.Game.LifeModel;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeItem;
@@ -542,6 +543,8 @@ namespace HotFix.Tests
             Life.CurrentLife.BuyItem(cat.Name, cat, 168, 3, showTips: false);
             var mother = Self.Mother;
             mother.Favorability.Value = 50;
+            // Her gift wishes of the year are none, so the cat is a plain gift (one she wished for ends the wish instead).
+            Life.CurrentLife.TriggerBehavior("GiftDemand" + mother.FullName, new List<HobbyKeyItem>());
             ToParent(mother);
             Tap("送礼物");
             while (Shows("Dialog/Close"))
