@@ -403,6 +403,41 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void AnExpiredSnackIsOnlyThrownAwayFromTheBag()
+        {
+            StartAdult(1000);
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
+            Life.CurrentLife.HoldItems.Single().GetTime -= 2; // two years on, a snack has gone off
+            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1);
+            Assert.Contains("已过期", Shown("Dialog/ItemInfoBox0"));
+            Assert.Equal(new[] { "丢弃", "取消" }, new[] { Shown("Dialog/Options/Option0"), Shown("Dialog/Options/Option1") });
+            Run("click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.Equal("我丢掉了2个薯片。", Shown("Dialog/Text0"));
+            Assert.Equal("1", Shown(BagItem1));
+            Assert.Equal(970, Self.Money.Value);
+        }
+
+        [Fact]
+        public void AnEquippedBagRaisesTheRoomShownAndClothesOfTheOtherSexAreNotWorn()
+        {
+            StartAdult(10000);
+            var db = DatabaseSet.GetDatabase<ItemDatabase>();
+            Life.CurrentLife.BuyItem(db.Bags[0].Name, db.Bags[0], 120, 1);
+            var cloth = DatabaseSet.GetDatabase<ClothDatabase>().GetClothDataForClothShopByModelAndVersion(Self.LifeStage, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 1, 1);
+            LifeEventHelper.BuyCloth(cloth, db.ClothBags.Values[1], "风衣", 600);
+            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
+            Assert.EndsWith("2/10", Shown(Title));
+            Run("click " + BagItem1.Replace("BagItem(Clone)", "BagClothItem(Clone)"));
+            Assert.StartsWith("not interactable", m_Player.Execute("click Dialog/Options/Option0"));
+            Assert.False(Life.CurrentLife.HoldItems.OfType<ClothBagData>().Single().IsEquip);
+            Run("click Dialog/Options/Option2", "click " + BagItem1, "click Dialog/Options/Option0");
+            Assert.Same(Life.CurrentLife.HoldItems[0], Life.CurrentLife.EquipBag);
+            Assert.EndsWith($"1/{BagItem.ComnomCapacity + db.Bags[0].Capacity}", Shown(Title));
+        }
+        private const string Title = "BagPanel/scroBg/Scroll View/Viewport/Content/bagTitleItem(Clone)/tmp";
+
+        [Fact]
         public void TheAssetsOpenTheFarmTheAlbumAndTheWillFromEighteen()
         {
             m_Player = PlayerSteps.EnterNewLife();
