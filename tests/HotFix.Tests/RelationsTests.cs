@@ -20,6 +20,7 @@ using UnityEngine.UI;
 using Wingjoy.Framework.Runtime.HotFix;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using WingjoyEventSource.Runtime.API;
+using WingjoyEventSource.Runtime.Helper;
 using Xunit;
 
 namespace HotFix.Tests
@@ -532,6 +533,107 @@ namespace HotFix.Tests
                 Assert.Equal((EnumEmotionalState.Dating, people + 1), (son.EmotionalState, People));
                 Assert.Equal(son, son.Lover.Lover);
             }
+        }
+
+        /// <summary>The child starts dating a stranger of 25, as the matchmaking corner's match does.</summary>
+        private static LifePlayer Dating(LifePlayer child)
+        {
+            var partner = Known(EnumAppellation.OtherPlayer, child.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 50);
+            var events = WingjoyEventCache.GetEventList();
+            events.Add(LifePlayer.CreateChildMarriageEvent(child, false, true, false, partner.ID));
+            App.Make<IEventStore>().Save(events);
+            return partner;
+        }
+
+        /// <summary>Taps label until the child's state is reached, the dialog closed and the year's flag cleared after each miss.</summary>
+        private void TapUntil(string label, string flag, Func<bool> reached)
+        {
+            Tap(label);
+            while (!reached())
+            {
+                Run("click Dialog/Close");
+                Life.CurrentLife.ClearTirggerBehavior(flag);
+                Tap(label);
+            }
+        }
+
+        /// <summary>
+        /// A dating son urged to marry (not twice a year); married, he is urged to a baby (not past 45; else a grandchild
+        /// joins the life), then talked into a divorce.
+        /// </summary>
+        [Fact]
+        public void ADatingSonIsUrgedToMarryToABabyAndToADivorce()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 30);
+            var son = Known(EnumAppellation.Son, EnumGender.Male, 80);
+            var partner = Dating(son);
+            ToPerson(son, "Family");
+            Tap("催婚");
+            Assert.Equal($"你催{son.FullName}早点结婚。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+            Tap("催婚");
+            Assert.Equal($"你今年已经催过{son.FullName}结婚了。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+            while (son.EmotionalState != EnumEmotionalState.Lover)
+            {
+                Life.CurrentLife.ClearTirggerBehavior("UrgeMarrigeTo_" + son.ID);
+                Tap("催婚");
+                Run("click Dialog/Close");
+            }
+            Assert.Equal((partner, son), (son.Lover, partner.Lover));
+
+            Run("click RelationshipInteractionPanel/Return", "click RelationshipPanel/Return");
+            ToPerson(son, "Family");
+            son.Age.Value = 46;
+            Tap("催生");
+            Assert.Equal($"{son.FullName}暂时不想要孩子。", m_Player.Shown("Dialog/Text0"));
+            Run("click Dialog/Close");
+            son.Age.Value = 25;
+            int people = People;
+            TapUntil("催生", "UrgeHaveBabyTo_" + son.ID, () => People > people);
+            Assert.Equal($"在你的催促下，{son.FullName}决定要个孩子。", m_Player.Shown("Dialog/Text0"));
+            Assert.Contains(son.Children, c => c.Appellation == EnumAppellation.Grandson || c.Appellation == EnumAppellation.Granddaughter);
+            Run("click Dialog/Close");
+
+            TapUntil("劝离婚", "PersuadeToDivorceTo_" + son.ID, () => son.EmotionalState == EnumEmotionalState.Single);
+            Assert.Equal($"在你的劝说下，{son.FullName}和{partner.FullName}离婚了。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal((null, null), (son.Lover, partner.Lover));
+        }
+
+        /// <summary>A dating daughter talked into a breakup (asked again each year until she listens): she and the partner part.</summary>
+        [Fact]
+        public void ADatingDaughterIsTalkedIntoABreakup()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 30);
+            var daughter = Known(EnumAppellation.Daughter, EnumGender.Female, 80);
+            var partner = Dating(daughter);
+            ToPerson(daughter, "Family");
+            TapUntil("劝分手", "PersuadeToLeaveTo_" + daughter.ID, () => daughter.EmotionalState == EnumEmotionalState.Single);
+            Assert.Equal($"在你的劝说下，{daughter.FullName}和{partner.FullName}分手了。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal((null, EnumEmotionalState.Single), (partner.Lover, partner.EmotionalState));
+        }
+
+        /// <summary>An engagement broken off: a cancelled confirmation changes nothing; a confirmed one parts them and closes the card.</summary>
+        [Fact]
+        public void AnEngagementIsBrokenOff()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25);
+            var fiance = Lover();
+            while (!LifePlayer.Propose(fiance))
+            {
+                fiance.Favorability.Value = 100;
+            }
+            fiance.Favorability.Value = 50;
+            ToPerson(fiance, "Family");
+            Tap("解除婚约");
+            Assert.Equal($"确定要和{fiance.FullName}解除婚约吗？", m_Player.Shown("Dialog/Options/Option0"));
+            Run("click Dialog/Options/Option1");
+            Assert.Equal(fiance, Self.Lover);
+            Tap("解除婚约");
+            Run("click Dialog/Options/Option0", "wait 1");
+            Assert.Equal($"你和{fiance.FullName}解除了婚约，{(fiance.Gender == EnumGender.Male ? "他" : "她")}很难过。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal((null, 20), (Self.Lover, fiance.Favorability.Value));
+            Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
         }
 
         /// <summary>A gift from the bag for the mother: nothing to give until a count is chosen (at most the held ones); given, it is gone and she likes the player more.</summary>
