@@ -549,8 +549,9 @@ namespace HotFix.Tests
         private void TapUntil(string label, string flag, Func<bool> reached)
         {
             Tap(label);
-            while (!reached())
+            for (int tries = 1; !reached(); tries++)
             {
+                Assert.True(tries < 100, label + " never took");
                 Run("click Dialog/Close");
                 Life.CurrentLife.ClearTirggerBehavior(flag);
                 Tap(label);
