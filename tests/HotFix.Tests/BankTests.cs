@@ -59,11 +59,7 @@ namespace HotFix.Tests
         private void NextYear()
         {
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
-            m_Player.Wait(1);
-            while (Shown("Dialog/Close") != null)
-            {
-                Run("click Dialog/Close");
-            }
+            m_Player.CloseDialogs();
         }
 
         private string Shown(string path) => m_Player.Shown(path);

@@ -67,14 +67,7 @@ namespace HotFix.Tests
         private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 
         /// <summary>Closes the dialogs up one after the other (what was found out of a guest's likings comes after a treat).</summary>
-        private void CloseDialogs()
-        {
-            m_Player.Wait(1);
-            while (Shows("Dialog/Close"))
-            {
-                Run("click Dialog/Close");
-            }
-        }
+        private void CloseDialogs() => m_Player.CloseDialogs();
 
         private static List<LotteryData> Tickets => Life.CurrentLife.HoldItems.OfType<LotteryData>().ToList();
 

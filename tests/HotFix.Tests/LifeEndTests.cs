@@ -66,14 +66,7 @@ namespace HotFix.Tests
         }
 
         /// <summary>The dialogs that came up (the year's illnesses …) closed.</summary>
-        private void CloseDialogs()
-        {
-            m_Player.Wait(1);
-            while (Screen.Contains("Dialog/Close ["))
-            {
-                Do("click Dialog/Close");
-            }
-        }
+        private void CloseDialogs() => m_Player.CloseDialogs();
 
         /// <summary>On the main screen: the top bar's Menu, then the page whose button reads label.</summary>
         private void Page(string label)
