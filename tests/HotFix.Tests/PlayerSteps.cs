@@ -28,6 +28,17 @@ namespace HotFix.Tests
             return line?.Substring(line.IndexOf("] ", StringComparison.Ordinal) + 2);
         }
 
+        /// <summary>Taps the last button shown whose text reads label, and lets a moment pass.</summary>
+        public static void Tap(this GamePlayer player, string label)
+        {
+            var line = player.Screen().FindLast(l => l.EndsWith("[Button] " + label));
+            Assert.True(line != null, "no button " + label + "\n" + string.Join("\n", player.Screen()));
+            player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        /// <summary>Whether a line of the screen holds text.</summary>
+        public static bool Shows(this GamePlayer player, string text) => player.Screen().Exists(l => l.Contains(text));
+
         /// <summary>
         /// The start on an empty save, as a player has it: the boot, a tap on the new life's screen and the sign-in
         /// closed, the main screen shown. The life is born in a town that town accepts (another save is started until
