@@ -413,7 +413,7 @@ namespace HotFix.Tests
             Assert.Contains("已过期", Shown("Dialog/ItemInfoBox0"));
             Assert.Equal(new[] { "丢弃", "取消" }, new[] { Shown("Dialog/Options/Option0"), Shown("Dialog/Options/Option1") });
             Run("click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
-            Assert.Equal("我丢掉了2个薯片。", Shown("Dialog/Text0"));
+            Assert.Equal("我丢掉了2个" + snack.Name + "。", Shown("Dialog/Text0"));
             Assert.Equal("1", Shown(BagItem1));
             Assert.Equal(970, Self.Money.Value);
         }

@@ -10,6 +10,8 @@ using SecondLife.API;
 using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeDatabase;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
 using WingjoyEventSource.Runtime.API;
@@ -232,6 +234,113 @@ namespace HotFix.Tests
             Assert.Equal(new[] { 2, 3 }, inclusive);
             Assert.Equal(7, random.Range(7, 7));
             Assert.All(Enumerable.Range(0, 200).Select(_ => random.Range(0.4, 0.48)), v => Assert.InRange(v, 0.4, 0.48 - 1e-12));
+        }
+
+        /// <summary>A second start on the save of the life in play, its dialogs closed.</summary>
+        private static GamePlayer NextStart()
+        {
+            var player = GamePlayer.Start(UnityEngine.Application.persistentDataPath);
+            player.CloseDialogs();
+            return player;
+        }
+
+        /// <summary>Taps the button of the screen line that holds part.</summary>
+        private static void TapLine(GamePlayer player, string part)
+        {
+            var line = player.Screen().Find(l => l.Contains(part));
+            player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+        }
+
+        [Fact]
+        public void WhatAShopHasLeftAfterAPurchaseIsLeftOnTheNextStart()
+        {
+            var player = PlayerSteps.EnterNewLife(age: 20, cash: 100000, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            player.GoTo("药店");
+            TapLine(player, "ItemButton(Clone)#2 [Button]");
+            player.Run("click Dialog/Options/Option0", "click Dialog/Close");
+            TapLine(player, "ItemButton(Clone)#2 [Button]");
+            string stock = player.Shown("Dialog/Text2");
+
+            player = NextStart();
+            player.GoTo("药店");
+            TapLine(player, "ItemButton(Clone)#2 [Button]");
+            Assert.Equal(stock, player.Shown("Dialog/Text2"));
+        }
+
+        [Fact]
+        public void AHomesAdDiscountHoldsOnTheNextStart()
+        {
+            var player = PlayerSteps.EnterNewLife(age: 20, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            var developer = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0];
+            void OpenHome()
+            {
+                player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+                TapLine(player, "[Button] 房产");
+                TapLine(player, "[Button] " + CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"));
+                TapLine(player, "[Button] " + developer.Name);
+                player.Run("click RealEstateCompanyPanel/Root/Scroll/Viewport/Content/AssetButton(Clone)");
+            }
+            OpenHome();
+            player.Tap(Constant.LocStr.AdBuyAssetDisCount);
+            player.CloseDialogs();
+            player.Run("click RealEstateCompanyPanel/Root/Scroll/Viewport/Content/AssetButton(Clone)");
+            var dialog = player.Screen().FindAll(l => l.StartsWith("Dialog/"));
+
+            player = NextStart();
+            OpenHome();
+            Assert.Equal(dialog, player.Screen().FindAll(l => l.StartsWith("Dialog/")));
+        }
+
+        [Fact]
+        public void ARefusalAtTheTalentMarketReachesTheHistoryAfterTheNextStart()
+        {
+            var player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.SelfPlayer.IQ.Value = LifePlayer.SelfPlayer.EQ.Value = 0;
+            player.Run("click MainCanvasPanel/MainButtons/Job", "wait 1");
+            player.Tap("找工作");
+            player.CloseDialogs();
+            if (!player.Shows("TalentMarketJobItem(Clone) ["))
+            {
+                TapLine(player, "TalentMarketCompanyItem(Clone) [");
+            }
+            TapLine(player, "TalentMarketJobItem(Clone) [");
+            Assert.StartsWith("很遗憾", player.Shown("Dialog/Text0"));
+
+            player = NextStart();
+            player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            Assert.Contains(Life.CurrentLife.HistorysInfo, record => record.Content.EndsWith("职位，没有被录用。"));
+        }
+
+        [Fact]
+        public void TheMiddleExamNotTakenComesAgainOnTheNextStartOnly()
+        {
+            const string exam = "中考就要开始了，准备好了吗？";
+            var player = PlayerSteps.EnterNewLife(age: 13);
+            player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            while (!player.Shows(exam) && player.Shows("Dialog/Close "))
+            {
+                player.Run("click Dialog/Close");
+            }
+            Assert.True(player.Shows(exam));
+
+            player = GamePlayer.Start(UnityEngine.Application.persistentDataPath);
+            Assert.True(player.Shows(exam));
+            player.Run("click Dialog/Options/Option0", "wait 1");
+            Assert.False(player.Shows(exam));
+        }
+
+        [Fact]
+        public void TheLuckyShopsSpecialsAreTheSameGoodsOnTheNextStart()
+        {
+            var player = PlayerSteps.EnterNewLife(age: 20, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            player.GoTo("商场");
+            player.Tap("幸运商店");
+            var goods = player.Screen().FindAll(l => l.Contains("ItemButton(Clone)"));
+
+            player = NextStart();
+            player.GoTo("商场");
+            player.Tap("幸运商店");
+            Assert.Equal(goods, player.Screen().FindAll(l => l.Contains("ItemButton(Clone)")));
         }
     }
 }

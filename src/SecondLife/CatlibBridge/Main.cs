@@ -113,7 +113,7 @@ namespace SecondLife.CatlibBridge
 
         /// <summary>
         /// Raises again each behaviour of the current life that still waits for an answer, so that its dialog comes
-        /// up (enterGame: called on entering the game).
+        /// up (enterGame: called on entering the game, when the school events of the year not done yet come again too).
         /// </summary>
         public UniTask CheckUnHandledBehavior(bool enterGame)
         {
@@ -121,6 +121,10 @@ namespace SecondLife.CatlibBridge
             foreach (var behavior in s_AnswerBehaviors.Where(b => Life.CurrentLife.IsBehaviorTriggered(b)))
             {
                 dispatcher.Raise(behavior);
+            }
+            if (enterGame && !LifePlayer.SelfPlayer.IsDead)
+            {
+                LifeYearSystem.SchoolEvents(LifePlayer.SelfPlayer, true);
             }
             return UniTask.CompletedTask;
         }

@@ -242,7 +242,7 @@ namespace SecondLife.Data
 
         /// <summary>
         /// Records that the behaviour happened this year, keeping the data given (none keeps what it had) and, when
-        /// addCount, counting it once more. It holds until the next year or ClearTirggerBehavior.
+        /// addCount, counting it once more; the life is saved with it. It holds until the next year or ClearTirggerBehavior.
         /// </summary>
         public void TriggerBehavior(string key, object userData = null, bool addCount = true)
         {
@@ -258,6 +258,7 @@ namespace SecondLife.Data
             {
                 behavior.Count++;
             }
+            App.Make<IRepository>().Flush();
         }
 
         public bool IsBehaviorTriggered(string key)
@@ -287,22 +288,27 @@ namespace SecondLife.Data
             return new BehaviorTriggerInfo { Count = behavior.Count, UserData = behavior.UserData };
         }
 
-        /// <summary>Replaces the data of a behaviour that happened this year; does nothing otherwise.</summary>
+        /// <summary>Replaces the data of a behaviour that happened this year, and saves the life; does nothing otherwise.</summary>
         public void ChangeTriggerBehaviorData(string key, object userData)
         {
             if (m_Behaviors.TryGetValue(key, out var behavior))
             {
                 behavior.UserData = userData;
+                App.Make<IRepository>().Flush();
             }
         }
 
-        /// <summary>Forgets the behaviour, as if it had not happened this year.</summary>
+        /// <summary>Forgets the behaviour, as if it had not happened this year, and saves the life.</summary>
         public void ClearTirggerBehavior(string key)
         {
             m_Behaviors.Remove(key);
+            App.Make<IRepository>().Flush();
         }
 
-        /// <summary>Adds a line to the history; it is kept at the self player's present age by FlushHistoryRecords.</summary>
+        /// <summary>
+        /// Adds a line to the history, saved with the life; it is kept at the self player's present age by
+        /// FlushHistoryRecords.
+        /// </summary>
         public void HistoryRecordAdd(string content, EnumDecsribeStyle decsribeStyle = EnumDecsribeStyle.Normal,
             EnumStickersUse stickersUse = EnumStickersUse.None, string stickerParam = null)
         {
@@ -313,6 +319,7 @@ namespace SecondLife.Data
                 StickersUse = stickersUse,
                 StickerParam = stickerParam,
             });
+            App.Make<IRepository>().Flush();
         }
 
         /// <summary>

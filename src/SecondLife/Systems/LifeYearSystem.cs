@@ -107,30 +107,41 @@ namespace SecondLife.Systems
         /// <summary>
         /// The exams of the school year that begins: the middle exam in the last middle-school year, the art exam of
         /// an art student and the high exam in the last high-school year (and a repeated one); at the start of high
-        /// school the parents may offer the art path, as the middle exam's total went.
+        /// school the parents may offer the art path, as the middle exam's total went (ChooseToBeArtStudent holds the
+        /// total until the offer is answered). On entering the game (again) those of the year not done yet come
+        /// again: the middle exam without its scores, the offer not answered, the art exam with no school chosen, the
+        /// high exam while the last high-school year lasts (with its scores set, it opens the application).
         /// </summary>
-        private static void SchoolEvents(LifePlayer self)
+        public static void SchoolEvents(LifePlayer self, bool again = false)
         {
             var dispatcher = App.Make<IEventDispatcher>();
             switch (self.CurrentGrade)
             {
                 case EnumGrade.Middle3:
-                    dispatcher.Raise(LifeSpecialSystem.ShowMiddleExam);
+                    if (self.SchoolHistory[self.SchoolHistory.Count - 1].Scores.Count == 0)
+                    {
+                        dispatcher.Raise(LifeSpecialSystem.ShowMiddleExam);
+                    }
                     break;
                 case EnumGrade.High1:
                     var middle = self.SchoolHistory.FindLast(record => record.Stage == SchoolStage.MiddleSchool);
-                    if (self.ArtType == ArtType.None && middle != null && middle.Scores.Count > 0)
+                    if (again && Life.CurrentLife.GetTriggerBehaviorUserData(Constant.LocStr.ChooseToBeArtStudent) is int total)
                     {
+                        dispatcher.Raise(LifeSpecialSystem.AnotherWayBecomeArt, total);
+                    }
+                    else if (!again && self.ArtType == ArtType.None && middle != null && middle.Scores.Count > 0)
+                    {
+                        Life.CurrentLife.TriggerBehavior(Constant.LocStr.ChooseToBeArtStudent, middle.Scores.Sum());
                         dispatcher.Raise(LifeSpecialSystem.AnotherWayBecomeArt, middle.Scores.Sum());
                     }
                     break;
                 case EnumGrade.High3:
                 case EnumGrade.HighRepeat:
-                    if (self.ArtType == ArtType.Sing)
+                    if (self.ArtType == ArtType.Sing && string.IsNullOrEmpty(self.ArtSchoolGuid))
                     {
                         dispatcher.Raise(LifeSpecialSystem.ShowSingExam);
                     }
-                    else if (self.ArtType == ArtType.Dance)
+                    else if (self.ArtType == ArtType.Dance && string.IsNullOrEmpty(self.ArtSchoolGuid))
                     {
                         dispatcher.Raise(LifeSpecialSystem.ShowDanceExam);
                     }

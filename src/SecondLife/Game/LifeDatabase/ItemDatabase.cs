@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using CatLib;
 using SecondLife.API;
 using SecondLife.Game.LifeItem;
@@ -152,6 +153,22 @@ namespace SecondLife.Game.LifeDatabase
         {
             return Snacks.Cast<Item>().Concat(SupermarketItems).Concat(Bags).Concat(StrongBoxItems).Concat(Luckys)
                 .Concat(Medicines).Concat(DigitalProducts).Concat(Books).Concat(Desserts).Concat(ClothBags.Values);
+        }
+
+        /// <summary>
+        /// The medicines, snacks, luckys and bags stand in the order their shops sort a year's goods in (by GUID, the
+        /// lucky and bag shops' dearest first), the order a shop's saved store is read back in, so that each good keeps
+        /// its stock and the specials their marks.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            Medicines.Sort();
+            Snacks.Sort();
+            Luckys.Sort();
+            CustomHelper.SortExotic(Luckys);
+            Bags.Sort();
+            CustomHelper.SortExotic(Bags);
         }
     }
 }
