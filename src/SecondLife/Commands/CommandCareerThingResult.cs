@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using SecondLife.Data;
 using SecondLife.Game.LifeCareer;
+using SecondLife.Game.LifeEvent;
 using SecondLife.Game.LifeQuestion;
 using SecondLife.Helper;
 using WingjoyEventSource.Runtime.API;
@@ -29,13 +30,20 @@ namespace SecondLife.Commands
         public List<IEvent> Handle()
         {
             var player = LifePlayer.SelfPlayer;
-            var events = new List<IEvent>();
-            foreach (var result in m_Success ? m_Thing.SuccessResults : m_Thing.FailResults)
-            {
-                events.Add(LifeEventHelper.ModifyIntProperty(player, result.Property, result.Min, result.Max, NoBound, NoBound));
-            }
+            var events = ResultEvents(m_Success ? m_Thing.SuccessResults : m_Thing.FailResults);
             events.Add(player.CareerThingDone(m_Success ? m_Thing.Comprehension : -m_Thing.Comprehension / 2, m_Success));
             events.Add(new UIEventThingDone { AggregateID = player.ID, Success = m_Success });
+            return events;
+        }
+
+        /// <summary>The changes a thing's results make to the self player's attributes (a study card's as a work thing's).</summary>
+        public static List<IEvent> ResultEvents(List<LifeResult> results)
+        {
+            var events = new List<IEvent>();
+            foreach (var result in results)
+            {
+                events.Add(LifeEventHelper.ModifyIntProperty(LifePlayer.SelfPlayer, result.Property, result.Min, result.Max, NoBound, NoBound));
+            }
             return events;
         }
     }

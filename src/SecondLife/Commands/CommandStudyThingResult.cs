@@ -3,7 +3,6 @@ using SecondLife.Data;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeQuestion;
-using SecondLife.Helper;
 using WingjoyEventSource.Runtime.API;
 using WingjoyEventSource.Runtime.Facotries;
 
@@ -29,11 +28,7 @@ namespace SecondLife.Commands
         public List<IEvent> Handle()
         {
             var player = LifePlayer.SelfPlayer;
-            var events = new List<IEvent>();
-            foreach (var result in m_Success ? m_Thing.SuccessResults : m_Thing.FailResults)
-            {
-                events.Add(LifeEventHelper.ModifyIntProperty(player, result.Property, result.Min, result.Max, -1, -1));
-            }
+            var events = CommandCareerThingResult.ResultEvents(m_Success ? m_Thing.SuccessResults : m_Thing.FailResults);
             var done = WingjoyEventsFactory.CreateEvent<EventStudyThing>(player.ID);
             done.FillData(m_Thing.Id, m_Thing.ArtType != ArtType.None, m_Success);
             events.Add(done);

@@ -45,8 +45,6 @@ namespace SecondLife.Model3D
 
         public EnumPetAnimUse CurrentAnimUse { get; private set; } = EnumPetAnimUse.Idle;
 
-        public bool WillShown => m_WillBubble.activeSelf;
-
         /// <summary>The camera of this kind filming the model, made on first use with its own render texture.</summary>
         public Camera GetCamera(EnumPetModelCamera camera)
         {

@@ -18,11 +18,6 @@ namespace SecondLife.Game.LifePet
             return Tables.FindAll(o => o.SuitableSpecies.Contains(speciesGuid));
         }
 
-        public PetFood FindFood(string guid)
-        {
-            return Tables.Find(o => o.GUID == guid);
-        }
-
         /// <summary>This year's price of each food, by its GUID.</summary>
         public Dictionary<string, int> GetFoodPrice()
         {
