@@ -53,16 +53,12 @@ namespace HotFix.Tests
             LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
         }
 
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
         /// <summary>The next year while the screens are up: the dialogs it brings (an illness …) are closed.</summary>
         private void NextYear()
         {
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             m_Player.CloseDialogs();
         }
-
-        private string Shown(string path) => m_Player.Shown(path);
 
         private static long Cash => LifePlayer.SelfPlayer.Money.Value;
 
@@ -72,29 +68,29 @@ namespace HotFix.Tests
         public void TheLobbyOpensSavingsAndItsCityCheckShutsWealthManagementInAVillage()
         {
             EnterBank(0, true);
-            Assert.Equal(CoreMain.Loc.GS("[BankChooseServicesPanel.Ersparnisse]"), Shown(Lobby + "GenericButton(Clone)"));
+            Assert.Equal(CoreMain.Loc.GS("[BankChooseServicesPanel.Ersparnisse]"), m_Player.Shown(Lobby + "GenericButton(Clone)"));
             Assert.Equal("not interactable: " + Lobby + "GenericButton(Clone)#3", m_Player.Click(Lobby + "GenericButton(Clone)#3"));
 
-            Run("click " + Lobby + "GenericButton(Clone)", "wait 1");
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)", "wait 1");
 
             Assert.True(CoreHotFix.UI.Has<BankPanel>());
-            Assert.Null(Shown(Lobby + "GenericButton(Clone)"));
-            Assert.Equal(CoreMain.Loc.GS("[BankPanelLogic.Ersparnisse]"), Shown("BankPanel/Root/Title/TitleLabel"));
+            Assert.Null(m_Player.Shown(Lobby + "GenericButton(Clone)"));
+            Assert.Equal(CoreMain.Loc.GS("[BankPanelLogic.Ersparnisse]"), m_Player.Shown("BankPanel/Root/Title/TitleLabel"));
         }
 
         [Fact]
         public void ADepositMovesCashIntoTheAccountAndADepositOfNothingIsRefused()
         {
             EnterBank(200000);
-            Run("click " + Lobby + "GenericButton(Clone)", "wait 1", "click BankPanel/Root/Scroll/Viewport/Content/Save",
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)", "wait 1", "click BankPanel/Root/Scroll/Viewport/Content/Save",
                 "click Dialog/Options/Option0");
-            Assert.Equal(CoreMain.Loc.GS("[BankPanelLogic.SaveAbort]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click BankPanel/Root/Scroll/Viewport/Content/Save",
+            Assert.Equal(CoreMain.Loc.GS("[BankPanelLogic.SaveAbort]"), m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click BankPanel/Root/Scroll/Viewport/Content/Save",
                 "type Dialog/CountControl0/Value 50000", "click Dialog/Options/Option0");
 
             Assert.Equal(150000, Cash);
             Assert.Equal(50000, Bank.Money);
-            Assert.Equal("5万", Shown("BankPanel/Root/Scroll/BankAccountInfo/AccountBalanceRoot/AccountBalanceNum"));
+            Assert.Equal("5万", m_Player.Shown("BankPanel/Root/Scroll/BankAccountInfo/AccountBalanceRoot/AccountBalanceNum"));
         }
 
         [Fact]
@@ -102,10 +98,10 @@ namespace HotFix.Tests
         {
             EnterBank(200000);
             Assert.True(Life.CurrentLife.Ersparnisse(30000));
-            Run("click " + Lobby + "GenericButton(Clone)", "wait 1", "click BankPanel/Root/Scroll/Viewport/Content/Withdraw",
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)", "wait 1", "click BankPanel/Root/Scroll/Viewport/Content/Withdraw",
                 "type Dialog/CountControl0/Value 90000");
-            Assert.Equal("30000", Shown("Dialog/CountControl0/Value"));
-            Run("click Dialog/Options/Option0");
+            Assert.Equal("30000", m_Player.Shown("Dialog/CountControl0/Value"));
+            m_Player.Run("click Dialog/Options/Option0");
 
             Assert.Equal(200000, Cash);
             Assert.Equal(0, Bank.Money);
@@ -117,23 +113,23 @@ namespace HotFix.Tests
         {
             EnterBank(10000);
             const string window = "BankLoanPanel/ApplyLoanWindow/Root/";
-            Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "Viewport/Content/ApplyLoan",
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "Viewport/Content/ApplyLoan",
                 "click " + window + "MidRoot/ChooseNumDropdown", "click " + window + "MidRoot/ChooseNumDropdown/DropdownList/Item2");
             Assert.StartsWith("not interactable", m_Player.Click(window + "ApplyLoanConfirm"));
-            Run("click " + window + "MidRoot/ChooseYearDropdown", "click " + window + "MidRoot/ChooseYearDropdown/DropdownList/Item3",
+            m_Player.Run("click " + window + "MidRoot/ChooseYearDropdown", "click " + window + "MidRoot/ChooseYearDropdown/DropdownList/Item3",
                 "click " + window + "ApplyLoanConfirm", "click Dialog/Close");
 
             var loan = Assert.Single(Bank.Loans);
             Assert.Equal((100000, 5), (Cash - 10000, loan.LoanYear));
-            Assert.Equal(loan.Value.MoneyFormat(), Shown(Loans + "BankLoanInfo/LoanRoot/FirstLoan/LoanLeftNum"));
+            Assert.Equal(loan.Value.MoneyFormat(), m_Player.Shown(Loans + "BankLoanInfo/LoanRoot/FirstLoan/LoanLeftNum"));
             Assert.StartsWith("not interactable", m_Player.Click(Loans + "Viewport/Content/ApplyLoan"));
 
             LifePlayer.SelfPlayer.MoneyModifyEvent(loan.Value);
-            Run("click " + Loans + "Viewport/Content/Repay", "click BankLoanPanel/RepayLoanWindow/Root/Prepay", "click Dialog/Options/Option0");
+            m_Player.Run("click " + Loans + "Viewport/Content/Repay", "click BankLoanPanel/RepayLoanWindow/Root/Prepay", "click Dialog/Options/Option0");
 
             Assert.Empty(Bank.Loans);
             Assert.Equal(110000, Cash);
-            Assert.Null(Shown("BankLoanPanel/RepayLoanWindow/Root/Prepay"));
+            Assert.Null(m_Player.Shown("BankLoanPanel/RepayLoanWindow/Root/Prepay"));
         }
 
         [Fact]
@@ -143,9 +139,9 @@ namespace HotFix.Tests
             Assert.True(Bank.Loan(Credit, 50000, 5));
             NextYear();
             Assert.True(Bank.Loan(Credit, 300000, 10));
-            Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "BankLoanInfo/LoanRoot/SecondLoan", "click " + Loans + "Viewport/Content/Repay");
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)#2", "wait 1", "click " + Loans + "BankLoanInfo/LoanRoot/SecondLoan", "click " + Loans + "Viewport/Content/Repay");
 
-            Assert.Equal(Bank.Loans[1].Value.MoneyFormat(), Shown("BankLoanPanel/RepayLoanWindow/Root/MidRoot/LoanLeftNum"));
+            Assert.Equal(Bank.Loans[1].Value.MoneyFormat(), m_Player.Shown("BankLoanPanel/RepayLoanWindow/Root/MidRoot/LoanLeftNum"));
         }
 
         private static string Credit => Constant.LocStr.Credit;
@@ -188,12 +184,12 @@ namespace HotFix.Tests
         public void TheOverviewChartsTheMarketIndexOfTheLastYears()
         {
             EnterBank(0);
-            Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1");
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1");
 
             var index = Life.CurrentLife.GetStockMarketTotalData();
             var chart = GameObject.Find("UIRoot").transform.Find("BankFinancialPanel/Root/Scroll/ChartRoot/LineChart").GetComponent<LineChart>();
             Assert.Equal(index, chart.series.GetSerie(0).data.Select(d => (float)d.data[1]));
-            Assert.Equal(index[index.Count - 1].ToString("0.00"), Shown("BankFinancialPanel/Root/Scroll/ChartRoot/ChangedPriceBg/NowPrice"));
+            Assert.Equal(index[index.Count - 1].ToString("0.00"), m_Player.Shown("BankFinancialPanel/Root/Scroll/ChartRoot/ChangedPriceBg/NowPrice"));
             Assert.Equal(index, Life.CurrentLife.GetTriggerBehaviorUserData("GetAllStockPercentData"));
         }
 
@@ -201,22 +197,22 @@ namespace HotFix.Tests
         public void StocksAreBoughtWithinTheCashAndSoldLessTheFee()
         {
             EnterBank(100000);
-            Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1", "click BankFinancialPanel/Root/Scroll/Viewport/Content/StockMarket", "wait 1");
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1", "click BankFinancialPanel/Root/Scroll/Viewport/Content/StockMarket", "wait 1");
             var stock = Life.CurrentLife.StockMarketDetail.Values.First(s => s.RemainingStopTransactionTimes == 0);
             string item = Market + "Root/Scroll/Viewport/Content/StockFondsItem(Clone)";
             int row = Life.CurrentLife.StockMarketDetail.Values.ToList().IndexOf(stock);
-            Run("click " + item + (row == 0 ? "" : "#" + (row + 1)), "click " + Market + "DetaliWindow/Root/BtnRoot/Buy",
+            m_Player.Run("click " + item + (row == 0 ? "" : "#" + (row + 1)), "click " + Market + "DetaliWindow/Root/BtnRoot/Buy",
                 "type Dialog/CountControl0/Value 99999999");
             int most = (int)Math.Floor(100000 / stock.CurrentPrice);
-            Assert.Equal(most.ToString(), Shown("Dialog/CountControl0/Value"));
-            Run("type Dialog/CountControl0/Value 100", "click Dialog/Options/Option0", "click Dialog/Close");
+            Assert.Equal(most.ToString(), m_Player.Shown("Dialog/CountControl0/Value"));
+            m_Player.Run("type Dialog/CountControl0/Value 100", "click Dialog/Options/Option0", "click Dialog/Close");
 
             long cost = (long)(100 * stock.CurrentPrice);
             Assert.Equal(100000 - cost, Cash);
             Assert.Equal(100, Life.CurrentLife.HoldStockDetail[stock.Name].HoldNumber);
-            Assert.StartsWith(stock.Name + "  100", Shown(item));
+            Assert.StartsWith(stock.Name + "  100", m_Player.Shown(item));
 
-            Run("click " + item, "click " + Market + "DetaliWindow/Root/BtnRoot/Sell", "type Dialog/CountControl0/Value 100", "click Dialog/Options/Option0");
+            m_Player.Run("click " + item, "click " + Market + "DetaliWindow/Root/BtnRoot/Sell", "type Dialog/CountControl0/Value 100", "click Dialog/Options/Option0");
             long sold = (long)(100 * stock.CurrentPrice);
             Assert.Equal(100000 - cost + sold - sold / 1000, Cash);
             Assert.False(Life.CurrentLife.HoldStockDetail.ContainsKey(stock.Name));
@@ -226,15 +222,15 @@ namespace HotFix.Tests
         public void FundsAreBoughtLessTheFeeSoldByMoneyAndEarnWithTheYear()
         {
             EnterBank(200000);
-            Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1", "click BankFinancialPanel/Root/Scroll/Viewport/Content/FundMarket", "wait 1",
+            m_Player.Run("click " + Lobby + "GenericButton(Clone)#3", "wait 1", "click BankFinancialPanel/Root/Scroll/Viewport/Content/FundMarket", "wait 1",
                 "click " + Market + "Root/Scroll/Viewport/Content/StockFondsItem(Clone)", "click " + Market + "DetaliWindow/Root/BtnRoot/Buy",
                 "type Dialog/CountControl0/Value 100000", "click Dialog/Options/Option0", "click Dialog/Close");
             var fund = Life.CurrentLife.FondsMarketDetail.Values.First();
             var hold = Life.CurrentLife.HoldFundsDetail[fund.Name];
             Assert.Equal((100000L, 99900L), (Cash, hold.HoldMoney));
-            Assert.Equal("99900.00", Shown(Market + "Root/Scroll/FundTotalInfo/TotalNum"));
+            Assert.Equal("99900.00", m_Player.Shown(Market + "Root/Scroll/FundTotalInfo/TotalNum"));
 
-            Run("click " + Market + "Root/Scroll/Viewport/Content/StockFondsItem(Clone)", "click " + Market + "DetaliWindow/Root/BtnRoot/Sell",
+            m_Player.Run("click " + Market + "Root/Scroll/Viewport/Content/StockFondsItem(Clone)", "click " + Market + "DetaliWindow/Root/BtnRoot/Sell",
                 "type Dialog/CountControl0/Value 40000", "click Dialog/Options/Option0");
             Assert.Equal((140000L, 59900L), (Cash, hold.HoldMoney));
 

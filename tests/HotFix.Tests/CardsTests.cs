@@ -33,16 +33,8 @@ namespace HotFix.Tests
         {
             var player = PlayerSteps.EnterNewLife(3, cash, p => p.CurrentCityLevel != EnumCityLevel.Village);
             player.GoTo("娱乐中心");
-            Tap(player, "卡牌商店");
+            player.Tap("卡牌商店");
             return player;
-        }
-
-        /// <summary>The last button shown that reads label.</summary>
-        private static void Tap(GamePlayer player, string label)
-        {
-            var line = player.Screen().Last(o => o.EndsWith("[Button] " + label));
-            Ok(player, "click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)));
-            player.Wait(1);
         }
 
         private GamePlayer NewLife(long cash)
@@ -51,11 +43,6 @@ namespace HotFix.Tests
             App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             LifePlayer.SelfPlayer.MoneyModifyEvent(cash);
             return player;
-        }
-
-        private static void Ok(GamePlayer player, string line)
-        {
-            Assert.Equal("ok", player.Execute(line));
         }
 
         private static string Path0(GamePlayer player, string text)
@@ -67,23 +54,23 @@ namespace HotFix.Tests
         public void BuyingTwoPacksOpensThemAndTheCardsStayAfterAReload()
         {
             var player = EnterStore(5000);
-            Tap(player, "购买卡包");
+            player.Tap("购买卡包");
             int stock = (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun");
             long price = (int)Life.CurrentLife.GetTriggerBehaviorUserData("RandomCardPackPrice");
-            Ok(player, "click Dialog/CountControl0/Sub");
+            player.Run("click Dialog/CountControl0/Sub");
             Assert.Equal("not interactable: Dialog/Options/Option0", player.Execute("click Dialog/Options/Option0"));
-            Ok(player, "click Dialog/CountControl0/Add");
-            Ok(player, "click Dialog/Options/Option0");
+            player.Run("click Dialog/CountControl0/Add");
+            player.Run("click Dialog/Options/Option0");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("Dialog/"));
             Assert.Equal(5000 - price, LifePlayer.SelfPlayer.Money.Value);
             Assert.Equal(stock - 1, (int)Life.CurrentLife.GetTriggerBehaviorUserData("CardPackKuCun"));
 
-            Ok(player, "drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Run("drag OpenCardPackPanel/Guide/SlideArea 400 0");
             player.Wait(3);
             Assert.Contains(player.Screen(), o => o.StartsWith("OpenCardPackPanel/Display/Name [Text] "));
             Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
             Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
-            Ok(player, "click OpenCardPackPanel/Display/Skip");
+            player.Run("click OpenCardPackPanel/Display/Skip");
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
             var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
 
@@ -96,20 +83,20 @@ namespace HotFix.Tests
         public void AStoreCardIsBoughtOnceAndShortCashBuysNothing()
         {
             var player = EnterStore(100);
-            Tap(player, "购买卡包");
-            Ok(player, "click Dialog/Options/Option0");
-            Ok(player, "click Dialog/Options/Option1");
+            player.Tap("购买卡包");
+            player.Run("click Dialog/Options/Option0");
+            player.Run("click Dialog/Options/Option1");
             Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
             Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
             Assert.Equal(100, LifePlayer.SelfPlayer.Money.Value);
-            Ok(player, "click Dialog/Options/Option0");
+            player.Run("click Dialog/Options/Option0");
 
             LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
-            Tap(player, "购买卡牌");
+            player.Tap("购买卡牌");
             var stock = JsonOf();
             string tile = Path0(player, "GameCardProductItem(Clone) [Button]");
-            Ok(player, "click " + tile);
-            Ok(player, "click Dialog/Options/Option0");
+            player.Run("click " + tile);
+            player.Run("click Dialog/Options/Option0");
             Assert.Equal(100100 - stock.Cards[0].BuyPrice, LifePlayer.SelfPlayer.Money.Value);
             Assert.Equal(stock.Cards[0].CardID, Life.CurrentLife.HoldGameCardItems.Single().CardID);
             Assert.Equal("not interactable: " + tile, player.Execute("click " + tile));
@@ -131,23 +118,23 @@ namespace HotFix.Tests
             var cards = life.OpenCardPack(3);
             Assert.Equal(15, cards.Count);
             Assert.Empty(life.OpenCardPack(1));
-            Ok(player, "click MainCanvasPanel/MainButtons/Asset");
+            player.Run("click MainCanvasPanel/MainButtons/Asset");
             player.Wait(1);
-            Tap(player, "卡册");
+            player.Tap("卡册");
 
             long cash = LifePlayer.SelfPlayer.Money.Value, worth = life.HoldGameCardItems.Sum(o => o.SellPrice);
-            Ok(player, "click GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)");
+            player.Run("click GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)");
             player.Wait(0.1f);
-            Ok(player, "click GameCardCollectPanel/GameCardInfoWindow/DialogPrefab(Clone)/BtnRoot/Sell");
+            player.Run("click GameCardCollectPanel/GameCardInfoWindow/DialogPrefab(Clone)/BtnRoot/Sell");
             Assert.Equal(14, life.HoldGameCardItems.Count);
             Assert.Equal(cash + worth - life.HoldGameCardItems.Sum(o => o.SellPrice), LifePlayer.SelfPlayer.Money.Value);
 
-            Ok(player, "click GameCardCollectPanel/Kuang/BatchSell");
+            player.Run("click GameCardCollectPanel/Kuang/BatchSell");
             player.Wait(0.1f);
             var all = "GameCardCollectPanel/SellWindow/Root/Container/Rid/All";
-            Ok(player, "click " + all);
-            Ok(player, "click " + all);
-            Ok(player, "click GameCardCollectPanel/SellWindow/Root/Container/Confirm");
+            player.Run("click " + all);
+            player.Run("click " + all);
+            player.Run("click GameCardCollectPanel/SellWindow/Root/Container/Confirm");
             Assert.Equal(14, life.HoldGameCardItems.Count);
 
             var rarity = life.HoldGameCardItems[0].CardRarity;
@@ -168,10 +155,10 @@ namespace HotFix.Tests
             var player = PlayerSteps.EnterNewLife();
             var center = App.Make<SecondLife.Data.AchievementTask.AchivementTaskCenter>();
             center.TaskCheck(SecondLife.Data.AchievementTask.EnumTaskJudge.BuyItem);
-            Ok(player, "click TopInfoPanel/Menu");
+            player.Run("click TopInfoPanel/Menu");
             player.Wait(1);
-            Tap(player, "人生成就");
-            Ok(player, "click CollectBookPanel/Scroll/Viewport/Content/AchievementUnionItem(Clone)");
+            player.Tap("人生成就");
+            player.Run("click CollectBookPanel/Scroll/Viewport/Content/AchievementUnionItem(Clone)");
             var screen = player.Screen();
             Assert.Contains("CollectCardsPanel/UnionInfo/Name [Text] 生活达人", screen);
             Assert.Contains("CollectCardsPanel/ItemRoot/CardsScroll/Viewport/Content/AchieveCardItem(Clone)/LV [Text] Lv1", screen);
@@ -192,7 +179,7 @@ namespace HotFix.Tests
             }
             Assert.Equal(CardGameProcedure.EnumGamePeriod.StartHarvest, game.GameRunningStateMachine.CurStateID);
             int coins = game.SelfPlayer.Money.Value, bank = game.LeftMoney.Value;
-            Ok(player, "click CardTablePanel/HarvestRoot/GetCoin");
+            player.Run("click CardTablePanel/HarvestRoot/GetCoin");
             Assert.Equal(coins + 3, game.SelfPlayer.Money.Value);
             Assert.Equal(bank - 3, game.LeftMoney.Value);
             Assert.Equal(CardGameProcedure.EnumGamePeriod.PlayCard, game.GameRunningStateMachine.CurStateID);
@@ -201,10 +188,10 @@ namespace HotFix.Tests
             EventHandler onState = (sender, args) => npcTurn |= !((InGamePlayer)sender).IsPlayerSelf
                 && Equals(((CardGameEventArgs)args).EventArgs[0], CardGameProcedure.EnumGamePeriod.StartHarvest);
             CardGameEvent.ListenEvent(CardGameEvent.StateChanged, onState);
-            Ok(player, "click CardTablePanel/Me/SelfInfo/RoundEnd");
+            player.Run("click CardTablePanel/Me/SelfInfo/RoundEnd");
             CardGameEvent.RemoveListenr(CardGameEvent.StateChanged, onState);
             Assert.True(npcTurn);
-            Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
     }

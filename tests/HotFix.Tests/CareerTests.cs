@@ -61,15 +61,6 @@ namespace HotFix.Tests
             m_Player.Wait(1);
         }
 
-        /// <summary>Taps the button that reads label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Find(l => l.EndsWith("[Button] " + label));
-            Assert.NotNull(line);
-            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)));
-            m_Player.Wait(1);
-        }
-
         [Fact]
         public void TheTalentMarketHiresForAPositionWhoseRequirementsAreMet()
         {
@@ -78,7 +69,7 @@ namespace HotFix.Tests
             Me.EQ.Value = 100;
             m_Player.Run("click MainCanvasPanel/MainButtons/Job");
             m_Player.Wait(1);
-            Tap("找工作");
+            m_Player.Tap("找工作");
             if (m_Player.Shown("Dialog/Close") != null)
             {
                 m_Player.Run("click Dialog/Close");
@@ -88,7 +79,7 @@ namespace HotFix.Tests
             if (position == null)
             {
                 var companies = DatabaseSet.GetDatabase<CareerDatabase>().Tables.SelectMany(c => c.CompanyNames).ToList();
-                Tap(companies.First(name => m_Player.Screen().Exists(l => l.Contains("TalentMarketCompanyItem") && l.EndsWith("] " + name))));
+                m_Player.Tap(companies.First(name => m_Player.Screen().Exists(l => l.Contains("TalentMarketCompanyItem") && l.EndsWith("] " + name))));
                 position = m_Player.Screen().Find(l => l.Contains("TalentMarketJobItem(Clone) ["));
             }
             position = position.Substring(0, position.IndexOf(" [", StringComparison.Ordinal));
@@ -116,7 +107,7 @@ namespace HotFix.Tests
             m_Player = PlayerSteps.EnterNewLife(age: 22);
             m_Player.Run("click MainCanvasPanel/MainButtons/Job");
             m_Player.Wait(1);
-            Tap("进修");
+            m_Player.Tap("进修");
             Assert.Equal("总分：0", m_Player.Shown("StudentVoluntaryPanel/mainBg/Grades/TotalScore"));
             m_Player.Run("click StudentVoluntaryPanel/mainBg/Procedure/Chooose");
             Assert.Equal("可报考0所学校", m_Player.Shown("StudentVoluntaryPanel/mainBg/SelectSchool/Root/Upper/CanReadNum"));

@@ -50,33 +50,22 @@ namespace HotFix.Tests
             Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = wheat, TimeOut = 2 });
         }
 
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
         /// <summary>From the main screen to the village market's co-op.</summary>
         private void ToCoop()
         {
             m_Player.GoTo("摆摊");
-            Tap("供销社");
+            m_Player.Tap("供销社");
         }
-
-        private string Shown(string path) => m_Player.Shown(path);
 
         private static int Price(string crop) => Life.CurrentLife.CropsPriceTrend[crop][1].Round();
 
         private static bool Village(LifePlayer p) => p.CurrentCityLevel == EnumCityLevel.Village;
 
-        /// <summary>Taps the last shown button that reads label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Last(l => l.Contains("[Button] ") && l.EndsWith("] " + label));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
         private void CloseDialogs()
         {
             while (m_Player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
             }
         }
 
@@ -91,47 +80,47 @@ namespace HotFix.Tests
             // Not in the north-west: its plain plots for rent may be larger than what the farm has left.
             m_Player = PlayerSteps.EnterNewLife(age: 20, cash: 40000, town: p => Village(p) && p.CurrentRegion != EnumRegion.NorthWestern);
             m_Player.GoTo("村委会");
-            Tap("建设农场");
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal("你的钱不足以支付建设农场的费用！", Shown("Dialog/Text0"));
+            m_Player.Tap("建设农场");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal("你的钱不足以支付建设农场的费用！", m_Player.Shown("Dialog/Text0"));
             Assert.Null(Self.HoldFarmData?.HoldFarmLandDatas.FirstOrDefault());
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             Self.MoneyModifyEvent(20000);
-            Tap("建设农场");
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("建设农场");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
             Assert.Equal(10000, Self.Money.Value);
 
             const string lands = "FarmMainPanel/Root/FarmLandRoot/Viewport/FarmLandContent/";
-            Tap("农田");
-            Run("click " + lands + "FarmLandItem(Clone)/LandButton");
-            Tap("种植");
-            Run("click Dialog/Options/Option0");
+            m_Player.Tap("农田");
+            m_Player.Run("click " + lands + "FarmLandItem(Clone)/LandButton");
+            m_Player.Tap("种植");
+            m_Player.Run("click Dialog/Options/Option0");
             var land = Self.HoldFarmData.HoldFarmLandDatas.Single();
-            Assert.StartsWith("你在2亩的地块1上种下了" + land.Crop.Name, Shown("Dialog/Text0"));
+            Assert.StartsWith("你在2亩的地块1上种下了" + land.Crop.Name, m_Player.Shown("Dialog/Text0"));
             Assert.Equal(10000 - Life.CurrentLife.CropsPriceTrend[land.Crop.Name][4].Round() * 2, Self.Money.Value);
-            Run("click Dialog/Close", "click " + lands + "GeneralFarmButton(Clone)", "wait 1",
+            m_Player.Run("click Dialog/Close", "click " + lands + "GeneralFarmButton(Clone)", "wait 1",
                 "click FarmMainPanel/Root/RentFarmLandRoot/Viewport/RentFarmLandContent/FarmLandItem(Clone)/LandButton", "click Dialog/Options/Option0");
             Assert.Equal(2, Self.HoldFarmData.HoldFarmLandDatas.Count);
-            Run("click FarmMainPanel/Return", "wait 1");
-            Assert.Equal("农田", Shown("FarmMainPanel/Root/Title/TitleLabel"));
-            Run("click FarmMainPanel/Return", "wait 1");
-            Assert.Equal("农场", Shown("FarmMainPanel/Root/Title/TitleLabel"));
+            m_Player.Run("click FarmMainPanel/Return", "wait 1");
+            Assert.Equal("农田", m_Player.Shown("FarmMainPanel/Root/Title/TitleLabel"));
+            m_Player.Run("click FarmMainPanel/Return", "wait 1");
+            Assert.Equal("农场", m_Player.Shown("FarmMainPanel/Root/Title/TitleLabel"));
 
-            Run("click FarmMainPanel/Return", "wait 1", "click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            m_Player.Run("click FarmMainPanel/Return", "wait 1", "click MainCanvasPanel/MainButtons/NextYear", "wait 3");
             CloseDialogs();
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("农场");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("农场");
             if (Self.HoldFarmData.HoldFarmLandDatas[0].Disaster == EnumDisasterType.Rotten)
             {
                 // A rotten year (2 in 100) spoils the sown plot: there is nothing to harvest.
-                Assert.Equal("当前状态：作物枯萎", Shown("FarmMainPanel/Root/FarmMainScroll/FarmInfoBg/FarmInfoStateLable"));
+                Assert.Equal("当前状态：作物枯萎", m_Player.Shown("FarmMainPanel/Root/FarmMainScroll/FarmInfoBg/FarmInfoStateLable"));
                 return;
             }
-            Assert.Equal("可收获", Shown(lands + "FarmLandItem(Clone)/Lable"));
+            Assert.Equal("可收获", m_Player.Shown(lands + "FarmLandItem(Clone)/Lable"));
             var (crop, count) = (land.Crop.Name, land.Crop.CropsHarvestDatas.Single().HarvestCount);
-            Run("click " + lands + "FarmLandItem(Clone)/LandButton");
-            Tap("收获");
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click " + lands + "FarmLandItem(Clone)/LandButton");
+            m_Player.Tap("收获");
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Equal(count, Self.HoldCropsHarves.Single(h => h.Name == crop).HarvestCount);
         }
 
@@ -142,23 +131,23 @@ namespace HotFix.Tests
             m_Player = PlayerSteps.EnterNewLife(age: 20, town: Village);
             LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
             Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = 50, TimeOut = 2 });
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("农场");
-            Tap("仓库");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("农场");
+            m_Player.Tap("仓库");
             const string row = "FarmWarehousePanel/Root/Scroll/Viewport/Content/GeneralFarmButton(Clone)";
-            Assert.Equal("今年产小麦50斤", Shown(row));
-            Run("click FarmWarehousePanel/Root/TogRoot/TogVegetables", "wait 1");
-            Assert.Null(Shown(row));
-            Run("click FarmWarehousePanel/Root/TogRoot/TogGrain", "wait 1", "click " + row);
-            Tap("销毁");
-            Run("type Dialog/CountControl0/Value 99");
-            Assert.Equal("50", Shown("Dialog/CountControl0/Value"));
-            Run("type Dialog/CountControl0/Value 20", "click Dialog/Options/Option0", "wait 1");
-            Assert.Equal("今年产小麦30斤", Shown(row));
+            Assert.Equal("今年产小麦50斤", m_Player.Shown(row));
+            m_Player.Run("click FarmWarehousePanel/Root/TogRoot/TogVegetables", "wait 1");
+            Assert.Null(m_Player.Shown(row));
+            m_Player.Run("click FarmWarehousePanel/Root/TogRoot/TogGrain", "wait 1", "click " + row);
+            m_Player.Tap("销毁");
+            m_Player.Run("type Dialog/CountControl0/Value 99");
+            Assert.Equal("50", m_Player.Shown("Dialog/CountControl0/Value"));
+            m_Player.Run("type Dialog/CountControl0/Value 20", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal("今年产小麦30斤", m_Player.Shown(row));
             Assert.Equal(0, Self.Money.Value);
 
-            Run("click " + row);
-            Tap("前往集市");
+            m_Player.Run("click " + row);
+            m_Player.Tap("前往集市");
             Assert.Contains(m_Player.Screen(), l => l.EndsWith("[Button] " + Life.CurrentLife.ThisVillageStalls[0].Name));
         }
 
@@ -170,31 +159,31 @@ namespace HotFix.Tests
             // A life of low IQ and EQ may meet no offer at all: only the offers asking for a major then refuse.
             Self.IQ.Value = Self.EQ.Value = 100;
             m_Player.GoTo("村委会");
-            Tap("帮忙找工作");
-            while (Shown("Dialog/Title") != "求职成功")
+            m_Player.Tap("帮忙找工作");
+            while (m_Player.Shown("Dialog/Title") != "求职成功")
             {
                 var offers = m_Player.Screen().Where(l => l.Contains("TalentMarketJobItem(Clone)")).Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
                 Assert.InRange(offers.Count, 3, 4);
-                foreach (var offer in offers.TakeWhile(o => Shown("Dialog/Title") != "求职成功"))
+                foreach (var offer in offers.TakeWhile(o => m_Player.Shown("Dialog/Title") != "求职成功"))
                 {
                     CloseDialogs();
-                    Run("click " + offer);
+                    m_Player.Run("click " + offer);
                 }
-                if (Shown("Dialog/Title") != "求职成功")
+                if (m_Player.Shown("Dialog/Title") != "求职成功")
                 {
-                    Assert.Equal("坏消息", Shown("Dialog/Title"));
+                    Assert.Equal("坏消息", m_Player.Shown("Dialog/Title"));
                     Assert.NotEqual(EnumLifeStatus.Occupation, Self.LifeStatus);
                     CloseDialogs();
-                    Run("click " + m_Player.Screen().Last(l => l.Contains("/Return [")).Split(' ')[0], "wait 1");
-                    Tap("帮忙找工作");
+                    m_Player.Run("click " + m_Player.Screen().Last(l => l.Contains("/Return [")).Split(' ')[0], "wait 1");
+                    m_Player.Tap("帮忙找工作");
                 }
             }
-            Assert.Equal("求职成功", Shown("Dialog/Title"));
+            Assert.Equal("求职成功", m_Player.Shown("Dialog/Title"));
             Assert.Equal(EnumLifeStatus.Occupation, Self.LifeStatus);
             CloseDialogs();
             m_Player.GoTo("村委会");
-            Tap("帮忙找工作");
-            Assert.Equal("你已经有工作了。", Shown("Dialog/Text0"));
+            m_Player.Tap("帮忙找工作");
+            Assert.Equal("你已经有工作了。", m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -203,20 +192,20 @@ namespace HotFix.Tests
             StartFarm(0);
             Life.CurrentLife.CropsPriceTrend["小麦"][1] = 20;
             ToCoop();
-            Tap("收购处");
-            Assert.Equal("收购价:17元/斤", Shown(List + "AcquisitionItem(Clone)/PriceLable"));
-            Run("click " + List + "AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 10");
-            Assert.Equal("出售可得: 170元", Shown("Dialog/Text1"));
-            Run("click Dialog/Options/Option0");
+            m_Player.Tap("收购处");
+            Assert.Equal("收购价:17元/斤", m_Player.Shown(List + "AcquisitionItem(Clone)/PriceLable"));
+            m_Player.Run("click " + List + "AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 10");
+            Assert.Equal("出售可得: 170元", m_Player.Shown("Dialog/Text1"));
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Equal(170, Self.Money.Value);
-            Assert.Equal("40斤", Shown(List + "AcquisitionItem(Clone)/CountLable"));
+            Assert.Equal("40斤", m_Player.Shown(List + "AcquisitionItem(Clone)/CountLable"));
 
             Assert.False(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 41, 17));
             Assert.True(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 40, 17));
             Assert.Empty(Self.HoldCropsHarves);
-            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
-            Tap("收购处");
-            Assert.Equal("当前没有可以收购的作物", Shown(List + "WarehouseEmptyItem(Clone)/Lable"));
+            m_Player.Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            m_Player.Tap("收购处");
+            Assert.Equal("当前没有可以收购的作物", m_Player.Shown(List + "WarehouseEmptyItem(Clone)/Lable"));
         }
 
         [Fact]
@@ -228,27 +217,27 @@ namespace HotFix.Tests
             var lot = stall.HoldCropsHarves[0];
             int price = (Life.CurrentLife.CropsPriceTrend[lot.Name][1] * 1.25f).Round();
             m_Player.GoTo("摆摊");
-            Tap(stall.Name);
-            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)",
+            m_Player.Tap(stall.Name);
+            m_Player.Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)",
                 "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
-            Assert.Equal("钱不够", Shown("Dialog/Title"));
-            Run("click Dialog/Options/Option0");
+            Assert.Equal("钱不够", m_Player.Shown("Dialog/Title"));
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Empty(Self.HoldCropsHarves);
 
             Self.MoneyModifyEvent(100000);
             int left = lot.HarvestCount;
-            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
+            m_Player.Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
             Assert.Equal(100000 - 5 * price, Self.Money.Value);
             Assert.Equal(left - 5, lot.HarvestCount);
             Assert.Equal(5, Self.HoldCropsHarves.Single(h => h.Name == lot.Name).HarvestCount);
 
             var seed = stall.HoldCropsSeeds[0];
-            Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)#" + (stall.HoldCropsHarves.Count + 1), "click Dialog/Options/Option0");
+            m_Player.Run("click StallMainPanel/Root/Scroll/Viewport/Content/ItemButton(Clone)#" + (stall.HoldCropsHarves.Count + 1), "click Dialog/Options/Option0");
             Assert.Equal(seed.Name, Self.HoldCropsSeeds.Single().Name);
             Assert.Empty(stall.HoldCropsSeeds);
 
-            Run("click StallMainPanel/Root/GeneralFarmButton", "wait 1");
-            Assert.Equal($"收购价:{Price(lot.Name)}元/{Table.GetCropsUnit(lot.CropsType)}", Shown(List + "AcquisitionItem(Clone)/PriceLable"));
+            m_Player.Run("click StallMainPanel/Root/GeneralFarmButton", "wait 1");
+            Assert.Equal($"收购价:{Price(lot.Name)}元/{Table.GetCropsUnit(lot.CropsType)}", m_Player.Shown(List + "AcquisitionItem(Clone)/PriceLable"));
         }
 
         [Fact]
@@ -258,32 +247,32 @@ namespace HotFix.Tests
             Life.CurrentLife.YearsCropsOrderData.Clear();
             Life.CurrentLife.YearsCropsOrderData.AddRange(Table.Orders.Take(3).Select(o => JsonConvert.DeserializeObject<CropsOrderData>(JsonConvert.SerializeObject(o))));
             ToCoop();
-            Tap("洽谈大厅");
-            Run("click " + List + "CropOrderItem(Clone)#3");
-            Assert.Equal("需要农场名气等级达到铜星", Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
-            Assert.Equal("钱不够", Shown("Dialog/Title"));
+            m_Player.Tap("洽谈大厅");
+            m_Player.Run("click " + List + "CropOrderItem(Clone)#3");
+            Assert.Equal("需要农场名气等级达到铜星", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal("钱不够", m_Player.Shown("Dialog/Title"));
             Assert.Null(Self.HoldFarmData.HoldOrderData);
 
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Options/Option0");
             Self.MoneyModifyEvent(1000);
-            Run("click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
+            m_Player.Run("click " + List + "CropOrderItem(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(0, Self.Money.Value);
-            Assert.Equal("面粉厂订单(持续3年，剩余3年)", Shown(List + "CropOrderItem(Clone)/TitleLable"));
-            Run("click " + List + "GeneralFarmButton(Clone)");
-            Assert.Equal("该订单明年开始生效", Shown("Dialog/Text0"));
+            Assert.Equal("面粉厂订单(持续3年，剩余3年)", m_Player.Shown(List + "CropOrderItem(Clone)/TitleLable"));
+            m_Player.Run("click " + List + "GeneralFarmButton(Clone)");
+            Assert.Equal("该订单明年开始生效", m_Player.Shown("Dialog/Text0"));
 
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             m_Player.CloseDialogs();
             Assert.Equal(EnumCropsOrderState.Orders, Self.HoldFarmData.HoldOrderData.CropsOrderState);
-            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
-            Tap("洽谈大厅");
-            Run("click " + List + "GeneralFarmButton(Clone)", "wait 1");
-            Assert.Equal("需要：小麦0/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
-            Run("click SubCropOrderPanel/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 900", "click Dialog/Options/Option0");
-            Assert.Equal("需要：小麦500/500 ", Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
-            Run("click SubCropOrderPanel/Root/CropOrderBg/Button", "wait 1");
+            m_Player.Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            m_Player.Tap("洽谈大厅");
+            m_Player.Run("click " + List + "GeneralFarmButton(Clone)", "wait 1");
+            Assert.Equal("需要：小麦0/500 ", m_Player.Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
+            m_Player.Run("click SubCropOrderPanel/Root/Scroll/Viewport/Content/AcquisitionItem(Clone)/Button", "type Dialog/CountControl0/Value 900", "click Dialog/Options/Option0");
+            Assert.Equal("需要：小麦500/500 ", m_Player.Shown("SubCropOrderPanel/Root/CropOrderBg/LableDes"));
+            m_Player.Run("click SubCropOrderPanel/Root/CropOrderBg/Button", "wait 1");
             Assert.Equal(2500, Self.Money.Value);
             Assert.Equal(100, Self.HoldCropsHarves.Single().HarvestCount);
             Assert.Equal(EnumCropsOrderState.Successed, Self.HoldFarmData.HoldOrderData.CropsOrderState);
@@ -300,17 +289,17 @@ namespace HotFix.Tests
         {
             StartFarm(100000);
             ToCoop();
-            Tap("市场指导处");
+            m_Player.Tap("市场指导处");
             string first = Life.CurrentLife.InfluenceCropsName[0];
-            Assert.Equal(first, Shown("MarketGuidePanel/TopBg/GuideBg/CropsRoot/Viewport/CropsRootContent/CropGuideItem(Clone)/Bg/NameLable"));
-            Assert.Equal(Life.CurrentLife.NextYearVillageStalls[0].Name, Shown("MarketGuidePanel/DownBg/StallRoot/Viewport/StallContent/CropStallItem(Clone)/NameLable"));
+            Assert.Equal(first, m_Player.Shown("MarketGuidePanel/TopBg/GuideBg/CropsRoot/Viewport/CropsRootContent/CropGuideItem(Clone)/Bg/NameLable"));
+            Assert.Equal(Life.CurrentLife.NextYearVillageStalls[0].Name, m_Player.Shown("MarketGuidePanel/DownBg/StallRoot/Viewport/StallContent/CropStallItem(Clone)/NameLable"));
             CoreHotFix.UI.Close<MarketGuidePanel>();
 
             var seed = Table.GetYearsCropsSeed()[0];
             CoreHotFix.UI.Open<CropsSeedShopPanel>();
             m_Player.Wait(1);
-            Assert.Equal(seed.Name + "种子", Shown(List + "ItemButton(Clone)"));
-            Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
+            Assert.Equal(seed.Name + "种子", m_Player.Shown(List + "ItemButton(Clone)"));
+            m_Player.Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(100000 - seed.CropsPrice, Self.Money.Value);
             Assert.DoesNotContain(Table.GetYearsCropsSeed(), s => s.Name == seed.Name);
             Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
@@ -326,23 +315,23 @@ namespace HotFix.Tests
             string guid = store.SellingItemGUID[0], tile = List + "ItemButton(Clone)#" + (seeds + 1);
             string name = DatabaseSet.GetDatabase<ItemDatabase>().GetStallItemByGUID(guid).Name;
             int stock = store.ProductStoreDic[guid], price = store.PriceDic[guid];
-            Assert.Equal(name, Shown(tile));
-            Run("click " + tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1");
-            Assert.StartsWith("你的钱不够买", Shown("Dialog/Text0"));
+            Assert.Equal(name, m_Player.Shown(tile));
+            m_Player.Run("click " + tile, "click Dialog/Options/Option0", "click Dialog/Options/Option1");
+            Assert.StartsWith("你的钱不够买", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
 
             Self.MoneyModifyEvent(100000);
-            Run("click Dialog/Close", "click " + tile, "type Dialog/CountControl0/Value " + stock, "click Dialog/Options/Option0", "click Dialog/Options/Option1", "click Dialog/Close", "click " + tile);
-            Assert.Null(Shown("Dialog/Title"));
+            m_Player.Run("click Dialog/Close", "click " + tile, "type Dialog/CountControl0/Value " + stock, "click Dialog/Options/Option0", "click Dialog/Options/Option1", "click Dialog/Close", "click " + tile);
+            Assert.Null(m_Player.Shown("Dialog/Title"));
             Assert.Equal(100000 - stock * price, Self.Money.Value);
             Assert.Equal(stock, Life.CurrentLife.HoldItems.Single().HoldCount);
 
             var seed = Table.GetYearsCropsSeed()[0];
-            Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
+            m_Player.Run("click " + List + "ItemButton(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(100000 - stock * price - seed.CropsPrice, Self.Money.Value);
             Assert.Equal(seed.Name, Self.HoldCropsSeeds.Single().Name);
             Assert.Equal(seed.SeedUseCount, Self.HoldCropsSeeds.Single().SeedUseCount);
-            Assert.Equal(name, Shown(List + "ItemButton(Clone)#" + seeds));
+            Assert.Equal(name, m_Player.Shown(List + "ItemButton(Clone)#" + seeds));
 
             GamePlayer.Start(m_SaveDir, entrance: false);
             var init = App.Make<Main>().InitSystems();
@@ -352,8 +341,8 @@ namespace HotFix.Tests
             m_Player.Wait(1);
             store = (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData("StallGoods" + Self.CurrentCityName);
             Assert.Equal(0, store.ProductStoreDic[guid]);
-            Run("click " + List + "ItemButton(Clone)#" + seeds);
-            Assert.Null(Shown("Dialog/Title"));
+            m_Player.Run("click " + List + "ItemButton(Clone)#" + seeds);
+            Assert.Null(m_Player.Shown("Dialog/Title"));
         }
 
         [Fact]
@@ -361,22 +350,22 @@ namespace HotFix.Tests
         {
             StartFarm(0);
             ToCoop();
-            Run("click " + List + "GenericButton(Clone)");
-            Assert.Equal("需要三级农场或者农场名气等级达到铜星才可以解锁洽谈大厅！", Shown("Dialog/Text0"));
+            m_Player.Run("click " + List + "GenericButton(Clone)");
+            Assert.Equal("需要三级农场或者农场名气等级达到铜星才可以解锁洽谈大厅！", m_Player.Shown("Dialog/Text0"));
             Assert.False(CoreHotFix.UI.Has<NegotiationHallPanel>());
 
-            Run("click Dialog/Close");
-            Tap("收购处");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("收购处");
             Assert.True(CoreHotFix.UI.Has<AcquisitionPanel>());
-            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
-            Tap("市场指导处");
+            m_Player.Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            m_Player.Tap("市场指导处");
             Assert.True(CoreHotFix.UI.Has<MarketGuidePanel>());
-            Run("click MarketGuidePanel/Return", "wait 1");
+            m_Player.Run("click MarketGuidePanel/Return", "wait 1");
 
             Self.FarmFameExpUp(100);
-            Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
-            Tap("供销社");
-            Tap("洽谈大厅");
+            m_Player.Run("click " + List.Replace("Root/Scroll/Viewport/Content/", "Return"), "wait 1");
+            m_Player.Tap("供销社");
+            m_Player.Tap("洽谈大厅");
             Assert.True(CoreHotFix.UI.Has<NegotiationHallPanel>());
         }
 

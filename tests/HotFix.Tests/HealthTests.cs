@@ -52,19 +52,11 @@ namespace HotFix.Tests
                 .Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
         }
 
-        /// <summary>Taps the button on the screen whose text is label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Find(l => l.EndsWith("[Button] " + label));
-            Assert.NotNull(line);
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
         /// <summary>Taps Return on the list shown (the hospital, the own homes …: the GeneralActivityUIForm panels).</summary>
         private void Back()
         {
             var line = m_Player.Screen().Last(l => l.StartsWith("GeneralActivityUIForm") && l.EndsWith("/Return [Button]"));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
         }
 
         /// <summary>
@@ -74,48 +66,38 @@ namespace HotFix.Tests
         private List<string> CloseDialogs()
         {
             var titles = new List<string>();
-            for (Run("wait 1"); m_Player.Screen().Exists(l => l.StartsWith("Dialog/")); Run("wait 1"))
+            for (m_Player.Run("wait 1"); m_Player.Screen().Exists(l => l.StartsWith("Dialog/")); m_Player.Run("wait 1"))
             {
-                titles.Add(Shown("Dialog/Title"));
+                titles.Add(m_Player.Shown("Dialog/Title"));
                 var option = m_Player.Screen().LastOrDefault(l => l.StartsWith("Dialog/Options/"));
-                Run(Shown("Dialog/Close") != null || option == null ? "click Dialog/Close" : "click " + option.Substring(0, option.IndexOf(" [", StringComparison.Ordinal)));
+                m_Player.Run(m_Player.Shown("Dialog/Close") != null || option == null ? "click Dialog/Close" : "click " + option.Substring(0, option.IndexOf(" [", StringComparison.Ordinal)));
             }
             return titles;
         }
-
-        private void Run(params string[] lines)
-        {
-            foreach (var line in lines)
-            {
-                var r = m_Player.Execute(line); if (r != "ok") throw new Exception(r + "\n" + string.Join("\n", m_Player.Screen()));
-            }
-        }
-
-        private string Shown(string path) => m_Player.Shown(path);
 
         [Fact]
         public void AnIllnessIsTreatedForTheRegistrationAndTheTreatmentAndRefusedWithoutTheFee()
         {
             StartAdult(30);
             m_Player.GoTo("医院");
-            Tap("门诊部");
-            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.noDisease]"), Shown("Dialog/Text0"));
+            m_Player.Tap("门诊部");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.noDisease]"), m_Player.Shown("Dialog/Text0"));
 
             Self.GetSick("感冒");
             Assert.Contains(Self.Sicks, o => o.Name == "感冒" && !o.IsCured);
             CloseDialogs();
-            Tap("门诊部");
-            Run("click Dialog/Options/Option0");
-            Assert.Equal("你的钱不足以支付挂号费用！", Shown("Dialog/Text0"));
+            m_Player.Tap("门诊部");
+            m_Player.Run("click Dialog/Options/Option0");
+            Assert.Equal("你的钱不足以支付挂号费用！", m_Player.Shown("Dialog/Text0"));
             Assert.Equal(30, Self.Money.Value);
 
             Self.MoneyModifyEvent(970);
-            Run("click Dialog/Close");
-            Tap("门诊部");
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("门诊部");
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Equal(1000 - Constant.Int.NormalDoctorPrice, Self.Money.Value);
-            string option = Shown("Dialog/Options/Option0");
-            Run("click Dialog/Options/Option0", "wait 1");
+            string option = m_Player.Shown("Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
             long treatment = 1000 - Constant.Int.NormalDoctorPrice - Self.Money.Value;
             Assert.InRange(treatment, 100, 400);
             Assert.Equal($"感冒（{treatment}元）", option);
@@ -140,13 +122,13 @@ namespace HotFix.Tests
             Self.Age.Value = 20;
             Self.MoneyModifyEvent(100000);
             m_Player.GoTo("医院");
-            Tap("整形科");
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("整形科");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
             Assert.Contains("双眼皮", Self.Plastics);
-            Run("click Dialog/Close");
-            Tap("整形科");
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal(CoreMain.Loc.GS("[HospitalPanel.cantPlastic]"), Shown("Dialog/Title"));
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("整形科");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[HospitalPanel.cantPlastic]"), m_Player.Shown("Dialog/Title"));
             Assert.Single(Self.Plastics);
         }
 
@@ -155,24 +137,24 @@ namespace HotFix.Tests
         {
             StartAdult(1000);
             m_Player.GoTo("健身房");
-            Run("click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
+            m_Player.Run("click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
                 "click GymPanel/ChooseMembershipCard/Root/BuyCard");
             Assert.Null(Life.CurrentLife.GymCard);
             Assert.Equal(1000, Self.Money.Value);
 
             Self.MoneyModifyEvent(4000);
-            Run("click Dialog/Options/Option0", "click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
+            m_Player.Run("click Dialog/Options/Option0", "click " + Gym + "GeneralGymButton(Clone)", "click GymPanel/ChooseMembershipCard/Root/CardThreeYear",
                 "click GymPanel/ChooseMembershipCard/Root/BuyCard");
             Assert.Equal(EnumGymMembershipCard.ThreeYear, Life.CurrentLife.GymCard.MembershipCardType);
             Assert.Equal(2000, Self.Money.Value);
-            Assert.Equal("3/3", Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
+            Assert.Equal("3/3", m_Player.Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
 
-            Run("click GymPanel/ConfirmCardInfo/Root/ConfirmCardBtn", "click " + Gym + "GymProjectItem(Clone)", "click Dialog/Options/Option0",
+            m_Player.Run("click GymPanel/ConfirmCardInfo/Root/ConfirmCardBtn", "click " + Gym + "GymProjectItem(Clone)", "click Dialog/Options/Option0",
                 "click " + Gym + "GymProjectItem(Clone)#3", "click Dialog/Options/Option0");
             Assert.Equal(2000, Self.Money.Value);
-            Assert.Equal("2/3", Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
-            Run("click " + Gym + "GymProjectItem(Clone)#3");
-            Assert.Equal(CoreMain.Loc.GS("[Gym.HadDoneSpecialProject]"), Shown("Dialog/Text0"));
+            Assert.Equal("2/3", m_Player.Shown("GymPanel/Root/Scroll/ExperienceCardRoot/ExperienceCardNum"));
+            m_Player.Run("click " + Gym + "GymProjectItem(Clone)#3");
+            Assert.Equal(CoreMain.Loc.GS("[Gym.HadDoneSpecialProject]"), m_Player.Shown("Dialog/Text0"));
 
             // The card runs its three years down; the workouts can be done again the next year.
             for (int year = 0; year < 3; year++)
@@ -189,7 +171,7 @@ namespace HotFix.Tests
         public void TheBillListsTheYearsIncomeAndSpendingAndTheFamilysPart()
         {
             StartAdult(0);
-            Run("click TopInfoPanel/Bill", "wait 1");
+            m_Player.Run("click TopInfoPanel/Bill", "wait 1");
             var content = GameObject.Find("UIRoot").transform.Find("BillPanel/Root/Scroll/Viewport/Content");
             string Label(string name) => content.Find(name).GetComponent<TextMeshProUGUI>().text;
             Assert.Equal(CoreMain.Loc.GS("[BillPanel.NoBillRecord]"), Label("IncomeLabel"));
@@ -197,7 +179,7 @@ namespace HotFix.Tests
             Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, 5000);
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -200);
-            Run("click BillPanel", "click TopInfoPanel/Bill", "wait 1");
+            m_Player.Run("click BillPanel", "click TopInfoPanel/Bill", "wait 1");
             Assert.Contains("出售资产 " + 5000L.MoneyFormat(), Label("IncomeLabel"));
             Assert.Contains("健身 500", Label("ExpenditureLabel"));
             Assert.Contains("500", Label("ExpenditureTotalBg/TotalExpenditureLabel"));
@@ -214,22 +196,22 @@ namespace HotFix.Tests
             StartAdult(0);
             Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 100;
             m_Player.GoTo("服务中心");
-            Tap("公益窗口");
-            Tap("社区活动");
+            m_Player.Tap("公益窗口");
+            m_Player.Tap("社区活动");
             var items = Buttons("CommunityActivityItem(Clone)");
-            Run("click " + items[0]);
-            Assert.StartsWith("参与了公益活动", Shown("Dialog/Text0"));
+            m_Player.Run("click " + items[0]);
+            Assert.StartsWith("参与了公益活动", m_Player.Shown("Dialog/Text0"));
             Assert.True(Self.CommonwealValue > 0);
-            Run("click Dialog/Close", "click " + items[1]);
-            Assert.Equal("今年已经参加过社区活动了，明年再来吧！", Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click " + items[1]);
+            Assert.Equal("今年已经参加过社区活动了，明年再来吧！", m_Player.Shown("Dialog/Text0"));
 
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             Self.Health.Value = Self.EQ.Value = Self.IQ.Value = 0;
             CloseDialogs();
             Back();
-            Tap("社区活动");
-            Run("click " + Buttons("CommunityActivityItem(Clone)")[0]);
-            var shown = Shown("Dialog/Text0");
+            m_Player.Tap("社区活动");
+            m_Player.Run("click " + Buttons("CommunityActivityItem(Clone)")[0]);
+            var shown = m_Player.Shown("Dialog/Text0");
             Assert.Contains(DatabaseSet.GetDatabase<SecondLife.Game.LifeServiceCenter.CommunityBenefitDatabase>().BenefitDatas, o => o.FailConditionDesc == shown);
         }
         private const string Company = "RealEstateCompanyPanel/Root/Scroll/Viewport/Content/";
@@ -243,25 +225,25 @@ namespace HotFix.Tests
             var developer = DatabaseSet.GetDatabase<RealEstateDatabase>().RealEstateDeveloperses[0];
             var home = developer.RealEstates[0];
             long price = home.Price.GetRegionPrice();
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("房产");
-            Tap(CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"));
-            Tap(developer.Name);
-            Run("click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan", "click " + Pay + "BuyButton");
-            Assert.Equal(CoreMain.Loc.GS("[Bank.LoanRefused]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton");
-            Assert.Equal(CoreMain.Loc.GS("[RealEstateDevelopersPanel.moneyNotEnoughToPay]"), Shown("Dialog/Text0"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("房产");
+            m_Player.Tap(CoreMain.Loc.GS("[OwnRealEstatePanel.EstateCompany]"));
+            m_Player.Tap(developer.Name);
+            m_Player.Run("click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan", "click " + Pay + "BuyButton");
+            Assert.Equal(CoreMain.Loc.GS("[Bank.LoanRefused]"), m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton");
+            Assert.Equal(CoreMain.Loc.GS("[RealEstateDevelopersPanel.moneyNotEnoughToPay]"), m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Self.RealEstates);
 
             Self.MoneyModifyEvent(price);
-            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton",
+            m_Player.Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/CashWay", "click " + Pay + "BuyButton",
                 "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
             Assert.Equal(1000, Self.Money.Value);
             Assert.Equal(home.Name, Self.RealEstates.Single().Name);
             Back();
-            Tap(home.Name);
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal($"我以{price.MoneyFormat()}元出售了房产{home.Name}", Shown("Dialog/Text0"));
+            m_Player.Tap(home.Name);
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了房产{home.Name}", m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
             Assert.Empty(Self.RealEstates);
         }
@@ -273,24 +255,24 @@ namespace HotFix.Tests
             var producer = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0];
             var car = producer.Cars[0];
             long price = car.Price.GetRegionPrice();
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("车辆");
-            Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
-            Tap(producer.Name);
-            Run("click " + Company + "AssetButton(Clone)");
-            Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), Shown("Dialog/Text0"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("车辆");
+            m_Player.Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
+            m_Player.Tap(producer.Name);
+            m_Player.Run("click " + Company + "AssetButton(Clone)");
+            Assert.StartsWith(CoreMain.Loc.GS("[RealEstateCompanyPanelLogic.BuyCarNot]"), m_Player.Shown("Dialog/Text0"));
 
             LifePlayer.DriveTestFinish(Self, true);
-            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan",
+            m_Player.Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)", "click Dialog/Options/Option1", "click " + Pay + "BtnRoot/Loan",
                 "click " + Pay + "BuyButton", "click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
             Assert.Equal(car.Name, Self.HoldCars.Single().Name);
             Assert.Equal(car.GUID, Life.CurrentLife.PlayerBank.Loans.Single().AssetGUID);
             Assert.Equal(20000, Self.Money.Value);
 
             Back();
-            Tap(car.Name);
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal($"我以{price.MoneyFormat()}元出售了车辆{car.Name}", Shown("Dialog/Text0"));
+            m_Player.Tap(car.Name);
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{price.MoneyFormat()}元出售了车辆{car.Name}", m_Player.Shown("Dialog/Text0"));
             Assert.Equal(20000 + price, Self.Money.Value);
             Assert.Empty(Self.HoldCars);
         }
@@ -299,37 +281,37 @@ namespace HotFix.Tests
         {
             StartAdult(1000);
             m_Player.GoTo("服务中心");
-            Tap("迁入户口");
-            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"), Shown("Dialog/Text0"));
+            m_Player.Tap("迁入户口");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NoNeedMoveHereToLive]"), m_Player.Shown("Dialog/Text0"));
             string home = Self.HukouArea.CityName;
             string elsewhere = home == "洛阳" ? "温州" : "洛阳";
             LifePlayer.ChangeRegion(Self, DatabaseSet.GetDatabase<CityDatabase>().FindCityDefinitionByName(elsewhere).Region, elsewhere, 300, false, true);
             Assert.Equal(700, Self.Money.Value);
             Assert.Equal(home, Self.HukouArea.CityName);
-            Run("click Dialog/Close");
-            Tap("迁入户口");
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("迁入户口");
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Equal(elsewhere, Self.HukouArea.CityName);
 
             string given = Self.FirstName;
-            Run("click Dialog/Close");
-            Tap("改姓");
-            Run("click Dialog/Options/Option1");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("改姓");
+            m_Player.Run("click Dialog/Options/Option1");
             Assert.Equal(Self.Mother.LastName + given, Self.FullName);
-            Run("click Dialog/Close");
-            Tap("改姓");
-            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
-            Tap("改名");
-            Run("type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
-            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"), Shown("Dialog/Text0"));
-            Run("click Dialog/Options/Option0");
-            Tap("改名");
-            Run("type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("改姓");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeFirstNameOneTimeAYear]"), m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("改名");
+            m_Player.Run("type Dialog/DialogInputField(Clone) 长长长长长", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.NameTooLong]"), m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Options/Option0");
+            m_Player.Tap("改名");
+            m_Player.Run("type Dialog/DialogInputField(Clone) 小明", "click Dialog/Options/Option0");
             Assert.Equal(Self.Mother.LastName + "小明", Self.FullName);
-            Run("click Dialog/Close");
-            Tap("改名");
-            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"), Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("改名");
+            Assert.Equal(CoreMain.Loc.GS("[ActivityPanelLogic.Police.ChangeNameOneTimeAYear]"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -337,33 +319,33 @@ namespace HotFix.Tests
         {
             StartAdult(10000);
             m_Player.GoTo("服务中心");
-            Tap("公益窗口");
+            m_Player.Tap("公益窗口");
             int virtue = Self.Virtue.Value;
-            Tap("捐赠现金");
-            Run("click Dialog/Options/Option1");
+            m_Player.Tap("捐赠现金");
+            m_Player.Run("click Dialog/Options/Option1");
             Assert.Equal(5000, Self.Money.Value);
             Assert.InRange(Self.Virtue.Value - virtue, 5, 7);
             Assert.Equal(5000, Self.CommonwealValue);
-            Run("click Dialog/Close");
-            Tap("捐赠现金");
-            Assert.Equal("今年已经参加过捐款了，明年再来吧！", Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("捐赠现金");
+            Assert.Equal("今年已经参加过捐款了，明年再来吧！", m_Player.Shown("Dialog/Text0"));
 
             var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
             Life.CurrentLife.BuyItem(snack.Name, snack, 2500, 2);
             const string Item = "DonationPanel/mainBg/ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)";
             virtue = Self.Virtue.Value;
-            Run("click Dialog/Close");
-            Tap("捐赠物品");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("捐赠物品");
             Assert.Equal("ok", m_Player.Click(Item));
-            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
-            Assert.Equal(string.Format(CoreMain.Loc.GS("[DonationPanel.DonationThingsCount]"), 1), Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[DonationPanel.DonationThingsCount]"), 1), m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
             Assert.Equal(5000 + 2500, Self.CommonwealValue);
             Assert.Equal(3, Self.Virtue.Value - virtue);
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             Assert.Equal("ok", m_Player.Click(Item));
-            Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
-            Assert.Equal(CoreMain.Loc.GS("[DonationPanel.DonationThingsOutYears]"), Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/CountControl0/Add", "click Dialog/Options/Option0", "click DonationPanel/mainBg/btnDefine", "click Dialog/Options/Option0");
+            Assert.Equal(CoreMain.Loc.GS("[DonationPanel.DonationThingsOutYears]"), m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1, Life.CurrentLife.HoldItems.Single().HoldCount);
         }
         private const string BagItem1 = "BagPanel/scroBg/Scroll View/Viewport/Content/bagItemGroup(Clone)/BagItem(Clone)";
@@ -375,16 +357,16 @@ namespace HotFix.Tests
             var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
             Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
             var held = Life.CurrentLife.HoldItems.Single();
-            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
-            Assert.Equal("3", Shown(BagItem1));
+            m_Player.Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
+            Assert.Equal("3", m_Player.Shown(BagItem1));
 
             // A count of none uses nothing; two are used, the last one sold.
-            Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Sub", "click Dialog/Options/Option0");
+            m_Player.Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Sub", "click Dialog/Options/Option0");
             Assert.Equal(3, held.HoldCount);
-            Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
-            Assert.Equal("1", Shown(BagItem1));
-            Run("click " + BagItem1, "click Dialog/Options/Option1");
-            Assert.Null(Shown(BagItem1));
+            m_Player.Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.Equal("1", m_Player.Shown(BagItem1));
+            m_Player.Run("click " + BagItem1, "click Dialog/Options/Option1");
+            Assert.Null(m_Player.Shown(BagItem1));
             Assert.Equal(970 + Life.CurrentLife.GetItemInfoSellPrice(held, snack), Self.Money.Value);
         }
 
@@ -395,9 +377,9 @@ namespace HotFix.Tests
             var db = DatabaseSet.GetDatabase<ItemDatabase>();
             Life.CurrentLife.BuyItem(db.StrongBoxItems[0].Name, db.StrongBoxItems[0], 1800, 1);
             Life.CurrentLife.BuyItem(db.Snacks[0].Name, db.Snacks[0], 10, 2);
-            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1, "click Dialog/Options/Option0");
+            m_Player.Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1, "click Dialog/Options/Option0");
             Assert.NotNull(Life.CurrentLife.EquipBox);
-            Run("click " + BagItem1, "click Dialog/Options/Option1", "click Dialog/Options/Option0");
+            m_Player.Run("click " + BagItem1, "click Dialog/Options/Option1", "click Dialog/Options/Option0");
             Assert.Equal((1, 1), (Life.CurrentLife.HoldItems[1].HoldCount, Life.CurrentLife.HoldItems[1].BoxHoldCount));
             Assert.Contains(m_Player.Screen(), l => l.EndsWith("1/6"));
         }
@@ -409,12 +391,12 @@ namespace HotFix.Tests
             var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
             Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
             Life.CurrentLife.HoldItems.Single().GetTime -= 2; // two years on, a snack has gone off
-            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1);
-            Assert.Contains("已过期", Shown("Dialog/ItemInfoBox0"));
-            Assert.Equal(new[] { "丢弃", "取消" }, new[] { Shown("Dialog/Options/Option0"), Shown("Dialog/Options/Option1") });
-            Run("click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
-            Assert.Equal("我丢掉了2个薯片。", Shown("Dialog/Text0"));
-            Assert.Equal("1", Shown(BagItem1));
+            m_Player.Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll", "click " + BagItem1);
+            Assert.Contains("已过期", m_Player.Shown("Dialog/ItemInfoBox0"));
+            Assert.Equal(new[] { "丢弃", "取消" }, new[] { m_Player.Shown("Dialog/Options/Option0"), m_Player.Shown("Dialog/Options/Option1") });
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.Equal("我丢掉了2个薯片。", m_Player.Shown("Dialog/Text0"));
+            Assert.Equal("1", m_Player.Shown(BagItem1));
             Assert.Equal(970, Self.Money.Value);
         }
 
@@ -426,14 +408,14 @@ namespace HotFix.Tests
             Life.CurrentLife.BuyItem(db.Bags[0].Name, db.Bags[0], 120, 1);
             var cloth = DatabaseSet.GetDatabase<ClothDatabase>().GetClothDataForClothShopByModelAndVersion(Self.LifeStage, Self.Gender == EnumGender.Male ? EnumGender.Female : EnumGender.Male, 1, 1);
             LifeEventHelper.BuyCloth(cloth, db.ClothBags.Values[1], "风衣", 600);
-            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
-            Assert.EndsWith("2/10", Shown(Title));
-            Run("click " + BagItem1.Replace("BagItem(Clone)", "BagClothItem(Clone)"));
+            m_Player.Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
+            Assert.EndsWith("2/10", m_Player.Shown(Title));
+            m_Player.Run("click " + BagItem1.Replace("BagItem(Clone)", "BagClothItem(Clone)"));
             Assert.StartsWith("not interactable", m_Player.Execute("click Dialog/Options/Option0"));
             Assert.False(Life.CurrentLife.HoldItems.OfType<ClothBagData>().Single().IsEquip);
-            Run("click Dialog/Options/Option2", "click " + BagItem1, "click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Options/Option2", "click " + BagItem1, "click Dialog/Options/Option0");
             Assert.Same(Life.CurrentLife.HoldItems[0], Life.CurrentLife.EquipBag);
-            Assert.EndsWith($"1/{BagItem.ComnomCapacity + db.Bags[0].Capacity}", Shown(Title));
+            Assert.EndsWith($"1/{BagItem.ComnomCapacity + db.Bags[0].Capacity}", m_Player.Shown(Title));
         }
         private const string Title = "BagPanel/scroBg/Scroll View/Viewport/Content/bagTitleItem(Clone)/tmp";
 
@@ -442,20 +424,20 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife();
             Self.Age.Value = 10;
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
             Assert.StartsWith("not interactable", m_Player.Execute("click " + Buttons("GenericButton(Clone)", CoreMain.Loc.GS("[Property.TestamentTitle]"))[0]));
 
             Back();
             Self.Age.Value = 20;
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap(CoreMain.Loc.GS("[FarmMainPanel.Farm]"));
-            Assert.Equal("需持有村镇户口，并前往对应村镇的村办公室建设农场！", Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
-            Tap("卡册");
-            Assert.NotNull(Shown("GameCardCollectPanel/Kuang/ContainTag/ContainDesc"));
-            Run("click GameCardCollectPanel/Return", "wait 1");
-            Tap(CoreMain.Loc.GS("[Property.TestamentTitle]"));
-            Assert.NotNull(Shown("TestamentPanel/Root/Rule"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap(CoreMain.Loc.GS("[FarmMainPanel.Farm]"));
+            Assert.Equal("需持有村镇户口，并前往对应村镇的村办公室建设农场！", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("卡册");
+            Assert.NotNull(m_Player.Shown("GameCardCollectPanel/Kuang/ContainTag/ContainDesc"));
+            m_Player.Run("click GameCardCollectPanel/Return", "wait 1");
+            m_Player.Tap(CoreMain.Loc.GS("[Property.TestamentTitle]"));
+            Assert.NotNull(m_Player.Shown("TestamentPanel/Root/Rule"));
         }
 
         [Fact]
@@ -501,26 +483,26 @@ namespace HotFix.Tests
             LifePlayer.DriveTestFinish(Self, true);
             var producer = DatabaseSet.GetDatabase<CarDatabase>().CarProducers[0];
             long price = producer.Cars[1].Price.GetRegionPrice();
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("车辆");
-            Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
-            Tap(producer.Name);
-            Run("click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
-            Assert.Equal("你持有的现金不足以摊付", Shown("Dialog/Text0"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("车辆");
+            m_Player.Tap(CoreMain.Loc.GS("[OwnCarPanel.Manufacturer]"));
+            m_Player.Tap(producer.Name);
+            m_Player.Run("click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
+            Assert.Equal("你持有的现金不足以摊付", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Self.HoldCars);
 
             Self.MoneyModifyEvent(price);
-            Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close", "click " + Company + "AssetButton(Clone)#2", "click Dialog/Options/Option2", "click Dialog/Options/Option0");
             Assert.Equal(1000 + price - price / 2, Self.Money.Value);
             Assert.Equal(1000000 - price / 2, spouse.Money.Value);
             Assert.True(Self.HoldCars.Single().IsFamilyAsset);
 
             // Sold, the family car brings the own share, and the report says so.
-            Run("click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
+            m_Player.Run("click Dialog/Close", "click RealEstateCompanyPanel/Return", "wait 1");
             Back();
-            Tap(producer.Cars[1].Name);
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
-            Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", Shown("Dialog/Text0"));
+            m_Player.Tap(producer.Cars[1].Name);
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
+            Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
         }
     }

@@ -51,20 +51,9 @@ namespace HotFix.Tests
             m_Player.GoTo(facility);
             if (label != null)
             {
-                Tap(label);
+                m_Player.Tap(label);
             }
         }
-
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
-        /// <summary>Taps the last button shown whose text reads label.</summary>
-        private void Tap(string label)
-        {
-            var button = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
-            Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
-        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
 
         /// <summary>Closes the dialogs up one after the other (what was found out of a guest's likings comes after a treat).</summary>
         private void CloseDialogs() => m_Player.CloseDialogs();
@@ -80,16 +69,16 @@ namespace HotFix.Tests
         {
             StartWithCash(1000);
             GoTo("娱乐中心", "彩票站");
-            Run("click " + Lottery + "btnBuy", "click Dialog/Options/Option0");
+            m_Player.Run("click " + Lottery + "btnBuy", "click Dialog/Options/Option0");
             string number = m_Player.Screen().First(l => l.Contains("Dialog/LotteryBuyItem0/Number")).Split(' ').Last();
-            Run("click Dialog/Options/Option1", "click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option2", "click Dialog/Close");
+            m_Player.Run("click Dialog/Options/Option1", "click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option2", "click Dialog/Close");
             Assert.Equal(new[] { number }, Tickets.Where(t => !t.IsLuckyNum).Select(t => t.IspNumber));
             Assert.Single(Tickets, t => t.IsLuckyNum);
             Assert.Equal(600, Self.Money.Value);
-            Run("click " + Lottery + "btnBuy");
-            Assert.False(Shows("标记为幸运号码"));
+            m_Player.Run("click " + Lottery + "btnBuy");
+            Assert.False(m_Player.Shows("标记为幸运号码"));
 
-            Run("click Dialog/Options/Option2", "click " + Lottery + "btnCrash", "click Dialog/LotteryCrashItem0/Crash", "click Dialog/LotteryCrashItem0/Crash");
+            m_Player.Run("click Dialog/Options/Option2", "click " + Lottery + "btnCrash", "click Dialog/LotteryCrashItem0/Crash", "click Dialog/LotteryCrashItem0/Crash");
             Assert.Equal("not interactable: Dialog/LotteryCrashItem0/Crash", m_Player.Execute("click Dialog/LotteryCrashItem0/Crash"));
             var table = DatabaseSet.GetDatabase<LotteryDatabase>();
             long won = Tickets.Sum(t => table.GetMoney(t.LotteryPrize));
@@ -97,9 +86,9 @@ namespace HotFix.Tests
             Assert.Equal(600 + won, Self.Money.Value);
             Assert.Equal(400, Life.CurrentLife.ExpenditureDictionary["彩票"].Key);
 
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             GameObject.Find("UIRoot").transform.Find(Lottery + "rulesTitle/Text (TMP)/rulesBtn").GetComponent<Button>().onClick.Invoke();
-            Assert.True(Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
+            Assert.True(m_Player.Shows("LifeLotteryRules/PrizeFirst [Text] 一等奖"));
 
             var player = GamePlayer.Start(null, entrance: false);
             App.Make<Main>().InitSystems();
@@ -114,22 +103,22 @@ namespace HotFix.Tests
         {
             StartWithCash(100);
             GoTo("娱乐中心", "彩票站");
-            Run("click " + Lottery + "btnCrash");
-            Assert.True(Shows("这张彩票还不能兑奖。"));
-            Run("click Dialog/Close", "click " + Lottery + "btnBuy");
-            Assert.False(Shows("标记为幸运号码"));
-            Run("click Dialog/Options/Option1");
-            Assert.True(Shows("你的钱不够买彩票。"));
+            m_Player.Run("click " + Lottery + "btnCrash");
+            Assert.True(m_Player.Shows("这张彩票还不能兑奖。"));
+            m_Player.Run("click Dialog/Close", "click " + Lottery + "btnBuy");
+            Assert.False(m_Player.Shows("标记为幸运号码"));
+            m_Player.Run("click Dialog/Options/Option1");
+            Assert.True(m_Player.Shows("你的钱不够买彩票。"));
             Assert.Empty(Tickets);
             Assert.Equal(100, Self.Money.Value);
 
             // A ticket of last year is kept but can't be scratched.
             Self.MoneyModifyEvent(100);
-            Run("click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option1", "click Dialog/Close");
+            m_Player.Run("click Dialog/Close", "click " + Lottery + "btnBuy", "click Dialog/Options/Option1", "click Dialog/Close");
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             CloseDialogs();
-            Run("click " + Lottery + "btnCrash");
-            Assert.True(Shows("这张彩票还不能兑奖。"));
+            m_Player.Run("click " + Lottery + "btnCrash");
+            Assert.True(m_Player.Shows("这张彩票还不能兑奖。"));
             Assert.Equal(EnumLotteryPrize.None, Assert.Single(Tickets).LotteryPrize);
         }
 
@@ -151,20 +140,20 @@ namespace HotFix.Tests
             }
             Life.CurrentLife.TriggerBehavior("GetBookStoreData", store);
             GoTo(Life.CurrentLife.BookStoreName, "买书");
-            Run("click " + Books + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
-            Assert.True(Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
+            m_Player.Run("click " + Books + "ItemButton(Clone)", "click Dialog/CountControl0/Add", "click Dialog/Options/Option0");
+            Assert.True(m_Player.Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
             Assert.Equal(900, Self.Money.Value);
             Assert.Equal(2, Assert.Single(Life.CurrentLife.HoldItems).HoldCount);
-            Run("click Dialog/Close", "click " + Books + "ItemButton(Clone)#2");
-            Assert.False(Shows("Dialog/"));
+            m_Player.Run("click Dialog/Close", "click " + Books + "ItemButton(Clone)#2");
+            Assert.False(m_Player.Shows("Dialog/"));
 
             SecondLife.Helper.LifeEventHelper.ModifyPropertyValueEvent(Self, "IQ", 50 - Self.IQ.Value, 50 - Self.IQ.Value);
             int iq = Self.IQ.Value;
-            Run("click GeneralActivityUIForm#3/Return");
-            Tap("看书");
-            Run("click LifeBooksShelf/Book0");
+            m_Player.Run("click GeneralActivityUIForm#3/Return");
+            m_Player.Tap("看书");
+            m_Player.Run("click LifeBooksShelf/Book0");
             Assert.True(Life.CurrentLife.IsBehaviorTriggered("BookStoreReadBook"));
-            Assert.True(Shows(books[0].DialogContent));
+            Assert.True(m_Player.Shows(books[0].DialogContent));
             Assert.InRange(Self.IQ.Value - iq, books[0].BonusResult[0].Min, books[0].BonusResult[0].Max);
         }
 
@@ -183,20 +172,20 @@ namespace HotFix.Tests
             }).ToList();
             Life.CurrentLife.TriggerBehavior(Constant.YearBehavior.GetExhibitionData, exhibitions);
             GoTo(Self.CurrentCityName + "展览中心");
-            Run("click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
-            Assert.True(Shows("你的钱不够买门票"));
-            Run("click Dialog/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)", "click Dialog/Options/Option0");
+            m_Player.Run("click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            Assert.True(m_Player.Shows("你的钱不够买门票"));
+            m_Player.Run("click Dialog/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(20, Self.Money.Value);
             Assert.True(exhibitions[0].HadIn);
             Assert.InRange(Self.ArtAbility.Value, 2, 5);
             Assert.Equal(80, Life.CurrentLife.ExpenditureDictionary["展览门票"].Key);
-            Assert.True(Shows("LifeVisitExhibition/Feedback"));
+            Assert.True(m_Player.Shows("LifeVisitExhibition/Feedback"));
 
-            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
+            m_Player.Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Art_0(Clone)#2", "click Dialog/Options/Option0");
             Assert.True(exhibitions[1].HadIn);
             Assert.Equal(20, Self.Money.Value);
-            Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Science_0(Clone)");
-            Assert.True(Shows("你今年已经参观过展览了"));
+            m_Player.Run("click LifeVisitExhibition/Close", "click " + Content + "ExhibitionTicket_Science_0(Clone)");
+            Assert.True(m_Player.Shows("你今年已经参观过展览了"));
         }
 
         private const string Coffee = "CoffeeBarOrderPanel/Root/Scroll/";
@@ -215,21 +204,21 @@ namespace HotFix.Tests
         {
             StartWithCash(0);
             GoTo(Life.CurrentLife.BookStoreName, "咖啡吧");
-            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            m_Player.Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
             var dishes = (List<SecondLife.Game.LifeRestaurant.CoffeeBarDishesData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetCoffeeBarDisherData");
             Assert.Equal("not interactable: " + Coffee + "CostRoot/Line/ConfirmPay", m_Player.Execute("click " + Coffee + "CostRoot/Line/ConfirmPay"));
-            Run("click " + Coffee + "Viewport/Content/DrinkContent/CoffeeBarInvitationItem(Clone)", "click " + Coffee + "Viewport/Content/DesertContent/CoffeeBarInvitationItem(Clone)");
+            m_Player.Run("click " + Coffee + "Viewport/Content/DrinkContent/CoffeeBarInvitationItem(Clone)", "click " + Coffee + "Viewport/Content/DesertContent/CoffeeBarInvitationItem(Clone)");
             long cost = dishes[0].Price + dishes[3].Price;
-            Assert.True(Shows(Coffee + "CostRoot/Line/CostLabel [Text] " + cost));
-            Run("click " + Coffee + "CostRoot/Line/ConfirmPay");
-            Assert.True(Shows("你的钱不够。"));
+            Assert.True(m_Player.Shows(Coffee + "CostRoot/Line/CostLabel [Text] " + cost));
+            m_Player.Run("click " + Coffee + "CostRoot/Line/ConfirmPay");
+            Assert.True(m_Player.Shows("你的钱不够。"));
             Assert.Equal(0, Self.Money.Value);
 
             Self.MoneyModifyEvent(1000);
             Self.Father.Favorability.Value = 0;
-            Run("click Dialog/Close", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem",
+            m_Player.Run("click Dialog/Close", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem",
                 "click CoffeeBarOrderPanel/" + People, "click CoffeeBarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Coffee + "CostRoot/Line/ConfirmPay");
-            Assert.True(Shows($"你和{Self.Father.FullName}一起点了{dishes[0].Name}、{dishes[3].Name}"));
+            Assert.True(m_Player.Shows($"你和{Self.Father.FullName}一起点了{dishes[0].Name}、{dishes[3].Name}"));
             Assert.Equal(1000 - cost, Self.Money.Value);
             Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary["咖啡店消费"].Key);
             Assert.InRange(Self.Father.Favorability.Value, 1, 10);
@@ -245,24 +234,24 @@ namespace HotFix.Tests
         {
             StartWithCash(1000);
             GoTo("娱乐中心", "酒吧");
-            Run("click " + Lobby + "BarItem(Clone)/Order");
+            m_Player.Run("click " + Lobby + "BarItem(Clone)/Order");
             var menu = (List<SecondLife.Game.LifeBar.BarItemData>)Life.CurrentLife.GetTriggerBehaviorUserData("GetBarItemsData");
-            Run("click " + Bar + "Viewport/Content/RefreshmentsContent/BarInvitationItem(Clone)", "click " + Bar + "CostRoot/Line/ConfirmPay");
-            Assert.True(Shows("请至少点一杯酒。"));
-            Run("click Dialog/Close", "click " + Bar + "Viewport/Content/DrinkContent/BarInvitationItem(Clone)",
+            m_Player.Run("click " + Bar + "Viewport/Content/RefreshmentsContent/BarInvitationItem(Clone)", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            Assert.True(m_Player.Shows("请至少点一杯酒。"));
+            m_Player.Run("click Dialog/Close", "click " + Bar + "Viewport/Content/DrinkContent/BarInvitationItem(Clone)",
                 "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People, "click BarOrderPanel/" + People);
-            Assert.True(Shows("邀请人数已达上限。"));
-            Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
+            Assert.True(m_Player.Shows("邀请人数已达上限。"));
+            m_Player.Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
             long cost = menu.First(o => o.IsDrink).Price + menu.First(o => !o.IsDrink).Price;
             Assert.Equal(1000 - cost, Self.Money.Value);
             string guest = Life.GetAvaliablePlayers(Constant.LocStr.FamilyMember, true).Single(o => Life.CurrentLife.IsBehaviorTriggered("OutBar" + o.FullName)).FullName;
-            Assert.True(Shows($"你和{guest}一起点了"));
+            Assert.True(m_Player.Shows($"你和{guest}一起点了"));
 
             CloseDialogs();
-            Run("click " + Lobby + "BarItem(Clone)/Order", "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
-            Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
-            Assert.True(Shows("Dialog/Text0 [Text] " + guest));
-            Assert.False(Shows("ChoosedRoot/InvitePeopleItem"));
+            m_Player.Run("click " + Lobby + "BarItem(Clone)/Order", "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
+            m_Player.Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
+            Assert.True(m_Player.Shows("Dialog/Text0 [Text] " + guest));
+            Assert.False(m_Player.Shows("ChoosedRoot/InvitePeopleItem"));
         }
 
         private const string Lobby = "BookStoreCoffeeBarPanel/Root/Scroll/";
@@ -278,23 +267,23 @@ namespace HotFix.Tests
         {
             StartWithCash(1000);
             GoTo(Life.CurrentLife.BookStoreName);
-            Run("click " + Content + "GenericButton(Clone)", "click LifeBooksShelf/Book0", "click Dialog/Close",
+            m_Player.Run("click " + Content + "GenericButton(Clone)", "click LifeBooksShelf/Book0", "click Dialog/Close",
                 "click " + Content + "GenericButton(Clone)", "click Dialog/Options/Option0", "click LifeBooksShelf/Book1",
                 "click Dialog/Close", "click " + Content + "GenericButton(Clone)");
-            Assert.True(Shows("你今年已经看过书了。"));
+            Assert.True(m_Player.Shows("你今年已经看过书了。"));
 
             var store = (BookStore)Life.CurrentLife.GetTriggerBehaviorUserData("GetBookStoreData");
             string guid = store.SellingItemGUID[0];
             int stock = store.ProductStoreDic[guid];
-            Run("click Dialog/Close");
-            Tap("买书");
-            Run("click " + Books + "ItemButton(Clone)", "click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("买书");
+            m_Player.Run("click " + Books + "ItemButton(Clone)", "click Dialog/Options/Option0");
             Assert.Equal(stock - 1, store.ProductStoreDic[guid]);
             Assert.Equal(1000 - store.PriceDic[guid], Self.Money.Value);
 
-            Run("click Dialog/Close", "click GeneralActivityUIForm#3/Return");
-            Tap("咖啡吧");
-            Assert.True(Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
+            m_Player.Run("click Dialog/Close", "click GeneralActivityUIForm#3/Return");
+            m_Player.Tap("咖啡吧");
+            Assert.True(m_Player.Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
         }
 
         /// <summary>
@@ -307,30 +296,30 @@ namespace HotFix.Tests
             StartWithCash(1000);
             GoTo(Life.CurrentLife.BookStoreName, "咖啡吧");
             var picks = (List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_Item");
-            Run("click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0", "click Dialog/Close",
+            m_Player.Run("click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0", "click Dialog/Close",
                 "click " + Lobby + "CoffeeBarItem(Clone)/DailyRecommendation1");
-            Assert.True(Shows("你今年已经买过推荐商品了。"));
+            Assert.True(m_Player.Shows("你今年已经买过推荐商品了。"));
             Assert.Equal(1000 - picks[0].Price, Self.Money.Value);
             Assert.Equal(picks[0].ItemGuid, Assert.Single(Life.CurrentLife.HoldItems).GUID);
 
             var npcs = (List<SpecificStrangerData>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_NPC");
             var npc = npcs[0];
-            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0",
+            m_Player.Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0", "click Dialog/Options/Option0",
                 "click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option0");
-            Assert.True(Shows($"你今年已经和{npc.GetFullName()}聊过天了。"));
+            Assert.True(m_Player.Shows($"你今年已经和{npc.GetFullName()}聊过天了。"));
             // After the chat (the right book, drawn at random, raises the liking): no liking, so the first ask is refused.
             npc.LikePercent = 0;
-            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
-            Assert.True(Shows($"{npc.GetFullName()}婉拒了你"));
-            Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            m_Player.Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
+            Assert.True(m_Player.Shows($"{npc.GetFullName()}婉拒了你"));
+            m_Player.Run("click Dialog/Close", "click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1");
             Assert.Contains(LifePlayer.SelfPlayer.GetPlayers(new List<EnumAppellation> { EnumAppellation.Private }), o => o.FullName == npc.GetFullName());
             Assert.DoesNotContain(npc, npcs);
 
-            Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
-            Assert.True(Shows("CoffeeBarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
+            m_Player.Run("click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(m_Player.Shows("CoffeeBarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
             Life.CurrentLife.TriggerBehavior("go_coffeebar_Pay");
-            Run("click CoffeeBarOrderPanel/Return", "click " + Lobby + "CoffeeBarItem(Clone)/Order");
-            Assert.True(Shows("你今年已经去过咖啡吧了。"));
+            m_Player.Run("click CoffeeBarOrderPanel/Return", "click " + Lobby + "CoffeeBarItem(Clone)/Order");
+            Assert.True(m_Player.Shows("你今年已经去过咖啡吧了。"));
         }
 
         /// <summary>
@@ -343,31 +332,31 @@ namespace HotFix.Tests
             StartWithCash(1000);
             Self.Father.Favorability.Value = Self.Mother.Favorability.Value = 0;
             GoTo("商场", Life.CurrentLife.CinemaName);
-            Run("click CinemaPanel/Root/Scroll/counter", "click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            m_Player.Run("click CinemaPanel/Root/Scroll/counter", "click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
             var film = ((List<SecondLife.Game.LifeMarket.Movie>)Life.CurrentLife.GetTriggerBehaviorUserData("lisMovieYear"))[0];
-            Run("click CinemaPanel/" + People);
+            m_Player.Run("click CinemaPanel/" + People);
             string guestName = m_Player.Screen().First(l => l.Contains("ChoosedRoot/")).Split(' ').Last();
-            Run("click CinemaPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople");
-            if (Shows("双喜临门"))
+            m_Player.Run("click CinemaPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople");
+            if (m_Player.Shows("双喜临门"))
             {
-                Run("click Dialog/Options/Option2");
+                m_Player.Run("click Dialog/Options/Option2");
             }
-            while (!Shows($"《{film.Name}》") && Shows("Dialog/Close"))
+            while (!m_Player.Shows($"《{film.Name}》") && m_Player.Shows("Dialog/Close"))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
             }
-            Assert.True(Shows($"《{film.Name}》"));
+            Assert.True(m_Player.Shows($"《{film.Name}》"));
             long price = film.MoviePrice.GetRegionPrice();
             Assert.Equal(1000 - 2 * price, Self.Money.Value);
             Assert.Equal(2 * price, Life.CurrentLife.ExpenditureDictionary["看电影"].Key);
             Assert.Equal(15, new[] { Self.Father, Self.Mother }.Single(o => o.FullName == guestName).Favorability.Value);
             CloseDialogs();
-            Run("click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
-            Assert.True(Shows("你今年已经看过这部电影了。"));
+            m_Player.Run("click CinemaPanel/Root1/Scroll1/Viewport/Content/GeneralGymButton(Clone)");
+            Assert.True(m_Player.Shows("你今年已经看过这部电影了。"));
 
             int mood = Self.Mood.Value;
-            Run("click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic", "click Dialog/Options/Option0", "click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic");
-            Assert.True(Shows("你今年已经看过免费电影了。"));
+            m_Player.Run("click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic", "click Dialog/Options/Option0", "click Dialog/Close", "click CinemaPanel/Root1/Scroll1/classic");
+            Assert.True(m_Player.Shows("你今年已经看过免费电影了。"));
             Assert.Equal(System.Math.Min(100, mood + 25), Self.Mood.Value);
         }
 
@@ -378,12 +367,12 @@ namespace HotFix.Tests
             StartWithCash(1000);
             GoTo("娱乐中心", "酒吧");
             var pick = ((List<SecondLife.Game.LifeBar.RecommendationItem>)Life.CurrentLife.GetTriggerBehaviorUserData("go_bar_Item"))[0];
-            Run("click " + Lobby + "BarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0");
+            m_Player.Run("click " + Lobby + "BarItem(Clone)/DailyRecommendation1", "click Dialog/Options/Option0");
             Assert.Equal(1000 - pick.Price, Self.Money.Value);
             Assert.Equal(pick.Price, Life.CurrentLife.ExpenditureDictionary["充值"].Key);
-            Assert.True(Shows("LifeBarItemInfo/Name"));
-            Run("click LifeBarItemInfo/Close", "click " + Lobby + "BarItem(Clone)/Order");
-            Assert.True(Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
+            Assert.True(m_Player.Shows("LifeBarItemInfo/Name"));
+            m_Player.Run("click LifeBarItemInfo/Close", "click " + Lobby + "BarItem(Clone)/Order");
+            Assert.True(m_Player.Shows("BarOrderPanel/Root/Scroll/CostRoot/Line/ConfirmPay"));
         }
 
         private static string Loc(string key) => Wingjoy.Framework.Runtime.CoreMain.Loc.GS(key);
@@ -405,11 +394,11 @@ namespace HotFix.Tests
             StartWithCash(0);
             GoTo("车站", "火车站");
             string town = m_Player.Shown(Destinations);
-            Run("click " + Destinations, "click " + Ticket + "SetOut");
-            Assert.True(Shows(Loc("[SecondWindowUIGroup.NoMoneyPayTiket]")));
+            m_Player.Run("click " + Destinations, "click " + Ticket + "SetOut");
+            Assert.True(m_Player.Shows(Loc("[SecondWindowUIGroup.NoMoneyPayTiket]")));
             long fare = Number(Ticket + "TicketPriceLabel");
             Self.MoneyModifyEvent(fare + 100);
-            Run("click Dialog/Close", "click " + Ticket + "SetOut", "wait 4", "click ChooseDestinationPanel/SecondWindow/ArriveRoot/Confirm", "wait 1");
+            m_Player.Run("click Dialog/Close", "click " + Ticket + "SetOut", "wait 4", "click ChooseDestinationPanel/SecondWindow/ArriveRoot/Confirm", "wait 1");
             Assert.Equal(town, Self.CurrentCityName);
             Assert.Equal(100, Self.Money.Value);
             Assert.EndsWith(town, m_Player.Shown("MainCanvasPanel/MainButtons/LocationBg/LocationLabel"));
@@ -426,19 +415,19 @@ namespace HotFix.Tests
         {
             StartWithCash(10);
             GoTo("商场");
-            Run("click " + Content + "GenericButton(Clone)", "wait 1");
+            m_Player.Run("click " + Content + "GenericButton(Clone)", "wait 1");
             Assert.Equal("not interactable: " + Order + "CostRoot/Line/ConfirmPay", m_Player.Click(Order + "CostRoot/Line/ConfirmPay"));
             var dish = m_Player.Screen().First(l => l.StartsWith(Order + "Viewport/Content/") && l.Contains("[Button]")).Split(' ')[0];
-            Run("click " + dish);
+            m_Player.Run("click " + dish);
             long cost = Number(Order + "CostRoot/Line/CostLabel");
             Assert.Equal("not interactable: " + Order + "CostRoot/Line/ConfirmPay", m_Player.Click(Order + "CostRoot/Line/ConfirmPay"));
 
             Self.MoneyModifyEvent(990);
-            Run("click " + Order + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click RestaurantOrderPanel/" + People);
+            m_Player.Run("click " + Order + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click RestaurantOrderPanel/" + People);
             string guest = m_Player.Screen().First(l => l.Contains("ChoosedRoot/")).Split(' ').Last();
-            Run("click RestaurantOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + dish, "click " + dish);
+            m_Player.Run("click RestaurantOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + dish, "click " + dish);
             cost = Number(Order + "CostRoot/Line/CostLabel");
-            Run("click " + Order + "CostRoot/Line/ConfirmPay", "wait 1");
+            m_Player.Run("click " + Order + "CostRoot/Line/ConfirmPay", "wait 1");
             Assert.Contains(guest, m_Player.Shown("Dialog/Text0"));
             Assert.Equal(1000 - cost, Self.Money.Value);
             Assert.Equal(cost, Life.CurrentLife.ExpenditureDictionary[Loc("[EnumBillEntry.Restaurant]")].Key);
@@ -456,19 +445,19 @@ namespace HotFix.Tests
         {
             StartWithCash(3000);
             GoTo("娱乐中心", "最强大脑");
-            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1");
             Assert.Equal(1000, Self.Money.Value);
             Assert.Equal(2000, Life.CurrentLife.ExpenditureDictionary[Loc("[EnumBillEntry.SuperBrain]")].Key);
 
-            Run("click SuperBrainPanel/AnswerPlate/ReadyStage/ReadyBtn", "wait 5");
+            m_Player.Run("click SuperBrainPanel/AnswerPlate/ReadyStage/ReadyBtn", "wait 5");
             for (int n = 0; n < 2; n++)
             {
                 var question = DatabaseSet.GetDatabase<QuestionDatabase>().SuperBrainQuestions.First(q => q.Content == m_Player.Shown(Brain + "QuestionContent"));
                 var answer = m_Player.Screen().First(l => l.StartsWith(Brain + "AnserRoot/") && l.EndsWith(". " + question.Answer[0]) == (n == 0)).Split(' ')[0];
-                Run("click " + answer, "click Dialog/Options/Option0", "wait 5");
+                m_Player.Run("click " + answer, "click Dialog/Options/Option0", "wait 5");
             }
             Assert.Contains("第二题", m_Player.Shown(Brain + "BonusContent"));
-            Assert.True(Shows("Dialog/"));
+            Assert.True(m_Player.Shows("Dialog/"));
         }
 
         private const string Plan = "TravelPanel/TravelPlanRoot/TravelPlan/";
@@ -486,25 +475,25 @@ namespace HotFix.Tests
             // A sight of another region (one in the player's own town is a stay at home, which the year does not count).
             string region = "TravelPanel/Root/TogGroup/" + (Self.CurrentCityDefinition.Region == SecondLife.Data.LifeCity.EnumRegion.EastCoast ? "TogCentralSection" : "TogEastCoast");
             GoTo("娱乐中心", "旅行社");
-            Run("click " + region);
+            m_Player.Run("click " + region);
             string sight = m_Player.Shown("TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)");
-            Run("click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
+            m_Player.Run("click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
             long cost = Number(Invite + "CostBg/CostLable");
-            Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
-            Assert.True(Shows(Loc("[Travel.MoneyNotEnough]")));
+            m_Player.Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
+            Assert.True(m_Player.Shows(Loc("[Travel.MoneyNotEnough]")));
             Assert.Equal(100, Self.Money.Value);
 
             Self.MoneyModifyEvent(10000);
             CloseDialogs();
             GoTo("娱乐中心", "旅行社");
-            Run("click " + region, "click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
+            m_Player.Run("click " + region, "click TravelPanel/Root/Scroll/Viewport/Content/TravelButton(Clone)", "click " + Plan + "RestDayBg/BtnAdd", "click " + Plan + "GoBtn");
             cost = Number(Invite + "CostBg/CostLable");
-            Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
-            Assert.True(Shows($"你去{sight}旅行了一趟"));
+            m_Player.Run("click " + Invite + "GoBtn", "click Dialog/Options/Option1", "wait 3");
+            Assert.True(m_Player.Shows($"你去{sight}旅行了一趟"));
             Assert.Equal(10100 - cost, Self.Money.Value);
             CloseDialogs();
             GoTo("娱乐中心", "旅行社");
-            Assert.True(Shows(Loc("[Travel.TravelOut]")));
+            Assert.True(m_Player.Shows(Loc("[Travel.TravelOut]")));
         }
 
         /// <summary>
@@ -529,7 +518,7 @@ namespace HotFix.Tests
 
             Assert.False(Self.CheckCanGoOut());
             m_Player.Wait(0.1f);
-            Assert.True(Shows("你还未成年"));
+            Assert.True(m_Player.Shows("你还未成年"));
             for (int i = 0; i < 18; i++)
             {
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());

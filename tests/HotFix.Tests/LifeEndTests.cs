@@ -73,15 +73,7 @@ namespace HotFix.Tests
         {
             Assert.Equal("ok", Do("click TopInfoPanel/Menu"));
             m_Player.Wait(1);
-            Tap(label);
-        }
-
-        /// <summary>The last button shown that reads label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
-            Assert.Equal("ok", Do("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal))));
-            m_Player.Wait(1);
+            m_Player.Tap(label);
         }
 
         private static AchivementTaskCenter Diamonds => App.Make<AchivementTaskCenter>();
@@ -114,7 +106,7 @@ namespace HotFix.Tests
             var dead = LifePlayer.SelfPlayer;
             Do("click MainCanvasPanel/MainButtons/Activity");
             m_Player.Wait(1);
-            Tap("结束人生");
+            m_Player.Tap("结束人生");
             Do("click Dialog/Options/Option0");
             m_Player.Wait(2);
             Assert.Contains("Dialog/Title [Text] 人生落幕", Screen);
@@ -125,7 +117,7 @@ namespace HotFix.Tests
             {
                 if (Screen.Contains("DeathReviewPanel/Close [Button] " + label))
                 {
-                    Tap(label);
+                    m_Player.Tap(label);
                 }
             }
             Assert.Contains("TombstonePanel/Root/Photo/NameBg/NameLabel [Text] " + dead.FullName, Screen);
@@ -164,18 +156,18 @@ namespace HotFix.Tests
             record.TombstoneIdx = 2;
             Assert.True(Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record))));
             Page("排行榜");
-            Tap("修改记录名称");
+            m_Player.Tap("修改记录名称");
             Do("type Dialog/Input0 一二三四五六");
             Do("click Dialog/Options/Option0");
             Assert.Contains("Dialog/Text0 [Text] 名字最多五个字符", Screen);
             CloseDialogs();
-            Tap("修改记录名称");
+            m_Player.Tap("修改记录名称");
             Do("type Dialog/Input0 小红");
             Do("click Dialog/Options/Option0");
             Assert.Equal("小红", PlayerPrefs.GetString("PlaySaveName", ""));
             CloseDialogs();
 
-            Tap("寿命榜");
+            m_Player.Tap("寿命榜");
             const string row = "RankingListPanel/Root/Scroll/Viewport/Content/RankTopButton(Clone)";
             Assert.Contains(row + " [Button] 小明", Screen);
             Do("click " + row);

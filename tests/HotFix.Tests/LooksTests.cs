@@ -33,6 +33,8 @@ namespace HotFix.Tests
 
         private const string Pack = Shop + "PackRoot/PackRootBg/";
 
+        private const string Cloth = Shop + "Root/ChooseClothRoot/ChooseCloth/Viewport/ChooseClothContent/ClothItem(Clone)/Root";
+
         private const string HairItem = Barber + "DownBg/ScrollHairItem/Viewport/Content/HairItem(Clone)";
 
         private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
@@ -58,14 +60,7 @@ namespace HotFix.Tests
             m_Player = PlayerSteps.EnterNewLife(age: age, cash: cash, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
             Self.MoneyModifyEvent(cash - Self.Money.Value);
             m_Player.GoTo("商场");
-            Tap("[Button] " + shop);
-        }
-
-        /// <summary>Taps the last shown node whose screen line holds part.</summary>
-        private void Tap(string part)
-        {
-            var line = m_Player.Screen().Last(l => l.Contains(part));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 2");
+            m_Player.Tap(shop);
         }
 
         private void Continue()
@@ -78,8 +73,6 @@ namespace HotFix.Tests
             Assert.NotSame(self, Self);
         }
 
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
         private static string Item(int index) => index == 0 ? HairItem : HairItem + "#" + (index + 1);
 
         /// <summary>Picks a new hairstyle in its first colour and pays: 3000 is taken and the hair is kept, also after a reload.</summary>
@@ -88,11 +81,11 @@ namespace HotFix.Tests
         {
             EnterShop(14, 5000, "理发店");
             int style = (Self.Avatar.HairID + 1) % 3;
-            Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item(style), "wait 2");
+            m_Player.Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item(style), "wait 2");
             Assert.Contains(m_Player.Screen(), l => l.Contains("更换发型需花费3000元"));
-            Run("click " + Barber + "DownBg/BtnOk", "click " + Item(0), "wait 2", "click " + Barber + "DownBg/BtnOk");
+            m_Player.Run("click " + Barber + "DownBg/BtnOk", "click " + Item(0), "wait 2", "click " + Barber + "DownBg/BtnOk");
             Assert.Contains(m_Player.Screen(), l => l.Contains("费用总计：3000元"));
-            Run("click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
+            m_Player.Run("click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
 
             Assert.Contains(m_Player.Screen(), l => l.Contains("你花费了3000元理发"));
             Assert.Equal((2000L, style, 0), (Self.Money.Value, Self.Avatar.HairID, Self.Avatar.HairTexID));
@@ -107,7 +100,7 @@ namespace HotFix.Tests
         {
             EnterShop(14, 100, "理发店");
             var before = (Self.Avatar.HairID, Self.Avatar.HairTexID);
-            Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item((before.HairID + 1) % 3), "wait 2",
+            m_Player.Run("click " + Barber + "DeskBg/DeskBtn", "click " + Barber + "DownBg/BtnOk", "click " + Item((before.HairID + 1) % 3), "wait 2",
                 "click " + Barber + "DownBg/BtnOk", "click " + Barber + "DownBg/BtnOk", "click BarberShopPanel/PackRoot/PackRootBg/BuyButton");
 
             Assert.Contains(m_Player.Screen(), l => l.Contains("你的钱不足以支付理发费用"));
@@ -126,18 +119,18 @@ namespace HotFix.Tests
         public void AnOutfitIsTriedOnNamedAndBought()
         {
             EnterShop(20, 100000, "服装店");
-            Run("click " + Shop + "Root/ClothShopRoot/ClothTypeEntranceItem3/" + (Self.Gender == EnumGender.Male ? "MaleButton" : "FemaleButton"), "wait 1");
-            long price = long.Parse(m_Player.Shown(Shop + "Root/ChooseClothRoot/ChooseCloth/Viewport/ChooseClothContent/ClothItem(Clone)/Root").TrimEnd('元'));
-            Tap("ClothItem(Clone)/Root [Button]");
-            Tap("/ClothMaterialItem(Clone)#2 [Button]");
+            m_Player.Run("click " + Shop + "Root/ClothShopRoot/ClothTypeEntranceItem3/" + (Self.Gender == EnumGender.Male ? "MaleButton" : "FemaleButton"), "wait 1");
+            long price = long.Parse(m_Player.Shown(Cloth).TrimEnd('元'));
+            m_Player.Run("click " + Cloth, "wait 2");
+            m_Player.Run("click " + m_Player.Screen().Last(l => l.Contains("/ClothMaterialItem(Clone)#2 [")).Split(' ')[0], "wait 2");
             Assert.Equal("已换1处搭配", m_Player.Shown(Shop + "Root/DressRoot/ChangeClothDesLable"));
-            Run("click " + Shop + "Root/DressRoot/RawImagePlayerBg/ResetButton", "wait 2");
+            m_Player.Run("click " + Shop + "Root/DressRoot/RawImagePlayerBg/ResetButton", "wait 2");
             Assert.Equal("已换0处搭配", m_Player.Shown(Shop + "Root/DressRoot/ChangeClothDesLable"));
 
-            Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "CancleButton", "click " + Shop + "Root/DressRoot/PackButton",
+            m_Player.Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "CancleButton", "click " + Shop + "Root/DressRoot/PackButton",
                 "type " + Pack + "ReNameBg/InputField ", "click " + Pack + "BuyButton");
             Assert.Equal("请给这套搭配起个名字。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "type " + Pack + "ReNameBg/InputField 风衣", "click " + Pack + "BuyButton", "wait 1");
+            m_Player.Run("click Dialog/Close", "type " + Pack + "ReNameBg/InputField 风衣", "click " + Pack + "BuyButton", "wait 1");
 
             Assert.Null(m_Player.Shown(Shop + "Return"));
             Assert.Null(m_Player.Shown("Dialog/Text0"));
@@ -154,11 +147,11 @@ namespace HotFix.Tests
             kid.InitPlayer(EnumAppellation.Daughter, EnumGender.Female, Self.CurrentRegion, Self.CurrentCityLevel, Self.ID, 0, false,
                 CustomHelper.GetBlindDataNpcData(Self, EnumGender.Female, 8).data, 0, false, true);
             kid.Age.Value = 8;
-            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
-            Tap("（女儿）");
-            Tap("[Button] 给孩子买衣服");
-            Tap("ClothItem(Clone)/Root [Button]");
-            Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "BuyButton", "wait 1", "click Dialog/Options/Option0", "wait 1");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
+            m_Player.Tap(kid.FullName + "（女儿）");
+            m_Player.Tap("给孩子买衣服");
+            m_Player.Run("click " + Cloth, "wait 2");
+            m_Player.Run("click " + Shop + "Root/DressRoot/PackButton", "click " + Pack + "BuyButton", "wait 1", "click Dialog/Options/Option0", "wait 1");
 
             var held = Assert.IsType<ClothBagData>(Assert.Single(Life.CurrentLife.HoldItems));
             Assert.Equal(kid.GetAppellationAndName(), held.Des);

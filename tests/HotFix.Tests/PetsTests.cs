@@ -56,22 +56,18 @@ namespace HotFix.Tests
             return pet;
         }
 
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
-        private string Shown(string path) => m_Player.Shown(path);
-
         /// <summary>Activity, the pets' place, then its service whose button reads label.</summary>
         private void GoToPets(string label)
         {
             m_Player.GoTo(Life.CurrentLife.PetMarketName);
             var button = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
-            Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+            m_Player.Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
         }
 
         /// <summary>The main screen's Relationship, the pets' tab, then the row (a pet, or AddPetItem for the market).</summary>
         private void GoToPetList(string row)
         {
-            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1",
+            m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1",
                 "click RelationshipPanel/Root/PetsScroll/Viewport/Content/" + row, "wait 1");
         }
 
@@ -80,24 +76,24 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife(18);
             GoToPetList("AddPetItem(Clone)");
-            Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
+            m_Player.Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
                 "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
-            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.MoneyNotEnough]"), Shown("Dialog/Text0"));
+            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.MoneyNotEnough]"), m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Self.HoldPets);
 
             Self.MoneyModifyEvent(20000);
-            Run("click Dialog/Close", "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
+            m_Player.Run("click Dialog/Close", "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
             var pet = Assert.Single(Self.HoldPets);
             Assert.Equal(20000 - pet.BuyPrice, Self.Money.Value);
             Assert.True(pet.BuyPrice >= 3000);
-            Assert.Contains(pet.GetBreedData().Name, Shown("Dialog/Text0"));
+            Assert.Contains(pet.GetBreedData().Name, m_Player.Shown("Dialog/Text0"));
             Assert.False(CoreHotFix.UI.Has<PetMarketPanel>());
 
             // The pet bought is gone from this year's market.
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             GoToPetList("AddPetItem(Clone)");
-            Run("click " + Market + "ToggleGroup/Cats", "click " + Market + "ToggleGroup/Dogs");
-            Assert.Null(Shown(Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#6"));
+            m_Player.Run("click " + Market + "ToggleGroup/Cats", "click " + Market + "ToggleGroup/Dogs");
+            Assert.Null(m_Player.Shown(Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#6"));
         }
 
         [Fact]
@@ -105,26 +101,26 @@ namespace HotFix.Tests
         {
             var pet = StartWithPet(100);
             GoToPets("宠物医院");
-            Run("click PetHospitalPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)", "click " + Hospital + "Diagnosis",
+            m_Player.Run("click PetHospitalPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)", "click " + Hospital + "Diagnosis",
                 "click Dialog/Options/Option0");
-            Assert.Equal(CoreMain.Loc.GS("[Pet.PetLackOfMoney]"), Shown("Dialog/Text0"));
+            Assert.Equal(CoreMain.Loc.GS("[Pet.PetLackOfMoney]"), m_Player.Shown("Dialog/Text0"));
             Assert.Single(pet.Sicks);
 
             Self.MoneyModifyEvent(10000);
-            Run("click Dialog/Close", "click " + Hospital + "Diagnosis", "click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Close", "click " + Hospital + "Diagnosis", "click Dialog/Options/Option0");
             Assert.Empty(pet.Sicks);
-            Assert.Equal("66", Shown("PetHospitalPanel/CheckHealth/Bottom/Property/PetHealth"));
-            Run("click " + Hospital + "Diagnosis");
-            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.NoSick]"), "旺财"), Shown("Dialog/Text0"));
+            Assert.Equal("66", m_Player.Shown("PetHospitalPanel/CheckHealth/Bottom/Property/PetHealth"));
+            m_Player.Run("click " + Hospital + "Diagnosis");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.NoSick]"), "旺财"), m_Player.Shown("Dialog/Text0"));
 
             long cash = Self.Money.Value;
-            Run("click Dialog/Close", "click " + Hospital + "Vaccination", "click Dialog/Options/Option0",
+            m_Player.Run("click Dialog/Close", "click " + Hospital + "Vaccination", "click Dialog/Options/Option0",
                 "click " + Hospital + "Sterilization", "click Dialog/Options/Option0");
             Assert.Single(pet.VaccineDic);
             Assert.True(pet.Sterilization);
             Assert.True(Self.Money.Value < cash - 550);
-            Run("click " + Hospital + "Sterilization");
-            Assert.Equal(CoreMain.Loc.GS("[Pet.PetSterilization]"), Shown("Dialog/Text0"));
+            m_Player.Run("click " + Hospital + "Sterilization");
+            Assert.Equal(CoreMain.Loc.GS("[Pet.PetSterilization]"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -132,15 +128,15 @@ namespace HotFix.Tests
         {
             var pet = StartWithPet(10000);
             GoToPets("宠物美容");
-            Run("click PetGroomingPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)");
+            m_Player.Run("click PetGroomingPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)");
             Assert.Equal("not interactable: " + Grooming + "btnDefine", m_Player.Click(Grooming + "btnDefine"));
-            Run("click " + Grooming + "ProjectRoot/ProjectScroll/Viewport/Content/PetGroomingItem(Clone)#2", "click " + Grooming + "btnDefine",
+            m_Player.Run("click " + Grooming + "ProjectRoot/ProjectScroll/Viewport/Content/PetGroomingItem(Clone)#2", "click " + Grooming + "btnDefine",
                 "click Dialog/Options/Option0");
             Assert.Equal(58, pet.Looks.Value);
             Assert.InRange(10000 - Self.Money.Value, 150, 300);
 
-            Run("click PetGroomingPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)");
-            Assert.Equal(CoreMain.Loc.GS("[Pet.AlreadyGroming]"), Shown("Dialog/Text0"));
+            m_Player.Run("click PetGroomingPanel/Root/PetsScroll/Viewport/Content/ChoosePetItem(Clone)");
+            Assert.Equal(CoreMain.Loc.GS("[Pet.AlreadyGroming]"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -187,7 +183,7 @@ namespace HotFix.Tests
 
         private void Item(string window, int n)
         {
-            Run("click PetInteractionPanel/" + window + "/Viewport/Content/" + (window.StartsWith("Train") ? "PetTrainItem" : "PetInteractGennericItem")
+            m_Player.Run("click PetInteractionPanel/" + window + "/Viewport/Content/" + (window.StartsWith("Train") ? "PetTrainItem" : "PetInteractGennericItem")
                 + "(Clone)" + (n > 1 ? "#" + n : ""));
         }
 
@@ -195,84 +191,84 @@ namespace HotFix.Tests
         public void FeedingPaysForTheFoodAndIsRefusedWithoutCashOrASecondTimeAYear()
         {
             var pet = OpenPetHome(10);
-            Run("click " + Home + "PetModelArea/Feed");
+            m_Player.Run("click " + Home + "PetModelArea/Feed");
             Item("FeedWindow/FeedRoot/PetFoodRoot", 3);
-            Assert.Equal(CoreMain.Loc.GS("[PetInteraction.NotEnoughMoneyBuyFormat]").Replace("{0}", "罐头"), Shown("Dialog/Text0"));
+            Assert.Equal(CoreMain.Loc.GS("[PetInteraction.NotEnoughMoneyBuyFormat]").Replace("{0}", "罐头"), m_Player.Shown("Dialog/Text0"));
 
             Self.MoneyModifyEvent(1000);
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             Item("FeedWindow/FeedRoot/PetFoodRoot", 2);
-            Run("click Dialog/Options/Option0", "wait 3");
+            m_Player.Run("click Dialog/Options/Option0", "wait 3");
             Assert.InRange(1010 - Self.Money.Value, 80, 150);
             Assert.Equal(53, pet.Mood.Value);
-            Assert.Equal("53", Shown(Home + "PetInfo/PetMood"));
-            Run("click " + Home + "PetModelArea/Feed");
-            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadBreedingThisYearFormat]"), "旺财"), Shown("Dialog/Text0"));
+            Assert.Equal("53", m_Player.Shown(Home + "PetInfo/PetMood"));
+            m_Player.Run("click " + Home + "PetModelArea/Feed");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadBreedingThisYearFormat]"), "旺财"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
         public void AToyIsBoughtInTheShopAndPlayedWithFromTheBag()
         {
             var pet = OpenPetHome(1000);
-            Run("click " + Home + "PetModelArea/Play", "click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Shop");
+            m_Player.Run("click " + Home + "PetModelArea/Play", "click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Shop");
             Item("PlayWindow/PlayRoot/PetPlayRoot", 1);
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.True(Self.Money.Value < 1000);
-            Run("click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Bag");
+            m_Player.Run("click PetInteractionPanel/PlayWindow/PlayRoot/PlayToggleRoot/Bag");
             Item("PlayWindow/PlayRoot/PetPlayRoot", 1);
             Assert.True(pet.Favorbility.Value > 50 && pet.Mood.Value > 50);
-            Assert.Contains("旺财", Shown("Dialog/Text0"));
+            Assert.Contains("旺财", m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
         public void ABoughtDressIsWornByThePet()
         {
             var pet = OpenPetHome(1000);
-            Run("click " + Home + "PetModelArea/DressUp", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpShop");
+            m_Player.Run("click " + Home + "PetModelArea/DressUp", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpShop");
             Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
-            Run("click Dialog/Options/Option0", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpBag");
+            m_Player.Run("click Dialog/Options/Option0", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpBag");
             Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
             Assert.Equal("dress-scarf", pet.CurDress.Guid);
-            Assert.Contains("小围巾", Shown("Dialog/Text0"));
+            Assert.Contains("小围巾", m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
         public void ASkillIsLearntOnceAYearAndPractisedOnceMoreAfterAnAd()
         {
             var pet = OpenPetHome(0);
-            Run("click " + Home + "PetModelArea/Train", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Study");
+            m_Player.Run("click " + Home + "PetModelArea/Train", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Study");
             Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
-            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.StudySkillOut]"), Shown("Dialog/Text0"));
+            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.StudySkillOut]"), m_Player.Shown("Dialog/Text0"));
             var skill = Assert.Single(pet.TrainDatas);
 
-            Run("click Dialog/Close", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Had");
+            m_Player.Run("click Dialog/Close", "click PetInteractionPanel/TrainWindow/TrainRoot/TrainToggleRoot/Had");
             Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
-            Assert.Contains("你试图教旺财", Shown("Dialog/Text0"));
+            Assert.Contains("你试图教旺财", m_Player.Shown("Dialog/Text0"));
             int once = skill.Proficiency;
             Assert.True(once >= 2);
-            Run("click Dialog/Close", "click " + Home + "PetModelArea/Train");
+            m_Player.Run("click Dialog/Close", "click " + Home + "PetModelArea/Train");
             Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
-            Run("click Dialog/Options/Option0", "click Dialog/Close", "click " + Home + "PetModelArea/Train");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Close", "click " + Home + "PetModelArea/Train");
             Assert.True(skill.Proficiency > once);
             Item("TrainWindow/TrainRoot/PetTrainRoot", 1);
-            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.TrainOut]"), Shown("Dialog/Text0"));
-            Assert.Null(Shown("Dialog/Options/Option0"));
+            Assert.Equal(CoreMain.Loc.GS("[PetInteractionPanel.TrainOut]"), m_Player.Shown("Dialog/Text0"));
+            Assert.Null(m_Player.Shown("Dialog/Options/Option0"));
         }
 
         [Fact]
         public void APetIsRenamedOnceAYearWithinFiveCharacters()
         {
             var pet = OpenPetHome(0);
-            Run("click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 abcdefg", "click Dialog/Options/Option0");
-            Assert.Equal("名字最多五个字符", Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 小黑", "click Dialog/Options/Option0",
+            m_Player.Run("click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 abcdefg", "click Dialog/Options/Option0");
+            Assert.Equal("名字最多五个字符", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click " + Home + "PetInfo/TopInfo/ChangeName", "type Dialog/Input0 小黑", "click Dialog/Options/Option0",
                 "click Dialog/Options/Option0");
             Assert.Equal("小黑", pet.Name);
-            Assert.Equal("小黑", Shown(Home + "PetInfo/TopInfo/PetNameLabel"));
-            Run("click " + Home + "PetInfo/TopInfo/ChangeName");
-            Assert.Equal(CoreMain.Loc.GS("[Pet.HadChangeName]"), Shown("Dialog/Text0"));
+            Assert.Equal("小黑", m_Player.Shown(Home + "PetInfo/TopInfo/PetNameLabel"));
+            m_Player.Run("click " + Home + "PetInfo/TopInfo/ChangeName");
+            Assert.Equal(CoreMain.Loc.GS("[Pet.HadChangeName]"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -282,7 +278,7 @@ namespace HotFix.Tests
             pet.Sicks.Clear();
             LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 3, 50, 50, 50, 50, 50, 12, 0, 0);
             GoToPetList("RelaPetItem(Clone)");
-            Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetBreeding",
+            m_Player.Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetBreeding",
                 "click PetInteractionPanel/MoreWindow/MoreRoot/ChooseBreedingRoot/ChoosePet",
                 "click PetInteractionPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
                 "click PetInteractionPanel/ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet",
@@ -296,7 +292,7 @@ namespace HotFix.Tests
         public void AnAbandonedPetLeavesItsOwner()
         {
             OpenPetHome(0);
-            Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetAbandon",
+            m_Player.Run("click " + Home + "PetModelArea/More", "click PetInteractionPanel/MoreWindow/MoreRoot/FunctionRoot/PetAbandon",
                 "click Dialog/Options/Option0");
             Assert.Empty(Self.HoldPets);
             Assert.False(CoreHotFix.UI.Has<PetInteractionPanel>());
@@ -306,13 +302,13 @@ namespace HotFix.Tests
         public void TheDogIsWalkedInTheParkOnceAYear()
         {
             var pet = OpenPetHome(0);
-            Run("click " + Home + "PetModelArea/PetRaw/Walk", "click " + Park + "ConstantBtnRoot/PetsSquare",
+            m_Player.Run("click " + Home + "PetModelArea/PetRaw/Walk", "click " + Park + "ConstantBtnRoot/PetsSquare",
                 "click ParkPanel/ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
                 "click ParkPanel/ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
-            Assert.Contains("旺财", Shown("Dialog/Text0"));
+            Assert.Contains("旺财", m_Player.Shown("Dialog/Text0"));
             Assert.Equal(52, pet.Favorbility.Value);
-            Run("click Dialog/Close", "click " + Park + "ConstantBtnRoot/PetsSquare");
-            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.AllPetsWalked]"), Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Close", "click " + Park + "ConstantBtnRoot/PetsSquare");
+            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.AllPetsWalked]"), m_Player.Shown("Dialog/Text0"));
         }
 
         [Fact]
@@ -320,22 +316,22 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife(18, 0, p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
             m_Player.GoTo("公园");
-            Run("click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
-            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.ExeOut]"), Shown("Dialog/Text0"));
+            m_Player.Run("click " + Park + "ConstantBtnRoot/ExerciseRoad", "click Dialog/Close", "click " + Park + "ConstantBtnRoot/ExerciseRoad");
+            Assert.Equal(CoreMain.Loc.GS("[ParkPanel.ExeOut]"), m_Player.Shown("Dialog/Text0"));
 
             string npc = Park + "Viewport/Content/NpcButton(Clone)";
-            string name = Shown(npc);
-            Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option0", "click Dialog/Close", "click " + npc, "click Dialog/Options/Option0");
-            Assert.Equal(string.Format(CoreMain.Loc.GS("[ParkPanel.HadCommunicateWithForamt]"), name), Shown("Dialog/Text0"));
+            string name = m_Player.Shown(npc);
+            m_Player.Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option0", "click Dialog/Close", "click " + npc, "click Dialog/Options/Option0");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[ParkPanel.HadCommunicateWithForamt]"), name), m_Player.Shown("Dialog/Text0"));
 
             int friends = SecondLife.Helper.CustomHelper.FindPlayers(p => true).Count;
-            Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
-            if (Shown(npc) == name)
+            m_Player.Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
+            if (m_Player.Shown(npc) == name)
             {
                 // Refused: the ad befriends for sure.
-                Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
+                m_Player.Run("click Dialog/Close", "click " + npc, "click Dialog/Options/Option1");
             }
-            Assert.NotEqual(name, Shown(npc));
+            Assert.NotEqual(name, m_Player.Shown(npc));
             Assert.Equal(friends + 1, SecondLife.Helper.CustomHelper.FindPlayers(p => true).Count);
         }
 
@@ -351,41 +347,41 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife(18, 1000, p => p.CurrentCityLevel != EnumCityLevel.Village);
             GoToPets("宠物大赛");
-            Assert.Equal("你还没有宠物，暂时不能去宠物大赛。", Shown("Dialog/Text0"));
+            Assert.Equal("你还没有宠物，暂时不能去宠物大赛。", m_Player.Shown("Dialog/Text0"));
             var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
             pet.PetLearnTrain("train-sit");
             LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 1, 50, 50, 50, 50, 50, 12, 0, 0);
-            Run("click Dialog/Close", "click " + m_Player.Screen().Last(l => l.EndsWith("[Button] 宠物大赛")).Split(' ')[0], "wait 1",
+            m_Player.Run("click Dialog/Close", "click " + m_Player.Screen().Last(l => l.EndsWith("[Button] 宠物大赛")).Split(' ')[0], "wait 1",
                 "click PetCompetitionPanel/Root/Scroll/Entrants", "wait 1", "click " + Entry + "Root/Board/Excel/PhotoRoot/ChoosePet");
-            Assert.Null(Shown(Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)#2"));
-            Run("click " + Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
+            Assert.Null(m_Player.Shown(Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)#2"));
+            m_Player.Run("click " + Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
                 "click " + Entry + "ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
             Assert.Equal("not interactable: " + Entry + "Root/Board/Confirm", m_Player.Click(Entry + "Root/Board/Confirm"));
-            Run("click " + Entry + "Root/Board/Excel/ToggleGroup/TrainProj", "wait 2", "click " + Entry + "Root/Board/Confirm", "wait 2");
+            m_Player.Run("click " + Entry + "Root/Board/Excel/ToggleGroup/TrainProj", "wait 2", "click " + Entry + "Root/Board/Confirm", "wait 2");
             Assert.Equal(500, Self.Money.Value);
 
-            Run("click PetCompetitionProcedurePanel/TapContinue", "wait 1",
+            m_Player.Run("click PetCompetitionProcedurePanel/TapContinue", "wait 1",
                 "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 2",
                 "click PetCompetitionProcedurePanel/MidRest/DialogRoot/ConfirmRest", "wait 2", "click PetCompetitionProcedurePanel/TapContinue", "wait 2");
-            for (int card = 0; card < 10 && Shown("Dialog/Text0") == null; card++)
+            for (int card = 0; card < 10 && m_Player.Shown("Dialog/Text0") == null; card++)
             {
-                Run("click PetCompetitionProcedurePanel/PublishRank/OtherRankUIRoot/Pink", "wait 2");
+                m_Player.Run("click PetCompetitionProcedurePanel/PublishRank/OtherRankUIRoot/Pink", "wait 2");
             }
             long prize = Self.Money.Value - 500;
             Assert.Contains(prize, new long[] { 0, 1000, 3000, 5000 });
-            Assert.Equal(prize == 0, Shown("Dialog/Text0") == "很遗憾，这次没有获奖。");
+            Assert.Equal(prize == 0, m_Player.Shown("Dialog/Text0") == "很遗憾，这次没有获奖。");
             CloseDialogs();
-            Assert.NotNull(Shown("MainCanvasPanel/MainButtons/NextYear"));
+            Assert.NotNull(m_Player.Shown("MainCanvasPanel/MainButtons/NextYear"));
             GoToPets("宠物大赛");
-            Run("click PetCompetitionPanel/Root/Scroll/Entrants");
-            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadJoinGame]"), CoreMain.Loc.GS("[Constant.LocStr.PetCompetition]")), Shown("Dialog/Text0"));
+            m_Player.Run("click PetCompetitionPanel/Root/Scroll/Entrants");
+            Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadJoinGame]"), CoreMain.Loc.GS("[Constant.LocStr.PetCompetition]")), m_Player.Shown("Dialog/Text0"));
         }
 
         private void CloseDialogs()
         {
-            while (Shown("Dialog/Close") != null)
+            while (m_Player.Shown("Dialog/Close") != null)
             {
-                Run("click Dialog/Close", "wait 1");
+                m_Player.Run("click Dialog/Close", "wait 1");
             }
         }
 

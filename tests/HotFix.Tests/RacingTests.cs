@@ -91,20 +91,13 @@ namespace HotFix.Tests
             return line.Substring(0, line.IndexOf("/PointLabel", StringComparison.Ordinal)) + "/" + node;
         }
 
-        /// <summary>Taps the button that reads label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Find(l => l.EndsWith("[Button] " + label));
-            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
         /// <summary>A new life of 22 from the start, with cash, born in a city (villages have no entertainment centre), at the race track: Activity, the entertainment centre, the race track.</summary>
         private void GoToTheRaceTrack()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 22, cash: 100000, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
             Me.Health.Value = 90;
             m_Player.GoTo("娱乐中心");
-            Tap(Loc.GS("[LifePlayerCarRace.CarMatchT]"));
+            m_Player.Tap(Loc.GS("[LifePlayerCarRace.CarMatchT]"));
         }
 
         [Fact]
@@ -117,17 +110,17 @@ namespace HotFix.Tests
             var performance = Me.GetRaceCarInfo().Performance;
             int speed = performance.Speed.Value;
             m_Player.Run("click RacingCareerPanel/MainRoot/WorkRoot/CarMgrBtn");
-            Tap("引擎Lv2");
+            m_Player.Tap("引擎Lv2");
             m_Player.Run("type Dialog/CountControl0/Value 500000", "click Dialog/Options/Option0");
             Assert.Equal("你的钱不够支付这笔费用。", m_Player.Shown("Dialog/Text0"));
             m_Player.Run("click Dialog/Close");
-            Tap("引擎Lv2");
+            m_Player.Tap("引擎Lv2");
             m_Player.Run("type Dialog/CountControl0/Value 500000", "type Dialog/CountControl1/Value 100000", "click Dialog/Options/Option0", "click Dialog/Close");
             Assert.Equal(speed + 1, performance.Speed.Value);
             Assert.Equal(0, Me.carRaceCore.Contract.RaceBudget.Value);
             Assert.Equal(cash - 100000, Me.Money.Value);
 
-            Tap("维修赛车");
+            m_Player.Tap("维修赛车");
             m_Player.Run("click Dialog/Options/Option0", "type Dialog/CountControl1/Value 9999999", "click Dialog/Options/Option0");
             Assert.Equal("维修完成，赛车耐久恢复到100。", m_Player.Shown("Dialog/Text0"));
             Assert.True(Me.Money.Value < cash - 100000);
@@ -145,11 +138,11 @@ namespace HotFix.Tests
         {
             GoToTheRaceTrack();
             long cash = Me.Money.Value;
-            Tap("售票窗口");
+            m_Player.Tap("售票窗口");
             m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0");
             Assert.Equal(cash - YearData<RacingVenueYearData>.Instance.WatchRaceFee, Me.Money.Value);
             m_Player.Run("click Dialog/Close");
-            Tap("售票窗口");
+            m_Player.Tap("售票窗口");
             Assert.Equal("你今年已经来过赛车场了，剩下的项目下一年再体验吧！", m_Player.Shown("Dialog/Text0"));
         }
 
@@ -159,20 +152,20 @@ namespace HotFix.Tests
             GoToTheRaceTrack();
             // The team's recruiting this year (a roll) is pinned: it recruits only those who tried the karting.
             YearData<RacingVenueYearData>.Instance.FleetExamRateAccess = false;
-            Tap("车队办公室");
+            m_Player.Tap("车队办公室");
             Assert.Equal("车队办公区域闲人勿入", m_Player.Shown("Dialog/Text0"));
             m_Player.Run("click Dialog/Close");
-            Tap("售票窗口");
+            m_Player.Tap("售票窗口");
             m_Player.Run("click Dialog/Options/Option1", "click Dialog/Options/Option0");
             m_Player.Wait(30);
             m_Player.Run("click Dialog/Close");
-            Tap("车队办公室");
+            m_Player.Tap("车队办公室");
             m_Player.Run("click Dialog/Options/Option0");
             var questions = DatabaseSet.GetDatabase<QuestionDatabase>().FleetOfficeQuestions;
             for (int i = 0; i < 3; i++)
             {
                 string content = m_Player.Shown("Dialog/Text2");
-                Tap(questions.Find(question => question.Content == content).Answer[0]);
+                m_Player.Tap(questions.Find(question => question.Content == content).Answer[0]);
             }
             m_Player.Run("click Dialog/Options/Option0");
             Assert.True(Me.IsCarRacer());

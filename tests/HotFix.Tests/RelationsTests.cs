@@ -46,10 +46,6 @@ namespace HotFix.Tests
             Self.MoneyModifyEvent(cash);
         }
 
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
-        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
-
         private static int People => CustomHelper.FindPlayers(p => true).Count;
 
         private static Transform Card(string path) => GameObject.Find("UIRoot").transform.Find("PropertyWindow/" + path);
@@ -59,10 +55,10 @@ namespace HotFix.Tests
         /// <summary>From the person's interactions: the card, the likings' tip closed.</summary>
         private void OpenCard()
         {
-            Run("click " + CardButton, "wait 1");
-            if (Shows("Dialog/Close"))
+            m_Player.Run("click " + CardButton, "wait 1");
+            if (m_Player.Shows("Dialog/Close"))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
             }
         }
 
@@ -70,7 +66,7 @@ namespace HotFix.Tests
         private void TapItem(string node)
         {
             var line = m_Player.Screen().First(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node + " ["));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
         }
 
         private int Items(string node) => m_Player.Screen().Count(l => l.StartsWith("GeneralActivityUIForm") && l.Contains("/Content/" + node));
@@ -101,26 +97,19 @@ namespace HotFix.Tests
             return other;
         }
 
-        /// <summary>Taps the last shown button that reads label.</summary>
-        private void Tap(string label)
-        {
-            var line = m_Player.Screen().Last(l => l.Contains("[Button] ") && l.EndsWith("] " + label));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
         /// <summary>From the main screen's Relationship to a parent's interactions.</summary>
         private void ToParent(LifePlayer parent)
         {
-            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
-            Tap(parent.FullName + (parent == Self.Mother ? "（母亲）" : "（父亲）"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1");
+            m_Player.Tap(parent.FullName + (parent == Self.Mother ? "（母亲）" : "（父亲）"));
         }
 
         /// <summary>From the main screen's Relationship, the tab listing the person, to the person's interactions.</summary>
         private void ToPerson(LifePlayer person, string tab)
         {
-            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/" + tab, "wait 1");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/" + tab, "wait 1");
             var line = m_Player.Screen().Find(l => l.Contains("[Button] " + person.FullName + "（"));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+            m_Player.Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
         }
 
         /// <summary>
@@ -134,11 +123,11 @@ namespace HotFix.Tests
             m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 5000);
             var friend = Friend(50);
             ToPerson(friend, "Friends");
-            Tap("表白");
-            Run("click Dialog/Close");
-            Tap("表白");
+            m_Player.Tap("表白");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("表白");
             Assert.Equal($"你今年已经向{friend.FullName}表白过了。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click RelationshipInteractionPanel/Return");
+            m_Player.Run("click Dialog/Close", "click RelationshipInteractionPanel/Return");
             Assert.Null(Self.Lover);
 
             Self.Looks.Value = 100;
@@ -146,25 +135,25 @@ namespace HotFix.Tests
             {
                 friend = Friend(100);
                 ToPerson(friend, "Friends");
-                Tap("表白");
-                Run("click Dialog/Close");
+                m_Player.Tap("表白");
+                m_Player.Run("click Dialog/Close");
             }
             while (Self.Lover != friend);
-            Tap("求婚");
+            m_Player.Tap("求婚");
             Assert.Contains(friend.Appellation, new[] { EnumAppellation.Fiance, EnumAppellation.Fiancee });
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
 
-            Tap("结婚");
+            m_Player.Tap("结婚");
             Assert.Equal("花费：6500元", m_Player.Shown("WeddingPlanPanel/Root/Cost"));
-            Run("click WeddingPlanPanel/Root/Ready");
+            m_Player.Run("click WeddingPlanPanel/Root/Ready");
             Assert.Equal("你的钱不够办这场婚礼。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click Dialog/Options/Option0");
             Self.MoneyModifyEvent(5000);
-            Run("click WeddingPlanPanel/Root/Ready", "wait 3");
+            m_Player.Run("click WeddingPlanPanel/Root/Ready", "wait 3");
             Assert.Equal(3500, Self.Money.Value);
             var music = Self.Gender == EnumGender.Male ? "MaleOfficialWedding" : "FemaleOfficialWedding";
             Assert.Contains(GameObject.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.EndsWith(music));
-            Run("click WeddingPanel/Agree", "wait 5", "click Dialog/Options/Option0", "wait 2");
+            m_Player.Run("click WeddingPanel/Agree", "wait 5", "click Dialog/Options/Option0", "wait 2");
             Assert.Contains(friend.Appellation, new[] { EnumAppellation.Husband, EnumAppellation.Wife });
             Assert.Equal(EnumEmotionalState.Lover, Self.EmotionalState);
         }
@@ -184,24 +173,24 @@ namespace HotFix.Tests
             }
             LifePlayer.Marriage(spouse);
             ToPerson(spouse, "Family");
-            Tap("生孩子");
+            m_Player.Tap("生孩子");
             Assert.Equal("现在房屋已经有些拥挤，不适合再要孩子了，去换个大房子吧", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
 
             Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             do
             {
-                Tap("生孩子");
-                Run("click Dialog/Close");
+                m_Player.Tap("生孩子");
+                m_Player.Run("click Dialog/Close");
             }
             while (!spouse.IsPregnant && !Self.IsPregnant);
-            Tap("生孩子");
+            m_Player.Tap("生孩子");
             Assert.NotEqual("好消息，怀上孩子了！", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
 
             spouse.Favorability.Value = 10;
-            Tap("离婚");
-            Run("click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("离婚");
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.Equal("你们离婚了。", m_Player.Shown("Dialog/Text0"));
             Assert.Equal((5000L, EnumAppellation.Friend), (Self.Money.Value, spouse.Appellation));
             Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
@@ -218,19 +207,19 @@ namespace HotFix.Tests
             var lover = Lover();
             lover.Favorability.Value = 50;
             ToPerson(lover, "Family");
-            Tap("分手");
-            Run("click Dialog/Options/Option1");
+            m_Player.Tap("分手");
+            m_Player.Run("click Dialog/Options/Option1");
             Assert.Equal(lover, Self.Lover);
-            Tap("分手");
-            Run("click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("分手");
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.StartsWith($"你和{lover.FullName}分手了", m_Player.Shown("Dialog/Text0"));
             Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
             Assert.Equal((null, EnumAppellation.Friend), (Self.Lover, lover.Appellation));
 
-            Run("click Dialog/Close", "click RelationshipPanel/Return");
+            m_Player.Run("click Dialog/Close", "click RelationshipPanel/Return");
             ToPerson(lover, "Friends");
-            Tap("断绝关系");
-            Run("click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("断绝关系");
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.Equal(EnumAppellation.OtherPlayer, lover.Appellation);
             Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
         }
@@ -243,16 +232,16 @@ namespace HotFix.Tests
             var mother = Self.Mother;
             mother.Favorability.Value = 50;
             ToParent(mother);
-            Tap("相处");
+            m_Player.Tap("相处");
             Assert.True(mother.Favorability.Value > 50);
-            Run("click Dialog/Close");
-            Tap("相处");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("相处");
             Assert.Equal($"你今年已经和母亲{mother.FullName}相处过了。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
 
             long theirs = mother.Money.Value;
-            Tap("给钱");
-            Run("type Dialog/CountControl0/Value 1000", "click Dialog/Options/Option0");
+            m_Player.Tap("给钱");
+            m_Player.Run("type Dialog/CountControl0/Value 1000", "click Dialog/Options/Option0");
             Assert.Equal((4000L, theirs + 1000), (Self.Money.Value, mother.Money.Value));
         }
 
@@ -263,13 +252,13 @@ namespace HotFix.Tests
             m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 100000, town: p => p.Mother.Age.Value <= 35);
             var parent = Self.Mother;
             ToParent(parent);
-            Tap("培训班");
+            m_Player.Tap("培训班");
             const string train = "RelationshipInteractionPanel/TrainWindow/TrainWindowRoot/";
-            Run("click " + train + "ConfirmTrain");
+            m_Player.Run("click " + train + "ConfirmTrain");
             Assert.Equal("请选择一个项目。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close", "click " + train + "TrainWindowScroll/Viewport/Content/TrainItem(Clone)");
+            m_Player.Run("click Dialog/Close", "click " + train + "TrainWindowScroll/Viewport/Content/TrainItem(Clone)");
             int cost = int.Parse(m_Player.Shown(train + "TrainWindowScroll/Viewport/Content/TrainItem(Clone)"));
-            Run("click " + train + "ConfirmTrain");
+            m_Player.Run("click " + train + "ConfirmTrain");
             Assert.Equal(100000 - cost, Self.Money.Value);
             Assert.Single(parent.DoingFamilyTrainingThings);
         }
@@ -293,7 +282,7 @@ namespace HotFix.Tests
             Assert.Contains("/", mother.AgestageHobbyKey);
             Assert.InRange(Card("DownBg/ScrollView/Viewport/Content").childCount, 1, 2);
 
-            Run("click PropertyWindow");
+            m_Player.Run("click PropertyWindow");
             Assert.True(GameObject.Find("UIRoot").transform.Find(CardButton).GetComponent<Button>().enabled);
             Assert.False(Card("").gameObject.activeSelf);
         }
@@ -309,11 +298,11 @@ namespace HotFix.Tests
             {
                 father.Favorability.Value = favor;
                 OpenCard();
-                Run("click PropertyWindow");
+                m_Player.Run("click PropertyWindow");
                 Assert.Equal((favor, Math.Min(found, father.PreferencesIsUnlock.Count)), (favor, father.PreferencesIsUnlock.Count(u => u)));
             }
             CoreHotFix.UI.Open<PropertyWindow>(OpenMode.Cover, new KeyValuePair<LifePlayer, Button>(Self, new GameObject("JobButton").AddComponent<Button>()));
-            Run("wait 1");
+            m_Player.Run("wait 1");
             Assert.DoesNotContain(true, Self.PreferencesIsUnlock);
             Assert.False(Card("DownBg").gameObject.activeSelf);
             Assert.False(Card("PropertyRoot/favorTagBg").gameObject.activeSelf);
@@ -447,16 +436,16 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife(age: 25, town: p => p.CurrentCityDefinition.AviliableActivities.Contains(EnumActivitiesType.Park));
             m_Player.GoTo("公园");
-            Run("click ParkPanel/Root/Scroll/ConstantBtnRoot/MatchmakingCorner", "wait 1");
+            m_Player.Run("click ParkPanel/Root/Scroll/ConstantBtnRoot/MatchmakingCorner", "wait 1");
             int strangers = Items("NpcButton(Clone)");
             Assert.InRange(strangers, 3, 4);
             TapItem("NpcButton(Clone)");
-            Run("click Dialog/Options/Option0");
-            if (Shows("拒绝了你"))
+            m_Player.Run("click Dialog/Options/Option0");
+            if (m_Player.Shows("拒绝了你"))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
                 TapItem("NpcButton(Clone)");
-                Run("click Dialog/Options/Option0");
+                m_Player.Run("click Dialog/Options/Option0");
             }
             Assert.Equal(4, People);
             var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Friend);
@@ -465,17 +454,17 @@ namespace HotFix.Tests
             Assert.Equal(strangers - 1, Items("NpcButton(Clone)"));
 
             TapItem("SubmissionDataButton(Clone)");
-            if (Shows("接受"))
+            if (m_Player.Shows("接受"))
             {
-                Run("click Dialog/Options/Option0");
+                m_Player.Run("click Dialog/Options/Option0");
                 Assert.Equal(5, People);
             }
             else
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
             }
             TapItem("SubmissionDataButton(Clone)");
-            Assert.True(Shows("今年已经提交过资料"));
+            Assert.True(m_Player.Shows("今年已经提交过资料"));
         }
 
         /// <summary>
@@ -487,21 +476,21 @@ namespace HotFix.Tests
         {
             m_Player = PlayerSteps.EnterNewLife(age: 25, town: p => p.CurrentCityLevel == EnumCityLevel.Village);
             m_Player.GoTo("村委会");
-            Tap("帮忙找对象");
+            m_Player.Tap("帮忙找对象");
             const string help = "MatchmakingCornerHelpPanel/Root/";
             Assert.NotEqual("ok", m_Player.Execute("click " + help + "ButtonOk"));
-            Run("click " + help + "ButtonCanCel", "wait 1");
-            Tap("帮忙找对象");
+            m_Player.Run("click " + help + "ButtonCanCel", "wait 1");
+            m_Player.Tap("帮忙找对象");
             int people = People;
-            Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)", "click " + help + "ButtonOk", "wait 1");
+            m_Player.Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)", "click " + help + "ButtonOk", "wait 1");
             if (People == people)
             {
                 Assert.Contains("拒绝了你", m_Player.Shown("Dialog/Text0"));
-                Run("click Dialog/Close", "click " + help + "ButtonOk");
+                m_Player.Run("click Dialog/Close", "click " + help + "ButtonOk");
                 Assert.Equal("你好", m_Player.Shown("Dialog/Options/Option0"));
-                Run("click Dialog/Options/Option0", "wait 1");
+                m_Player.Run("click Dialog/Options/Option0", "wait 1");
             }
-            Assert.False(Shows("Dialog/"));
+            Assert.False(m_Player.Shows("Dialog/"));
             Assert.Equal(people + 1, People);
             Assert.NotNull(CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Friend && p.Gender != Self.Gender));
         }
@@ -514,19 +503,19 @@ namespace HotFix.Tests
             var son = Known(EnumAppellation.Son, EnumGender.Male, 80);
             int people = People;
             ToPerson(son, "Family");
-            Tap("安排相亲");
+            m_Player.Tap("安排相亲");
             const string help = "MatchmakingCornerHelpPanel/Root/";
             Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)")));
-            Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)#2", "click " + help + "ButtonOk", "wait 1");
+            m_Player.Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)#2", "click " + help + "ButtonOk", "wait 1");
             if (son.Lover == null)
             {
-                Assert.True(Shows("仍然没和"));
-                while (Shows("Dialog/Close"))
+                Assert.True(m_Player.Shows("仍然没和"));
+                while (m_Player.Shows("Dialog/Close"))
                 {
-                    Run("click Dialog/Close");
+                    m_Player.Run("click Dialog/Close");
                 }
-                Tap("安排相亲");
-                Assert.True(Shows($"是否再次安排{son.FullName}相亲？"));
+                m_Player.Tap("安排相亲");
+                Assert.True(m_Player.Shows($"是否再次安排{son.FullName}相亲？"));
             }
             else
             {
@@ -548,13 +537,13 @@ namespace HotFix.Tests
         /// <summary>Taps label until the child's state is reached, the dialog closed and the year's flag cleared after each miss.</summary>
         private void TapUntil(string label, string flag, Func<bool> reached)
         {
-            Tap(label);
+            m_Player.Tap(label);
             for (int tries = 1; !reached(); tries++)
             {
                 Assert.True(tries < 100, label + " never took");
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
                 Life.CurrentLife.ClearTirggerBehavior(flag);
-                Tap(label);
+                m_Player.Tap(label);
             }
         }
 
@@ -569,32 +558,32 @@ namespace HotFix.Tests
             var son = Known(EnumAppellation.Son, EnumGender.Male, 80);
             var partner = Dating(son);
             ToPerson(son, "Family");
-            Tap("催婚");
+            m_Player.Tap("催婚");
             Assert.Equal($"你催{son.FullName}早点结婚。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
-            Tap("催婚");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("催婚");
             Assert.Equal($"你今年已经催过{son.FullName}结婚了。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             while (son.EmotionalState != EnumEmotionalState.Lover)
             {
                 Life.CurrentLife.ClearTirggerBehavior("UrgeMarrigeTo_" + son.ID);
-                Tap("催婚");
-                Run("click Dialog/Close");
+                m_Player.Tap("催婚");
+                m_Player.Run("click Dialog/Close");
             }
             Assert.Equal((partner, son), (son.Lover, partner.Lover));
 
-            Run("click RelationshipInteractionPanel/Return", "click RelationshipPanel/Return");
+            m_Player.Run("click RelationshipInteractionPanel/Return", "click RelationshipPanel/Return");
             ToPerson(son, "Family");
             son.Age.Value = 46;
-            Tap("催生");
+            m_Player.Tap("催生");
             Assert.Equal($"{son.FullName}暂时不想要孩子。", m_Player.Shown("Dialog/Text0"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             son.Age.Value = 25;
             int people = People;
             TapUntil("催生", "UrgeHaveBabyTo_" + son.ID, () => People > people);
             Assert.Equal($"在你的催促下，{son.FullName}决定要个孩子。", m_Player.Shown("Dialog/Text0"));
             Assert.Contains(son.Children, c => c.Appellation == EnumAppellation.Grandson || c.Appellation == EnumAppellation.Granddaughter);
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
 
             TapUntil("劝离婚", "PersuadeToDivorceTo_" + son.ID, () => son.EmotionalState == EnumEmotionalState.Single);
             Assert.Equal($"在你的劝说下，{son.FullName}和{partner.FullName}离婚了。", m_Player.Shown("Dialog/Text0"));
@@ -626,12 +615,12 @@ namespace HotFix.Tests
             }
             fiance.Favorability.Value = 50;
             ToPerson(fiance, "Family");
-            Tap("解除婚约");
+            m_Player.Tap("解除婚约");
             Assert.Equal($"确定要和{fiance.FullName}解除婚约吗？", m_Player.Shown("Dialog/Options/Option0"));
-            Run("click Dialog/Options/Option1");
+            m_Player.Run("click Dialog/Options/Option1");
             Assert.Equal(fiance, Self.Lover);
-            Tap("解除婚约");
-            Run("click Dialog/Options/Option0", "wait 1");
+            m_Player.Tap("解除婚约");
+            m_Player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.Equal($"你和{fiance.FullName}解除了婚约，{(fiance.Gender == EnumGender.Male ? "他" : "她")}很难过。", m_Player.Shown("Dialog/Text0"));
             Assert.Equal((null, 20), (Self.Lover, fiance.Favorability.Value));
             Assert.Null(m_Player.Shown("RelationshipInteractionPanel/Return"));
@@ -649,17 +638,17 @@ namespace HotFix.Tests
             // Her gift wishes of the year are none, so the cat is a plain gift (one she wished for ends the wish instead).
             Life.CurrentLife.TriggerBehavior("GiftDemand" + mother.FullName, new List<HobbyKeyItem>());
             ToParent(mother);
-            Tap("送礼物");
-            while (Shows("Dialog/Close"))
+            m_Player.Tap("送礼物");
+            while (m_Player.Shows("Dialog/Close"))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
             }
             const string gift = "GiveGiftPanel/mainBg/";
             Assert.NotEqual("ok", m_Player.Execute("click " + gift + "btnDefine"));
-            Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
+            m_Player.Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 5", "click Dialog/Options/Option0");
             Assert.Equal("已选：3", m_Player.Shown(gift + "ScrollBg/DownBg/tpSelectInfo"));
-            Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 2", "click Dialog/Options/Option0");
-            Run("click " + gift + "btnDefine", "click Dialog/Options/Option0", "wait 1");
+            m_Player.Run("click " + gift + "ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)", "type Dialog/CountControl0/Value 2", "click Dialog/Options/Option0");
+            m_Player.Run("click " + gift + "btnDefine", "click Dialog/Options/Option0", "wait 1");
             Assert.Equal($"你把礼物送给了{mother.FullName}。", m_Player.Shown("Dialog/Text0"));
             Assert.Equal((1, 51), (Life.CurrentLife.HoldItems.Single().HoldCount, mother.Favorability.Value));
         }
@@ -670,22 +659,22 @@ namespace HotFix.Tests
         {
             ToOrphanage(12, 0);
             TapItem("AdoptChildButton(Clone)");
-            Run("click Dialog/Options/Option1");
-            Assert.True(Shows("太年轻"));
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Options/Option1");
+            Assert.True(m_Player.Shows("太年轻"));
+            m_Player.Run("click Dialog/Close");
             CoreHotFix.UI.CloseAll();
 
             ToOrphanage(30, 100000);
             TapItem("AdoptChildButton(Clone)");
-            Run("click Dialog/Options/Option1");
-            if (!Shows("我们回家吧"))
+            m_Player.Run("click Dialog/Options/Option1");
+            if (!m_Player.Shows("我们回家吧"))
             {
-                Run("click Dialog/Close");
+                m_Player.Run("click Dialog/Close");
                 TapItem("AdoptChildButton(Clone)");
-                Assert.True(Shows("看广告"));
-                Run("click Dialog/Options/Option1");
+                Assert.True(m_Player.Shows("看广告"));
+                m_Player.Run("click Dialog/Options/Option1");
             }
-            Run("type Dialog/Input0 " + Self.LastName + "小宝", "click Dialog/Options/Option0");
+            m_Player.Run("type Dialog/Input0 " + Self.LastName + "小宝", "click Dialog/Options/Option0");
             var child = Assert.Single(Self.Children);
             Assert.Equal(Self.LastName + "小宝", child.FullName);
             Assert.Contains(child.Appellation, new[] { EnumAppellation.BabyBoy, EnumAppellation.BabyGirl });
@@ -699,8 +688,8 @@ namespace HotFix.Tests
             Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             Self.Virtue.Value = 60;
             m_Player.GoTo("服务中心");
-            Tap("公益窗口");
-            Tap("儿童福利院");
+            m_Player.Tap("公益窗口");
+            m_Player.Tap("儿童福利院");
         }
 
         /// <summary>The default rule names the father heir; a chosen heir is kept as chosen.</summary>
@@ -708,10 +697,10 @@ namespace HotFix.Tests
         public void TheTestamentNamesAnHeir()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 20);
-            Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
-            Tap("遗嘱");
-            Assert.True(Shows("还未决定受益人"));
-            Run("click TestamentPanel/Root/TestamentBg/TestamentBtnArea", "click Dialog/Options/Option0");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("遗嘱");
+            Assert.True(m_Player.Shows("还未决定受益人"));
+            m_Player.Run("click TestamentPanel/Root/TestamentBg/TestamentBtnArea", "click Dialog/Options/Option0");
             Assert.Equal(Self.Father.ID, Life.CurrentLife.TestamentID);
             Assert.True(Life.CurrentLife.IsTestamentDefaultRule);
 

@@ -8,7 +8,6 @@ using HotFixPlayer;
 using HotFixUIForm;
 using SecondLife.API;
 using SecondLife.CatlibBridge;
-using SecondLife.Helper;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
@@ -51,20 +50,12 @@ namespace HotFix.Tests
             m_Player.GoTo(place);
             if (shop != null)
             {
-                Tap("[Button] " + shop);
+                m_Player.Tap(shop);
             }
         }
 
-        /// <summary>Taps the last shown node whose screen line holds part.</summary>
-        private void Tap(string part)
-        {
-            var line = m_Player.Screen().Last(l => l.Contains(part));
-            Run("click " + line.Substring(0, line.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
-        }
-
-        private void Run(params string[] lines) => m_Player.Run(lines);
-
-        private bool Shows(string text) => m_Player.Screen().Any(l => l.Contains(text));
+        /// <summary>Taps the shop's tile ("" the first, "#2" the second …), whatever it sells this year.</summary>
+        private void TapTile(string tile = "") => m_Player.Run("click " + m_Player.Screen().Last(l => l.Contains(Tile + tile + " [")).Split(' ')[0], "wait 1");
 
         private static StoreBase Store(string key) => (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData(key + Self.CurrentCityName);
 
@@ -81,8 +72,8 @@ namespace HotFix.Tests
             EnterShop(100000, shop, shop == null ? "药店" : "商场");
             var store = Store(key);
             var stock = new Dictionary<string, int>(store.ProductStoreDic);
-            Tap(Tile + tile + " [Button]");
-            Run("click Dialog/Options/Option0");
+            TapTile(tile);
+            m_Player.Run("click Dialog/Options/Option0");
 
             var held = Assert.Single(Life.CurrentLife.HoldItems);
             Assert.Equal(1, held.HoldCount);
@@ -96,17 +87,17 @@ namespace HotFix.Tests
         public void ShopsRefuseWhatCantBeBought()
         {
             EnterShop(0, "超市");
-            Tap(Tile + " [Button]");
-            Run("click Dialog/Options/Option0");
+            TapTile();
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Contains("的钱不够", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
 
-            Run("click Dialog/Close");
+            m_Player.Run("click Dialog/Close");
             Self.MoneyModifyEvent(100000);
-            Tap("/Return [Button]");
-            Tap("[Button] 背包店");
-            Tap(Tile + " [Button]");
-            Run("click Dialog/Options/Option0");
+            m_Player.Run("click GeneralActivityUIForm#3/Return", "wait 1");
+            m_Player.Tap("背包店");
+            TapTile();
+            m_Player.Run("click Dialog/Options/Option0");
             Assert.Equal("持有房产才可以购买保险箱！", m_Player.Shown("Dialog/Text0"));
             Assert.Empty(Life.CurrentLife.HoldItems);
             Assert.Equal(100000, Self.Money.Value);
@@ -117,20 +108,21 @@ namespace HotFix.Tests
         public void ASoldOutTileTakesNoMoreTaps()
         {
             EnterShop(100000, "幸运商店");
-            Tap(Tile + " [Button]");
-            Run("click Dialog/Options/Option0", "click Dialog/Close");
-            Tap(Tile + " [Button]");
-            Assert.False(Shows("Dialog/"));
+            TapTile();
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Close");
+            TapTile();
+            Assert.False(m_Player.Shows("Dialog/"));
             Assert.Equal(0, Store("LuckyShopPanelYearData").ProductStoreDic[Life.CurrentLife.HoldItems[0].GUID]);
         }
 
-        /// <summary>The pharmacy's first tile weighs the player.</summary>
+        /// <summary>The pharmacy's first tile weighs the player: at 20 in full health, 115% of 65 kg for a man, of 52 kg for a woman.</summary>
         [Fact]
         public void ThePharmacyWeighs()
         {
             EnterShop(0, null, "药店");
-            Tap(Tile + " [Button]");
-            Assert.Equal($"你现在的体重是{AlgorithmHelper.CalPlayerWeight(Self):f2}公斤。", m_Player.Shown("Dialog/Text0"));
+            Self.Health.Value = 100;
+            m_Player.Tap("称体重");
+            Assert.Equal($"你现在的体重是{(Self.Gender == EnumGender.Male ? "74.75" : "59.80")}公斤。", m_Player.Shown("Dialog/Text0"));
         }
 
         /// <summary>
@@ -141,18 +133,18 @@ namespace HotFix.Tests
         public void TheMarketHallLeadsToEatAndToTheBarber()
         {
             EnterShop(0, "电影院");
-            Assert.True(Shows("CinemaPanel/Root/Scroll/counter"));
-            Run("click CinemaPanel/Root/Return", "wait 1");
+            Assert.True(m_Player.Shows("CinemaPanel/Root/Scroll/counter"));
+            m_Player.Run("click CinemaPanel/Root/Return", "wait 1");
             var restaurant = ((List<RestaurantDatabase.RestaurantData>)Life.CurrentLife.GetTriggerBehaviorUserData("LoadRestaurants"))[0].Name;
-            Tap("[Button] " + restaurant);
+            m_Player.Tap(restaurant);
             Assert.Equal(restaurant, m_Player.Shown("RestaurantOrderPanel/Root/Title/TitleLabel"));
-            Run("click RestaurantOrderPanel/Return", "wait 1");
+            m_Player.Run("click RestaurantOrderPanel/Return", "wait 1");
 
             // A son may draw his father's given name (one life in 40): the names the list shows are told apart first.
             LifePlayer.ChangeName(Self, "新名", false);
-            Tap("[Button] 理发店");
-            Run("click BarberShopPanel/Return", "wait 1");
-            Tap("[Button] 理发店");
+            m_Player.Tap("理发店");
+            m_Player.Run("click BarberShopPanel/Return", "wait 1");
+            m_Player.Tap("理发店");
             var people = m_Player.Screen().FindAll(l => l.Contains("/ScrollPlayer/") && l.Contains("HeadIcon [Button]"));
             Assert.Equal(Self.FullName, people[0].Substring(people[0].LastIndexOf("] ", StringComparison.Ordinal) + 2));
             Assert.Equal(people.Count, people.Select(l => l.Substring(l.LastIndexOf("] ", StringComparison.Ordinal))).Distinct().Count());

@@ -49,8 +49,6 @@ namespace HotFix.Tests
             return grid;
         }
 
-        private string Shown(string path) => m_Player.Shown(path);
-
         [Fact]
         public void AnArtGraduateSignsAsAnArtistWithAnEntertainmentCompanyOfTheJobFair()
         {
@@ -66,7 +64,7 @@ namespace HotFix.Tests
             var company = m_Player.Screen().Find(l => l.Contains("TalentMarketCompanyItem") && (l.EndsWith("] 天宇传媒") || l.EndsWith("] 星光娱乐")));
             m_Player.Run("click " + company.Substring(0, company.IndexOf(" [", StringComparison.Ordinal)), "wait 1",
                 "click GeneralActivityUIForm#2/Root/Scroll/Viewport/Content/TalentMarketJobItem(Clone)");
-            Assert.Equal("签订合同", Shown("Dialog/Title"));
+            Assert.Equal("签订合同", m_Player.Shown("Dialog/Title"));
             m_Player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.True(Me.IsStar());
             Assert.EndsWith(Me.StarCore.Contract.CompanyName, company);
@@ -81,12 +79,12 @@ namespace HotFix.Tests
             CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
             m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click StarCareerPanel/CompanyReqWindow/CloseCompanyReq", "click StarCareerPanel/Desk/Face",
                 "click Dialog/Options/Option1");
-            Assert.Equal("你的咖力不足。", Shown("Dialog/Text0"));
+            Assert.Equal("你的咖力不足。", m_Player.Shown("Dialog/Text0"));
             Assert.Null(Me.StarCore.WeightFace);
 
             m_Player.Run("click Dialog/Close", "click StarCareerPanel/Desk/Schedule", "click StarCareerPanel/ScheduleWindow/Board/Trriger");
             m_Player.Wait(10);
-            Assert.StartsWith("前进", Shown("StarCareerPanel/ScheduleWindow/Board/Mid/Move"));
+            Assert.StartsWith("前进", m_Player.Shown("StarCareerPanel/ScheduleWindow/Board/Mid/Move"));
             Assert.NotEqual(0, Me.StarCore.PieceIndex);
         }
 
@@ -95,7 +93,7 @@ namespace HotFix.Tests
         {
             SignStar();
             var grid = Land(6);
-            Assert.Equal("交流通告", Shown("LifeStarOrder/Title"));
+            Assert.Equal("交流通告", m_Player.Shown("LifeStarOrder/Title"));
             Assert.True(ConfirmPlaceData.Check());
             Assert.Equal("ok", m_Player.Execute("click LifeStarOrder/Order0"));
 
@@ -107,7 +105,7 @@ namespace HotFix.Tests
             Assert.Null(Me.StarCore.Contract.CompanyReq);
 
             grid = Land(6);
-            Assert.Equal("当前已经有交流通告了，接单失败", Shown("Dialog/Text0"));
+            Assert.Equal("当前已经有交流通告了，接单失败", m_Player.Shown("Dialog/Text0"));
             Assert.Equal("ok", m_Player.Execute("click Dialog/Close"));
             Assert.True(grid.Done);
             Assert.Equal(order.Pay, Me.Money.Value);
@@ -118,7 +116,7 @@ namespace HotFix.Tests
         {
             SignStar();
             var grid = Land(0);
-            Assert.Equal("你来到了星光娱乐，经纪人问你今天有什么需要。", Shown("Dialog/Text0"));
+            Assert.Equal("你来到了星光娱乐，经纪人问你今天有什么需要。", m_Player.Shown("Dialog/Text0"));
             Assert.Equal("ok", m_Player.Execute("click Dialog/Options/Option0"));
 
             Assert.True(grid.Done);

@@ -31,14 +31,12 @@ namespace HotFix.Tests
 
         private readonly string m_SaveDir = Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid());
 
-        private static bool Shows(GamePlayer player, string prefix) => player.Screen().Any(line => line.StartsWith(prefix));
-
         private static LifePlayer Self => LifePlayer.SelfPlayer;
 
         /// <summary>Answers the dialogs in front until one titled title shows (closed, or its last option taken); false when none does.</summary>
         private static bool DialogUntil(GamePlayer player, string title)
         {
-            while (Shows(player, "Dialog/Title") && player.Shown("Dialog/Title") != title)
+            while (player.Shows("Dialog/Title") && player.Shown("Dialog/Title") != title)
             {
                 Dismiss(player);
             }
@@ -48,14 +46,14 @@ namespace HotFix.Tests
         /// <summary>Closes the dialog in front, or takes its last option.</summary>
         private static void Dismiss(GamePlayer player)
         {
-            player.Run(Shows(player, "Dialog/Close") ? "click Dialog/Close" : "click " + player.Screen().Last(l => l.StartsWith("Dialog/Options/")).Split(' ')[0]);
+            player.Run(player.Shows("Dialog/Close") ? "click Dialog/Close" : "click " + player.Screen().Last(l => l.StartsWith("Dialog/Options/")).Split(' ')[0]);
         }
 
         [Fact]
         public void ANewLifeOpensTheMainScreenAndASecondStartContinuesIt()
         {
             var player = GamePlayer.Start(m_SaveDir);
-            Assert.True(Shows(player, "NewLifePanel [Button]"));
+            Assert.True(player.Shows("NewLifePanel [Button]"));
             player.Run("click NewLifePanel", "wait 8", "click SignPanel/Return");
             var self = Self;
             Assert.Equal(self.FullName, player.Shown("MainCanvasPanel/MainButtons/PlayerNameBg/NameLabel"));
@@ -81,7 +79,7 @@ namespace HotFix.Tests
         {
             var player = PlayerSteps.EnterNewLife();
             player.Run("click MainCanvasPanel/MainButtons/Activity");
-            Assert.True(Shows(player, "Dialog/Text0"));
+            Assert.True(player.Shows("Dialog/Text0"));
             player.Run("click Dialog/Close");
             for (int i = 0; i < 3; i++)
             {
@@ -125,14 +123,14 @@ namespace HotFix.Tests
         {
             var player = PlayerSteps.EnterNewLife(age: 15);
             // Offered as the middle exam went, and then by chance: asked again until it comes.
-            for (int i = 0; i < 20 && !Shows(player, "Dialog/Title"); i++)
+            for (int i = 0; i < 20 && !player.Shows("Dialog/Title"); i++)
             {
                 App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.AnotherWayBecomeArt, 200);
                 player.Wait(1);
             }
             Assert.Equal("另一条路", player.Shown("Dialog/Title"));
             player.Run("click Dialog/Options/Option0");
-            Assert.True(Shows(player, "ArtTrainPanel/TrainWindowRoot/ConfirmTrain"));
+            Assert.True(player.Shows("ArtTrainPanel/TrainWindowRoot/ConfirmTrain"));
         }
 
         [Fact]
@@ -142,7 +140,7 @@ namespace HotFix.Tests
             LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 2, 0, 0);
             player.Run(NextYear);
             bool petDeath = false;
-            while (Shows(player, "Dialog/Title"))
+            while (player.Shows("Dialog/Title"))
             {
                 petDeath |= player.Shown("Dialog/Text0").Contains("旺财");
                 Dismiss(player);
@@ -207,7 +205,7 @@ namespace HotFix.Tests
             for (int year = 0; year < 20; year++)
             {
                 player.Run(NextYear);
-                while (Shows(player, "Dialog/Title"))
+                while (player.Shows("Dialog/Title"))
                 {
                     if (offers.Contains(player.Shown("Dialog/Title")))
                     {
@@ -281,8 +279,8 @@ namespace HotFix.Tests
             Assert.Equal("意外", player.Shown("Dialog/Title"));
             player.Run("click Dialog/Options/Option0");
             // The panels of the life given up were released: their handlers no longer tell the death a second time.
-            Assert.False(Shows(player, "Dialog/Title"));
-            Assert.True(Shows(player, "DeathReviewPanel/Close"));
+            Assert.False(player.Shows("Dialog/Title"));
+            Assert.True(player.Shows("DeathReviewPanel/Close"));
         }
     }
 }
