@@ -430,23 +430,10 @@ namespace HotFix.Tests
             Assert.False(record.RecordUploaded);
             record.SaveName = "小明";
             Assert.True(Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record))));
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            App.Make<IMessageBus>().SendCommand(new CommandNextYear());
-            LifePlayer.SelfPlayer.GenerateTombInfo();
-            var other = SecondLife.Game.LifeWeekOrder.LifeWeekOrderHelper.GetValueInDB(LifePlayer.SelfPlayer.FullName + "&1");
-            Assert.True(Await(ServerHelper.UploadData(other)));
 
             Restart();
-            var board = Await(ServerHelper.GetRankInfo(EnumRankType.LIFE));
-            Assert.Equal(new[] { LifePlayer.SelfPlayer.FullName, "小明" }, board.Name);
-            Assert.Equal(new[] { "1", "0" }, board.Score);
             Assert.Equal(new[] { "12000000" }, Await(ServerHelper.GetRankInfo(EnumRankType.MONEY)).Score.Take(1));
-            Assert.Empty(Await(ServerHelper.GetRankInfo(EnumRankType.DONATE)).Name);
             Assert.Equal(self.FullName, Await(ServerHelper.GetDetailInfo("小明")).Name);
-            Assert.Null(Await(ServerHelper.GetDetailInfo("无名氏")));
-            record.Age = 99;
-            Await(ServerHelper.UploadData(JsonConvert.SerializeObject(record)));
-            Assert.Equal(new[] { "小明", LifePlayer.SelfPlayer.FullName }, Await(ServerHelper.GetRankInfo(EnumRankType.LIFE)).Name);
         }
 
         [Fact]

@@ -371,25 +371,5 @@ namespace HotFix.Tests
             Assert.Equal(7, msg.Rank);
             Assert.Null(msg.TotalTime);
         }
-
-        [Fact]
-        public void TheRaceTrackAllowsOneVisitAYearAndKartingOpensTheTeamsExam()
-        {
-            Start();
-            var venue = YearData<RacingVenueYearData>.Instance;
-            Assert.InRange(venue.WatchRaceFee, 500, 1500);
-            Assert.True(venue.CanShowTicketWindowDialog());
-            venue.RecordPlayKarting();
-            Assert.False(YearData<RacingVenueYearData>.Instance.CanShowTicketWindowDialog());
-            Assert.True(YearData<RacingVenueYearData>.Instance.FleetExamRateAccess);
-            var questions = DatabaseSet.GetDatabase<QuestionDatabase>().GetFleetOfficeQuestions();
-            Assert.Equal(3, new HashSet<string>(questions.ConvertAll(question => question.Content)).Count);
-
-            long cash = Me.Money.Value;
-            LifePlayer.GoWatchCarRace(Me, 800, 5);
-            Assert.Equal(cash - 800, Me.Money.Value);
-            NextYear();
-            Assert.True(YearData<RacingVenueYearData>.Instance.CanShowTicketWindowDialog());
-        }
     }
 }

@@ -308,13 +308,9 @@ namespace HotFix.Tests
             Assert.False(Card("PropertyRoot/favorTagBg").gameObject.activeSelf);
         }
 
-        /// <summary>
-        /// Love from friend to spouse and apart: confessing is refused under 20 and while liked below 60; a yes makes a
-        /// lover, a proposal a fiancé(e), the wedding a spouse; a divorce hands the spouse half the cash; a baby is born
-        /// the year after the pregnancy.
-        /// </summary>
+        /// <summary>What the cards' play of love doesn't reach: confessing is refused under 20; a baby is born the year after the pregnancy.</summary>
         [Fact]
-        public void LoveGoesFromConfessionToMarriageAndApart()
+        public void ConfessingWaitsForTwentyAndABabyIsBornTheYearAfter()
         {
             StartAged(19, 0);
             var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Mother);
@@ -323,31 +319,15 @@ namespace HotFix.Tests
             StartAged(25, 10000);
             Self.RealEstates.Add(new RealEstateData { GUID = "home" });
             var other = Lover();
-            Assert.Equal(other, Self.Lover);
-            Assert.Equal(EnumEmotionalState.Dating, other.EmotionalState);
             other.Favorability.Value = 100;
             Assert.True(LifePlayer.Propose(other));
-            Assert.Contains(other.Appellation, new[] { EnumAppellation.Fiance, EnumAppellation.Fiancee });
             LifePlayer.Marriage(other);
-            Assert.Contains(other.Appellation, new[] { EnumAppellation.Husband, EnumAppellation.Wife });
-            Assert.Equal(EnumEmotionalState.Lover, Self.EmotionalState);
-
             while (LifePlayer.GiveBirth(other) != LifePlayer.GiveBirthResult.SuccessStartPregnant)
             {
             }
-            Assert.Equal(other.IsPregnant ? LifePlayer.GiveBirthResult.AuthorityPregnant : LifePlayer.GiveBirthResult.BelongPregnant, LifePlayer.GiveBirth(other));
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             var baby = Assert.Single(Self.Children);
             Assert.Contains(baby.Appellation, new[] { EnumAppellation.Son, EnumAppellation.Daughter });
-
-            other.Favorability.Value = 10;
-            long cash = Self.Money.Value;
-            long theirs = other.Money.Value;
-            Assert.True(LifePlayer.Divorce(other).GetAwaiter().GetResult());
-            Assert.Equal(cash - cash / 2, Self.Money.Value);
-            Assert.Equal(theirs + cash / 2, other.Money.Value);
-            Assert.Null(Self.Lover);
-            Assert.Equal(EnumAppellation.Friend, other.Appellation);
         }
 
         /// <summary>

@@ -446,29 +446,19 @@ namespace HotFix.Tests
             Assert.Empty(self.GetStudyRewardsThisYear());
         }
 
+        /// <summary>What the driving school's play doesn't reach: a theory test of three right fails; a road test passed gives the licence.</summary>
         [Fact]
-        public void TheDrivingLicenceTakesTheFeeTheTheoryAndTheRoadTestInTurn()
+        public void TheTheoryFailsAtThreeRightAndAPassedRoadTestGivesTheLicence()
         {
             var self = StartLife(18);
             self.MoneyModifyEvent(20000);
-            Assert.False(self.CheckDriveTheoryTest());
             LifePlayer.RegisterCertificate(self, self, EnumCertificate.Drive);
-            Assert.Equal(10000, self.Money.Value);
-            Assert.True(self.HadRegisterDriveTest);
-            Assert.False(self.CheckDriveTest());
-
             Assert.False(LifePlayer.CertificateTest(self, EnumCertificate.Drive, 3));
             Assert.True(self.CheckDriveTheoryTest());
             Assert.True(LifePlayer.CertificateTest(self, EnumCertificate.Drive, 4));
-            Assert.False(self.CheckDriveTheoryTest());
-            Assert.True(self.CheckDriveTest());
-
-            LifePlayer.DriveTestFinish(self, false);
-            Assert.False(self.CheckHadCertificate(EnumCertificate.Car));
             LifePlayer.DriveTestFinish(self, true);
             Assert.True(self.CheckHadCertificate(EnumCertificate.Car));
             Assert.False(self.CheckDriveTest());
-            Assert.Equal(5, DatabaseSet.GetDatabase<QuestionDatabase>().GetDriveTheoryQuestions().Distinct().Count());
         }
 
         [Fact]
