@@ -409,5 +409,16 @@ namespace HotFix.Tests
             Assert.Contains(chat.Key[chat.Value], right);
             Assert.Equal(3, chat.Key.Count);
         }
+
+        [Fact]
+        public void ADressIsBoughtOnceAndItsDialogCloses()
+        {
+            OpenPetHome(1000);
+            Run("click " + Home + "PetModelArea/DressUp", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpShop");
+            Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
+            Run("click Dialog/Options/Option0");
+            Assert.False(m_Player.Shows("Dialog/"));
+            Assert.Single(Self.GetMyPetInteractItems(EnumPetItem.PetDressUp));
+        }
     }
 }

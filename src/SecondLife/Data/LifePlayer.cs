@@ -1877,7 +1877,7 @@ namespace SecondLife.Data
 
         private void RaisePetInteractItemChange(EnumPetItem type)
         {
-            string.Format(Constant.UIMsg.PetInteractItemChangeFormat, ID, type).LifeEventDispatcherRaiseEvent(this);
+            string.Format(Constant.UIMsg.PetInteractItemChangeFormat, ID, type).LifeEventDispatcherRaiseEvent();
         }
 
         private static void RaiseHoldPetsChange(LifePlayer player)
