@@ -546,5 +546,20 @@ namespace HotFix.Tests
             Assert.Equal(to.Name, Self.CurrentCityName);
             Assert.Equal(700, Self.Money.Value);
         }
+
+        /// <summary>A stranger of the coffee bar who gives the number is a friend: listed to invite and in Relationship's friends.</summary>
+        [Fact]
+        public void AStrangerWhoGivesTheNumberIsAFriendToInvite()
+        {
+            StartWithCash(1000);
+            GoTo(Life.CurrentLife.BookStoreName, "咖啡吧");
+            var npc = ((List<SpecificStrangerData>)Life.CurrentLife.GetTriggerBehaviorUserData("go_coffeebar_NPC"))[0];
+            npc.LikePercent = 100;
+            Run("click " + Lobby + "Viewport/Content/NpcButton(Clone)", "click Dialog/Options/Option1",
+                "click " + Lobby + "CoffeeBarItem(Clone)/Order", "click " + Coffee + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
+            Assert.True(Shows("FriendsRoot/InvitePeopleItem(Clone) [Button] " + npc.GetFullName()));
+            Run("click CoffeeBarOrderPanel/Return", "click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Friends", "wait 1");
+            Assert.True(Shows("[Button] " + npc.GetFullName() + "（熟人）"));
+        }
     }
 }

@@ -719,5 +719,17 @@ namespace HotFix.Tests
             Assert.Equal(new[] { null, Self.Father, Self.Mother }, Life.GetTestamentList(Self));
             Assert.False(Life.CurrentLife.IsTestamentDefaultRule);
         }
+
+        /// <summary>The parents' blind date at 28: the stranger greeted is the partner, listed in Relationship's family.</summary>
+        [Fact]
+        public void TheBlindDatesPartnerIsListedInTheFamily()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 28);
+            App.Make<CatLib.EventDispatcher.IEventDispatcher>().Raise(SecondLife.Systems.LifeSpecialSystem.ShowMarriage, 1);
+            Run("wait 1", "click Dialog/Options/Option0", "wait 1", "click Dialog/Options/Option0");
+            var partner = Assert.Single(Self.GetPlayers(new List<EnumAppellation> { EnumAppellation.Partner }));
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Family", "wait 1");
+            Assert.True(Shows("[Button] " + partner.FullName + "（伴侣）"));
+        }
     }
 }
