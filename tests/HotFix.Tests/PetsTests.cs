@@ -420,5 +420,16 @@ namespace HotFix.Tests
             Assert.False(m_Player.Shows("Dialog/"));
             Assert.Single(Self.GetMyPetInteractItems(EnumPetItem.PetDressUp));
         }
+
+        [Fact]
+        public void TheDogBoughtIsToldAsBought()
+        {
+            m_Player = PlayerSteps.EnterNewLife(18, 20000);
+            GoToPetList("AddPetItem(Clone)");
+            Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
+                "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
+            var pet = Assert.Single(Self.HoldPets);
+            Assert.Equal($"我花费{SecondLife.Helper.CustomHelper.MoneyFormat(pet.BuyPrice)}元买了一只{pet.GetBreedData().Name}。", Shown("Dialog/Text0"));
+        }
     }
 }
