@@ -98,11 +98,12 @@ namespace HotFix.Tests
             var player = EnterStore(100);
             Tap(player, "购买卡包");
             Ok(player, "click Dialog/Options/Option0");
-            Ok(player, "click Dialog/Options/Option1");
             Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
             Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
             Assert.Equal(100, LifePlayer.SelfPlayer.Money.Value);
             Ok(player, "click Dialog/Options/Option0");
+            Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/CountControl0"));
+            Ok(player, "click Dialog/Options/Option1");
 
             LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
             Tap(player, "购买卡牌");

@@ -3,8 +3,8 @@ namespace SecondLife.UI
     /// <summary>
     /// 对话框优先级
     /// Where a shown dialog goes in the dialog queue: a higher value comes up first, equal values in the order
-    /// they were shown. A dialog already up stays up, except for Immediately and its kin, which push a
-    /// lower dialog in front back into the queue (it comes back when they close).
+    /// they were shown. A dialog already up stays up until one of a higher value comes, which pushes it back
+    /// into the queue (it comes back when that one closes).
     /// Names that stand for one rank point at the most used one; names of a place or moment with no rank in
     /// them rank as Normal.
     /// </summary>

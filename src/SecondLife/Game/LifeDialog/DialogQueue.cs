@@ -10,8 +10,8 @@ namespace SecondLife.Game.LifeDialog
     /// 对话框队列
     /// The shown dialogs of a game, one up at a time. At the end of the frame in which dialogs are shown or the
     /// one up closes, the waiting dialog of highest priority (the earliest shown among equals) comes up. A dialog
-    /// up stays up until it closes, unless one of priority Immediately or its kin comes and outranks it: that
-    /// one comes up at once and the other waits again, ahead of its equals. HideCurrentItemEvent closes the
+    /// up stays up until it closes, unless one that outranks it comes (a refusal over the buy dialog that stays
+    /// open): that one comes up and the other waits again, ahead of its equals. HideCurrentItemEvent closes the
     /// dialog up.
     /// </summary>
     internal sealed class DialogQueue
@@ -76,7 +76,7 @@ namespace SecondLife.Game.LifeDialog
             }
             if (m_Front != null)
             {
-                if (next.Priority < EnumDialogPriorityType.Immediately || next.Priority <= m_Front.Priority)
+                if (next.Priority <= m_Front.Priority)
                 {
                     return;
                 }
