@@ -930,7 +930,7 @@ namespace HotFixUIForm
                             }).AddOption(Constant.LocStr.ISee, null).Show();
                             return;
                         }
-                        CoreHotFix.UI.Open<OpenCardPackPanel>(OpenMode.TopSwitch);
+                        CoreHotFix.UI.Open<OpenCardPackPanel>(OpenMode.TopSwitch, data.HoldCount);
                     });
                 }
                 flag = false;

@@ -82,7 +82,7 @@ namespace HotFix.Tests
             player.Wait(3);
             Assert.Contains(player.Screen(), o => o.StartsWith("OpenCardPackPanel/Display/Name [Text] "));
             Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
-            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Assert.Empty(Life.CurrentLife.HoldItems);
             Ok(player, "click OpenCardPackPanel/Display/Skip");
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
             var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
@@ -99,7 +99,7 @@ namespace HotFix.Tests
             Tap(player, "购买卡包");
             Ok(player, "click Dialog/Options/Option0");
             Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
-            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Assert.Empty(Life.CurrentLife.HoldItems);
             Assert.Equal(100, LifePlayer.SelfPlayer.Money.Value);
             Ok(player, "click Dialog/Options/Option0");
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/CountControl0"));
@@ -207,6 +207,27 @@ namespace HotFix.Tests
             Assert.True(npcTurn);
             Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
+        }
+
+        /// <summary>A pack bought and not opened at once waits in the bag, and opens from there.</summary>
+        [Fact]
+        public void APackNotOpenedWaitsInTheBagAndOpensFromThere()
+        {
+            var player = EnterStore(5000);
+            Tap(player, "购买卡包");
+            Ok(player, "click Dialog/Options/Option0");
+            Ok(player, "click OpenCardPackPanel/Guide/Return");
+            Ok(player, "click TopInfoPanel/BackPack");
+            player.Wait(1);
+            Ok(player, "click BagPanel/scroBg/midArea/ToggleAll");
+            Ok(player, "click BagPanel/scroBg/Scroll View/Viewport/Content/bagItemGroup(Clone)/BagItem(Clone)");
+            Assert.Equal("英雄卡", player.Shown("Dialog/Title"));
+            Ok(player, "click Dialog/Options/Option0");
+            player.Wait(1);
+            Ok(player, "drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
+            Assert.Empty(Life.CurrentLife.HoldItems);
         }
     }
 }

@@ -975,12 +975,10 @@ namespace SecondLife.Data
         /// <summary>The game cards the self player holds, newest last.</summary>
         public List<GameCardItemData> HoldGameCardItems => m_GameCards.Cards;
 
-        /// <summary>The card packs the self player holds and has not opened.</summary>
-        public int HoldCardPackNum => m_GameCards.PackNum;
-
         /// <summary>
         /// The self player buys count card packs for money from the store's stock of the year (behaviour
-        /// "CardPackKuCun"); false when the stock has fewer or the cash is short (the player is told).
+        /// "CardPackKuCun"); false when the stock has fewer or the cash is short (the player is told). The packs
+        /// wait in the bag until they are opened.
         /// </summary>
         public bool BuyCardPack(int count, long money)
         {
@@ -990,19 +988,31 @@ namespace SecondLife.Data
                 return false;
             }
             ChangeTriggerBehaviorData("CardPackKuCun", stock - count);
-            m_GameCards.AddPacks(count);
+            var packs = m_HoldItems.OfType<CardItemData>().FirstOrDefault();
+            if (packs == null)
+            {
+                packs = new CardItemData { ItemType = EnumItemType.Card, Name = CoreMain.Loc.GS("[CardStorePanel.HeroCardT]"),
+                    backpackItemType = ItemData.GetBackpackItemType(EnumItemType.Card) };
+                m_HoldItems.Add(packs);
+            }
+            packs.HoldCount += count;
+            packs.Price = (int)(money / count);
+            packs.GetTime = GameTime;
             SaveGameCard(count, -money, new List<GameCardItemData>());
             return true;
         }
 
-        /// <summary>Opens num of the card packs held: the cards drawn, now held (none when fewer packs are held).</summary>
+        /// <summary>Opens num of the card packs in the bag: the cards drawn, now held (none when fewer packs are there).</summary>
         public List<GameCardItemData> OpenCardPack(int num)
         {
-            var cards = m_GameCards.OpenPacks(num, DatabaseSet.GetDatabase<CardGameDatabase>());
-            if (cards.Count > 0)
+            var packs = m_HoldItems.OfType<CardItemData>().FirstOrDefault();
+            if (num <= 0 || packs == null || num > packs.HoldCount)
             {
-                SaveGameCard(-num, 0, cards);
+                return new List<GameCardItemData>();
             }
+            RemoveHeld(packs, num);
+            var cards = m_GameCards.OpenPacks(num, DatabaseSet.GetDatabase<CardGameDatabase>());
+            SaveGameCard(-num, 0, cards);
             return cards;
         }
 

@@ -9,31 +9,18 @@ namespace SecondLife.Game.LifeCardGame
 {
     /// <summary>
     /// 卡册
-    /// The self player's game cards: the card packs not opened yet and the cards held, newest last.
+    /// The self player's game cards: the cards held, newest last (the packs not opened yet wait in the bag).
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class GameCardCollection
     {
         [JsonProperty]
-        public int PackNum { get; private set; }
-
-        [JsonProperty]
         public List<GameCardItemData> Cards { get; private set; } = new List<GameCardItemData>();
 
-        public void AddPacks(int num)
-        {
-            PackNum += num;
-        }
-
-        /// <summary>Opens num of the packs held: their cards, now held; none when fewer packs are held.</summary>
+        /// <summary>Opens num packs: their cards, now held.</summary>
         public List<GameCardItemData> OpenPacks(int num, CardGameDatabase database)
         {
             var cards = new List<GameCardItemData>();
-            if (num <= 0 || num > PackNum)
-            {
-                return cards;
-            }
-            PackNum -= num;
             for (int i = 0; i < num; i++)
             {
                 cards.AddRange(database.DrawPackCards());
