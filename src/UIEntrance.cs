@@ -312,7 +312,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         DialogFactory.Dialog(default, EnumDialogStyle.Funeral)
             .SetTitle(deadPlayer.DeadTitle)
             .AddDeadPhoto(deadPlayer)
-            .AddText(deadPlayer.DeadContent, playAudio: false)
+            .AddText(deadPlayer.DeadContent, closeAutoAfterTypeWord: false)
             .AddOption(Loc.GS("[Death.Join]"), () => { LifePlayer.HandleFuneral(true, deadInfo.DeadAppellation, deadInfo.DeadID); })
             .AddOption(Loc.GS("[Death.Refuse]"), () => { LifePlayer.HandleFuneral(false, deadInfo.DeadAppellation, deadInfo.DeadID); })
             .Show(EnumDialogPriorityType.Normal, null, EnumSfxAudio.Ring, true);
@@ -371,7 +371,7 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
     {
         DialogFactory.Dialog()
             .SetTitle("给个好评！")
-            .AddText("如果有什么建议或好的想法可以告诉我们！也可以去为我们助力哦！", playAudio: false)
+            .AddText("如果有什么建议或好的想法可以告诉我们！也可以去为我们助力哦！", closeAutoAfterTypeWord: false)
             .AddOption(Constant.LocStr.OK, () =>
             {
                 CustomHelper.Jump2TapTap();

@@ -94,6 +94,9 @@ namespace SecondLife.Game.LifeDialog
         /// <summary>Set by a text that asked for the close icon.</summary>
         internal bool CloseIcon { get; set; }
 
+        /// <summary>Set by a text that asked the dialog to close itself once it is typed out.</summary>
+        internal bool CloseAfterTypeWord { get; set; }
+
         /// <summary>The action runs when the dialog closes, however it closes.</summary>
         public void SetCustomAcitonOnDialogDestroy(Action action)
         {
@@ -185,6 +188,10 @@ namespace SecondLife.Game.LifeDialog
             {
                 TimeOut(m_Presentations).Forget();
             }
+            if (CloseAfterTypeWord)
+            {
+                CloseAfterTyped().Forget();
+            }
         }
 
         /// <summary>Back to waiting: a dialog of higher rank came up ahead of it.</summary>
@@ -213,6 +220,13 @@ namespace SecondLife.Game.LifeDialog
             Object.Destroy(m_GameObject);
             m_OnDestroy?.Invoke();
             m_Callback?.Invoke();
+        }
+
+        /// <summary>The texts are typed out in the frame the dialog comes up; it closes at the end of it.</summary>
+        private async UniTaskVoid CloseAfterTyped()
+        {
+            await UniTask.Yield();
+            Close();
         }
 
         private async UniTaskVoid TimeOut(int presentation)

@@ -53,10 +53,13 @@ namespace SecondLife.Game.LifeDialog
         /// <param name="playAudio">No caller asks for the text's sound, which this build has not got.</param>
         /// <param name="closeDialogIcon">The dialog gets its Close button even when it has options.</param>
         /// <param name="callback">Every caller passes null.</param>
-        public static DialogObject AddText(this DialogObject dialog, string text, bool playAudio = false, bool closeDialogIcon = false, Action callback = null)
+        /// <param name="closeAutoAfterTypeWord">The dialog closes itself once the text is typed out (here it shows whole at once).</param>
+        public static DialogObject AddText(this DialogObject dialog, string text, bool playAudio = false, bool closeDialogIcon = false, Action callback = null,
+            bool closeAutoAfterTypeWord = false)
         {
             AddTextNode(dialog, text);
             dialog.CloseIcon |= closeDialogIcon;
+            dialog.CloseAfterTypeWord |= closeAutoAfterTypeWord;
             return dialog;
         }
 
