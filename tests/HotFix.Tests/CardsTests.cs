@@ -69,7 +69,7 @@ namespace HotFix.Tests
             player.Wait(3);
             Assert.Contains(player.Screen(), o => o.StartsWith("OpenCardPackPanel/Display/Name [Text] "));
             Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
-            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Assert.Empty(Life.CurrentLife.HoldItems);
             player.Run("click OpenCardPackPanel/Display/Skip");
             Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/Text0 [Text] 本次开包你获得了"));
             var ids = Life.CurrentLife.HoldGameCardItems.Select(o => o.ID).ToList();
@@ -85,11 +85,12 @@ namespace HotFix.Tests
             var player = EnterStore(100);
             player.Tap("购买卡包");
             player.Run("click Dialog/Options/Option0");
-            player.Run("click Dialog/Options/Option1");
             Assert.Contains(player.Screen(), o => o.Contains("你的钱不够买英雄卡"));
-            Assert.Equal(0, Life.CurrentLife.HoldCardPackNum);
+            Assert.Empty(Life.CurrentLife.HoldItems);
             Assert.Equal(100, LifePlayer.SelfPlayer.Money.Value);
             player.Run("click Dialog/Options/Option0");
+            Assert.Contains(player.Screen(), o => o.StartsWith("Dialog/CountControl0"));
+            player.Run("click Dialog/Options/Option1");
 
             LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
             player.Tap("购买卡牌");
@@ -193,6 +194,27 @@ namespace HotFix.Tests
             Assert.True(npcTurn);
             player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
+        }
+
+        /// <summary>A pack bought and not opened at once waits in the bag, and opens from there.</summary>
+        [Fact]
+        public void APackNotOpenedWaitsInTheBagAndOpensFromThere()
+        {
+            var player = EnterStore(5000);
+            player.Tap("购买卡包");
+            player.Run("click Dialog/Options/Option0");
+            player.Run("click OpenCardPackPanel/Guide/Return");
+            player.Run("click TopInfoPanel/BackPack");
+            player.Wait(1);
+            player.Run("click BagPanel/scroBg/midArea/ToggleAll");
+            player.Run("click BagPanel/scroBg/Scroll View/Viewport/Content/bagItemGroup(Clone)/BagItem(Clone)");
+            Assert.Equal("英雄卡", player.Shown("Dialog/Title"));
+            player.Run("click Dialog/Options/Option0");
+            player.Wait(1);
+            player.Run("drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
+            Assert.Empty(Life.CurrentLife.HoldItems);
         }
     }
 }

@@ -405,5 +405,27 @@ namespace HotFix.Tests
             Assert.Contains(chat.Key[chat.Value], right);
             Assert.Equal(3, chat.Key.Count);
         }
+
+        [Fact]
+        public void ADressIsBoughtOnceAndItsDialogCloses()
+        {
+            OpenPetHome(1000);
+            m_Player.Run("click " + Home + "PetModelArea/DressUp", "click PetInteractionPanel/DressUpWindow/DressUpRoot/DressUpToggleRoot/DressUpShop");
+            Item("DressUpWindow/DressUpRoot/PetDressUpRoot", 1);
+            m_Player.Run("click Dialog/Options/Option0");
+            Assert.False(m_Player.Shows("Dialog/"));
+            Assert.Single(Self.GetMyPetInteractItems(EnumPetItem.PetDressUp));
+        }
+
+        [Fact]
+        public void TheDogBoughtIsToldAsBought()
+        {
+            m_Player = PlayerSteps.EnterNewLife(18, 20000);
+            GoToPetList("AddPetItem(Clone)");
+            m_Player.Run("click " + Market + "ToggleGroup/Dogs", "click " + Market + "PetsScroll/Viewport/Content/RelaPetItem(Clone)#4",
+                "click " + Market + "PetsScroll/PetInfoRoot/GetPet");
+            var pet = Assert.Single(Self.HoldPets);
+            Assert.Equal($"我花费{SecondLife.Helper.CustomHelper.MoneyFormat(pet.BuyPrice)}元买了一只{pet.GetBreedData().Name}。", m_Player.Shown("Dialog/Text0"));
+        }
     }
 }
