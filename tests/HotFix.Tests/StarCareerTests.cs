@@ -147,5 +147,22 @@ namespace HotFix.Tests
             Assert.Equal(300000, Me.Money.Value);
             Assert.False(Me.StarCore.CheckHadOrder(EnumCommercialOrder.Endorsement));
         }
+
+        [Fact]
+        public void TheStarsLabelsFollowTheHeatTheWorkAndTheWeightWhileTheJobScreenIsOpen()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.SignContract(Me, DatabaseSet.GetDatabase<StarCareerDatabase>().Companys[0], EnumContractLv.Trainee);
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click StarCareerPanel/CompanyReqWindow/CloseCompanyReq");
+            Me.StarCore.TakeOrder(Me, new StarOrder { Name = "饮料代言", IsCommercial = true, Pay = 200000, Heat = 120 });
+            Assert.EndsWith("(120)", Shown("StarCareerPanel/Info/Heat"));
+            Assert.Contains("饮料代言", Shown("StarCareerPanel/BusinessCard/MasterWork"));
+            int weight = Me.StarCore.StarWeight.Value;
+            LifePlayer.ModifyStarCoreFieldEvent(Me, "StarWeight", 100);
+            Assert.Equal("当前咖力：" + (weight + 100), Shown("StarCareerPanel/Desk/StarWeightDesc"));
+            LifePlayer.ChooseFaceEffect(Me, EnumFaceEffect.Car);
+            Assert.Equal("当前咖力：" + (weight + 50), Shown("StarCareerPanel/Desk/StarWeightDesc"));
+        }
     }
 }

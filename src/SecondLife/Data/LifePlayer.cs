@@ -2647,6 +2647,8 @@ namespace SecondLife.Data
             var core = player.StarCore;
             ((IntField)typeof(StarCoreValue).GetField(fieldName).GetValue(core)).Value += value;
             core.Save(player, "ModifyStarCoreField");
+            string.Format(fieldName == nameof(StarCoreValue.Heat) ? Constant.UIMsg.StarHeatChangeFormat : Constant.UIMsg.StarWeightChangeFormat, player.ID)
+                .LifeEventDispatcherRaiseEvent();
         }
 
         /// <summary>The star plays the face card of the year, for its star weight; saved.</summary>
@@ -2657,6 +2659,7 @@ namespace SecondLife.Data
             core.StarWeight.Value -= cost;
             core.WeightFace = new StarWeightFace { FaceEffect = faceEffect, Cost = cost };
             core.Save(player, "ChooseFaceEffect");
+            string.Format(Constant.UIMsg.StarWeightChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
         }
 
         /// <summary>The star's piece moves to the cell of the schedule board; saved.</summary>

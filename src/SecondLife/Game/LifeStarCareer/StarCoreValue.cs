@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CatLib;
 using SecondLife.Data;
+using SecondLife.Definition.ConstantVariable;
 using SecondLife.Evnets;
 using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
@@ -150,6 +151,7 @@ namespace SecondLife.Game.LifeStarCareer
         {
             Heat.Value += value;
             Save(player, reason);
+            string.Format(Constant.UIMsg.StarHeatChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
         }
 
         /// <summary>The star takes the order: paid at once, the heat it brings added, the representative work if it brings the most; saved.</summary>
@@ -165,6 +167,8 @@ namespace SecondLife.Game.LifeStarCareer
             player.Money.Value += order.Pay;
             Heat.Value += order.Heat;
             Save(player, order.Name);
+            string.Format(Constant.UIMsg.StarHeatChangeFormat, player.ID).LifeEventDispatcherRaiseEvent();
+            Constant.UIMsg.MasterWorkChange.LifeEventDispatcherRaiseEvent();
         }
 
         /// <summary>A random performing ability of the player rises by min to max (name: which one), saved.</summary>
