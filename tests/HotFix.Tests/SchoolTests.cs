@@ -508,5 +508,22 @@ namespace HotFix.Tests
             }
             Assert.Equal(EnumGrade.NoGrade, self.CurrentGrade);
         }
+
+        [Fact]
+        public void TheYearThatStartsPrimaryAndThenMiddleSchoolSaysSo()
+        {
+            m_Player = PlayerSteps.EnterNewLife(5);
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            Assert.True(m_Player.Shows("你上小学了"));
+            m_Player.CloseDialogs();
+            for (int i = 0; i < 5; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            m_Player.CloseDialogs();
+            Assert.False(m_Player.Shows("读初一"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            Assert.True(m_Player.Shows("你小学毕业了，升入" + LifePlayer.SelfPlayer.CurrentCityName));
+        }
     }
 }

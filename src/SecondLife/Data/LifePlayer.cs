@@ -3719,7 +3719,8 @@ namespace SecondLife.Data
 
         /// <summary>
         /// The school part of the turn of the year: a child of 6 starts primary school, a student goes up a year, after
-        /// the last year of a school to the next school, and after the last year of university out of school.
+        /// the last year of a school to the next school, and after the last year of university out of school. The
+        /// start of primary and of middle school is told (IGotoPrimarySchoolTip, IGotoMidSchoolTip, with the tip's text).
         /// </summary>
         internal void SchoolNextYear(IFixedRandom random)
         {
@@ -3733,12 +3734,15 @@ namespace SecondLife.Data
                         subject.Value = IQ.Value / 2 + random.Range(0, 20, true);
                     }
                     EnterSchool(SchoolStage.PrimarySchool, EnumGrade.Primary1);
+                    "IGotoPrimarySchoolTip".LifeEventDispatcherRaiseEvent(CoreMain.Loc.GS("[Study.EnterPrimarySchool]"));
                 }
                 return;
             }
             if (grade == EnumGrade.Primary6)
             {
                 EnterSchool(SchoolStage.MiddleSchool, EnumGrade.Middle1);
+                "IGotoMidSchoolTip".LifeEventDispatcherRaiseEvent(
+                    string.Format(CoreMain.Loc.GS("[Study.EnterMiddleSchoolFormat]"), SchoolHistory[SchoolHistory.Count - 1].Name));
             }
             else if (grade == EnumGrade.Middle3)
             {
