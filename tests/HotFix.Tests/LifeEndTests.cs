@@ -490,5 +490,19 @@ namespace HotFix.Tests
             Assert.Equal(4, prisoner.InPrisonData.CurPrisonterm);
             Assert.Equal("盗窃罪", prisoner.InPrisonData.InPrisonRecords.Single().Name);
         }
+
+        [Fact]
+        public void ATaskThatReachesItsNeedLightsTheTopBarsTagAndItsClaimPutsItOut()
+        {
+            Enter();
+            var tag = CoreHotFix.UI.Get<TopInfoPanel>().Transform.Find("Task/TaskFinishTag").gameObject;
+            Assert.False(tag.activeSelf);
+            Diamonds.TaskCheck(EnumTaskJudge.DriveTestTime);
+            Assert.True(tag.activeSelf);
+            Do("click TopInfoPanel/Task");
+            m_Player.Wait(1);
+            Do("click TaskPanel/Root/Special/SpecialScroll/Viewport/Content/SpecialTaskItem(Clone)");
+            Assert.False(tag.activeSelf);
+        }
     }
 }

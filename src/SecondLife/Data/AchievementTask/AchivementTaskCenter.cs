@@ -57,7 +57,8 @@ namespace SecondLife.Data.AchievementTask
 
         /// <summary>
         /// Counts one more time that judge happened (args say what it was about: the market function and item type,
-        /// the stage reached …) and saves the count.
+        /// the stage reached …) and saves the count; a special or daily task of the judge that reaches its need with
+        /// it is told (TaskFinish).
         /// </summary>
         public void TaskCheck(EnumTaskJudge judge, params object[] args)
         {
@@ -65,6 +66,12 @@ namespace SecondLife.Data.AchievementTask
             m_Progress[judge] = times + 1;
             PlayerPrefs.SetString(ProgressKey, JsonConvert.SerializeObject(m_Progress));
             PlayerPrefs.Save();
+            LoadTasks();
+            var tasks = Tasks.SpecialTasks.Concat(Tasks.DailyTasks.Where(t => m_DailyTasks.Tasks.Exists(d => d.ID == t.ID)));
+            if (tasks.Any(t => t.Judge == judge && GetTaskProgress(t) == t.Need))
+            {
+                Constant.UIMsg.TaskFinish.LifeEventDispatcherRaiseEvent();
+            }
         }
 
         /// <summary>How many times the judge has happened.</summary>
@@ -139,7 +146,7 @@ namespace SecondLife.Data.AchievementTask
 
         /// <summary>
         /// Claims the diamonds of a done task not claimed yet (the panel counts them up itself, so no refresh
-        /// message is sent); false when it can't be claimed.
+        /// message is sent) and tells the top bar (ManualGetTaskReward); false when it can't be claimed.
         /// </summary>
         public bool GetTaskReward(TaskUnion task)
         {
@@ -163,6 +170,7 @@ namespace SecondLife.Data.AchievementTask
             DiamondNum += task.DiamondAward;
             PlayerPrefs.SetString(DiamondKey, DiamondNum.ToString());
             PlayerPrefs.Save();
+            Constant.UIMsg.ManualGetTaskReward.LifeEventDispatcherRaiseEvent();
             return true;
         }
 
