@@ -207,5 +207,29 @@ namespace HotFix.Tests
             Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
+
+        [Fact]
+        public void NewCardsPutTheRedPointsOnAssetAndTheCollectionUntilTheCollectionIsLookedAt()
+        {
+            var player = PlayerSteps.EnterNewLife(16, 5000, p => p.CurrentCityLevel != EnumCityLevel.Village);
+            var assetRed = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons/Asset/AssetRed").gameObject;
+            Ok(player, "click MainCanvasPanel/MainButtons/Asset");
+            player.Wait(1);
+            Tap(player, "卡册");
+            var collectionRed = CoreHotFix.UI.Get<PropertyPanel>().Transform.Find("Root/Scroll/Viewport/Content").GetChild(3).Find("Red").gameObject;
+            Ok(player, "click GameCardCollectPanel/Return");
+            Ok(player, "click GeneralActivityUIForm/Return");
+            Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
+            player.GoTo("娱乐中心");
+            Tap(player, "卡牌商店");
+            Tap(player, "购买卡包");
+            Ok(player, "click Dialog/Options/Option0");
+            Ok(player, "drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            Ok(player, "click OpenCardPackPanel/Display/Skip");
+            Assert.True(assetRed.activeSelf && collectionRed.activeSelf);
+            Tap(player, "前往卡册查看");
+            Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
+        }
     }
 }

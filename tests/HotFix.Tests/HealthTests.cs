@@ -523,5 +523,19 @@ namespace HotFix.Tests
             Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
         }
+
+        [Fact]
+        public void WhatGoesIntoTheBagTagsTheTopBarsBackPackUntilTheBagIsOpened()
+        {
+            StartAdult(1000);
+            var tag = CoreHotFix.UI.Get<TopInfoPanel>().Transform.Find("BackPack/Tag").gameObject;
+            Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/btnClose", "wait 1");
+            Assert.False(tag.activeSelf);
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 10, 1);
+            Assert.True(tag.activeSelf);
+            Run("click TopInfoPanel/BackPack", "wait 1");
+            Assert.False(tag.activeSelf);
+        }
     }
 }

@@ -525,5 +525,20 @@ namespace HotFix.Tests
             m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
             Assert.True(m_Player.Shows("你小学毕业了，升入" + LifePlayer.SelfPlayer.CurrentCityName));
         }
+
+        [Fact]
+        public void AYearThatBringsAnHonourPutsTheRedPointOnJobUntilItIsTapped()
+        {
+            var self = StartAtSchool(8);
+            var red = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons/Job/RedPoint").gameObject;
+            Click(Panel + "Return");
+            Assert.False(red.activeSelf);
+            self.Chinese.Value = self.Mathematics.Value = self.English.Value = self.Science.Value = self.Physical.Value = 95;
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            Assert.True(red.activeSelf);
+            m_Player.CloseDialogs();
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            Assert.False(red.activeSelf);
+        }
     }
 }

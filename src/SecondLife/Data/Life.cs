@@ -447,8 +447,8 @@ namespace SecondLife.Data
 
         /// <summary>
         /// The self player buys num of the item under the name for price each: the cash goes down (with showTips a
-        /// tip says when it is short, and nothing is bought), the items go into the bag and, with recordBill, onto the
-        /// year's bill; des is kept with them. Items got in prison (isPrison) are paid for by the caller in prison points and kept apart.
+        /// tip says when it is short, and nothing is bought), the items go into the bag (its tag on the top bar is lit,
+        /// BagReward) and, with recordBill, onto the year's bill; des is kept with them. Items got in prison (isPrison) are paid for by the caller in prison points and kept apart.
         /// </summary>
         public bool BuyItem(string name, Item item, int price, int num = 1, string des = "", bool showTips = true,
             bool recordBill = true, bool isPrison = false)
@@ -497,6 +497,7 @@ namespace SecondLife.Data
             ev.FillData(name, item, price, num, isPrison);
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
+            Constant.UIMsg.BagReward.LifeEventDispatcherRaiseEvent(true);
             return true;
         }
 
@@ -1072,6 +1073,10 @@ namespace SecondLife.Data
             events.Add(ev);
             App.Make<IEventStore>().Save(events);
             Constant.UIMsg.HoldGameCardsChanged.LifeEventDispatcherRaiseEvent();
+            if (!sold && cards.Count > 0)
+            {
+                "ShowAssetRedPoint".LifeEventDispatcherRaiseEvent(true);
+            }
         }
 
         /// <summary>The pharmacy's name, as the activity buttons show it.</summary>

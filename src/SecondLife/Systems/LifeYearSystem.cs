@@ -23,7 +23,8 @@ namespace SecondLife.Systems
     /// What the turn of a year brings to the people of the life: whoever has no health left dies of illness, and from
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
-    /// The school year brings its exams and the art offer (SchoolEvents). A single self player's parents urge a
+    /// The school year brings its exams and the art offer (SchoolEvents); a year that brings a study or career honour
+    /// puts the red point on the Job button (RedPointStudyCareerPanel). A single self player's parents urge a
     /// blind date at MarriageUrgeAges. The year the self player turns RatePromptAge on the main screen asks, once a save, for a rating of the game; a star's company
     /// may make an offer (CompanyEventChance).
     /// </summary>
@@ -64,6 +65,10 @@ namespace SecondLife.Systems
             if (!self.IsDead)
             {
                 SchoolEvents(self);
+            }
+            if (!self.IsDead && (self.GetStudyRewardsThisYear().Count > 0 || self.GetCareerRewardsThisYear().Count > 0))
+            {
+                Constant.UIMsg.RedPointStudyCareerPanel.LifeEventDispatcherRaiseEvent(true);
             }
             int urge = System.Array.IndexOf(MarriageUrgeAges, self.Age.Value);
             if (!self.IsDead && urge >= 0 && self.IsSingle())
