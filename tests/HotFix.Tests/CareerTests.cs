@@ -366,5 +366,22 @@ namespace HotFix.Tests
             Me.Favorability.Value = 80;
             Assert.Contains(database.GetCallDesc(Me), database.CallWarmDescriptions);
         }
+
+        [Fact]
+        public void APrisonerIsFreedAtTheEndOfTheTermWithActivityAndAssetBack()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            App.Make<IMessageBus>().SendCommand(new CommandPlayerInPrison { TargetID = Me.ID, Title = "盗窃罪", PrisonTerm = 2 });
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            m_Player.CloseDialogs();
+            Assert.StartsWith("not interactable", m_Player.Execute("click MainCanvasPanel/MainButtons/Asset"));
+            Assert.EndsWith("监狱", m_Player.Shown("MainCanvasPanel/MainButtons/LocationBg/LocationLabel"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            m_Player.CloseDialogs();
+            Assert.False(Me.IsPrisoner());
+            Assert.Equal(Me.CurrentArea.FullAreaName, m_Player.Shown("MainCanvasPanel/MainButtons/LocationBg/LocationLabel"));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1", "click GeneralActivityUIForm/Return", "click MainCanvasPanel/MainButtons/Activity");
+        }
     }
 }

@@ -24,7 +24,8 @@ namespace SecondLife.Systems
     /// OldAge on each year may be the last (the chance grows by OldAgeChanceStep a year). A death is told on the
     /// screen: the self player's ends the life (the main screen's dead state), another's is news with a funeral.
     /// The school year brings its exams and the art offer (SchoolEvents); a year that brings a study or career honour
-    /// puts the red point on the Job button (RedPointStudyCareerPanel). A single self player's parents urge a
+    /// puts the red point on the Job button (RedPointStudyCareerPanel). A prisoner's term is a year shorter; the self
+    /// player who has served it is free (InPrisonChangeBtnState with true, OutPrisonReleaseUI). A single self player's parents urge a
     /// blind date at MarriageUrgeAges. The year the self player turns RatePromptAge on the main screen asks, once a save, for a rating of the game; a star's company
     /// may make an offer (CompanyEventChance).
     /// </summary>
@@ -79,6 +80,15 @@ namespace SecondLife.Systems
             if (!self.IsDead && self.StarCore.Contract != null && random.Range(0.0, 1.0) < CompanyEventChance)
             {
                 CompanyEvent(self, random);
+            }
+            foreach (var prisoner in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(p => !p.IsDead && p.IsPrisoner()).ToList())
+            {
+                prisoner.EventPrisonTime(-1);
+                if (prisoner.IsPlayerSelf && !prisoner.IsPrisoner())
+                {
+                    Constant.UIMsg.InPrisonChangeBtnState.LifeEventDispatcherRaiseEvent(true);
+                    App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.OutPrisonReleaseUI);
+                }
             }
             var bus = App.Make<IMessageBus>();
             foreach (var player in ((Repository)App.Make<IRepository>()).GetAll<LifePlayer>().Where(p => !p.IsDead).ToList())
