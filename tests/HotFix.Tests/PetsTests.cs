@@ -409,5 +409,23 @@ namespace HotFix.Tests
             Assert.Contains(chat.Key[chat.Value], right);
             Assert.Equal(3, chat.Key.Count);
         }
+
+        [Fact]
+        public void TwoOwnPetsOfBreedingAgeHaveTheirOwnLitterWithTheYear()
+        {
+            StartWithPet(0);
+            // Both have a cold: a pet already ill falls ill with nothing else this year.
+            LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 3, 50, 50, 50, 50, 50, 12, 0, 0).Sicks.Add("sick-cold");
+            Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            bool told = false;
+            while (Shown("Dialog/Close") != null)
+            {
+                told |= m_Player.Shows("花花和旺财生下了");
+                Run("click Dialog/Close", "wait 1");
+            }
+            Assert.True(told);
+            Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1");
+            Assert.Contains(Self.HoldPets[2].Name, Shown("RelationshipPanel/Root/PetsScroll/Viewport/Content/RelaPetItem(Clone)#3"));
+        }
     }
 }

@@ -513,17 +513,26 @@ namespace HotFix.Tests
         public void TheYearThatStartsPrimaryAndThenMiddleSchoolSaysSo()
         {
             m_Player = PlayerSteps.EnterNewLife(5);
-            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
-            Assert.True(m_Player.Shows("你上小学了"));
-            m_Player.CloseDialogs();
-            for (int i = 0; i < 5; i++)
+            Assert.True(NextYearTells("你上小学了"));
+            for (int i = 0; i < 4; i++)
             {
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             }
-            m_Player.CloseDialogs();
-            Assert.False(m_Player.Shows("读初一"));
+            Assert.False(NextYearTells("读初一"));
+            Assert.True(NextYearTells("你小学毕业了，升入" + LifePlayer.SelfPlayer.CurrentCityName));
+        }
+
+        /// <summary>Taps NextYear and closes what the year brought: whether one of its dialogs told the text.</summary>
+        private bool NextYearTells(string text)
+        {
             m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
-            Assert.True(m_Player.Shows("你小学毕业了，升入" + LifePlayer.SelfPlayer.CurrentCityName));
+            bool told = false;
+            while (m_Player.Shown("Dialog/Close") != null)
+            {
+                told |= m_Player.Shows(text);
+                m_Player.Run("click Dialog/Close", "wait 1");
+            }
+            return told;
         }
 
         [Fact]

@@ -1854,6 +1854,46 @@ namespace SecondLife.Data
                 }
                 RollPetWill(pet, random);
             }
+            if (IsPlayerSelf)
+            {
+                PetsHaveLitters(random);
+            }
+        }
+
+        /// <summary>
+        /// The self player's pets have their own litters, by the rule of the breeding at home: a female whose breed
+        /// may breed, of the species' breeding age and not sterilised, with a male of her species of that age and not
+        /// sterilised and not of her kin, has young with the chance of 100 less the gap of their favour, while the
+        /// player keeps room for more pets (one to the room left, each of either parent's breed, their traits the
+        /// parents' sum over 2 or 3). Told (PetAutoHaveBabyMsg, the dialog's text).
+        /// </summary>
+        private void PetsHaveLitters(IFixedRandom random)
+        {
+            bool CanBreed(PetData pet) => !pet.isDead && !pet.Sterilization && pet.Age.Value >= pet.GetSpeciesData().CanBreedingAge;
+            int Trait(int father, int mother) => (father + mother) / random.Range(2, 4);
+            foreach (var mother in HoldPets.Where(o => o.Gender == EnumPetGender.Female && CanBreed(o) && o.GetBreedData().CanPetBreeding).ToList())
+            {
+                var father = HoldPets.Find(o => o.Gender != EnumPetGender.Female && o.SpeciesId == mother.SpeciesId && CanBreed(o)
+                    && CustomHelper.PetHaveBabaEthicalCheck(mother, o));
+                if (father == null || CalLeftPetLitterNum() <= 0
+                    || !CustomHelper.SatisfyProbility(100f - Math.Abs(father.Favorbility.Value - mother.Favorbility.Value)))
+                {
+                    continue;
+                }
+                int num = random.Range(1, CalLeftPetLitterNum());
+                var names = mother.GetSpeciesData().SpeciesNameLibrary.GetRandomSpecificNumElement(num, random);
+                for (int i = 0; i < num; i++)
+                {
+                    var breed = random.Range(0, 2) == 0 ? father.GetBreedData() : mother.GetBreedData();
+                    GetPet(this, mother.SpeciesId, breed.GUID, names[i], random.Range(0, 2) == 0 ? EnumPetGender.Female : EnumPetGender.Male,
+                        string.Empty, 0, Trait(father.Favorbility.Value, mother.Favorbility.Value), Trait(father.Mood.Value, mother.Mood.Value),
+                        Trait(father.IQ.Value, mother.IQ.Value), Trait(father.Health.Value, mother.Health.Value),
+                        Trait(father.Looks.Value, mother.Looks.Value), breed.LifetimeRange.RandomInRange(), 0, 0,
+                        father.OwnerId, father.Id, mother.OwnerId, mother.Id);
+                }
+                Constant.UIMsg.PetAutoHaveBabyMsg.LifeEventDispatcherRaiseEvent(
+                    string.Format(CoreMain.Loc.GS("[Pet.PetAutoHaveBabyFormat]"), mother.Name, father.Name, num));
+            }
         }
 
         private static void RollPetWill(PetData pet, IFixedRandom random)
