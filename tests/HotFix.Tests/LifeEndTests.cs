@@ -504,5 +504,28 @@ namespace HotFix.Tests
             Do("click TaskPanel/Root/Special/SpecialScroll/Viewport/Content/SpecialTaskItem(Clone)");
             Assert.False(tag.activeSelf);
         }
+
+        [Fact]
+        public void ALifeWithTheChildhoodFriendTalentMeetsTheFriendAtFive()
+        {
+            Enter(lives: 2, age: 0);
+            var talents = App.Make<TalentCenter>();
+            talents.AddTalent(false, LifeSpecialSystem.QingMeiZhuMaGuid);
+            talents.LoadTalent(EnumTalent.LifeSavior, talents.GetTalentsData(false).Find(t => t.TalentGuid == LifeSpecialSystem.QingMeiZhuMaGuid));
+            for (int i = 0; i < 4; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            CloseDialogs();
+            Assert.DoesNotContain("命运的相遇", Screen);
+            Do("click MainCanvasPanel/MainButtons/NextYear");
+            m_Player.Wait(3);
+            while (!Screen.Contains("命运的相遇") && Do("click Dialog/Close") == "ok")
+            {
+                m_Player.Wait(1);
+            }
+            Tap("交个朋友吧！");
+            Assert.NotNull(CustomHelper.FindPlayer(p => p.Appellation == SecondLife.API.EnumAppellation.Partner && p.Age.Value == 5));
+        }
     }
 }
