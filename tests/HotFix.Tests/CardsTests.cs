@@ -216,5 +216,29 @@ namespace HotFix.Tests
             Assert.Equal(5, Life.CurrentLife.HoldGameCardItems.Count);
             Assert.Empty(Life.CurrentLife.HoldItems);
         }
+
+        [Fact]
+        public void NewCardsPutTheRedPointsOnAssetAndTheCollectionUntilTheCollectionIsLookedAt()
+        {
+            var player = PlayerSteps.EnterNewLife(16, 5000, p => p.CurrentCityLevel != EnumCityLevel.Village);
+            var assetRed = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons/Asset/AssetRed").gameObject;
+            player.Run("click MainCanvasPanel/MainButtons/Asset");
+            player.Wait(1);
+            player.Tap("卡册");
+            var collectionRed = CoreHotFix.UI.Get<PropertyPanel>().Transform.Find("Root/Scroll/Viewport/Content").GetChild(3).Find("Red").gameObject;
+            player.Run("click GameCardCollectPanel/Return");
+            player.Run("click GeneralActivityUIForm/Return");
+            Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
+            player.GoTo("娱乐中心");
+            player.Tap("卡牌商店");
+            player.Tap("购买卡包");
+            player.Run("click Dialog/Options/Option0");
+            player.Run("drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            player.Run("click OpenCardPackPanel/Display/Skip");
+            Assert.True(assetRed.activeSelf && collectionRed.activeSelf);
+            player.Tap("前往卡册查看");
+            Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
+        }
     }
 }

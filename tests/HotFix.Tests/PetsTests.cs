@@ -427,5 +427,23 @@ namespace HotFix.Tests
             var pet = Assert.Single(Self.HoldPets);
             Assert.Equal($"我花费{SecondLife.Helper.CustomHelper.MoneyFormat(pet.BuyPrice)}元买了一只{pet.GetBreedData().Name}。", m_Player.Shown("Dialog/Text0"));
         }
+
+        [Fact]
+        public void TwoOwnPetsOfBreedingAgeHaveTheirOwnLitterWithTheYear()
+        {
+            StartWithPet(0);
+            // Both have a cold: a pet already ill falls ill with nothing else this year.
+            LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 3, 50, 50, 50, 50, 50, 12, 0, 0).Sicks.Add("sick-cold");
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            bool told = false;
+            while (m_Player.Shown("Dialog/Close") != null)
+            {
+                told |= m_Player.Shows("花花和旺财生下了");
+                m_Player.Run("click Dialog/Close", "wait 1");
+            }
+            Assert.True(told);
+            m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1");
+            Assert.Contains(Self.HoldPets[2].Name, m_Player.Shown("RelationshipPanel/Root/PetsScroll/Viewport/Content/RelaPetItem(Clone)#3"));
+        }
     }
 }

@@ -498,5 +498,46 @@ namespace HotFix.Tests
             }
             Assert.Equal(EnumGrade.NoGrade, self.CurrentGrade);
         }
+
+        [Fact]
+        public void TheYearThatStartsPrimaryAndThenMiddleSchoolSaysSo()
+        {
+            m_Player = PlayerSteps.EnterNewLife(5);
+            Assert.True(NextYearTells("你上小学了"));
+            for (int i = 0; i < 4; i++)
+            {
+                App.Make<IMessageBus>().SendCommand(new CommandNextYear());
+            }
+            Assert.False(NextYearTells("读初一"));
+            Assert.True(NextYearTells("你小学毕业了，升入" + LifePlayer.SelfPlayer.CurrentCityName));
+        }
+
+        /// <summary>Taps NextYear and closes what the year brought: whether one of its dialogs told the text.</summary>
+        private bool NextYearTells(string text)
+        {
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            bool told = false;
+            while (m_Player.Shown("Dialog/Close") != null)
+            {
+                told |= m_Player.Shows(text);
+                m_Player.Run("click Dialog/Close", "wait 1");
+            }
+            return told;
+        }
+
+        [Fact]
+        public void AYearThatBringsAnHonourPutsTheRedPointOnJobUntilItIsTapped()
+        {
+            var self = StartAtSchool(8);
+            var red = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons/Job/RedPoint").gameObject;
+            Click(Panel + "Return");
+            Assert.False(red.activeSelf);
+            self.Chinese.Value = self.Mathematics.Value = self.English.Value = self.Science.Value = self.Physical.Value = 95;
+            m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            Assert.True(red.activeSelf);
+            m_Player.CloseDialogs();
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            Assert.False(red.activeSelf);
+        }
     }
 }
