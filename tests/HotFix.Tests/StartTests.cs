@@ -284,5 +284,23 @@ namespace HotFix.Tests
             Assert.False(Shows(player, "Dialog/Title"));
             Assert.True(Shows(player, "DeathReviewPanel/Close"));
         }
+
+        [Fact]
+        public void TheSixStatBarsShowTheLifesValuesAfterTheTapANewLifeFromTheMenuAndALaterStart()
+        {
+            var player = PlayerSteps.EnterNewLife();
+            void BarsShowTheLife()
+            {
+                player.Wait(3);
+                Assert.Equal(new[] { Self.Mood, Self.Health, Self.Looks, Self.IQ, Self.EQ, Self.Virtue }.Select(o => o.Value.ToString()),
+                    new[] { "Mood", "Health", "Looks", "IQ", "EQ", "Virtue" }.Select(o => player.Shown($"MainCanvasPanel/Property/{o}/Progress/PercentText")));
+            }
+            BarsShowTheLife();
+            player.Run("click TopInfoPanel/Menu");
+            player.Run("click " + player.Screen().First(l => l.Contains("[Button] 开始新人生")).Split(' ')[0], "click Dialog/Options/Option0");
+            BarsShowTheLife();
+            player = GamePlayer.Start(Application.persistentDataPath);
+            BarsShowTheLife();
+        }
     }
 }

@@ -77,7 +77,7 @@ namespace HotFix.Tests
             {
                 "ShopForm.InstallField", "ShopForm.InitSubUIGroup", "ShopForm.OnInit a", "ShopForm.OpenSubUIGroup", "ShopForm.OnOpen a", "callback",
                 "ShopForm.OnClose",
-                "ShopForm.OpenSubUIGroup", "ShopForm.OnOpen b",
+                "ShopForm.OpenSubUIGroup", "ShopForm.OnReopen b", "ShopForm.OnOpen b",
             }, Log);
             var root = GameObject.Find("UIRoot").transform;
             Assert.Equal(1, root.childCount);

@@ -46,7 +46,8 @@ namespace Wingjoy.Framework.Runtime.HotFix
 
             public static T Open<T>(OpenMode mode = OpenMode.TopSwitch, object arg = null, Action<T> callback = null) where T : UIFormBase, new()
             {
-                var handle = GetOrLoad<T>(arg);
+                bool loaded = Find(typeof(T)) != null;
+                var handle = GetOrLoad<T>(arg, UIFromStatus.Open);
                 switch (mode)
                 {
                     case OpenMode.CloseOther:
@@ -78,7 +79,14 @@ namespace Wingjoy.Framework.Runtime.HotFix
                 {
                     Show(handle);
                     handle.Form.OpenSubUIGroup(arg);
-                    handle.Form.OnOpen(arg);
+                    if (loaded)
+                    {
+                        handle.Form.OnReopen(arg);
+                    }
+                    else
+                    {
+                        handle.Form.OnOpen(arg);
+                    }
                 }
                 var form = (T)handle.Form;
                 callback?.Invoke(form);
@@ -240,7 +248,11 @@ namespace Wingjoy.Framework.Runtime.HotFix
                 return s_Forms.FirstOrDefault(h => h.Form.GetType() == type);
             }
 
-            private static HandleUIForm GetOrLoad<T>(object userData) where T : UIFormBase, new()
+            /// <summary>
+            /// Makes the form once; it has the status given while its OnInit runs: a form made to be opened is Open then,
+            /// as in Unity, where the load is asynchronous and what OnInit does after an await comes once the form is open.
+            /// </summary>
+            private static HandleUIForm GetOrLoad<T>(object userData, UIFromStatus loading = UIFromStatus.Loading) where T : UIFormBase, new()
             {
                 var handle = Find(typeof(T));
                 if (handle != null)
@@ -249,7 +261,7 @@ namespace Wingjoy.Framework.Runtime.HotFix
                 }
                 var prefabName = typeof(T).GetCustomAttribute<UIPrefabName>()?.Name ?? typeof(T).Name;
                 var form = new T();
-                handle = new HandleUIForm { Form = form, Status = UIFromStatus.Loading };
+                handle = new HandleUIForm { Form = form, Status = loading };
                 form.HandleUIForm = handle;
                 form.GameObject = Addressables.InstantiateAsync(prefabName, Root).WaitForCompletion();
                 form.GameObject.name = prefabName;

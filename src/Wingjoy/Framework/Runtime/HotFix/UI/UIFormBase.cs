@@ -53,7 +53,7 @@ namespace Wingjoy.Framework.Runtime.HotFix.UI
         {
         }
 
-        /// <summary>Opened again while it was open or waiting under a TopSwitch form: by default, OnOpen once more.</summary>
+        /// <summary>Opened again, once loaded (by Load or an earlier open): by default, OnOpen once more.</summary>
         public virtual void OnReopen(object userData)
         {
             OnOpen(userData);
