@@ -207,5 +207,24 @@ namespace HotFix.Tests
             Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
+
+        [Fact]
+        public void TheCollectionsTabsSwitchWithOneTapEach()
+        {
+            var player = PlayerSteps.EnterNewLife(16, 100000);
+            Life.CurrentLife.TriggerBehavior("CardPackKuCun", 3);
+            Life.CurrentLife.BuyCardPack(3, 0);
+            var cards = Life.CurrentLife.OpenCardPack(3);
+            Ok(player, "click MainCanvasPanel/MainButtons/Asset");
+            player.Wait(1);
+            Tap(player, "卡册");
+            int Shown() => player.Screen().Count(o => o.StartsWith("GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)") && o.Contains(" [Button]"));
+            Ok(player, "click GameCardCollectPanel/Tab/Hero");
+            Assert.Equal(cards.Count(o => o.CardType == EnumCardType.Hero), Shown());
+            Ok(player, "click GameCardCollectPanel/Tab/Prop");
+            Assert.Equal(cards.Count(o => o.CardType == EnumCardType.Prop), Shown());
+            Ok(player, "click GameCardCollectPanel/Tab/All");
+            Assert.Equal(cards.Count, Shown());
+        }
     }
 }

@@ -523,5 +523,16 @@ namespace HotFix.Tests
             Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
         }
+
+        [Fact]
+        public void TheBagOpensOnTheAllTabWithItsItems()
+        {
+            StartAdult(1000);
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
+            Run("click TopInfoPanel/BackPack", "wait 1");
+            Assert.Equal("[Toggle on] 全部", m_Player.Screen().Find(l => l.StartsWith("BagPanel/scroBg/midArea/ToggleAll ")).Split(' ', 2)[1]);
+            Assert.Equal("3", Shown(BagItem1));
+        }
     }
 }

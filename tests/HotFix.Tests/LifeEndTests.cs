@@ -490,5 +490,18 @@ namespace HotFix.Tests
             Assert.Equal(4, prisoner.InPrisonData.CurPrisonterm);
             Assert.Equal("盗窃罪", prisoner.InPrisonData.InPrisonRecords.Single().Name);
         }
+
+        [Fact]
+        public void OneTapOnTheOmenPoolDrawsAnOmenForItsPrice()
+        {
+            Enter(2);
+            Page("天赋");
+            Do("click TalentPanel/StarMap/SideCircle/TgGroup/Predit");
+            m_Player.Wait(1);
+            Do("click TalentPanel/Draw");
+            m_Player.Wait(7);
+            Assert.Equal(500 - 60, Diamonds.DiamondNum);
+            Assert.Contains("TalentInfo/Title [Text] 预兆·", Screen);
+        }
     }
 }

@@ -62,7 +62,8 @@ namespace UnityEngine.UI
 
         // Placeholders: the prefab's toggles sat in the ToggleGroup of their parent. A placeholder toggle joins the
         // ToggleGroup on its placeholder parent, one that code asks for (create) or one the parent's name calls for
-        // ("ToggleGroup", "TogPlaceGroup", "TgGroup", "PlayToggleRoot" ...); the group takes in the sibling toggles too (ToggleGroup.OnEnable).
+        // ("ToggleGroup", "TogPlaceGroup", "TgGroup", "PlayToggleRoot", a tab bar "Tab" ...) or its own (a tab "ToggleAll");
+        // the group takes in the sibling toggles too (ToggleGroup.OnEnable).
         // Objects made in code keep the group they are given, as in Unity.
         private void AdoptPlaceholderGroup(bool create)
         {
@@ -73,14 +74,14 @@ namespace UnityEngine.UI
                 return;
             var groups = parent.GetComponents<ToggleGroup>();
             var found = groups.Length > 0 ? groups[0] : null;
-            if (found == null && (create || LooksLikeToggleGroup(parent.name)))
+            if (found == null && (create || LooksLikeToggleGroup(parent.name) || name.StartsWith("Toggle", StringComparison.Ordinal)))
                 found = parent.GetComponent<ToggleGroup>();
             JoinPlaceholderGroup(found);
         }
 
         private static bool LooksLikeToggleGroup(string name) =>
             name != null && ((name.StartsWith("Tog", StringComparison.OrdinalIgnoreCase) || name.StartsWith("Tg", StringComparison.OrdinalIgnoreCase))
-            && name.EndsWith("Group", StringComparison.OrdinalIgnoreCase) || name.EndsWith("ToggleRoot", StringComparison.Ordinal));
+            && name.EndsWith("Group", StringComparison.OrdinalIgnoreCase) || name.EndsWith("ToggleRoot", StringComparison.Ordinal) || name == "Tab");
 
         internal void JoinPlaceholderGroup(ToggleGroup found)
         {

@@ -8,14 +8,14 @@ namespace UnityEngine.UI
 {
     public class ToggleGroup : UIBehaviour
     {
-        // Unset until code sets it: false as in Unity, but true in a placeholder, whose prefab settings are unknown,
-        // so that the engine never turns a toggle on by itself there.
-        private bool? m_AllowSwitchOff;
+        // False until code sets it, as in Unity.
+        private bool m_AllowSwitchOff;
         private List<Toggle> m_Toggles = new List<Toggle>();
+        private bool m_PrefabStateSet;
 
         public bool allowSwitchOff
         {
-            get => m_AllowSwitchOff ?? (!ReferenceEquals(gameObject, null) && gameObject.isPlaceholder);
+            get => m_AllowSwitchOff;
             set => m_AllowSwitchOff = value;
         }
 
@@ -25,7 +25,8 @@ namespace UnityEngine.UI
             base.Start();
         }
 
-        // In a placeholder the group takes in the placeholder toggles below it, as the prefab had them (see Toggle).
+        // In a placeholder the group takes in the placeholder toggles below it, as the prefab had them (see Toggle);
+        // on its first enable, if the code has turned none on, its first toggle is on as in the prefab (no event).
         protected override void OnEnable()
         {
             if (gameObject.isPlaceholder)
@@ -37,6 +38,12 @@ namespace UnityEngine.UI
                         continue;
                     foreach (var toggle in child.GetComponents<Toggle>())
                         toggle.JoinPlaceholderGroup(this);
+                }
+                if (!m_PrefabStateSet && m_Toggles.Count != 0)
+                {
+                    m_PrefabStateSet = true;
+                    if (!AnyTogglesOn())
+                        m_Toggles[0].SetIsOnWithoutNotify(true);
                 }
             }
             EnsureValidState();
