@@ -366,5 +366,20 @@ namespace HotFix.Tests
             Me.Favorability.Value = 80;
             Assert.Contains(database.GetCallDesc(Me), database.CallWarmDescriptions);
         }
+
+        [Fact]
+        public void TheProjectJobOpensAtItsProgressOnALaterStart()
+        {
+            WorkAt("career_researcher", "中科新材研究所");
+            const string window = "ProfessionHidenPanel/DoCareerProjectWindow/";
+            m_Player.Run("click ProfessionHidenPanel/Desk/ProjectRoot/Step1Root/StartStep1", "click " + window + "ChooseCard/SelfWorkingCard", "click Dialog/Options/Option0");
+            int progress = Me.CareerPathData.CurrentJobData.CareerProject.GetTotalProgress();
+            Assert.True(progress > 0);
+
+            m_Player = GamePlayer.Start(UnityEngine.Application.persistentDataPath);
+            m_Player.CloseDialogs();
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job");
+            Assert.Equal($"进度：{progress}%", m_Player.Shown("ProfessionHidenPanel/Desk/ProjectRoot/Step1Root/Step1Progress"));
+        }
     }
 }
