@@ -219,6 +219,7 @@ namespace HotFix.Tests
             player.Wait(1);
             Tap(player, "卡册");
             int Shown() => player.Screen().Count(o => o.StartsWith("GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)") && o.Contains(" [Button]"));
+            Assert.Contains("GameCardCollectPanel/Tab/All [Toggle on]", player.Screen());
             Ok(player, "click GameCardCollectPanel/Tab/Hero");
             Assert.Equal(cards.Count(o => o.CardType == EnumCardType.Hero), Shown());
             Ok(player, "click GameCardCollectPanel/Tab/Prop");

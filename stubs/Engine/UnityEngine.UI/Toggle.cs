@@ -57,7 +57,7 @@ namespace UnityEngine.UI
             if (newGroup != null && IsActive())
                 newGroup.RegisterToggle(this);
             if (newGroup != null && m_IsOn && IsActive())
-                newGroup.NotifyToggleOn(this);
+                newGroup.EnsureValidState();
         }
 
         // Placeholders: the prefab's toggles sat in the ToggleGroup of their parent. A placeholder toggle joins the
