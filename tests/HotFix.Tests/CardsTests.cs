@@ -240,5 +240,25 @@ namespace HotFix.Tests
             player.Tap("前往卡册查看");
             Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
         }
+
+        [Fact]
+        public void TheCollectionsTabsSwitchWithOneTapEach()
+        {
+            var player = PlayerSteps.EnterNewLife(16, 100000);
+            Life.CurrentLife.TriggerBehavior("CardPackKuCun", 3);
+            Life.CurrentLife.BuyCardPack(3, 0);
+            var cards = Life.CurrentLife.OpenCardPack(3);
+            player.Run("click MainCanvasPanel/MainButtons/Asset");
+            player.Wait(1);
+            player.Tap("卡册");
+            int Shown() => player.Screen().Count(o => o.StartsWith("GameCardCollectPanel/Kuang/EffectMask/Scroll/Viewport/Content/GameCardUI(Clone)") && o.Contains(" [Button]"));
+            Assert.Contains("GameCardCollectPanel/Tab/All [Toggle on]", player.Screen());
+            player.Run("click GameCardCollectPanel/Tab/Hero");
+            Assert.Equal(cards.Count(o => o.CardType == EnumCardType.Hero), Shown());
+            player.Run("click GameCardCollectPanel/Tab/Prop");
+            Assert.Equal(cards.Count(o => o.CardType == EnumCardType.Prop), Shown());
+            player.Run("click GameCardCollectPanel/Tab/All");
+            Assert.Equal(cards.Count, Shown());
+        }
     }
 }

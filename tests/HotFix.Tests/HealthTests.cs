@@ -509,5 +509,16 @@ namespace HotFix.Tests
             m_Player.Run("click TopInfoPanel/BackPack", "wait 1");
             Assert.False(tag.activeSelf);
         }
+
+        [Fact]
+        public void TheBagOpensOnTheAllTabWithItsItems()
+        {
+            StartAdult(1000);
+            var snack = DatabaseSet.GetDatabase<ItemDatabase>().Snacks[0];
+            Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
+            m_Player.Run("click TopInfoPanel/BackPack", "wait 1");
+            Assert.Equal("[Toggle on] 全部", m_Player.Screen().Find(l => l.StartsWith("BagPanel/scroBg/midArea/ToggleAll ")).Split(' ', 2)[1]);
+            Assert.Equal("3", m_Player.Shown(BagItem1));
+        }
     }
 }

@@ -506,5 +506,18 @@ namespace HotFix.Tests
             m_Player.Tap("交个朋友吧！");
             Assert.NotNull(CustomHelper.FindPlayer(p => p.Appellation == SecondLife.API.EnumAppellation.Partner && p.Age.Value == 5));
         }
+
+        [Fact]
+        public void OneTapOnTheOmenPoolDrawsAnOmenForItsPrice()
+        {
+            Enter(2);
+            Page("天赋");
+            Do("click TalentPanel/StarMap/SideCircle/TgGroup/Predit");
+            m_Player.Wait(1);
+            Do("click TalentPanel/Draw");
+            m_Player.Wait(7);
+            Assert.Equal(500 - 60, Diamonds.DiamondNum);
+            Assert.Contains("TalentInfo/Title [Text] 预兆·", Screen);
+        }
     }
 }
