@@ -98,10 +98,10 @@ namespace HotFixPlayer
             {
                 var t = root.transform;
                 for (int i = 0; i < t.childCount; i++)
-                    Describe(t.GetChild(i), null, false, lines);
+                    Describe(t.GetChild(i), null, null, lines);
             }
             foreach (var overlay in OverlayRoots())
-                Describe(overlay, null, false, lines);
+                Describe(overlay, null, null, lines);
             return lines;
         }
 
@@ -118,7 +118,8 @@ namespace HotFixPlayer
             return roots;
         }
 
-        static void Describe(Transform node, string parentPath, bool insideControl, List<string> lines)
+        // A text inside a control is listed too, unless it is the control's label (label: that of the nearest control above).
+        static void Describe(Transform node, string parentPath, string label, List<string> lines)
         {
             var go = node.gameObject;
             if (!go.activeInHierarchy)
@@ -134,15 +135,18 @@ namespace HotFixPlayer
                 lines.Add(Line(path, toggle.isOn ? "Toggle on" : "Toggle off", LabelOf(go)));
             else if (input != null || tmpInput != null)
                 lines.Add(Line(path, "Input", input != null ? input.text : tmpInput.text));
-            else if (!insideControl)
+            else
             {
                 string text = TextOf(go);
-                if (!string.IsNullOrEmpty(text))
+                if (!string.IsNullOrEmpty(text) && text != label)
                     lines.Add(Line(path, "Text", text));
             }
-            bool inside = insideControl || button != null || TapTaker(go) != null || toggle != null || input != null || tmpInput != null;
+            if (button != null || TapTaker(go) != null || toggle != null)
+                label = LabelOf(go);
+            else if (input != null || tmpInput != null)
+                label = input != null ? input.text : tmpInput.text;
             for (int i = 0; i < node.childCount; i++)
-                Describe(node.GetChild(i), path, inside, lines);
+                Describe(node.GetChild(i), path, label, lines);
         }
 
         // A node's name in a path; later siblings of the same name are told apart as name#2, name#3 ...

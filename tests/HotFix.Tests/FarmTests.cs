@@ -173,7 +173,7 @@ namespace HotFix.Tests
             Tap("帮忙找工作");
             while (Shown("Dialog/Title") != "求职成功")
             {
-                var offers = m_Player.Screen().Where(l => l.Contains("TalentMarketJobItem(Clone)")).Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
+                var offers = m_Player.Screen().Where(l => l.Contains("TalentMarketJobItem(Clone)") && !l.Contains("[Text]")).Select(l => l.Substring(0, l.IndexOf(" [", StringComparison.Ordinal))).ToList();
                 Assert.InRange(offers.Count, 3, 4);
                 foreach (var offer in offers.TakeWhile(o => Shown("Dialog/Title") != "求职成功"))
                 {

@@ -523,5 +523,20 @@ namespace HotFix.Tests
             Assert.Equal($"我以{(price / 2).MoneyFormat()}元出售了车辆{producer.Cars[1].Name}", Shown("Dialog/Text0"));
             Assert.Equal(1000 + price, Self.Money.Value);
         }
+
+        /// <summary>The bill is one big button (a tap anywhere closes it): its lines and totals are read on the screen.</summary>
+        [Fact]
+        public void TheBillsLinesAndTotalsAreReadOnTheScreen()
+        {
+            StartAdult(0);
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, 5000);
+            Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
+            Run("click TopInfoPanel/Bill", "wait 1");
+            const string content = "BillPanel/Root/Scroll/Viewport/Content/";
+            Assert.Equal("收入\\n出售资产 5000元\\n", Shown(content + "IncomeLabel"));
+            Assert.Equal("合计：5000元\\n", Shown(content + "IncomeTotalBg/TotalIncomeLabel"));
+            Assert.Equal("支出\\n个人支出\\n健身 300元\\n", Shown(content + "ExpenditureLabel"));
+            Assert.Equal("合计：300元\\n", Shown(content + "ExpenditureTotalBg/TotalExpenditureLabel"));
+        }
     }
 }

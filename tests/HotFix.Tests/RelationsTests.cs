@@ -516,7 +516,7 @@ namespace HotFix.Tests
             ToPerson(son, "Family");
             Tap("安排相亲");
             const string help = "MatchmakingCornerHelpPanel/Root/";
-            Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)")));
+            Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)") && !l.Contains("[Text]")));
             Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)#2", "click " + help + "ButtonOk", "wait 1");
             if (son.Lover == null)
             {
