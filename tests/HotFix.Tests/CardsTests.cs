@@ -207,5 +207,21 @@ namespace HotFix.Tests
             Ok(player, "click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
+
+        /// <summary>An opened pack's cards are browsed before the summary: a swipe along the carousel turns it to the next card.</summary>
+        [Fact]
+        public void ASwipeTurnsTheOpenedPacksCarouselToTheNextCard()
+        {
+            var player = EnterStore(5000);
+            Tap(player, "购买卡包");
+            Ok(player, "click Dialog/Options/Option0");
+            Ok(player, "drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            const string display = "OpenCardPackPanel/Display/";
+            Ok(player, "drag " + display + "Scroll -400 0");
+            const string second = display + "Scroll/Viewport/Content/Container(Clone)#2/GameCardUI(Clone)/";
+            Assert.Equal(player.Shown(second + "Name"), player.Shown(display + "Name"));
+            Assert.Equal("当前出售价：" + player.Shown(second + "SellPrice"), player.Shown(display + "PriceLabel"));
+        }
     }
 }

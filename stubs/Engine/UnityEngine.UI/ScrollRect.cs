@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect: a scroll view whose content, viewport and horizontal position (moved by its horizontal bar) are stored; nothing moves by itself.
+// Stand-in for UnityEngine.UI.ScrollRect: a scroll view whose content, viewport and horizontal position (moved by its horizontal bar or a drag) are stored; nothing moves by itself.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -22,6 +22,8 @@ namespace UnityEngine.UI
         private float m_HorizontalPosition;
         private bool m_LookedForParts;
         private bool m_LookedForHorizontalBar;
+        private float m_DragStartX;
+        private float m_DragStartPosition;
 
         // A prefab's scroll view has Viewport/Content: inside a placeholder Find makes them; in objects made in
         // code Find only finds what is there, so a bare ScrollRect keeps a null content, as in Unity.
@@ -146,17 +148,31 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        // Drags carry no layout (and nothing moves) here; the handlers exist so that listeners (triggers) get their events.
+        // A horizontal drag scrolls the view as the finger moves. With no layout here, the content is taken as a row of its
+        // active children, each one screen wide: a drag across the screen scrolls one child on (nothing is moved, the
+        // position and its bar are).
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
+            m_DragStartX = eventData.position.x;
+            m_DragStartPosition = m_HorizontalPosition;
         }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
+            int children = 0;
+            for (int i = 0; content != null && i < content.childCount; i++)
+            {
+                if (content.GetChild(i).gameObject.activeSelf)
+                    children++;
+            }
+            if (!m_Horizontal || children < 2)
+                return;
+            float screens = (eventData.position.x - m_DragStartX) / Screen.width;
+            SetHorizontalNormalizedPosition(Mathf.Clamp01(m_DragStartPosition - screens / (children - 1)));
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
