@@ -14,8 +14,15 @@ namespace HotFixPlayer
 {
     public sealed class GamePlayer
     {
-        /// <summary>Game time the loop runs on after each command, at most, while work is pending.</summary>
+        /// <summary>Game time the loop runs on at the start, at most, while work is pending.</summary>
         public const float IdleLimitSeconds = 10f;
+
+        /// <summary>
+        /// Game time the loop runs on after each command, at most, while work is pending: the moment a tap takes a user.
+        /// What the tap started shows (a panel's opening, a dialog), but a clock on the screen does not run out within it
+        /// (the middle exam's fastest answer takes 3.04 s to rise).
+        /// </summary>
+        public const float TapSeconds = 3f;
 
         public const string Usage = "commands: screen | click PATH | type PATH TEXT | drag PATH DX DY | wait SECONDS | quit  (PATH: node names under UIRoot joined with '/', the second of a name as name#2 ...; a click's PATH is the rest of the line, other PATHs have no spaces; TEXT: the rest of the line)";
 
@@ -46,7 +53,7 @@ namespace HotFixPlayer
                 CatLib.App.That = null;
                 PlayerSynchronizationContext.Instance.Reset();
                 new GameObject("CoreMain").AddComponent<Wingjoy.Framework.Runtime.CoreMain>();
-            });
+            }, IdleLimitSeconds);
             // As on Unity's main thread, the thread that runs the game keeps the player's context: game code called
             // from it between commands (a test's own calls) posts its continuations to the loop too.
             SynchronizationContext.SetSynchronizationContext(PlayerSynchronizationContext.Instance);
@@ -66,8 +73,8 @@ namespace HotFixPlayer
             };
         }
 
-        // Runs a command's work with the player's SynchronizationContext on the thread (async void in the game then posts to the loop), then lets time run until idle.
-        void OnLoop(Action action)
+        // Runs a command's work with the player's SynchronizationContext on the thread (async void in the game then posts to the loop), then lets time run until idle, at most seconds.
+        void OnLoop(Action action, float seconds = TapSeconds)
         {
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(PlayerSynchronizationContext.Instance);
@@ -75,7 +82,7 @@ namespace HotFixPlayer
             try
             {
                 action();
-                EngineLoop.RunUntilIdle(IdleLimitSeconds);
+                EngineLoop.RunUntilIdle(seconds);
             }
             finally
             {

@@ -546,5 +546,29 @@ namespace HotFix.Tests
             Assert.Equal(to.Name, Self.CurrentCityName);
             Assert.Equal(700, Self.Money.Value);
         }
+
+        /// <summary>
+        /// The quiz show answered right, each question in time (from the sixth on a clock of 15 seconds runs): past the
+        /// sixth to the eighth, where the prize is taken home, told in one line of the history.
+        /// </summary>
+        [Fact]
+        public void TheQuizShowAnsweredRightInTimeIsLeftWithThePrize()
+        {
+            StartWithCash(3000);
+            GoTo("娱乐中心", "最强大脑");
+            Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1", "click SuperBrainPanel/AnswerPlate/ReadyStage/ReadyBtn", "wait 5");
+            for (int n = 0; n < 8; n++)
+            {
+                string bonus = m_Player.Shown(Brain + "BonusContent");
+                var question = DatabaseSet.GetDatabase<QuestionDatabase>().SuperBrainQuestions.First(q => q.Content == m_Player.Shown(Brain + "QuestionContent"));
+                Run("click " + m_Player.Screen().First(l => l.StartsWith(Brain + "AnserRoot/") && l.EndsWith(". " + question.Answer[0])).Split(' ')[0], "click Dialog/Options/Option0");
+                for (int wait = 0; wait < 10 && m_Player.Shown(Brain + "BonusContent") == bonus && !Shows("带奖金离开"); wait++)
+                {
+                    Run("wait 1");
+                }
+            }
+            Run("click Dialog/Options/Option1", "click Dialog/Options/Option0", "wait 1", "click MainCanvasPanel/MainButtons/NextYear");
+            Assert.Equal("我参加了最强大脑，答对了8题，赢得奖金1.6万元。", Assert.Single(Life.CurrentLife.GetHistoryRecords(), r => r.Value.Contains("最强大脑")).Value);
+        }
     }
 }

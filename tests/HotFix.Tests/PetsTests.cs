@@ -365,7 +365,7 @@ namespace HotFix.Tests
             Assert.Equal(500, Self.Money.Value);
 
             Run("click PetCompetitionProcedurePanel/TapContinue", "wait 1",
-                "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 2",
+                "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 15",
                 "click PetCompetitionProcedurePanel/MidRest/DialogRoot/ConfirmRest", "wait 2", "click PetCompetitionProcedurePanel/TapContinue", "wait 2");
             for (int card = 0; card < 10 && Shown("Dialog/Text0") == null; card++)
             {

@@ -160,7 +160,7 @@ namespace HotFix.Tests
             Assert.Equal("你的钱不够办这场婚礼。", m_Player.Shown("Dialog/Text0"));
             Run("click Dialog/Options/Option0");
             Self.MoneyModifyEvent(5000);
-            Run("click WeddingPlanPanel/Root/Ready", "wait 3");
+            Run("click WeddingPlanPanel/Root/Ready", "wait 8");
             Assert.Equal(3500, Self.Money.Value);
             var music = Self.Gender == EnumGender.Male ? "MaleOfficialWedding" : "FemaleOfficialWedding";
             Assert.Contains(GameObject.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.EndsWith(music));

@@ -309,6 +309,7 @@ namespace HotFix.Tests
                     Assert.Equal(subject + " 第" + i + "题", m_Player.Shown(game + "MidTip/MidTitle"));
                     // The first answer to rise to the top line answers the question.
                     Click(game + "MidTip/ConfirmQuestion");
+                    m_Player.Wait(4);
                 }
                 CloseUntil("Dialog/Options/Option0");
                 Click("Dialog/Options/Option0");
@@ -344,8 +345,8 @@ namespace HotFix.Tests
                     string content = m_Player.Shown(question + "QuestionContent");
                     Tap(question + "SingeSelectButton(Clone)", database.HighExamQuestions.First(q => q.Content == content).Answer[0]);
                 }
-                // The paper's time runs out while the player answers (each tap lets game time run on), else it is handed in.
-                Click(Screen().Contains("Dialog/Options/Option0") ? "Dialog/Options/Option0" : "ExamFakePanel(Clone)/Root/ButtonArea/Button");
+                // Answered in full before its clock runs out, the paper is handed in.
+                Click("ExamFakePanel(Clone)/Root/ButtonArea/Button");
             }
             if (m_Player.Shown("Dialog/Title") == "考试结束")
             {
@@ -507,6 +508,25 @@ namespace HotFix.Tests
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             }
             Assert.Equal(EnumGrade.NoGrade, self.CurrentGrade);
+        }
+
+        /// <summary>The middle exam's answers rise as bubbles: the right one tapped in flight pops, and another rises to answer.</summary>
+        [Fact]
+        public void AMiddleExamBubbleIsTappedInFlight()
+        {
+            m_Player = PlayerSteps.EnterNewLife(13);
+            Click("MainCanvasPanel/MainButtons/NextYear");
+            CloseUntil("中考就要开始了");
+            Click(Option("准备好了"));
+            m_Player.Wait(1);
+            const string question = "MiddleExamPanel/Game/TopRoot/QuestinRoot/";
+            string content = m_Player.Shown(question + "QuestionContent");
+            string right = DatabaseSet.GetDatabase<QuestionDatabase>().MiddleExamQuestions.First(q => q.Content == content).Answer[0];
+            Click(question + "MidTip/ConfirmQuestion");
+            Tap("MiddleExamPanel/Game/FlyRoot/MiddleExamAnswerItem(Clone)", right);
+            Assert.DoesNotContain(m_Player.Screen(), l => l.EndsWith("] " + right));
+            m_Player.Wait(4);
+            Assert.Equal("语文 第2题", m_Player.Shown(question + "MidTip/MidTitle"));
         }
     }
 }
