@@ -260,5 +260,21 @@ namespace HotFix.Tests
             player.Run("click GameCardCollectPanel/Tab/All");
             Assert.Equal(cards.Count, Shown());
         }
+
+        /// <summary>An opened pack's cards are browsed before the summary: a swipe along the carousel turns it to the next card.</summary>
+        [Fact]
+        public void ASwipeTurnsTheOpenedPacksCarouselToTheNextCard()
+        {
+            var player = EnterStore(5000);
+            player.Tap("购买卡包");
+            player.Run("click Dialog/Options/Option0");
+            player.Run("drag OpenCardPackPanel/Guide/SlideArea 400 0");
+            player.Wait(3);
+            const string display = "OpenCardPackPanel/Display/";
+            player.Run("drag " + display + "Scroll -400 0");
+            const string second = display + "Scroll/Viewport/Content/Container(Clone)#2/GameCardUI(Clone)/";
+            Assert.Equal(player.Shown(second + "Name"), player.Shown(display + "Name"));
+            Assert.Equal("当前出售价：" + player.Shown(second + "SellPrice"), player.Shown(display + "PriceLabel"));
+        }
     }
 }

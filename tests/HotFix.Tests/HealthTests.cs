@@ -520,5 +520,20 @@ namespace HotFix.Tests
             Assert.Equal("[Toggle on] 全部", m_Player.Screen().Find(l => l.StartsWith("BagPanel/scroBg/midArea/ToggleAll ")).Split(' ', 2)[1]);
             Assert.Equal("3", m_Player.Shown(BagItem1));
         }
+
+        /// <summary>The bill is one big button (a tap anywhere closes it): its lines and totals are read on the screen.</summary>
+        [Fact]
+        public void TheBillsLinesAndTotalsAreReadOnTheScreen()
+        {
+            StartAdult(0);
+            Life.CurrentLife.RecordBill(EnumBillEntry.SellAsset, 5000);
+            Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
+            m_Player.Run("click TopInfoPanel/Bill", "wait 1");
+            const string content = "BillPanel/Root/Scroll/Viewport/Content/";
+            Assert.Equal("收入\\n出售资产 5000元\\n", m_Player.Shown(content + "IncomeLabel"));
+            Assert.Equal("合计：5000元\\n", m_Player.Shown(content + "IncomeTotalBg/TotalIncomeLabel"));
+            Assert.Equal("支出\\n个人支出\\n健身 300元\\n", m_Player.Shown(content + "ExpenditureLabel"));
+            Assert.Equal("合计：300元\\n", m_Player.Shown(content + "ExpenditureTotalBg/TotalExpenditureLabel"));
+        }
     }
 }

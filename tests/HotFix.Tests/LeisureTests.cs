@@ -550,5 +550,29 @@ namespace HotFix.Tests
             m_Player.Run("click CoffeeBarOrderPanel/Return", "click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Friends", "wait 1");
             Assert.True(m_Player.Shows("[Button] " + npc.GetFullName() + "（熟人）"));
         }
+
+        /// <summary>
+        /// The quiz show answered right, each question in time (from the sixth on a clock of 15 seconds runs): past the
+        /// sixth to the eighth, where the prize is taken home, told in one line of the history.
+        /// </summary>
+        [Fact]
+        public void TheQuizShowAnsweredRightInTimeIsLeftWithThePrize()
+        {
+            StartWithCash(3000);
+            GoTo("娱乐中心", "最强大脑");
+            m_Player.Run("click Dialog/Options/Option0", "click Dialog/Options/Option0", "wait 1", "click SuperBrainPanel/AnswerPlate/ReadyStage/ReadyBtn", "wait 5");
+            for (int n = 0; n < 8; n++)
+            {
+                string bonus = m_Player.Shown(Brain + "BonusContent");
+                var question = DatabaseSet.GetDatabase<QuestionDatabase>().SuperBrainQuestions.First(q => q.Content == m_Player.Shown(Brain + "QuestionContent"));
+                m_Player.Run("click " + m_Player.Screen().First(l => l.StartsWith(Brain + "AnserRoot/") && l.EndsWith(". " + question.Answer[0])).Split(' ')[0], "click Dialog/Options/Option0");
+                for (int wait = 0; wait < 10 && m_Player.Shown(Brain + "BonusContent") == bonus && !m_Player.Shows("带奖金离开"); wait++)
+                {
+                    m_Player.Run("wait 1");
+                }
+            }
+            m_Player.Run("click Dialog/Options/Option1", "click Dialog/Options/Option0", "wait 1", "click MainCanvasPanel/MainButtons/NextYear");
+            Assert.Equal("我参加了最强大脑，答对了8题，赢得奖金1.6万元。", Assert.Single(Life.CurrentLife.GetHistoryRecords(), r => r.Value.Contains("最强大脑")).Value);
+        }
     }
 }

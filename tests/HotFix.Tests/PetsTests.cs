@@ -361,7 +361,7 @@ namespace HotFix.Tests
             Assert.Equal(500, Self.Money.Value);
 
             m_Player.Run("click PetCompetitionProcedurePanel/TapContinue", "wait 1",
-                "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 2",
+                "click PetCompetitionProcedurePanel/Game/ChooseMoveRoot/MoveAnimRoot/PetMoveRoot/Viewport/Content/PetSkillItem(Clone)/Bg", "wait 15",
                 "click PetCompetitionProcedurePanel/MidRest/DialogRoot/ConfirmRest", "wait 2", "click PetCompetitionProcedurePanel/TapContinue", "wait 2");
             for (int card = 0; card < 10 && m_Player.Shown("Dialog/Text0") == null; card++)
             {

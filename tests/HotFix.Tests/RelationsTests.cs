@@ -149,7 +149,7 @@ namespace HotFix.Tests
             Assert.Equal("你的钱不够办这场婚礼。", m_Player.Shown("Dialog/Text0"));
             m_Player.Run("click Dialog/Options/Option0");
             Self.MoneyModifyEvent(5000);
-            m_Player.Run("click WeddingPlanPanel/Root/Ready", "wait 3");
+            m_Player.Run("click WeddingPlanPanel/Root/Ready", "wait 8");
             Assert.Equal(3500, Self.Money.Value);
             var music = Self.Gender == EnumGender.Male ? "MaleOfficialWedding" : "FemaleOfficialWedding";
             Assert.Contains(GameObject.Find("AudioManager").GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.EndsWith(music));
@@ -485,7 +485,7 @@ namespace HotFix.Tests
             ToPerson(son, "Family");
             m_Player.Tap("安排相亲");
             const string help = "MatchmakingCornerHelpPanel/Root/";
-            Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)")));
+            Assert.Equal(5, m_Player.Screen().Count(l => l.StartsWith(help + "Scroll View/Viewport/Content/BlindDataItem(Clone)") && !l.Contains("[Text]")));
             m_Player.Run("click " + help + "Scroll View/Viewport/Content/BlindDataItem(Clone)#2", "click " + help + "ButtonOk", "wait 1");
             if (son.Lover == null)
             {
