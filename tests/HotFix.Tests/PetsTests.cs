@@ -409,5 +409,28 @@ namespace HotFix.Tests
             Assert.Contains(chat.Key[chat.Value], right);
             Assert.Equal(3, chat.Key.Count);
         }
+
+        /// <summary>A healthy pet falls ill in one of the years turned from the main screen: the illness is told, and the year turns whole.</summary>
+        [Fact]
+        public void APetThatFallsIllIsToldOfAndTheYearTurnsWhole()
+        {
+            var pet = StartWithPet(0);
+            pet.Sicks.Clear();
+            string told = null;
+            for (int year = 0; pet.Sicks.Count == 0; year++)
+            {
+                Assert.True(year < 60, "never fell ill");
+                pet.Age.Value = 2;
+                Self.Age.Value = 30;
+                Run("click MainCanvasPanel/MainButtons/NextYear", "wait 2");
+                while (Shown("Dialog/Close") != null)
+                {
+                    told = Shown("Dialog/Text0").StartsWith("旺财生病了") ? Shown("Dialog/Text0") : told;
+                    Run("click Dialog/Close");
+                }
+            }
+            Assert.Equal($"旺财生病了，得了{pet.GetIhaveSicks()[0].Name}。", told);
+            Assert.Equal("ok", m_Player.Click("MainCanvasPanel/MainButtons/Relationship"));
+        }
     }
 }

@@ -1849,8 +1849,9 @@ namespace SecondLife.Data
                 var catchable = sickDatabase.Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId) && !prevented.Contains(o.GUID));
                 if (pet.Sicks.Count == 0 && catchable.Count > 0 && random.Range(0, 100) < PetSickChance)
                 {
-                    pet.Sicks.Add(catchable.GetRandomElement(random).GUID);
-                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(pet);
+                    var sick = catchable.GetRandomElement(random);
+                    pet.Sicks.Add(sick.GUID);
+                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, PetSick>(pet.Name, sick));
                 }
                 RollPetWill(pet, random);
             }
