@@ -147,5 +147,29 @@ namespace HotFix.Tests
             Assert.Equal(300000, Me.Money.Value);
             Assert.False(Me.StarCore.CheckHadOrder(EnumCommercialOrder.Endorsement));
         }
+
+        /// <summary>A freelance star hired from the star's screen (找工作) is a star no more: the Job button opens the new job's screen.</summary>
+        [Fact]
+        public void AFreelanceStarHiredAtTheTalentMarketReachesTheJobsScreen()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 22);
+            LifePlayer.SignContract(Me, DatabaseSet.GetDatabase<StarCareerDatabase>().Companys[0], EnumContractLv.Trainee);
+            LifePlayer.StarTermination(Me);
+            Me.IQ.Value = Me.EQ.Value = 100;
+            CoreHotFix.UI.SendUIMessage("RefreshIdentityButton");
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "click StarCareerPanel/BtnArea/Quit", "wait 1");
+            foreach (var job in m_Player.Screen().FindAll(l => l.Contains("/TalentMarketJobItem(Clone)")).ConvertAll(l => l.Split(" [")[0]))
+            {
+                m_Player.Run("click " + job);
+                if (Me.GetJobInfo() != null)
+                {
+                    break;
+                }
+                m_Player.Run("click Dialog/Close");
+            }
+            m_Player.CloseDialogs();
+            m_Player.Run("click MainCanvasPanel/MainButtons/Job", "wait 1");
+            Assert.Contains(m_Player.Screen(), l => l.StartsWith("Profession") && l.Contains("/BusinessCard/") && l.EndsWith("] " + Me.GetJobInfo().Split('·')[1]));
+        }
     }
 }

@@ -2011,7 +2011,7 @@ namespace SecondLife.Data
             return jobs;
         }
 
-        /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
+        /// <summary>The player takes the job of the career at the company for the yearly salary; a freelance star's career ends with it.</summary>
         public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
         {
             var career = DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(careerGuid);
@@ -2029,6 +2029,10 @@ namespace SecondLife.Data
             player.CareerPathData.JobData.Add(jobData);
             player.CareerPathData.CurrentJobData = jobData;
             player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            if (player.StarCore.StarState == EnumStarState.Freelancer)
+            {
+                player.StarCore.StarState = EnumStarState.None;
+            }
             player.StartCareerProject(jobData);
             player.SaveCareerEvent("Hire");
         }
