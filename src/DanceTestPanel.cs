@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using CatLib;
+using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;
+using SecondLife.Data;
 using SecondLife.Game.LifeDance;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;
@@ -37,11 +39,15 @@ namespace HotFixUIForm
 
             
         }
+        /// <summary>The length of the exam's dance in seconds, and the seconds danced so far.</summary>
+        private const float DanceSeconds = 30;
+
+        private float m_DancedSeconds;
+
         public override void OnOpen(object userData)
         {
             base.OnOpen(userData);
-         
-            
+            m_DancedSeconds = 0;
         }
         public override void OnClose(object userData, Action closeComplete)
         {
@@ -131,9 +137,20 @@ namespace HotFixUIForm
         {
             base.InitSubUIGroup(userData);
         }
+        /// <summary>The dance runs on to its end; then the art exam is scored and the player goes back to the main screen.</summary>
         public override void UpdateSubUIGroup()
         {
             base.UpdateSubUIGroup();
+            if (m_DancedSeconds >= DanceSeconds)
+            {
+                return;
+            }
+            m_DancedSeconds += Time.deltaTime;
+            if (m_DancedSeconds >= DanceSeconds)
+            {
+                LifePlayer.SelfPlayer.SitArtExam();
+                App.Make<IEventDispatcher>().Raise(Life.DanceTestBackToMain);
+            }
         }
         public override void OpenSubUIGroup(object userData)
         {

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using WingjoyEventSource.Runtime;
 using WingjoyEventSource.Runtime.Abstract;
+using SecondLife.Data;
 using SecondLife.Definition;
 using SecondLife.Definition.ConstantVariable;
 using SecondLife.Game;
@@ -24,8 +25,8 @@ using AudioManager = SecondLife.Game.LifeAudio.AudioManager;
 namespace HotFixUIForm
 {
     /// <summary>
-    /// Song panel: only binds progress, times, title and the scroll area; every lifecycle override
-    /// just calls its base, so nothing here writes to those fields.
+    /// Song panel: binds progress, times, title and the scroll area; once open, the song runs to its
+    /// end, then the art exam is scored and the player goes back to the main screen.
     /// </summary>
     [UIPrefabName(Name = "SingTestPanel")]
     public class SingTestPanel : Wingjoy.Framework.Runtime.HotFix.UI.UIFormBase
@@ -57,8 +58,7 @@ namespace HotFixUIForm
             m_ScrollRootScrollRect = Transform.Find("Root/GameBg/ScrollRoot").GetComponent<ScrollRect>();
             m_ContentRectTransform = Transform.Find("Root/GameBg/ScrollRoot/Viewport/Content")
                 .GetComponent<RectTransform>();
-            // The progress value is an Image, likely driven by fill amount, though nothing here
-            // sets it.
+            // The progress value is an Image, driven by its fill amount.
             m_ProgressValueImage = Transform.Find("Root/TopBg/ProgressBg/ProgressValue").GetComponent<Image>();
             m_StartTimeTextMeshProUGUI = Transform.Find("Root/TopBg/StartTime").GetComponent<TextMeshProUGUI>();
             m_EndTimeTextMeshProUGUI = Transform.Find("Root/TopBg/EndTime").GetComponent<TextMeshProUGUI>();
@@ -70,9 +70,35 @@ namespace HotFixUIForm
             base.InitSubUIGroup(userData);
         }
 
+        /// <summary>
+        /// The song runs on to its end, the time sung and the progress shown against its length; at the end the art
+        /// exam is scored and the player goes back to the main screen.
+        /// </summary>
         public override void UpdateSubUIGroup()
         {
             base.UpdateSubUIGroup();
+            if (m_SungSeconds >= SongSeconds)
+            {
+                return;
+            }
+            m_SungSeconds = Mathf.Min(m_SungSeconds + Time.deltaTime, SongSeconds);
+            ShowProgress();
+            if (m_SungSeconds >= SongSeconds)
+            {
+                LifePlayer.SelfPlayer.SitArtExam();
+                Life.SingTestBackToMain.LifeEventDispatcherRaiseEvent();
+            }
+        }
+
+        private void ShowProgress()
+        {
+            m_StartTimeTextMeshProUGUI.text = TimeText(m_SungSeconds);
+            m_ProgressValueImage.fillAmount = m_SungSeconds / SongSeconds;
+        }
+
+        private static string TimeText(float seconds)
+        {
+            return string.Format("{0:00}:{1:00}", (int)seconds / 60, (int)seconds % 60);
         }
 
         public override void OpenSubUIGroup(object userData)
@@ -90,9 +116,21 @@ namespace HotFixUIForm
             base.OnInit(userData);
         }
 
+        /// <summary>The exam's song and its length in seconds.</summary>
+        private const string SongName = "《茉莉花》";
+
+        private const float SongSeconds = 30;
+
+        /// <summary>The seconds of the song sung so far.</summary>
+        private float m_SungSeconds;
+
         public override void OnOpen(object userData)
         {
             base.OnOpen(userData);
+            m_SungSeconds = 0;
+            m_SongNameTextMeshProUGUI.text = SongName;
+            m_EndTimeTextMeshProUGUI.text = TimeText(SongSeconds);
+            ShowProgress();
         }
 
         public override void OnClose(object userData, System.Action closeComplete)

@@ -267,7 +267,7 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void AnArtStudentChoosesTheExamSchoolAndGoesToTheExam()
+        public void AnArtStudentChoosesTheExamSchoolAndSingsTheExamToItsEnd()
         {
             m_Player = PlayerSteps.EnterNewLife(16);
             var self = LifePlayer.SelfPlayer;
@@ -289,6 +289,13 @@ namespace HotFix.Tests
             Click("LifeMiddleExamTip/Ready");
             m_Player.Wait(1);
             Assert.True(CoreHotFix.UI.Has<SingTestPanel>());
+
+            // The song runs to its end: the exam scores the singing, and the player is back on the main screen.
+            self.SingAbility.Value = 60;
+            m_Player.Wait(30);
+            Assert.False(CoreHotFix.UI.Has<SingTestPanel>());
+            Assert.Equal(60, self.ArtExamSroce);
+            Assert.Contains("MainCanvasPanel/MainButtons/NextYear [Button]", Screen());
         }
 
         [Fact]

@@ -3713,6 +3713,15 @@ namespace SecondLife.Data
             SaveEvents(new List<IEvent> { ev });
         }
 
+        /// <summary>The art exam is sat: it scores the ability of the player's art, singing or dancing (0 to 100).</summary>
+        public void SitArtExam()
+        {
+            ArtExamSroce = (ArtType == ArtType.Sing ? SingAbility : DanceAbility).Value;
+            var ev = WingjoyEventsFactory.CreateEvent<EventArtExam>(ID);
+            ev.FillData(ArtExamSroce);
+            SaveEvents(new List<IEvent> { ev });
+        }
+
         /// <summary>Changes the attribute of this name by a number drawn from min to max, as an event.</summary>
         public void ModifyIntField(string propertyName, int min, int max)
         {
