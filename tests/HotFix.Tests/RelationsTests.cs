@@ -719,5 +719,40 @@ namespace HotFix.Tests
             Assert.Equal(new[] { null, Self.Father, Self.Mother }, Life.GetTestamentList(Self));
             Assert.False(Life.CurrentLife.IsTestamentDefaultRule);
         }
+
+        /// <summary>
+        /// The wedding plan's four choices: the dearest place, guests and honeymoon set the cost; it is refused from an
+        /// empty bank account and by a loan where the town has no loans, and paid in cash.
+        /// </summary>
+        [Fact]
+        public void TheWeddingPlansChoicesSetTheCostAndTheWayItIsPaid()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25);
+            var lover = Lover();
+            while (!LifePlayer.Propose(lover))
+            {
+                lover.Favorability.Value = 100;
+            }
+            ToPerson(lover, "Family");
+            Tap("结婚");
+            const string Plan = "WeddingPlanPanel/Root/";
+            void Choose(string dropdown, int item) => Run("click " + Plan + dropdown, "click " + Plan + dropdown + "/DropdownList/Item" + item);
+            Choose("DropdownChoosePlace", 3);
+            Choose("DropdownChoosePeople", 3);
+            Choose("DropdownChooseHoneyMoonPlace", 7);
+            Assert.Equal("花费：38万元", m_Player.Shown(Plan + "Cost"));
+            Choose("DropdownPayWay", 1);
+            Run("click " + Plan + "Ready");
+            Assert.Equal("银行账号内存款不足以举行婚礼", m_Player.Shown("Dialog/Text0"));
+            Choose("DropdownPayWay", 2);
+            Run("click Dialog/Close", "click " + Plan + "Ready");
+            Assert.Equal("当地无银行，无法贷款", m_Player.Shown("Dialog/Text0"));
+
+            Self.MoneyModifyEvent(380000);
+            Choose("DropdownPayWay", 0);
+            Run("click Dialog/Close", "click " + Plan + "Ready", "wait 3");
+            Assert.Equal(0, Self.Money.Value);
+            Assert.NotNull(m_Player.Shown("WeddingPanel/Agree"));
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_Dropdown: a Selectable with a list of options and a chosen value; tapping it shows one Toggle per option, and choosing one sets the value and fires onValueChanged.
+// Stand-in for TMPro.TMP_Dropdown: a Selectable with a list of options (in a placeholder, those of the prefab's view) and a chosen value; tapping it shows one Toggle per option, and choosing one sets the value and fires onValueChanged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -119,6 +119,14 @@ namespace TMPro
             OptionData data = m_Value >= 0 && options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
             if (m_CaptionText != null)
                 m_CaptionText.text = data != null && data.text != null ? data.text : string.Empty;
+        }
+
+        // A dropdown of a placeholder prefab has the options of the prefab's view.
+        internal override void OnPlaceholderAdded()
+        {
+            List<string> texts = PrefabViews.DropdownOptions(transform);
+            if (texts != null)
+                AddOptions(texts.ConvertAll(text => new OptionData(text)));
         }
 
         public void AddOptions(List<OptionData> options)

@@ -22,6 +22,11 @@ namespace UnityEngine
                 m_GameObject.m_Name = value ?? "";
         }
 
+        // Added inside a placeholder (stand-in engine helper, not Unity API): takes what the prefab's view gives it.
+        internal virtual void OnPlaceholderAdded()
+        {
+        }
+
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);

@@ -179,7 +179,9 @@ namespace UnityEngine
                 return null;
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
                 return null;
-            return AddComponent(type);
+            var c = AddComponent(type);
+            c?.OnPlaceholderAdded();
+            return c;
         }
 
         public T[] GetComponents<T>()
