@@ -445,5 +445,28 @@ namespace HotFix.Tests
             m_Player.Run("click MainCanvasPanel/MainButtons/Relationship", "wait 1", "click RelationshipPanel/Root/ToggleGroup/Pets", "wait 1");
             Assert.Contains(Self.HoldPets[2].Name, m_Player.Shown("RelationshipPanel/Root/PetsScroll/Viewport/Content/RelaPetItem(Clone)#3"));
         }
+
+        /// <summary>A healthy pet falls ill in one of the years turned from the main screen: the illness is told, and the year turns whole.</summary>
+        [Fact]
+        public void APetThatFallsIllIsToldOfAndTheYearTurnsWhole()
+        {
+            var pet = StartWithPet(0);
+            pet.Sicks.Clear();
+            string told = null;
+            for (int year = 0; pet.Sicks.Count == 0; year++)
+            {
+                Assert.True(year < 60, "never fell ill");
+                pet.Age.Value = 2;
+                Self.Age.Value = 30;
+                m_Player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 2");
+                while (m_Player.Shown("Dialog/Close") != null)
+                {
+                    told = m_Player.Shown("Dialog/Text0").StartsWith("旺财生病了") ? m_Player.Shown("Dialog/Text0") : told;
+                    m_Player.Run("click Dialog/Close");
+                }
+            }
+            Assert.Equal($"旺财生病了，得了{pet.GetIhaveSicks()[0].Name}。", told);
+            Assert.Equal("ok", m_Player.Click("MainCanvasPanel/MainButtons/Relationship"));
+        }
     }
 }

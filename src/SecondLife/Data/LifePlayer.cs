@@ -1849,8 +1849,9 @@ namespace SecondLife.Data
                 var catchable = sickDatabase.Tables.FindAll(o => o.SuitableSpecies.Contains(pet.SpeciesId) && !prevented.Contains(o.GUID));
                 if (pet.Sicks.Count == 0 && catchable.Count > 0 && random.Range(0, 100) < PetSickChance)
                 {
-                    pet.Sicks.Add(catchable.GetRandomElement(random).GUID);
-                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(pet);
+                    var sick = catchable.GetRandomElement(random);
+                    pet.Sicks.Add(sick.GUID);
+                    Constant.UIMsg.PetGetSickTip.LifeEventDispatcherRaiseEvent(new KeyValuePair<string, PetSick>(pet.Name, sick));
                 }
                 RollPetWill(pet, random);
             }
@@ -2050,7 +2051,7 @@ namespace SecondLife.Data
             return jobs;
         }
 
-        /// <summary>The player takes the job of the career at the company for the yearly salary.</summary>
+        /// <summary>The player takes the job of the career at the company for the yearly salary; a freelance star's career ends with it.</summary>
         public static void PlayerGetJobEvent(LifePlayer player, string careerGuid, int jobId, string company, long salary)
         {
             var career = DatabaseSet.GetDatabase<CareerDatabase>().FindCareer(careerGuid);
@@ -2068,6 +2069,10 @@ namespace SecondLife.Data
             player.CareerPathData.JobData.Add(jobData);
             player.CareerPathData.CurrentJobData = jobData;
             player.CareerPathData.BusinessCard = BusinessCard.Create(player, company);
+            if (player.StarCore.StarState == EnumStarState.Freelancer)
+            {
+                player.StarCore.StarState = EnumStarState.None;
+            }
             player.StartCareerProject(jobData);
             player.SaveCareerEvent("Hire");
         }
@@ -3748,6 +3753,15 @@ namespace SecondLife.Data
             ArtSchoolGuid = schoolGuid;
             var ev = WingjoyEventsFactory.CreateEvent<EventSelectArtSchool>(ID);
             ev.FillData(schoolGuid);
+            SaveEvents(new List<IEvent> { ev });
+        }
+
+        /// <summary>The art exam is sat: it scores the ability of the player's art, singing or dancing (0 to 100).</summary>
+        public void SitArtExam()
+        {
+            ArtExamSroce = (ArtType == ArtType.Sing ? SingAbility : DanceAbility).Value;
+            var ev = WingjoyEventsFactory.CreateEvent<EventArtExam>(ID);
+            ev.FillData(ArtExamSroce);
             SaveEvents(new List<IEvent> { ev });
         }
 

@@ -185,6 +185,7 @@ namespace UnityEngine
             var c = AddComponent(type);
             if (c is TMPro.TMP_Text label && Array.IndexOf(s_PercentLabels, m_Name) >= 0)
                 label.text = "0%";
+            c?.OnPlaceholderAdded();
             return c;
         }
 
