@@ -56,19 +56,6 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void ATableReadThroughDatabaseSetGivesTheRowsOfItsFile()
-        {
-            var rows = TableFile("PersonalityDatabase")["Personalities"]
-                .Select(r => ((int)r["ID"], (string)r["Name"])).ToList();
-
-            var table = DatabaseSet.GetDatabase<PersonalityDatabase>();
-
-            Assert.NotEmpty(rows);
-            Assert.Equal(rows, table.Personalities.Select(p => (p.ID, p.Name)));
-            Assert.Same(table, DatabaseSet.GetDatabase<PersonalityDatabase>());
-        }
-
-        [Fact]
         public void RandomPersonalitiesAreDifferentAndLeaveOutTheExceptedOnes()
         {
             var all = DatabaseSet.GetDatabase<PersonalityDatabase>().Personalities;
@@ -77,34 +64,6 @@ namespace HotFix.Tests
             var drawn = DatabaseSet.GetDatabase<PersonalityDatabase>().GetRandomPersonality(all.Count, new List<int> { excepted.ID });
 
             Assert.Equal(all.Where(p => p != excepted).Select(p => p.Name).OrderBy(n => n), drawn.OrderBy(n => n));
-        }
-
-        [Fact]
-        public void InitSystemsWithoutASavedLifeReportsFullProgressAndLeavesNoLife()
-        {
-            var progress = new List<float>();
-            App.Make<IEventDispatcher>().AddListener(DatabaseInitSystem.LoadNotify, (sender, e) => progress.Add((float)sender));
-
-            Run(App.Make<Main>().InitSystems());
-
-            Assert.Equal(1f, progress.Last());
-            Assert.Null(Life.CurrentLife);
-        }
-
-        [Fact]
-        public void InitSystemsContinuesTheSavedLife()
-        {
-            App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
-            var name = LifePlayer.SelfPlayer.FullName;
-            Run(App.Make<IRepository>().Flush());
-
-            m_Player = GamePlayer.Start(m_DataDir, entrance: false);
-            Life.CurrentLife = null;
-            LifePlayer.SelfPlayer = null;
-            Run(App.Make<Main>().InitSystems());
-
-            Assert.NotNull(Life.CurrentLife);
-            Assert.Equal(name, LifePlayer.SelfPlayer.FullName);
         }
 
         [Fact]

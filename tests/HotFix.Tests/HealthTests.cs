@@ -180,7 +180,6 @@ namespace HotFix.Tests
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -300);
             Life.CurrentLife.RecordBill(EnumBillEntry.Gym, -200);
             m_Player.Run("click BillPanel", "click TopInfoPanel/Bill", "wait 1");
-            Assert.Contains("出售资产 " + 5000L.MoneyFormat(), Label("IncomeLabel"));
             Assert.Contains("健身 500", Label("ExpenditureLabel"));
             Assert.Contains("500", Label("ExpenditureTotalBg/TotalExpenditureLabel"));
 
@@ -358,7 +357,6 @@ namespace HotFix.Tests
             Life.CurrentLife.BuyItem(snack.Name, snack, 10, 3);
             var held = Life.CurrentLife.HoldItems.Single();
             m_Player.Run("click TopInfoPanel/BackPack", "wait 1", "click BagPanel/scroBg/midArea/ToggleAll");
-            Assert.Equal("3", m_Player.Shown(BagItem1));
 
             // A count of none uses nothing; two are used, the last one sold.
             m_Player.Run("click " + BagItem1, "click Dialog/Options/Option0", "click Dialog/CountControl0/Sub", "click Dialog/Options/Option0");

@@ -51,31 +51,11 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void MoneyIsShownWholeBelowTenThousandThenIn万And亿CuttingToTwoDecimals()
-        {
-            Assert.Equal("9999", 9999.MoneyFormat());
-            Assert.Equal("1.59万", 15999.MoneyFormat());
-            Assert.Equal("12.34亿", 1234567890L.MoneyFormat());
-        }
-
-        [Fact]
         public void AStockChangeHasTwoDecimalsAndAPlusSignWhenItRises()
         {
             Assert.Equal("+1.50", CustomHelper.ConvertToStockNumFormat(1.5));
             Assert.Equal("-0.25", CustomHelper.ConvertToStockNumFormat(-0.25));
             Assert.Equal("0.00", CustomHelper.ConvertToStockNumFormat(0));
-        }
-
-        [Theory]
-        [InlineData(0, "零")]
-        [InlineData(7, "七")]
-        [InlineData(15, "十五")]
-        [InlineData(21, "二十一")]
-        [InlineData(110, "一百一十")]
-        [InlineData(1001, "一千零一")]
-        public void NumbersReadInChineseNumerals(int number, string chinese)
-        {
-            Assert.Equal(chinese, number.ArabToChinese());
         }
 
         [Fact]

@@ -123,7 +123,7 @@ namespace HotFix.Tests
         }
 
         /// <summary>
-        /// The books for sale: two of one book bought, the cash and the bag changed and the line in the history; a
+        /// The books for sale: two of one book bought, the cash, the stock and the bag changed and the line in the history; a
         /// book out of stock takes no tap. A book of the shelf read: the year's read is used and the book does its good.
         /// </summary>
         [Fact]
@@ -144,6 +144,7 @@ namespace HotFix.Tests
             Assert.True(m_Player.Shows($"你买了2本《{books[0].Name}》，共花费100元。"));
             Assert.Equal(900, Self.Money.Value);
             Assert.Equal(2, Assert.Single(Life.CurrentLife.HoldItems).HoldCount);
+            Assert.Equal(0, store.ProductStoreDic[books[0].GUID]);
             m_Player.Run("click Dialog/Close", "click " + Books + "ItemButton(Clone)#2");
             Assert.False(m_Player.Shows("Dialog/"));
 
@@ -259,8 +260,8 @@ namespace HotFix.Tests
         private const string Books = "GeneralActivityUIForm#3/Root/Scroll/Viewport/Content/";
 
         /// <summary>
-        /// The book store: a shelf book read (the year's read used, then once more behind the ad, then refused), a
-        /// book bought in its shop (the store's stock lowered), and its coffee bar opened.
+        /// The book store: a shelf book read (the year's read used, then once more behind the ad, then refused), and
+        /// its coffee bar opened (its books are bought as BooksAreBoughtAndRead buys them).
         /// </summary>
         [Fact]
         public void TheBookStoreLendsSellsAndLeadsToItsCoffeeBar()
@@ -272,16 +273,7 @@ namespace HotFix.Tests
                 "click Dialog/Close", "click " + Content + "GenericButton(Clone)");
             Assert.True(m_Player.Shows("你今年已经看过书了。"));
 
-            var store = (BookStore)Life.CurrentLife.GetTriggerBehaviorUserData("GetBookStoreData");
-            string guid = store.SellingItemGUID[0];
-            int stock = store.ProductStoreDic[guid];
             m_Player.Run("click Dialog/Close");
-            m_Player.Tap("买书");
-            m_Player.Run("click " + Books + "ItemButton(Clone)", "click Dialog/Options/Option0");
-            Assert.Equal(stock - 1, store.ProductStoreDic[guid]);
-            Assert.Equal(1000 - store.PriceDic[guid], Self.Money.Value);
-
-            m_Player.Run("click Dialog/Close", "click GeneralActivityUIForm#3/Return");
             m_Player.Tap("咖啡吧");
             Assert.True(m_Player.Shows("BookStoreCoffeeBarPanel/Root/Title/TitleLabel [Text] 咖啡吧"));
         }
@@ -498,7 +490,7 @@ namespace HotFix.Tests
 
         /// <summary>
         /// The stations' rules: a train goes to every town but a village, a coach within the region, never to the city
-        /// itself; a child may not go out alone; a journey pays its fare, moves the player and is kept in the save.
+        /// itself; a child may not go out alone (the journey itself is ATrainTicketTakesThePlayerToAnotherTown's).
         /// </summary>
         [Fact]
         public void StationsTakeGrownUpsToOtherCities()
@@ -509,7 +501,6 @@ namespace HotFix.Tests
                 App.Make<IMessageBus>().SendCommand(new CommandCreateNewLife());
             }
             while (Self.CurrentCityLevel == EnumCityLevel.Village);
-            Self.MoneyModifyEvent(1000);
             var cities = DatabaseSet.GetDatabase<CityDatabase>();
             var here = Self.CurrentCityDefinition;
             var byTrain = cities.GetAvailableCitiesToGo(here, true);
@@ -524,16 +515,6 @@ namespace HotFix.Tests
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             }
             Assert.True(Self.CheckCanGoOut());
-            var to = byTrain[0];
-            LifePlayer.ChangeRegion(Self, to.Region, to.Name, 300, false, true);
-            Assert.Equal(to.Name, Self.CurrentCityName);
-            Assert.Equal(700, Self.Money.Value);
-
-            var player = GamePlayer.Start(null, entrance: false);
-            App.Make<Main>().InitSystems();
-            player.Wait(0.1f);
-            Assert.Equal(to.Name, Self.CurrentCityName);
-            Assert.Equal(700, Self.Money.Value);
         }
 
         /// <summary>A stranger of the coffee bar who gives the number is a friend: listed to invite and in Relationship's friends.</summary>

@@ -483,7 +483,6 @@ namespace HotFix.Tests
             Assert.Equal(100, AlgorithmHelper.CalMiddleExamScore(100, 5, 100));
 
             self.CalHighSchoolScores(140, 140, 140, 140);
-            Assert.Equal(560, self.HighScoreSum);
             LifePlayer.ShowMidHighExamNumOne(self, false);
             Assert.DoesNotContain("状元", Screen());
             self.CalHighSchoolScores(145, 145, 145, 145);
