@@ -45,11 +45,6 @@ namespace HotFix.Tests
             return player;
         }
 
-        private static string Path0(GamePlayer player, string text)
-        {
-            return player.Screen().First(o => o.Contains(text)).Split(' ')[0];
-        }
-
         [Fact]
         public void BuyingTwoPacksOpensThemAndTheCardsStayAfterAReload()
         {
@@ -95,7 +90,7 @@ namespace HotFix.Tests
             LifePlayer.SelfPlayer.MoneyModifyEvent(100000);
             player.Tap("购买卡牌");
             var stock = JsonOf();
-            string tile = Path0(player, "GameCardProductItem(Clone) [Button]");
+            string tile = player.Screen().First(o => o.Contains("GameCardProductItem(Clone) [Button]")).Split(' ')[0];
             player.Run("click " + tile);
             player.Run("click Dialog/Options/Option0");
             Assert.Equal(100100 - stock.Cards[0].BuyPrice, LifePlayer.SelfPlayer.Money.Value);

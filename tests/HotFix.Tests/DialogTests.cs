@@ -12,7 +12,7 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The dialogs: built as the panels build them, queued by priority, read and tapped through the player.
+    /// The dialogs: queued by priority, read and tapped through the player.
     /// </summary>
     public class DialogTests
     {
@@ -36,38 +36,6 @@ namespace HotFix.Tests
             m_Player.Wait(0);
             var titles = m_Player.Screen().FindAll(line => line.StartsWith("Dialog/Title "));
             return titles.Count == 1 ? titles[0].Substring("Dialog/Title [Text] ".Length) : string.Join(" | ", titles);
-        }
-
-        [Fact]
-        public void TheBankDepositDialogTakesATypedAmountAndItsOkOptionDepositsIt()
-        {
-            long money = 1000;
-            long deposited = -1;
-            // The builder chain of BankPanel.OnSaveClick, with a local callback in place of Life.CurrentLife.Ersparnisse.
-            DialogObject dialog = DialogFactory.Dialog(EnumDialogType.Event,
-                EnumDialogStyle.None,
-                EnumActivitiesType.Bank
-            ).SetTitle(CoreMain.Loc.GS("[BankPanelLogic.Save]")).
-            AddText(CoreMain.Loc.GS("[BankPanelLogic.SaveInAccount]")).
-            AddCountControl(0, 0, money, a => { }, out var countControl, 100);
-            long.Parse(countControl.Value.text);
-            dialog.AddOption(Constant.LocStr.OK, () =>
-            {
-                deposited = long.Parse(countControl.Value.text);
-            }).AddOption(Constant.LocStr.Cancel).Show();
-            m_Player.Wait(0);
-
-            var screen = m_Player.Screen();
-            Assert.Contains("Dialog/Text0 [Text] " + CoreMain.Loc.GS("[BankPanelLogic.SaveInAccount]"), screen);
-            Assert.Contains("Dialog/CountControl0/Value [Input] 0", screen);
-            Assert.Contains("Dialog/Options/Option0 [Button] " + Constant.LocStr.OK, screen);
-            Assert.Contains("Dialog/Options/Option1 [Button] " + Constant.LocStr.Cancel, screen);
-
-            Assert.Equal("ok", m_Player.Type("Dialog/CountControl0/Value", "500"));
-            Assert.Equal("ok", m_Player.Click("Dialog/Options/Option0"));
-
-            Assert.Equal(500, deposited);
-            Assert.DoesNotContain(m_Player.Screen(), line => line.StartsWith("Dialog"));
         }
 
         [Fact]

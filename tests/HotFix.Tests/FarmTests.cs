@@ -61,14 +61,6 @@ namespace HotFix.Tests
 
         private static bool Village(LifePlayer p) => p.CurrentCityLevel == EnumCityLevel.Village;
 
-        private void CloseDialogs()
-        {
-            while (m_Player.Screen().Exists(l => l.StartsWith("Dialog/Close ")))
-            {
-                m_Player.Run("click Dialog/Close");
-            }
-        }
-
         /// <summary>
         /// From the village office: building is refused without the cash, then paid; a crop planted on the plot that came
         /// with the farm, a plot rented, the land list left back to the farm; a year on, the farm opens from the assets on
@@ -107,7 +99,7 @@ namespace HotFix.Tests
             Assert.Equal("农场", m_Player.Shown("FarmMainPanel/Root/Title/TitleLabel"));
 
             m_Player.Run("click FarmMainPanel/Return", "wait 1", "click MainCanvasPanel/MainButtons/NextYear", "wait 3");
-            CloseDialogs();
+            m_Player.CloseDialogs();
             m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
             m_Player.Tap("农场");
             if (Self.HoldFarmData.HoldFarmLandDatas[0].Disaster == EnumDisasterType.Rotten)
@@ -128,9 +120,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheWarehouseShowsTheLotsDestroysSomeAndLeadsToTheMarket()
         {
-            m_Player = PlayerSteps.EnterNewLife(age: 20, town: Village);
-            LifeEventHelper.FarmUnlockModifyEvent(Self, "小农场", Self.HukouArea.Region, Self.HukouArea.CityName, 6, 0, 1, true);
-            Self.HoldCropsHarves.Add(new CropsHarvestData { GUID = "Crops_Wheat", Name = "小麦", CropsType = EnumCropsType.Grain, HarvestCount = 50, TimeOut = 2 });
+            StartFarm(0);
             m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
             m_Player.Tap("农场");
             m_Player.Tap("仓库");
@@ -166,21 +156,21 @@ namespace HotFix.Tests
                 Assert.InRange(offers.Count, 3, 4);
                 foreach (var offer in offers.TakeWhile(o => m_Player.Shown("Dialog/Title") != "求职成功"))
                 {
-                    CloseDialogs();
+                    m_Player.CloseDialogs();
                     m_Player.Run("click " + offer);
                 }
                 if (m_Player.Shown("Dialog/Title") != "求职成功")
                 {
                     Assert.Equal("坏消息", m_Player.Shown("Dialog/Title"));
                     Assert.NotEqual(EnumLifeStatus.Occupation, Self.LifeStatus);
-                    CloseDialogs();
+                    m_Player.CloseDialogs();
                     m_Player.Run("click " + m_Player.Screen().Last(l => l.Contains("/Return [")).Split(' ')[0], "wait 1");
                     m_Player.Tap("帮忙找工作");
                 }
             }
             Assert.Equal("求职成功", m_Player.Shown("Dialog/Title"));
             Assert.Equal(EnumLifeStatus.Occupation, Self.LifeStatus);
-            CloseDialogs();
+            m_Player.CloseDialogs();
             m_Player.GoTo("村委会");
             m_Player.Tap("帮忙找工作");
             Assert.Equal("你已经有工作了。", m_Player.Shown("Dialog/Text0"));

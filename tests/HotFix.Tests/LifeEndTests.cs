@@ -60,13 +60,10 @@ namespace HotFix.Tests
                 }
                 Assert.Equal("ok", Do("click Dialog/Options/Option0"));
                 m_Player.Wait(1);
-                CloseDialogs();
+                m_Player.CloseDialogs();
             }
             Diamonds.ChangeDiamondNum(500 - Diamonds.DiamondNum);
         }
-
-        /// <summary>The dialogs that came up (the year's illnesses …) closed.</summary>
-        private void CloseDialogs() => m_Player.CloseDialogs();
 
         /// <summary>On the main screen: the top bar's Menu, then the page whose button reads label.</summary>
         private void Page(string label)
@@ -160,12 +157,12 @@ namespace HotFix.Tests
             Do("type Dialog/Input0 一二三四五六");
             Do("click Dialog/Options/Option0");
             Assert.Contains("Dialog/Text0 [Text] 名字最多五个字符", Screen);
-            CloseDialogs();
+            m_Player.CloseDialogs();
             m_Player.Tap("修改记录名称");
             Do("type Dialog/Input0 小红");
             Do("click Dialog/Options/Option0");
             Assert.Equal("小红", PlayerPrefs.GetString("PlaySaveName", ""));
-            CloseDialogs();
+            m_Player.CloseDialogs();
 
             m_Player.Tap("寿命榜");
             const string row = "RankingListPanel/Root/Scroll/Viewport/Content/RankTopButton(Clone)";
@@ -381,7 +378,7 @@ namespace HotFix.Tests
             App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             NewSavedLife();
             Assert.Equal(1, Store.RecordWorlds[world].Age);
-            CloseDialogs();
+            m_Player.CloseDialogs();
             Page("时光机");
             const string rows = "TimeMachinePanel/Root/Scroll/Viewport/Content/TimeMachineItem(Clone)";
             Assert.Contains(rows + "#2 [Button] " + older.FullName, Screen);
@@ -495,7 +492,7 @@ namespace HotFix.Tests
             {
                 App.Make<IMessageBus>().SendCommand(new CommandNextYear());
             }
-            CloseDialogs();
+            m_Player.CloseDialogs();
             Assert.DoesNotContain("命运的相遇", Screen);
             Do("click MainCanvasPanel/MainButtons/NextYear");
             m_Player.Wait(3);

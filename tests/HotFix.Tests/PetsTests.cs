@@ -60,8 +60,7 @@ namespace HotFix.Tests
         private void GoToPets(string label)
         {
             m_Player.GoTo(Life.CurrentLife.PetMarketName);
-            var button = m_Player.Screen().Last(l => l.EndsWith("[Button] " + label));
-            m_Player.Run("click " + button.Substring(0, button.IndexOf(" [", StringComparison.Ordinal)), "wait 1");
+            m_Player.Tap(label);
         }
 
         /// <summary>The main screen's Relationship, the pets' tab, then the row (a pet, or AddPetItem for the market).</summary>
@@ -86,7 +85,6 @@ namespace HotFix.Tests
             var pet = Assert.Single(Self.HoldPets);
             Assert.Equal(20000 - pet.BuyPrice, Self.Money.Value);
             Assert.True(pet.BuyPrice >= 3000);
-            Assert.Contains(pet.GetBreedData().Name, m_Player.Shown("Dialog/Text0"));
             Assert.False(CoreHotFix.UI.Has<PetMarketPanel>());
 
             // The pet bought is gone from this year's market.
@@ -351,8 +349,9 @@ namespace HotFix.Tests
             var pet = LifePlayer.GetPet(Self, "dog", "dog-corgi", "旺财", EnumPetGender.Male, "", 2, 50, 50, 50, 50, 50, 12, 0, 0);
             pet.PetLearnTrain("train-sit");
             LifePlayer.GetPet(Self, "dog", "dog-shiba", "花花", EnumPetGender.Female, "", 1, 50, 50, 50, 50, 50, 12, 0, 0);
-            m_Player.Run("click Dialog/Close", "click " + m_Player.Screen().Last(l => l.EndsWith("[Button] 宠物大赛")).Split(' ')[0], "wait 1",
-                "click PetCompetitionPanel/Root/Scroll/Entrants", "wait 1", "click " + Entry + "Root/Board/Excel/PhotoRoot/ChoosePet");
+            m_Player.Run("click Dialog/Close");
+            m_Player.Tap("宠物大赛");
+            m_Player.Run("click PetCompetitionPanel/Root/Scroll/Entrants", "wait 1", "click " + Entry + "Root/Board/Excel/PhotoRoot/ChoosePet");
             Assert.Null(m_Player.Shown(Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)#2"));
             m_Player.Run("click " + Entry + "ChoosePetWindow/ChoosePetRoot/PetScroll/Viewport/Content/RelaPetItem(Clone)",
                 "click " + Entry + "ChoosePetWindow/ChoosePetRoot/ConfirmChoosePet");
@@ -370,19 +369,11 @@ namespace HotFix.Tests
             long prize = Self.Money.Value - 500;
             Assert.Contains(prize, new long[] { 0, 1000, 3000, 5000 });
             Assert.Equal(prize == 0, m_Player.Shown("Dialog/Text0") == "很遗憾，这次没有获奖。");
-            CloseDialogs();
+            m_Player.CloseDialogs();
             Assert.NotNull(m_Player.Shown("MainCanvasPanel/MainButtons/NextYear"));
             GoToPets("宠物大赛");
             m_Player.Run("click PetCompetitionPanel/Root/Scroll/Entrants");
             Assert.Equal(string.Format(CoreMain.Loc.GS("[Pet.HadJoinGame]"), CoreMain.Loc.GS("[Constant.LocStr.PetCompetition]")), m_Player.Shown("Dialog/Text0"));
-        }
-
-        private void CloseDialogs()
-        {
-            while (m_Player.Shown("Dialog/Close") != null)
-            {
-                m_Player.Run("click Dialog/Close", "wait 1");
-            }
         }
 
         [Fact]

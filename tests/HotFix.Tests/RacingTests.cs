@@ -191,8 +191,8 @@ namespace HotFix.Tests
             m_Player.Run("click " + Row(place, "Btn"), "click Dialog/Close");
             m_Player.Run("click " + Row(place, "BlackBg/BtnGo"));
             m_Player.Wait(1);
-            var racePlace = m_Player.Screen().Find(l => l.StartsWith("GeneralActivityUIForm/") && l.EndsWith("[Button] 比赛场"));
-            m_Player.Run("click " + racePlace.Substring(0, racePlace.IndexOf(" [", StringComparison.Ordinal)), "click Dialog/Options/Option0");
+            m_Player.Tap("比赛场");
+            m_Player.Run("click Dialog/Options/Option0");
             m_Player.Wait(30);
             Assert.Equal("比赛结果", m_Player.Shown("Dialog/Title"));
             Assert.False(Me.IsCurCityCarMatch());

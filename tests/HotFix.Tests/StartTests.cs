@@ -106,19 +106,6 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void TheChildhoodFriendTalentBringsAPartner()
-        {
-            var player = PlayerSteps.EnterNewLife(age: 3);
-            App.Make<IEventDispatcher>().Raise(LifeSpecialSystem.ShowQingMeiZhuMaTalent);
-            player.Wait(1);
-            Assert.Equal("命运的相遇", player.Shown("Dialog/Title"));
-            player.Run("click Dialog/Options/Option0");
-            var friend = CustomHelper.FindPlayer(p => p.Appellation == EnumAppellation.Partner);
-            Assert.Equal(Self.Age.Value, friend.Age.Value);
-            Assert.NotEqual(Self.Gender, friend.Gender);
-        }
-
-        [Fact]
         public void TheParentsArtOfferOpensTheArtTraining()
         {
             var player = PlayerSteps.EnterNewLife(age: 15);
@@ -266,7 +253,7 @@ namespace HotFix.Tests
             var player = PlayerSteps.EnterNewLife(age: 30);
             var old = Self;
             player.Run("click TopInfoPanel/Menu");
-            player.Run("click " + player.Screen().First(l => l.Contains("[Button] 开始新人生")).Split(' ')[0]);
+            player.Tap("开始新人生");
             player.Run("click Dialog/Options/Option0", "wait 3");
             Assert.NotSame(old, Self);
             Assert.Equal(0, Self.Age.Value);

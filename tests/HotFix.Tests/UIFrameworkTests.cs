@@ -13,7 +13,7 @@ using Xunit;
 namespace HotFix.Tests
 {
     /// <summary>
-    /// The hot-fix UI framework: the OpenMode rules, the form lifecycle, UI messages, close and release.
+    /// The hot-fix UI framework: the form lifecycle, UI messages and release (the OpenMode rules are gone through by the panels' tests).
     /// Each test starts a fresh game through the player, as the program does.
     /// </summary>
     public class UIFrameworkTests
@@ -41,18 +41,8 @@ namespace HotFix.Tests
             public override void OnDispose() => Log.Add(Name + ".OnDispose");
         }
 
-        [UIPrefabName("MainForm")]
-        public class MainForm : FormBase
-        {
-        }
-
         [UIPrefabName(Name = "ShopForm")]
         public class ShopForm : FormBase
-        {
-        }
-
-        [UIPrefabName("InfoForm")]
-        public class InfoForm : FormBase
         {
         }
 
@@ -63,8 +53,6 @@ namespace HotFix.Tests
             m_Player = GamePlayer.Start(Path.Combine(Path.GetTempPath(), "hotfix-tests-" + Guid.NewGuid()), entrance: false);
             Log.Clear();
         }
-
-        private static UIFromStatus StatusOf<T>() where T : UIFormBase => CoreHotFix.UI.Get<T>().HandleUIForm.Status;
 
         [Fact]
         public void LifecycleRunsInitOnceAndOpenOnEachOpenBeforeTheCallback()
@@ -82,65 +70,6 @@ namespace HotFix.Tests
             var root = GameObject.Find("UIRoot").transform;
             Assert.Equal(1, root.childCount);
             Assert.Equal("ShopForm", root.GetChild(0).name);
-        }
-
-        [Fact]
-        public void CoverKeepsTheOpenFormsOpen()
-        {
-            CoreHotFix.UI.Open<MainForm>(OpenMode.TopSwitch);
-            CoreHotFix.UI.Open<InfoForm>(OpenMode.Cover);
-
-            Assert.Equal(2, CoreHotFix.UI.GetOpeningFormCount());
-            Assert.True(CoreHotFix.UI.Has<MainForm>());
-            Assert.Equal("InfoForm", GameObject.Find("UIRoot").transform.GetChild(1).name);
-        }
-
-        [Fact]
-        public void TopSwitchClosesTheTopSwitchFormUntilTheNewOneCloses()
-        {
-            CoreHotFix.UI.Open<MainForm>(OpenMode.TopSwitch, "main");
-            CoreHotFix.UI.Open<InfoForm>(OpenMode.Cover);
-            CoreHotFix.UI.Open<ShopForm>(OpenMode.TopSwitch);
-
-            Assert.Equal(UIFromStatus.Close, StatusOf<MainForm>());
-            Assert.False(CoreHotFix.UI.Get<MainForm>().GameObject.activeSelf);
-            Assert.True(CoreHotFix.UI.Has<InfoForm>());
-
-            Log.Clear();
-            CoreHotFix.UI.Close<ShopForm>();
-
-            Assert.Equal(UIFromStatus.Open, StatusOf<MainForm>());
-            Assert.True(CoreHotFix.UI.Get<MainForm>().GameObject.activeSelf);
-            Assert.Equal(new[] { "ShopForm.OnClose", "MainForm.OpenSubUIGroup", "MainForm.OnReopen main", "MainForm.OnOpen main" }, Log);
-        }
-
-        [Fact]
-        public void CloseOtherClosesEveryOtherFormEvenALockedOne()
-        {
-            CoreHotFix.UI.Open<MainForm>(OpenMode.TopSwitch).Lock = true;
-            CoreHotFix.UI.Open<InfoForm>(OpenMode.Cover);
-            CoreHotFix.UI.Open<ShopForm>(OpenMode.CloseOther);
-
-            Assert.Equal(1, CoreHotFix.UI.GetOpeningFormCount());
-            Assert.True(CoreHotFix.UI.Has<ShopForm>());
-
-            CoreHotFix.UI.Close<ShopForm>();
-            Assert.False(CoreHotFix.UI.Has<MainForm>());
-        }
-
-        [Fact]
-        public void CloseAllSparesALockedFormAndOpensItAgainUnlessAskedToCloseLocks()
-        {
-            CoreHotFix.UI.Open<MainForm>(OpenMode.TopSwitch).Lock = true;
-            CoreHotFix.UI.Open<ShopForm>(OpenMode.TopSwitch);
-            CoreHotFix.UI.Open<InfoForm>(OpenMode.Cover);
-
-            CoreHotFix.UI.CloseAll();
-            Assert.Equal(1, CoreHotFix.UI.GetOpeningFormCount());
-            Assert.True(CoreHotFix.UI.Has<MainForm>());
-
-            CoreHotFix.UI.CloseAll(closePanelLock: true);
-            Assert.Equal(0, CoreHotFix.UI.GetOpeningFormCount());
         }
 
         [Fact]
