@@ -176,6 +176,53 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void TheAppellationWordFollowsTheAppellationAndTheGender()
+        {
+            StartNewLife();
+            var father = LifePlayer.SelfPlayer.Father;
+            Assert.Equal("父亲", father.GetAppellationName());
+            Assert.Equal("父亲" + father.FullName, father.GetAppellationAndName());
+            Assert.Equal(father.FullName + "（父亲）", father.GetNameAndAppellation());
+            Assert.Equal("他", father.GenderProxy);
+            Assert.Equal("母亲", LifePlayer.SelfPlayer.Mother.GetAppellationName());
+            Assert.Equal("她", LifePlayer.SelfPlayer.Mother.GenderProxy);
+
+            // An appellation that leaves the gender open takes the word of the player's gender.
+            Assert.Equal("儿子", Player(EnumAppellation.Child, EnumGender.Male).GetAppellationName());
+            Assert.Equal("女儿", Player(EnumAppellation.Child, EnumGender.Female).GetAppellationName());
+            Assert.Equal("丈夫", Player(EnumAppellation.Spouse, EnumGender.Male).GetAppellationName());
+            Assert.Equal("妻子", Player(EnumAppellation.Spouse, EnumGender.Female).GetAppellationName());
+            Assert.Equal("女朋友", Player(EnumAppellation.Lover, EnumGender.Female).GetAppellationName());
+
+            // A parent-in-law is named as the self player's gender calls them.
+            LifePlayer.SelfPlayer = Player(EnumAppellation.Self, EnumGender.Male);
+            Assert.Equal("岳父", Player(EnumAppellation.FatherInLaw, EnumGender.Male).GetAppellationName());
+            LifePlayer.SelfPlayer = Player(EnumAppellation.Self, EnumGender.Female);
+            Assert.Equal("公公", Player(EnumAppellation.FatherInLaw, EnumGender.Male).GetAppellationName());
+
+            // The description marks the dead; the name does not.
+            var dead = JsonConvert.DeserializeObject<LifePlayer>("{\"Appellation\":\"Father\",\"IsDead\":true}");
+            Assert.Equal("已故父亲", dead.GetAppellationDescribe());
+            Assert.Equal("父亲", dead.GetAppellationName());
+            Assert.Equal("父亲", father.GetAppellationDescribe());
+
+            // Every appellation has a word for either gender.
+            foreach (EnumAppellation appellation in Enum.GetValues(typeof(EnumAppellation)))
+            {
+                foreach (EnumGender gender in Enum.GetValues(typeof(EnumGender)))
+                {
+                    Assert.DoesNotContain("[", Player(appellation, gender).GetAppellationName());
+                }
+            }
+        }
+
+        /// <summary>A player of this appellation and gender, as the repository reads one back.</summary>
+        private static LifePlayer Player(EnumAppellation appellation, EnumGender gender)
+        {
+            return JsonConvert.DeserializeObject<LifePlayer>(Json(new { Appellation = appellation, Gender = gender }));
+        }
+
+        [Fact]
         public void RangeExcludesMaxUnlessAskedToIncludeIt()
         {
             GamePlayer.Start(m_SaveDir, entrance: false);
