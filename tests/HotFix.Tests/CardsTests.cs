@@ -128,8 +128,12 @@ namespace HotFix.Tests
             player.Run("click GameCardCollectPanel/Kuang/BatchSell");
             player.Wait(0.1f);
             var all = "GameCardCollectPanel/SellWindow/Root/Container/Rid/All";
-            player.Run("click " + all);
-            player.Run("click " + all);
+            // All on and off again (cards of one rarity only have it on from the start).
+            do
+            {
+                player.Run("click " + all);
+            }
+            while (player.Screen().Exists(l => l.StartsWith(all + " [Toggle on]")));
             player.Run("click GameCardCollectPanel/SellWindow/Root/Container/Confirm");
             Assert.Equal(14, life.HoldGameCardItems.Count);
 
