@@ -97,6 +97,17 @@ namespace HotFix.Tests
             return other;
         }
 
+        /// <summary>A lover who, asked again while liked 100, has said yes to the self player's proposal.</summary>
+        private LifePlayer Fiance()
+        {
+            var lover = Lover();
+            while (!LifePlayer.Propose(lover))
+            {
+                lover.Favorability.Value = 100;
+            }
+            return lover;
+        }
+
         /// <summary>From the main screen's Relationship to a parent's interactions.</summary>
         private void ToParent(LifePlayer parent)
         {
@@ -166,11 +177,7 @@ namespace HotFix.Tests
         public void TheSpouseHasABabyAndIsDivorced()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 10000);
-            var spouse = Lover();
-            while (!LifePlayer.Propose(spouse))
-            {
-                spouse.Favorability.Value = 100;
-            }
+            var spouse = Fiance();
             LifePlayer.Marriage(spouse);
             ToPerson(spouse, "Family");
             m_Player.Tap("生孩子");
@@ -588,11 +595,7 @@ namespace HotFix.Tests
         public void AnEngagementIsBrokenOff()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 25);
-            var fiance = Lover();
-            while (!LifePlayer.Propose(fiance))
-            {
-                fiance.Favorability.Value = 100;
-            }
+            var fiance = Fiance();
             fiance.Favorability.Value = 50;
             ToPerson(fiance, "Family");
             m_Player.Tap("解除婚约");
@@ -709,11 +712,7 @@ namespace HotFix.Tests
         public void TheWeddingPlansChoicesSetTheCostAndTheWayItIsPaid()
         {
             m_Player = PlayerSteps.EnterNewLife(age: 25);
-            var lover = Lover();
-            while (!LifePlayer.Propose(lover))
-            {
-                lover.Favorability.Value = 100;
-            }
+            var lover = Fiance();
             ToPerson(lover, "Family");
             m_Player.Tap("结婚");
             const string Plan = "WeddingPlanPanel/Root/";
