@@ -124,7 +124,7 @@ namespace TMPro
         // A dropdown of a placeholder prefab has the options of the prefab's view.
         internal override void OnPlaceholderAdded()
         {
-            List<string> texts = PrefabViews.DropdownOptions(transform);
+            List<string> texts = PrefabViews.Texts(transform);
             if (texts != null)
                 AddOptions(texts.ConvertAll(text => new OptionData(text)));
         }

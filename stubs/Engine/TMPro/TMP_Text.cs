@@ -1,5 +1,6 @@
 // Stand-in for TMPro.TMP_Text: the base of TextMesh Pro texts; it stores the text and its settings, and estimates its size instead of drawing glyphs.
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,6 +23,14 @@ namespace TMPro
         {
             get => m_text;
             set => m_text = value ?? string.Empty;
+        }
+
+        // A label of a placeholder prefab has the text of the prefab's view.
+        internal override void OnPlaceholderAdded()
+        {
+            List<string> texts = PrefabViews.Texts(transform);
+            if (texts != null)
+                text = texts[0];
         }
 
         public void SetText(string sourceText)

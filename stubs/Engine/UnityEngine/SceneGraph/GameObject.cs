@@ -173,9 +173,6 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>The labels whose prefab text is a percentage that their panels read back.</summary>
-        private static readonly string[] s_PercentLabels = { "ProjectInfoProgressLabel" };
-
         internal Component AddPlaceholderComponent(Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
@@ -183,8 +180,6 @@ namespace UnityEngine
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
                 return null;
             var c = AddComponent(type);
-            if (c is TMPro.TMP_Text label && Array.IndexOf(s_PercentLabels, m_Name) >= 0)
-                label.text = "0%";
             c?.OnPlaceholderAdded();
             return c;
         }

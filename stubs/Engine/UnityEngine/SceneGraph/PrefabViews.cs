@@ -1,4 +1,4 @@
-// Stand-in engine internal: the prefabs' views in their plainest form (Data/PrefabViews.json beside the program) — what a placeholder node's component holds in the prefab.
+// Stand-in engine internal: the prefabs' views in their plainest form (Data/PrefabViews.json beside the program) — what a placeholder node's component holds in the prefab (a dropdown's options, a label's text).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,19 +8,19 @@ namespace UnityEngine
 {
     internal static class PrefabViews
     {
-        // Prefab name -> node path in the prefab -> the dropdown's option texts.
-        static Dictionary<string, Dictionary<string, List<string>>> s_Dropdowns;
+        // Prefab name -> node path in the prefab -> the texts of its component (a dropdown's options, a label's one text).
+        static Dictionary<string, Dictionary<string, List<string>>> s_Views;
 
         /// <summary>
-        /// The option texts of the dropdown at this placeholder node, by its prefab (the name of its topmost placeholder
+        /// The texts of the component at this placeholder node, by its prefab (the name of its topmost placeholder
         /// ancestor, without "(Clone)") and its path there; null when the view gives none.
         /// </summary>
-        internal static List<string> DropdownOptions(Transform node)
+        internal static List<string> Texts(Transform node)
         {
-            if (s_Dropdowns == null)
+            if (s_Views == null)
             {
                 string file = Path.Combine(AppContext.BaseDirectory, "Data", "PrefabViews.json");
-                s_Dropdowns = File.Exists(file)
+                s_Views = File.Exists(file)
                     ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, List<string>>>>(File.ReadAllText(file))
                     : new Dictionary<string, Dictionary<string, List<string>>>();
             }
@@ -33,7 +33,7 @@ namespace UnityEngine
             }
             string prefab = top.name.Replace("(Clone)", "");
             path = path.Substring(Math.Min(path.Length, top.name.Length + 1));
-            return s_Dropdowns.TryGetValue(prefab, out var nodes) && nodes.TryGetValue(path, out var options) ? options : null;
+            return s_Views.TryGetValue(prefab, out var nodes) && nodes.TryGetValue(path, out var options) ? options : null;
         }
     }
 }
