@@ -9,6 +9,7 @@ using SecondLife.Data;
 using SecondLife.Game.LifeDance;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Game.LifeEvent;
+using SecondLife.Helper;
 using UnityEngine;
 using Wingjoy.Framework.Runtime.HotFix.UI;
 using Wingjoy.Framework.Runtime.UI;
@@ -149,7 +150,7 @@ namespace HotFixUIForm
             if (m_DancedSeconds >= DanceSeconds)
             {
                 LifePlayer.SelfPlayer.SitArtExam();
-                App.Make<IEventDispatcher>().Raise(Life.DanceTestBackToMain);
+                Life.DanceTestBackToMain.LifeEventDispatcherRaiseEvent();
             }
         }
         public override void OpenSubUIGroup(object userData)

@@ -195,7 +195,7 @@ namespace HotFix.Tests
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
         }
 
-        /// <summary>A pack bought and not opened at once waits in the bag, and opens from there.</summary>
+        /// <summary>A pack bought and not opened at once waits in the bag, whose tag is lit, and opens from there.</summary>
         [Fact]
         public void APackNotOpenedWaitsInTheBagAndOpensFromThere()
         {
@@ -203,6 +203,7 @@ namespace HotFix.Tests
             player.Tap("购买卡包");
             player.Run("click Dialog/Options/Option0");
             player.Run("click OpenCardPackPanel/Guide/Return");
+            Assert.Contains(CoreHotFix.UI.Get<TopInfoPanel>().Transform.Find("BackPack").Cast<UnityEngine.Transform>(), t => t.name == "Tag" && t.gameObject.activeSelf);
             player.Run("click TopInfoPanel/BackPack");
             player.Wait(1);
             player.Run("click BagPanel/scroBg/midArea/ToggleAll");
@@ -216,18 +217,19 @@ namespace HotFix.Tests
             Assert.Empty(Life.CurrentLife.HoldItems);
         }
 
+        /// <summary>No red point is lit on a new life; new cards light those of Asset and the collection until the collection is looked at.</summary>
         [Fact]
         public void NewCardsPutTheRedPointsOnAssetAndTheCollectionUntilTheCollectionIsLookedAt()
         {
             var player = PlayerSteps.EnterNewLife(16, 5000, p => p.CurrentCityLevel != EnumCityLevel.Village);
-            var assetRed = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons/Asset/AssetRed").gameObject;
+            var buttons = CoreHotFix.UI.Get<MainCanvasPanel>().Transform.Find("MainButtons");
+            var assetRed = buttons.Find("Asset/AssetRed").gameObject;
+            Assert.False(assetRed.activeSelf || buttons.Find("Job/RedPoint").gameObject.activeSelf);
             player.Run("click MainCanvasPanel/MainButtons/Asset");
             player.Wait(1);
-            player.Tap("卡册");
             var collectionRed = CoreHotFix.UI.Get<PropertyPanel>().Transform.Find("Root/Scroll/Viewport/Content").GetChild(3).Find("Red").gameObject;
-            player.Run("click GameCardCollectPanel/Return");
             player.Run("click GeneralActivityUIForm/Return");
-            Assert.False(assetRed.activeSelf || collectionRed.activeSelf);
+            Assert.False(collectionRed.activeSelf);
             player.GoTo("娱乐中心");
             player.Tap("卡牌商店");
             player.Tap("购买卡包");

@@ -534,7 +534,7 @@ namespace HotFix.Tests
 
         /// <summary>
         /// The quiz show answered right, each question in time (from the sixth on a clock of 15 seconds runs): past the
-        /// sixth to the eighth, where the prize is taken home, told in one line of the history.
+        /// sixth to the eighth, where the prize is taken home, told in one line of the history, and the show is closed.
         /// </summary>
         [Fact]
         public void TheQuizShowAnsweredRightInTimeIsLeftWithThePrize()
@@ -552,7 +552,14 @@ namespace HotFix.Tests
                     m_Player.Run("wait 1");
                 }
             }
-            m_Player.Run("click Dialog/Options/Option1", "click Dialog/Options/Option0", "wait 1", "click MainCanvasPanel/MainButtons/NextYear");
+            // The prize is taken while a viewer's comment crosses the screen.
+            m_Player.Run("click Dialog/Options/Option1");
+            for (int wait = 0; wait < 10 && !m_Player.Shows("SuperBrainPanel/TopPlate/BarrageArea/"); wait++)
+            {
+                m_Player.Run("wait 1");
+            }
+            m_Player.Run("click Dialog/Options/Option0", "wait 1", "click MainCanvasPanel/MainButtons/NextYear");
+            Assert.False(m_Player.Shows(Brain));
             Assert.Equal("我参加了最强大脑，答对了8题，赢得奖金1.6万元。", Assert.Single(Life.CurrentLife.GetHistoryRecords(), r => r.Value.Contains("最强大脑")).Value);
         }
     }

@@ -59,15 +59,18 @@ namespace HotFix.Tests
 
         private static StoreBase Store(string key) => (StoreBase)Life.CurrentLife.GetTriggerBehaviorUserData(key + Self.CurrentCityName);
 
-        /// <summary>Goes to the shop, taps its tile and Buy: one item bought at the year's price, the stock one less, the buy dialog closed for the success.</summary>
+        /// <summary>
+        /// Goes to the shop, taps its tile and Buy: one item bought at the year's price, the stock one less, the buy
+        /// dialog closed for the success; the daily task of the shop (task) counts the purchase.
+        /// </summary>
         [Theory]
-        [InlineData("超市", "SupermarketYearData", "")]
-        [InlineData("零食店", "SnackStorePanelYearData", "")]
-        [InlineData("幸运商店", "LuckyShopPanelYearData", "")]
-        [InlineData("背包店", "BagShopPanelYearData", "#2")]
-        [InlineData(null, "PharmacyPanelYearData", "#2")]
-        [InlineData("数码店", Constant.YearBehavior.Get3CStoreData, "")]
-        public void EachShopSellsItsGoodsOfTheYear(string shop, string key, string tile)
+        [InlineData("超市", "SupermarketYearData", "", "逛超市")]
+        [InlineData("零食店", "SnackStorePanelYearData", "", null)]
+        [InlineData("幸运商店", "LuckyShopPanelYearData", "", "买买买")]
+        [InlineData("背包店", "BagShopPanelYearData", "#2", null)]
+        [InlineData(null, "PharmacyPanelYearData", "#2", null)]
+        [InlineData("数码店", Constant.YearBehavior.Get3CStoreData, "", null)]
+        public void EachShopSellsItsGoodsOfTheYear(string shop, string key, string tile, string task)
         {
             EnterShop(100000, shop, shop == null ? "药店" : "商场");
             var store = Store(key);
@@ -80,6 +83,10 @@ namespace HotFix.Tests
             Assert.Equal(100000 - store.PriceDic[held.GUID], Self.Money.Value);
             Assert.Equal(stock[held.GUID] - 1, store.ProductStoreDic[held.GUID]);
             Assert.Contains(held.Name, m_Player.Shown("Dialog/Text0"));
+            if (task != null)
+            {
+                Assert.StartsWith("1/", DatabaseSet.GetDatabase<TaskDatabase>().DailyTasks.Find(t => t.Name == task).GetProgressDesc());
+            }
         }
 
         /// <summary>The shops refuse a purchase the cash can't pay, and a strongbox to one who owns no home.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using CatLib;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using SecondLife.API;
 using SecondLife.Evnets;
@@ -258,7 +259,7 @@ namespace SecondLife.Data
             {
                 behavior.Count++;
             }
-            App.Make<IRepository>().Flush();
+            App.Make<IRepository>().Flush().Forget();
         }
 
         public bool IsBehaviorTriggered(string key)
@@ -294,7 +295,7 @@ namespace SecondLife.Data
             if (m_Behaviors.TryGetValue(key, out var behavior))
             {
                 behavior.UserData = userData;
-                App.Make<IRepository>().Flush();
+                App.Make<IRepository>().Flush().Forget();
             }
         }
 
@@ -302,7 +303,7 @@ namespace SecondLife.Data
         public void ClearTirggerBehavior(string key)
         {
             m_Behaviors.Remove(key);
-            App.Make<IRepository>().Flush();
+            App.Make<IRepository>().Flush().Forget();
         }
 
         /// <summary>
@@ -319,7 +320,7 @@ namespace SecondLife.Data
                 StickersUse = stickersUse,
                 StickerParam = stickerParam,
             });
-            App.Make<IRepository>().Flush();
+            App.Make<IRepository>().Flush().Forget();
         }
 
         /// <summary>
@@ -1007,6 +1008,7 @@ namespace SecondLife.Data
             packs.Price = (int)(money / count);
             packs.GetTime = GameTime;
             SaveGameCard(count, -money, new List<GameCardItemData>());
+            Constant.UIMsg.BagReward.LifeEventDispatcherRaiseEvent(true);
             return true;
         }
 

@@ -53,21 +53,23 @@ namespace Cysharp.Threading.Tasks
 
             if (cancellationToken.CanBeCanceled)
             {
-                registration = cancellationToken.Register(() =>
+                // As in the real library, the cancel is acted on at the next update, not inside Cancel.
+                registration = cancellationToken.Register(() => UnityEngine.EngineLoop.Schedule(() =>
                 {
-                    if (promise.IsCompleted) return;
+                    if (promise.IsCompleted) return true;
                     if (tweenCancelBehaviour == TweenCancelBehaviour.CancelAwait)
                     {
                         // Stop waiting but leave the tween running, with its own callback back in place.
                         if (tween.onKill == hook) tween.onKill = originalKill;
                         promise.TrySetCanceled(cancellationToken);
-                        return;
+                        return true;
                     }
                     cancelAwait = CancelsAwait(tweenCancelBehaviour);
                     ApplyCancel(tween, tweenCancelBehaviour);
                     // A tween that survives the cancel (a Complete on a tween that is not auto-killed, say) still ends the wait.
                     if (!promise.IsCompleted && cancelAwait) promise.TrySetCanceled(cancellationToken);
-                });
+                    return true;
+                }));
             }
             return new UniTask(promise);
         }

@@ -166,11 +166,11 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>The pop-ups of the prefabs whose names say nothing of it, and the selection marks.</summary>
+        /// <summary>The pop-ups of the prefabs whose names say nothing of it, the selection marks and the red points.</summary>
         private static readonly string[] s_PopUps = { "PetInfoRoot", "CheckHealth", "ChooseProject", "PackRoot", "ChooseClothRoot", "DressRoot", "Choosed", "ChooseMark", "Select", "Sign",
             "CarRaceContractRoot", "JoinMatchRoot", "CarPerformanceRoot", "MatchInfoRoot", "ChooseMembershipCard", "ConfirmCardInfo", "RealestatePay",
             "Selected", "ChoosePeople", "Root1", "Game", "SelectSchool", "SelectMajor", "SelectPayway", "TravelPlanRoot", "TravelPlanInviteRoot", "MidRest", "PublishRank",
-            "FarmLandRoot", "RentFarmLandRoot", "FarmWarehouseRoot" };
+            "FarmLandRoot", "RentFarmLandRoot", "FarmWarehouseRoot", "RedPoint", "AssetRed", "Red" };
 
         internal Transform CreatePlaceholderChild(string childName)
         {
