@@ -11,6 +11,7 @@ using SecondLife.CatlibBridge;
 using SecondLife.Commands;
 using SecondLife.Data;
 using SecondLife.Definition.ConstantVariable;
+using SecondLife.Game.LifeCareer;
 using SecondLife.Game.LifeDatabase;
 using SecondLife.Helper;
 using Wingjoy.Framework.Runtime;
@@ -327,6 +328,30 @@ namespace HotFix.Tests
             Assert.True(player.Shows(exam));
             player.Run("click Dialog/Options/Option0", "wait 1");
             Assert.False(player.Shows(exam));
+        }
+
+        /// <summary>The art exam left on the school choice comes again on every start until a school is chosen.</summary>
+        [Fact]
+        public void TheArtExamLeftWithNoSchoolComesAgainOnEveryStart()
+        {
+            const string exam = "即将开始音乐考试";
+            var player = PlayerSteps.EnterNewLife(age: 16);
+            LifePlayer.SelfPlayer.ChooseArt(LifePlayer.SelfPlayer, ArtType.Sing);
+            player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            for (int start = 0; start < 3; start++)
+            {
+                if (start > 0)
+                {
+                    player = GamePlayer.Start(UnityEngine.Application.persistentDataPath);
+                }
+                while (!player.Shows(exam) && player.Shows("Dialog/Close "))
+                {
+                    player.Run("click Dialog/Close");
+                }
+                Assert.True(player.Shows(exam));
+                player.Run("click Dialog/Options/Option0", "wait 1");
+                Assert.True(player.Shows("SelectSchoolPanel/"));
+            }
         }
 
         [Fact]
