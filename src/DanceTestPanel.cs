@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CatLib;
-using CatLib.EventDispatcher;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using SecondLife.API;

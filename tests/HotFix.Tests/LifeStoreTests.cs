@@ -338,19 +338,13 @@ namespace HotFix.Tests
             var player = PlayerSteps.EnterNewLife(age: 16);
             LifePlayer.SelfPlayer.ChooseArt(LifePlayer.SelfPlayer, ArtType.Sing);
             player.Run("click MainCanvasPanel/MainButtons/NextYear", "wait 3");
+            player.CloseDialogs();
             for (int start = 0; start < 3; start++)
             {
-                if (start > 0)
-                {
-                    player = GamePlayer.Start(UnityEngine.Application.persistentDataPath);
-                }
-                while (!player.Shows(exam) && player.Shows("Dialog/Close "))
-                {
-                    player.Run("click Dialog/Close");
-                }
                 Assert.True(player.Shows(exam));
                 player.Run("click Dialog/Options/Option0", "wait 1");
                 Assert.True(player.Shows("SelectSchoolPanel/"));
+                player = NextStart();
             }
         }
 
