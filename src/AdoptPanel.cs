@@ -480,6 +480,7 @@ namespace HotFixUIForm
             if (LifePlayer.SelfPlayer.LoverID != 0)
             {
                 lastName = father.LastName;
+                limitLength = lastName.Length;
                 dialog.AddGenderToggle(() =>
                 {
                     lastName = father.LastName;
