@@ -57,6 +57,8 @@ namespace HotFixUIForm
 
         private int Time = -1;
 
+        private string CityKey;
+
         private IRepository Repository => App.Make<IRepository>();
 
         private ILifeDashboard Dashboard => App.Make<ILifeDashboard>();
@@ -86,12 +88,12 @@ namespace HotFixUIForm
 
         private void LoadYearBags()
         {
-            // Regeneration runs only when the game year differs from the cached one. Reopening the
-            // panel in the same year keeps the in-memory lists, even if the city has changed since
-            // the last open.
-            if (Time != Dashboard.GameTime)
+            // Regeneration runs only when the game year or the city differs from the cached one.
+            // Reopening the panel in the same year and city keeps the in-memory lists.
+            if (Time != Dashboard.GameTime || CityKey != YearData + LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                CityKey = YearData + LifePlayer.SelfPlayer.CurrentCityName;
 
                 // Stock is keyed by a prefix plus the current city name, so each city keeps its
                 // own yearly selection and remaining counts. Only the bag key is checked; a saved
