@@ -143,10 +143,10 @@ namespace HotFixUIForm.BankLoanPanelNS
                 .AddText(CoreMain.Loc.GS("[BankLoanPanel.PrepayLoanTip]"))
                 .AddOption(ConstantVariable.Constant.LocStr.OK, () =>
                 {
-                    // After confirmation, the loan value is compared with cash alone, not cash
-                    // plus bank. If cash is short, a can't-afford dialog is shown and nothing is
-                    // repaid.
-                    if (m_Parent.CurrentLoan.Value > LifePlayer.SelfPlayer.Money.Value)
+                    // After confirmation, the loan value is compared with cash plus bank, as when
+                    // enabling the button. If they are short, a can't-afford dialog is shown and
+                    // nothing is repaid.
+                    if (m_Parent.CurrentLoan.Value > (LifePlayer.SelfPlayer.Money.Value + Life.CurrentLife.PlayerBank.Money))
                     {
                         DialogFactory.Dialog(EnumDialogType.Fail)
                             .SetTitle(PanelDialogTitle)

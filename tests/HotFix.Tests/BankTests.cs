@@ -124,11 +124,12 @@ namespace HotFix.Tests
             Assert.Equal(loan.Value.MoneyFormat(), m_Player.Shown(Loans + "BankLoanInfo/LoanRoot/FirstLoan/LoanLeftNum"));
             Assert.StartsWith("not interactable", m_Player.Click(Loans + "Viewport/Content/ApplyLoan"));
 
-            LifePlayer.SelfPlayer.MoneyModifyEvent(loan.Value);
+            Assert.True(Life.CurrentLife.Ersparnisse(Cash - 1000));
+            LifePlayer.SelfPlayer.MoneyModifyEvent(loan.Value - 100000);
             m_Player.Run("click " + Loans + "Viewport/Content/Repay", "click BankLoanPanel/RepayLoanWindow/Root/Prepay", "click Dialog/Options/Option0");
 
             Assert.Empty(Bank.Loans);
-            Assert.Equal(110000, Cash);
+            Assert.Equal((0, 10000), (Cash, Bank.Money));
             Assert.Null(m_Player.Shown("BankLoanPanel/RepayLoanWindow/Root/Prepay"));
         }
 

@@ -93,16 +93,18 @@ namespace SecondLife.Data
             return true;
         }
 
-        /// <summary>Pays back the whole of the loan that is value owed from the cash; false when there is none such or the cash is short.</summary>
+        /// <summary>Pays back the whole of the loan that is value owed from the cash, then the balance; false when there is none such or both are short.</summary>
         public bool PrepaymentLoan(string description, long value, string assetGuid)
         {
             var player = LifePlayer.SelfPlayer;
             var loan = Loans.Find(o => o.Description == description && o.AssetGUID == assetGuid && o.Value == value);
-            if (loan == null || player.Money.Value < value)
+            if (loan == null || player.Money.Value + Money < value)
             {
                 return false;
             }
-            player.Money.Value -= value;
+            long fromCash = Math.Min(value, Math.Max(0, player.Money.Value));
+            player.Money.Value -= fromCash;
+            Money -= value - fromCash;
             Loans.Remove(loan);
             SaveLoanEvent(player, description, -value);
             return true;
