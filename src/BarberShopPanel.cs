@@ -500,8 +500,10 @@ namespace HotFixUIForm
             // The colour selection is read back from the live model, so after ChangeHairType it is
             // either 0 or the original colour, never a stale index from a previous hairstyle.
             selectedIdxs[2] = modelDatas[selectedIdxs[0]].Avatar.HairTexID;
+            hairColorCost = selectedIdxs[1] == defaultIdxs[1] && selectedIdxs[2] != defaultIdxs[2] ||
+                            selectedIdxs[1] != defaultIdxs[1] && selectedIdxs[2] != 0 ? 500 : 0;
             m_BtnOkLabelTextMeshProUGUI.text = "确定发色";
-            m_CurCostLabelTextMeshProUGUI.text = "不更改发色";
+            m_CurCostLabelTextMeshProUGUI.text = hairColorCost > 0 ? "更换发色需花费" + CustomHelper.MoneyFormat(hairColorCost) + "元" : "不更改发色";
             CustomHelper.ClearChilds(m_ScrollHairItemScrollRect.content);
             // Colour choices come from the currently selected hairstyle, so this step must run
             // after selectedIdxs[1] and hairAvatars are set by the hairstyle step.
