@@ -93,10 +93,11 @@ namespace HotFixUIForm
             }
 
             var expenditureLabelStr = string.Empty;
-            // The heading is added whenever the dictionary has entries, so the expenditure section
-            // shows even if every entry is family-flagged and no partner qualifies. The total then
-            // reads 0.
-            if (Life.CurrentLife.ExpenditureDictionary.Count > 0)
+            // The heading is added whenever either spending dictionary has entries, so the expenditure
+            // section shows even if every entry is family-flagged and no partner qualifies. The total
+            // then reads 0.
+            if (Life.CurrentLife.ExpenditureDictionary.Count > 0 ||
+                Life.CurrentLife.FamilyExpenditureDictionary.Count > 0)
             {
                 // The same accumulator is reused for the spending total; resetting it here keeps
                 // income out of the spending sum. Without it, the spending total would include all
