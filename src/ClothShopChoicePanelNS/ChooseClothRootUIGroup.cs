@@ -274,8 +274,8 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
         /// <returns></returns>
         private async UniTask PlayTheClothAd(CancellationToken cancellation)
         {
-            // Each pass over the slots instantiates a new advert for every slot again, so
-            // loadClothShopAdItems keeps growing while the panel is open. It is only cleared by
+            // Each pass over the slots reuses the adverts already loaded by LoadClothShopAd, so
+            // loadClothShopAdItems does not grow while the panel is open. It is only cleared by
             // LoadClothItem.
             while (isPlayAd)
             {
@@ -294,11 +294,6 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
 
 
 
-                    // The copy added here is hidden, and the one shown is loadClothShopAdItems[i],
-                    // which is one of the first items in the list.
-                    var newItem = UnityEngine.Object.Instantiate(this.clothShopAdItems[i],m_AdRootContentRectTransform);
-                    newItem.gameObject.SetActive(false);
-                    loadClothShopAdItems.Add(newItem);
                     
                     // Only one Sign marker is visible at a time: all are cleared, then the current
                     // button's is set.
