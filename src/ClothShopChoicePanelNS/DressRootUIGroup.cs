@@ -479,7 +479,6 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
         }
         private async UniTask InitModelScene()
         {
-            modelDataPool.Clear();
             // All preview models are parented under this prefab instance, and its camera renders
             // into the texture shown in the RawImage.
             prefabIns =await Addressables.InstantiateAsync(weddingDatabase.Prefab, CustomHelper.MonoBridge.Root3D);
@@ -595,13 +594,14 @@ namespace HotFixUIForm.ClothShopChoicePanelNS
         /// </summary>
         private void OnReset()
         {
-            m_ResetButtonButton.AddListenerWithAudio(() => {
+            m_ResetButtonButton.AddListenerWithAudio(async () => {
                 foreach (var item in dicClothItems)
                 {
                     for (int i = 0; i < item.Value.Count; i++)
                     {
                         if (i == 0 && dicClothItemsChangeValue[item.Key] != 0)
                         {
+                            await UniTask.WaitUntil(() => isEquipOver);
                             item.Value[i].GetComponent<Button>().onClick.Invoke();
                         }
                     }
