@@ -36,10 +36,9 @@ namespace HotFixUIForm
 
         private void UpdateActivityData()
         {
-            // A fresh set is drawn when nothing is stored for this period, or when this instance
-            // holds no data yet. In the second case an earlier stored set is replaced and
-            // re-triggered.
-            if (!Life.CurrentLife.IsBehaviorTriggered("GetCommunityActivityData") || _datas.Count == 0)
+            // A fresh set is drawn when nothing is stored for this period; otherwise the stored
+            // set is loaded.
+            if (!Life.CurrentLife.IsBehaviorTriggered("GetCommunityActivityData"))
             {
                 _datas = DatabaseSet.GetDatabase<CommunityBenefitDatabase>().DrawBenefitDatas();
                 // The drawn set is saved as JSON with the behavior, so later opens show the same

@@ -213,6 +213,25 @@ namespace HotFix.Tests
             var shown = m_Player.Shown("Dialog/Text0");
             Assert.Contains(DatabaseSet.GetDatabase<SecondLife.Game.LifeServiceCenter.CommunityBenefitDatabase>().BenefitDatas, o => o.FailConditionDesc == shown);
         }
+
+        /// <summary>The year's community activities, stored when first shown, are shown again on the next starts.</summary>
+        [Fact]
+        public void TheYearsCommunityActivitiesComeBackOnTheNextStarts()
+        {
+            StartAdult(0);
+            List<string> shown = null;
+            for (int start = 0; start < 4; start++)
+            {
+                m_Player.GoTo("服务中心");
+                m_Player.Tap("公益窗口");
+                m_Player.Tap("社区活动");
+                var items = Buttons("CommunityActivityItem(Clone)").Select(m_Player.Shown).ToList();
+                Assert.Equal(shown ?? items, items);
+                shown = items;
+                m_Player = GamePlayer.Start(Application.persistentDataPath);
+                m_Player.CloseDialogs();
+            }
+        }
         private const string Company = "RealEstateCompanyPanel/Root/Scroll/Viewport/Content/";
 
         private const string Pay = "RealEstateCompanyPanel/RealestatePay/Root/";
