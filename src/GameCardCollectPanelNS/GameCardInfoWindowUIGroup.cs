@@ -177,6 +177,10 @@ namespace HotFixUIForm.GameCardCollectPanelNS
                     {
                         Switch(curIns.anchoredPosition.x < 0).Forget();
                     }
+                    else
+                    {
+                        BackOriginPos().Forget();
+                    }
                 }
 
 
