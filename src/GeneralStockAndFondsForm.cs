@@ -360,6 +360,7 @@ namespace HotFixUIForm
             m_DetaliWindowRectTransform.gameObject.SetActive(true);
             m_StockInfoRootRectTransform.gameObject.SetActive(true);
             m_FundInfoRootRectTransform.gameObject.SetActive(false);
+            m_FundRootRectTransform.gameObject.SetActive(false);
             bool hold = Life.CurrentLife.HoldStockDetail.ContainsKey(stock.Name);
             m_RootImage.gameObject.SetActive(true);
             m_WindowTitleTextMeshProUGUI.text = CoreMain.Loc.GS("[BankFinancialPanel.StockMarket]");
@@ -545,8 +546,8 @@ namespace HotFixUIForm
 
         /// <summary>
         /// With isBuy true, stopTime 2 or 1 gives a trading-limit tip and any other value gives the
-        /// buy success message. With isBuy false, only 1 gives a limit tip and anything else,
-        /// including 2, gives the sell success message with its fee.
+        /// buy success message. With isBuy false, 2 or 1 likewise gives a limit tip and any other
+        /// value gives the sell success message with its fee.
         /// </summary>
         private void HandleCheckState(int stopTime, bool isBuy, int num, long price)
         {
@@ -561,7 +562,9 @@ namespace HotFixUIForm
             }
             else
             {
-                if (stopTime == 1)
+                if (stopTime == 2)
+                    DialogFactory.Dialog(EnumDialogType.Tip).SetTitle(TipTitle).AddText(CoreMain.Loc.GS("[ActivityPanelLogic.Bank.TwoYearLimit]")).Show();
+                else if (stopTime == 1)
                     DialogFactory.Dialog(EnumDialogType.Tip).SetTitle(TipTitle).AddText(CoreMain.Loc.GS("[ActivityPanelLogic.Bank.ReduceOneYearLimit]")).Show();
                 else
                 {
