@@ -426,10 +426,9 @@ namespace HotFixUIForm
                         favorTemp = (int)(favorTemp * 1.5);
                     else favorTemp = (int)(0.5 * favorTemp);
                 }
-                // This loop walks all of currentDemand, which grows by one entry per gift, so
-                // earlier gifts are checked again on every later pass and take their count off the
-                // demand again.
-                for (int i = 0; i < currentDemand.Count; i++)
+                // Only the entry just added to currentDemand for this gift is checked, so each
+                // gift takes its count off the demand once.
+                for (int i = currentDemand.Count - 1; i < currentDemand.Count; i++)
                 {
                     for (int j = 0; j < demandItems.Count; j++)
                     {
@@ -472,11 +471,15 @@ namespace HotFixUIForm
 
             // Caps what gifts add at 25 per character in total. With 20 already banked and 12
             // earned, only 5 is applied and the counter becomes 25. Below the cap the counter
-            // itself is never raised here.
+            // is raised by the amount earned.
             if (npcFavorCount[player.FullName] + favorCount > 25)
             {
                 favorCount = 25 - npcFavorCount[player.FullName];
                 npcFavorCount[player.FullName] = 25;
+            }
+            else
+            {
+                npcFavorCount[player.FullName] += favorCount;
             }
           
             var triggered = false;

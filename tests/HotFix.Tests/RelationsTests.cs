@@ -636,6 +636,33 @@ namespace HotFix.Tests
             Assert.Equal((1, 51), (Life.CurrentLife.HoldItems.Single().HoldCount, mother.Favorability.Value));
         }
 
+        /// <summary>A wish for two lucky cats: one cat given with another gift leaves one cat wished for, the wish not met.</summary>
+        [Fact]
+        public void OneWishedGiftGivenWithAnotherLeavesTheRestOfTheWish()
+        {
+            m_Player = PlayerSteps.EnterNewLife(age: 25, cash: 1000);
+            var items = DatabaseSet.GetDatabase<ItemDatabase>();
+            var cat = items.GetItemWithTypeAndID(EnumItemType.Lucky, "lucky_cat");
+            var clover = items.GetItemWithTypeAndID(EnumItemType.Lucky, "lucky_clover");
+            Life.CurrentLife.BuyItem(cat.Name, cat, 168, 1, showTips: false);
+            Life.CurrentLife.BuyItem(clover.Name, clover, 66, 1, showTips: false);
+            var mother = Self.Mother;
+            Life.CurrentLife.TriggerBehavior("GiftDemand" + mother.FullName, new List<HobbyKeyItem> { new HobbyKeyItem { item = cat.Name, count = new Vector2Int(0, 2), SelectItemDatabase = EnumItemType.Lucky } });
+            ToParent(mother);
+            m_Player.Tap("送礼物");
+            while (m_Player.Shows("Dialog/Close"))
+            {
+                m_Player.Run("click Dialog/Close");
+            }
+            const string bag = "GiveGiftPanel/mainBg/ScrollBg/Scroll View/Viewport/Content/BagItem(Clone)";
+            m_Player.Run("click " + bag, "type Dialog/CountControl0/Value 1", "click Dialog/Options/Option0",
+                "click " + bag + "#2", "type Dialog/CountControl0/Value 1", "click Dialog/Options/Option0");
+            m_Player.Run("click GiveGiftPanel/mainBg/btnDefine", "click Dialog/Options/Option0", "wait 1");
+            Assert.Equal($"你把礼物送给了{mother.FullName}。", m_Player.Shown("Dialog/Text0"));
+            var wish = Assert.Single((List<HobbyKeyItem>)Life.CurrentLife.GetTriggerBehaviorUserData("GiftDemand" + mother.FullName));
+            Assert.Equal((cat.Name, 1), (wish.item, wish.count.y));
+        }
+
         /// <summary>An adoption refused for age; a grown player with a home adopts a child (behind the ad when the child says no) and names it.</summary>
         [Fact]
         public void TheOrphanageGivesAChildToAGrownPlayerWithAHome()
