@@ -80,8 +80,9 @@ namespace HotFixUIForm.GymPanelNS
             m_CardSevenYearToggle.isOn = false;
             m_CardTenYearToggle.isOn = false;
             m_CardLifeTimeToggle.isOn = false;
+            m_AdsCardToggle.isOn = false;
             // Goes through the property rather than the field, so the buy button is disabled again
-            // each time the window opens. The ad toggle is not switched off here, so it can stay
+            // each time the window opens. The ad toggle is switched off here too, so it cannot stay
             // on from a previous opening.
             TempCardType =  (int) EnumMembershipCardType.None;
         }
