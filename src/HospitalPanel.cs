@@ -40,6 +40,8 @@ namespace HotFixUIForm
     [UIPrefabName("GeneralActivityUIForm")]
     public class HospitalPanel : GeneralActivityUIForm
     {
+        private int m_DoctorFee;
+
         public override void OnInit(object userData)
         {
             base.OnInit(userData);
@@ -163,6 +165,7 @@ namespace HotFixUIForm
                 player.DoctorCureSick(fee);
             }
 
+            m_DoctorFee = fee;
             var sickDatabase = DatabaseSet.GetDatabase<SickDatabase>();
 
             // The plastic department lists every entry in the database's Plastics, not the
@@ -222,14 +225,13 @@ namespace HotFixUIForm
             // someone else paying.
             result = result != Loc.GS("[HospitalPanel.me]") ? string.Format(Loc.GS("[HospitalPanel.whoPayYourPillFormat]"), result) : Loc.GS("[HospitalPanel.IPayMyPill]");
             int probability = sick.CureProbability;
-            // The bonus is picked by comparing the fee, so it goes wrong if a rolled treatment
-            // price equals ExpertDoctorPrice or FamousDoctorPrice. Example: a base of 60 with the
-            // famous price gives 70.
-            if (fee == (int)Constant.Int.ExpertDoctorPrice)
+            // The bonus is picked by the chosen doctor's registration fee. Example: a base of 60
+            // with the famous doctor gives 70.
+            if (m_DoctorFee == (int)Constant.Int.ExpertDoctorPrice)
             {
                 probability += 5;
             }
-            else if (fee == (int)Constant.Int.FamousDoctorPrice)
+            else if (m_DoctorFee == (int)Constant.Int.FamousDoctorPrice)
             {
                 probability += 10;
             }
@@ -288,11 +290,11 @@ namespace HotFixUIForm
             var result = player.DoctorCureSick(fee);
             result = result != Loc.GS("[HospitalPanel.me]") ? string.Format(Loc.GS("[HospitalPanel.whoPayMyPlasticCost]"), result) : Loc.GS("[HospitalPanel.IPayMyPlasticCost]");
             int probability = plastic.SuccessProbability;
-            if (fee == (int)Constant.Int.ExpertDoctorPrice)
+            if (m_DoctorFee == (int)Constant.Int.ExpertDoctorPrice)
             {
                 probability += 5;
             }
-            else if (fee == (int)Constant.Int.FamousDoctorPrice)
+            else if (m_DoctorFee == (int)Constant.Int.FamousDoctorPrice)
             {
                 probability += 10;
             }
