@@ -43,9 +43,10 @@ namespace HotFixUIForm
         List<LuckyItem> YearLuckys;
         /// <summary>
         /// -1 means no year loaded yet, so the first open always runs the load; after that the
-        /// selection is rebuilt only when the game time changes.
+        /// selection is rebuilt only when the game time or the city changes.
         /// </summary>
         int Time = -1;
+        string City;
         LuckyStore StoreData;
         IRepository Repository => App.Make<IRepository>();
         ILifeDashboard Dashboard => App.Make<ILifeDashboard>();
@@ -70,11 +71,12 @@ namespace HotFixUIForm
         }
         void LoadYearLuckys()
         {
-            // Reopening the panel within the same game time reuses the cached list and store state
-            // without touching the saved data.
-            if (Time != Dashboard.GameTime)
+            // Reopening the panel within the same game time and city reuses the cached list and
+            // store state without touching the saved data.
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
                 // A saved store for this city and time restores the same items, prices and stock,
                 // so reopening gives no new roll.
                 object monUData = Life.CurrentLife.GetTriggerBehaviorUserData(YearData + LifePlayer.SelfPlayer.CurrentCityName);
