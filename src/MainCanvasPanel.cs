@@ -428,6 +428,7 @@ namespace HotFixUIForm
       // tweens finish.
       propertyUIEvent.LowWarn.gameObject.SetActive(propertyUIEvent.AfterValue < 25);
 
+      var cancellation = propertyUIEvent.Cancellation;
       var taskUpArrow = UIAnim.UpAndDown(arrow).ToUniTask(cancellationToken: propertyUIEvent.Cancellation.Token);
       var taskBar = to.DOFillAmount(propertyUIEvent.AfterValue / 100f, 2.5f).ToUniTask(cancellationToken: propertyUIEvent.Cancellation.Token);
       var taskNumberAnim = DOTween.To(v =>
@@ -438,9 +439,9 @@ namespace HotFixUIForm
       // Cancellation by AddPropertyEvent ends this await quietly instead of throwing. Clearing
       // Cancellation afterwards marks the bar as idle, and RefreshPropertyUI relies on that.
       await UniTask.WhenAll(taskUpArrow, taskBar, taskNumberAnim).SuppressCancellationThrow();
-      // If a newer AddPropertyEvent has already installed a fresh token source, this line clears
-      // that newer one too. A later RefreshPropertyUI will then skip that bar.
-      propertyUIEvent.Cancellation = null;
+      // Only the token source this animation started with is cleared; a newer one stays pending.
+      if (propertyUIEvent.Cancellation == cancellation)
+        propertyUIEvent.Cancellation = null;
     }
 
     /// <summary>
@@ -463,7 +464,7 @@ namespace HotFixUIForm
           propertyUIEvent.DownArrow.DOKill(true);
           propertyUIEvent.UpArrow.DOKill(true);
 
-          propertyUIEvent.Cancellation.Cancel();
+          propertyUIEvent.Cancellation?.Cancel();
           propertyUIEvent.Cancellation = null;
         }
         propertyUIEvent.PreValue = preValue;
