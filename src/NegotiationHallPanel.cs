@@ -69,8 +69,9 @@ namespace HotFixUIForm
             // Every rebuild clears the content first, so repeated calls after signing, cancelling
             // or refreshing never stack duplicate items.
             CustomHelper.ClearChilds(m_ScrollScrollRect.content);
-            // AddListenerWithAudio is called on each rebuild; whether listeners accumulate on this
-            // button depends on that helper.
+            // AddListenerWithAudio is called on each rebuild; earlier runtime listeners on this
+            // button are cleared first so they do not accumulate.
+            m_ScrollScrollRect.transform.Find("CropOrderTip/Sign").GetComponent<Button>().onClick.RemoveAllListeners();
             m_ScrollScrollRect.transform.Find("CropOrderTip/Sign").GetComponent<Button>().AddListenerWithAudio(() => {
                 DialogFactory.Dialog(EnumDialogType.OnlyText).SetTitle("保证金机制").AddText("签约订单需要支付一笔保证金，当完成了这个订单的所有供货年数时，返还保证金，若订单时间内有一年没有完成的话，订单立刻作废且没收保证金，订单是从第二年执行，签订单当年不会需求！").Show(EnumDialogPriorityType.Normal, sfxAudio: EnumSfxAudio.DIALOG_CLOSE);
             });
