@@ -32,6 +32,7 @@ namespace HotFixUIForm
         private CancellationTokenSource autoSetHoriPosSource;
         private CancellationTokenSource startDragListenSource;
         private CancellationTokenSource endDragListenSource;
+        private CancellationTokenSource loadCardsSource;
 
         /// <summary>
         /// Accumulates every card across all packs opened in this session; cards holds only the
@@ -164,6 +165,7 @@ namespace HotFixUIForm
             autoSetHoriPosSource?.SafeCancel();
             startDragListenSource?.SafeCancel();
             endDragListenSource?.SafeCancel();
+            loadCardsSource?.SafeCancel();
             m_SlideAreaOpenCardPackSlideCtrl.StopAllAsyncProcedure();
             // Must run before the next pack spawns containers, since the snap maths uses
             // content.childCount as the card count.
@@ -207,6 +209,9 @@ namespace HotFixUIForm
         private async UniTask LoadCardsUI()
         {
             var panelLoaded = false;
+            loadCardsSource?.SafeCancel();
+            loadCardsSource = new CancellationTokenSource();
+            var loadToken = loadCardsSource.Token;
 
             // 为了预加载资源 - 存储界面
             CoreHotFix.UI.Load<GameCardCollectPanel>(null, null);
@@ -215,7 +220,7 @@ namespace HotFixUIForm
                 panelLoaded = true;
             });
 
-            await UniTask.WaitUntil(() => panelLoaded);
+            await UniTask.WaitUntil(() => panelLoaded, cancellationToken: loadToken);
 
             // 生成卡片数据
             cards = Life.CurrentLife.OpenCardPack(1);
@@ -228,7 +233,7 @@ namespace HotFixUIForm
             m_PackBgAnimator.Play("CardPackOpen", 0, 0);
             m_LineDaiAnimator.Play("CardPackLineOpen", 0, 0);
             // Holds the display back for 2.5 s so the open animations can finish.
-            await UniTask.Delay(2500);
+            await UniTask.Delay(2500, cancellationToken: loadToken);
             m_PackBgRectTransform.gameObject.SetActive(false);
             m_DisplayRectTransform.gameObject.SetActive(true);
             // Called while the scrollbar is still 0, so the first card's name and price are shown.
