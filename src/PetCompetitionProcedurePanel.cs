@@ -1127,6 +1127,9 @@ namespace HotFixUIForm
 				toGiveNumbers.Add(number);
 				i++;
 			}
+			//玩家编号仅用于去重，不分配给其他选手
+			if (!hadRank)
+				toGiveNumbers.Remove(myNumber);
 			
 			//生成所有数据
 			var allLoadTask = new UniTask[toGiveListLength];
@@ -1241,8 +1244,9 @@ namespace HotFixUIForm
 			await FadeRankUI(true);
 
 			m_GreenButton.interactable = true;
-			// Listeners are added again for every card and never removed here. Each click runs
-			// every listener added so far.
+			// The previous card's skip listener is removed before this card's is added, so a
+			// click runs it once.
+			m_GreenButton.onClick.RemoveAllListeners();
 			m_GreenButton.AddListenerWithAudio(() =>
 			{
 				// Skip stops the reveal loop and the countdown and opens the full ranking tip.
@@ -1271,6 +1275,7 @@ namespace HotFixUIForm
 			});
 
 			m_PinkButton.interactable = true;
+			m_PinkButton.onClick.RemoveAllListeners();
 			m_PinkButton.AddListenerWithAudio(() =>
 			{
 				//播放动画
