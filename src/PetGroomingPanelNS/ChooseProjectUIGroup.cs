@@ -70,7 +70,7 @@ namespace HotFixUIForm.PetGroomingPanelNS
             }
             set 
             {
-                // Reopening with the same grooming module skips the rebuild, so the old list and
+                // Reopening with the same pet and grooming module skips the rebuild, so the old list and
                 // its marks stay as they were; OnClose has already hidden the marks.
                 if (value != curPetGrooming) 
                 {
@@ -264,6 +264,7 @@ namespace HotFixUIForm.PetGroomingPanelNS
         private void OnPetChanged()
         {
             LoadPetInfo();
+            curPetGrooming = null;
         }
 
         /// <summary>
