@@ -77,6 +77,7 @@ namespace HotFixUIForm
 
         // 内部变量
         PetData curPet;
+        PetData prePet;
         int prePetId;
         List<PetModelData> recyclePets = new List<PetModelData>();
 
@@ -218,6 +219,7 @@ namespace HotFixUIForm
                     // prePetId keeps the outgoing pet's id so OnCurPetChanged can unregister its
                     // listeners; -1 means no pet was shown before, and RemovePetMsg skips on -1.
                     prePetId = curPet == null ? -1 : curPet.Id;
+                    prePet = curPet;
                     curPet = value;
                     OnCurPetChanged();
                     Debug.Log("当前宠物变化，更新UI");
@@ -384,16 +386,16 @@ namespace HotFixUIForm
                 return;
             }
 
-			// These keys are built from CurPet, which already holds the new pet when
-			// OnCurPetChanged calls this, so they use the new pet's owner and id; prePetId only
+			// These keys are built from prePet, which still holds the outgoing pet when
+			// OnCurPetChanged calls this, so they use the old pet's owner and id; prePetId only
 			// decides whether removal runs at all.
-			RemoveUIMessageReceiver(string.Format(Constant.UIMsg.PetNameChangeFormat, CurPet.OwnerId, CurPet.Id), PetNameChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetFavorbilityChangeFormat, CurPet.OwnerId, CurPet.Id), PetFavorbilityChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetMoodChangeFormat, CurPet.OwnerId, CurPet.Id), PetMoodChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetHealthChangeFormat, CurPet.OwnerId, CurPet.Id), PetHealthChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetIQChangeFormat, CurPet.OwnerId, CurPet.Id), PetIQChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetLooksChangeFormat, CurPet.OwnerId, CurPet.Id), PetLooksChangeReceiver);
-			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetAgeChangeFormat, CurPet.OwnerId, CurPet.Id), OnPetAgeChange);
+			RemoveUIMessageReceiver(string.Format(Constant.UIMsg.PetNameChangeFormat, prePet.OwnerId, prePet.Id), PetNameChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetFavorbilityChangeFormat, prePet.OwnerId, prePet.Id), PetFavorbilityChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetMoodChangeFormat, prePet.OwnerId, prePet.Id), PetMoodChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetHealthChangeFormat, prePet.OwnerId, prePet.Id), PetHealthChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetIQChangeFormat, prePet.OwnerId, prePet.Id), PetIQChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetLooksChangeFormat, prePet.OwnerId, prePet.Id), PetLooksChangeReceiver);
+			CustomHelper.LifeEventRemoveListener(string.Format(Constant.UIMsg.PetAgeChangeFormat, prePet.OwnerId, prePet.Id), OnPetAgeChange);
 		}
 
         // 每年随机一次
@@ -768,6 +770,10 @@ namespace HotFixUIForm
         // 宠物回应点击反馈
         void OnFeedback(EnumFeedbackInvoke invoke, EnumPetModelPart part)
         {
+            if (modelData == null)
+            {
+                return;
+            }
             // Tapping a sleeping pet only wakes it and restarts the timer; the tap is not recorded
             // as a click behavior.
             if (modelData.CurrentAnimUse == EnumPetAnimUse.Sleep)
