@@ -413,6 +413,11 @@ namespace HotFixUIForm.PetInteractionPanelNS
         }
         // Closing the popup, resetting the chooser and restoring the function view all run on both
         // the success path and the refusal path, so the next open starts from the function view.
+        foreach (var pet in recyclePets)
+        {
+            pet.RecycleCamera(EnumPetModelCamera.EditorUI);
+        }
+        recyclePets.Clear();
         CloseWithAnim();
         ResetChooseBreedingUI();
         m_FunctionRootRectTransform.gameObject.SetActive(true);
