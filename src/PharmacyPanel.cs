@@ -58,13 +58,15 @@ namespace HotFixUIForm
         /// 加载当前年月的Item
         /// </summary>
         int Time = -1;
+        string City = null;
         private void LoadYearOnMedicine()
         {
-            // Restocking runs at most once per game time value per panel instance; reopening
-            // within the same time keeps the list, stock and prices already held in memory.
-            if (Time != Dashboard.GameTime)
+            // Restocking runs at most once per game time value and city per panel instance; reopening
+            // within the same time and city keeps the list, stock and prices already held in memory.
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
                 // The saved store is keyed by city, so each city keeps its own stock for the year
                 // and a move to another city picks that city's list.
                 var getData = Life.CurrentLife.GetTriggerBehaviorUserData(YearData + LifePlayer.SelfPlayer.CurrentCityName);
