@@ -194,11 +194,11 @@ namespace HotFixUIForm
                 // The save happens before showing, so the set survives even if the player leaves
                 // without choosing.
                 ManualRecordLocalData();
-                if (things.Count == 1)
+                if (localCareerThingData.Things.Count == 1)
                 {
                     ShowOneThing();
                 }
-                else if (things.Count == 2)
+                else if (localCareerThingData.Things.Count == 2)
                 {
                     ShowTwoThing();
                 }
@@ -210,7 +210,9 @@ namespace HotFixUIForm
             else
             {
                 // An empty set is still saved so the key counts as triggered and no reroll happens
-                // on reopen. With nothing to show, both containers stay as they were.
+                // on reopen. With nothing to show, both containers are hidden.
+                m_OneThingRectTransform.gameObject.SetActive(false);
+                m_TwoThingsRectTransform.gameObject.SetActive(false);
                 localCareerThingData = new LocalCareerThingData()
                 {
                     CareerGuid = LifePlayer.SelfPlayer.CareerPathData.CurrentJobData.CareerId,
