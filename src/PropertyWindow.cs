@@ -124,6 +124,7 @@ namespace HotFixUIForm
             // This runs before LoadPreferences, so tags unlocked on this opening already appear
             // among the revealed tags.
             if (player.Appellation != EnumAppellation.Self) FavorUnLockTag();
+            demandItems = new List<HobbyKeyItem>();
             //5岁以下儿童没有爱好
             if (player.Age.Value >= 5 && LifePlayer.SelfPlayer.Age.Value >= 6 && player.Appellation != EnumAppellation.Self)
             {
@@ -131,8 +132,7 @@ namespace HotFixUIForm
                 LoadDemandItem();
             }
             LoadPreferences();
-            // If the age gate above is skipped, demandItems keeps whatever the previous opening of
-            // this form left in it.
+            // If the age gate above is skipped, demandItems stays empty for this opening.
             ShowDemand();
             await UIAnim.ShowFade(GameObject);
             //监听返回按钮点击事件
@@ -236,7 +236,7 @@ namespace HotFixUIForm
             // FavorUnLockTag, so a tier's details appear one point later than its tag unlock.
             bool c = favo >= 26 || closeCondition;//26
             m_AgeDescTextMeshProUGUI.gameObject.SetActive(c);
-            c = favo >= 51;//51
+            c = favo >= 51 || closeCondition;//51
             m_ProffessionDescTextMeshProUGUI.gameObject.SetActive(c);
             m_BornPlaceDescTextMeshProUGUI.gameObject.SetActive(c);
             // Location is hidden only for family members below 51, unless this is the player's own
