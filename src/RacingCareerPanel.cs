@@ -1674,7 +1674,7 @@ namespace HotFixUIForm
             }
 
             // Rounded to two places and turned into whole percent, for example 0.123 gives 12.
-            int percentCatch = (int)Math.Ceiling(Math.Round(percent, 2) * 100);
+            int percentCatch = (int)Math.Round(Math.Round(percent, 2) * 100);
 
             // Cost is 3000 per percent times level squared plus 1; for example 12 percent at level
             // 2 gives 3000 × 12 × 5 = 180000.

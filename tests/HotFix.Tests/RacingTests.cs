@@ -134,6 +134,19 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void ARepairOfSevenPercentIsChargedForSevenPercent()
+        {
+            RaceFromTheStart();
+            LifePlayer.ChangeCarDurability(Me, -7);
+            int level = (int)Me.GetRaceCarInfo().carLevel;
+            m_Player.Run("click RacingCareerPanel/MainRoot/WorkRoot/CarMgrBtn");
+            m_Player.Tap("维修赛车");
+            Assert.Equal("赛车耐久损耗了7%，需要维修。", m_Player.Shown("Dialog/Text0"));
+            m_Player.Run("click Dialog/Options/Option0");
+            Assert.Equal($"需要花费{SecondLife.Helper.CustomHelper.MoneyFormat(3000 * 7 * (level * level + 1))}元。", m_Player.Shown("Dialog/Text1"));
+        }
+
+        [Fact]
         public void TheRaceTracksTicketWindowShowsARaceForItsFeeOnceAYear()
         {
             GoToTheRaceTrack();
