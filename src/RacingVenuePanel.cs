@@ -421,6 +421,7 @@ namespace HotFixUIForm
             // The race reports an absolute remaining durability, so the difference from the
             // current value is passed as the change. This makes the stored value match msg.CurHp.
             LifePlayer.ChangeCarDurability(LifePlayer.SelfPlayer, (int)msg.CurHp - l.Value);
+            raceHp = (int)(Math.Ceiling(Math.Round(1 - hp.Value * 1.0f / hp.Max, 2) * 100));
 
             // With three repairs this is 105, so the cold is certain at the cap. Below that it is
             // a 35% or 70% roll, and the fracture roll only happens when the cold roll fails.
