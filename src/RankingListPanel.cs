@@ -99,15 +99,21 @@ namespace HotFixUIForm
             base.OnOpen(userData);
             // Reload when there is no argument, when the ranking type changed, or on the first
             // open, where 512 is set in OnInit as the marker for nothing loaded yet. Otherwise the
-            // existing rows and scroll position are kept. A null userData still reaches the cast
-            // below.
+            // existing rows and scroll position are kept. A null userData reloads the current type.
             if (userData == null || currentRankType != (EnumRankType)userData || (int)currentRankType == 512)
             {
                 ClearAll();
                 m_ContentRectTransform.anchoredPosition = new Vector2(0, 0);
-                // Unboxing a null userData here throws, and the cast requires the argument to be a
-                // boxed EnumRankType.
-                currentRankType = (EnumRankType)userData;
+                // A non-null argument must be a boxed EnumRankType. A null argument keeps the current
+                // type, falling back to the life ranking when nothing was loaded yet.
+                if (userData != null)
+                {
+                    currentRankType = (EnumRankType)userData;
+                }
+                else if ((int)currentRankType == 512)
+                {
+                    currentRankType = EnumRankType.LIFE;
+                }
                 await UIAnim.ShowFade(GameObject, OnOpenThis());
             }
             else
@@ -337,8 +343,8 @@ namespace HotFixUIForm
         public async UniTask GetRankData()
         {
             // playerRankInfo stays null until this finishes. CheckShowOrHide dereferences it,
-            // which is why the scroll listener is attached before the await but the first layout
-            // pass runs after it.
+            // which is why the scroll listener and the first layout pass are attached and run after
+            // it.
             PlayerRankInfo en = await ServerHelper.GetRankInfo(currentRankType);
             playerRankInfo = en;
             // rankListData shares the same list as playerRankInfo.Name; it is not a copy.
@@ -452,8 +458,8 @@ namespace HotFixUIForm
             // Remove earlier listeners first, because this runs on each reload and the handlers
             // would otherwise stack.
             m_ScrollScrollRect.onValueChanged.RemoveAllListeners();
-            m_ScrollScrollRect.onValueChanged.AddListener((Vector2 value) => { CheckShowOrHide(); });
             await GetRankData();
+            m_ScrollScrollRect.onValueChanged.AddListener((Vector2 value) => { CheckShowOrHide(); });
             if (playerRankInfo.Name.Count > 3)
             {
                 // Content height covers three top rows plus the normal rows, a 20-unit gap between
