@@ -285,7 +285,7 @@ namespace HotFixUIForm
                                     result);
                             }
 
-                            if (result is bool)
+                            if (result is bool && (bool)result)
                             {
                                 ActiveActivities.Add(acName);
                             }
