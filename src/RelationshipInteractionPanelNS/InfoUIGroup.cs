@@ -1954,9 +1954,9 @@ namespace HotFixUIForm.RelationshipInteractionPanelNS
                 return;
             }
             
-            // Mourning lowers the player's own mood, while the virtue change goes to the deceased.
+            // Mourning lowers the player's own mood and raises the player's own virtue.
             LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.SelfPlayer.Mood), -10, -5);
-            LifeEventHelper.ModifyPropertyValueEvent(m_Parent.CurrentPlayer, nameof(LifePlayer.SelfPlayer.Virtue), 0, 2);
+            LifeEventHelper.ModifyPropertyValueEvent(LifePlayer.SelfPlayer, nameof(LifePlayer.SelfPlayer.Virtue), 0, 2);
             Life.CurrentLife.TriggerBehavior(string.Format("OnMournClick{0}", m_Parent.CurrentPlayer.ID));
             
             string message = descDatabase.GetMournDesc(m_Parent.CurrentPlayer);
