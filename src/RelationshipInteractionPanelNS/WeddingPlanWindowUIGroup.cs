@@ -92,22 +92,32 @@ namespace HotFixUIForm.RelationshipInteractionPanelNS
         {
             base.OnInit(userData);
             BindBtns();
-            // Dropdown indices are zero-based and places start at 1, hence the +1. The cost is not
+            // Dropdown indices are zero-based and places start at 1, hence the +1. The cost is
             // recalculated when this changes.
             m_DropdownChoosePlaceTMP_Dropdown.onValueChanged.AddListener((int value) =>
             {
                 MarriagePlace = value + 1;
+                CalMarriageMoney();
+            });
+            m_DropdownChoosePeopleTMP_Dropdown.onValueChanged.AddListener((int value) =>
+            {
+                MarriagePeople = value;
+                CalMarriageMoney();
+            });
+            m_DropdownChooseHoneyMoonPlaceTMP_Dropdown.onValueChanged.AddListener((int value) =>
+            {
+                MarriageCity = value + 1;
+                CalMarriageMoney();
             });
         }
         /// <summary>
-        /// Resets the choices to their defaults each time the window opens; the dropdown selections
-        /// themselves are not reset.
+        /// Reads the choices from the current dropdown selections each time the window opens.
         /// </summary>
         private void InitUI()
         {
-            MarriagePlace = 1;
-            MarriagePeople = 1;
-            MarriageCity = 1;
+            MarriagePlace = m_DropdownChoosePlaceTMP_Dropdown.value + 1;
+            MarriagePeople = m_DropdownChoosePeopleTMP_Dropdown.value;
+            MarriageCity = m_DropdownChooseHoneyMoonPlaceTMP_Dropdown.value + 1;
         }
         // 计算婚礼所需要的金钱
         private void CalMarriageMoney()
