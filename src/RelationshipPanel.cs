@@ -780,7 +780,10 @@ namespace HotFixUIForm
         private void OnHoldPetChange(object sender, EventArgs eventArgs)
         {
             FetchPets();
-            GenertaPets().Forget();
+            if (m_PetsToggle.isOn)
+            {
+                GenertaPets().Forget();
+            }
         }
 
         private void PetFavorbilityChangeReceiver(object data, EventArgs args)
