@@ -57,7 +57,7 @@ namespace HotFixUIForm
         private void LoadRestaurants(bool isFromLocData = false)
         {
             ClearScrollAndCache();
-            curRestaurantDatas.Clear();
+            curRestaurantDatas = new List<RestaurantDatabase.RestaurantData>();
             if (isFromLocData)
             {
                 // The stored user data must be a List of RestaurantData, or the cast throws
