@@ -94,6 +94,7 @@ namespace HotFixUIForm
             base.OnInit(userData);
             m_SelectSchTitleLabelTextMeshProUGUI.text = CoreMain.Loc.GS("[SelectSchoolUIGroupLogic.scoreLine]");
             this.m_CloseButton.onClick.RemoveAllListeners();
+            CustomHelper.AddListenerWithAudio(this.m_CloseButton, () => { CoreHotFix.UI.Close<SelectSchoolPanel>(); }, false);
         }
 
         public override async void OnOpen(object userData)

@@ -299,6 +299,21 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void AnArtStudentMayCloseTheSchoolChoice()
+        {
+            m_Player = PlayerSteps.EnterNewLife(16);
+            var self = LifePlayer.SelfPlayer;
+            self.ChooseArt(self, ArtType.Sing);
+            Click("MainCanvasPanel/MainButtons/NextYear");
+            CloseUntil("Dialog/Text0 [Text] 即将开始音乐考试");
+            Click(Option("准备好了"));
+            m_Player.Wait(1);
+            Click("SelectSchoolPanel/Root/Close");
+            Assert.False(CoreHotFix.UI.Has<SelectSchoolPanel>());
+            Assert.Null(self.ArtSchoolGuid);
+        }
+
+        [Fact]
         public void TheMiddleExamComesWithItsYearAndEveryQuestionIsSettledByARisingAnswer()
         {
             m_Player = PlayerSteps.EnterNewLife(13);
