@@ -42,6 +42,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
     {
         base.OnOpen(userData);
         m_TitleLabelTextMeshProUGUI.text = Constant.LocStr.ServiceCenter;
+        CustomHelper.SetButtonState(CacheItems["PublicBenefit"], true, LifePlayer.SelfPlayer.Age.Value >= 6);
     }
 
     void LoadPoliceStation()
@@ -54,7 +55,7 @@ public class ServiceCenterPanel : GeneralActivityUIForm
         var publicId = CacheItems["PublicBenefit"];
         var publicLabel = publicId.transform.Find("Label");
         publicLabel.GetComponent<TextMeshProUGUI>().text = "公益窗口";
-        // The button is enabled only from age six. The state is set once in OnInit and is not
+        // The button is enabled only from age six. The state is set in OnInit and is
         // re-evaluated in OnOpen.
         CustomHelper.SetButtonState(publicId, true, LifePlayer.SelfPlayer.Age.Value >= 6);
       
