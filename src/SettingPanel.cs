@@ -216,6 +216,7 @@ namespace HotFixUIForm
         /// </summary>
         private void OnDefine()
         {
+            m_ButtonOkButton.onClick.RemoveAllListeners();
             m_ButtonOkButton.AddListenerWithAudio(() =>
             {
                 PlayerPrefs.SetFloat("music", m_MusicVolumeSliderSlider.value);
