@@ -49,9 +49,10 @@ namespace HotFixUIForm
         private static string YearData = "SnackStorePanelYearData";
         /// <summary>
         /// Starts at -1 so the first open always loads. After that, data is rebuilt only when the
-        /// dashboard game time has changed.
+        /// dashboard game time or the city has changed.
         /// </summary>
         private int Time = -1; //内部时间，保证1年只初始化一次
+        private string City;
         private string ItemUnit;
 
         private List<SnacksItem> YearSnacks;
@@ -79,9 +80,10 @@ namespace HotFixUIForm
         /// </summary>
         private void LoadYearSnacks()
         {
-            if (Time != Dashboard.GameTime)
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
 
                 // On reload, YearSnacks is filtered in database order, not the order in
                 // SellingItemGUID. Specials are shown by index, so both orders must match for the
