@@ -102,8 +102,9 @@ namespace HotFixUIForm
             
             Refresh();
 
-            // This listener is added on every open, and the panel is opened again with the current
-            // stall data.
+            // This listener replaces the previous one on every open, and the panel is opened again
+            // with the current stall data.
+            m_GeneralFarmButtonButton.onClick.RemoveAllListeners();
             CustomHelper.AddListenerWithAudio(m_GeneralFarmButtonButton, delegate
             {
                 CoreHotFix.UI.Open<AcquisitionPanel>(OpenMode.Cover,
