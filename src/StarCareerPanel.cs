@@ -1381,8 +1381,12 @@ namespace HotFixUIForm
             int idx = (startIndex + 1) % 16;
             while (true)
             {
-                // After cancellation, the loop keeps spinning through idx without awaiting and
-                // never reaches the break. This check only skips the animation steps.
+                // After cancellation, the walk stops here with a cancellation instead of animating
+                // further.
+                if (!source.CheckRuning())
+                {
+                    throw new OperationCanceledException();
+                }
                 if (source.CheckRuning())
                 {
                     // The hop trigger is skipped on the first cell, so the animator plays once per
