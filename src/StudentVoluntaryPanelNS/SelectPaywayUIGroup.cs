@@ -136,7 +136,7 @@ namespace HotFixUIForm.StudentVoluntaryPanelNS
                 admissionBonusBtn.onClick.RemoveAllListeners();
                 admissionBonusBtn.AddListenerWithAudio(() =>
                 {
-                    if (!hadTemp)
+                    if (!Life.CurrentLife.IsBehaviorTriggered(requestBouns))
                     {
                         // The attempt is recorded before the roll. Closing the dialog or reopening
                         // the panel then cannot give a second chance at the same pair.
