@@ -337,7 +337,7 @@ namespace HotFixUIForm
             {
                 // Only ids are stored. A ChooseIndex of -1 means no card has been picked yet, and
                 // Result stays false until RecordThingResult runs.
-                localStudyThingData = new LocalStudyThingData() { Things = studyThings.Select(o => o.Id).Distinct().ToList(), ChooseIndex = -1, Result = false };
+                localStudyThingData = new LocalStudyThingData() { Things = studyThings.Select(o => o.Id).ToList(), ChooseIndex = -1, Result = false };
                 ManualRecordLocalData();
 
 
