@@ -215,8 +215,9 @@ namespace HotFixUIForm
                     meet = false;
                 }
             }
-            m_LableDesTextMeshProUGUI.text = des;
-            m_ButtonButton.interactable = meet;
+            bool ordering = LifePlayer.SelfPlayer.HoldFarmData.HoldOrderData.CropsOrderState == SecondLife.Game.LifeCropsOrder.EnumCropsOrderState.Orders;
+            m_LableDesTextMeshProUGUI.text = ordering ? des : "今年订单已经完成";
+            m_ButtonButton.interactable = meet && ordering;
             m_LableTitleTextMeshProUGUI.text = LifePlayer.SelfPlayer.HoldFarmData.HoldOrderData.Name;
         }
 
