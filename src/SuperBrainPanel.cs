@@ -219,10 +219,9 @@ namespace HotFixUIForm
                         // The chance of a right answer drops by 2 points per question. For index 0
                         // it is 98, for index 5 it is 88, and for index 14 it is 68.
                         float percent = 96 - 2 * (curQuesIndex - 1);//随着题号越来越大，预期越来越难回答正确
-                        // Because of the integer cast, (idx+1)/15 raised to 2.5 gives 0 for every
-                        // index below 14. At index 7 it is about 0.21, and at index 14 it is
-                        // exactly 1.
-                        LeaveRate =  (int)math.pow((curQuesIndex + 1) / 15.0, 2.5);
+                        // (idx+1)/15 raised to 2.5 is scaled to a percentage. At index 7 it is
+                        // 20, and at index 14 it is exactly 100.
+                        LeaveRate =  (int)(math.pow((curQuesIndex + 1) / 15.0, 2.5) * 100);
                         bool right = CustomHelper.SatisfyProbility(percent, false);
                         if (right)
                         {
@@ -891,7 +890,7 @@ namespace HotFixUIForm
             // The first entry of question.Answer is taken as the correct one. It is swapped into a
             // random slot, and rightIndex records where it went.
             var tempAnserList = new List<string>(question.Answer);
-            var randomExchangeIndex = FixedRandom.Range(0, tempAnserList.Count - 1, false);
+            var randomExchangeIndex = FixedRandom.Range(0, tempAnserList.Count, false);
             var rightIndex = randomExchangeIndex;
             CustomHelper.ChangeElementIndex(tempAnserList, 0, randomExchangeIndex);
             List<Button> allBtns = new List<Button>();
@@ -1003,7 +1002,9 @@ namespace HotFixUIForm
         /// </summary>
         async UniTaskVoid StartCountDown(Action callback)
         {
+            countDownCts?.SafeCancel();
             countDownCts = new CancellationTokenSource();
+            var token = countDownCts.Token;
             this.m_TimerLabelTextMeshProUGUI.color = Color.white;
             this.m_TimerLabelTextMeshProUGUI.text = string.Format(CoreMain.Loc.GS("[SuperBrain.CountDownFormat]"), this.curQuestionTime);
             while (curQuestionTime > 0)
@@ -1012,7 +1013,7 @@ namespace HotFixUIForm
                 {
                     this.m_TimerLabelTextMeshProUGUI.color = Color.red;
                 }
-                await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: countDownCts.Token);
+                await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: token);
                 curQuestionTime--;
                 this.m_TimerLabelTextMeshProUGUI.text = string.Format(CoreMain.Loc.GS("[SuperBrain.CountDownFormat]"), this.curQuestionTime);
             }
@@ -1167,6 +1168,7 @@ namespace HotFixUIForm
         {
             //结束倒计时
             this.StopCountDown();
+            this.StopNpcSimulate();
             this.ShowSelfSignLabel(string.Format(CoreMain.Loc.GS("[SuperBrain.CurBonusFormat]"), 0));
             DialogFactory.Dialog(
                 EnumDialogType.DIALOG,
