@@ -49,14 +49,16 @@ namespace HotFixUIForm
         }
         private static string YearData = "SupermarketYearData";
         int                  Time      = -1;
+        string               City;
 
         void LoadYearSupermarketGoods()
         {
-            // The selection is rebuilt only when the game time changes. Reopening the panel in the
-            // same year reuses the list and store already held in memory.
-            if (Time != Dashboard.GameTime)
+            // The selection is rebuilt only when the game time or the current city changes. Reopening
+            // the panel in the same year and city reuses the list and store already held in memory.
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
                 // The saved data is keyed per city, so each city keeps its own yearly selection.
                 object objYearSupermarket = Life.CurrentLife.GetTriggerBehaviorUserData(YearData + LifePlayer.SelfPlayer.CurrentCityName);
                 // If this city already has data, the saved store is restored and its GUID list is

@@ -89,6 +89,29 @@ namespace HotFix.Tests
             }
         }
 
+        /// <summary>A train ride to another town in the same year: the shop there sells that town's goods of the year.</summary>
+        [Theory]
+        [InlineData("超市", "SupermarketYearData")]
+        [InlineData("零食店", "SnackStorePanelYearData")]
+        [InlineData("幸运商店", "LuckyShopPanelYearData")]
+        [InlineData("背包店", "BagShopPanelYearData")]
+        [InlineData(null, "PharmacyPanelYearData")]
+        public void AShopOfAnotherTownSellsThatTownsGoods(string shop, string key)
+        {
+            string place = shop == null ? "药店" : "商场";
+            EnterShop(100000, shop, place);
+            m_Player.GoTo("车站");
+            m_Player.Tap("火车站");
+            m_Player.Run("click ChooseDestinationPanel/Root/Scroll/Viewport/Content/CarStationButton(Clone)", "click ChooseDestinationPanel/SecondWindow/BuyTicketRoot/SetOut",
+                "wait 4", "click ChooseDestinationPanel/SecondWindow/ArriveRoot/Confirm", "wait 1");
+            m_Player.GoTo(place);
+            if (shop != null)
+            {
+                m_Player.Tap(shop);
+            }
+            Assert.NotNull(Store(key));
+        }
+
         /// <summary>The shops refuse a purchase the cash can't pay, and a strongbox to one who owns no home.</summary>
         [Fact]
         public void ShopsRefuseWhatCantBeBought()
