@@ -114,18 +114,20 @@ namespace HotFixUIForm
         
         private static string YearData = "StallGoods";
         private int Time = -1;
+        private string City;
 
         /// <summary>
         /// 加载当年的超市商品
         /// </summary>
         private void LoadYearSupermarketGoods()
         {
-            // The year's goods are rebuilt only when the game time changes, so reopening the panel
-            // or buying seeds within the same year reuses the cached list and store instead of
-            // rolling new goods.
-            if (Time != Dashboard.GameTime)
+            // The year's goods are rebuilt only when the game time or the current city changes, so
+            // reopening the panel or buying seeds within the same year and city reuses the cached
+            // list and store instead of rolling new goods.
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
 
                 YearStallGoods.Clear();
                 // The saved store is keyed by city name, so each city keeps its own goods, prices
