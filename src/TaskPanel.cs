@@ -80,7 +80,7 @@ namespace HotFixUIForm
             // Cancelling stops any coin animations still running when the panel closes;
             // DiamondAnim has already granted the reward before animating, so cancelling loses no
             // diamonds.
-            diamondAnimCancelList.ForEach(o => o.SafeCancel());
+            diamondAnimCancelList?.ForEach(o => o.SafeCancel());
             base.OnClose(userData, closeComplete);
         }
 
