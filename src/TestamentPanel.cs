@@ -271,11 +271,10 @@ namespace HotFixUIForm
                 {
                     beneficiary = self.Lover;
                 }
-                else if (children.Count > 0)
+                else if (children.Any(c => !c.IsDead))
                 {
-                    // Children are sorted by age with no check for death, so a dead eldest child
-                    // can still be chosen.
-                    beneficiary = children.OrderByDescending(o => o.Age.Value).ToList()[0];
+                    // Living children are sorted by age, so the eldest living child is chosen.
+                    beneficiary = children.Where(c => !c.IsDead).OrderByDescending(o => o.Age.Value).ToList()[0];
                 }
                 else if (self.Father != null && !self.Father.IsDead)
                 {
