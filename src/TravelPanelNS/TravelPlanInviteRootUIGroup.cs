@@ -447,12 +447,12 @@ namespace HotFixUIForm.TravelPanelNS
             if (temp2 != null)
             {
 
-                m_CostLableTextMeshProUGUI.text = $"{CoreMain.Loc.GS("[Travel.Estimate]")}{CustomHelper.MoneyFormat<int>((int)(cost * 0.7))}元({string.Format(CoreMain.Loc.GS("[Travel.PayPartMoney]"), LifePlayer.SelfPlayer.Father.FullName)})";
+                m_CostLableTextMeshProUGUI.text = $"{CoreMain.Loc.GS("[Travel.Estimate]")}{CustomHelper.MoneyFormat<int>((int)(cost * 0.7))}元({string.Format(CoreMain.Loc.GS("[Travel.PayPartMoney]"), temp2.FullName)})";
                 cost = (int)(cost * 0.7);
             }
             else if (temp != null)
             {
-                m_CostLableTextMeshProUGUI.text = $"{CoreMain.Loc.GS("[Travel.Estimate]")}{CustomHelper.MoneyFormat<int>((int)(cost * 0.7))}元({string.Format(CoreMain.Loc.GS("[Travel.PayPartMoney]"), LifePlayer.SelfPlayer.Mother.FullName)})";
+                m_CostLableTextMeshProUGUI.text = $"{CoreMain.Loc.GS("[Travel.Estimate]")}{CustomHelper.MoneyFormat<int>((int)(cost * 0.7))}元({string.Format(CoreMain.Loc.GS("[Travel.PayPartMoney]"), temp.FullName)})";
                 cost = (int)(cost * 0.7);
             }
             else
