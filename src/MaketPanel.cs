@@ -146,7 +146,7 @@ namespace HotFixUIForm {
 
         private void LoadRestaurants(bool isFromLocData = false) {
             ClearScrollAndCache();
-            curRestaurantDatas.Clear();
+            curRestaurantDatas = new List<RestaurantDatabase.RestaurantData>();
 
             if (isFromLocData) {
                 // The cast assumes the stored behavior data is the list saved in
