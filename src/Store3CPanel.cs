@@ -98,15 +98,9 @@ namespace HotFixUIForm
             }
             else
             {
-                // Only fills storeData when it is null. If the field still holds another city's
-                // store from an earlier open, it is kept rather than reloaded for the current
-                // city.
-                if (storeData == null)
-                {
-                    storeData =
-                        (DigitalStore) CurrentLife.GetTriggerBehaviorUserData(ConstantVariable.YearBehavior
-                            .Get3CStoreData + SelfPlayer.CurrentCityName);
-                }
+                storeData =
+                    (DigitalStore) CurrentLife.GetTriggerBehaviorUserData(ConstantVariable.YearBehavior
+                        .Get3CStoreData + SelfPlayer.CurrentCityName);
             }
         }
         
