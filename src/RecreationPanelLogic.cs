@@ -285,7 +285,7 @@ namespace HotFixUIForm
                                     result);
                             }
 
-                            if (result is bool && (bool)result)
+                            if (result is true)
                             {
                                 ActiveActivities.Add(acName);
                             }
