@@ -266,8 +266,8 @@ namespace HotFix.Tests
             Assert.Equal(money - 9000, self.Mother.Money.Value);
         }
 
-        [Fact]
-        public void AnArtStudentChoosesTheExamSchoolAndSingsTheExamToItsEnd()
+        /// <summary>A singing student of 16 goes into the next year: its music exam is taken up, and the exam schools are offered.</summary>
+        private LifePlayer ToTheExamSchoolChoice()
         {
             m_Player = PlayerSteps.EnterNewLife(16);
             var self = LifePlayer.SelfPlayer;
@@ -276,6 +276,13 @@ namespace HotFix.Tests
             CloseUntil("Dialog/Text0 [Text] 即将开始音乐考试");
             Click(Option("准备好了"));
             m_Player.Wait(1);
+            return self;
+        }
+
+        [Fact]
+        public void AnArtStudentChoosesTheExamSchoolAndSingsTheExamToItsEnd()
+        {
+            var self = ToTheExamSchoolChoice();
             const string content = "SelectSchoolPanel/Root/Scroll/Viewport/Content/";
             Assert.DoesNotContain("东海理工大学", Screen());
             Click(content + "KeySchoolScroll/KeyUniversity(Clone)");
@@ -301,13 +308,7 @@ namespace HotFix.Tests
         [Fact]
         public void AnArtStudentMayCloseTheSchoolChoice()
         {
-            m_Player = PlayerSteps.EnterNewLife(16);
-            var self = LifePlayer.SelfPlayer;
-            self.ChooseArt(self, ArtType.Sing);
-            Click("MainCanvasPanel/MainButtons/NextYear");
-            CloseUntil("Dialog/Text0 [Text] 即将开始音乐考试");
-            Click(Option("准备好了"));
-            m_Player.Wait(1);
+            var self = ToTheExamSchoolChoice();
             Click("SelectSchoolPanel/Root/Close");
             Assert.False(CoreHotFix.UI.Has<SelectSchoolPanel>());
             Assert.Null(self.ArtSchoolGuid);
