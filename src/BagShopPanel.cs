@@ -57,7 +57,7 @@ namespace HotFixUIForm
 
         private int Time = -1;
 
-        private string CityKey;
+        private string City;
 
         private IRepository Repository => App.Make<IRepository>();
 
@@ -90,10 +90,10 @@ namespace HotFixUIForm
         {
             // Regeneration runs only when the game year or the city differs from the cached one.
             // Reopening the panel in the same year and city keeps the in-memory lists.
-            if (Time != Dashboard.GameTime || CityKey != YearData + LifePlayer.SelfPlayer.CurrentCityName)
+            if (Time != Dashboard.GameTime || City != LifePlayer.SelfPlayer.CurrentCityName)
             {
                 Time = Dashboard.GameTime;
-                CityKey = YearData + LifePlayer.SelfPlayer.CurrentCityName;
+                City = LifePlayer.SelfPlayer.CurrentCityName;
 
                 // Stock is keyed by a prefix plus the current city name, so each city keeps its
                 // own yearly selection and remaining counts. Only the bag key is checked; a saved
