@@ -47,6 +47,12 @@ namespace HotFix.Tests
         private void EnterShop(long cash, string shop, string place = "商场")
         {
             m_Player = PlayerSteps.EnterNewLife(age: 20, cash: cash, town: p => p.CurrentCityLevel != EnumCityLevel.Village);
+            GoToShop(shop, place);
+        }
+
+        /// <summary>From the main screen to the facility whose button reads place, and on to shop in it, if any.</summary>
+        private void GoToShop(string shop, string place)
+        {
             m_Player.GoTo(place);
             if (shop != null)
             {
@@ -104,11 +110,7 @@ namespace HotFix.Tests
             m_Player.Tap("火车站");
             m_Player.Run("click ChooseDestinationPanel/Root/Scroll/Viewport/Content/CarStationButton(Clone)", "click ChooseDestinationPanel/SecondWindow/BuyTicketRoot/SetOut",
                 "wait 4", "click ChooseDestinationPanel/SecondWindow/ArriveRoot/Confirm", "wait 1");
-            m_Player.GoTo(place);
-            if (shop != null)
-            {
-                m_Player.Tap(shop);
-            }
+            GoToShop(shop, place);
             Assert.NotNull(Store(key));
         }
 
