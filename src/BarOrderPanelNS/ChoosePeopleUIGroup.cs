@@ -179,6 +179,7 @@ namespace HotFixUIForm.BarOrderPanelNS
             // At most one guest may be invited; any further pick shows a dialog and nothing moves.
             if (m_Parent.ChoosedPlayers.Count >= 1)
             {
+                target.Find("UnChecked").gameObject.SetActive(true);
                 DialogFactory.Dialog()
                     .SetTitle(PanelDialogTitle)
                     .AddText(CoreMain.Loc.GS("[Bar.MaxInvite]"))
@@ -270,8 +271,8 @@ namespace HotFixUIForm.BarOrderPanelNS
                 // A hidden unchecked marker means the guest is currently selected, so this click
                 // removes them; the marker is shown again first.
                 var isAdd                   = !inviteItemIns.Find("UnChecked").gameObject.activeSelf;
-                // The marker is toggled before the checks below. If the add is then refused, the
-                // marker stays hidden even though no guest was added.
+                // The marker is toggled before the checks below. An add that is refused shows it
+                // again.
                 unCheckedGo.SetActive(isAdd);
                 
                 if (isAdd)
@@ -284,6 +285,7 @@ namespace HotFixUIForm.BarOrderPanelNS
                     // behavior key, cannot be invited again.
                     if (CurrentLife.IsBehaviorTriggered($"{EnumActivitiesType.OutBar}{player.FullName}"))
                     {
+                        unCheckedGo.SetActive(true);
                         DialogFactory.Dialog(EnumDialogType.Error)
                             .SetTitle(Constant.LocStr.Bar)
                             .AddText(string.Format(CoreMain.Loc.GS("[Bar.InviteOut]"), player.FullName, player.Gender.GetThirdStr()))

@@ -227,7 +227,7 @@ namespace HotFix.Tests
         }
 
         /// <summary>
-        /// The bar (for a grown-up): a snack alone is refused, a second guest too; a drink and a snack with the father
+        /// The bar (for a grown-up): a snack alone is refused, a second guest too, however often tapped; a drink and a snack with the father
         /// are paid, and the father, out at the bar once this year, can't be invited again.
         /// </summary>
         [Fact]
@@ -242,6 +242,8 @@ namespace HotFix.Tests
             m_Player.Run("click Dialog/Close", "click " + Bar + "Viewport/Content/DrinkContent/BarInvitationItem(Clone)",
                 "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem", "click BarOrderPanel/" + People, "click BarOrderPanel/" + People);
             Assert.True(m_Player.Shows("邀请人数已达上限。"));
+            m_Player.Run("click Dialog/Options/Option0", "click BarOrderPanel/" + People);
+            Assert.True(m_Player.Shows("邀请人数已达上限。"));
             m_Player.Run("click Dialog/Options/Option0", "click BarOrderPanel/ChoosePeople/ChoosePeopleRoot/ConfirmPeople", "click " + Bar + "CostRoot/Line/ConfirmPay");
             long cost = menu.First(o => o.IsDrink).Price + menu.First(o => !o.IsDrink).Price;
             Assert.Equal(1000 - cost, Self.Money.Value);
@@ -250,9 +252,12 @@ namespace HotFix.Tests
 
             CloseDialogs();
             m_Player.Run("click " + Lobby + "BarItem(Clone)/Order", "click " + Bar + "InvitePeopleRoot/Viewport/PeopleContent/AddInvitePeopleItem");
-            m_Player.Run("click " + m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0]);
+            string item = m_Player.Screen().First(l => l.Contains("FamilyMembersRoot/") && l.EndsWith(guest)).Split(' ')[0];
+            m_Player.Run("click " + item);
             Assert.True(m_Player.Shows("Dialog/Text0 [Text] " + guest));
             Assert.False(m_Player.Shows("ChoosedRoot/InvitePeopleItem"));
+            m_Player.Run("click Dialog/Close", "click " + item);
+            Assert.True(m_Player.Shows("Dialog/Text0 [Text] " + guest));
         }
 
         private const string Lobby = "BookStoreCoffeeBarPanel/Root/Scroll/";
