@@ -608,19 +608,19 @@ namespace HotFixUIForm
                         go.GetComponent<TextMeshProUGUI>().text = $"出售作物的额外加成:{result.Value}%";
                         break;
                     case EnumFarmFameResult.SoldPriceCostBuff:
-                        go.GetComponent<TextMeshProUGUI>().text = $"播种费用折扣:{result.Value}%";
+                        go.GetComponent<TextMeshProUGUI>().text = $"订单收益增幅:{result.Value}%";
                         break;
                     case EnumFarmFameResult.PlantCostBuff:
-                        go.GetComponent<TextMeshProUGUI>().text = $"养护费用折扣:{result.Value}%";
+                        go.GetComponent<TextMeshProUGUI>().text = $"播种费用折扣:{result.Value}%";
                         break;
                     case EnumFarmFameResult.HealthyCareCostBuff:
-                        go.GetComponent<TextMeshProUGUI>().text = $"提供特殊种子的概率加成:{result.Value}%";
+                        go.GetComponent<TextMeshProUGUI>().text = $"养护费用折扣:{result.Value}%";
                         break;
                     case EnumFarmFameResult.ProvideSpecialSeedProbability:
-                        go.GetComponent<TextMeshProUGUI>().text = $"地块年租折扣:{result.Value}%";
+                        go.GetComponent<TextMeshProUGUI>().text = $"提供特殊种子的概率加成:{result.Value}%";
                         break;
                     case EnumFarmFameResult.RentLandCostBuff:
-                        go.GetComponent<TextMeshProUGUI>().text = $"订单收益增幅:{result.Value}%";
+                        go.GetComponent<TextMeshProUGUI>().text = $"地块年租折扣:{result.Value}%";
                         break;
                     
                 }

@@ -409,6 +409,11 @@ namespace HotFix.Tests
             Assert.Equal(50, Self.HoldFarmData.Exp);
             Assert.Equal(0.9f, Self.HoldFarmData.GetFarmFameResult(EnumFarmFameResult.PlantPrice), 3);
             Assert.True(LifeEventHelper.FarmSellHarvestModifyEvent(Self, "Crops_Wheat", "小麦", 2, 10, 3));
+            m_Player.Run("click MainCanvasPanel/MainButtons/Asset", "wait 1");
+            m_Player.Tap("农场");
+            m_Player.Tap("农场管理");
+            Assert.True(m_Player.Shows("播种费用折扣:10%"));
+            Assert.True(m_Player.Shows("养护费用折扣:10%"));
             string saved = JsonConvert.SerializeObject(Self);
             string market = JsonConvert.SerializeObject(Life.CurrentLife.FarmMarket);
 
