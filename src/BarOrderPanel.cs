@@ -464,7 +464,12 @@ namespace HotFixUIForm
                 else
                 {
                     // 回收相机
-                    PlayerRecyCleCamDic[player]?.Invoke();
+                    // A guest hidden while the first model load is still pending has no recycle
+                    // entry yet.
+                    if (PlayerRecyCleCamDic.TryGetValue(player, out var recycle))
+                    {
+                        recycle?.Invoke();
+                    }
                     PlayerRecyCleCamDic.Remove(player);
                 }
 
@@ -479,22 +484,21 @@ namespace HotFixUIForm
                 }
 
                 Transform playerItem = Object.Instantiate(invitePeopleItem, m_InvitePeopleRootScrollRect.content).transform;
+                // Added before the model load, so a call during the wait shows or hides this card.
+                peopleDic.Add(player.ID, playerItem.gameObject);
                 var modelData = await ModelFactory.GetUIModel(player);
                 modelData.SetCameraRT(Normal, playerItem.Find("RawImage").GetComponent<RawImage>());
                 if (player.Appellation == EnumAppellation.Lover || player.Appellation == EnumAppellation.Gf)
                 {
                     playerItem.Find("Checked").gameObject.SetActive(true);
                 }
-                // Add throws if the player already has a recycle entry. Cards are created only for
-                // IDs missing from peopleDic.
-                PlayerRecyCleCamDic.Add(player, () => { modelData.RecycleCamera(Normal); });
+                // A show during the wait may have registered the same recycle already.
+                PlayerRecyCleCamDic[player] = () => { modelData.RecycleCamera(Normal); };
 
                 playerItem.Find("Name").GetComponent<TextMeshProUGUI>().text = player.FullName;
                 playerItem.GetComponent<Button>().enabled = false;
                 playerItem.Find("UnChecked").gameObject.SetActive(false);
                 playerItem.SetAsFirstSibling();
-                
-                peopleDic.Add(player.ID, playerItem.gameObject);
             }
         }
 

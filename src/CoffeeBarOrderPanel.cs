@@ -407,8 +407,12 @@ namespace HotFixUIForm
                 else
                 {
                     // Hiding a player frees that player's head camera right away and removes the
-                    // entry. Showing the player again attaches a new camera.
-                    PlayerRecyCleCamDic[player]?.Invoke();
+                    // entry. Showing the player again attaches a new camera. A player hidden while
+                    // the first model load is still pending has no entry yet.
+                    if (PlayerRecyCleCamDic.TryGetValue(player, out var recycle))
+                    {
+                        recycle?.Invoke();
+                    }
                     PlayerRecyCleCamDic.Remove(player);
                 }
                 value.gameObject.SetActive(show);
@@ -420,6 +424,8 @@ namespace HotFixUIForm
                     return;
                 }
                 Transform trans = GameObject.Instantiate(invitePeopleItem, m_InvitePeopleRootScrollRect.content).transform;
+                // Added before the model load, so a call during the wait shows or hides this item.
+                peopleDic.Add(player.ID, trans.gameObject);
                 ModelData modelData = await ModelFactory.GetUIModel(player);
                 CustomHelper.SetCameraRT(modelData, EnumPlayerModelCamera.HeadCamera, trans.Find("RawImage").GetComponent<RawImage>());
                 if (player.Appellation == EnumAppellation.BoyFriend || player.Appellation == EnumAppellation.GirlFriend)
@@ -427,10 +433,10 @@ namespace HotFixUIForm
                     // Partners get the "Checked" marker on their portrait.
                     trans.Find("Checked").gameObject.SetActive(true);
                 }
-                PlayerRecyCleCamDic.Add(player, () =>
+                PlayerRecyCleCamDic[player] = () =>
                 {
                     modelData.RecycleCamera(EnumPlayerModelCamera.HeadCamera);
-                });
+                };
 
                 trans.Find("Name").GetComponent<TextMeshProUGUI>().text = player.FullName;
                 // The portrait is display-only, and its button is disabled so that clicking it
@@ -438,7 +444,6 @@ namespace HotFixUIForm
                 trans.GetComponent<Button>().enabled = false;
                 trans.Find("UnChecked").gameObject.SetActive(false);
                 trans.SetAsFirstSibling();
-                peopleDic.Add(player.ID, trans.gameObject);
             }
         }
         private void UnlockPreference()

@@ -392,9 +392,12 @@ namespace HotFixUIForm
                 }
                 else
                 {
-                    // This indexer throws if the player has no recycle entry, such as hiding
-                    // someone whose camera was already released.
-                    PlayerRecyCleCamDic[player]?.Invoke();
+                    // A guest hidden while the first model load is still pending has no recycle
+                    // entry yet.
+                    if (PlayerRecyCleCamDic.TryGetValue(player, out var recycle))
+                    {
+                        recycle?.Invoke();
+                    }
                     PlayerRecyCleCamDic.Remove(player);
                 }
                 target.gameObject.SetActive(show);
@@ -406,10 +409,10 @@ namespace HotFixUIForm
                     return;
                 }
 
-                // The item is instantiated before the model loads asynchronously. It is added to
-                // peopleDic only after the await, so a second call during the wait would create a
-                // second item.
+                // The item is instantiated and added to peopleDic before the model loads
+                // asynchronously, so a call during the wait shows or hides this item.
                 Transform ins = GameObject.Instantiate(invitePeopleItem, m_InvitePeopleRootScrollRect.content).transform;
+                peopleDic.Add(player.ID, ins.gameObject);
 
                 var model = await ModelFactory.GetUIModel(player);
                 CustomHelper.SetCameraRT(model, API.EnumPlayerModelCamera.ThumbnailForRole, ins.Find("RawImage").GetComponent<RawImage>());
@@ -419,17 +422,16 @@ namespace HotFixUIForm
                     ins.Find("Checked").gameObject.SetActive(true);
                 }
 
-                PlayerRecyCleCamDic.Add(player, () =>
+                PlayerRecyCleCamDic[player] = () =>
                 {
                     model.RecycleCamera(API.EnumPlayerModelCamera.ThumbnailForRole);
-                });
+                };
 
                 ins.Find("Name").GetComponent<TextMeshProUGUI>().text = player.FullName;
                 // Invited items only display the guest and are not clickable.
                 ins.GetComponent<Button>().enabled = false;
                 ins.Find("UnChecked").gameObject.SetActive(false);
                 ins.SetAsFirstSibling();
-                peopleDic.Add(player.ID, ins.gameObject);
             }
         }
 

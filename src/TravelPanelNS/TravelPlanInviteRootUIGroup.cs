@@ -284,7 +284,12 @@ namespace HotFixUIForm.TravelPanelNS
                 }
                 else
                 {
-                    PlayerRecyCleCamDic[player]?.Invoke();
+                    // A guest hidden while the first model load is still pending has no recycle
+                    // entry yet.
+                    if (PlayerRecyCleCamDic.TryGetValue(player, out var recycle))
+                    {
+                        recycle?.Invoke();
+                    }
                     PlayerRecyCleCamDic.Remove(player);
                 }
                 target.gameObject.SetActive(show);
@@ -296,20 +301,20 @@ namespace HotFixUIForm.TravelPanelNS
                     // Hiding a player whose item was never created is treated as a hard error.
                     throw new Exception("没生成过，还去关闭显示!!");
                 }
-                // The item is created before the model is awaited, so the asynchronous wait
-                // happens after the slot already exists.
+                // The item is created and added to peopleDic before the model is awaited, so a
+                // call during the asynchronous wait shows or hides the slot that already exists.
                 Transform ins = GameObject.Instantiate(invitePeopleItem, m_InvitePeopleRootScrollRect.content).transform;
+                peopleDic.Add(player.ID, ins.gameObject);
                 var modelData = await player.GetUIModel();
                 CustomHelper.SetCameraRT(modelData, EnumPlayerModelCamera.EnumUI01, ins.Find("RawImage").GetComponent<RawImage>());
                 if (player.Appellation == EnumAppellation.Girlfriend || player.Appellation == EnumAppellation.Boyfriend)
                     ins.Find("Checked").gameObject.SetActive(true);
-                PlayerRecyCleCamDic.Add(player, () => { modelData.RecycleCamera(EnumPlayerModelCamera.EnumUI01); });
+                PlayerRecyCleCamDic[player] = () => { modelData.RecycleCamera(EnumPlayerModelCamera.EnumUI01); };
 
                 ins.Find("Name").GetComponent<TextMeshProUGUI>().text = player.FullName;
                 ins.GetComponent<Button>().enabled = false;
                 ins.Find("UnChecked").gameObject.SetActive(false);
                 ins.SetAsFirstSibling();
-                peopleDic.Add(player.ID, ins.gameObject);
             }
             // Every change to the guest list updates the displayed price.
             RefreshCost();
