@@ -394,9 +394,6 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         AntiPanel = rule.transform.Find("Background/UIAdapter/AntiPanel").gameObject;
         AntiPanel.SetActive(false);
         TapTapAnit();
-        // The prefab handle can be released once it has been instantiated, because the instance is
-        // used from here on, not the loaded asset.
-        Addressables.Release(ruleAsset);
 
         var canvas = rule.GetComponent<Canvas>();
         canvas.worldCamera = Camera.main;
@@ -527,7 +524,9 @@ public class UIEntrance : WingjoyFrameworkHotFixComponent
         // allowed entry. If any of them never becomes true, the screen stays up.
         await UniTask.WaitUntil(() => (panelLoaded && AnimEnded && PlayerCanEnterGame));
         Debug.Log("开始动画隐藏rule界面");
-        progress.DOFillAmount(0, 1f).OnComplete((() => { GameObject.Destroy(rule); }));
+        // The prefab handle is released only with the instance, which still uses the loaded
+        // asset's textures and materials until then.
+        progress.DOFillAmount(0, 1f).OnComplete((() => { GameObject.Destroy(rule); Addressables.Release(ruleAsset); }));
         CloudBeat_FX.SetActive(false);
     }
 
