@@ -866,7 +866,7 @@ namespace HotFixUIForm
             var fxIns = m_EffectFlyRootRectTransform.transform.Find($"CardEffect_{cardData.CardConfig.Name}");
             _= EquipCardAnim(fxIns, curPlayer.IsPlayerSelf,cardData,()=>
             {
-                if (curPlayer.IsPlayerSelf)
+                if (((InGamePlayer)sender).IsPlayerSelf)
                 {
                     SetSelfWeapon(cardData);
                 }
@@ -944,10 +944,10 @@ namespace HotFixUIForm
             curPlayer = (InGamePlayer)sender;
             var cardData = (InGameCardData)ConvetEventArgs(args)[0];
             DebugHandler($"使用武器卡牌：{cardData.CardConfig.Name}");
-            m_SelfWeaponLeftTimeRectTransform.ClearChilds();
+            (curPlayer.IsPlayerSelf ? m_SelfWeaponLeftTimeRectTransform : m_NPCWeaponLeftTimeRectTransform).ClearChilds();
             for (int i = 0; i < cardData.LeftCount; i++)
             {
-                Instantiate(m_TimePrefabRectTransform.gameObject, m_SelfWeaponLeftTimeRectTransform);
+                Instantiate(m_TimePrefabRectTransform.gameObject, curPlayer.IsPlayerSelf ? m_SelfWeaponLeftTimeRectTransform : m_NPCWeaponLeftTimeRectTransform);
             }
         }
         
@@ -960,7 +960,7 @@ namespace HotFixUIForm
             var fxIns = m_EffectFlyRootRectTransform.transform.Find($"CardEffect_{cardData.CardConfig.Name}");
             _= EquipCardAnim(fxIns, curPlayer.IsPlayerSelf,cardData,()=>
             {
-                if (curPlayer.IsPlayerSelf)
+                if (((InGamePlayer)sender).IsPlayerSelf)
                 {
                     SetSelfBarde(cardData);
                 }
@@ -1012,10 +1012,10 @@ namespace HotFixUIForm
             curPlayer = (InGamePlayer)sender;
             var cardData = (InGameCardData)ConvetEventArgs(args)[0];
             DebugHandler($"使用装备卡牌：{cardData.CardConfig.Name}");
-            m_SelfBardeLeftTimeRectTransform.ClearChilds();
+            (curPlayer.IsPlayerSelf ? m_SelfBardeLeftTimeRectTransform : m_NPCBardeLeftTimeRectTransform).ClearChilds();
             for (int i = 0; i < cardData.LeftCount; i++)
             {
-                Instantiate(m_TimePrefabRectTransform.gameObject, m_SelfBardeLeftTimeRectTransform);
+                Instantiate(m_TimePrefabRectTransform.gameObject, curPlayer.IsPlayerSelf ? m_SelfBardeLeftTimeRectTransform : m_NPCBardeLeftTimeRectTransform);
             }
         }
 
@@ -1345,9 +1345,9 @@ namespace HotFixUIForm
             // Only dice whose state is not NotSet are shown. throwIns order matches the shown
             // slots in order, because idx advances only on active slots.
             var throwIns = player.ThroughDices.Values.ToList().FindAll(o => o.DiceState != EnumDiceState.NotSet);
-            // Slots are laid out only when fewer than 3 dice were thrown. With 3 or more, the face
-            // setup is skipped and the chosen set is shown as it stands.
-            if (throwIns.Count <3)
+            // Slots are laid out for the dice thrown, at most 3 (3 with a hero), one per slot of
+            // the set.
+            if (throwIns.Count <= 3)
             {
                 // randomTemp holds 3 flags, and throwIns.Count of them are assumed true. For
                 // example, 2 dice thrown might give [true, false, true], which puts dice 0 and 1
@@ -1425,6 +1425,7 @@ namespace HotFixUIForm
                     var chooseGobj = item.transform.parent.Find("Flash").gameObject;
                     if (show)
                     {
+                        chooseGobj.gameObject.SetActive(false);
                         item.onClick.RemoveAllListeners();
                         item.onClick.AddListener(() =>
                         {
@@ -1663,6 +1664,8 @@ namespace HotFixUIForm
         }
 
         private CancellationTokenSource countDownAnswerSource;
+        // The canvases lifted by CustomSetAreaHighLight. Their override is taken off when the prompt closes.
+        private List<UnityEngine.Canvas> highLightCanvasList = new List<UnityEngine.Canvas>();
         /// <summary>
         /// A response prompt shows only when the NPC is the active player. The player's
         /// cancel-state cards and filled equipment and hero slots are raised above the panel so
@@ -1713,6 +1716,8 @@ namespace HotFixUIForm
             await CountDownAnswerText();
             DebugHandler("超时选择跳过响应");
             m_AnswerImage.gameObject.SetActive(false);
+            highLightCanvasList.ForEach(o=>o.overrideSorting = false);
+            highLightCanvasList.Clear();
         }
 
         private void ChoseAnswerMethod(bool skip)
@@ -1720,6 +1725,8 @@ namespace HotFixUIForm
             countDownAnswerSource?.SafeCancel();
             CardGameEvent.RaiseEvent(CardGameEvent.ChoseAnswer,null, skip);
             m_AnswerImage.gameObject.SetActive(false);
+            highLightCanvasList.ForEach(o=>o.overrideSorting = false);
+            highLightCanvasList.Clear();
         }
 
         private async UniTask CountDownAnswerText()
@@ -1928,9 +1935,10 @@ namespace HotFixUIForm
             var target1 = target.gameObject.GetOrAddComponent<UnityEngine.Canvas>();
             target1.overrideSorting = true;
             target1.sortingOrder = GetMinSortOrder();
+            highLightCanvasList.Add(target1);
             if (needClick)
             {
-                m_NPCIconRootRectTransform.gameObject.GetOrAddComponent<GraphicRaycaster>();
+                target.gameObject.GetOrAddComponent<GraphicRaycaster>();
             }
         }
 

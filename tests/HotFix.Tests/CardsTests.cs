@@ -166,18 +166,63 @@ namespace HotFix.Tests
             Assert.Contains("CollectCardsPanel/ItemRoot/CardsScroll/Viewport/Content/AchieveCardItem(Clone)#2/LV [Text] Lv0", screen);
         }
 
-        [Fact]
-        public void AtTheCardTableTheHarvestTakesCoinsAndTheTurnPassesToTheNPC()
+        /// <summary>The card table opened on a new life (its NPC the father), its match reached by reflection and run on to the player's harvest.</summary>
+        private (GamePlayer, CardTablePanel, CardGameProcedure) AtOwnHarvest()
         {
             var player = NewLife(0);
             var panel = CoreHotFix.UI.Open<CardTablePanel>(OpenMode.TopSwitch, LifePlayer.SelfPlayer.Father);
             var game = (CardGameProcedure)typeof(CardTablePanel).GetField("CardGame",
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-            for (int i = 0; i < 120 && !(game.CurrentPlayer.IsPlayerSelf && game.GameRunningStateMachine?.CurStateID == CardGameProcedure.EnumGamePeriod.StartHarvest); i++)
+            WaitFor(player, () => game.CurrentPlayer.IsPlayerSelf && game.GameRunningStateMachine?.CurStateID == CardGameProcedure.EnumGamePeriod.StartHarvest);
+            return (player, panel, game);
+        }
+
+        /// <summary>Lets the match run on, a second and a tap's moment at a time, until done holds (two minutes at most).</summary>
+        private static void WaitFor(GamePlayer player, Func<bool> done)
+        {
+            for (int i = 0; i < 120 && !done(); i++)
             {
                 player.Wait(1);
             }
-            Assert.Equal(CardGameProcedure.EnumGamePeriod.StartHarvest, game.GameRunningStateMachine.CurStateID);
+            Assert.True(done());
+        }
+
+        /// <summary>The card table's card of the id.</summary>
+        private static CardData Card(string id) => DatabaseSet.GetDatabase<CardGameDatabase>().GetCard(id);
+
+        /// <summary>The buttons of the player's dice shown, left to right.</summary>
+        private static List<string> Dice(GamePlayer player)
+        {
+            return player.Screen().Where(o => o.StartsWith("CardTablePanel/SelfTouzi3DRoot/") && o.EndsWith("/click [Button]"))
+                .Select(o => o.Substring(0, o.Length - " [Button]".Length)).ToList();
+        }
+
+        /// <summary>Taps the rethrow; returns the places of the dice it has thrown again.</summary>
+        private static List<int> Rethrown(GamePlayer player)
+        {
+            List<int> chosen = null;
+            EventHandler onRethrow = (sender, args) => chosen = new List<int>((List<int>)((CardGameEventArgs)args).EventArgs[0]);
+            CardGameEvent.ListenEvent(CardGameEvent.ReThroughDice, onRethrow);
+            player.Run("click CardTablePanel/Me/SelfInfo/Shaizi");
+            CardGameEvent.RemoveListenr(CardGameEvent.ReThroughDice, onRethrow);
+            return chosen;
+        }
+
+        /// <summary>At the player's harvest: a sword (two coins) got into the hand, the coins taken; returns the sword's hand card (the last), playable now.</summary>
+        private static string SwordInHand(GamePlayer player, CardGameProcedure game)
+        {
+            var sword = new InGameCardData(Card("equip_sword"));
+            game.SelfPlayer.HoldCards.Add(sword);
+            CardGameEvent.RaiseEvent(CardGameEvent.GotBelongCardOutside, game.SelfPlayer, sword);
+            player.Run("click CardTablePanel/HarvestRoot/GetCoin");
+            string desc = player.Screen().Last(o => o.Contains("/Test/Desc [Text] 《长剑》"));
+            return desc.Substring(0, desc.IndexOf("/Test/Desc", StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void AtTheCardTableTheHarvestTakesCoinsAndTheTurnPassesToTheNPC()
+        {
+            var (player, _, game) = AtOwnHarvest();
             int coins = game.SelfPlayer.Money.Value, bank = game.LeftMoney.Value;
             player.Run("click CardTablePanel/HarvestRoot/GetCoin");
             Assert.Equal(coins + 3, game.SelfPlayer.Money.Value);
@@ -193,6 +238,95 @@ namespace HotFix.Tests
             Assert.True(npcTurn);
             player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
             Assert.DoesNotContain(player.Screen(), o => o.StartsWith("CardTablePanel/"));
+        }
+
+        /// <summary>A player with a hero throws three dice: all three are shown, and each is chosen for the rethrow by a tap.</summary>
+        [Fact]
+        public void ThreeDiceThrownWithAHeroCanEachBeChosenForARethrow()
+        {
+            var (player, _, game) = AtOwnHarvest();
+            game.SelfPlayer.HeroCardInfo = new InGameCardData(Card("hero_knight"));
+            player.Run("click CardTablePanel/HarvestRoot/GetCoin");
+            var dice = Dice(player);
+            Assert.Equal(3, dice.Count);
+            dice.ForEach(o => player.Run("click " + o));
+            Assert.Equal(new List<int> { 0, 1, 2 }, Rethrown(player));
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
+        }
+
+        /// <summary>Playing an equipment clears the dice chosen for the rethrow, and their highlight with it: a tap chooses a die again.</summary>
+        [Fact]
+        public void ADieChosenBeforeAnEquipmentIsPlayedIsChosenAgainByOneTap()
+        {
+            var (player, panel, game) = AtOwnHarvest();
+            string sword = SwordInHand(player, game);
+            var rethrow = panel.Transform.Find("Me/SelfInfo/Shaizi").GetComponent<UnityEngine.UI.Button>();
+            string die = "click " + Dice(player)[0];
+            player.Run(die);
+            Assert.True(rethrow.interactable);
+            player.Run("drag " + sword + " 0 300");
+            Assert.NotNull(game.SelfPlayer.WeaponCardInfo);
+            Assert.False(rethrow.interactable);
+            player.Run(die);
+            Assert.Equal(new List<int> { 0 }, Rethrown(player));
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
+        }
+
+        /// <summary>A sword played just before the turn is ended goes to the player's slot, though the NPC's turn has begun when it lands.</summary>
+        [Fact]
+        public void ASwordPlayedJustBeforeTheTurnEndsGoesToThePlayersSlot()
+        {
+            var (player, panel, game) = AtOwnHarvest();
+            player.Run("drag " + SwordInHand(player, game) + " 0 300", "click CardTablePanel/Me/SelfInfo/RoundEnd");
+            Assert.False(game.CurrentPlayer.IsPlayerSelf);
+            Assert.True(panel.Transform.Find("Me/SelfInfo/SelfWeapon/IconRoot/SelfWeaponIcon").gameObject.activeSelf);
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
+        }
+
+        /// <summary>The NPC's weapon and military gear, worn down, have their uses left redrawn on the NPC's slots; the player's stay empty.</summary>
+        [Fact]
+        public void TheUsesLeftOfTheNPCsWeaponAndGearShowOnTheNPCsSlots()
+        {
+            var (player, panel, game) = AtOwnHarvest();
+            foreach (var (use, slot, id) in new[] { (CardGameEvent.UseWeapon, "Weapon", "equip_sword"), (CardGameEvent.UseBarde, "Barde", "equip_shield") })
+            {
+                var card = new InGameCardData(Card(id));
+                card.LeftCount--;
+                CardGameEvent.RaiseEvent(use, game.NpcPlayer, card);
+                Assert.Equal(card.LeftCount, panel.Transform.Find($"NPC/NPCInfo/NPC{slot}/IconRoot/NPC{slot}Icon/NPC{slot}LeftTime").childCount);
+                Assert.Equal(0, panel.Transform.Find($"Me/SelfInfo/Self{slot}/IconRoot/Self{slot}Icon/Self{slot}LeftTime").childCount);
+            }
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
+        }
+
+        /// <summary>
+        /// The areas lifted above the table while the player may answer the NPC's card are put back when the prompt
+        /// closes, by a tap (before the NPC's next card) or by its time running out.
+        /// </summary>
+        [Fact]
+        public void TheAreasLiftedForAnAnswerArePutBackWhenThePromptCloses()
+        {
+            var (player, panel, game) = AtOwnHarvest();
+            // The NPC's hand: two potions it plays one after the other, and a counter card it keeps.
+            game.NpcPlayer.HoldCards.Clear();
+            game.NpcPlayer.HoldCards.AddRange(new[] { "prop_potion", "prop_potion", "prop_refuse" }.Select(o => new InGameCardData(Card(o))));
+            var areas = new[] { "NPC/NPCInfo/NPCIconRoot", "LeftMidPart/SelfPool/SelfCoinsRoot" }.Select(o => panel.Transform.Find(o).gameObject).ToList();
+            bool Lifted() => areas.Exists(o => o.GetComponents<UnityEngine.Canvas>().Any(c => c.overrideSorting));
+            bool Prompted() => player.Shows("应急响应：");
+            // When the NPC plays a card, the prompt of its card before has closed.
+            bool liftedAtPlay = false;
+            EventHandler onPlay = (sender, args) => liftedAtPlay |= Lifted();
+            CardGameEvent.ListenEvent(CardGameEvent.PlayCard, onPlay);
+            player.Run("click CardTablePanel/HarvestRoot/GetCoin", "wait 6", "click CardTablePanel/Me/SelfInfo/RoundEnd");
+            WaitFor(player, Prompted);
+            Assert.True(Lifted());
+            player.Run("click CardTablePanel/Answer/SkipAnswer");
+            WaitFor(player, Prompted);
+            player.Wait(6);
+            CardGameEvent.RemoveListenr(CardGameEvent.PlayCard, onPlay);
+            Assert.False(liftedAtPlay);
+            Assert.False(Lifted());
+            player.Run("click CardTablePanel/NPC/NPCInfo/Surrender");
         }
 
         /// <summary>A pack bought and not opened at once waits in the bag, whose tag is lit, and opens from there.</summary>
