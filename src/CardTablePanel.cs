@@ -944,10 +944,11 @@ namespace HotFixUIForm
             curPlayer = (InGamePlayer)sender;
             var cardData = (InGameCardData)ConvetEventArgs(args)[0];
             DebugHandler($"使用武器卡牌：{cardData.CardConfig.Name}");
-            (curPlayer.IsPlayerSelf ? m_SelfWeaponLeftTimeRectTransform : m_NPCWeaponLeftTimeRectTransform).ClearChilds();
+            var leftTime = curPlayer.IsPlayerSelf ? m_SelfWeaponLeftTimeRectTransform : m_NPCWeaponLeftTimeRectTransform;
+            leftTime.ClearChilds();
             for (int i = 0; i < cardData.LeftCount; i++)
             {
-                Instantiate(m_TimePrefabRectTransform.gameObject, curPlayer.IsPlayerSelf ? m_SelfWeaponLeftTimeRectTransform : m_NPCWeaponLeftTimeRectTransform);
+                Instantiate(m_TimePrefabRectTransform.gameObject, leftTime);
             }
         }
         
@@ -1012,10 +1013,11 @@ namespace HotFixUIForm
             curPlayer = (InGamePlayer)sender;
             var cardData = (InGameCardData)ConvetEventArgs(args)[0];
             DebugHandler($"使用装备卡牌：{cardData.CardConfig.Name}");
-            (curPlayer.IsPlayerSelf ? m_SelfBardeLeftTimeRectTransform : m_NPCBardeLeftTimeRectTransform).ClearChilds();
+            var leftTime = curPlayer.IsPlayerSelf ? m_SelfBardeLeftTimeRectTransform : m_NPCBardeLeftTimeRectTransform;
+            leftTime.ClearChilds();
             for (int i = 0; i < cardData.LeftCount; i++)
             {
-                Instantiate(m_TimePrefabRectTransform.gameObject, curPlayer.IsPlayerSelf ? m_SelfBardeLeftTimeRectTransform : m_NPCBardeLeftTimeRectTransform);
+                Instantiate(m_TimePrefabRectTransform.gameObject, leftTime);
             }
         }
 
@@ -1716,8 +1718,7 @@ namespace HotFixUIForm
             await CountDownAnswerText();
             DebugHandler("超时选择跳过响应");
             m_AnswerImage.gameObject.SetActive(false);
-            highLightCanvasList.ForEach(o=>o.overrideSorting = false);
-            highLightCanvasList.Clear();
+            CancelAreaHighLight();
         }
 
         private void ChoseAnswerMethod(bool skip)
@@ -1725,8 +1726,7 @@ namespace HotFixUIForm
             countDownAnswerSource?.SafeCancel();
             CardGameEvent.RaiseEvent(CardGameEvent.ChoseAnswer,null, skip);
             m_AnswerImage.gameObject.SetActive(false);
-            highLightCanvasList.ForEach(o=>o.overrideSorting = false);
-            highLightCanvasList.Clear();
+            CancelAreaHighLight();
         }
 
         private async UniTask CountDownAnswerText()
@@ -1940,6 +1940,15 @@ namespace HotFixUIForm
             {
                 target.gameObject.GetOrAddComponent<GraphicRaycaster>();
             }
+        }
+
+        /// <summary>
+        /// Puts the areas that CustomSetAreaHighLight lifted back under the panel.
+        /// </summary>
+        private void CancelAreaHighLight()
+        {
+            highLightCanvasList.ForEach(o=>o.overrideSorting = false);
+            highLightCanvasList.Clear();
         }
 
         /// <summary>
